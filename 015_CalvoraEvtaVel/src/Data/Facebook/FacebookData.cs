@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+namespace Calvora.EvtaVel.Data.Facebook
+{
+    /// <summary>
+    /// Names mirror the JSON keys; a property that no longer matches a key is left unfilled.
+    /// </summary>
+    public class FacebookData
+    {
+        public string id { get; set; }
+        public string name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+using Newtonsoft.Json;
+namespace Calvora.EvtaVel.Data.Facebook
+{
+    public class FacebookEvent
+    {
+    }
+}

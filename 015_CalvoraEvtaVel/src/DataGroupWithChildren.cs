@@ -1,0 +1,113 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using Calvora.Common;
+using Calvora.EvtaVel.Data;
+using Calvora.EvtaVel.Data.Messages;
+using Calvora.EvtaVel.Data.Provider.Base;
+using Calvora.EvtaVel.Data.Transport;
+using Calvora.EvtaVel.Display;
+using Calvora.EvtaVel.Files;
+using Calvora.EvtaVel.Playlist;
+using Calvora.EvtaVel.Products;
+using Calvora.EvtaVel.Template;
+
+namespace Calvora.EvtaVel
+{
+    /// <summary>
+    /// Holds a data group with the content it owns. As in AccountGroupWithChildren, the child lists
+    /// are skipped by serialization and start empty.
+    /// </summary>
+    [CopyRestrictions(CopyRestriction.NO_COPY)]
+    public class DataGroupWithChildren : DataGroup
+    {
+        /// <summary>
+        /// Data groups nest recursively through this list.
+        /// </summary>
+        [IgnoreDataMember]
+        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        public List<DataGroupWithChildren> DataGroups { get; set; } = new List<DataGroupWithChildren>();
+
+        [IgnoreDataMember]
+        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        public List<ColorTheme> ColorThemes { get; set; } = new List<ColorTheme>();
+
+        [IgnoreDataMember]
+        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        public List<DataProviderConfiguration> DataProviders { get; set; } = new List<DataProviderConfiguration>();
+
+        [IgnoreDataMember]
+        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        public List<Calvora.EvtaVel.Files.File> Files { get; set; } = new List<Calvora.EvtaVel.Files.File>();
+
+        [IgnoreDataMember]
+        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        public List<TemplateDefinition> Templates { get; set; } = new List<TemplateDefinition>();
+
+        [IgnoreDataMember]
+        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        public List<PlaylistDefinition> Playlists { get; set; } = new List<PlaylistDefinition>();
+
+        [IgnoreDataMember]
+        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        public List<DisplayScenario> DisplayScenarios { get; set; } = new List<DisplayScenario>();
+
+        [IgnoreDataMember]
+        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        public List<TransportMessageDisplayGroupCollection> TransportMessageDisplayGroupCollections { get; set; } = new List<TransportMessageDisplayGroupCollection>();
+
+        [IgnoreDataMember]
+        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        public List<TransportMessageCollection> TransportMessageCollections { get; set; } = new List<TransportMessageCollection>();
+
+        /// <summary>
+        /// Maps an entity to the data group type that holds it. Matching uses the exact runtime
+        /// type, so a subclass of any listed type falls through to NONE, as does any unlisted type.
+        /// A null entity throws NullReferenceException on GetType.
+        /// </summary>
+        public static DataGroupType GetGroupTypeByEntity(IBaseEntity entity)
+        {
+            // Because each test is an exact type match, at most one branch can succeed, so the
+            // order of the checks does not matter.
+            if (entity.GetType() == typeof(Calvora.EvtaVel.Files.File))
+            {
+                return DataGroupType.FILE;
+            }
+            // Site maps to SITE, though sites are kept in the account group's Sites list and not
+            // in a list of this class.
+            if (entity.GetType() == typeof(Site))
+            {
+                return DataGroupType.SITE;
+            }
+            if (entity.GetType() == typeof(PlaylistDefinition))
+            {
+                return DataGroupType.CONTENT;
+            }
+            if (entity.GetType() == typeof(DisplayScenario))
+            {
+                return DataGroupType.DISPLAY_SCENARIO;
+            }
+            if (entity.GetType() == typeof(TemplateDefinition))
+            {
+                return DataGroupType.TEMPLATE;
+            }
+            if (entity.GetType() == typeof(ColorTheme))
+            {
+                return DataGroupType.COLOR_THEME;
+            }
+            if (entity.GetType() == typeof(DataProviderConfiguration))
+            {
+                return DataGroupType.COLLECTOR;
+            }
+            if (entity.GetType() == typeof(TransportMessageDisplayGroupCollection))
+            {
+                return DataGroupType.TRANSPORT_DISPLAY_GROUP_COLLECTION;
+            }
+            if (entity.GetType() == typeof(TransportMessageCollection))
+            {
+                return DataGroupType.TRANSPORT_COLLECTION;
+            }
+            // Entities kept only in account groups, such as users or roles, also end here.
+            return DataGroupType.NONE;
+        }
+    }
+}

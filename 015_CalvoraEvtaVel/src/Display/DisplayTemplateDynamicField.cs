@@ -1,0 +1,21 @@
+using Calvora.Common;
+using Calvora.EvtaVel.Template;
+using System.ComponentModel.DataAnnotations;
+using System.Runtime.Serialization;
+
+namespace Calvora.EvtaVel.Display
+{
+    [CopyRestrictions(CopyRestriction.EntityOnly)]
+    public class DisplayTemplateDynamicField : DynamicFieldValue
+    {
+        /// <summary>
+        /// Required on a non-nullable long always passes, so 0 is accepted here.
+        /// </summary>
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        public long DisplayTemplateLinkId { get; set; }
+
+        [IgnoreDataMember]
+        [RelatedEntity(RelationType.ReferenceToClient, nameof(DisplayTemplateLinkId))]
+        public DisplayTemplateLink DisplayTemplateLink { get; set; }
+    }
+}

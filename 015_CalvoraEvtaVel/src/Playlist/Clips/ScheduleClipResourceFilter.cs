@@ -1,0 +1,30 @@
+using Calvora.Common;
+using Calvora.Common.Attributes;
+using Calvora.EvtaVel.Data.Directory;
+using Calvora.EvtaVel.Playlist.Clips;
+using Newtonsoft.Json;
+using System.ComponentModel.DataAnnotations;
+using System.Runtime.Serialization;
+
+namespace Calvora.EvtaVel.Playlist.Clips
+{
+    /// <summary>
+    /// Child of a ScheduleClip. It may carry a DirectoryEntryId, an ExternalId or both. The
+    /// obsolete ResourceFilters list keeps only entries whose DirectoryEntryId is above 0.
+    /// </summary>
+    [CopyRestrictions(CopyRestriction.DELETE, MappingRestriction.NONE)]
+    public class ScheduleClipResourceFilter : BaseEntity
+    {
+        public long ScheduleClipId { get; set; }
+        public long DirectoryEntryId { get; set; }
+        [StringLength(255)]
+        public string ExternalId { get; set; }
+
+        [RelatedEntity(RelationType.MANY_TO_ONE, nameof(DirectoryEntryId))]
+        public DirectoryEntry DirectoryEntry { get; set; }
+
+        [IgnoreDataMember]
+        [RelatedEntity(RelationType.PARENT, nameof(ScheduleClipId))]
+        public ScheduleClip ScheduleClip { get; set; }
+    }
+}

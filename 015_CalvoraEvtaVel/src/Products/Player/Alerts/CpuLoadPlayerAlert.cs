@@ -1,0 +1,16 @@
+using Calvora.EvtaVel.Alerts;
+
+namespace Calvora.EvtaVel.Products.Player.Alerts
+{
+    public class CpuLoadPlayerAlert : PlayerAlert
+    {
+        public CpuLoadPlayerAlert() : base(AlertCode.TooHighCPULoadPlayer)
+        {
+        }
+
+        /// <summary>
+        /// Passes Value through unchanged, so an unset value stays null.
+        /// </summary>
+        public long? LoadPercent => Value;
+    }
+}

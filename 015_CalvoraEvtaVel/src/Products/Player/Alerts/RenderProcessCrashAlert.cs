@@ -1,0 +1,14 @@
+using Calvora.EvtaVel.Alerts;
+
+namespace Calvora.EvtaVel.Products.Player.Alerts
+{
+    /// <summary>
+    /// Carries no fields of its own beyond the alert code and base data.
+    /// </summary>
+    public class RenderProcessCrashAlert:PlayerAlert
+    {
+        public RenderProcessCrashAlert() : base(AlertCode.RenderEngineProcessCrash)
+        {
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Calvora.EvtaVel.Alerts;
+
+namespace Calvora.EvtaVel.Products.Player.Alerts
+{
+    public class UnstableSignalConnectionAlert:PlayerAlert
+    {
+        public UnstableSignalConnectionAlert():base(AlertCode.UnstableSignal)
+        {
+        }
+
+        /// <summary>
+        /// Taken from Value. A missing Value reads as zero rather than null.
+        /// </summary>
+        public long Occurrences
+        {
+            get
+            {
+                return Value ?? 0;
+            }
+        }
+    }
+}

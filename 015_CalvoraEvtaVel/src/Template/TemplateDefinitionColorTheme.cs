@@ -1,0 +1,30 @@
+using System.Runtime.Serialization;
+using Calvora.Common.Caching;
+
+namespace Calvora.EvtaVel.Template
+{
+	[CopyRestrictions(restrictions: CopyRestriction.Copyable)]
+	public class TemplateDefinitionColorTheme : LinkBaseEntity
+	{
+		public long TemplateId { get; set; }
+
+		[IgnoreDataMember]
+		[RelatedEntity(RelationType.OneToOne, "TemplateId", false, false)]
+		public TemplateDefinition Template { get; set; }
+
+		public long ColorThemeId { get; set; }
+
+		[IgnoreDataMember]
+		[RelatedEntity(RelationType.ManyToMany, "ColorThemeId", false, false)]
+		public ColorTheme ColorTheme { get; set; }
+
+		/// <summary>
+		/// Key built from both ids, e.g. template 5 with theme 12 gives "5_12", so the pair names
+		/// the link.
+		/// </summary>
+		public override object GetIdentifier()
+		{
+			return $"{TemplateId}_{ColorThemeId}";
+		}
+	}
+}

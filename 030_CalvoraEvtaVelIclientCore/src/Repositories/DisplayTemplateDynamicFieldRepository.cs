@@ -1,0 +1,62 @@
+using Calvora.Api.Client;
+using Calvora.Common;
+using Calvora.Common.Logging;
+using Calvora.EvtaVel.BusinessLayer;
+using Calvora.EvtaVel.BusinessLayer.Identities;
+using Calvora.EvtaVel.BusinessLayer.Players;
+using Calvora.EvtaVel.Components;
+using Calvora.EvtaVel.Display;
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Calvora.EvtaVel.Iclient.Core.Repositories
+{
+    /// <summary>
+    /// Numeric-id repository for one DisplayTemplateDynamicField. Unlike the link repository,
+    /// neither read path sets EntityState.
+    /// </summary>
+    public class DisplayTemplateDynamicFieldRepository : BaseIClientRepository<DisplayTemplateDynamicField>
+    {
+
+
+        private IDisplaysClient _displaysClient;
+        private PlayersServices _playersServices;
+
+        public DisplayTemplateDynamicFieldRepository(IDisplaysClient displaysClient, PlayersServices playersServices, PrivaLor logger = null) : base(logger)
+        {
+            _displaysClient = displaysClient;
+            _playersServices = playersServices;
+            // This runs in the constructor, so every later _playersServices call here runs under a
+            // GodIdentity.
+            _playersServices.AttachIdentity(new GodIdentity());
+        }
+
+        protected override async Task<IBaseEntity> _FetchAsync(object identifier, CancellationToken cancellationToken)
+        {
+            // The server result is returned unchanged, including null. A null identifier converts
+            // to 0.
+            DisplayTemplateDynamicField displayTemplateDynamicField = await _displaysClient.GetPlayerDisplayTemplateDynamicFieldAsync(Convert.ToInt64(identifier), cancellationToken).ConfigureAwait(false);
+
+
+
+
+
+            return displayTemplateDynamicField;
+        }
+
+        protected override async Task<IBaseEntity> _GetAsync(object identifier, CancellationToken cancellationToken)
+        {
+
+            DisplayTemplateDynamicField displayTemplateDynamicField = await _playersServices.GetDynamicField(Convert.ToInt64(identifier)).ConfigureAwait(false);
+            return displayTemplateDynamicField;
+        }
+
+        protected override async Task<SaveResult> _PersistAsync(IBaseEntity resource, System.Collections.Generic.IEnumerable<IBaseEntity> resourcesToDelete = null)
+        {
+            // Throws InvalidCastException if resource is not a DisplayTemplateDynamicField.
+            return await _playersServices.SaveDisplayTemplateFieldAsync((DisplayTemplateDynamicField)resource, resourcesToDelete).ConfigureAwait(false);
+
+        }
+    }
+}

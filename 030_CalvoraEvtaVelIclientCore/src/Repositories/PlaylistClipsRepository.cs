@@ -1,0 +1,59 @@
+using Calvora.Api.Client;
+using Calvora.Common;
+using Calvora.Common.DataHandler;
+using Calvora.Common.Logging;
+using Calvora.EvtaVel.BusinessLayer.Identities;
+using Calvora.EvtaVel.BusinessLayer.Playlists;
+using Calvora.EvtaVel.Playlist;
+using Calvora.EvtaVel.Playlist.Clips;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Calvora.EvtaVel.Iclient.Core.Repositories;
+
+/// <summary>
+/// Clips of one playlist. Their entity state records where they came from: NotModified when fetched
+/// from the remote service, New when read from local services.
+/// </summary>
+public class PlaylistClipsRepository : BaseRepositoryRelated<PlaylistDefinition, List<Clip>, Clip>
+{
+	private PrivaLor? _logger;
+	private IPlaylistsClient _playlistsClient;
+	private PlaylistServices _playlistsServices;
+
+	public PlaylistClipsRepository(IPlaylistsClient playersClient, PlaylistServices playlistServices, PrivaLor? logger = null)
+	{
+		_logger = logger;
+		_playlistsClient = playersClient;
+		_playlistsServices = playlistServices;
+		_playlistsServices.AttachIdentity(new GodIdentity());
+	}
+
+	public override async Task<IEnumerable<IBaseEntity>> FetchAsync(object identifier, CancellationToken cancellationToken)
+	{
+		var clips = await _playlistsClient.GetPlaylistClipsAsync(Convert.ToInt64(identifier), cancellationToken).ConfigureAwait(false);
+
+		foreach (var clip in clips)
+		{
+			// Every fetched clip is marked NotModified; an empty list is returned unchanged.
+			ClipRepository.SetEntityState(clip, EntityState.NotModified);
+		}
+
+		return clips;
+	}
+
+	public override async Task<IEnumerable<IBaseEntity>> GetAsync(object identifier, CancellationToken cancellationToken)
+	{
+		var clips = await _playlistsServices.GetClipsForPlaylistAsync(Convert.ToInt64(identifier)).ConfigureAwait(false);
+
+		foreach (var clip in clips)
+		{
+			// Locally loaded clips are marked New, the opposite of the fetch path above.
+			ClipRepository.SetEntityState(clip, EntityState.New);
+		}
+
+		return clips;
+	}
+}

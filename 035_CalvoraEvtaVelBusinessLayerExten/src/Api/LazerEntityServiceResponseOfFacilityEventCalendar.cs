@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa.Api
+{
+    /// <summary>
+    /// Calendar response. ProcessStatus must be present, while the entity list has no Required
+    /// setting and may be null.
+    /// </summary>
+    public class LazerEntityServiceResponseOfFacilityEventCalendar
+    {
+        [Newtonsoft.Json.JsonProperty("ProcessedEntityList")]
+        public System.Collections.Generic.List<FacilityEventCalendar> ProcessedEntityList { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("ProcessStatus", Required = Newtonsoft.Json.Required.Always)]
+        public int ProcessStatus { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("ErrorMessage", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string ErrorMessage { get; set; }
+    }
+}

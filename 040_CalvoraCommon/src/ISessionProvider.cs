@@ -1,0 +1,10 @@
+namespace Calvora.Common
+{
+    /// <summary>
+    /// Its only member is StartSession, which returns an ISession.
+    /// </summary>
+    public interface ISessionProvider
+    {
+        ISession StartSession();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Diagnostics.CodeAnalysis;
+namespace Calvora.DAL.Entities
+{
+    [ExcludeFromCodeCoverage]
+    public class AccountGroupBreadcrumb
+    {
+        public String? Value { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System.ComponentModel.DataAnnotations;
+using Calvora.Common;
+
+namespace Calvora.DAL.Entities;
+
+/// <summary>
+/// Dock entry whose optional status is another DirectoryEntry.
+/// </summary>
+public class DirectoryDock : NorleTroEntity
+{
+    public long? DirectoryStatusId { get; set; }
+    
+    [RelatedEntity(RelationType.OneToOne, nameof(Id))]
+    public DirectoryEntry DirectoryEntry { get; set; } = null!;
+    
+    [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryStatusId))]
+    public DirectoryEntry? DirectoryStatus { get; set; }
+}

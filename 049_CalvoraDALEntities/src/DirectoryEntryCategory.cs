@@ -1,0 +1,18 @@
+namespace Calvora.DAL.Entities {
+    using Common;
+
+    /// <summary>
+    /// Link row between an entry and a category. DirectoryEntry.BeforeTrackAsync matches it by
+    /// DirectoryCategoryId.
+    /// </summary>
+    public class DirectoryEntryCategory : NorleTroEntity {
+        public long DirectoryEntryId { get; set; }
+        public long DirectoryCategoryId { get; set; }
+
+        [RelatedEntity(RelationType.Create, nameof(DirectoryEntryId))]
+        public DirectoryEntry DirectoryEntry { get; set; }
+
+        [RelatedEntity(RelationType.Edit, nameof(DirectoryCategoryId))]
+        public DirectoryCategory DirectoryCategory { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+using Calvora.Common;
+using Calvora.DAL.Entities;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Calvora.DAL.Entities
+{
+    /// <summary>
+    /// Links a schedule entry to a directory entry used as its category.
+    /// </summary>
+    [Table("DirectoryScheduleEntryCategories")]
+    public class DirectoryScheduleEntryCategory : LinkNorleTroEntity
+    {
+        public long ScheduleEntryId { get; set; }
+        public long DirectoryEntryId { get; set; }
+        [RelatedEntity(RelationType.ExclusiveOneToOne, nameof(ScheduleEntryId))]
+        public ScheduleEntry ScheduleEntry { get; set; }
+        [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryEntryId))]
+        public DirectoryEntry DirectoryEntry { get; set; }
+
+        public override object GetIdentifier()
+        {
+            // For example, schedule entry 12 with directory entry 7 gives "12_7".
+            return $"{ScheduleEntryId}_{DirectoryEntryId}";
+        }
+    }
+    
+}

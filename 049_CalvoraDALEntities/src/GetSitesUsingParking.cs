@@ -1,0 +1,10 @@
+using System.Diagnostics.CodeAnalysis;
+namespace Calvora.DAL.Entities
+{
+    [ExcludeFromCodeCoverage]
+    public class GetSitesUsingParking
+    {
+        public long Id { get; set; }
+    }
+
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Authorization;
+using Calvora.EvtaVel.Display;
+
+namespace Calvora.EvtaVel.BusinessLayer.Authorizations
+{
+    /// <summary>
+    /// Passes every DisplayDefinition check to the requirement's identity.
+    /// </summary>
+    public class DisplayDefinitionAuthorizationHandler : EvvavioBaseAuthorizationHandler<DisplayDefinition>
+    {
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, DisplayDefinition resource)
+        {
+            try
+            {
+                await requirement.Identity.HandleRequirementAsync(context, requirement, resource).ConfigureAwait(false);
+            }
+            catch (NullReferenceException)
+            {
+                // A null reference inside that check denies access instead of propagating; other
+                // exceptions still propagate.
+                context.Fail();
+            }
+        }
+    }
+}

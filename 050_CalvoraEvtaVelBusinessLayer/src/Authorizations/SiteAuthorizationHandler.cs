@@ -1,0 +1,26 @@
+using Calvora.EvtaVel.Products;
+using Microsoft.AspNetCore.Authorization;
+using System.Threading.Tasks;
+
+namespace Calvora.EvtaVel.BusinessLayer.Authorizations
+{
+    /// <summary>
+    /// Checker for Site records, created by SimpleAuthorizationService through reflection.
+    /// </summary>
+    public class SiteAuthorizationHandler : EvvavioBaseAuthorizationHandler<Site>
+    {
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Site resource)
+        {
+            try
+            {
+                await requirement.Identity.HandleRequirementAsync(context, requirement, resource).ConfigureAwait(false);
+            }
+            catch (System.NullReferenceException)
+            {
+                // Runs when Identity is null or its check hits a null. Access is denied instead of
+                // the exception escaping.
+                context.Fail();
+            }
+        }
+    }
+}

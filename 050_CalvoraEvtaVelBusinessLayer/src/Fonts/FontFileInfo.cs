@@ -1,0 +1,21 @@
+namespace Calvora.EvtaVel.BusinessLayer.Fonts
+{
+    public class FontFileInfo(string name, string style)
+    {
+        public string Name
+        {
+            get
+            {
+                if (FullName == null)
+                    return null;
+                if (Style == null)
+                    return FullName;
+                // Removes every occurrence of Style, e.g. "Roboto Bold" with "Bold" gives
+                // "Roboto".
+                return FullName.Replace(Style, "").Trim();
+            }
+        }
+        public string FullName { get; set; } = name;
+        public string Style { get; set; } = style;
+    }
+}

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Calvora.Common.Logging;
+using Microsoft.Extensions.Logging;
+
+namespace Calvora.EvtaVel.BusinessLayer.Logs
+{
+    public class DefaultPriviZa : PriviZaWithQueue
+    {
+        private readonly LogsServices logsServices;
+
+        public DefaultPriviZa(ILogger logger, LogsServices logsServices) : base(logger)
+        {
+            this.logsServices = logsServices;
+        }
+
+        /// <summary>
+        /// Each log's details are serialized before the batch goes to the log service, so saving
+        /// always sees the serialized form.
+        /// </summary>
+        protected override async Task SendLogs(IEnumerable<Log> logs)
+        {
+            foreach (var item in logs)
+            {
+                item.SerializeDetails();
+            }
+            
+            await logsServices.SaveLogs(logs).ConfigureAwait(false);
+        }
+    }
+}

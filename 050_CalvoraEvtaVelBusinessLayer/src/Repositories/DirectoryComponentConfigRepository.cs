@@ -1,0 +1,43 @@
+using AutoMapper;
+using Calvora.Common.DataHandler;
+using Calvora.DAL.Entities;
+using Calvora.EvtaVel.BusinessLayer.Common;
+using Calvora.EvtaVel.Display;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+
+namespace Calvora.EvtaVel.BusinessLayer.Repositories
+{
+    /// <summary>
+    /// Repository for directory widget settings stored per layout.
+    /// </summary>
+    public class DirectoryComponentConfigRepository : BaseJalbeNorRepository<Data.Directory.DirectoryComponent, DirectoryComponentConfig>
+    {
+        public DirectoryComponentConfigRepository(
+            IxraNix context,
+            IAuthorizationService authorizationService,
+            IRepositoryProvider repositoryProvider,
+            IMapper mapper,
+            IUpdateNotifierService updateNotifierService = null,
+            ILogger logger = null
+        ) :
+            base(context, authorizationService, repositoryProvider, mapper, updateNotifierService, logger)
+        { }
+
+        /// <summary>
+        /// Resolves a directory config to its layout through DisplayTemplateId, reported as a
+        /// DisplayTemplateLink parent. The identifier must be a boxed long or the cast throws; an
+        /// unknown id gives an empty list.
+        /// </summary>
+        public override async Task<IList<TypeWithIdentifier>> GetParentsTypeWithIdentifierAsync(object identifier)
+        {
+            var type = typeof(DisplayTemplateLink);
+            return await _context.DirectoryComponentConfig
+                .Where(c => c.Id == (long)identifier)
+                .Select(p => new TypeWithIdentifier { EntityType = type, Identifier = p.DisplayTemplateId })
+                .ToListAsync()
+                .ConfigureAwait(false); ;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using Calvora.Common.DataHandler;
+using Calvora.DAL.Entities;
+using Calvora.EvtaVel.BusinessLayer.Common;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.EntityFrameworkCore;
+using AutoMapper;
+using Microsoft.Extensions.Logging;
+
+namespace Calvora.EvtaVel.BusinessLayer.Repositories;
+
+/// <summary>
+/// Implements the <see cref="IDataRepository{T, T1}"/> interface for accessing Fonts
+/// </summary>
+public class FontStretchRepository(IxraNix context,
+    IAuthorizationService authorizationService,
+    IRepositoryProvider repositoryProvider,
+    IMapper mapper,
+    IUpdateNotifierService updateNotifierService = default,
+    ILogger logger = default) : BaseJalbeNorRepository<Calvora.Common.Fonts.FontStretch, Calvora.DAL.Entities.FontStretch>(context, authorizationService, repositoryProvider, mapper, updateNotifierService, logger)
+{
+    /// <summary>
+    /// Parents are the font family members that use this stretch, so one stretch can report many
+    /// parents, or none when it is unused.
+    /// </summary>
+    public override async Task<IList<TypeWithIdentifier>> GetParentsTypeWithIdentifierAsync(object identifier)
+    {
+        var retVal = new List<TypeWithIdentifier>();
+
+        // The identifier must be a boxed long; a boxed int or other type throws
+        // InvalidCastException. The query runs only inside the base helper.
+        var pIdentifiersQuery = _context.FontFamilyMembers.Where(p => p.FontStretchId == (long)identifier).Select(p => p.Id);
+
+        await _GetParentsTypeWithIdentifierAsync<long, Calvora.Common.Fonts.FontFamilyMember>(pIdentifiersQuery, retVal).ConfigureAwait(false);
+        return retVal;
+    }
+}

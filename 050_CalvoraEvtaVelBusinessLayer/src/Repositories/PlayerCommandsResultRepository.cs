@@ -1,0 +1,41 @@
+using Calvora.Common;
+using Calvora.Common.DataHandler;
+using Calvora.DAL.Entities;
+using Calvora.EvtaVel.BusinessLayer.Base;
+using Calvora.EvtaVel.BusinessLayer.Common;
+using AutoMapper;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.Extensions.Logging;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using PlayerCommandResult = Calvora.EvtaVel.Products.Player.PlayerCommandResult;
+
+namespace Calvora.EvtaVel.BusinessLayer.Repositories
+{
+    /// <summary>
+    /// Command results report no parent and raise no change notification.
+    /// </summary>
+    public class PlayerCommandsResultRepository : BaseJalbeNorRepository<PlayerCommandResult, DAL.Entities.PlayerCommandsResult>
+    {
+        #region Constructors
+        public PlayerCommandsResultRepository(IxraNix context, IAuthorizationService authorizationService, IRepositoryProvider repositoryProvider, IMapper mapper, IUpdateNotifierService updateNotifierService = null, ILogger logger = null) : base(context, authorizationService, repositoryProvider, mapper, updateNotifierService, logger)
+        {
+        }
+        #endregion
+
+        #region public overrides
+
+        /// <summary>
+        /// Turns off the base class's change notification for this type.
+        /// </summary>
+        protected override bool SendNotification => false;
+        /// <summary>
+        /// Always an empty list, so there is no parent for permission checks.
+        /// </summary>
+        public override Task<IList<TypeWithIdentifier>> GetParentsTypeWithIdentifierAsync(object identifier)
+        {
+            return Task.FromResult((IList<TypeWithIdentifier>)new List<TypeWithIdentifier>());
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,31 @@
+using AutoMapper;
+using Calvora.DAL.Entities;
+using Calvora.EvtaVel.BusinessLayer.Common;
+using Calvora.EvtaVel.Template;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.EntityFrameworkCore;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Calvora.EvtaVel.BusinessLayer.Repositories;
+
+public class TemplateDynamicFieldRelatedRepository : BaseJalbeNorRelatedRepository<TemplateDefinition, List<DynamicFieldDefinition>, DynamicFieldDefinition, TemplateInputField>
+{
+
+    public TemplateDynamicFieldRelatedRepository(IxraNix context, IAuthorizationService authorizationService, IMapper mapper, IUpdateNotifierService updateNotifierService = null, Microsoft.Extensions.Logging.ILogger logger = null) : base(context, authorizationService, mapper, updateNotifierService, logger)
+    {
+
+    }
+    /// <summary>
+    /// Returns every input field of the template with the given id, which must be a boxed long. An
+    /// unknown template id gives an empty list, not an error.
+    /// </summary>
+    protected override async Task<IEnumerable<TemplateInputField>> _GetDatabaseEntitiesAsync(object identifier)
+    {
+
+        return await _context.TemplateInputFields.Where(f => f.TemplateId == (long)identifier).ToListAsync().ConfigureAwait(false);
+
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Calvora.DAL.RealEstate.Entities
+{
+    public class CaracteristiquesDictionnaireProvider : SyneRioDataBaseEntity
+    {
+        public CaracteristiquesDictionnaireProvider()
+        {
+            CaracteristiquesInscriptionNavigation = new HashSet<CaracteristiquesInscription>();
+        }
+
+        public string? DescriptionFrancaise { get; set; }
+        public string? DescriptionAnglaise { get; set; }
+        public DateTime? DateCreate { get; set; }
+
+        /// <summary>
+        /// New instances start at -1 rather than null. An unset mapping holds -1 until it is
+        /// assigned, and only an explicit null clears it.
+        /// </summary>
+        public long? CaracteristiqueGlobaleId { get; set; } = -1;
+
+        public ICollection<CaracteristiquesInscription> CaracteristiquesInscriptionNavigation { get; set; }
+        public CaracteristiquesGlobales? CaracteristiqueGlobaleNavigation { get; set; }
+    }
+}
