@@ -18,10 +18,7 @@ namespace Calvora.Common
     [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public abstract class BaseEntity : IBaseEntity
     {
-        /// <summary>
-        /// Shared by all instances of a type and safe for concurrent access.
-        /// </summary>
-        private static readonly ConcurrentDictionary<Type, ParentDefinition> typeParentMap = new ConcurrentDictionary<Type, ParentDefinition>();
+        public long Id { get; set; }
 
         [CopyRestrictions(CopyRestriction.Never, mappingRestriction: MappingRestriction.Never)]
         [IgnoreDataMember]
@@ -70,7 +67,7 @@ namespace Calvora.Common
                 if (property != null)
                 {
                     Type propertyType = property.PropertyType;
-                    property.SetValue(this, UpCastValue((BaseEntity)identifier, propertyType));
+                    property.SetValue(this, UpCastValue(identifier, propertyType));
                 }
             }
         }
@@ -89,6 +86,23 @@ namespace Calvora.Common
             }
         }
 
+        /// <summary>
+        /// Converts an identifier to the Id property's type, e.g. a long to an int or a long?.
+        /// </summary>
+        private static object UpCastValue(object value, Type type)
+        {
+            if (value == null || type.IsInstanceOfType(value))
+            {
+                return value;
+            }
+            return Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type);
+        }
+
+        private static object GetDefaultValue(Type type)
+        {
+            return type.IsValueType ? Activator.CreateInstance(type) : null;
+        }
+
         public virtual void OnCreate() { }
         public virtual void OnUpdate() { }
 
@@ -98,10 +112,10 @@ namespace Calvora.Common
         /// </summary>
         public virtual void ApplySuffix(string suffix)
         {
-            // Applies a suffix on any property of type string with a SuffixOnCreateAttribute
+            // Applies a suffix on any property of type string with a NameAttribute
             foreach (PropertyInfo propertyInfo in GetType().GetProperties())
             {
-                if (typeof(string).Equals(propertyInfo.PropertyType) && propertyInfo.GetCustomAttributes(typeof(SuffixOnCreateAttribute), false).Any())
+                if (typeof(string).Equals(propertyInfo.PropertyType) && propertyInfo.GetCustomAttributes(typeof(NameAttribute), false).Any())
                 {
                     propertyInfo.SetValue(this, propertyInfo.GetValue(this, null) + suffix, null);
                 }
@@ -109,59 +123,57 @@ namespace Calvora.Common
         }
 
         /// <summary>
-        /// ParentColumnValue defaults to "ParentId" unless a ParentKey property renames it.
-        /// InheritanceColumn and ParentValue set the column and take this instance's value.
+        /// The first Parent or ParentContainer relation, as SharedBaseEntity finds it.
         /// </summary>
         public virtual ParentDefinition GetParent()
         {
-            var thisType = GetType();
-            if (typeParentMap.TryGetValue(thisType, out var parentCached))
+            return SharedBaseEntity.GetParent(this);
+        }
+
+        /// <summary>
+        /// Maps each entity reached through RelatedEntity and RelatedEntityList properties to the
+        /// entities holding it. Without recursive, only the relations of entity itself are read.
+        /// An entity already in dico is not walked again, so cycles end.
+        /// </summary>
+        public static Dictionary<IBaseEntity, List<IBaseEntity>> GetAllRelatedEntities(IBaseEntity entity, bool recursive = false, Dictionary<IBaseEntity, List<IBaseEntity>> dico = null)
+        {
+            dico ??= new Dictionary<IBaseEntity, List<IBaseEntity>>();
+            if (entity == null)
             {
-                return parentCached;
+                return dico;
             }
 
-            var result = new ParentDefinition { ParentColumnValue = "ParentId" };
-            foreach (PropertyInfo propertyInfo in thisType.GetProperties())
+            foreach (PropertyInfo propertyInfo in entity.GetType().GetProperties())
             {
-                var inheritanceColumnAttribute = (InheritanceColumn)propertyInfo.GetCustomAttributes(typeof(InheritanceColumn), false).FirstOrDefault();
-                if (inheritanceColumnAttribute != null)
+                if (!Attribute.IsDefined(propertyInfo, typeof(BaseRelatedEntity)) || propertyInfo.GetIndexParameters().Length > 0)
                 {
-                    result.ParentTableColumn = inheritanceColumnAttribute.Name;
-                    if (propertyInfo.GetValue(this, null) != null)
-                    {
-                        result.ParentTableColumnValueList = new List<object> { propertyInfo.GetValue(this, null) };
-                    }
-
                     continue;
                 }
 
-                var parentKeyAttribute = (ParentKey)propertyInfo.GetCustomAttributes(typeof(ParentKey), false).FirstOrDefault();
-                if (parentKeyAttribute != null)
+                var value = propertyInfo.GetValue(entity);
+                var relatedEntities = value is IBaseEntity single
+                    ? new List<IBaseEntity> { single }
+                    : (value as System.Collections.IEnumerable)?.OfType<IBaseEntity>().ToList() ?? new List<IBaseEntity>();
+                foreach (var related in relatedEntities)
                 {
-                    result.ParentColumnValue = parentKeyAttribute.Name;
-                    continue;
-                }
-
-                var parentValueAttribute = (ParentValue)propertyInfo.GetCustomAttributes(typeof(ParentValue), false).FirstOrDefault();
-                if (parentValueAttribute != null)
-                {
-                    result.ParentTableColumn = parentValueAttribute.Name;
-                    if (propertyInfo.GetValue(this, null) != null)
+                    if (dico.TryGetValue(related, out var holders))
                     {
-                        result.ParentTableColumnValueList = new List<object> { propertyInfo.GetValue(this, null) };
+                        if (!holders.Contains(entity))
+                        {
+                            holders.Add(entity);
+                        }
+                        continue;
+                    }
+
+                    dico.Add(related, new List<IBaseEntity> { entity });
+                    if (recursive)
+                    {
+                        GetAllRelatedEntities(related, true, dico);
                     }
                 }
             }
 
-            // Cached only when a column or value was found, so types without them are rescanned on
-            // every call. The cached object, values included, is returned to every instance of the
-            // type.
-            if (!(result.ParentTableColumn == null && result.ParentTableColumnValueList == null))
-            {
-                typeParentMap.AddOrUpdate(thisType, result, (a, b) => result);
-            }
-
-            return result;
+            return dico;
         }
 
         /// <summary>
@@ -169,7 +181,7 @@ namespace Calvora.Common
         /// </summary>
         public virtual CopyRestriction GetCopyRestriction()
         {
-            return this.GetType().GetClassMapProperties().Where((p) => p.Name == "Id").FirstOrDefault()?.CopyRestriction ?? CopyRestriction.NoRestriction;
+            return this.GetType().GetProperty("Id")?.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction ?? CopyRestriction.NoRestriction;
         }
 
         public virtual bool Deleted { get; set; }

@@ -644,6 +644,10 @@ namespace Calvora.Common
         public DateTimeOffset LastUpdate { get; set; }
     }
 
+    public class CreationDateAttribute : Attribute
+    {
+    }
+
     public class ModificationDateAttribute : Attribute
     {
     }

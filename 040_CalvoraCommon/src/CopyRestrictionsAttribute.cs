@@ -1,5 +1,34 @@
+using System;
+
 namespace Calvora.Common
 {
+    /// <summary>
+    /// Tells how a class or property is treated when entities are copied and mapped.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property)]
+    public class CopyRestrictionsAttribute : Attribute
+    {
+        public CopyRestriction CopyRestriction { get; set; }
+        public MappingRestriction MappingRestriction { get; set; }
+
+        public CopyRestrictionsAttribute(CopyRestriction restrictions, MappingRestriction mappingRestriction = MappingRestriction.NoRestriction)
+        {
+            CopyRestriction = restrictions;
+            MappingRestriction = mappingRestriction;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public class CopyActionAttribute : Attribute
+    {
+        public CopyAction CopyAction { get; }
+
+        public CopyActionAttribute(CopyAction copyAction)
+        {
+            CopyAction = copyAction;
+        }
+    }
+
     /// <summary>
     /// Numbered explicitly, so member values stay fixed if declarations move.
     /// </summary>

@@ -7,4 +7,11 @@ namespace Calvora.Common
     {
         ISession StartSession();
     }
+
+    /// <summary>
+    /// A unit of work that resolves services and is disposed when the work ends.
+    /// </summary>
+    public interface ISession : IServiceProvider, IDisposable
+    {
+    }
 }

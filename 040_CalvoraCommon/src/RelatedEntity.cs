@@ -3,6 +3,20 @@ using System;
 namespace Calvora.Common
 {
     /// <summary>
+    /// Common base of RelatedEntity and RelatedEntityList: the kind of relation the marked
+    /// property stands for.
+    /// </summary>
+    public abstract class BaseRelatedEntity : Attribute
+    {
+        public RelationType RelationType { get; }
+
+        protected BaseRelatedEntity(RelationType relationType)
+        {
+            RelationType = relationType;
+        }
+    }
+
+    /// <summary>
     /// Only one of these may be placed on a property.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
@@ -21,11 +35,16 @@ namespace Calvora.Common
         {
         }
 
-        public RelatedEntity(RelationType relationType, string identifierPropertyName, bool indirectIdentifier = false, bool doNotCrawl = false) : base(relationType)
+        public bool Required { get; }
+        public bool Lazyload { get; }
+
+        public RelatedEntity(RelationType relationType, string identifierPropertyName, bool indirectIdentifier = false, bool doNotCrawl = false, bool required = false, bool lazyload = false) : base(relationType)
         {
             IdentifierPropertyName = identifierPropertyName;
             IndirectIdentifier = indirectIdentifier;
             DoNotCrawl = doNotCrawl;
+            Required = required;
+            Lazyload = lazyload;
         }
 
         public RelatedEntity(RelationType relationType, bool sessionBased = false) : base(relationType)
@@ -41,10 +60,12 @@ namespace Calvora.Common
     {
         public string IdentifierPropertyName { get; }
         public bool DoNotCrawl { get; }
-        public RelatedEntityList(RelationType relationType, string identifierPropertyName, bool doNotCrawl = false) : base(relationType)
+        public bool Lazyload { get; }
+        public RelatedEntityList(RelationType relationType, string identifierPropertyName = null, bool doNotCrawl = false, bool lazyload = false) : base(relationType)
         {
             IdentifierPropertyName = identifierPropertyName;
             DoNotCrawl = doNotCrawl;
+            Lazyload = lazyload;
         }
     }
 }

@@ -19,6 +19,12 @@ namespace Calvora.Common
         // Component class, on this side, the relationship is one to many (probably a referential entity)
         Component,
         // Link class, on this side, the relationship is many to many (probably a linker entity)
-        Link
+        Link,
+        // Single related entity, not crawled (like Child)
+        Single,
+        // Relation always reloaded in full when an update is forced
+        Full,
+        // Link to a single entity, which may be missing
+        LinkSingle
     }
 }

@@ -23,7 +23,8 @@ namespace Calvora.Common
         TRANSPORTDATA_PROVIDER,
         THRESHOLDS_CONFIGURATION,
         ROLE,
-        DATASOURCE
+        DATASOURCE,
+        ACCOUNT_GROUP
     }
 
     // used in security related entities
@@ -46,6 +47,7 @@ namespace Calvora.Common
     {
         Deleted,
         Conflict,
-        Failed
+        Failed,
+        NotFound
     }
 }

@@ -9,7 +9,7 @@ namespace Calvora.RealEstate.Firms
     /// <summary>
     /// Identified by the inherited Id, not by Code or IdxId. The code constructor sets only Code.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.DoNotCopy)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class Firm : BaseEntity
     {
         public int IdxId { get; set; }
@@ -30,7 +30,7 @@ namespace Calvora.RealEstate.Firms
         /// </summary>
         [IgnoreDataMember]
         [XmlIgnore]
-        [RelatedEntityList(RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<Office> Offices { get; set; } = new List<Office>();
 
         [XmlIgnore]

@@ -7,7 +7,7 @@ namespace Calvora.RealEstate.Listings
     /// <summary>
     /// Cette classe représente les segments de texte anglais et français pour un code associé à un texte
     /// </summary>
-    [CopyRestrictions(CopyRestriction.IdOnly, MappingRestriction.Default)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public sealed class Caracteristics : BaseEntity
     {
         #region Membres

@@ -12,7 +12,7 @@ namespace Calvora.RealEstate.Listings
     /// Listing entity identified by NoInscription. MLSId and Street are hidden by the ShowMLS and
     /// ShowAddress flags, but the stored values are kept.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.DoNotCopy)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class Listing : BaseEntity
     {
         private string _MLSId;
@@ -43,16 +43,16 @@ namespace Calvora.RealEstate.Listings
         public string Agent3Code { get; set; }
         public string Agent4Code { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, "Agent1Code")]
+        [RelatedEntity(RelationType.Requirement, "Agent1Code")]
         public Member Agent1 { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, "Agent2Code")]
+        [RelatedEntity(RelationType.Requirement, "Agent2Code")]
         public Member Agent2 { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, "Agent3Code")]
+        [RelatedEntity(RelationType.Requirement, "Agent3Code")]
         public Member Agent3 { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, "Agent4Code")]
+        [RelatedEntity(RelationType.Requirement, "Agent4Code")]
         public Member Agent4 { get; set; }
 
         public string BureauInscripteur1Code { get; set; }
@@ -436,7 +436,7 @@ namespace Calvora.RealEstate.Listings
 
         public string NomEn { get; set; }
 
-        [RelatedEntityList(RelationType.ManyToMany, "NoInscription")]
+        [RelatedEntityList(RelationType.Link, "NoInscription")]
         public List<Picture> Pictures { get; set; } = new List<Picture>();
 
         public string RestaurantsFr { get; set; }
@@ -500,7 +500,7 @@ namespace Calvora.RealEstate.Listings
         public string ActivitesEn { get; set; }
 
         [System.Xml.Serialization.XmlIgnore]
-        [RelatedEntityList(RelationType.ManyToMany, "NoInscription")]
+        [RelatedEntityList(RelationType.Link, "NoInscription")]
         public List<Remarks> Remarks { get; set; } = new List<Remarks>();
 
         /// <summary>
@@ -557,7 +557,7 @@ namespace Calvora.RealEstate.Listings
             set { }
         }
 
-        [RelatedEntityList(RelationType.ManyToMany, "NoInscription")]
+        [RelatedEntityList(RelationType.Link, "NoInscription")]
         public List<Caracteristics> Caracteristics { get; set; } = new List<Caracteristics>();
 
         public string PlanEau { get; set; }

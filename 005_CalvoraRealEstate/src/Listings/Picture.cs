@@ -7,7 +7,7 @@ namespace Calvora.RealEstate.Listings
     /// <summary>
      /// Cette classe représente toutes les informations relatives d'une image d'inscription.
      /// </summary>
-    [CopyRestrictions(CopyRestriction.IdOnly, MappingRestriction.Default)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public sealed class Picture : BaseEntity
     {
         #region Constructeurs

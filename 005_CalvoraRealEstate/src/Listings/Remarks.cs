@@ -2,7 +2,7 @@ using Calvora.Common;
 
 namespace Calvora.RealEstate.Listings
 {
-    [CopyRestrictions(CopyRestriction.DoNotCopy)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public sealed class Remarks : BaseEntity
     {
 

@@ -14,7 +14,7 @@ namespace Calvora.RealEstate.Members
     /// Identity here is Code, not Id: GetIdentifier and MemberComparer both use it. The constructor
     /// and the default give "", so members built without a code all share the same identity.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.IdOnly, MappingRestriction.Default)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class Member : BaseEntity
     {
         #region Membres

@@ -12,7 +12,7 @@ namespace Calvora.RealEstate.Offices
 	/// Identity here is Id: GetIdentifier and OfficeComparer both use it, while Member uses Code
 	/// instead.
 	/// </summary>
-	[CopyRestrictions(CopyRestriction.IdOnly,MappingRestriction.Default)]
+	[CopyRestrictions(CopyRestriction.Never,MappingRestriction.NoRestriction)]
 	public class Office : BaseEntity
 	{
 
@@ -107,7 +107,7 @@ namespace Calvora.RealEstate.Offices
         /// </summary>
         [XmlIgnore]
         [System.Runtime.Serialization.IgnoreDataMember]
-        [RelatedEntityList(RelationType.Multiple, "Id", false)]
+        [RelatedEntityList(RelationType.Component, "Id", false)]
         public List<Member> Members { get; set; } = new List<Member>();
 
         public override object GetIdentifier()

@@ -7,7 +7,11 @@ namespace Calvora.Common.Extensions
     {
         SingleInstance,
         PerSession,
-        PerDependency
+        PerDependency,
+        /// <summary>
+        /// One instance per tenant; hosts without tenants do not register it.
+        /// </summary>
+        Tenant
     }
 
     public interface IBaseExtension

@@ -30,15 +30,15 @@ namespace Calvora.Common.Logging
 
         void LogCode(LogCode logCode, Exception exception);
 
-        void LogCode(LogCode logCode, params (string key, string value)[] details);
+        void LogCode(LogCode logCode, params (string Key, string Value)[] details);
 
         void LogCode(LogCode logCode, string subjectDetail, Exception exception);
 
-        void LogCode(LogCode logCode, string subjectDetail, params (string key, string value)[] details);
+        void LogCode(LogCode logCode, string subjectDetail, params (string Key, string Value)[] details);
 
-        void LogCode(LogCode logCode, Exception exception, params (string key, string value)[] details);
+        void LogCode(LogCode logCode, Exception exception, params (string Key, string Value)[] details);
 
-        void LogCode(LogCode logCode, string subjectDetail, Exception exception, params (string key, string value)[] details);
+        void LogCode(LogCode logCode, string subjectDetail, Exception exception, params (string Key, string Value)[] details);
 
         void LogCode(LogCode logCode, Type subjectType, long subjectId);
 
@@ -46,11 +46,11 @@ namespace Calvora.Common.Logging
 
         void LogCode(LogCode logCode, Type subjectType, long subjectId, Exception exception);
 
-        void LogCode(LogCode logCode, Type subjectType, long subjectId, params (string key, string value)[] details);
+        void LogCode(LogCode logCode, Type subjectType, long subjectId, params (string Key, string Value)[] details);
 
         void LogCode(LogCode logCode, Type subjectType, long subjectId, string subjectDetail, Exception exception);
 
-        void LogCode(LogCode logCode, Type subjectType, long subjectId, string subjectDetail, params (string key, string value)[] details);
+        void LogCode(LogCode logCode, Type subjectType, long subjectId, string subjectDetail, params (string Key, string Value)[] details);
 
         /// <summary>
         /// Only this overload and the ones that add an exception, with or without a session, take
@@ -58,9 +58,9 @@ namespace Calvora.Common.Logging
         /// </summary>
         void LogCode(LogCode logCode, Type subjectType, long subjectId, string subjectDetail, IDictionary<string, string> detailsDictionary);
 
-        void LogCode(LogCode logCode, Type subjectType, long subjectId, Exception exception, params (string key, string value)[] details);
+        void LogCode(LogCode logCode, Type subjectType, long subjectId, Exception exception, params (string Key, string Value)[] details);
 
-        void LogCode(LogCode logCode, Type subjectType, long subjectId, string subjectDetail, Exception exception, params (string key, string value)[] details);
+        void LogCode(LogCode logCode, Type subjectType, long subjectId, string subjectDetail, Exception exception, params (string Key, string Value)[] details);
 
         void LogCode(LogCode logCode, Type subjectType, long subjectId, string subjectDetail, Exception exception, IDictionary<string, string> detailsDictionary);
 
@@ -74,15 +74,15 @@ namespace Calvora.Common.Logging
 
         void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, Exception exception);
 
-        void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, params (string key, string value)[] details);
+        void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, params (string Key, string Value)[] details);
 
         void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, string subjectDetail, Exception exception);
 
-        void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, string subjectDetail, params (string key, string value)[] details);
+        void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, string subjectDetail, params (string Key, string Value)[] details);
 
-        void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, Exception exception, params (string key, string value)[] details);
+        void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, Exception exception, params (string Key, string Value)[] details);
 
-        void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, string subjectDetail, Exception exception, params (string key, string value)[] details);
+        void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, string subjectDetail, Exception exception, params (string Key, string Value)[] details);
 
         void LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, string subjectDetail, Exception exception, IDictionary<string, string> detailsDictionary);
 
