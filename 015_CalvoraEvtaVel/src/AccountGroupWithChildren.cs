@@ -6,7 +6,6 @@ using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Messages;
 using Calvora.EvtaVel.Data.Parkings;
-using Calvora.EvtaVel.Data.Provider.Base;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.Display;
@@ -22,7 +21,7 @@ namespace Calvora.EvtaVel
     /// IgnoreDataMember, so neither DataContract nor Newtonsoft.Json serialization writes or reads
     /// it. These lists are filled and read only in code.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.NO_COPY)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class AccountGroupWithChildren : AccountGroup
     {
         /// <summary>
@@ -30,43 +29,43 @@ namespace Calvora.EvtaVel
         /// check unless null is assigned.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<Site> Sites { get; set; } = new List<Site>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<Schedule> Schedules { get; set; } = new List<Schedule>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<EvvavioRole> Roles { get; set; } = new List<EvvavioRole>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<Parking> Parkings { get; set; } = new List<Parking>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<ParkingUser> ParkingUsers { get; set; } = new List<ParkingUser>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<TemplateDataSource> TemplateDataSources { get; set; } = new List<TemplateDataSource>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<LoginProvider> LoginProviders { get; set; } = new List<LoginProvider>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<EvvavioUser> Users { get; set; } = new List<EvvavioUser>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<Calvora.Common.Fonts.FontFamily> FontFamilies { get; set; } = new List<Calvora.Common.Fonts.FontFamily>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<Calvora.EvtaVel.Data.Directory.Directory> Directories { get; set; } = new List<Calvora.EvtaVel.Data.Directory.Directory>();
 
         /// <summary>
@@ -74,15 +73,15 @@ namespace Calvora.EvtaVel
         /// group.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DataGroupWithChildren> DataGroups { get; set; } = new List<DataGroupWithChildren>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<TagDefinition> Tags { get; set; } = new List<TagDefinition>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<MessageCollection> MessageCollections { get; set; } = new List<MessageCollection>();
 
         /// <summary>
@@ -90,7 +89,7 @@ namespace Calvora.EvtaVel
         /// type can hang off either kind of group.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<TransportMessageCollection> TransportMessageCollections { get; set; } = new List<TransportMessageCollection>();
 
         /// <summary>
@@ -98,15 +97,15 @@ namespace Calvora.EvtaVel
         /// group carries its own full set of these lists.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<AccountGroupWithChildren> AccountGroups { get; set; } = new List<AccountGroupWithChildren>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<AccountGroupObjectSpecialPermission> SpecialPermissions { get; set; } = new List<AccountGroupObjectSpecialPermission>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<ThresholdsConfiguration> ThresholdsConfigurations { get; set; } = new List<ThresholdsConfiguration>();
     }
 }

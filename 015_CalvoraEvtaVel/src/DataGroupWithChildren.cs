@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using Calvora.Common;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Messages;
-using Calvora.EvtaVel.Data.Provider.Base;
 using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Files;
@@ -17,46 +16,46 @@ namespace Calvora.EvtaVel
     /// Holds a data group with the content it owns. As in AccountGroupWithChildren, the child lists
     /// are skipped by serialization and start empty.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.NO_COPY)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class DataGroupWithChildren : DataGroup
     {
         /// <summary>
         /// Data groups nest recursively through this list.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DataGroupWithChildren> DataGroups { get; set; } = new List<DataGroupWithChildren>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<ColorTheme> ColorThemes { get; set; } = new List<ColorTheme>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DataProviderConfiguration> DataProviders { get; set; } = new List<DataProviderConfiguration>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<Calvora.EvtaVel.Files.File> Files { get; set; } = new List<Calvora.EvtaVel.Files.File>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<TemplateDefinition> Templates { get; set; } = new List<TemplateDefinition>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<PlaylistDefinition> Playlists { get; set; } = new List<PlaylistDefinition>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DisplayScenario> DisplayScenarios { get; set; } = new List<DisplayScenario>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<TransportMessageDisplayGroupCollection> TransportMessageDisplayGroupCollections { get; set; } = new List<TransportMessageDisplayGroupCollection>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.AggregationDependent, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<TransportMessageCollection> TransportMessageCollections { get; set; } = new List<TransportMessageCollection>();
 
         /// <summary>
@@ -70,44 +69,44 @@ namespace Calvora.EvtaVel
             // order of the checks does not matter.
             if (entity.GetType() == typeof(Calvora.EvtaVel.Files.File))
             {
-                return DataGroupType.FILE;
+                return DataGroupType.files;
             }
             // Site maps to SITE, though sites are kept in the account group's Sites list and not
             // in a list of this class.
             if (entity.GetType() == typeof(Site))
             {
-                return DataGroupType.SITE;
+                return DataGroupType.sites;
             }
             if (entity.GetType() == typeof(PlaylistDefinition))
             {
-                return DataGroupType.CONTENT;
+                return DataGroupType.playlists;
             }
             if (entity.GetType() == typeof(DisplayScenario))
             {
-                return DataGroupType.DISPLAY_SCENARIO;
+                return DataGroupType.scenarios;
             }
             if (entity.GetType() == typeof(TemplateDefinition))
             {
-                return DataGroupType.TEMPLATE;
+                return DataGroupType.templates;
             }
             if (entity.GetType() == typeof(ColorTheme))
             {
-                return DataGroupType.COLOR_THEME;
+                return DataGroupType.colorThemes;
             }
             if (entity.GetType() == typeof(DataProviderConfiguration))
             {
-                return DataGroupType.COLLECTOR;
+                return DataGroupType.dataproviders;
             }
             if (entity.GetType() == typeof(TransportMessageDisplayGroupCollection))
             {
-                return DataGroupType.TRANSPORT_DISPLAY_GROUP_COLLECTION;
+                return DataGroupType.transportdisplaygroupcollections;
             }
             if (entity.GetType() == typeof(TransportMessageCollection))
             {
-                return DataGroupType.TRANSPORT_COLLECTION;
+                return DataGroupType.transportmessagecollections;
             }
             // Entities kept only in account groups, such as users or roles, also end here.
-            return DataGroupType.NONE;
+            return DataGroupType.OTHER;
         }
     }
 }

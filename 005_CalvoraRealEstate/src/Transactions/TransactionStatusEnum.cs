@@ -12,6 +12,8 @@ namespace Calvora.RealEstate.Transactions
         , PartiallyClosed = 3
         , FallenThroughBecauseOfCondition = 4
         , FallenThrough = 5
+        , Archived = 6
+        , Deleted = 7
         , ALL = 100
     }
 }

@@ -8,7 +8,7 @@ namespace Calvora.EvtaVel.Data
     /// <summary>
     /// Represents a data provider configuration.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.NoCopy)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public partial class DataProviderConfiguration : BaseEntity, IBaseEntityWithDates
     {
         /// <summary>
@@ -32,19 +32,19 @@ namespace Calvora.EvtaVel.Data
         /// <summary>
         /// Represents the data provider's configuration values.
         /// </summary>
-        [RelatedEntityList(RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DataProviderConfigurationValue>? ConfigurationValues { get; set; } = new List<DataProviderConfigurationValue>();
 
         /// <summary>
         /// Links to transport message collections this configuration uses.
         /// </summary>
-        [RelatedEntityList(RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DataProviderConfigurationTransportMessageCollection>? TransportMessageCollections { get; set; } = new List<DataProviderConfigurationTransportMessageCollection>();
 
-        [RelatedEntityList(RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DataProviderConfigurationTransportMessageDisplayGroupCollection>? TransportMessageDisplayGroupCollections { get; set; } = new List<DataProviderConfigurationTransportMessageDisplayGroupCollection>();
 
-        [RelatedEntity(RelationType.ManyToOne, "DataGroupId")]
+        [RelatedEntity(RelationType.Requirement, "DataGroupId")]
         public DataGroup? DataGroup { get; set; }
     }
 }

@@ -15,13 +15,13 @@ namespace Calvora.EvtaVel.Data
         /// Back-reference kept out of serialized output.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ManyToOne, "DataProviderId")]
+        [RelatedEntity(RelationType.Requirement, "DataProviderId")]
         public DataProviderConfiguration? DataProvider { get; set; }
 
         public long TransportMessageCollectionId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneToOne, "TransportMessageCollectionId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
         public TransportMessageCollection? TransportMessageCollection { get; set; }
 
         public override object GetIdentifier()

@@ -12,7 +12,7 @@ namespace Calvora.EvtaVel.Data
         public long DataProviderId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ManyToOne, "DataProviderId")]
+        [RelatedEntity(RelationType.Requirement, "DataProviderId")]
         public DataProviderConfiguration? DataProvider { get; set; }
 
         public long TransportMessageDisplayGroupCollectionId { get; set; }
@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.Data
         /// Unlike DataProvider, this navigation has no IgnoreDataMember, so it is serialized with
         /// the link.
         /// </summary>
-        [RelatedEntity(RelationType.OneToOne, "TransportMessageDisplayGroupCollectionId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageDisplayGroupCollectionId")]
         public TransportMessageDisplayGroupCollection? TransportMessageDisplayGroupCollection { get; set; }
 
         public override object GetIdentifier()

@@ -6,7 +6,7 @@ namespace Calvora.EvtaVel.Data
     /// <summary>
     /// Represents a data provider configuration's value.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.NoCopy)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class DataProviderConfigurationValue : BaseEntity
     {
         public long DataProviderId { get; set; }
@@ -15,7 +15,7 @@ namespace Calvora.EvtaVel.Data
         /// JSON from looping.
         /// </summary>
         [JsonIgnore]
-        [RelatedEntity(RelationType.ManyToOne, "DataProviderId")]
+        [RelatedEntity(RelationType.Requirement, "DataProviderId")]
         public DataProviderConfiguration? DataProvider { get; set; }
         /// <summary>
         /// Setting name and its raw text, parsed by the provider.

@@ -13,7 +13,7 @@ namespace Calvora.EvtaVel.Data;
 /// Settings for one external data feed, tied to a parent clip and a parent component through the
 /// two id properties below.
 /// </summary>
-[CopyRestrictions(CopyRestriction.CopySource, MappingRestriction.DisableMapping)]
+[CopyRestrictions(CopyRestriction.ExplicitOnly, MappingRestriction.Never)]
 public class ExternalDataSettings : BaseEntity
 {
 	#region Properties
@@ -25,21 +25,21 @@ public class ExternalDataSettings : BaseEntity
 	[IgnoreDataMember]
 	[RelatedEntity(RelationType.Parent, nameof(ExternalDataComponentId))]
 	public ExternalDataComponent ExternalDataComponent { get; set; }
-	[Required(ErrorMessageResourceType = typeof(Resources), ErrorMessageResourceName = nameof(Resources.Validation_RequiredField))]
+	[Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = nameof(Calvora.Common.Resources.Validation_RequiredField))]
 	public ExternalDataTypes DataType { get; set; }
 	[StringLength(120)]
-	[Required(ErrorMessageResourceType = typeof(Resources), ErrorMessageResourceName = nameof(Resources.Validation_RequiredField))]
+	[Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = nameof(Calvora.Common.Resources.Validation_RequiredField))]
 	public string ModelDsName { get; set; }
 	[FileId]
 	public long? LinkedFileId { get; set; }
 	[IgnoreDataMember]
-	[RelatedEntity(RelationType.Reference, nameof(LinkedFileId))]
+	[RelatedEntity(RelationType.Requirement, nameof(LinkedFileId))]
 	public File LinkedFile { get; set; }
 	public DataNotAvailableHandlingOption NAOption { get; set; }
 	[FileId]
 	public long? DataNafileId { get; set; }
 	[IgnoreDataMember]
-	[RelatedEntity(RelationType.Reference, nameof(DataNafileId))]
+	[RelatedEntity(RelationType.Requirement, nameof(DataNafileId))]
 	public File DataNafile { get; set; }
 	public int RefreshRate { get; set; }
 	[StringLength(500)]
@@ -68,7 +68,7 @@ public class ExternalDataSettings : BaseEntity
 	/// </summary>
 	[StringLength(1)]
 	public string Delimiter { get; set; }
-	[RelatedEntity(RelationType.SubItemAssociation, "Id")]
+	[RelatedEntity(RelationType.Component, "Id")]
 	public ExternalDataClipParkingSettings ExternalDataClipParkingSettings { get; set; }
 	#endregion
 

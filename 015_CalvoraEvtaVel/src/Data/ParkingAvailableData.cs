@@ -10,7 +10,7 @@ namespace Calvora.EvtaVel.Data
     /// <summary>
     /// Represents the settings for filtering clip parking data.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.NoCopy)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class ExternalDataClipParkingSettings : BaseEntity
     {
         /// <summary>
@@ -18,12 +18,12 @@ namespace Calvora.EvtaVel.Data
         /// column.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ManyToOne, "Id")]
+        [RelatedEntity(RelationType.Requirement, "Id")]
         public ExternalDataSettings? ExternalDataSettings { get; set; }
         public int? MinimumAvailablePlaces { get; set; }
         public double? MinimumAvailablePlacesPercent { get; set; }
         [Display(Name = "StatusFilters", ResourceType = typeof(Resources))]
-        [RelatedEntityList(RelationType.OneToManyLink, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<ExternalDataClipParkingSettingsStatusFilter> ExternalDataClipParkingSettingsStatusFilters { get; set; } = new List<ExternalDataClipParkingSettingsStatusFilter>();
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Calvora.EvtaVel.Data
         public byte Status { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ManyToOne, "ExternalDataClipParkingSettingsId")]
+        [RelatedEntity(RelationType.Requirement, "ExternalDataClipParkingSettingsId")]
         public ExternalDataClipParkingSettings? ExternalDataClipParkingSettings { get; set; }
 
         public override object GetIdentifier()

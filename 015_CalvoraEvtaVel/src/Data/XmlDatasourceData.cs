@@ -1,3 +1,4 @@
+using System.IO;
 using Calvora.EvtaVel.Data.External;
 using Newtonsoft.Json;
 using System.Text;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Calvora.Common;
-using Calvora.Common.Data;
 using Calvora.Common.Hardware.Display;
 using Calvora.EvtaVel.Data;
 using Newtonsoft.Json;
@@ -19,7 +18,7 @@ namespace Calvora.EvtaVel.Display;
 [JsonConverter(typeof(JsonInheritanceConverter), "discriminator")]
 [KnownType("GetAllDisplayTypes")]
 
-[CopyRestrictions(CopyRestriction.IdReferenceKey, MappingRestriction.EntityMapping)]
+[CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
 public abstract class DisplayConfigBase : BaseEntity, IBaseEntityWithDates
 {
     private static List<Type> _DisplayTypes;
@@ -53,7 +52,7 @@ public abstract class DisplayConfigBase : BaseEntity, IBaseEntityWithDates
     public long? DisplayId { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.INNER, "DisplayId")]
+    [RelatedEntity(RelationType.Requirement, "DisplayId")]
     public DisplayDefinition DisplayDefinition { get; set; }
 
     public abstract EDisplayModel Type { get; }

@@ -1,12 +1,11 @@
 using System;
 using System.Runtime.Serialization;
 using Calvora.Common;
-using Calvora.Common.Data;
 using Calvora.EvtaVel.Data;
 
 namespace Calvora.EvtaVel.Display;
 
-[CopyRestrictions(CopyRestriction.IdReferenceKey, MappingRestriction.EntityMapping)]
+[CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
 
 public class DisplayDates : BaseEntity
 {
@@ -40,6 +39,6 @@ public class DisplayDates : BaseEntity
     }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.INNER, "DisplayTemplateLinkId")]
+    [RelatedEntity(RelationType.Requirement, "DisplayTemplateLinkId")]
     public DisplayTemplateLink DisplayTemplateLink { get; set; }
 }

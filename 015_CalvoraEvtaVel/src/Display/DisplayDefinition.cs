@@ -5,14 +5,13 @@ using System.Drawing;
 using System.Linq;
 using System.Runtime.Serialization;
 using Calvora.Common;
-using Calvora.Common.Data;
 using Calvora.Common.Hardware.Display;
 using Calvora.EvtaVel.Data.Messages;
 using Calvora.EvtaVel.Products.Player;
 
 namespace Calvora.EvtaVel.Display;
 
-[CopyRestrictions(CopyRestriction.IdReferenceKey, MappingRestriction.EntityMapping)]
+[CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
 
 public class DisplayDefinition : BaseEntity, IBaseEntityWithDates
 {
@@ -22,7 +21,7 @@ public class DisplayDefinition : BaseEntity, IBaseEntityWithDates
     public string ComPort { get; set; }
 
     [Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = "Validation_RequiredField")]
-    [CopyAction(CopyAction.Clone)]
+    [CopyAction(CopyAction.Nothing)]
     public Guid Guid { get; set; }
 
     [StringLength(50)]
@@ -61,15 +60,15 @@ public class DisplayDefinition : BaseEntity, IBaseEntityWithDates
     /// </summary>
     public bool Active { get; set; } = true;
 
-    [RelatedEntity(RelationType.FILTER, "Id")]
+    [RelatedEntity(RelationType.Requirement, "Id")]
     public DisplayConfigBase DisplayMonitoringConfiguration { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.INNER, "ScenarioId")]
+    [RelatedEntity(RelationType.Requirement, "ScenarioId")]
     public DisplayScenario Scenario { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.INNER, "PlayerId")]
+    [RelatedEntity(RelationType.Requirement, "PlayerId")]
     public PlayerDefinition Player { get; set; }
     /// <summary>
     /// ScenarioId and PlayerId are the keys the Scenario and Player relations resolve through.
@@ -88,11 +87,11 @@ public class DisplayDefinition : BaseEntity, IBaseEntityWithDates
     /// them through this entity.
     /// </summary>
     [IgnoreDataMember]
-    [RelatedEntityList(RelationType.CASCADE, "Id")]
+    [RelatedEntityList(RelationType.Component, "Id")]
     public List<DisplayTemplateLink> TemplateLinks { get; set; } = new List<DisplayTemplateLink>();
 
     [IgnoreDataMember]
-    [RelatedEntityList(RelationType.CASCADE, "Id")]
+    [RelatedEntityList(RelationType.Component, "Id")]
     public List<UrgentMessageConfig> UrgentMessage { get; set; } = new List<UrgentMessageConfig>();
     /// <summary>
     /// Computed on every read: true only when at least one urgent message config is Active. A null
@@ -113,6 +112,6 @@ public class DisplayDefinition : BaseEntity, IBaseEntityWithDates
         }
     }
     
-    [RelatedEntityList(RelationType.FILTER, "Id")]
+    [RelatedEntityList(RelationType.Component, "Id")]
     public List<EvtaVelLink> EvtaVelLinks { get; set; } = new List<EvtaVelLink>();
 }

@@ -1,11 +1,10 @@
 using System.ComponentModel.DataAnnotations;
 using Calvora.Common;
-using Calvora.Common.Data;
 using Calvora.EvtaVel.Data;
 
 namespace Calvora.EvtaVel.Display;
 
-[CopyRestrictions(CopyRestriction.IdReferenceKey, MappingRestriction.EntityMapping)]
+[CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
 
 public class DisplayDefinitionBrightSignConfigurations : BaseEntity, IBaseEntityWithDates
 {
@@ -57,6 +56,6 @@ public class DisplayDefinitionBrightSignConfigurations : BaseEntity, IBaseEntity
     /// Keyed on this entity's own Id rather than a separate foreign key, so the configuration and
     /// its display share one Id.
     /// </summary>
-    [RelatedEntity(RelationType.INNER, nameof(Id), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(Id), false)]
     public DisplayDefinition Display { get; set; }
 }

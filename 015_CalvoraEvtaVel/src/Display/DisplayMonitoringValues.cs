@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 
 namespace Calvora.EvtaVel.Display
 {
-    [CopyRestrictions(CopyRestriction.DoNotCopy)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class DisplayMonitoringValues: BaseEntity, IBaseEntityWithDates
     {
         public EDisplayModel Type { get; set; }
@@ -69,7 +69,7 @@ namespace Calvora.EvtaVel.Display
         /// Not serialized. It is resolved by an inner join on DisplayId.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerJoin, nameof(DisplayId), false)]
+        [RelatedEntity(RelationType.Requirement, nameof(DisplayId), false)]
         public DisplayDefinition DisplayDefinition { get; set; }
 
         [ReadOnly(true)]

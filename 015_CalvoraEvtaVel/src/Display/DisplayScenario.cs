@@ -9,13 +9,13 @@ namespace Calvora.EvtaVel.Display
     /// <summary>
     /// Names a template to apply to displays within one data group.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.EntityOnly)]
+    [CopyRestrictions(CopyRestriction.ExplicitOnly)]
     public class DisplayScenario : BaseEntity, IBaseEntityWithDates
     {
         /// <summary>
         /// Required, with at most 120 characters.
         /// </summary>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(120)]
         public string Name { get; set; }
 
@@ -24,7 +24,7 @@ namespace Calvora.EvtaVel.Display
         /// <summary>
         /// Not serialized. Only DataGroupId travels with the scenario.
         /// </summary>
-        [RelatedEntity(RelationType.ReferenceToClient, nameof(DataGroupId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DataGroupId))]
         [IgnoreDataMember]
         public DataGroup DataGroup { get; set; }
 
@@ -38,14 +38,14 @@ namespace Calvora.EvtaVel.Display
         public System.DateTimeOffset LastUpdate { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerJoin, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Requirement, nameof(TemplateId))]
         public TemplateDefinition Template { get; set; }
 
         /// <summary>
         /// Starts empty rather than null. It is never serialized with the scenario.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.OneToMany, nameof(DisplayDefinition.Id))]
+        [RelatedEntityList(RelationType.Component, nameof(DisplayDefinition.Id))]
         public List<DisplayDefinition> Displays { get; set; } = new List<DisplayDefinition>();
     }
 }

@@ -5,17 +5,17 @@ using System.Runtime.Serialization;
 
 namespace Calvora.EvtaVel.Display
 {
-    [CopyRestrictions(CopyRestriction.EntityOnly)]
+    [CopyRestrictions(CopyRestriction.ExplicitOnly)]
     public class DisplayTemplateDynamicField : DynamicFieldValue
     {
         /// <summary>
         /// Required on a non-nullable long always passes, so 0 is accepted here.
         /// </summary>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public long DisplayTemplateLinkId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferenceToClient, nameof(DisplayTemplateLinkId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DisplayTemplateLinkId))]
         public DisplayTemplateLink DisplayTemplateLink { get; set; }
     }
 }

@@ -18,28 +18,28 @@ namespace Calvora.EvtaVel.Display
     /// One template placed on one display, with its own schedules, validity dates, playlists,
     /// themes, fonts and dynamic field values.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.EntityOnly)]
+    [CopyRestrictions(CopyRestriction.ExplicitOnly)]
     public class DisplayTemplateLink : BaseEntity, IBaseEntityWithDates, IEntityWithFonts, IEntityWithActivation
     {
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerJoin, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Requirement, nameof(TemplateId))]
         public TemplateDefinition Template { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferenceToClient, nameof(DisplayId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DisplayId))]
         public DisplayDefinition Display { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.OneToMany, nameof(TemplateComponentConfiguration.Id))]
+        [RelatedEntityList(RelationType.Component, nameof(TemplateComponentConfiguration.Id))]
         public List<TemplateComponentConfiguration> Components { get; set; } = new List<TemplateComponentConfiguration>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.OneToMany, nameof(DisplayTemplateLinkPlaylist.Id))]
+        [RelatedEntityList(RelationType.Component, nameof(DisplayTemplateLinkPlaylist.Id))]
         public List<DisplayTemplateLinkPlaylist> Playlists { get; set; } = new List<DisplayTemplateLinkPlaylist>();
 
         public bool Active { get; set; } = true;
 
-        [RelatedEntityList(RelationType.OneToManyCascade, nameof(RecurrenceSettings.Id))]
+        [RelatedEntityList(RelationType.Component, nameof(RecurrenceSettings.Id))]
         public List<RecurrenceSettings> Schedules { get; set; } = new List<RecurrenceSettings>();
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Calvora.EvtaVel.Display
         [Obsolete]
         public RecurrenceSettings Schedule => Schedules.FirstOrDefault();
 
-        [RelatedEntityList(RelationType.OneToManyCascade, nameof(DisplayDates.Id))]
+        [RelatedEntityList(RelationType.Component, nameof(DisplayDates.Id))]
         public List<DisplayDates> ValidityDates { get; set; } = new List<DisplayDates>();
 
         /// <summary>
@@ -84,13 +84,13 @@ namespace Calvora.EvtaVel.Display
         public decimal TransitionDuration { get; set; } = 1;
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.OneToMany, nameof(DisplayTemplateLinkColorTheme.Id))]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DisplayTemplateLinkColorTheme> ColorThemes { get; set; } = new List<DisplayTemplateLinkColorTheme>();
 
-        [RelatedEntityList(RelationType.OneToManyCascade, nameof(DisplayTemplateDynamicField.Id))]
+        [RelatedEntityList(RelationType.Component, nameof(DisplayTemplateDynamicField.Id))]
         public List<DisplayTemplateDynamicField> DynamicFieldList { get; set; } = new List<DisplayTemplateDynamicField>();
 
-        [RelatedEntityList(RelationType.OneToManyCascade, nameof(DisplayTemplateLinkFontFamily.Id))]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DisplayTemplateLinkFontFamily> DisplayTemplateLinkFontFamilies { get; set; } = [];
 
         [CreationDate]
@@ -168,11 +168,11 @@ namespace Calvora.EvtaVel.Display
 
             if (this.TemplateId > 0)
             {
-                list.AddEntityUsage(typeof(TemplateDefinition).FullName, this.TemplateId);
+                Clip.AddEntityUsage(list, typeof(TemplateDefinition).FullName, this.TemplateId);
 
                 this.Template?.Files.ForEach(f =>
                 {
-                    list.AddEntityUsage(typeof(Files.File).FullName, f.FileId);
+                    Clip.AddEntityUsage(list, typeof(Files.File).FullName, f.FileId);
                 });
             }
 
@@ -181,7 +181,7 @@ namespace Calvora.EvtaVel.Display
             {
                 foreach (var field in this.DynamicFieldList.Where(f => f.FileId.HasValue))
                 {
-                    list.AddEntityUsage(typeof(Calvora.EvtaVel.Files.File).FullName, field.FileId!.Value);
+                    Clip.AddEntityUsage(list, typeof(Calvora.EvtaVel.Files.File).FullName, field.FileId!.Value);
                 }
             }
 

@@ -4,19 +4,19 @@ using System.Runtime.Serialization;
 
 namespace Calvora.EvtaVel.Display
 {
-    [CopyRestrictions(CopyRestriction.EntityOnly)]
+    [CopyRestrictions(CopyRestriction.ExplicitOnly)]
     public class DisplayTemplateLinkColorTheme : LinkBaseEntity
     {
         public long DisplayTemplateLinkId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferenceToClient, nameof(DisplayTemplateLinkId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DisplayTemplateLinkId))]
         public DisplayTemplateLink DisplayTemplateLink { get; set; }
 
         public long ColorThemeId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerJoin, nameof(ColorThemeId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ColorThemeId))]
         public ColorTheme ColorTheme { get; set; }
 
         /// <summary>

@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 
 namespace Calvora.EvtaVel.Display
 {
-    [CopyRestrictions(CopyRestriction.EntityOnly)]
+    [CopyRestrictions(CopyRestriction.ExplicitOnly)]
     public class DisplayTemplateLinkFontFamily : LinkBaseEntity
     {
         public long DisplayTemplateLinkId { get; set; }
@@ -12,11 +12,11 @@ namespace Calvora.EvtaVel.Display
         public long FontFamilyId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferenceToClient, nameof(DisplayTemplateLinkId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DisplayTemplateLinkId))]
         public DisplayTemplateLink DisplayTemplateLink { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerJoin, nameof(FontFamilyId))]
+        [RelatedEntity(RelationType.Requirement, nameof(FontFamilyId))]
         public FontFamily FontFamily { get; set; }
 
         /// <summary>

@@ -10,17 +10,17 @@ namespace Calvora.EvtaVel.Display
     /// <summary>
     /// Binds a playlist to one template component within a display template link.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.EntityOnly)]
+    [CopyRestrictions(CopyRestriction.ExplicitOnly)]
     public class DisplayTemplateLinkPlaylist : BaseEntity, IBaseEntityWithDates
     {
         /// <summary>
         /// Required never fails on a non-nullable long, so 0 passes validation.
         /// </summary>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public long TemplateComponentId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerJoin, nameof(TemplateComponentId))]
+        [RelatedEntity(RelationType.Requirement, nameof(TemplateComponentId))]
         public TemplateComponent TemplateComponent { get; set; }
 
         /// <summary>
@@ -35,13 +35,13 @@ namespace Calvora.EvtaVel.Display
         public long DisplayLinkId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferenceToClient, nameof(DisplayLinkId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DisplayLinkId))]
         public DisplayTemplateLink DisplayLink { get; set; }
 
         public long PlaylistId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerJoin, nameof(PlaylistId))]
+        [RelatedEntity(RelationType.Requirement, nameof(PlaylistId))]
         public PlaylistDefinition Playlist { get; set; }
 
 

@@ -6,7 +6,7 @@ namespace Calvora.EvtaVel.Display
     /// <summary>
     /// Share link for a single display. It is marked DoNotCopy, unlike the link entities beside it.
     /// </summary>
-    [Common.CopyRestrictions(Common.CopyRestriction.DoNotCopy)]
+    [Common.CopyRestrictions(Common.CopyRestriction.Never)]
     public class EvtaVelLink : Common.BaseEntity
     {
         public Guid Guid { get; set; }
@@ -20,7 +20,7 @@ namespace Calvora.EvtaVel.Display
 
         public long DisplayId { get; set; }
         [IgnoreDataMember]
-        [Common.RelatedEntity(Common.RelationType.ReferenceToClient, nameof(DisplayId))]
+        [Common.RelatedEntity(Common.RelationType.Requirement, nameof(DisplayId))]
         public DisplayDefinition Display { get; set; }
     }
 }

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization;
 using Calvora.Common;
-using Calvora.Common.Data;
 using Calvora.EvtaVel.Data;
 
 namespace Calvora.EvtaVel.Files;
@@ -40,7 +39,7 @@ public class File : BaseEntity, IBaseEntityWithDates
     public long DataGroupId { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.LEFT, "DataGroupId")]
+    [RelatedEntity(RelationType.Requirement, "DataGroupId")]
     public DataGroup DataGroup { get; set; }
 
     [Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = "Validation_RequiredField")]
@@ -78,6 +77,6 @@ public class File : BaseEntity, IBaseEntityWithDates
     public long FileGroupId { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.RIGHT, "FileGroupId")]
+    [RelatedEntity(RelationType.Requirement, "FileGroupId")]
     public FileGroup FileGroup { get; set; }
 }

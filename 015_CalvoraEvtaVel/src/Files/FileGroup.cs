@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Calvora.Common;
-using Calvora.Common.Data;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Files;
 
 namespace Calvora.EvtaVel.Files;
 
-[CopyRestrictions(CopyRestriction.IdIdentityKey, MappingRestriction.EntityMapping)]
+[CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
 
 public class FileGroup : BaseEntity, IBaseEntityWithDates
 {
@@ -17,7 +16,7 @@ public class FileGroup : BaseEntity, IBaseEntityWithDates
     [ModificationDate]
     public DateTimeOffset LastUpdate { get; set; }
     public Guid Guid { get; set; }
-    [RelatedEntityList(RelationType.FILTER, "Id", false)]
+    [RelatedEntityList(RelationType.Component, "Id", false)]
     public List<FileGroupVersion> Versions { get; set; } = new List<FileGroupVersion>();
     public decimal? ConversionProgress { get; set; }
     public byte? StorageInstanceId { get; set; }

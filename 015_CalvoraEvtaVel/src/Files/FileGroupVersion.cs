@@ -2,13 +2,12 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
 using Calvora.Common;
-using Calvora.Common.Data;
 using Calvora.EvtaVel.BusinessLayer.MediaConversion;
 using Calvora.EvtaVel.Files;
 
 namespace Calvora.EvtaVel.Files;
 
-[CopyRestrictions(CopyRestriction.IdReferenceKey, MappingRestriction.EntityMapping)]
+[CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
 
 public class FileGroupVersion : BaseEntity
 {
@@ -19,7 +18,7 @@ public class FileGroupVersion : BaseEntity
     public long FileGroupId { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.INNER, "FileGroupId")]
+    [RelatedEntity(RelationType.Requirement, "FileGroupId")]
     public FileGroup FileGroup { get; set; }
     public bool IsOriginal { get; set; }
     public FileType FileType { get; set; }

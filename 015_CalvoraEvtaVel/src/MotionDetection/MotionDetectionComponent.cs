@@ -11,17 +11,17 @@ using System.Threading.Tasks;
 namespace Calvora.EvtaVel.MotionDetection
 {
     [DataProviderInterface(typeof(IMotionDetectionComponentDataProvider))]
-    [ComponentType(TemplateComponentTypes.MOTION_DETECTION)]
+    [ComponentType(TemplateComponentTypes.MotionDetection)]
     public class MotionDetectionComponent : TemplateComponentConfiguration
     {
         /// <summary>
         /// The string must parse as a TemplateComponentTypes value. Text that does not parse
         /// returns false.
         /// </summary>
-        public static bool ValidateType(string compType) => Enum.TryParse(compType, out TemplateComponentTypes type) && type == TemplateComponentTypes.MOTION_DETECTION;
+        public static bool ValidateType(string compType) => Enum.TryParse(compType, out TemplateComponentTypes type) && type == TemplateComponentTypes.MotionDetection;
         public MotionDetectionComponent()
         {
-            this.ComponentType = TemplateComponentTypes.MOTION_DETECTION;
+            this.ComponentType = TemplateComponentTypes.MotionDetection;
         }
         public override bool UseData => true;
         public MotionDetectionDeviceType DeviceType { get; set; }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using Calvora.Common.Data;
 using Calvora.EvtaVel.Data;
 
 namespace Calvora.EvtaVel.MotionDetection;

@@ -19,7 +19,7 @@ namespace Calvora.EvtaVel.Playlist
 
         public long DataGroupId { get; set; }
 
-        [RelatedEntity(Common.RelationType.ManyToOne, "DataGroupId")]
+        [RelatedEntity(Common.RelationType.Requirement, "DataGroupId")]
         [IgnoreDataMember]
         public DataGroup DataGroup { get; set; }
 
@@ -39,7 +39,7 @@ namespace Calvora.EvtaVel.Playlist
 
 
 
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(256)]
         [Name]
         public string Name { get; set; }
@@ -78,11 +78,11 @@ namespace Calvora.EvtaVel.Playlist
         /// Clips and Tags start empty and are kept out of serialized output.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntityList(Common.RelationType.OneToMany, "Id")]
+        [RelatedEntityList(Common.RelationType.Component, "Id")]
         public List<Clip> Clips { get; set; } = new List<Clip>();
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.ManyToMany, "Id")]
+        [RelatedEntityList(RelationType.Link, "Id")]
         public List<PlaylistDefinitionTag> Tags { get; set; } = new List<PlaylistDefinitionTag>();
 
 

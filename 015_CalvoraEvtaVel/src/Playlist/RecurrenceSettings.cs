@@ -10,7 +10,7 @@ namespace Calvora.EvtaVel.Playlist
     /// <summary>
     /// Holds the fields of every recurrence pattern at once, grouped by name prefix.
     /// </summary>
-    [CopyRestrictions(Common.CopyRestriction.SourceOnly, Common.MappingRestriction.SourceOnly)]
+    [CopyRestrictions(Common.CopyRestriction.ExplicitOnly, Common.MappingRestriction.NoRestriction)]
     public class RecurrenceSettings : BaseEntity
     {
 
@@ -87,7 +87,7 @@ namespace Calvora.EvtaVel.Playlist
 
 
         [IgnoreDataMember]
-        [RelatedEntity(Common.RelationType.OneToOne,"ClipId")]
+        [RelatedEntity(Common.RelationType.Requirement,"ClipId")]
         public Clip Clip { get; set; }
 
 
@@ -96,7 +96,7 @@ namespace Calvora.EvtaVel.Playlist
 
 
         [IgnoreDataMember]
-        [RelatedEntity(Common.RelationType.OneToOne, "DisplayTemplateLinkId")]
+        [RelatedEntity(Common.RelationType.Requirement, "DisplayTemplateLinkId")]
         public DisplayTemplateLink DisplayTemplateLink { get; set; }
 
     }

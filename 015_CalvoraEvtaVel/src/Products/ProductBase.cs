@@ -9,10 +9,10 @@ namespace Calvora.EvtaVel.Products
 		public string Description { get; set; }
 
 		/// <summary>
-		/// Flagged with CopyAction.Ignore for copying, unlike the other fields here.
+		/// Flagged with CopyAction.Nothing for copying, unlike the other fields here.
 		/// </summary>
 		[StringLength(256)]
-		[CopyAction(CopyAction.Ignore)]
+		[CopyAction(CopyAction.Nothing)]
 		public string ReferenceNumber { get; set; }
 
 		public ProductTypes Type { get; set; }

@@ -1,14 +1,13 @@
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
 using Calvora.EvtaVel.Products.Player;
-using Calvora.EvtaVel.Validators;
 
 namespace Calvora.EvtaVel.Products
 {
 	/// <summary>
 	/// A physical location under an account group; it may hold many players.
 	/// </summary>
-	[CopyRestrictions(restrictions: CopyRestriction.Copyable)]
+	[CopyRestrictions(restrictions: CopyRestriction.NoRestriction)]
 	public class Site : BaseEntity, IBaseEntityWithDates, IEntitySoftDelete
 	{
 		/// <summary>
@@ -18,14 +17,14 @@ namespace Calvora.EvtaVel.Products
 		public long AccountGroupId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.ManyToOne, "AccountGroupId", false, false)]
+		[RelatedEntity(RelationType.Requirement, "AccountGroupId", false, false)]
 		public AccountGroup AccountGroup { get; set; }
 
 		/// <summary>
 		/// No initializer, so this stays null until assigned; check before use.
 		/// </summary>
 		[IgnoreDataMember]
-		[RelatedEntityList(RelationType.OneToMany, "Id", false)]
+		[RelatedEntityList(RelationType.Component, "Id", false)]
 		public List<PlayerDefinition> Players { get; set; }
 
 		[Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = "Validation_RequiredField")]

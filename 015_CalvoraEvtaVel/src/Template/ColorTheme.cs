@@ -14,9 +14,9 @@ namespace Calvora.EvtaVel.Template
     {
         public long DataGroupId { get; set; }
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Owner, "DataGroupId")]
+        [RelatedEntity(RelationType.Parent, "DataGroupId")]
         public DataGroup DataGroup { get; set; }
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(200)]
         public string Name { get; set; }
 
@@ -31,7 +31,7 @@ namespace Calvora.EvtaVel.Template
         /// this theme's Id.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.MainDetail, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<ColorThemeEntry> Entries { get; set; } = new List<ColorThemeEntry>();
 
         /// <summary>
@@ -44,13 +44,13 @@ namespace Calvora.EvtaVel.Template
     /// <summary>
     /// Entries are copied only by mapping.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.OnlyMapping, MappingRestriction.None)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class ColorThemeEntry : BaseEntity, IBaseEntityWithDates
     {
         public long ColorThemeId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Attached, "ColorThemeId")]
+        [RelatedEntity(RelationType.Requirement, "ColorThemeId")]
         public ColorTheme ColorTheme { get; set; }
 
         public int EntryNumber { get; set; }
@@ -58,11 +58,11 @@ namespace Calvora.EvtaVel.Template
         /// <summary>
         /// EntryValue is limited to 50 characters, shorter than the 200 allowed for Name.
         /// </summary>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(50)]
         public string EntryValue { get; set; }
 
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(200)]
         public string Name { get; set; }
 

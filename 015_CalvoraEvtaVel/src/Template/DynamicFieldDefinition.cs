@@ -8,12 +8,12 @@ namespace Calvora.EvtaVel.Template
     /// <summary>
     /// The definition is copied only by mapping, with mapping restricted both ways.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.OnlyMapping, MappingRestriction.Both)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
     public class DynamicFieldDefinition : BaseEntity
     {
         public DynamicFieldType FieldType { get; set; }
         
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(100)]
         public string Name { get; set; }
         
@@ -28,7 +28,7 @@ namespace Calvora.EvtaVel.Template
         /// <summary>
         /// The definition belongs to its template through TemplateId.
         /// </summary>
-        [RelatedEntity(RelationType.Attached, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         [IgnoreDataMember]
         public TemplateDefinition Template { get; set; }
 
@@ -36,7 +36,7 @@ namespace Calvora.EvtaVel.Template
         /// Each value links back through DynamicFieldDefinitionId. The list is a Detail relation
         /// keyed on this definition's Id.
         /// </summary>
-        [RelatedEntityList(RelationType.Detail, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<DynamicFieldDefinitionValues> Values { get; set; } = [];
 
         public string LabelEn { get; set; }
@@ -52,7 +52,7 @@ namespace Calvora.EvtaVel.Template
     /// <summary>
     /// Values are copied only by mapping.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.OnlyMapping, MappingRestriction.None)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class DynamicFieldDefinitionValues : BaseEntity
     {
         public long DynamicFieldDefinitionId { get; set; }
@@ -63,7 +63,7 @@ namespace Calvora.EvtaVel.Template
         public string LabelFr { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Attached, "DynamicFieldDefinitionId")] // Values of the field belongs to the definition. We don't want to read them when we read them when loading templates.
+        [RelatedEntity(RelationType.Requirement, "DynamicFieldDefinitionId")] // Values of the field belongs to the definition. We don't want to read them when we read them when loading templates.
         public DynamicFieldDefinition DynamicFieldDefinition { get; set; }
     }
 }

@@ -20,14 +20,14 @@ namespace Calvora.EvtaVel.Template
         /// <summary>
         /// Dynamic field identifier
         /// </summary>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public long DefinitionId { get; set; }
 
         /// <summary>
         /// Dynamic field definition
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Lookup, "DefinitionId")]
+        [RelatedEntity(RelationType.Requirement, "DefinitionId")]
         public DynamicFieldDefinition Definition { get; set; }
         /// <summary>
         /// File identifier
@@ -39,7 +39,7 @@ namespace Calvora.EvtaVel.Template
         /// Dynamic field file
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Lookup, "FileId")]
+        [RelatedEntity(RelationType.Requirement, "FileId")]
         public File File { get; set; }
 
         /// <summary>

@@ -6,14 +6,14 @@ using System.Runtime.Serialization;
 
 namespace Calvora.EvtaVel.Template
 {
-    [CopyRestrictions(CopyRestriction.OnlyMapping, MappingRestriction.Both)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
     public class TemplateComponent : BaseEntity, IBaseEntityWithDates
     {
         /// <summary>
         /// Only Name is required. Both display names are optional, and all three are limited to 50
         /// characters.
         /// </summary>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(50)]
         public string Name { get; set; }
         
@@ -28,7 +28,7 @@ namespace Calvora.EvtaVel.Template
         /// <summary>
         /// The component belongs to its template through TemplateId.
         /// </summary>
-        [RelatedEntity(RelationType.Attached, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         [IgnoreDataMember]
         public TemplateDefinition Template { get; set; }
 

@@ -15,12 +15,12 @@ namespace Calvora.EvtaVel.Template
     /// On Newtonsoft deserialization, the "discriminator" property selects the subclass among the
     /// KnownType entries. A subclass not listed there cannot be chosen from JSON.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.OnlyMapping, MappingRestriction.None)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     [JsonConverter(typeof(JsonInheritanceConverter), "discriminator")]
     [KnownType(typeof(TemplateExcelDataSource))]
     public class TemplateDataSource : BaseEntity, IBaseEntityWithDates
     {
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(120)]
         public string Name { get; set; }
         
@@ -30,7 +30,7 @@ namespace Calvora.EvtaVel.Template
         /// The data source is owned by its AccountGroup through AccountGroupId.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Owner, "AccountGroupId")]
+        [RelatedEntity(RelationType.Parent, "AccountGroupId")]
         public AccountGroup AccountGroup { get; set; }
 
         public string SourceData { get; set; }
@@ -69,7 +69,7 @@ namespace Calvora.EvtaVel.Template
         public long SourceFileId { get; set; }
         
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Lookup, "SourceFileId")]
+        [RelatedEntity(RelationType.Requirement, "SourceFileId")]
         public File SourceFile { get; set; }
         
         /// <summary>

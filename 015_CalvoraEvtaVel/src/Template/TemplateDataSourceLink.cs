@@ -11,13 +11,13 @@ namespace Calvora.EvtaVel.Template
     /// The link belongs to its template (Attached) and only refers to its data source (Lookup).
     /// Links are copied only by mapping.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.OnlyMapping, MappingRestriction.None)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class TemplateDataSourceLink : BaseEntity, IBaseEntityWithDates
     {
         /// <summary>
         /// JkNodes to use as a reference
         /// </summary>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(500)]
         public string MainDataNode { get; set; }
 
@@ -52,13 +52,13 @@ namespace Calvora.EvtaVel.Template
         public long DataSourceId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Lookup, "DataSourceId")]
+        [RelatedEntity(RelationType.Requirement, "DataSourceId")]
         public TemplateDataSource DataSource { get; set; }
 
         public long TemplateId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Attached, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         public TemplateDefinition Template { get; set; }
 
         /// <summary>

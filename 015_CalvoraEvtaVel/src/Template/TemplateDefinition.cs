@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using Calvora.Common;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Playlist.Transitions;
-using Calvora.EvtaVel.Validators;
 
 namespace Calvora.EvtaVel.Template
 {
@@ -66,26 +65,26 @@ namespace Calvora.EvtaVel.Template
 		/// them is sent.
 		/// </summary>
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.ManyToOne, "DataGroupId", false, false)]
+		[RelatedEntity(RelationType.Requirement, "DataGroupId", false, false)]
 		public DataGroup DataGroup { get; set; }
 
 		[Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = "Validation_RequiredField")]
 		public long ParentTemplateDefinitionId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.OneToOne, "ParentTemplateDefinitionId", false, false)]
+		[RelatedEntity(RelationType.Requirement, "ParentTemplateDefinitionId", false, false)]
 		public TemplateDefinition ParentTemplateDefinition { get; set; }
 
-		[RelatedEntityList(RelationType.LinkedList, "Id", false)]
+		[RelatedEntityList(RelationType.Component, "Id", false)]
 		public List<TemplateDefinitionFile> Files { get; set; } = [];
 
-		[RelatedEntityList(RelationType.LinkedList, "Id", false)]
+		[RelatedEntityList(RelationType.Component, "Id", false)]
 		public List<TemplateDefinitionColorTheme> ColorThemes { get; set; } = [];
 
-		[RelatedEntityList(RelationType.LinkedList, "Id", false)]
+		[RelatedEntityList(RelationType.Component, "Id", false)]
 		public List<TemplateDataSourceLink> DataSources { get; set; } = [];
 
-		[RelatedEntityList(RelationType.LinkedList, "Id", false)]
+		[RelatedEntityList(RelationType.Component, "Id", false)]
 		public List<DynamicFieldDefinition> Fields { get; set; } = [];
 
 		[CreationDate]
@@ -94,10 +93,10 @@ namespace Calvora.EvtaVel.Template
 		[ModificationDate]
 		public DateTimeOffset LastUpdate { get; set; }
 
-		[RelatedEntityList(RelationType.LinkedList, "Id", false)]
+		[RelatedEntityList(RelationType.Component, "Id", false)]
 		public List<TemplateFontFamily> TemplateFontFamilies { get; set; } = [];
 
-		[RelatedEntityList(RelationType.LinkedList, "Id", false)]
+		[RelatedEntityList(RelationType.Component, "Id", false)]
 		public List<TemplateComponent> Components { get; set; } = [];
 
 		public int MinimumPlaylength { get; set; }
@@ -126,7 +125,7 @@ namespace Calvora.EvtaVel.Template
 			}
 		}
 
-		[RelatedEntityList(RelationType.LinkedList, "Id", false)]
+		[RelatedEntityList(RelationType.Component, "Id", false)]
 		public List<TemplateLanguage> Languages { get; set; } = [];
 	}
 }

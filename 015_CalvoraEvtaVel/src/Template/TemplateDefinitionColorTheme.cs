@@ -1,21 +1,20 @@
 using System.Runtime.Serialization;
-using Calvora.Common.Caching;
 
 namespace Calvora.EvtaVel.Template
 {
-	[CopyRestrictions(restrictions: CopyRestriction.Copyable)]
+	[CopyRestrictions(restrictions: CopyRestriction.NoRestriction)]
 	public class TemplateDefinitionColorTheme : LinkBaseEntity
 	{
 		public long TemplateId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.OneToOne, "TemplateId", false, false)]
+		[RelatedEntity(RelationType.Requirement, "TemplateId", false, false)]
 		public TemplateDefinition Template { get; set; }
 
 		public long ColorThemeId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.ManyToMany, "ColorThemeId", false, false)]
+		[RelatedEntity(RelationType.Link, "ColorThemeId", false, false)]
 		public ColorTheme ColorTheme { get; set; }
 
 		/// <summary>

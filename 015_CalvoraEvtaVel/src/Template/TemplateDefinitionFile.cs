@@ -4,20 +4,20 @@ using Calvora.EvtaVel.Files;
 
 namespace Calvora.EvtaVel.Template
 {
-	[CopyRestrictions(restrictions: CopyRestriction.Copyable)]
+	[CopyRestrictions(restrictions: CopyRestriction.NoRestriction)]
 	public class TemplateDefinitionFile : BaseEntity
 	{
 		public long TemplateId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.OneToOne, "TemplateId", false, false)]
+		[RelatedEntity(RelationType.Requirement, "TemplateId", false, false)]
 		public TemplateDefinition Template { get; set; }
 
 		[FileId]
 		public long FileId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.ManyToMany, "FileId", false, false)]
+		[RelatedEntity(RelationType.Link, "FileId", false, false)]
 		public File File { get; set; }
 	}
 }

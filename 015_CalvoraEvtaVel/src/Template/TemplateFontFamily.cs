@@ -1,10 +1,9 @@
 using System.Runtime.Serialization;
-using Calvora.Common.Caching;
 using Calvora.Common.Fonts;
 
 namespace Calvora.EvtaVel.Template
 {
-	[CopyRestrictions(restrictions: CopyRestriction.Copyable)]
+	[CopyRestrictions(restrictions: CopyRestriction.NoRestriction)]
 	public class TemplateFontFamily : LinkBaseEntity
 	{
 		public long TemplateId { get; set; }
@@ -12,11 +11,11 @@ namespace Calvora.EvtaVel.Template
 		public long FontFamilyId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.OneToOne, "TemplateId", false, false)]
+		[RelatedEntity(RelationType.Requirement, "TemplateId", false, false)]
 		public TemplateDefinition Template { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.ManyToMany, "FontFamilyId", false, false)]
+		[RelatedEntity(RelationType.Link, "FontFamilyId", false, false)]
 		public FontFamily FontFamily { get; set; }
 
 		/// <summary>

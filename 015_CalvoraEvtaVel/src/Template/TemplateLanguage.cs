@@ -1,10 +1,9 @@
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
-using Calvora.Common.Caching;
 
 namespace Calvora.EvtaVel.Template
 {
-	[CopyRestrictions(restrictions: CopyRestriction.Copyable)]
+	[CopyRestrictions(restrictions: CopyRestriction.NoRestriction)]
 	public class TemplateLanguage : LinkBaseEntity
 	{
 		/// <summary>
@@ -19,7 +18,7 @@ namespace Calvora.EvtaVel.Template
 		public long TemplateId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.OneToOne, "TemplateId", false, false)]
+		[RelatedEntity(RelationType.Requirement, "TemplateId", false, false)]
 		public TemplateDefinition Template { get; set; }
 
 		/// <summary>

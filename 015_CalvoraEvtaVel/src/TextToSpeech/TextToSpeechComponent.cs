@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 namespace Calvora.EvtaVel.TextToSpeech
 {
     [DataProviderInterface(typeof(ITextToSpeechComponentDataProvider), PlaylistClipSubType.NoSubType, false)]
-    [ComponentType(TemplateComponentTypes.TEXT_TO_SPEECH)]
+    [ComponentType(TemplateComponentTypes.TextToSpeech)]
     public class TextToSpeechComponent : TemplateComponentConfiguration
     {
         /// <summary>
@@ -25,7 +25,7 @@ namespace Calvora.EvtaVel.TextToSpeech
             // Enum.TryParse also accepts a numeric string, so the enum's integer value as text
             // passes as well as the name.
             return System.Enum.TryParse(compType, out TemplateComponentTypes type) &&
-                type == TemplateComponentTypes.TEXT_TO_SPEECH;
+                type == TemplateComponentTypes.TextToSpeech;
         }
 
         public List<VoiceProfile> Voices { get; set; } = [];
@@ -44,7 +44,7 @@ namespace Calvora.EvtaVel.TextToSpeech
 
         public TextToSpeechComponent()
         {
-            ComponentType = TemplateComponentTypes.TEXT_TO_SPEECH;
+            ComponentType = TemplateComponentTypes.TextToSpeech;
         }
         public TextToSpeechProvider ProviderType { get; set; }
         public string Address { get; set; }
@@ -60,7 +60,7 @@ namespace Calvora.EvtaVel.TextToSpeech
         [FileId]
         public long LexiconFileId { get; set; }
 
-        [RelatedEntity(RelationType.Lookup, "LexiconFileId")]
+        [RelatedEntity(RelationType.Requirement, "LexiconFileId")]
         [IgnoreDataMember]
         public File LexiconFile { get; set; }
         public override bool UseData => true;

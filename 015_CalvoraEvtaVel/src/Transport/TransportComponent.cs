@@ -12,7 +12,7 @@ using System.Linq;
 namespace Calvora.EvtaVel.Transport
 {
     [DataProviderInterface(typeof(ITransportComponentDataProvider), PlaylistClipSubType.NoSubType, false)]
-    [ComponentType(TemplateComponentTypes.TRANSPORT)]
+    [ComponentType(TemplateComponentTypes.Transport)]
     public class TransportComponent : TemplateComponentConfiguration
     {
         /// <summary>
@@ -25,7 +25,7 @@ namespace Calvora.EvtaVel.Transport
             // Enum.TryParse also accepts a numeric string, so the enum's integer value as text
             // passes as well as the name.
             return System.Enum.TryParse(compType, out TemplateComponentTypes type) &&
-                type == TemplateComponentTypes.TRANSPORT;
+                type == TemplateComponentTypes.Transport;
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Calvora.EvtaVel.Transport
 
         public TransportComponent()
         {
-            ComponentType = TemplateComponentTypes.TRANSPORT;
+            ComponentType = TemplateComponentTypes.Transport;
         }
 
         public bool CloseDisplayWhenNoTrips { get; set; }
@@ -75,7 +75,7 @@ namespace Calvora.EvtaVel.Transport
 
         public override bool UseData => true;
 
-        [RelatedEntity(RelationType.Lookup, true)]
+        [RelatedEntity(RelationType.Requirement, true)]
         public TransportComponentData Data { get; set; }
 
         public override Task<IDatasourceData> GetDataAsync(IFilenameProvider filenameProvider)
@@ -142,7 +142,7 @@ namespace Calvora.EvtaVel.Transport
         /// <summary>
         /// The filter belongs to its component through TransportComponentId.
         /// </summary>
-        [RelatedEntity(RelationType.Attached, "TransportComponentId")]
+        [RelatedEntity(RelationType.Requirement, "TransportComponentId")]
         public TransportComponent TransportComponent { get; set; }
     }
 
@@ -152,7 +152,7 @@ namespace Calvora.EvtaVel.Transport
 
         public long TransportComponentId { get; set; }
 
-        [RelatedEntity(RelationType.Attached, "TransportComponentId")]
+        [RelatedEntity(RelationType.Requirement, "TransportComponentId")]
         public TransportComponent TransportComponent { get; set; }
 
         public override string ToString()

@@ -11,7 +11,7 @@ namespace Calvora.EvtaVel.Alerts
 		/// Obter GroupAccount associado ao alerta
 		/// </summary>
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.ManyToOne, nameof(AccountGroupId))]
+		[RelatedEntity(RelationType.Requirement, nameof(AccountGroupId))]
 		public AccountGroup AccountGroup { get; set; }
 
 		/// <summary>

@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.Alerts
 	/// </summary>
 	[JsonConverter(typeof(NJsonSchema.NewtonsoftJson.Converters.JsonInheritanceConverter), "discriminator")]
 	[KnownType(nameof(GetAllTypes))]
-	[CopyRestrictions(CopyRestriction.Delete, MappingRestriction.Everything)]
+	[CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
 	public abstract class BaseAlert : BaseEntity, IBaseEntityWithDates
 	{
 		#region Types
@@ -306,7 +306,7 @@ namespace Calvora.EvtaVel.Alerts
 		/// <summary>
 		/// Utilizador que marcou o alerta como visualizado
 		/// </summary>
-		[RelatedEntity(RelationType.OneToOne, "Id"), IgnoreDataMember]
+		[RelatedEntity(RelationType.Requirement, "Id"), IgnoreDataMember]
 		public EvvavioUser AcknowledgedByUser { get; set; }
 		public long? AcknowledgedByUserId { get; set; }
 		/// <summary>

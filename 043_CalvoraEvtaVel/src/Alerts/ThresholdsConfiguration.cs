@@ -8,13 +8,13 @@ using System.Text.Json.Serialization;
 
 namespace Calvora.EvtaVel.Alerts
 {
-    [CopyRestrictions(CopyRestriction.Shared, MappingRestriction.Everything)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.Always)]
     public class ThresholdsConfiguration : BaseEntity, IBaseEntityWithDates
 	{
 		/// <summary>
 		/// Required, at most 255 characters.
 		/// </summary>
-		[Required(ErrorMessageResourceName = nameof(Resources.Validation_RequiredField), ErrorMessageResourceType = typeof(Resources))]
+		[Required(ErrorMessageResourceName = nameof(Calvora.Common.Resources.Validation_RequiredField), ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
 		[StringLength(255)]
 		public string Name { get; set; }
 
@@ -28,7 +28,7 @@ namespace Calvora.EvtaVel.Alerts
 
 		public bool IsDefault { get; set; }
 
-		[RelatedEntity(RelationType.ManyToOne, nameof(AccountGroupId)), IgnoreDataMember]
+		[RelatedEntity(RelationType.Requirement, nameof(AccountGroupId)), IgnoreDataMember]
 		public AccountGroup AccountGroup { get; set; }
 		public long AccountGroupId { get; set; }
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Calvora.EvtaVel.Alerts
 		/// Each row names the AlertCode it configures; its SubCode applies only to codes whose
 		/// Threshold attribute sets HasSubCodes.
 		/// </summary>
-		[RelatedEntityList(RelationType.OneToMany, "Id")]
+		[RelatedEntityList(RelationType.Component, "Id")]
 		public List<ThresholdsConfigurationThreshold> Tresholds { get; set; } = new List<ThresholdsConfigurationThreshold>();
 	}
 }

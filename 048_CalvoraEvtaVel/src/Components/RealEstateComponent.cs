@@ -1,13 +1,9 @@
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.RealEstate;
 using Calvora.EvtaVel.Files;
-using Calvora.EvtaVel.Output.Controls;
 using Calvora.EvtaVel.Playlist.Clips;
-using Calvora.EvtaVel.Playlist.Computers;
-using Calvora.EvtaVel.Playlist.Schedulers;
 using Calvora.RealEstate;
 using Calvora.RealEstate.Members;
-using Calvora.RealEstate.Connectors;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,24 +12,24 @@ using System.Threading.Tasks;
 namespace Calvora.EvtaVel.Components
 {
     [DataProviderInterface(typeof(IRealEstateComponentDataProvider))]
-    [ComponentType(TemplateComponentTypes.REAL_ESTATE)]
+    [ComponentType(TemplateComponentTypes.RealEstate)]
     public class RealEstateComponent : TemplateComponentConfiguration
     { 
         /// <summary>
-        /// True only when the string parses to REAL_ESTATE. Name matching is case-sensitive, and
+        /// True only when the string parses to RealEstate. Name matching is case-sensitive, and
         /// Enum.TryParse also accepts the numeric value written as digits.
         /// </summary>
         public static bool ValidateType(string compType)
         {
-            return Enum.TryParse(compType, out TemplateComponentTypes validtype) && validtype == TemplateComponentTypes.REAL_ESTATE;
+            return Enum.TryParse(compType, out TemplateComponentTypes validtype) && validtype == TemplateComponentTypes.RealEstate;
         }
 
-        [RelatedEntityList((Calvora.Common.RelationType)Calvora.Core.RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<ImmoDataFilter> Filters { get; set; } = [];
 
         public RealEstateComponent() :base()
         {
-            ComponentType = TemplateComponentTypes.REAL_ESTATE;
+            ComponentType = TemplateComponentTypes.RealEstate;
         }
 
         /// <summary>
@@ -80,7 +76,7 @@ namespace Calvora.EvtaVel.Components
         /// </summary>
         public override string UniqueIdentifier => $"RealEstateGroupData_{ShowAddress}_{ShowMLS}_{UseSecondaryPhone}_{ShowAgentPictures}_{ShowAgentPhone}_{ShowAgentEmail}_{ShowAgentTitle}_{String.Join("_", Filters.Select(f => f.ToString()).OrderBy(s => s))}";
 
-        [RelatedEntity((Calvora.Common.RelationType)Calvora.Core.RelationType.OneToOne, true)]
+        [RelatedEntity(RelationType.Requirement, true)]
         public RealEstateGroupData Data { get; set; }
 
         public override Task<IDatasourceData> GetDataAsync(IFilenameProvider filenameProvider)

@@ -45,7 +45,7 @@ namespace Calvora.EvtaVel.Data.Directory
             AddEntityUsage(list, Directory);
             // Directory entries are registered as output, while the directory, the schedule and
             // its entries are not.
-            Directory.Entries.ForEach(e => AddEntityUsage(list, e, isOutput: true));
+            Directory.Entries.ForEach(e => AddEntityUsage(list, e, checkFiles: true));
             if (Schedule != null)
             {
                 AddEntityUsage(list, Schedule);

@@ -31,7 +31,7 @@ namespace Calvora.EvtaVel.Data.Directory
 
         public long? StatusId { get; set; }
 
-        [RelatedEntity(RelationType.OneWay, nameof(StatusId), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(StatusId), required: false, lazyload: false)]
         public DirectoryStatus? Status { get; set; }
         #endregion
     }

@@ -17,7 +17,7 @@ namespace Calvora.EvtaVel.Data.Directory
     /// </summary>
     [JsonConverter(typeof(NJsonSchema.NewtonsoftJson.Converters.JsonInheritanceConverter), "discriminator")]
     [KnownType(nameof(GetAllDirectoryElementTypes))]
-    [CopyRestrictions(CopyRestriction.Cannot)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class DirectoryEntry : BaseEntity, IBaseEntityWithDates, IEntityWithFonts, IEntitySoftDelete
     {
         #region Properties
@@ -70,13 +70,13 @@ namespace Calvora.EvtaVel.Data.Directory
         public long DirectoryId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneToMany, nameof(DirectoryId), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Parent, nameof(DirectoryId), required: false, lazyload: false)]
         public Directory? Directory { get; set; }
 
-        [RelatedEntityList(RelationType.OneWayManyToMany, nameof(BaseEntity.Id), lazyload: false)]
+        [RelatedEntityList(RelationType.Link, nameof(BaseEntity.Id), lazyload: false)]
         public List<DirectoryEntryCategory> Categories { get; set; } = new List<DirectoryEntryCategory>();
 
-        [RelatedEntityList(RelationType.OneWayManyToMany, nameof(BaseEntity.Id), lazyload: false)]
+        [RelatedEntityList(RelationType.Link, nameof(BaseEntity.Id), lazyload: false)]
         public List<DirectoryEntryFontFamily> DirectoryEntryFontFamilies { get; set; } = new List<DirectoryEntryFontFamily>();
 
         /// <summary>

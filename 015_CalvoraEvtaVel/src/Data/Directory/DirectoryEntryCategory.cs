@@ -9,10 +9,10 @@ namespace Calvora.EvtaVel.Data.Directory
         public long DirectoryCategoryId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneToMany, nameof(DirectoryEntryId), lazyload: false)]
+        [RelatedEntity(RelationType.Parent, nameof(DirectoryEntryId), lazyload: false)]
         public DirectoryEntry? DirectoryEntry { get; set; }
 
-        [RelatedEntity(RelationType.OneWay, nameof(DirectoryCategoryId), lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryCategoryId), lazyload: false)]
         public DirectoryCategory? DirectoryCategory { get; set; }
 
         /// <summary>

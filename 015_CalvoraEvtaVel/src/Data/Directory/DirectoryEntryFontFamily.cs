@@ -10,11 +10,11 @@ namespace Calvora.EvtaVel.Data.Directory
         public long FontFamilyId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneToMany, nameof(DirectoryEntryId), lazyload: false)]
+        [RelatedEntity(RelationType.Parent, nameof(DirectoryEntryId), lazyload: false)]
         public DirectoryEntry? DirectoryEntry { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(FontFamilyId), lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(FontFamilyId), lazyload: false)]
         public FontFamily? FontFamily { get; set; }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace Calvora.EvtaVel.Data.Directory
         /// </summary>
         public long? MapPointId { get; set; }
 
-        [RelatedEntity(RelationType.OneWay, nameof(MapPointId), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(MapPointId), required: false, lazyload: false)]
         public PathPoint? MapPoint { get; set; }
 
         #endregion

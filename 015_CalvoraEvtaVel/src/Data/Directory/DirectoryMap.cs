@@ -30,13 +30,13 @@ namespace Calvora.EvtaVel.Data.Directory
         #endregion
         #region Properties
 
-        [RelatedEntityList(RelationType.ManyToOne, nameof(BaseEntity.Id), lazyload: false)]
+        [RelatedEntityList(RelationType.Component, nameof(BaseEntity.Id), lazyload: false)]
         public List<PathPoint> PathPoints { get; set; } = new List<PathPoint>();
 
         public long? BuildingId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(BuildingId), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(BuildingId), required: false, lazyload: false)]
         public DirectoryBuilding? Building { get; set; }
 
         /// <summary>
@@ -66,19 +66,19 @@ namespace Calvora.EvtaVel.Data.Directory
         /// output. Each path is null when its file is not loaded.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(FloorImageId), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(FloorImageId), required: false, lazyload: false)]
         public EvtaVel.Files.File? FloorImage { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(FloorImageRotated90Id), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(FloorImageRotated90Id), required: false, lazyload: false)]
         public EvtaVel.Files.File? FloorImageRotated90 { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(FloorImageRotated180Id), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(FloorImageRotated180Id), required: false, lazyload: false)]
         public EvtaVel.Files.File? FloorImageRotated180 { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(FloorImageRotated270Id), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(FloorImageRotated270Id), required: false, lazyload: false)]
         public EvtaVel.Files.File? FloorImageRotated270 { get; set; }
 
         /// <summary>

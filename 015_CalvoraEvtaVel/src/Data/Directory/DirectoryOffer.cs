@@ -43,14 +43,14 @@ namespace Calvora.EvtaVel.Data.Directory
         /// Not serialized; consumers receive only PartnerId.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(PartnerId), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(PartnerId), required: false, lazyload: false)]
         public DirectoryPartner? Partner { get; set; }
 
         [FileId]
         public long? ImageFileId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(ImageFileId), required: false, lazyload: false)]
+        [RelatedEntity(RelationType.Requirement, nameof(ImageFileId), required: false, lazyload: false)]
         public EvtaVel.Files.File? ImageFile { get; set; }
 
         /// <summary>

@@ -88,17 +88,17 @@ namespace Calvora.EvtaVel.Data.External
             {
                 switch (externalDataType)
                 {
-                    case ExternalDataTypes.CSV:
+                    case ExternalDataTypes.Csv:
                         extension = ".csv";
                         break;
-                    case ExternalDataTypes.EXCEL:
+                    case ExternalDataTypes.Excel:
                         extension = ".xlsx";
                         break;
-                    case ExternalDataTypes.JSON:
+                    case ExternalDataTypes.Json:
                         extension = ".json";
                         break;
                     case ExternalDataTypes.RSS:
-                    case ExternalDataTypes.XML:
+                    case ExternalDataTypes.Xml:
                         extension = ".xml";
                         break;
                 }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 namespace Calvora.EvtaVel.Data.Facebook
 {
-    public class FacebookClipData : Abstractions.BaseDatasourceData
+    public class FacebookClipData : BaseDatasourceData
     {
         protected FacebookClip FacebookClip;
 

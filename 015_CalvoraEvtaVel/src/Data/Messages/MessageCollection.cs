@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Server.Abstractions;
 using Calvora.EvtaVel.Template;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,7 @@ namespace Calvora.EvtaVel.Data.Messages
     /// <summary>
     /// Message collection definition which is shown. Only one message collection can be shown per schedule
     /// </summary>
-    [CopyRestrictions(CopyRestriction.AlwaysShowAllChildren)]
+    [CopyRestrictions(CopyRestriction.Always)]
     public class MessageCollection : BaseEntity, IBaseEntityWithDates
     {
         /// <summary>
@@ -21,7 +20,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The messages.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.OneToN, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<MessageItem> Messages { get; set; } = new List<MessageItem>();
 
         /// <summary>
@@ -48,7 +47,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The account group identifier.
         /// </value>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public long AccountGroupId { get; set; }
 
         /// <summary>
@@ -58,7 +57,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The account group.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.AccountGroupReference, nameof(AccountGroupId))]
+        [RelatedEntity(RelationType.ParentContainer, nameof(AccountGroupId))]
         public AccountGroup AccountGroup { get; set; }
 
         /// <summary>
@@ -67,7 +66,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The template identifier.
         /// </value>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public long TemplateId { get; set; }
 
         /// <summary>
@@ -77,7 +76,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The template.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferencedByForeignKey, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Requirement, nameof(TemplateId))]
         public TemplateDefinition Template { get; set; }
 
         /// <summary>
@@ -86,7 +85,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The name.
         /// </value>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(100)]
         public string Name { get; set; }
 
@@ -104,7 +103,7 @@ namespace Calvora.EvtaVel.Data.Messages
             /* Anular el borrado y la edición de mensajes instantáneos */
             return Generated != MessageCollectionGenerated.InstantMessageGenerated
                 ? default
-                : CopyRestriction.ForceUpdatingAllSourceValues;
+                : CopyRestriction.Always;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Calvora.EvtaVel.Data.Messages
     /// <summary>
     /// Message field definition
     /// </summary>
-    [CopyRestrictions(CopyRestriction.SourceWithoutId)]
+    [CopyRestrictions(CopyRestriction.Always)]
     public class MessageField : DynamicFieldValue
     {
         /// <summary>
@@ -18,7 +18,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The message.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ForeignKey, nameof(MessageId))]
+        [RelatedEntity(RelationType.Requirement, nameof(MessageId))]
         public MessageItem Message { get; set; }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The message identifier.
         /// </value>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public long MessageId { get; set; }
     }
 }

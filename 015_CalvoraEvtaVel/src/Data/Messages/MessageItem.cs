@@ -16,7 +16,7 @@ namespace Calvora.EvtaVel.Data.Messages
     /// <summary>
     /// Individual message item
     /// </summary>
-    [CopyRestrictions(CopyRestriction.SourceWithoutId, MappingRestriction = MappingRestriction.UpdateOnlyStaticValues)]
+    [CopyRestrictions(CopyRestriction.Always, MappingRestriction = MappingRestriction.NoRestriction)]
     public class MessageItem : BaseEntity, IBaseEntityWithDates, IEntityWithFonts, IEntityWithActivation
     {
         /// <summary>
@@ -30,7 +30,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The fields.
         /// </value>
-        [RelatedEntityList(RelationType.OneToNOwned, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<MessageField> Fields { get; set; } = new List<MessageField>();
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The name.
         /// </value>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(100)]
         public string Title { get; set; }
 
@@ -107,7 +107,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The message collection.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ForeignKey, nameof(MessageCollectionId))]
+        [RelatedEntity(RelationType.Requirement, nameof(MessageCollectionId))]
         public MessageCollection MessageCollection { get; set; }
 
 
@@ -183,7 +183,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The message item font families.
         /// </value>
-        [RelatedEntityList(RelationType.OneToNOwned, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<MessageItemFontFamily> MessageItemFontFamilies { get; set; } = new List<MessageItemFontFamily>();
     }
 }

@@ -30,14 +30,14 @@ namespace Calvora.EvtaVel.Data.Messages
         /// Navigational property to the associated MessageItem.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ForeignKey, nameof(MessageItemId))]
+        [RelatedEntity(RelationType.Requirement, nameof(MessageItemId))]
         public MessageItem MessageItem { get; set; }
 
         /// <summary>
         /// Navigational property to the associated FontFamily.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferencedByForeignKey, nameof(FontFamilyId))]
+        [RelatedEntity(RelationType.Requirement, nameof(FontFamilyId))]
         public FontFamily FontFamily { get; set; }
 
         /// <inheritdoc/>

@@ -18,7 +18,7 @@ namespace Calvora.EvtaVel.Data.Messages
     /// <summary>
     /// Urgent message clip configuration which will be shown between any other clip
     /// </summary>
-    [CopyRestrictions(CopyRestriction.SourceWithoutId)]
+    [CopyRestrictions(CopyRestriction.Always)]
     public class UrgentMessageConfig : BaseEntity, IBaseEntityWithDates, IEntityWithFonts, IEntitySoftDelete
     {
         /// <summary>
@@ -27,7 +27,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The urgent message field.
         /// </value>
-        [RelatedEntityList(RelationType.OneToNOwned, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<UrgentMessageField> UrgentMessageField { get; set; } = new List<UrgentMessageField>();
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The name.
         /// </value>
         [StringLength(100)]
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public string Name { get; set; }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The template identifier.
         /// </value>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public long TemplateId { get; set; }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The display identifier.
         /// </value>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public long DisplayId { get; set; }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The template.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferencedByForeignKey, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Requirement, nameof(TemplateId))]
         public TemplateDefinition Template { get; set; }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The display.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ForeignKey, nameof(DisplayId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DisplayId))]
         public DisplayDefinition Display { get; set; }
 
         /// <inheritdoc />
@@ -210,7 +210,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// <value>
         /// The urgent message configuration font families.
         /// </value>
-        [RelatedEntityList(RelationType.OneToNOwned, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<UrgentMessageConfigFontFamily> UrgentMessageConfigFontFamilies { get; set; } = new List<UrgentMessageConfigFontFamily>();
 
     }

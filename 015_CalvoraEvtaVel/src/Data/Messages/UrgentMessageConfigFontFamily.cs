@@ -30,14 +30,14 @@ namespace Calvora.EvtaVel.Data.Messages
         /// Navigational property to the associated UrgentMessageConfig.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ForeignKey, nameof(UrgentMessageConfigId))]
+        [RelatedEntity(RelationType.Requirement, nameof(UrgentMessageConfigId))]
         public UrgentMessageConfig UrgentMessageConfig { get; set; }
 
         /// <summary>
         /// Navigational property to the associated FontFamily.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferencedByForeignKey, nameof(FontFamilyId))]
+        [RelatedEntity(RelationType.Requirement, nameof(FontFamilyId))]
         public FontFamily FontFamily { get; set; }
 
         /// <inheritdoc/>

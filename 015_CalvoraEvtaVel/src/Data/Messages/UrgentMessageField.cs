@@ -7,7 +7,7 @@ namespace Calvora.EvtaVel.Data.Messages
     /// <summary>
     /// Urgent Message field definition
     /// </summary>
-    [CopyRestrictions(CopyRestriction.SourceWithoutId)]
+    [CopyRestrictions(CopyRestriction.Always)]
     public class UrgentMessageField : DynamicFieldValue
     {
         /// <summary>
@@ -17,7 +17,7 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The urgent message.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ForeignKey, nameof(UrgentMessageId))]
+        [RelatedEntity(RelationType.Requirement, nameof(UrgentMessageId))]
         public UrgentMessageConfig UrgentMessage { get; set; }
 
         /// <summary>

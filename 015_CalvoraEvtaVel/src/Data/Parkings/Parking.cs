@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Enums;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -11,7 +10,7 @@ namespace Calvora.EvtaVel.Data.Parkings
     /// Data access class representing the parking configuration
     /// </summary>
     /// <seealso cref="Calvora.Common.BaseEntity" />
-    [CopyRestrictions(CopyRestriction.SourceWithoutId)]
+    [CopyRestrictions(CopyRestriction.Always)]
     public class Parking : BaseEntity, IBaseEntityWithDates
     {
         /// <summary>
@@ -22,7 +21,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// The parking key.
         /// </value>
         [StringLength(50)]
-        [CopyAction(CopyAction.CreateUniqueValue)]
+        [CopyAction(CopyAction.NewGuid)]
         public string ParkingKey { get; set; } = Guid.NewGuid().ToString();
 
         /// <summary>
@@ -32,7 +31,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// <value>
         /// The name.
         /// </value>
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         [StringLength(256)]
         public string Name { get; set; }
 
@@ -159,7 +158,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// Navigational property to the associated Account Group
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.AccountGroupReference, nameof(AccountGroupId))]
+        [RelatedEntity(RelationType.ParentContainer, nameof(AccountGroupId))]
         public AccountGroup AccountGroup { get; set; }
 
         /// <summary>
@@ -196,7 +195,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// <value>
         /// The parking alert emails.
         /// </value>
-        [RelatedEntityList(RelationType.OneToNOwned, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<ParkingAlertEmail> ParkingAlertEmails { get; set; } = new List<ParkingAlertEmail>();
 
         /// <summary>
@@ -205,7 +204,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// <value>
         /// The parking entries.
         /// </value>
-        [RelatedEntityList(RelationType.OneToN, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         [IgnoreDataMember]
         public List<ParkingEntry> ParkingEntries { get; set; } = new List<ParkingEntry>();
 #pragma warning restore CA2227

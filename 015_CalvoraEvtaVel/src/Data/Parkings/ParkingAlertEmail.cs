@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Enums;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
 
@@ -8,7 +7,7 @@ namespace Calvora.EvtaVel.Data.Parkings
     /// <summary>
     /// Data access class which represent parking alert emails
     /// </summary>
-    [CopyRestrictions(CopyRestriction.SourceWithoutId)]
+    [CopyRestrictions(CopyRestriction.Always)]
     public class ParkingAlertEmail : BaseEntity
     {
         /// <summary>
@@ -32,7 +31,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// Navigational property to the parking configuration
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ForeignKey, nameof(ParkingId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ParkingId))]
         public Parking Parking { get; set; }
     }
 }

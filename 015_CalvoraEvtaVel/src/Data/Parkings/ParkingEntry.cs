@@ -1,6 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Data.Status;
-using Calvora.EvtaVel.Enums;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
@@ -10,7 +8,7 @@ namespace Calvora.EvtaVel.Data.Parkings
     /// <summary>
     /// Data access object representing the parking entries sent by MQTT protocol
     /// </summary>
-    [CopyRestrictions(CopyRestriction.SourceWithoutId)]
+    [CopyRestrictions(CopyRestriction.Always)]
     public class ParkingEntry : BaseEntity
     {
         /// <summary>
@@ -78,7 +76,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// The parking.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ForeignKey, nameof(ParkingId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ParkingId))]
         public Parking Parking { get; set; }
 
         /// <summary>
@@ -88,7 +86,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// The parking user.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferencedByForeignKey, nameof(ParkingUserId), false, true)]
+        [RelatedEntity(RelationType.Requirement, nameof(ParkingUserId), false, true)]
         public ParkingUser ParkingUser { get; set; }
     }
 }

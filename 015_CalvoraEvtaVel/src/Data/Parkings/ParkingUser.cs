@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Enums;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -11,7 +10,7 @@ namespace Calvora.EvtaVel.Data.Parkings
     /// Parking User
     /// </summary>
     /// <seealso cref="Calvora.Common.BaseEntity" />
-    [CopyRestrictions(CopyRestriction.ReferencesOnly)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class ParkingUser : BaseEntity, IBaseEntityWithDates
     {
         //#Nota: La BD PERMITE que haya 2 usuarios con el mismo login.
@@ -64,7 +63,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// <value>
         /// The parkings.
         /// </value>
-        [RelatedEntityList(RelationType.OneToNOwned, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<ParkingUserParking> Parkings { get; set; }
 
         /// <summary>
@@ -79,7 +78,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// Navigational property to the associated Account Group
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.AccountGroupReference, nameof(AccountGroupId))]
+        [RelatedEntity(RelationType.ParentContainer, nameof(AccountGroupId))]
         public AccountGroup AccountGroup { get; set; }
     }
 }

@@ -1,6 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Data.Status;
-using Calvora.EvtaVel.Enums;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
 
@@ -9,7 +7,7 @@ namespace Calvora.EvtaVel.Data.Parkings
     /// <summary>
     /// Link between a parking user and a parking
     /// </summary>
-    [CopyRestrictions(CopyRestriction.ReferencesOnly)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class ParkingUserParking : LinkBaseEntity
     {
 
@@ -36,7 +34,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// The parking user.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ForeignKey, nameof(ParkingUserId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ParkingUserId))]
         public ParkingUser ParkingUser { get; set; }
 
         /// <summary>
@@ -46,7 +44,7 @@ namespace Calvora.EvtaVel.Data.Parkings
         /// The parking.
         /// </value>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.ReferencedByForeignKey, nameof(ParkingId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ParkingId))]
         public Parking Parking { get; set; }
 
         /// <inheritdoc/>

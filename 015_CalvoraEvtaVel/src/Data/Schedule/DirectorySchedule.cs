@@ -19,7 +19,7 @@ namespace Calvora.EvtaVel.Data.Schedule
 
       public long DirectoryId { get; set; }
 
-      [RelatedEntity(RelationType.OneToOne, "DirectoryId")]
+      [RelatedEntity(RelationType.Requirement, "DirectoryId")]
       public Directory.Directory Directory { get; set; }
 
       /// <summary>

@@ -19,11 +19,11 @@ namespace Calvora.EvtaVel.Data.Schedule
       /// Nullable, so an entry can exist with no resource.
       /// </summary>
       public long? ResourceId { get; set; }
-      [RelatedEntity(RelationType.OneToOne, "ResourceId")]
+      [RelatedEntity(RelationType.Requirement, "ResourceId")]
       public DirectoryEntry Resource { get; set; }
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<DirectoryScheduleEntrySubject> Subjects { get; set; } = new List<DirectoryScheduleEntrySubject>();
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<DirectoryScheduleEntryCategory> Categories { get; set; } = new List<DirectoryScheduleEntryCategory>();
       /// <summary>
       /// Latest LastUpdate among the subjects' directory entries, skipping links whose

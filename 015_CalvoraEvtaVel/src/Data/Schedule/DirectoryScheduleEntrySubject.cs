@@ -25,11 +25,11 @@ namespace Calvora.EvtaVel.Data.Schedule
       /// The back reference is not serialized, while DirectoryEntry is.
       /// </summary>
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "ScheduleEntryId")]
+      [RelatedEntity(RelationType.Requirement, "ScheduleEntryId")]
 
       public ScheduleEntry ScheduleEntry { get; set; }
 
-      [RelatedEntity(RelationType.OneToOne, "DirectoryEntryId")]
+      [RelatedEntity(RelationType.Requirement, "DirectoryEntryId")]
       public DirectoryEntry DirectoryEntry { get; set; }
 
       /// <summary>

@@ -18,7 +18,7 @@ namespace Calvora.EvtaVel.Data.Schedule
 
       public long PlayerId { get; set; }
 
-      [RelatedEntity(RelationType.OneToOne, "PlayerId")]
+      [RelatedEntity(RelationType.Requirement, "PlayerId")]
       public PlayerDefinition Player { get; set; }
    }
 }

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace Calvora.EvtaVel.Data.Transport;
 
-[CopyRestrictions(CopyRestriction.CopyDestination)]
+[CopyRestrictions(CopyRestriction.Always)]
 public class Route : BaseEntity, IRoute
 {
     #region Properties

@@ -24,13 +24,13 @@ namespace Calvora.EvtaVel.Data.Transport
       /// Only AccountGroupId is serialized, not the navigation object.
       /// </summary>
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOneExternal, "AccountGroupId")]
+      [RelatedEntity(RelationType.Requirement, "AccountGroupId")]
       public Calvora.Common.AccountGroup AccountGroup { get; set; }
 
       [Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = "Validation_RequiredField")]
       public long DataGroupId { get; set; }
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOneExternal, "DataGroupId")]
+      [RelatedEntity(RelationType.Requirement, "DataGroupId")]
       public Calvora.Common.DataGroup DataGroup { get; set; }
 
       /// <summary>
@@ -48,18 +48,18 @@ namespace Calvora.EvtaVel.Data.Transport
       /// TransportMessageCollectionId.
       /// </summary>
       [IgnoreDataMember]
-      [RelatedEntityList(RelationType.OneToMany, "Id")]
+      [RelatedEntityList(RelationType.Component, "Id")]
       public List<TransportMessageItem> Messages { get; set; } = new List<TransportMessageItem>();
       /// <summary>
       /// Each many-to-many list goes through a link entity whose identifier joins both ids.
       /// </summary>
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<TransportMessageCollectionDisplayGroupCollection> DisplayGroupCollections { get; set; } = new List<TransportMessageCollectionDisplayGroupCollection>();
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<TransportMessageCollectionLibrary> MessageLibraries { get; set; } = new List<TransportMessageCollectionLibrary>();
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<TransportMessageCollectionTemplate> PreviewTemplates { get; set; } = new List<TransportMessageCollectionTemplate>();
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<DataProviderConfigurationTransportMessageCollection> DataProviderConfigurationTransportMessageCollections { get; set; } = new List<DataProviderConfigurationTransportMessageCollection>();
    }
 

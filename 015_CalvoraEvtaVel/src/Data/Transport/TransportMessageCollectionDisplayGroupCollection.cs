@@ -11,13 +11,13 @@ namespace Calvora.EvtaVel.Data.Transport
       public long TransportMessageCollectionId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "TransportMessageCollectionId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
       public TransportMessageCollection TransportMessageCollection { get; set; }
 
       public long TransportMessageDisplayGroupCollectionId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.OneToOne, "TransportMessageDisplayGroupCollectionId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageDisplayGroupCollectionId")]
       public TransportMessageDisplayGroupCollection TransportMessageDisplayGroupCollection { get; set; }
 
       /// <summary>

@@ -12,13 +12,13 @@ namespace Calvora.EvtaVel.Data.Transport
       public long TransportMessageCollectionId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "TransportMessageCollectionId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
       public TransportMessageCollection TransportMessageCollection { get; set; }
 
       public long TransportMessageLibraryId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.OneToOne, "TransportMessageLibraryId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageLibraryId")]
       public TransportMessageCollection TransportMessageLibrary { get; set; }
 
       /// <summary>

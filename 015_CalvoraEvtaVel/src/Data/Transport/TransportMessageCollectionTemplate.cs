@@ -12,13 +12,13 @@ namespace Calvora.EvtaVel.Data.Transport
       public long TransportMessageCollectionId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "TransportMessageCollectionId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
       public TransportMessageCollection TransportMessageCollection { get; set; }
 
       public long TemplateId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.OneToOne, "TemplateId")]
+      [RelatedEntity(RelationType.Requirement, "TemplateId")]
       public TemplateDefinition Template { get; set; }
 
       /// <summary>

@@ -22,13 +22,13 @@ namespace Calvora.EvtaVel.Data.Transport
       /// Targets are serialized with the group, while the owning collection does not serialize its
       /// Groups.
       /// </summary>
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<TransportMessageDisplayGroupTarget> Targets { get; set; } = new List<TransportMessageDisplayGroupTarget>();
       [Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = "Validation_RequiredField")]
       public long TransportMessageDisplayGroupCollectionId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "TransportMessageDisplayGroupCollectionId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageDisplayGroupCollectionId")]
       public TransportMessageDisplayGroupCollection TransportMessageDisplayGroupCollection { get; set; }
       /// <summary>
       /// Name is required and limited to 255 characters.

@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.Data.Transport
       [Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = "Validation_RequiredField")]
       public long DataGroupId { get; set; }
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOneExternal, "DataGroupId")]
+      [RelatedEntity(RelationType.Requirement, "DataGroupId")]
       public Calvora.Common.DataGroup DataGroup { get; set; }
       /// <summary>
       /// Name is required and limited to 255 characters.
@@ -33,7 +33,7 @@ namespace Calvora.EvtaVel.Data.Transport
       /// Not serialized, so a serialized collection carries only its own fields and DataGroupId.
       /// </summary>
       [IgnoreDataMember]
-      [RelatedEntityList(RelationType.OneToMany, "Id")]
+      [RelatedEntityList(RelationType.Component, "Id")]
       public List<TransportMessageDisplayGroup> Groups { get; set; } = new List<TransportMessageDisplayGroup>();
    }
 }

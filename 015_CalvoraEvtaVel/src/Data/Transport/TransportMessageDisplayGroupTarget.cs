@@ -16,7 +16,7 @@ namespace Calvora.EvtaVel.Data.Transport
       public long TransportMessageDisplayGroupId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "TransportMessageDisplayGroupId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageDisplayGroupId")]
       public TransportMessageDisplayGroup TransportMessageDisplayGroup { get; set; }
       public TransportMessageItemTargetType Type { get; set; }
       [StringLength(255)]

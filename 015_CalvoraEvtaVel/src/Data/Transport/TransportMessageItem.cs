@@ -24,17 +24,17 @@ namespace Calvora.EvtaVel.Data.Transport
       /// New items start active unless switched off.
       /// </summary>
       public bool Active { get; set; } = true;
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<TransportMessageItemContent> Content { get; set; } = new List<TransportMessageItemContent>();
 
       public long TransportMessageCollectionId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "TransportMessageCollectionId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
       public TransportMessageCollection TransportMessageCollection { get; set; }
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<TransportMessageItemTarget> Targets { get; set; } = new List<TransportMessageItemTarget>();
-      [RelatedEntityList(RelationType.ManyToMany, "Id")]
+      [RelatedEntityList(RelationType.Link, "Id")]
       public List<TransportMessageItemDate> Dates { get; set; } = new List<TransportMessageItemDate>();
       public TransportMessageItemType MessageType { get; set; }
       /// <summary>

@@ -25,11 +25,11 @@ namespace Calvora.EvtaVel.Data.Transport
       public long? FileId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.OneToOne, "FileId")]
+      [RelatedEntity(RelationType.Requirement, "FileId")]
       public File File { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "TransportMessageItemId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageItemId")]
       public TransportMessageItem TransportMessageItem { get; set; }
    }
 }

@@ -13,7 +13,7 @@ namespace Calvora.EvtaVel.Data.Transport
       public long TransportMessageItemId { get; set; }
       
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "TransportMessageItemId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageItemId")]
       public TransportMessageItem TransportMessageItem { get; set; }
       public DateTime? EndDate { get; set; }
       public DateTime? StartDate { get; set; }

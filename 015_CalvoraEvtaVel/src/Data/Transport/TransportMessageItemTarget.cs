@@ -14,7 +14,7 @@ namespace Calvora.EvtaVel.Data.Transport
       public long TransportMessageItemId { get; set; }
 
       [IgnoreDataMember]
-      [RelatedEntity(RelationType.ManyToOne, "TransportMessageItemId")]
+      [RelatedEntity(RelationType.Requirement, "TransportMessageItemId")]
       public TransportMessageItem TransportMessageItem { get; set; }
       public TransportMessageItemTargetType Type { get; set; }
       [StringLength(255)]

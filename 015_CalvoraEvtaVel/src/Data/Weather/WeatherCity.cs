@@ -7,7 +7,7 @@ namespace Calvora.EvtaVel.Data.Weather;
 /// <summary>
 /// Reference data for a city within a province.
 /// </summary>
-[CopyRestrictions(CopyRestriction.CopyDestination)]
+[CopyRestrictions(CopyRestriction.Always)]
 public class WeatherCity : BaseEntity
 {
     [StringLength(150)]
@@ -21,6 +21,6 @@ public class WeatherCity : BaseEntity
     public decimal? GpscoordLong { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.Reference, nameof(ProvinceId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ProvinceId))]
     public WeatherProvince Province { get; set; }
 }

@@ -6,7 +6,7 @@ namespace Calvora.EvtaVel.Data.Weather;
 /// <summary>
 /// Top of the city, province and country chain.
 /// </summary>
-[CopyRestrictions(CopyRestriction.CopyDestination)]
+[CopyRestrictions(CopyRestriction.Always)]
 public class WeatherCountry : BaseEntity
 {
 	#region Properties

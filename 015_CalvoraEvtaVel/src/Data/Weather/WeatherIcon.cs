@@ -7,14 +7,14 @@ namespace Calvora.EvtaVel.Data.Weather;
 /// <summary>
 /// One icon image inside an icon set.
 /// </summary>
-[CopyRestrictions(CopyRestriction.CopySource)]
+[CopyRestrictions(CopyRestriction.ExplicitOnly)]
 public class WeatherIcon : BaseEntity
 {
     #region Properties
     /// <summary>
     /// Same 20-character limit as WeatherCondition.IconCode.
     /// </summary>
-    [Required(ErrorMessageResourceType = typeof(Resources), ErrorMessageResourceName = nameof(Resources.Validation_RequiredField))]
+    [Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = nameof(Calvora.Common.Resources.Validation_RequiredField))]
     [StringLength(20)]
     public string Name { get; set; }
     [ModificationDate]

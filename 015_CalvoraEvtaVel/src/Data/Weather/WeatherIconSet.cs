@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 
 namespace Calvora.EvtaVel.Data.Weather;
 
-[CopyRestrictions(CopyRestriction.CopySource)]
+[CopyRestrictions(CopyRestriction.ExplicitOnly)]
 public class WeatherIconSet : BaseEntity
 {
     #region Properties

@@ -7,7 +7,7 @@ namespace Calvora.EvtaVel.Data.Weather;
 /// <summary>
 /// Reference data for a province, linked to its country through CountryId.
 /// </summary>
-[CopyRestrictions(CopyRestriction.CopyDestination)]
+[CopyRestrictions(CopyRestriction.Always)]
 public class WeatherProvince : BaseEntity
 {
 	[StringLength(150)]
@@ -16,6 +16,6 @@ public class WeatherProvince : BaseEntity
 	public long CountryId { get; set; }
 	
 	[IgnoreDataMember]
-	[RelatedEntity(RelationType.Reference, nameof(CountryId))]
+	[RelatedEntity(RelationType.Requirement, nameof(CountryId))]
     public WeatherCountry Country { get; set; }
 }

@@ -9,10 +9,10 @@ namespace Calvora.EvtaVel.Display.CzLed
     /// Alarm bounds for a CzLed display, as whole-number min/max pairs; nothing here checks Min
     /// against Max.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.SameId)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class DisplayConfigCzLed : DisplayConfigBase
     {
-        public override EDisplayModel Type => EDisplayModel.CzDisplay;
+        public override EDisplayModel Type => EDisplayModel.CZLED;
 
         public int InternalTemperatureMin { get; set; }
         public int InternalTemperatureMax { get; set; }

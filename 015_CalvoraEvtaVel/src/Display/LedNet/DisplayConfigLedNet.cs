@@ -9,7 +9,7 @@ namespace Calvora.EvtaVel.Display.LedNet
     /// Alarm bounds for a LedNet display, as min/max pairs; nothing here checks that Min is at most
     /// Max.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.SameId)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class DisplayConfigLedNet : DisplayConfigBase
     {
         public override EDisplayModel Type => EDisplayModel.LedNet;

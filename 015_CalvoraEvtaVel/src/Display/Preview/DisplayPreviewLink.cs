@@ -3,7 +3,7 @@ using System;
 
 namespace Calvora.EvtaVel.Display.Preview
 {
-    [CopyRestrictions(CopyRestriction.DoNotCopy)]
+    [CopyRestrictions(CopyRestriction.Never)]
     public class DisplayPreviewLink : BaseEntity
     {
         /// <summary>

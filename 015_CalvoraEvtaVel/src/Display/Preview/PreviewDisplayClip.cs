@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Basic;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Playlist;
@@ -22,7 +21,7 @@ namespace Calvora.EvtaVel.Display.Preview
         public Int64 ClipId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "ClipId")]
+        [RelatedEntity(RelationType.Requirement, "ClipId")]
         public Clip Clip { get; set; }
 
         public string? LanguageCode { get; set; }
@@ -30,7 +29,7 @@ namespace Calvora.EvtaVel.Display.Preview
         public long? ColorThemeId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "ColorThemeId")]
+        [RelatedEntity(RelationType.Requirement, "ColorThemeId")]
         public ColorTheme? ColorTheme { get; set; }
 
         public long? Width { get; set; }

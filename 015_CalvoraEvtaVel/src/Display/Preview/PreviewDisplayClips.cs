@@ -27,7 +27,7 @@ namespace Calvora.EvtaVel.Display.Preview
         public long? ColorThemeId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "ColorThemeId")]
+        [RelatedEntity(RelationType.Requirement, "ColorThemeId")]
         public ColorTheme? ColorTheme { get; set; }
 
         public long? Width { get; set; }

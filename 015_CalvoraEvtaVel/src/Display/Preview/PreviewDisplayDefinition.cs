@@ -12,7 +12,7 @@ namespace Calvora.EvtaVel.Display.Preview
         public long DummyDisplayId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "DummyDisplayId")]
+        [RelatedEntity(RelationType.Requirement, "DummyDisplayId")]
         public DisplayDefinition Display { get; set; }
 
         /// <summary>

@@ -2,7 +2,6 @@ using Calvora.Common;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Messages;
-using Calvora.EvtaVel.Shared;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Playlist.Transitions;
@@ -23,7 +22,7 @@ namespace Calvora.EvtaVel.Display.Preview
         public Int64 MessageId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "MessageId")]
+        [RelatedEntity(RelationType.Requirement, "MessageId")]
         public MessageItem? Message { get; set; }
 
 
@@ -34,12 +33,12 @@ namespace Calvora.EvtaVel.Display.Preview
         public long MessageCollectionTemplateId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "MessageCollectionTemplateId")]
+        [RelatedEntity(RelationType.Requirement, "MessageCollectionTemplateId")]
         public TemplateDefinition MessageCollectionTemplate { get; set; }
         public long? ColorThemeId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "ColorThemeId")]
+        [RelatedEntity(RelationType.Requirement, "ColorThemeId")]
         public ColorTheme? ColorTheme { get; set; }
 
         public string DisplayLinkLanguage { get; set; }

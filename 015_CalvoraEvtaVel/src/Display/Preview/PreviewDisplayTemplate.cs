@@ -19,12 +19,12 @@ namespace Calvora.EvtaVel.Display.Preview
         public long TemplateId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         public TemplateDefinition Template { get; set; }
         public long? ColorThemeId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "ColorThemeId")]
+        [RelatedEntity(RelationType.Requirement, "ColorThemeId")]
         public ColorTheme? ColorTheme { get; set; }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Calvora.EvtaVel.Display.Preview
         public long TemplateLinkId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "TemplateLinkId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateLinkId")]
         public DisplayTemplateLink TemplateLink { get; set; }
 
         public Guid Guid { get; set; }

@@ -17,11 +17,11 @@ namespace Calvora.EvtaVel.Display.Preview
         public long TemplateId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         public TemplateDefinition Template { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "UrgentMessageId")]
+        [RelatedEntity(RelationType.Requirement, "UrgentMessageId")]
         public UrgentMessageConfig UrgentMessageConfig { get; set; }
 
         public long DummyDisplayId { get; set; }
@@ -99,7 +99,7 @@ namespace Calvora.EvtaVel.Display.Preview
         public long? ColorThemeId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "ColorThemeId")]
+        [RelatedEntity(RelationType.Requirement, "ColorThemeId")]
         public ColorTheme? ColorTheme { get; set; }
 
         public long? Width { get; set; }

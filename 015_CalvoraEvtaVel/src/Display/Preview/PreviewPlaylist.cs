@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Basic;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Playlist.Transitions;
@@ -26,13 +25,13 @@ namespace Calvora.EvtaVel.Display.Preview
         public long? ColorThemeId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "ColorThemeId")]
+        [RelatedEntity(RelationType.Requirement, "ColorThemeId")]
         public ColorTheme? ColorTheme { get; set; }
 
         public long PlaylistId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.InnerReference, "PlaylistId")]
+        [RelatedEntity(RelationType.Requirement, "PlaylistId")]
         public PlaylistDefinition Playlist { get; set; }
 
         /// <summary>

@@ -3,13 +3,13 @@ using Calvora.Common.Hardware.Display;
 
 namespace Calvora.EvtaVel.Display.Watchdog
 {
-    [CopyRestrictions(CopyRestriction.EntityOnly)]
+    [CopyRestrictions(CopyRestriction.ExplicitOnly)]
     public class DisplayConfigWatchdog : DisplayConfigBase
     {
         /// <summary>
         /// Always reports PMT39SOLAR, whatever values the thresholds hold.
         /// </summary>
-        public override EDisplayModel Type => EDisplayModel.PMT39SOLAR;
+        public override EDisplayModel Type => EDisplayModel.WatchdogAttached;
 
         /// <summary>
         /// Whole-number limits, while the monitored readings are decimals.

@@ -1,11 +1,10 @@
+using Ical.Net;
 using Ical.Net.CalendarComponents;
 using Ical.Net.DataTypes;
 using Calvora.Common;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Files;
-using Calvora.EvtaVel.Mapping;
 using Calvora.EvtaVel.Playlist.Clips.Datasources;
-using Calvora.EvtaVel.Playlist.LiveChat;
 using Calvora.EvtaVel.Playlist.Transitions;
 using Calvora.EvtaVel.Template;
 using Newtonsoft.Json;
@@ -26,7 +25,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
     /// </summary>
     [JsonConverter(typeof(JsonInheritanceConverter), "discriminator")]
     [KnownType("GetAllClipTypes")]
-    [Calvora.Common.CopyRestrictions]
+    [Calvora.Common.CopyRestrictions(CopyRestriction.NoRestriction)]
     public class Clip : BaseEntity, IBaseEntityWithDates, IClip, IEntityWithFonts, IEntityWithActivation
     {
         #region statics
@@ -113,7 +112,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         {
             void ApplyWeekDay(RecurrencePattern pattern, RecurrenceDetailsList details, RecurrenceDaysList days)
             {
-                FrequencyOccurrence occurrence = FrequencyOccurrence.None;
+                FrequencyOccurrence occurrence = (FrequencyOccurrence)int.MinValue;
                 switch (details)
                 {
                     case RecurrenceDetailsList.first:
@@ -183,6 +182,9 @@ namespace Calvora.EvtaVel.Playlist.Clips
                 pattern.ByDay.AddRange(weekDays.Select(@if => new WeekDay(@if)));
                 pattern.BySetPosition.Add((int)occurrence);
             }
+
+            // Whether an occurrence of the event starts on the given day.
+            bool OccursOn(CalendarEvent e, DateTime day) => e.GetOccurrences(new CalDateTime(day.Date)).TakeWhileBefore(new CalDateTime(day.Date.AddDays(1))).Any();
 
             List<CalendarEvent> events = new List<CalendarEvent>();
 
@@ -262,7 +264,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
                                 switch (recurrence.ScheduleType)
                                 {
                                     case RecurrenceType.Custom:
-                                        pattern = new RecurrencePattern(recurrence.StartTime.Ticks > 0 || recurrence.EndTime.Ticks > 0 ? FrequencyType.Daily : FrequencyType.None);
+                                        pattern = new RecurrencePattern(FrequencyType.Daily);
                                         break;
                                     case RecurrenceType.Daily:
                                         pattern = new RecurrencePattern(FrequencyType.Daily);
@@ -360,17 +362,17 @@ namespace Calvora.EvtaVel.Playlist.Clips
                                 // periods recur without limit.
                                 if (date.EndDate.HasValue)
                                 {
-                                    pattern.Until = date.EndDate.Value;
+                                    pattern.Until = new CalDateTime(date.EndDate.Value);
                                 }
                                 evt.RecurrenceRules.Add(pattern);
-                                PeriodList exceptions = new PeriodList();
+                                List<CalDateTime> exceptions = new List<CalDateTime>();
                                 // When the validity period starts partway through the first day's
                                 // window, that first occurrence is excluded and replaced by a
                                 // one-off event that starts at the period's start time and keeps
                                 // the window's end. Example: period from 1 Mar 10:30 with a
                                 // 09:00–17:00 window gives 1 Mar 10:30–17:00 instead of
                                 // 09:00–17:00.
-                                if (evt.DtStart.Value < date.StartDate && evt.OccursOn(new CalDateTime(date.StartDate)))
+                                if (evt.DtStart.Value < date.StartDate && OccursOn(evt, date.StartDate))
                                 {
                                     CalendarEvent copy = evt.Copy<CalendarEvent>();
                                     copy.RecurrenceRules.Clear();
@@ -382,7 +384,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
                                 // occurrence on the end date is excluded and replaced by a one-off
                                 // event cut at the period's end. Example: period ending 31 Mar
                                 // 15:00 with a 09:00–17:00 window gives 31 Mar 09:00–15:00.
-                                if (date.EndDate.HasValue && evt.DtEnd.Value.TimeOfDay > date.EndDate.Value.TimeOfDay && evt.OccursOn(new CalDateTime(date.StartDate)))
+                                if (date.EndDate.HasValue && evt.DtEnd.Value.TimeOfDay > date.EndDate.Value.TimeOfDay && OccursOn(evt, date.StartDate))
                                 {
                                     CalendarEvent copy = evt.Copy<CalendarEvent>();
                                     copy.RecurrenceRules.Clear();
@@ -391,7 +393,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
                                     copy.DtEnd = new CalDateTime(date.EndDate.Value.Year, date.EndDate.Value.Month, date.EndDate.Value.Day, date.EndDate.Value.Hour, date.EndDate.Value.Minute, 0);
                                     events.Add(copy);
                                 }
-                                evt.ExceptionDates.Add(exceptions);
+                                evt.ExceptionDates.AddRange(exceptions);
                             }
 
                         }
@@ -483,7 +485,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
 		[IgnoreDataMember]
 		public string DefaultTitleDe { get; set; }
 
-		[RelatedEntityList(RelationType.ParentToChild)]
+		[RelatedEntityList(RelationType.Component)]
 		public List<ClipLanguage> Languages { get; set; } = new List<ClipLanguage>();
 
 		public bool Active { get; set; } = true;
@@ -493,7 +495,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
 		[CreationDate]
 		public DateTimeOffset CreationDate { get; set; }
 
-		[RelatedEntityList(RelationType.ParentToChild)]
+		[RelatedEntityList(RelationType.Component)]
 		public List<ClipDynamicField> ClipDynamicFieldList { get; set; } = new List<ClipDynamicField>();
 
 		/// <summary>
@@ -518,7 +520,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
             }
         }
 
-		[RelatedEntityList(RelationType.ParentToChild)]
+		[RelatedEntityList(RelationType.Component)]
 		public List<RecurrenceSettings> ClipSchedules { get; set; } = new List<RecurrenceSettings>();
 
 		[Obsolete]
@@ -556,7 +558,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
 		public long PlaylistId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.ChildToParent, foreignKey: nameof(PlaylistId))]
+		[RelatedEntity(RelationType.Parent, identifierPropertyName: nameof(PlaylistId))]
 		public PlaylistDefinition Playlist { get; set; }
 
 		/// <summary>
@@ -580,7 +582,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
             }
         }
 
-		[RelatedEntityList(RelationType.ParentToChild)]
+		[RelatedEntityList(RelationType.Component)]
 		public List<ClipDates> ValidityDates { get; set; } = new List<ClipDates>();
 
 		public decimal TransitionDuration { get; set; }
@@ -612,7 +614,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
 		public virtual DateTimeOffset? LastDataUpdate => null;
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.OptionalChildToParent, foreignKey: nameof(TemplateId))]
+		[RelatedEntity(RelationType.Parent, identifierPropertyName: nameof(TemplateId))]
 		public TemplateDefinition Template { get; set; }
 
 		public long? TemplateId { get; set; }
@@ -620,12 +622,12 @@ namespace Calvora.EvtaVel.Playlist.Clips
 		public long? DataProviderId { get; set; }
 
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.OptionalChildToParent, foreignKey: nameof(DataProviderId))]
+		[RelatedEntity(RelationType.Parent, identifierPropertyName: nameof(DataProviderId))]
 		public DataProviderConfiguration DataProvider { get; set; }
 
         public bool ContainFonts => ClipFontFamilies.Count > 0;
 
-        [RelatedEntityList(RelationType.ParentToChild)]
+        [RelatedEntityList(RelationType.Component)]
         public List<ClipFontFamily> ClipFontFamilies { get; set; } = new List<ClipFontFamily>();
 
         public int Priority { get; set; }

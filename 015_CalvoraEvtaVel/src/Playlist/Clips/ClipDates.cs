@@ -3,7 +3,7 @@ using Calvora.Common;
 
 namespace Calvora.EvtaVel.Playlist.Clips;
 
-[CopyRestrictions(CopyRestriction.Set, MappingRestriction.AutoMap)]
+[CopyRestrictions(CopyRestriction.Always, MappingRestriction.Always)]
 public class ClipDates : BaseEntity
 {
     public long ClipId { get; set; }
@@ -55,6 +55,6 @@ public class ClipDates : BaseEntity
     }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.ParentToChild, "ClipId")]
+    [RelatedEntity(RelationType.Parent, "ClipId")]
     public Clip Clip { get; set; }
 }

@@ -7,12 +7,12 @@ namespace Calvora.EvtaVel.Playlist.Clips;
 /// <summary>
 /// A custom field value owned by one clip; the Clip link is not serialized.
 /// </summary>
-[CopyRestrictions(CopyRestriction.Set, MappingRestriction.AutoMap)]
+[CopyRestrictions(CopyRestriction.Always, MappingRestriction.Always)]
 public class ClipDynamicField : DynamicFieldValue
 {
     public long ClipId { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.ParentToChild, "ClipId")]
+    [RelatedEntity(RelationType.Parent, "ClipId")]
     public Clip Clip { get; set; }
 }

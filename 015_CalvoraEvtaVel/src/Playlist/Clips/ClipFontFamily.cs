@@ -11,11 +11,11 @@ public class ClipFontFamily : LinkBaseEntity
     public long FontFamilyId { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.ParentToChild, "ClipId")]
+    [RelatedEntity(RelationType.Parent, "ClipId")]
     public Clip Clip { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.ChildToParent, "FontFamilyId")]
+    [RelatedEntity(RelationType.Parent, "FontFamilyId")]
     public FontFamily FontFamily { get; set; }
 
     /// <summary>

@@ -2,7 +2,7 @@ using Calvora.Common;
 
 namespace Calvora.EvtaVel.Playlist.Clips;
 
-[CopyRestrictions(CopyRestriction.Set, MappingRestriction.AutoMap)]
+[CopyRestrictions(CopyRestriction.Always, MappingRestriction.Always)]
 public class ClipLanguage : BaseEntity
 {
     public long ClipId { get; set; }
@@ -12,6 +12,6 @@ public class ClipLanguage : BaseEntity
     /// <summary>
     /// Unlike the other clip links, this back-reference has no IgnoreDataMember.
     /// </summary>
-    [RelatedEntity(RelationType.ParentToChild, "ClipId")]
+    [RelatedEntity(RelationType.Parent, "ClipId")]
     public Clip Clip { get; set; }
 }

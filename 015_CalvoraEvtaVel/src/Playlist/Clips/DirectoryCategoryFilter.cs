@@ -10,7 +10,7 @@ namespace Calvora.EvtaVel.Playlist.Clips;
 public class DirectoryCategoryFilter : LinkBaseEntity
 {
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.ParentToChild, "DirectoryClipId")]
+    [RelatedEntity(RelationType.Parent, "DirectoryClipId")]
     public DirectoryClip DirectoryClip { get; set; }
     
     public long DirectoryClipId { get; set; }
@@ -18,7 +18,7 @@ public class DirectoryCategoryFilter : LinkBaseEntity
     public long DirectoryCategoryId { get; set; }
 
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.ChildToParent, "DirectoryCategoryId")]
+    [RelatedEntity(RelationType.Parent, "DirectoryCategoryId")]
     public DirectoryCategory DirectoryCategory { get; set; }
     
     /// <summary>

@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
 using Calvora.Common;
-using Calvora.EvtaVel.Configuration;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Schedule;
@@ -21,7 +20,7 @@ public class DirectoryClip : Clip
         return clipType == PlaylistClipType.Directory;
     }
 
-    [RelatedEntityList(RelationType.ParentToChildren, "Id")]
+    [RelatedEntityList(RelationType.Component, "Id")]
     public List<DirectoryCategoryFilter> DirectoryCategoryFilters { get; set; } = [];
 
     /// <summary>
@@ -60,10 +59,10 @@ public class DirectoryClip : Clip
         }
     }
     
-    [Required(ErrorMessageResourceName = nameof(Resources.Validation_RequiredField), ErrorMessageResourceType = typeof(Resources))]
+    [Required(ErrorMessageResourceName = nameof(Calvora.Common.Resources.Validation_RequiredField), ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
     public long DirectoryId { get; set; }
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.ChildToParent, "DirectoryId")]
+    [RelatedEntity(RelationType.Parent, "DirectoryId")]
     public Data.Directory.Directory Directory { get; set; }
 
     public override Task<IDatasourceData> GetDataAsync(IFilenameProvider filenameProvider)

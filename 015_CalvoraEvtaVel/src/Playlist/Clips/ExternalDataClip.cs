@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using Calvora.Common;
-using Calvora.EvtaVel.Configuration;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Files;
 
@@ -34,7 +33,7 @@ public class ExternalDataClip : Clip, IEntityWithRefreshRate
 
     public int RefreshRate { get; set; }
 
-    [RelatedEntityList(RelationType.ParentToChildren, "Id")]
+    [RelatedEntityList(RelationType.Component, "Id")]
     public List<ExternalDataSettings> ExternalDataSettings { get; set; }
     
     public override Dictionary<string, string> DataUniqueIdentifiers

@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Calvora.Common;
-using Calvora.EvtaVel.Configuration;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Facebook;
 
@@ -17,7 +16,7 @@ public class FacebookClip : Clip, IEntityWithRefreshRate
         return clipType == PlaylistClipType.Facebook;
     }
 
-    [Required(ErrorMessageResourceName = nameof(Resources.Validation_RequiredField), ErrorMessageResourceType = typeof(Resources))]
+    [Required(ErrorMessageResourceName = nameof(Calvora.Common.Resources.Validation_RequiredField), ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
     public int AmountOfPostsToLoad { get; set; } = 25;
     
     public FacebookClip() : base(PlaylistClipType.Facebook)

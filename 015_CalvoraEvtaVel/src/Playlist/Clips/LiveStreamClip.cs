@@ -1,4 +1,3 @@
-using Calvora.EvtaVel.Configuration;
 using Calvora.EvtaVel.Files;
 
 namespace Calvora.EvtaVel.Playlist.Clips;

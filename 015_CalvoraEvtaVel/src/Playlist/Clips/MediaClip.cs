@@ -8,12 +8,12 @@ namespace Calvora.EvtaVel.Playlist.Clips;
 /// <summary>
 /// A playlist item that plays one stored file, validated as type File.
 /// </summary>
-[ClipType(PlaylistClipType.File)]
+[ClipType(PlaylistClipType.Media)]
 public class MediaClip : Clip
 {
     public static bool ValidateType(PlaylistClipType clipType, string? clipSubType = null)
     {
-        return clipType == PlaylistClipType.File;
+        return clipType == PlaylistClipType.Media;
     }
     
     
@@ -21,14 +21,14 @@ public class MediaClip : Clip
     public FileType FileType { get; set; } = FileType.OTHER;
 
     public MediaClip()
-        : base(PlaylistClipType.File)
+        : base(PlaylistClipType.Media)
     {
     }
 
     [FileId]
     public long FileId { get; set; }
     [IgnoreDataMember]
-    [RelatedEntity(RelationType.ChildToParent, "FileId")]
+    [RelatedEntity(RelationType.Parent, "FileId")]
     public Files.File File { get; set; }
     public bool PlayLengthDeterminedByFile { get; set; }
 

@@ -4,7 +4,6 @@ using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Messages;
 using Calvora.EvtaVel.Files;
 using Calvora.EvtaVel.Playlist.Clips.Datasources;
-using Calvora.EvtaVel.Security;
 using Calvora.EvtaVel.Template;
 using System;
 using System.Collections.Generic;
@@ -35,7 +34,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         /// </summary>
         protected override string UniqueIdentifier => $"MessageCollection_{MessageCollectionId}_{PlayAllInASingleSlide}_{DisplayAllCollectionMessages}_{String.Join("_",MessagesToShow.Select(m => m.MessageItemId))}";
 
-        [RelatedEntityList(RelationType.CLIENT_CHILD, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<MessageClipItem> MessagesToShow { get; set; } = new List<MessageClipItem>();
         public MessageClip() : base(PlaylistClipType.Message) { }
         public MessageClip(PlaylistClipSubType clipSubType) : base(PlaylistClipType.Message, clipSubType) { }
@@ -75,7 +74,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public List<long> MessageClipItems { get => MessagesToShow.Select(m => m.MessageItemId).ToList(); }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.PARENT, "MessageCollectionId")]
+        [RelatedEntity(RelationType.Parent, "MessageCollectionId")]
         public MessageCollection MessageCollection { get; set; }
 
         public override Dictionary<string, string> DataUniqueIdentifiers => new Dictionary<string, string> { { "items", UniqueIdentifier } };
@@ -138,11 +137,11 @@ namespace Calvora.EvtaVel.Playlist.Clips
         }
     }
 
-    [CopyRestrictions(CopyRestriction.PLAYLIST_COPY_RECOVERY, MappingRestriction.NONE)]
+    [CopyRestrictions(CopyRestriction.Always, MappingRestriction.NoRestriction)]
     public class MessageClipItem : BaseEntity
     {
         
-        [RelatedEntity(RelationType.CHILD_PARENT, "MessageClipId")]
+        [RelatedEntity(RelationType.Parent, "MessageClipId")]
         [IgnoreDataMember]
         public MessageClip MessageClip { get; set; }
 
@@ -151,7 +150,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public long MessageItemId { get; set; }
 
         
-        [RelatedEntity(RelationType.PARENT,"MessageItemId")]
+        [RelatedEntity(RelationType.Parent,"MessageItemId")]
         [IgnoreDataMember]
         public MessageItem MessageItem { get; set; }
 

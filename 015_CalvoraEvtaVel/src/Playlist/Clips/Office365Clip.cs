@@ -26,13 +26,13 @@ namespace Calvora.EvtaVel.Playlist.Clips
         [IgnoreDataMember]
         public FileType FileType { get; set; } = FileType.OTHER;
 
-        [Required(ErrorMessageResourceType = typeof(Resources), ErrorMessageResourceName = "Validation_RequiredField")]
+        [Required(ErrorMessageResourceType = typeof(Calvora.Common.Resources), ErrorMessageResourceName = "Validation_RequiredField")]
         [StringLength(2048)]
         public string Url { get; set; }
         [FileId]
         public long FileId { get; set; }
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.PARENT, "FileId")]
+        [RelatedEntity(RelationType.Parent, "FileId")]
         public File File { get; set; }
         public string FileExtension { get; set; }
         public string FileName { get; set; }

@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
 
         public OutlookCalendarClip() : base(PlaylistClipType.OutlookCalendar) { }
 
-        [RelatedEntityList(RelationType.CLIENT_CHILD, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<OutlookCalendarClipResourceFilter> OutlookCalendarClipResourceFilters { get; set; } = new List<OutlookCalendarClipResourceFilter>();
 
         public override bool UseData => true;
@@ -57,7 +57,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public string ExternalId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.CHILD_PARENT, "OutlookCalendarClipId")]
+        [RelatedEntity(RelationType.Parent, "OutlookCalendarClipId")]
         public OutlookCalendarClip OutlookCalendarClip { get; set; }
 
     }

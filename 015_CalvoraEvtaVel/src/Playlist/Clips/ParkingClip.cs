@@ -20,9 +20,9 @@ namespace Calvora.EvtaVel.Playlist.Clips
             return clipType == PlaylistClipType.Parking;
         }
 
-        [RelatedEntityList(RelationType.CLIENT_CHILD, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<ParkingClipStatusFilter> ParkingStatusFilters { get; set; } = new List<ParkingClipStatusFilter>();
-        [RelatedEntityList(RelationType.CLIENT_CHILD, "Id")]
+        [RelatedEntityList(RelationType.Component, "Id")]
         public List<ParkingClipParking> ParkingClipParkings { get; set; } = new List<ParkingClipParking>();
 
         public ParkingClip() : base(PlaylistClipType.Parking) { }
@@ -56,7 +56,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public long? DataNotAvailableFileId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.PARENT, "DataNotAvailableFileId")]
+        [RelatedEntity(RelationType.Parent, "DataNotAvailableFileId")]
         public File DataNotAvailableFile { get; set; }
 
         public override IDictionary<string, ICollection<object>> GetEntitiesInUse()
@@ -77,7 +77,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         long INumericalId.Id { get => base.Id; set => base.Id = value; }
     }
 
-    [CopyRestrictions(CopyRestriction.PLAYLIST_COPY_RECOVERY, MappingRestriction.NONE)]
+    [CopyRestrictions(CopyRestriction.Always, MappingRestriction.NoRestriction)]
     public class ParkingClipStatusFilter : BaseEntity
     {
         public long ParkingClipId { get; set; }
@@ -85,11 +85,11 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public ParkingStatus Status { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.CHILD_PARENT, "ParkingClipId")]
+        [RelatedEntity(RelationType.Parent, "ParkingClipId")]
         public ParkingClip ParkingClip { get; set; }
     }
 
-    [CopyRestrictions(CopyRestriction.PLAYLIST_COPY_RECOVERY, MappingRestriction.NONE)]
+    [CopyRestrictions(CopyRestriction.Always, MappingRestriction.NoRestriction)]
     public class ParkingClipParking : BaseEntity
     {
         public long ParkingClipId { get; set; }
@@ -97,11 +97,11 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public long ParkingId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.CHILD_PARENT, "ParkingClipId")]
+        [RelatedEntity(RelationType.Parent, "ParkingClipId")]
         public ParkingClip ParkingClip { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.PARENT,"ParkingId")]
+        [RelatedEntity(RelationType.Parent,"ParkingId")]
         public Data.Parkings.Parking Parking { get; set; }
 
         [StringLength(255)]

@@ -26,7 +26,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         /// </summary>
         public long PlaylistClipPlaylistId { get; set; }
 
-        [RelatedEntity(RelationType.PARENT, "PlaylistClipPlaylistId")]
+        [RelatedEntity(RelationType.Parent, "PlaylistClipPlaylistId")]
         [IgnoreDataMember]
         public PlaylistDefinition PlaylistClipPlaylist { get; set; }
     }

@@ -1,14 +1,9 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Data.Playlist;
-using Calvora.EvtaVel.Entities.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Calvora.Common.Attributes;
-using Calvora.EvtaVel.Validation;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Messages;
-using Calvora.EvtaVel.Data.Template;
 using System.Runtime.Serialization;
 using System.ComponentModel.DataAnnotations;
 using Calvora.EvtaVel.Data.Schedule;
@@ -19,18 +14,18 @@ namespace Calvora.EvtaVel.Playlist.Clips
     /// A clip that stands in for another clip. It copies the target's playback settings and keeps
     /// only the target's id as its link.
     /// </summary>
-    [ClipType(PlaylistClipType.Reference)]
+    [ClipType(PlaylistClipType.ReferenceClip)]
     public class ReferenceClip : Clip
     {
-        public static bool ValidateType(PlaylistClipType clipType, string? clipSubType = null) => clipType == PlaylistClipType.Reference;
-         public ReferenceClip() : base(PlaylistClipType.Reference)
+        public static bool ValidateType(PlaylistClipType clipType, string? clipSubType = null) => clipType == PlaylistClipType.ReferenceClip;
+         public ReferenceClip() : base(PlaylistClipType.ReferenceClip)
          {
          }
 
         /// <summary>
         /// A null target leaves every copied setting at its default and TargetClipId at 0.
         /// </summary>
-        public ReferenceClip(Clip targetClip) : base(PlaylistClipType.Reference)
+        public ReferenceClip(Clip targetClip) : base(PlaylistClipType.ReferenceClip)
         {
             if (targetClip != null)
             {
@@ -66,13 +61,13 @@ namespace Calvora.EvtaVel.Playlist.Clips
             // A reference to a reference takes that reference's TargetClipId, so the link points
             // at its final target and never at another reference. A target whose ClipType is
             // Reference must be a ReferenceClip instance, or this dereferences null.
-            this.TargetClipId = targetClip.ClipType != PlaylistClipType.Reference ? targetClip.Id : (targetClip as ReferenceClip).TargetClipId;
+            this.TargetClipId = targetClip.ClipType != PlaylistClipType.ReferenceClip ? targetClip.Id : (targetClip as ReferenceClip).TargetClipId;
         }
 
         public long TargetClipId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.MANY_TO_ONE, nameof(TargetClipId))]
+        [RelatedEntity(RelationType.Requirement, nameof(TargetClipId))]
         public Clip TargetClip { get; set; }
     }
 }

@@ -24,7 +24,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public RouteFilterType FilterType { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.PARENT, nameof(TransportClipId))]
+        [RelatedEntity(RelationType.Parent, nameof(TransportClipId))]
         public TransportClip TransportClip { get; set; }
     }
 }

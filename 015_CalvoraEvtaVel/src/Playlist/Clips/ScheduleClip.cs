@@ -1,18 +1,9 @@
 using Calvora.Common;
-using Calvora.Common.Attributes;
 using Calvora.EvtaVel.Attributes;
-using Calvora.EvtaVel.Constants;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Directory;
-using Calvora.EvtaVel.Data.Playlist;
 using Calvora.EvtaVel.Data.Schedule;
-using Calvora.EvtaVel.Data.Settings;
-using Calvora.EvtaVel.Data.Settings.Validation;
-using Calvora.EvtaVel.Entities.Serialization;
 using Calvora.EvtaVel.Files;
-using Calvora.EvtaVel.Parsers;
-using Calvora.EvtaVel.Validation;
-using Calvora.EvtaVel.Validation.Playlist;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;
@@ -34,7 +25,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
     {
         public static bool ValidateType(PlaylistClipType clipType, string? clipSubType = null) => clipType == PlaylistClipType.Schedule;
 
-        [RelatedEntityList(RelationType.ONE_TO_MANY, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<ScheduleClipResourceFilter> ScheduleClipResourceFilters { get; set; } = new List<ScheduleClipResourceFilter>();
 
          public ScheduleClip() : base(PlaylistClipType.Schedule)
@@ -44,13 +35,13 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public long ScheduleId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.MANY_TO_ONE, nameof(ScheduleId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ScheduleId))]
         public Data.Schedule.Schedule Schedule { get; set; }
 
 
         public long LocationId { get; set; }
 
-        [RelatedEntity(RelationType.MANY_TO_ONE, nameof(LocationId))]
+        [RelatedEntity(RelationType.Requirement, nameof(LocationId))]
         public DirectoryLocation DirectoryLocation { get; set; }
 
         public Data.Schedule.ScheduleLengthType ScheduleLengthType { get; set; }

@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.Common.Attributes;
 using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Playlist.Clips;
 using Newtonsoft.Json;
@@ -12,7 +11,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
     /// Child of a ScheduleClip. It may carry a DirectoryEntryId, an ExternalId or both. The
     /// obsolete ResourceFilters list keeps only entries whose DirectoryEntryId is above 0.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.DELETE, MappingRestriction.NONE)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class ScheduleClipResourceFilter : BaseEntity
     {
         public long ScheduleClipId { get; set; }
@@ -20,11 +19,11 @@ namespace Calvora.EvtaVel.Playlist.Clips
         [StringLength(255)]
         public string ExternalId { get; set; }
 
-        [RelatedEntity(RelationType.MANY_TO_ONE, nameof(DirectoryEntryId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryEntryId))]
         public DirectoryEntry DirectoryEntry { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.PARENT, nameof(ScheduleClipId))]
+        [RelatedEntity(RelationType.Parent, nameof(ScheduleClipId))]
         public ScheduleClip ScheduleClip { get; set; }
     }
 }

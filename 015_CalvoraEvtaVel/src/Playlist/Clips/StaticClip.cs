@@ -1,14 +1,9 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Data.Playlist;
-using Calvora.EvtaVel.Entities.Serialization;
-using Calvora.EvtaVel.Validation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
-using Calvora.Common.Attributes;
 using System.Dynamic;
 using Calvora.EvtaVel.Data;
-using Calvora.EvtaVel.MessageProvider;
 
 namespace Calvora.EvtaVel.Playlist.Clips
 {

@@ -1,11 +1,7 @@
 using Calvora.Common;
 using Calvora.EvtaVel.Attributes;
-using Calvora.EvtaVel.Data.Playlist;
-using Calvora.EvtaVel.Entities.Serialization;
-using Calvora.EvtaVel.Validation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Calvora.Common.Attributes;
 using System.Collections.Generic;
 using System.Linq;
 using Calvora.EvtaVel.Data;
@@ -53,7 +49,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public List<string> StopsFilters { get; set; } = new List<string>();
 
 
-        [RelatedEntityList(RelationType.ONE_TO_MANY, nameof(Id))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<RouteFilter> RoutesFilters { get; set; } = new List<RouteFilter>();
 
         public int GroupBy { get; set; }

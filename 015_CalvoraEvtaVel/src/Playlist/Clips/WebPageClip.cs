@@ -1,9 +1,6 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Data.Playlist;
-using Calvora.EvtaVel.Entities.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Calvora.Common.Attributes;
 using System.Security.Cryptography;
 using Calvora.EvtaVel.Components;
 using System.ComponentModel.DataAnnotations;

@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Product.ProductPackage;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Runtime.Serialization;
@@ -10,7 +9,7 @@ namespace Calvora.EvtaVel.Playlist.Tag
     /// Link row joining one tag to one playlist by id. The navigation properties are kept out of
     /// serialized output.
     /// </summary>
-    [CopyRestrictions(Common.CopyRestriction.SourceOnly, Common.MappingRestriction.SourceOnly)]
+    [CopyRestrictions(Common.CopyRestriction.ExplicitOnly, Common.MappingRestriction.NoRestriction)]
     public class PlaylistDefinitionTag:BaseEntity
     {
 
@@ -18,14 +17,14 @@ namespace Calvora.EvtaVel.Playlist.Tag
 
 
         [IgnoreDataMember]
-        [RelatedEntity(Common.RelationType.ManyToMany,"TagId")]
+        [RelatedEntity(Common.RelationType.Link,"TagId")]
         public TagDefinition Tag { get; set; }
 
         public long PlaylistId { get; set; }
 
 
         [IgnoreDataMember]
-        [RelatedEntity(Common.RelationType.OneToOne, "PlaylistId")]
+        [RelatedEntity(Common.RelationType.Requirement, "PlaylistId")]
         public PlaylistDefinition Playlist { get; set; }
     }
 }

@@ -8,16 +8,16 @@ namespace Calvora.EvtaVel.Playlist.Tag
     /// A named tag owned by an account group. Name is required, and the group link is not
     /// serialized.
     /// </summary>
-    [CopyRestrictions(Common.CopyRestriction.SourceOnly, Common.MappingRestriction.SourceOnly)]
+    [CopyRestrictions(Common.CopyRestriction.ExplicitOnly, Common.MappingRestriction.NoRestriction)]
     public class TagDefinition : BaseEntity
     {
-        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Resources))]
+        [Required(ErrorMessageResourceName = "Validation_RequiredField", ErrorMessageResourceType = typeof(Calvora.Common.Resources))]
         public string Name { get; set; }
 
         public long AccountGroupId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(Common.RelationType.ManyToOne,"AccountGroupId")]
+        [RelatedEntity(Common.RelationType.Requirement,"AccountGroupId")]
         public AccountGroup AccountGroup { get; set; }
     }
 }

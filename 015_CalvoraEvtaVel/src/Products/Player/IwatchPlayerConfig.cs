@@ -6,7 +6,7 @@ namespace Calvora.EvtaVel.Products.Player
 	/// <summary>
 	/// Timer and log settings for one player; the defaults below apply to a new instance.
 	/// </summary>
-	[CopyRestrictions(restrictions: CopyRestriction.Copyable)]
+	[CopyRestrictions(restrictions: CopyRestriction.NoRestriction)]
 	public class IwatchPlayerConfig : BaseEntity, IBaseEntityWithDates
 	{
 		[CreationDate]
@@ -19,7 +19,7 @@ namespace Calvora.EvtaVel.Products.Player
 		/// Linked by Id, so this config shares its id with the player.
 		/// </summary>
 		[IgnoreDataMember]
-		[RelatedEntity(RelationType.OneToOne, "Id", false, false)]
+		[RelatedEntity(RelationType.Requirement, "Id", false, false)]
 		public PlayerDefinition Player { get; set; }
 
 		public override object GetIdentifier()

@@ -5,7 +5,7 @@ namespace Calvora.EvtaVel.Products.Player
 	/// <summary>
 	/// Copying this entity is marked to throw.
 	/// </summary>
-	[CopyRestrictions(restrictions: CopyRestriction.ThrowError)]
+	[CopyRestrictions(restrictions: CopyRestriction.Never)]
 	public class PlayerActivationPin : BaseEntity
 	{
 		public long PlayerId { get; set; }

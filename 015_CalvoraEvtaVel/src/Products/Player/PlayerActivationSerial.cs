@@ -5,7 +5,7 @@ namespace Calvora.EvtaVel.Products.Player
 	/// <summary>
 	/// Copying is marked to throw; UsedDate stays null until the serial is used.
 	/// </summary>
-	[CopyRestrictions(restrictions: CopyRestriction.ThrowError)]
+	[CopyRestrictions(restrictions: CopyRestriction.Never)]
 	public class PlayerActivationSerial : BaseEntity
 	{
 		public long PlayerId { get; set; }

@@ -1,13 +1,11 @@
 using System.ComponentModel.DataAnnotations;
-using Calvora.EvtaVel.Products.StarterVersion;
-using Calvora.EvtaVel.Validators;
 
 namespace Calvora.EvtaVel.Products.Player
 {
 	/// <summary>
 	/// Hardware and OS details of one player, sharing the player's Id; copying is marked to throw.
 	/// </summary>
-	[CopyRestrictions(restrictions: CopyRestriction.ThrowError)]
+	[CopyRestrictions(restrictions: CopyRestriction.Never)]
 	public class PlayerAdvanceDetails : BaseEntity, IBaseEntityWithDates
 	{
 		/// <summary>

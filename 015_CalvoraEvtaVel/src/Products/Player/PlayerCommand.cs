@@ -12,7 +12,7 @@ using Newtonsoft.Json.Converters;
 namespace Calvora.EvtaVel.Products.Player;
 
 [Serializable]
-[CopyRestrictions(CopyRestriction.None, MappingRestriction.WithForeignKeySupport)]
+[CopyRestrictions(CopyRestriction.NoRestriction, MappingRestriction.NoRestriction)]
 public class PlayerCommand : BaseEntity, IBaseEntityWithDates, IValidatableObject
 {
    /// <summary>
@@ -83,14 +83,14 @@ public class PlayerCommand : BaseEntity, IBaseEntityWithDates, IValidatableObjec
    /// Excluded from serialization. PlayerId is what carries the relation.
    /// </summary>
    [IgnoreDataMember]
-   [RelatedEntity(RelationType.ChildEntity, "PlayerId")]
+   [RelatedEntity(RelationType.Parent, "PlayerId")]
    public PlayerDefinition Player { get; set; }
 
    /// <summary>
    /// Results of the command
    /// </summary>
    [IgnoreDataMember]
-   [RelatedEntityList(RelationType.ParentEntity, "Id", false)]
+   [RelatedEntityList(RelationType.Component, "Id", false)]
    public List<PlayerCommandResult> Results { get; set; } = new();
 
    /// <summary>

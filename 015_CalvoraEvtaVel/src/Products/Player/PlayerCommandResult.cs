@@ -5,12 +5,12 @@ using Calvora.Common;
 namespace Calvora.EvtaVel.Products.Player;
 
 [Serializable]
-[CopyRestrictions(CopyRestriction.Read, MappingRestriction.WithForeignKeySupport)]
+[CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
 public class PlayerCommandResult : BaseEntity
 {
    public long PlayerCommandId { get; set; }
 
-   [RelatedEntity(RelationType.OwnerEntity, "PlayerCommandId")]
+   [RelatedEntity(RelationType.Parent, "PlayerCommandId")]
    public PlayerCommand PlayerCommand { get; set; }
 
    public DateTimeOffset DateTime { get; set; }

@@ -9,11 +9,10 @@ using Calvora.Common;
 using Calvora.EvtaVel.Alerts;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Display;
-using Calvora.EvtaVel.Licences;
 
 namespace Calvora.EvtaVel.Products.Player;
 
-[CopyRestrictions(CopyRestriction.None, MappingRestriction.WithForeignKeySupport)]
+[CopyRestrictions(CopyRestriction.NoRestriction, MappingRestriction.NoRestriction)]
 public class PlayerDefinition : ProductBase, IEntitySoftDelete
 {
    public const string DEFAULT_RELEASE_CHANNEL = "main";
@@ -32,7 +31,7 @@ public class PlayerDefinition : ProductBase, IEntitySoftDelete
    /// serialization.
    /// </summary>
    [IgnoreDataMember]
-   [RelatedEntityList(RelationType.ParentEntity, "Id", false)]
+   [RelatedEntityList(RelationType.Component, "Id", false)]
    public List<DisplayDefinition> DisplayDevices { get; set; } = new();
 
    public bool Active { get; set; }
@@ -44,7 +43,7 @@ public class PlayerDefinition : ProductBase, IEntitySoftDelete
    public DateTimeOffset? CreationDate { get; set; }
 
    [ModificationDate]
-   [CopyAction(CopyAction.Flatten)]
+   [CopyAction(CopyAction.Nothing)]
    public DateTimeOffset LastUpdate { get; set; }
 
    /// <summary>
@@ -73,7 +72,7 @@ public class PlayerDefinition : ProductBase, IEntitySoftDelete
    public DateTimeOffset? ContractExpiration { get; set; }
    public PlayerStatus PlayerStatus { get; set; }
 
-   [CopyAction(CopyAction.Flatten)]
+   [CopyAction(CopyAction.Nothing)]
    public DateTimeOffset? LastActivity { get; set; }
 
    /// <summary>
@@ -89,7 +88,7 @@ public class PlayerDefinition : ProductBase, IEntitySoftDelete
    /// <summary>
    /// Status maintenances
    /// </summary>
-   [RelatedEntityList(RelationType.OwnedEntity, "Id", false)]
+   [RelatedEntityList(RelationType.Component, "Id", false)]
    public List<PlayerStatusMaintenance> PlayerStatusMaintenances { get; set; } = new();
 
    /// <summary>
@@ -100,25 +99,25 @@ public class PlayerDefinition : ProductBase, IEntitySoftDelete
    public bool SendProofOfPlay { get; set; }
 
    [IgnoreDataMember]
-   [RelatedEntity(RelationType.ChildEntity, "SiteId")]
+   [RelatedEntity(RelationType.Parent, "SiteId")]
    public Site Site { get; set; }
 
-   [RelatedEntity(RelationType.OwnedEntity, "Id")]
+   [RelatedEntity(RelationType.Component, "Id")]
    public IwatchPlayerConfig IwatchPlayerConfig { get; set; }
 
    [IgnoreDataMember]
-   [RelatedEntity(RelationType.OwnedEntity, "Id")]
+   [RelatedEntity(RelationType.Component, "Id")]
    public PlayerAdvanceDetails PlayerAdvanceDetails { get; set; }
 
    public long PlayerUpgradeScheduleId { get; set; }
 
    [IgnoreDataMember]
-   [RelatedEntity(RelationType.ParentEntity, "PlayerUpgradeScheduleId")]
+   [RelatedEntity(RelationType.Parent, "PlayerUpgradeScheduleId")]
    public PlayerUpgradeSchedule PlayerUpgradeSchedule { get; set; }
 
    public long LicenceTypeId { get; set; }
 
-   [CopyAction(CopyAction.Flatten)]
+   [CopyAction(CopyAction.Nothing)]
    public DateTimeOffset? FirstPlayerActiveDateTime { get; set; }
 
    public long? CreatedBy { get; set; }
@@ -138,21 +137,21 @@ public class PlayerDefinition : ProductBase, IEntitySoftDelete
    public long? ThresholdsConfigurationId { get; set; }
 
    [IgnoreDataMember]
-   [RelatedEntity(RelationType.ReferenceEntity, "ThresholdsConfigurationId")]
+   [RelatedEntity(RelationType.Requirement, "ThresholdsConfigurationId")]
    public ThresholdsConfiguration ThresholdsConfiguration { get; set; }
 
    public string Timezone { get; set; }
 
    [ReadOnly(true)]
-   [CopyAction(CopyAction.Read)]
+   [CopyAction(CopyAction.Nothing)]
    public Guid Guid { get; set; }
 
    [ReadOnly(true)]
-   [CopyAction(CopyAction.Flatten)]
+   [CopyAction(CopyAction.Nothing)]
    public long? HubspotId { get; set; }
 
    [ReadOnly(true)]
-   [CopyAction(CopyAction.Flatten)]
+   [CopyAction(CopyAction.Nothing)]
    public bool HubspotDeleted { get; set; }
 
    /// <summary>

@@ -9,7 +9,7 @@ using Calvora.EvtaVel.Display;
 
 namespace Calvora.EvtaVel.Products.Player;
 
-[CopyRestrictions(CopyRestriction.Read, MappingRestriction.WithForeignKeySupport)]
+[CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
 public class PlayerDisplayScreenshot : BaseEntity
 {
    /// <summary>
@@ -26,7 +26,7 @@ public class PlayerDisplayScreenshot : BaseEntity
    /// Excluded from serialization. PlayerId carries the relation.
    /// </summary>
    [IgnoreDataMember]
-   [RelatedEntity(RelationType.ChildEntity, "PlayerId")]
+   [RelatedEntity(RelationType.Parent, "PlayerId")]
    public PlayerDefinition Player { get; set; }
 
    /// <summary>
@@ -37,7 +37,7 @@ public class PlayerDisplayScreenshot : BaseEntity
    /// Excluded from serialization. It stays null when PlayerDisplayId is null.
    /// </summary>
    [IgnoreDataMember]
-   [RelatedEntity(RelationType.ChildEntity, "PlayerDisplayId")]
+   [RelatedEntity(RelationType.Parent, "PlayerDisplayId")]
    public DisplayDefinition PlayerDisplay { get; set; }
 
    /// <summary>

@@ -16,7 +16,7 @@ namespace Calvora.EvtaVel.Products.Player
     /// player fills it in and the server reads it.
     /// </summary>
     [Serializable]
-    [CopyRestrictions(CopyRestriction.CopyToDBisNotAllowed, MappingRestriction.OnlyWhenIdIsPresent)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class PlayerHealth : BaseEntity
     {
         public long PlayerId { get; set; }
@@ -26,7 +26,7 @@ namespace Calvora.EvtaVel.Products.Player
         /// links a snapshot to its player.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(PlayerId))]
+        [RelatedEntity(RelationType.Requirement, nameof(PlayerId))]
         public PlayerDefinition? Player { get; set; }
         public double? CPUTemperature { get; set; }
         public TimeSpan DisplaySoftwareUptime { get; set; }

@@ -9,7 +9,7 @@ namespace Calvora.EvtaVel.Products.Player
     /// Only the Identifier has a length limit, 150 characters. The Password has no length
     /// attribute.
     /// </summary>
-    [CopyRestrictions(CopyRestriction.CopyToDBisNotAllowed, MappingRestriction.OnlyWhenIdIsPresent)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class PlayerPassword : BaseEntity, IBaseEntityWithDates
     {
         public long PlayerId { get; set; }
@@ -31,7 +31,7 @@ namespace Calvora.EvtaVel.Products.Player
         /// Kept out of serialization, so only PlayerId links a password to its player.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(PlayerId))]
+        [RelatedEntity(RelationType.Requirement, nameof(PlayerId))]
         public PlayerDefinition? Player { get; set; }
     }
 }

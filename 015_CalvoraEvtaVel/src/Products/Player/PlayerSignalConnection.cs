@@ -3,7 +3,7 @@ using System;
 
 namespace Calvora.EvtaVel.Products.Player
 {
-    [CopyRestrictions(CopyRestriction.CopyToDBisNotAllowed, MappingRestriction.OnlyWhenIdIsPresent)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class PlayerSignalConnection : BaseEntity, ISignalConnection
     {
         public SignalClientType ClientType { get; set; }

@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 
 namespace Calvora.EvtaVel.Products.Player
 {
-    [CopyRestrictions(CopyRestriction.CopyToDBisNotAllowed, MappingRestriction.OnlyWhenIdIsPresent)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class PlayerStatusMaintenance : BaseEntity, IBaseEntityWithDates
     {
         /// <summary>
@@ -18,11 +18,11 @@ namespace Calvora.EvtaVel.Products.Player
         public long PlayerId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.OneWay, nameof(PlayerId))]
+        [RelatedEntity(RelationType.Requirement, nameof(PlayerId))]
         public PlayerDefinition? Player { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Lookup, nameof(LastUserId))]
+        [RelatedEntity(RelationType.Requirement, nameof(LastUserId))]
         public EvvavioUser? LastUser { get; set; }
         public long? LastUserId { get; set; }
 
@@ -30,7 +30,7 @@ namespace Calvora.EvtaVel.Products.Player
         /// <summary>
         /// The label text comes from the shared resource Done, not from the property name.
         /// </summary>
-        [Display(Name = nameof(Resources.Done), ResourceType = typeof(Calvora.Common.Resources))]
+        [Display(Name = nameof(Calvora.Common.Resources.Done), ResourceType = typeof(Calvora.Common.Resources))]
         public bool IsDone { get; set; }
 
         [ModificationDate]

@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 
 namespace Calvora.EvtaVel.Products.Player
 {
-    [CopyRestrictions(CopyRestriction.CopyToDBisNotAllowed, MappingRestriction.OnlyWhenIdIsPresent)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public class PlayerUsageHistory : BaseEntity
     {
         public long PlayerId { get; set; }
@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.Products.Player
 
 
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.None, nameof(PlayerId))]
+        [RelatedEntityList(RelationType.Component, nameof(PlayerId))]
         public PlayerDefinition? Player { get; set; }
     }
 }

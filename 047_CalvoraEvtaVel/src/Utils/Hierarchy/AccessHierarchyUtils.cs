@@ -24,27 +24,27 @@ namespace Calvora.EvtaVel.Utils.Hierarchy
         {
             switch (type)
             {
-                case ObjectPermissionsObjectType.Player:
+                case ObjectPermissionsObjectType.PLAYER:
                     return typeof(PlayerDefinition);
-                case ObjectPermissionsObjectType.Clip:
+                case ObjectPermissionsObjectType.CLIP:
                     return typeof(Clip);
-                case ObjectPermissionsObjectType.DataGroup:
+                case ObjectPermissionsObjectType.FOLDER:
                     return typeof(DataGroup);
-                case ObjectPermissionsObjectType.Playlist:
+                case ObjectPermissionsObjectType.PLAYLIST:
                     return typeof(PlaylistDefinition);
-                case ObjectPermissionsObjectType.MessageCollection:
+                case ObjectPermissionsObjectType.MESSAGE_COLLECTION:
                     return typeof(MessageCollection);
-                case ObjectPermissionsObjectType.TransportMessageCollection:
+                case ObjectPermissionsObjectType.TRANSPORT_MESSAGE_COLLECTION:
                     return typeof(TransportMessageCollection);
-                case ObjectPermissionsObjectType.FontFamily:
+                case ObjectPermissionsObjectType.FONTFAMILY:
                     return typeof(FontFamily);
-                case ObjectPermissionsObjectType.LoginProvider:
+                case ObjectPermissionsObjectType.LOGINPROVIDER:
                     return typeof(LoginProvider);
-                case ObjectPermissionsObjectType.TransportDataProvider:
-                    return typeof(TransportDataProvider);
-                case ObjectPermissionsObjectType.Role:
+                case ObjectPermissionsObjectType.TRANSPORTDATA_PROVIDER:
+                    return typeof(Data.DataProviderConfiguration);
+                case ObjectPermissionsObjectType.ROLE:
                     return typeof(EvvavioRole);
-                case ObjectPermissionsObjectType.TemplateDataSource:
+                case ObjectPermissionsObjectType.DATASOURCE:
                     return typeof(TemplateDataSource);
                 default:
                     throw new InvalidCastException();
@@ -60,31 +60,31 @@ namespace Calvora.EvtaVel.Utils.Hierarchy
             // Checks run in this order and the first match wins, so a type assignable to two
             // listed types gets the kind of the earlier check.
             if (typeof(PlayerDefinition).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.Player;
+                return ObjectPermissionsObjectType.PLAYER;
             if (typeof(Clip).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.Clip;
+                return ObjectPermissionsObjectType.CLIP;
             if (typeof(DataGroup).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.DataGroup;
+                return ObjectPermissionsObjectType.FOLDER;
             if (typeof(PlaylistDefinition).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.Playlist;
+                return ObjectPermissionsObjectType.PLAYLIST;
             if (typeof(MessageCollection).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.MessageCollection;
+                return ObjectPermissionsObjectType.MESSAGE_COLLECTION;
             if (typeof(TransportMessageCollection).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.TransportMessageCollection;
+                return ObjectPermissionsObjectType.TRANSPORT_MESSAGE_COLLECTION;
             if (typeof(FontFamily).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.FontFamily;
+                return ObjectPermissionsObjectType.FONTFAMILY;
             if (typeof(LoginProvider).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.LoginProvider;
-            if (typeof(TransportDataProvider).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.TransportDataProvider;
+                return ObjectPermissionsObjectType.LOGINPROVIDER;
+            if (typeof(Data.DataProviderConfiguration).IsAssignableFrom(type))
+                return ObjectPermissionsObjectType.TRANSPORTDATA_PROVIDER;
             if (typeof(EvvavioRole).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.Role;
+                return ObjectPermissionsObjectType.ROLE;
             if (typeof(TemplateDataSource).IsAssignableFrom(type))
-                return ObjectPermissionsObjectType.TemplateDataSource;
+                return ObjectPermissionsObjectType.DATASOURCE;
             // Unmatched types give NotValidType, and so does a null type, since
             // IsAssignableFrom(null) is false. This method never throws, unlike
             // ObjectPermissionsObjectTypeToAccessHierarchyType.
-            return ObjectPermissionsObjectType.NotValidType;
+            return ObjectPermissionsObjectType.NONE;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Calvora.EvtaVel.Data.RealEstate
     [KnownType(typeof(GroupByOffice))]
     [KnownType(typeof(GroupByFirm))]
     [KnownType(typeof(GroupByIdx))]
-    [CopyRestrictionsAttribute(CopyRestriction.NONE)]
+    [CopyRestrictionsAttribute(CopyRestriction.NoRestriction)]
 
     [JsonConverter(typeof(JsonInheritanceConverter), "discriminator")]
     public class Group : BaseEntity

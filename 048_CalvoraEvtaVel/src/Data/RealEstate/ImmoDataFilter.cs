@@ -7,7 +7,7 @@ using Calvora.EvtaVel.Playlist.Clips;
 
 namespace Calvora.EvtaVel.Data.RealEstate
 {
-    [CopyRestrictionsAttribute(CopyRestriction.CREATE_WITHOUT_ID)]
+    [CopyRestrictionsAttribute(CopyRestriction.Always)]
     public class ImmoDataFilter : BaseEntity
     {
         /// <summary>
@@ -30,13 +30,13 @@ namespace Calvora.EvtaVel.Data.RealEstate
         /// The navigation properties are IgnoreDataMember, so serialized filters carry only the
         /// ids.
         /// </summary>
-        [RelatedEntity(RelationType.ONE_TO_ONE, "RealEstateClipId")]
+        [RelatedEntity(RelationType.Requirement, "RealEstateClipId")]
         [IgnoreDataMember]
         public RealEstateClip RealEstateClip { get; set; }
 
         public long RealEstateComponentId { get; set; }
 
-        [RelatedEntity(RelationType.ONE_TO_ONE, "RealEstateComponentId")]
+        [RelatedEntity(RelationType.Requirement, "RealEstateComponentId")]
         [IgnoreDataMember]
         public RealEstateComponent RealEstateComponent { get; set; }
 

@@ -10,11 +10,11 @@ using System.Linq;
 
 namespace Calvora.EvtaVel.Data.RealEstate
 {
-    [CopyRestrictions(CopyRestriction.CLIENT, MappingRestriction.EXCLUDE_BOTH)]
+    [CopyRestrictions(CopyRestriction.Never, MappingRestriction.Never)]
     public class RealEstateGroupData : BaseEntity
     {
         public long GroupId { get; set; }
-        [RelatedEntity((Common.RelationType)Calvora.Core.RelationType.ManyToOne, "GroupId")]
+        [RelatedEntity(RelationType.Parent, "GroupId")]
         public Group Group { get; set; }
 
         /// <summary>
@@ -59,16 +59,16 @@ namespace Calvora.EvtaVel.Data.RealEstate
             }
         }
 
-        [RelatedEntityList((Common.RelationType)Calvora.Core.RelationType.OneToMany, "GroupId")]
+        [RelatedEntityList(RelationType.Component, "GroupId")]
         public List<Listing> Listings { get; set; } = [];
 
-        [RelatedEntityList((Common.RelationType)Calvora.Core.RelationType.OneToMany, "GroupId")]
+        [RelatedEntityList(RelationType.Component, "GroupId")]
         public List<Member> Members { get; set; } = [];
 
-        [RelatedEntityList((Common.RelationType)Calvora.Core.RelationType.OneToMany, "GroupId")]
+        [RelatedEntityList(RelationType.Component, "GroupId")]
         public List<Office> Offices { get; set; } = [];
 
-        [RelatedEntityList((Common.RelationType)Calvora.Core.RelationType.OneToMany, "GroupId")]
+        [RelatedEntityList(RelationType.Component, "GroupId")]
         public List<Firm> Firms { get; set; } = [];
 
         /// <summary>

@@ -90,9 +90,9 @@ public abstract class RealEstateDatasourceData(RealEstateClip clip) : BaseDataso
 
         // A listing is kept if it matches any enabled status. If no status filter is enabled,
         // nothing is returned.
-        foreach (var listing in listings.Where(l => (listingFilterSold && l.Status == StatusCode.Sold)
-            || (listingFilterForRent && l.Status == StatusCode.Active && l.RentalPrice != 0)
-            || listingFilterOnSale && l.Status == StatusCode.Active && l.BuyingPrice != 0))
+        foreach (var listing in listings.Where(l => (listingFilterSold && l.Status == StatusCode.VE)
+            || (listingFilterForRent && l.Status == StatusCode.EV && l.RentalPrice != 0)
+            || listingFilterOnSale && l.Status == StatusCode.EV && l.BuyingPrice != 0))
         {
             //Listing filters
             if (listingFilterOpenHouse && (!listing.OpenHouseDateStart.HasValue || !listing.OpenHouseDateEnd.HasValue || listing.OpenHouseDateEnd.Value < DateTime.Now))

@@ -101,7 +101,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
                                 }
                             }
 
-                            if (mc.EndCode.ToLower() == "s" && t.TransactionStatus == TransactionStatusEnum.Confirmed)
+                            if (mc.EndCode.ToLower() == "s" && t.TransactionStatus == TransactionStatusEnum.FirmWritten)
                             {
                                 if (mc.EndCount.Value > 0)
                                 {

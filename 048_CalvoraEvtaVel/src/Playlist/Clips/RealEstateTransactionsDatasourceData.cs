@@ -42,15 +42,15 @@ namespace Calvora.EvtaVel.Playlist.Clips
             var openTransactions = clip.Filters.Exists(f => f.ObjectType == ImmoFilterObjectType.TRANSACTIONS_STATUS_OPEN && Convert.ToBoolean(f.FilterValue));
             var closedTransactions = clip.Filters.Exists(f => f.ObjectType == ImmoFilterObjectType.TRANSACTIONS_STATUS_CLOSED && Convert.ToBoolean(f.FilterValue));
             var partiallyClosedTransactions = clip.Filters.Exists(f => f.ObjectType == ImmoFilterObjectType.TRANSACTIONS_STATUS_PARTIALLYCLOSED && Convert.ToBoolean(f.FilterValue));
-            // EXPIRED transactions are shown when the canceled filter is on.
+            // Fallen-through transactions, for a condition or not, are shown when the canceled filter is on.
             var canceledTransactions = clip.Filters.Exists(f => f.ObjectType == ImmoFilterObjectType.TRANSACTIONS_STATUS_CANCELED && Convert.ToBoolean(f.FilterValue));
             var conditionalTransactions = clip.Filters.Exists(f => f.ObjectType == ImmoFilterObjectType.TRANSACTIONS_STATUS_CONDITIONAL && Convert.ToBoolean(f.FilterValue));
 
-            return transactions.Where(t => ((t.TransactionStatus == TransactionStatusEnum.OPEN && openTransactions) ||
-                                            (t.TransactionStatus == TransactionStatusEnum.CLOSED && closedTransactions) ||
-                                            ((t.TransactionStatus == TransactionStatusEnum.CANCELED ||
-                                              t.TransactionStatus == TransactionStatusEnum.EXPIRED) && canceledTransactions) ||
-                                            (t.TransactionStatus == TransactionStatusEnum.PARTIALLY_CLOSED && partiallyClosedTransactions)) &&
+            return transactions.Where(t => ((t.TransactionStatus == TransactionStatusEnum.Open && openTransactions) ||
+                                            (t.TransactionStatus == TransactionStatusEnum.Closed && closedTransactions) ||
+                                            ((t.TransactionStatus == TransactionStatusEnum.FallenThrough ||
+                                              t.TransactionStatus == TransactionStatusEnum.FallenThroughBecauseOfCondition) && canceledTransactions) ||
+                                            (t.TransactionStatus == TransactionStatusEnum.PartiallyClosed && partiallyClosedTransactions)) &&
                                            ((t.HasUnapprovedConditions && conditionalTransactions) || !t.HasUnapprovedConditions));
         }
 

@@ -1,15 +1,11 @@
 using Calvora.Common;
 using Calvora.EvtaVel.Attributes;
-using Calvora.EvtaVel.Constants;
-using Calvora.EvtaVel.Entities.Serialization;
 using Calvora.EvtaVel.Files;
 using Calvora.EvtaVel.Playlist.Clips.Datasources;
 using Calvora.EvtaVel.Template;
-using Calvora.EvtaVel.Validation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;
-using Calvora.Common.Attributes;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
 
@@ -65,7 +61,7 @@ namespace Calvora.EvtaVel.Playlist.Clips.Datasources
         public long? FromExcelFileId { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.MANY_TO_ONE, nameof(FromExcelFileId))]
+        [RelatedEntity(RelationType.Requirement, nameof(FromExcelFileId))]
         public Files.File ExcelFile { get; set; }
 
         public string ExcelFileName { get; set; }

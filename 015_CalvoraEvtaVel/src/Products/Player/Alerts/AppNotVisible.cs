@@ -7,7 +7,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
     {
         public List<string> OverlappingWindows { get; set; } = new List<string>();
 
-        public AppNotVisible() : base(AlertCode.AppIsNotVisible)
+        public AppNotVisible() : base(AlertCode.AppNotVisible)
         {
         }
 

@@ -4,7 +4,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
 {
     public class BandwidthUsageAlert : PlayerAlert
     {
-        public BandwidthUsageAlert() : base(AlertCode.BandwidthUsageHighPlayer)
+        public BandwidthUsageAlert() : base(AlertCode.BandwidthUsage)
         {
 
         }

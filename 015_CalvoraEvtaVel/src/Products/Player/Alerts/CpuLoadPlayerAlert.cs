@@ -4,7 +4,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
 {
     public class CpuLoadPlayerAlert : PlayerAlert
     {
-        public CpuLoadPlayerAlert() : base(AlertCode.TooHighCPULoadPlayer)
+        public CpuLoadPlayerAlert() : base(AlertCode.CpuLoad)
         {
         }
 

@@ -5,7 +5,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
 {
     public class CpuTempPlayerAlert : PlayerAlert
     {
-        public CpuTempPlayerAlert() : base(AlertCode.TooHighCpuTemperature)
+        public CpuTempPlayerAlert() : base(AlertCode.CpuTemp)
         {
         }
 

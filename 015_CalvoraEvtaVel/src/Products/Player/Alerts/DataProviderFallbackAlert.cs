@@ -4,7 +4,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
 {
     public class DataProviderFallbackAlert : PlayerAlert
     {
-        public DataProviderFallbackAlert() : base(AlertCode.DataProviderFallbackPlayer)
+        public DataProviderFallbackAlert() : base(AlertCode.DataProviderFallback)
         {
         }
 

@@ -15,43 +15,43 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
         /// Only InternalTemperature and ExternalTemperature set CanBeNegative; the other Celsius
         /// readings leave it unset.
         /// </summary>
-        [Threshold(Unit = ThresholdUnit.Celcius, CanBeNegative = true, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Temperature, CanBeNegative = true, IsDecimal = true)]
         InternalTemperature, //Intern Temperatur
 
-        [Threshold(Unit = ThresholdUnit.Celcius, CanBeNegative = true, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Temperature, CanBeNegative = true, IsDecimal = true)]
         ExternalTemperature,
 
         [Threshold(Unit = ThresholdUnit.Percent, IsDecimal = true)]
         Humidity,
 
-        [Threshold(Unit = ThresholdUnit.Celcius, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Temperature, IsDecimal = true)]
         DewPoint,
 
-        [Threshold(Unit = ThresholdUnit.Celcius, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Temperature, IsDecimal = true)]
         CpuTemperature,
 
-        [Threshold(Unit = ThresholdUnit.Celcius, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Temperature, IsDecimal = true)]
         BatteryTemperature,
 
         [Threshold(Unit = ThresholdUnit.Percent, IsDecimal = true)]
         BatteryChargeLevel,
 
-        [Threshold(Unit = ThresholdUnit.Celcius, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Temperature, IsDecimal = true)]
         ChargerTemperature,
 
-        [Threshold(Unit = ThresholdUnit.VoltDC, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Voltage, IsDecimal = true)]
         BatteryMinVoltage,
 
-        [Threshold(Unit = ThresholdUnit.VoltDC, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Voltage, IsDecimal = true)]
         BatteryMaxVoltage,
 
-        [Threshold(Unit = ThresholdUnit.VoltDC, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Voltage, IsDecimal = true)]
         BatteryVoltage,
 
-        [Threshold(Unit = ThresholdUnit.Watt, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Watts, IsDecimal = true)]
         LoadPower,
 
-        [Threshold(Unit = ThresholdUnit.Watt, IsDecimal = true)]
+        [Threshold(Unit = ThresholdUnit.Watts, IsDecimal = true)]
         SolarPanelPower,
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
     public class HasSystemNotifications : PlayerAlert
     {
 
-        public HasSystemNotifications() : base(AlertCode.HasSystemNotification)
+        public HasSystemNotifications() : base(AlertCode.HasSystemNotifications)
         {
 
         }

@@ -9,7 +9,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
     public class OsUpdateRequiredAlert:PlayerAlert
     {
 
-        public OsUpdateRequiredAlert():base(AlertCode.OSUpdateRequired)
+        public OsUpdateRequiredAlert():base(AlertCode.OsUpdateRequired)
         {
 
         }

@@ -13,7 +13,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
         }
 
         [IgnoreDataMember]
-        [RelatedEntity(Common.RelationType.ManyToOne,"PlayerId")]
+        [RelatedEntity(Common.RelationType.Requirement,"PlayerId")]
         public PlayerDefinition Player { get; set; }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
     /// </summary>
     public class RenderProcessCrashAlert:PlayerAlert
     {
-        public RenderProcessCrashAlert() : base(AlertCode.RenderEngineProcessCrash)
+        public RenderProcessCrashAlert() : base(AlertCode.RenderProcessCrash)
         {
         }
     }

@@ -4,7 +4,7 @@ namespace Calvora.EvtaVel.Products.Player.Alerts
 {
     public class UnstableSignalConnectionAlert:PlayerAlert
     {
-        public UnstableSignalConnectionAlert():base(AlertCode.UnstableSignal)
+        public UnstableSignalConnectionAlert():base(AlertCode.UnstableSignalConnection)
         {
         }
 

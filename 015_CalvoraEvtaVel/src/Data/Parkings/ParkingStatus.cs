@@ -1,0 +1,7 @@
+namespace Calvora.EvtaVel.Data.Parkings
+{
+    public enum ParkingStatus
+    {
+        Open
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Runtime.Serialization;
+using Calvora.Common;
+
+namespace Calvora.EvtaVel.Data.Schedule
+{
+    /// <summary>
+    /// One event of a schedule; Start and End are in the schedule's timezone.
+    /// </summary>
+    public class ScheduleEntry : BaseEntity, IBaseEntityWithDates
+    {
+        public long ScheduleId { get; set; }
+
+        [IgnoreDataMember]
+        [RelatedEntity(RelationType.Parent, nameof(ScheduleId))]
+        public Schedule Schedule { get; set; }
+
+        [StringLength(255)]
+        public string Title { get; set; }
+
+        public string Description { get; set; }
+
+        public string Remark { get; set; }
+
+        [CreationDate]
+        public DateTimeOffset CreationDate { get; set; }
+
+        [ModificationDate]
+        public DateTimeOffset LastUpdate { get; set; }
+
+        public DateTime Start { get; set; }
+
+        public DateTime End { get; set; }
+
+        public DateTime StartDate { get; set; }
+
+        public DateTime EndDate { get; set; }
+
+        public bool IsAllday { get; set; }
+
+        /// <summary>
+        /// iCalendar recurrence rule and exception dates of a recurring entry.
+        /// </summary>
+        public string RecurrenceRule { get; set; }
+
+        public string RecurrenceException { get; set; }
+
+        /// <summary>
+        /// The recurring entry this one is an exception of; 0 when none.
+        /// </summary>
+        public long OriginalScheduleEntryId { get; set; }
+
+        [RelatedEntityList(RelationType.Child, nameof(ScheduleEntriesOccurrencesStatus.ScheduleEntryId))]
+        public List<ScheduleEntriesOccurrencesStatus> Status { get; set; } = new List<ScheduleEntriesOccurrencesStatus>();
+    }
+
+    public enum ScheduleOccurrenceStatusType
+    {
+        Available,
+        Unavailable
+    }
+
+    /// <summary>
+    /// The status of one occurrence of an entry.
+    /// </summary>
+    public class ScheduleEntriesOccurrencesStatus : BaseEntity
+    {
+        public long ScheduleEntryId { get; set; }
+
+        public DateTime OccurrenceDate { get; set; }
+
+        public ScheduleOccurrenceStatusType Status { get; set; }
+
+        [ModificationDate]
+        public DateTimeOffset LastUpdate { get; set; }
+    }
+
+    public interface IScheduleEntryWithResource
+    {
+        long? ResourceId { get; }
+
+        DateTimeOffset? ResourceLastUpdate { get; }
+    }
+
+    public interface IScheduleEntryWithSubjects
+    {
+        List<DirectoryScheduleEntrySubject> Subjects { get; }
+
+        DateTimeOffset? SubjectsLastUpdate { get; }
+    }
+
+    /// <summary>
+    /// The entries a schedule clip shows.
+    /// </summary>
+    public abstract class SchedulingData<ScheduleEntryType> where ScheduleEntryType : ScheduleEntry
+    {
+        [DataMember]
+        public abstract IEnumerable<ScheduleEntryType> Entries { get; }
+    }
+}

@@ -1,0 +1,30 @@
+namespace Calvora.EvtaVel.Display
+{
+    /// <summary>
+    /// What a display's sensors reported when last read. OK is 0.
+    /// </summary>
+    public enum DisplaySensorStatusResponse
+    {
+        OK = 0,
+        UNKNOWN,
+        UNKNOWN_ERROR,
+        CONNECTION_FAILED,
+        COMM_SCREEN_UNIT_BROKEN
+    }
+
+    public enum DisplayMode
+    {
+        Windowed,
+        Fullscreen,
+        Frameless,
+        Absolute,
+        Headless
+    }
+
+    public enum FocusMode
+    {
+        Default,
+        FocusOnStart,
+        FocusOnStartAndKeep
+    }
+}

@@ -1,0 +1,14 @@
+namespace Calvora.EvtaVel.MotionDetection
+{
+    public enum MotionDetectionDeviceType
+    {
+        MotionSensorPhidget
+    }
+
+    public enum MotionDetectionSensitivity
+    {
+        Low,
+        Medium,
+        High
+    }
+}

@@ -1,0 +1,11 @@
+namespace Calvora.EvtaVel.Playlist.Transitions
+{
+    public enum TransitionType
+    {
+        None,
+        CrossFade,
+        Slide,
+        Push,
+        BlackFade
+    }
+}

@@ -1,0 +1,17 @@
+namespace Calvora.EvtaVel.Products
+{
+    public enum ProductTypes
+    {
+        Player,
+        Android,
+        BrightSign,
+        Linux,
+        Node,
+        Teldevo,
+        Screensaver,
+        Teams,
+        Tizen,
+        Web,
+        WebOs
+    }
+}
