@@ -1,6 +1,4 @@
 using Calvora.Common.Hardware.Display;
-using Calvora.Common.Service;
-using Calvora.Common.SystemResourcesInformation;
 using Calvora.EvtaVel.Display;
 
 namespace Calvora.EvtaVel.Iwatch
@@ -31,6 +29,8 @@ namespace Calvora.EvtaVel.Iwatch
         /// <summary> El evento proviene del Scheduler. Ej: puesto en marcha el dispositivo </summary>
         Scheduler,
         /// <summary> El evento se ha creado por petición del usuario. Ej: cambio de opción del menú</summary>
-        OnDemand
+        OnDemand,
+        /// <summary> El evento lo crea el propio iwatch (núcleo o plugin), sin petición externa </summary>
+        Internal
     }
 }

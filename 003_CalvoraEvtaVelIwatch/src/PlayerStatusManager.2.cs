@@ -1,11 +1,8 @@
 using Calvora.Common.Extensions;
 using Calvora.EvtaVel.Alerts;
 using Calvora.EvtaVel.Display;
-using Calvora.EvtaVel.Products.Hearbeat;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.Products.Player.Alerts;
-using Calvora.EvtaVel.Settings;
-using Calvora.EvtaVel.Tickets;
 
 using Microsoft.Extensions.Logging;
 
@@ -23,7 +20,7 @@ namespace Calvora.EvtaVel.Iwatch
     {
         private void ValidateHardDiskSpace(IEnumerable<PlayerHealth> playerHealths, PlayerHealth last, List<PlayerAlert> alerts)
         {
-            ThresholdsConfigurationThreshold threshold = this.thresholds[AlertCode.DiskSpaceAlert];
+            ThresholdsConfigurationThreshold threshold = this.thresholds[AlertCode.FreeHardDisk];
 
             void ValidateHardDisk(int index)
             {
@@ -53,7 +50,7 @@ namespace Calvora.EvtaVel.Iwatch
             // reports that carry a sensor status. Other displays use the stored monitoring values
             // for this display id. The API query is lazy, so every Any, ToList and Last below runs
             // the projection again.
-            if (display.ComConfig == Calvora.Common.Hardware.Display.EDisplayModel.API)
+            if (display.ComConfig == Calvora.Common.Hardware.Display.EDisplayModel.RoomAlert)
             {
                 displayMonitoringValues = playerHealths
                     .Where(h => h.DisplaySensorStatus.HasValue)
@@ -62,7 +59,7 @@ namespace Calvora.EvtaVel.Iwatch
                         return new DisplayMonitoringValues()
                         {
                             OperationStatus = h.DisplaySensorStatus.Value,
-                            Type = Calvora.Common.Hardware.Display.EDisplayModel.API,
+                            Type = Calvora.Common.Hardware.Display.EDisplayModel.RoomAlert,
                             InternalTemperature = h.InternalTemperature,
                             ExternalTemperature = h.AmbientTemperature,
                             Humidity = h.AmbientHumidity,
@@ -81,7 +78,7 @@ namespace Calvora.EvtaVel.Iwatch
             if (!displayMonitoringValues.Any()) return;
 
             //Només els que hem pogut connectar amb el Display, si no, no els comparem
-            List<DisplayMonitoringValues> displaysWithoutUnknowns = displayMonitoringValues.Where(v => v.OperationStatus == DisplaySensorStatusResponse.Ok || v.OperationStatus == DisplaySensorStatusResponse.Alert).ToList();
+            List<DisplayMonitoringValues> displaysWithoutUnknowns = displayMonitoringValues.Where(v => v.OperationStatus == DisplaySensorStatusResponse.OK || v.OperationStatus == DisplaySensorStatusResponse.COMM_SCREEN_UNIT_BROKEN).ToList();
 
 
             Dictionary<int, ThresholdsConfigurationThreshold> alertThresholds = this.subCodesThresholds[AlertCode.DisplaySensors];
@@ -100,31 +97,31 @@ namespace Calvora.EvtaVel.Iwatch
                 DisplaySensorsAlertSubCode subCode = (DisplaySensorsAlertSubCode)threshold.SubCode.Value;
                 // Only the display status check ignores samples where the display could not be
                 // reached. If every sample is unreachable, it falls back to all samples.
-                IEnumerable<DisplayMonitoringValues> values = subCode == DisplaySensorsAlertSubCode.DisplayStatus && displaysWithoutUnknowns.Any() ? displaysWithoutUnknowns : displayMonitoringValues;
+                IEnumerable<DisplayMonitoringValues> values = subCode == DisplaySensorsAlertSubCode.Status && displaysWithoutUnknowns.Any() ? displaysWithoutUnknowns : displayMonitoringValues;
 
                 Func<DisplayMonitoringValues, long?> mathFunc;
                 switch (subCode)
                 {
-                    case DisplaySensorsAlertSubCode.DisplayStatus:
+                    case DisplaySensorsAlertSubCode.Status:
                         // This writes into the threshold object stored in subCodesThresholds, so
                         // the bounds pinned here stay in place after the call.
-                        threshold.MinValue = DisplaySensorStatusResponse.Alert.ToIntRepresentation();
-                        threshold.MaxValue = DisplaySensorStatusResponse.Alert.ToIntRepresentation();
+                        threshold.MinValue = DisplaySensorStatusResponse.COMM_SCREEN_UNIT_BROKEN.ToIntRepresentation();
+                        threshold.MaxValue = DisplaySensorStatusResponse.COMM_SCREEN_UNIT_BROKEN.ToIntRepresentation();
                         mathFunc = h => (long)h.OperationStatus;
                         break;
-                    case DisplaySensorsAlertSubCode.InteriorTemperature:
+                    case DisplaySensorsAlertSubCode.InternalTemperature:
                         // Readings are scaled to whole numbers before comparison and divided back
                         // when reported. Math.Floor rounds down, so negative readings move away
                         // from zero.
                         mathFunc = h => h.InternalTemperature.HasValue ? (long?)Math.Floor(h.InternalTemperature.Value * MAX_LOG_CODES) : null;
                         break;
-                    case DisplaySensorsAlertSubCode.ExteriorTemperature:
+                    case DisplaySensorsAlertSubCode.ExternalTemperature:
                         mathFunc = h => h.ExternalTemperature.HasValue ? (long?)Math.Floor(h.ExternalTemperature.Value * MAX_LOG_CODES) : null;
                         break;
                     case DisplaySensorsAlertSubCode.Humidity:
                         mathFunc = h => h.Humidity.HasValue ? (long?)Math.Floor(h.Humidity.Value * MAX_LOG_CODES) : null;
                         break;
-                    case DisplaySensorsAlertSubCode.Dewpoint:
+                    case DisplaySensorsAlertSubCode.DewPoint:
                         mathFunc = h => h.Dewpoint.HasValue ? (long?)Math.Floor(h.Dewpoint.Value * MAX_LOG_CODES) : null;
                         break;
                     case DisplaySensorsAlertSubCode.CpuTemperature:
@@ -152,17 +149,17 @@ namespace Calvora.EvtaVel.Iwatch
                     case DisplaySensorsAlertSubCode.LoadPower:
                         mathFunc = h => h.LoadPower.HasValue ? (long?)Math.Floor(h.LoadPower.Value * MAX_LOG_CODES) : null;
                         break;
-                    case DisplaySensorsAlertSubCode.SolarPannelPower:
+                    case DisplaySensorsAlertSubCode.SolarPanelPower:
                         mathFunc = h => h.SolarPanelPower.HasValue ? (long?)Math.Floor(h.SolarPanelPower.Value * MAX_LOG_CODES) : null;
                         break;
-                    case DisplaySensorsAlertSubCode.WetSensor:
+                    case DisplaySensorsAlertSubCode.IsWet:
                         // Both bounds are pinned to 0. A true reading maps to 1 and false maps to
                         // 0, while a missing reading maps to null.
                         threshold.MinValue = 0;
                         threshold.MaxValue = 0;
                         mathFunc = h => h.IsWet.HasValue ? (long?)(h.IsWet.Value ? 1 : 0) : null;
                         break;
-                    case DisplaySensorsAlertSubCode.OpenDoorSensor:
+                    case DisplaySensorsAlertSubCode.IsDoorOpened:
                         threshold.MinValue = 0;
                         threshold.MaxValue = 0;
                         mathFunc = h => h.IsDoorOpened.HasValue ? (long?)(h.IsDoorOpened.Value ? 1 : 0) : null;
@@ -237,7 +234,7 @@ namespace Calvora.EvtaVel.Iwatch
 
         private void ValidateDisplayFrozen(List<PlayerAlert> alerts, DisplayDefinition display, List<ScreenshotInfo> screenshots, ScreenshotInfo lastScreenshot)
         {
-            ThresholdsConfigurationThreshold threshold = this.thresholds[AlertCode.DisplayFrozenAlert];
+            ThresholdsConfigurationThreshold threshold = this.thresholds[AlertCode.DisplayFrozen];
             (TimeSpan?, int) results = this.GetDurationOfStatus(screenshots, screenshot => lastScreenshot.Hash.SequenceEqual(screenshot.Hash));
             TimeSpan? totalOutStatusDuration = results.Item1;
             int screenshotsWithSameHashCount = results.Item2;

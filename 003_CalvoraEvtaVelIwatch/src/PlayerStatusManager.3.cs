@@ -18,7 +18,7 @@ public partial class PlayerStatusManager : IDisposable
     private void ValidateSystemNotifications(IEnumerable<PlayerHealth> playerHealths, PlayerHealth last, List<PlayerAlert> alerts)
     {
         // Obtém o threshold do alerta de notificações de sistema
-        var threshold = thresholds[AlertCode.SystemNotifications];
+        var threshold = thresholds[AlertCode.HasSystemNotifications];
 
         // Valida o alerta com o threshold obtido
         var alert = ValidateAlertFromPlayerHealthWithBooleanThreshold<HasSystemNotifications>(playerHealths, threshold, health => 
@@ -168,13 +168,13 @@ public partial class PlayerStatusManager : IDisposable
     private void ValidateFailedDisplayStarts(List<PlayerAlert> alerts)
     {
         // Obtém o threshold do alerta de telas não inicializadas
-        var threshold = thresholds[AlertCode.FailedDisplayStarts];
+        var threshold = thresholds[AlertCode.FailedDisplayStart];
 
         // Obtém a duração
         var duration = threshold.Duration ?? threshold.CriticalDuration;
 
         // Se não tiver logs nem duração
-        if (!logs.TryGetValue(LogCode.EvvavioPlayerDisplayInitError, out var displayLogs) || duration is null)
+        if (!logs.TryGetValue(LogCode.Logs_Display_FetchError, out var displayLogs) || duration is null)
         {
             // No alert is raised without error logs or without either duration configured.
             return;

@@ -19,7 +19,7 @@ namespace Calvora.EvtaVel.Iwatch
             // checked at all.
             var duration = threshold.Duration ?? threshold.CriticalDuration;
 
-            if (!logs.TryGetValue(LogCode.WebClipFailedToOpen, out var webClipLogs) || !duration.HasValue)
+            if (!logs.TryGetValue(LogCode.WebClip_FailedToOpen, out var webClipLogs) || !duration.HasValue)
             {
                 return;
             }
@@ -71,7 +71,7 @@ namespace Calvora.EvtaVel.Iwatch
         {
             var threshold = thresholds[AlertCode.UnstableSignalConnection];
             var duration = threshold.Duration ?? threshold.CriticalDuration;
-            if (!logs.TryGetValue(LogCode.SignalRConnectionStateChanged, out var signalRConnectionLogs) || !duration.HasValue)
+            if (!logs.TryGetValue(LogCode.SignalR_StatusChange, out var signalRConnectionLogs) || !duration.HasValue)
             {
                 return;
             }
@@ -108,7 +108,7 @@ namespace Calvora.EvtaVel.Iwatch
         {
             var threshold = thresholds[AlertCode.IClientFailedToStart];
             var duration = threshold.Duration ?? threshold.CriticalDuration;
-            if (!logs.TryGetValue(LogCode.IClientFailedToStart, out var iClientStartErrorLogs) || !duration.HasValue)
+            if (!logs.TryGetValue(LogCode.Iclient_FailedToStart, out var iClientStartErrorLogs) || !duration.HasValue)
             {
                 return;
             }
@@ -145,7 +145,7 @@ namespace Calvora.EvtaVel.Iwatch
         {
             var threshold = thresholds[AlertCode.RenderProcessCrash];
             var duration = threshold.Duration ?? threshold.CriticalDuration;
-            if (!logs.TryGetValue(LogCode.RenderProcessCrash, out var webClipLogs) || !duration.HasValue)
+            if (!logs.TryGetValue(LogCode.RenderProcessHasExited, out var webClipLogs) || !duration.HasValue)
             {
                 return;
             }

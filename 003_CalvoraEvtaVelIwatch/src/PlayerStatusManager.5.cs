@@ -11,12 +11,12 @@ namespace Calvora.EvtaVel.Iwatch
     {
         private void ValidateFailedContentUpdates(List<PlayerAlert> alerts)
         {
-            ThresholdsConfigurationThreshold? threshold = this.thresholds[AlertCode.DidNotRetrieveContentUpdatesForFewDays];
+            ThresholdsConfigurationThreshold? threshold = this.thresholds[AlertCode.FailedContentUpdates];
             // When Duration is unset, CriticalDuration sets the window; with neither, no alert is
             // raised.
             TimeSpan? intervalDuration = threshold.Duration ?? threshold.CriticalDuration;
 
-            if (!logs.TryGetValue(LogCode.LoadFactoryTriggerInvalidResponse, out List<(Log, DateTimeOffset)>? values)
+            if (!logs.TryGetValue(LogCode.Iclient_Failed_EntityUpdate, out List<(Log, DateTimeOffset)>? values)
                 || !intervalDuration.HasValue)
             {
                 return;
@@ -63,16 +63,16 @@ namespace Calvora.EvtaVel.Iwatch
 
         private void ValidateExternalDataDownloadFailed(List<PlayerAlert> alerts)
         {
-            ThresholdsConfigurationThreshold? threshold = this.thresholds[AlertCode.DidNotDownloadExternalData];
+            ThresholdsConfigurationThreshold? threshold = this.thresholds[AlertCode.ExternalDataDownloadFailed];
             TimeSpan? intervalDuration = threshold.Duration ?? threshold.CriticalDuration;
 
-            if (!logs.TryGetValue(LogCode.LoadFactoryExternalDataDownloadFailed, out var values) || !intervalDuration.HasValue)
+            if (!logs.TryGetValue(LogCode.ExternalData_DownloadFailed, out var values) || !intervalDuration.HasValue)
             {
                 return;
             }
 
-            var success = logs.ContainsKey(LogCode.LoadFactoryExternalDataDownloadSucceeded) ?
-                logs[LogCode.LoadFactoryExternalDataDownloadSucceeded].GroupBy(log => log.Item1.SubjectDetail)
+            var success = logs.ContainsKey(LogCode.ExternalData_DownloadSuccess) ?
+                logs[LogCode.ExternalData_DownloadSuccess].GroupBy(log => log.Item1.SubjectDetail)
                 .ToDictionary(l => l.Key, l => l.First()) : new Dictionary<string, (Log, DateTimeOffset)>();
 
             var limit = DateTimeOffset.Now - intervalDuration;
@@ -118,10 +118,10 @@ namespace Calvora.EvtaVel.Iwatch
 
         private void ValidateDataProviderFallback(List<PlayerAlert> alerts)
         {
-            ThresholdsConfigurationThreshold? threshold = this.thresholds[AlertCode.TooManyDataProvidersFallback];
+            ThresholdsConfigurationThreshold? threshold = this.thresholds[AlertCode.DataProviderFallback];
             TimeSpan? intervalDuration = threshold.Duration ?? threshold.CriticalDuration;
 
-            if (!logs.TryGetValue(LogCode.LoadFactoryFallbackToUntrustedDataProvider, out var values) || !intervalDuration.HasValue)
+            if (!logs.TryGetValue(LogCode.DataProvider_GatheringFallback, out var values) || !intervalDuration.HasValue)
             {
                 return;
             }

@@ -5,13 +5,8 @@ using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.Products.Player.Alerts;
 using Calvora.Common.Hardware.Display;
 using Calvora.Common.Logging;
-using Calvora.EvtaVel.Iwatch.Alerts;
-using Calvora.EvtaVel.Iwatch.Data;
-using Calvora.EvtaVel.Iwatch.Display;
 using Newtonsoft.Json;
-using Calvora.IwatchPlayer.Serial.Iwatch;
 using System.Collections.Concurrent;
-using Calvora.Common.Helpers;
 using Calvora.EvtaVel.Display;
 using System.Security.Cryptography;
 
@@ -33,7 +28,7 @@ public partial class PlayerStatusManager : IDisposable
   private Dictionary<AlertCode, ThresholdsConfigurationThreshold>? thresholds; private Dictionary<AlertCode, Dictionary<int, ThresholdsConfigurationThreshold>>? subCodesThresholds;
   private List<EvtaVel.Display.DisplayDefinition>? displays;
   private HashSet<(AlertCode, string)> previouslyActiveAlerts = [];
-  private ConcurrentDictionary<LogCode, List<(Log, DateTimeOffset)>> logs = [];
+  private ConcurrentDictionary<LogCode, List<(Log log, DateTimeOffset)>> logs = [];
   private bool disposedValue;
   private readonly SHA256 sha256;
   private readonly CancellationTokenSource cancellationTokenSource = new();
@@ -123,17 +118,17 @@ public partial class PlayerStatusManager : IDisposable
       ValidateMemoryUsage(playerHealthsSnapshot, last, alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.FreeHddSpace) == true)
+    if (thresholds?.ContainsKey(AlertCode.FreeHardDisk) == true)
     {
       ValidateHardDiskSpace(playerHealthsSnapshot, last, alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.Notifications) == true)
+    if (thresholds?.ContainsKey(AlertCode.HasSystemNotifications) == true)
     {
       ValidateSystemNotifications(playerHealthsSnapshot, last, alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.SystemUpgradePendingWarningDisplay) == true)
+    if (thresholds?.ContainsKey(AlertCode.SystemUpgradePending) == true)
     {
       ValidateSystemUpgradePending(playerHealthsSnapshot, last, alerts);
     }
@@ -143,49 +138,49 @@ public partial class PlayerStatusManager : IDisposable
       ValidateTimeDifference(playerHealthsSnapshot, alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.OpeningDataJsonFileWarning) == true)
+    if (thresholds?.ContainsKey(AlertCode.DataProviderFallback) == true)
     {
       ValidateDataProviderFallback(alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.GeneratingOutputDownloadingExternalData) == true)
+    if (thresholds?.ContainsKey(AlertCode.ExternalDataDownloadFailed) == true)
     {
       ValidateExternalDataDownloadFailed(alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.DownloadingFileWarning) == true)
+    if (thresholds?.ContainsKey(AlertCode.FailedContentUpdates) == true)
     {
       ValidateFailedContentUpdates(alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.StartingRenderProcessDisplayfail) == true)
+    if (thresholds?.ContainsKey(AlertCode.RenderProcessCrash) == true)
     {
       ValidateRenderProcessCrash(alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.ContentUpdateApplicationWarning) == true)
+    if (thresholds?.ContainsKey(AlertCode.IClientFailedToStart) == true)
     {
       ValidateIClientFailedToStart(alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.ContentUpdateApplicationComunicationWarning) == true)
+    if (thresholds?.ContainsKey(AlertCode.UnstableSignalConnection) == true)
     {
       ValidateSignalRStatusChange(alerts);
     }
 
-    if (thresholds?.ContainsKey(AlertCode.ExecutionWebclipVlcBlankStarting) == true)
+    if (thresholds?.ContainsKey(AlertCode.WebClipFailedToOpen) == true)
     {
       ValidateWebClipFailedToOpen(alerts);
     }
 
     if (displays is not null)
     {
-      if (thresholds?.ContainsKey(AlertCode.StartingRenderProcessWarningError) == true)
+      if (thresholds?.ContainsKey(AlertCode.FailedDisplayStart) == true)
       {
         ValidateFailedDisplayStarts(alerts);
       }
 
-      if (thresholds?.ContainsKey(AlertCode.StartingCompositionFramerate) == true)
+      if (thresholds?.ContainsKey(AlertCode.DisplayCountMismatch) == true)
       {
         ValidateDisplayCountMismatch(playerHealthsSnapshot, last, alerts);
       }
@@ -194,18 +189,18 @@ public partial class PlayerStatusManager : IDisposable
       {
         var displayViewsScreenshotInfos = screenshotInfos.Where(s => s.DisplayId == display.Id).ToList();
         var lastScreenshotInfo = displayViewsScreenshotInfos.LastOrDefault();
-        if (thresholds?.ContainsKey(AlertCode.AppNotVisibleInDisplay) == true)
+        if (thresholds?.ContainsKey(AlertCode.AppNotVisible) == true)
         {
           ValidateAppNotVisible(playerHealthsSnapshot, last, alerts, display);
         }
 
         // The freeze check needs at least one screenshot for this display.
-        if (thresholds?.ContainsKey(AlertCode.DisplayFreezeWarning) == true && lastScreenshotInfo is not null)
+        if (thresholds?.ContainsKey(AlertCode.DisplayFrozen) == true && lastScreenshotInfo is not null)
         {
           ValidateDisplayFrozen(alerts, display, displayViewsScreenshotInfos, lastScreenshotInfo);
         }
 
-        if (display.ComConfig != EDisplayModel.NO_MONITORING && subCodesThresholds.ContainsKey(AlertCode.DisplayErrorProtocol))
+        if (display.ComConfig != EDisplayModel.None && subCodesThresholds.ContainsKey(AlertCode.DisplaySensors))
         {
           ValidateDisplayMonitoring(alerts, display, playerHealthsSnapshot);
         }

@@ -1,7 +1,6 @@
 using Calvora.EvtaVel.Iwatch.Events;
 using Calvora.EvtaVel.Iwatch.ServerAccess;
 using Calvora.EvtaVel.Iwatch.Utils;
-using Calvora.EvtaVel.Products.Iwatch.Events;
 using Calvora.EvtaVel.Products.Player;
 using Microsoft.Extensions.Logging;
 using System;

@@ -36,9 +36,9 @@ namespace Calvora.EvtaVel.Iwatch.Commands
             get => _CommandState;
             set
             {
-                // Only leaving Running stamps the finish time; setting Running again keeps the old
+                // Only leaving Executing stamps the finish time; setting Executing again keeps the old
                 // value.
-                if (_CommandState == PlayerCommandState.Running && value != PlayerCommandState.Running)
+                if (_CommandState == PlayerCommandState.Executing && value != PlayerCommandState.Executing)
                 {
                     // Local clock time, matching how the constructors store LastExecuted.
                     LastExecuted = DateTime.Now;

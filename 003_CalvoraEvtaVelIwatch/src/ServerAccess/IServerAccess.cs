@@ -1,7 +1,6 @@
 using Calvora.Common;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Display;
-using Calvora.EvtaVel.Iwatch.News;
 using Calvora.EvtaVel.Products.Player;
 using System;
 using System.Collections.Generic;
