@@ -40,7 +40,7 @@ namespace Calvora.Common.DataHandler.Excel {
           // then a table matched case-insensitively. Only the first area of a multi-area name is
           // read.
           range = (workbook.DefinedName(nameRange)?.Ranges.FirstOrDefault() ??
-                    workbook.Worksheets.Select(w => w.DefinedName(nameRange)).Where(r => r != null).FirstOrDefault()?.Ranges.FirstOrDefault()) ??
+                    workbook.Worksheets.Where(w => w.DefinedNames.Contains(nameRange)).Select(w => w.DefinedName(nameRange)).FirstOrDefault()?.Ranges.FirstOrDefault()) ??
                     workbook.Table(nameRange, StringComparison.OrdinalIgnoreCase);
 
           if (range == null)

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Text;
+using Calvora.Common.DataHandler.Excel;
+using Calvora.EvtaVel.Template;
+using ClosedXML.Excel;
+using Xunit;
+
+namespace Program.Tests.Excel
+{
+    public class ExcelFileParserTests
+    {
+        [Fact]
+        public void Reads_named_range_and_table_from_workbook()
+        {
+            // The program registers the code pages the column name cleaning needs at start.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            var stream = new MemoryStream();
+            using (var workbook = new XLWorkbook())
+            {
+                var sheet = workbook.AddWorksheet("Data");
+                sheet.Cell("A1").Value = "Item";
+                sheet.Cell("B1").Value = "Price";
+                sheet.Cell("A2").Value = "Tea";
+                sheet.Cell("B2").Value = 1.5;
+                sheet.Cell("A3").Value = "Cake";
+                sheet.Cell("B3").Value = 2;
+                workbook.DefinedNames.Add("Prices", sheet.Range("A1:B3"));
+                sheet.Cell("D1").Value = "Name";
+                sheet.Cell("E1").Value = "Born";
+                sheet.Cell("D2").Value = "Ann";
+                sheet.Cell("E2").Value = new DateTime(2020, 1, 2);
+                sheet.Range("D1:E2").CreateTable("People");
+                workbook.SaveAs(stream);
+            }
+            var parser = new ExcelFileParser();
+
+            stream.Position = 0;
+            var prices = parser.GetExcelDataTableForDataSource(new TemplateExcelDataSource { ExcelRangeName = "Prices" }, stream).Tables[0];
+            stream.Position = 0;
+            var people = parser.GetExcelDataTableForDataSource(new TemplateExcelDataSource { ExcelRangeName = "people" }, stream).Tables[0];
+
+            Assert.Equal("Prices", prices.TableName);
+            Assert.Equal(new[] { "Item", "Price" }, new[] { prices.Columns[0].ColumnName, prices.Columns[1].ColumnName });
+            Assert.Equal(2, prices.Rows.Count);
+            Assert.Equal(new object[] { "Tea", "1.5" }, prices.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "Cake", "2" }, prices.Rows[1].ItemArray);
+            Assert.Equal(new object[] { "Ann", "2020-01-02T00:00:00" }, people.Rows[0].ItemArray);
+        }
+    }
+}
