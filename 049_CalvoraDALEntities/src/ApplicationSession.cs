@@ -32,16 +32,16 @@ namespace Calvora.DAL.Entities
         /// <summary>
         /// A null ParentSessionId leaves the session without a parent.
         /// </summary>
-        [RelatedEntityAttribute(RelationType.OneToMany, "ParentSessionId")]
+        [RelatedEntity(RelationType.Parent, "ParentSessionId")]
         public ApplicationSession? ParentSession { get; set; }
 
-        [RelatedEntityList(RelationType.ManyToOne, "Id", requireAllEntities: false)]
+        [RelatedEntityList(RelationType.Child, "Id", false)]
         public ICollection<ApplicationSession> Children { get; set; }
 
-        [RelatedEntity(RelationType.ManyToOneNUllable, "SourceEntityTypeId")]
+        [RelatedEntity(RelationType.Requirement, "SourceEntityTypeId")]
         public EntityType? SourceEntityType { get; set; }
 
-        [RelatedEntityList(RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<Log> Logs { get; set; }
 
     }

@@ -15,13 +15,13 @@ public class ClipDynamicInputValue : NorleTroEntity
     public string ExtraInputValue { get; set; }
     public long? FileId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOneParent, foreignKey: nameof(InputFieldId))]
+    [RelatedEntity(RelationType.Parent, nameof(InputFieldId))]
     public TemplateInputField InputField { get; set; }
 
-    [RelatedEntity(RelationType.OneToManyChild, foreignKey: nameof(PlaylistElementId))]
+    [RelatedEntity(RelationType.Parent, nameof(PlaylistElementId))]
     public PlaylistElement PlaylistElement { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOneParent, foreignKey: nameof(FileId))]
+    [RelatedEntity(RelationType.Parent, nameof(FileId))]
     public File File { get; set; }
 
     /// <summary>
@@ -35,7 +35,7 @@ public class ClipDynamicInputValue : NorleTroEntity
         var existingEntity = await context.ClipDynamicInputValues.Where(m => m.Id == Id).FirstOrDefaultAsync().ConfigureAwait(false);
         if (existingEntity != null)
         {
-            EntityState = EntityState.Updated;
+            EntityState = EntityState.Modified;
             changes.Add(this);
         }
         else

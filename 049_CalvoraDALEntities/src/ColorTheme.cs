@@ -27,15 +27,15 @@ public class ColorTheme : NorleTroEntity, INorleTroEntityWithDates
     public System.DateTimeOffset LastUpdate { get; set; }
 
     /*relaciones inversas*/
-    [RelatedEntity(RelationType.OneToManyChild, foreignKey: nameof(DataGroupId))]
+    [RelatedEntity(RelationType.ParentContainer, nameof(DataGroupId))]
     public DataGroup DataGroup { get; set; }
 
-    [RelatedEntityList(RelationType.OneToManyParent, relatedEntityKey: nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<ColorThemeEntry> ColorThemeEntries { get; set; }
 
-    [RelatedEntityList(RelationType.OneToManyChild, relatedEntityKey: nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<TemplateColorTheme> TemplateColorThemes { get; set; }
-    [RelatedEntityList(RelationType.OneToManyChild, relatedEntityKey: nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<PlayerDisplayTemplateColorTheme> PlayerDisplayModelColorThemes { get; set; }
 
     /// <summary>
@@ -57,7 +57,7 @@ public class ColorTheme : NorleTroEntity, INorleTroEntityWithDates
                 changes.Add(entry);
                 entities.Add(entry);
             }
-            this.EntityState = EntityState.Updated;
+            this.EntityState = EntityState.Modified;
             changes.Add(this);
             // Iterates a snapshot of the collection.
             foreach (ColorThemeEntry entry in ColorThemeEntries.ToList())

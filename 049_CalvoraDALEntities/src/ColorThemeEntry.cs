@@ -18,6 +18,6 @@ public class ColorThemeEntry : NorleTroEntity, INorleTroEntityWithDates
     [ModificationDate]
     public System.DateTimeOffset LastUpdate { get; set; }
     /*relaciones inversas*/
-    [RelatedEntity(RelationType.OneToManyChild, foreignKey: nameof(ColorThemeId))]
+    [RelatedEntity(RelationType.Parent, nameof(ColorThemeId))]
     public ColorTheme ColorTheme { get; set; }
 }

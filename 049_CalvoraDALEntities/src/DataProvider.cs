@@ -4,7 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using System.Threading.Tasks;
-using Calvora.DAL.Common.Enum;
 using Microsoft.EntityFrameworkCore;
 using Calvora.Common;
 using EntityState = Calvora.Common.EntityState;
@@ -45,10 +44,10 @@ public class DataProvider : NorleTroEntity, INorleTroEntityWithDates
 
     public Guid Guid { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(DataGroupId), useID: false, nullable: false)]
+    [RelatedEntity(RelationType.ParentContainer, nameof(DataGroupId), false, false)]
     public DataGroup DataGroup { get; set; }
 
-    [RelatedEntityList(RelationType.OneToMany, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<DataProviderConfiguration> DataProviderConfigurations { get; set; }
 
     public ICollection<PlaylistElement> PlaylistElements { get; set; }

@@ -16,6 +16,6 @@ public class DataProviderConfiguration : NorleTroEntity
 
     public long DataProviderId { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(DataProviderId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DataProviderId))]
     public DataProvider DataProvider { get; set; } = null!;
 }

@@ -67,13 +67,13 @@ public class Directory : NorleTroEntity, INorleTroEntityWithDates
     /// GroupAccountId may be null, and then this navigation stays unset although it is declared
     /// non-nullable.
     /// </summary>
-    [RelatedEntity(RelationType.OneToOne, nameof(GroupAccountId))]
+    [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId))]
     public GroupAccount GroupAccount { get; set; } = null!;
 
-    [RelatedEntityList(RelationType.OneToMany, nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<DirectoryEntry> DirectoryEntries { get; set; }
     
-    [RelatedEntityList(RelationType.OneToOne, nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<DirectoryClip> DirectoryClips { get; set; }
     
     public ICollection<DirectoryComponentConfig> DirectoryComponentConfigs { get; set; }

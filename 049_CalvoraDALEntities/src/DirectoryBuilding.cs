@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using Calvora.Common;
-using Calvora.DAL.Common;
 namespace Calvora.DAL.Entities;
 
 /// <summary>
@@ -40,13 +39,13 @@ public class DirectoryBuilding : NorleTroEntity
     /// <summary>
     /// Tied one-to-one to a DirectoryEntry through this entity's own Id.
     /// </summary>
-    [RelatedEntity(RelationType.OneToOne, nameof(Id))]
+    [RelatedEntity(RelationType.Requirement, nameof(Id))]
     public DirectoryEntry DirectoryEntry { get; set; } = null!;
     
     /// <summary>
     /// Stays null whenever CityId is null.
     /// </summary>
-    [RelatedEntity(RelationType.ManyToOne, nameof(CityId))]
+    [RelatedEntity(RelationType.Requirement, nameof(CityId))]
     public WeatherCity? City { get; set; }
     
     public ICollection<DirectoryComponentConfig> DirectoryComponentConfigs { get; set; }

@@ -21,15 +21,15 @@ public class DirectoryCategory : NorleTroEntity
     
     public long? ImageFileId { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(Id))]
+    [RelatedEntity(RelationType.Requirement, nameof(Id))]
     public DirectoryEntry DirectoryEntry { get; set; } = null!;
     
     /// <summary>
     /// Null when no ImageFileId is set.
     /// </summary>
-    [RelatedEntity(RelationType.ManyToOne, nameof(ImageFileId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ImageFileId))]
     public File? ImageFile { get; set; }
     
-    [RelatedEntityList(RelationType.OneToOne, nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<DirectoryEntryCategory> DirectoryEntryCategories { get; set; }
 }

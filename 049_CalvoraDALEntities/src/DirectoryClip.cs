@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 
 namespace Calvora.DAL.Entities;
@@ -19,16 +20,16 @@ public class DirectoryClip : NorleTroEntity
 
     public bool UseCategoryFilter { get; set; }
     
-    [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryId))]
     public Directory? Directory { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(TemplateId))]
+    [RelatedEntity(RelationType.Requirement, nameof(TemplateId))]
     public Template? Template { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(PlaylistElementId))]
+    [RelatedEntity(RelationType.Requirement, nameof(PlaylistElementId))]
     public PlaylistElement PlaylistElement { get; set; } = null!;
     
-    [RelatedEntityList(RelationType.OneToMany, nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<DirectoryClipCategoryFilter> DirectoryClipCategoryFilters { get; set; }
 
     /// <summary>
@@ -65,7 +66,7 @@ public class DirectoryClip : NorleTroEntity
             // instead of inserting a new one.
             Id = clip.Id;
             
-            EntityState = EntityState.Updated;
+            EntityState = EntityState.Modified;
             
             changes.Add(this);
             
@@ -73,7 +74,7 @@ public class DirectoryClip : NorleTroEntity
             {                
                 if (!clip.DirectoryClipCategoryFilters.Any(db => db.DirectoryEntryId == filter.DirectoryEntryId))
                 {
-                    filter.EntityState = EntityState.New;
+                    filter.EntityState = EntityState.Added;
                     
                     changes.Add(filter);
                 }
@@ -89,13 +90,13 @@ public class DirectoryClip : NorleTroEntity
         }
         
         // No stored clip exists, so the clip and every filter are inserted.
-        EntityState = EntityState.New;
+        EntityState = EntityState.Added;
             
         changes.Add(this);
             
         foreach (var place in DirectoryClipCategoryFilters)
         {
-            place.EntityState = EntityState.New;
+            place.EntityState = EntityState.Added;
                     
             changes.Add(place);
         }

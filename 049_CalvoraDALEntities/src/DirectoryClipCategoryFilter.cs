@@ -12,10 +12,10 @@ public class DirectoryClipCategoryFilter : LinkNorleTroEntity
     
     public long DirectoryEntryId { get; set; }
     
-    [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryEntryId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryEntryId))]
     public DirectoryEntry DirectoryEntry { get; set; } = null!;
     
-    [RelatedEntity(RelationType.OneToOne, nameof(DirectoryClipId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryClipId))]
     public DirectoryClip DirectoryClip { get; set; } = null!;
     
     /// <summary>

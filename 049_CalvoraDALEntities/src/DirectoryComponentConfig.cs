@@ -30,21 +30,21 @@ public class DirectoryComponentConfig : NorleTroEntity
     
     public long? DirectoryLocationId { get; set; }
     
-    [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryId))]
     public Directory? Directory { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryBuildingId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryBuildingId))]
     public DirectoryBuilding? DirectoryBuilding { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryLocationId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryLocationId))]
     public DirectoryLocation? DirectoryLocation { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(ScheduleId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ScheduleId))]
     public Schedule? Schedule { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(ComponentId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ComponentId))]
     public TemplateComponent Component { get; set; } = null!;
 
-    [RelatedEntity(RelationType.OneToOne, nameof(DisplayTemplateId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DisplayTemplateId))]
     public PlayerDisplayTemplate DisplayTemplate { get; set; } = null!;
 }

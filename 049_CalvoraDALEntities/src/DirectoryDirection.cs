@@ -23,12 +23,12 @@ public class DirectoryDirection : NorleTroEntity
     
     public long DirectoryId { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(Id))]
+    [RelatedEntity(RelationType.Requirement, nameof(Id))]
     public DirectoryEntry DirectoryEntry { get; set; } = null!;
     
-    [RelatedEntityList(RelationType.OneToOne, nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<DirectoryRoomLocationDirection> DirectoryRoomLocationDirections { get; set; }
     
-    [RelatedEntity(RelationType.ManyToOne, nameof(ImageId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ImageId))]
     public File? Image { get; set; }
 }

@@ -10,9 +10,9 @@ public class DirectoryDock : NorleTroEntity
 {
     public long? DirectoryStatusId { get; set; }
     
-    [RelatedEntity(RelationType.OneToOne, nameof(Id))]
+    [RelatedEntity(RelationType.Requirement, nameof(Id))]
     public DirectoryEntry DirectoryEntry { get; set; } = null!;
     
-    [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryStatusId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryStatusId))]
     public DirectoryEntry? DirectoryStatus { get; set; }
 }

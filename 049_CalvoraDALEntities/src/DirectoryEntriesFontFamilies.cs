@@ -12,10 +12,10 @@ public class DirectoryEntriesFontFamilies : LinkNorleTroEntity
     
     public long FontFamilyId { get; set; }
     
-    [RelatedEntity(RelationType.OneToOne, nameof(DirectoryEntryId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryEntryId))]
     public DirectoryEntry DirectoryEntry { get; set; } = null!;
     
-    [RelatedEntity(RelationType.ManyToOne, nameof(FontFamilyId))]
+    [RelatedEntity(RelationType.Requirement, nameof(FontFamilyId))]
     public FontFamily FontFamily { get; set; } = null!;
     
     /// <summary>

@@ -93,7 +93,7 @@ namespace Calvora.DAL.Entities {
                 }
 
                 // Update
-                EntityState = EntityState.Updated;
+                EntityState = EntityState.Modified;
                 // In changes the entry sits after the link deletions and before the link
                 // additions.
                 changes.Add(this);
@@ -120,57 +120,57 @@ namespace Calvora.DAL.Entities {
             }
         }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryOffer.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryOffer.Id))]
         public DirectoryOffer DirectoryOffer { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryPartner.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryPartner.Id))]
         public DirectoryPartner DirectoryPartner { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryTenant.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryTenant.Id))]
         public DirectoryTenant DirectoryTenant { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryBuilding.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryBuilding.Id))]
         public DirectoryBuilding DirectoryBuilding { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryFloor.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryFloor.Id))]
         public DirectoryFloor DirectoryFloor { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryLocation.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryLocation.Id))]
         public DirectoryLocation DirectoryLocation { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryRoom.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryRoom.Id))]
         public DirectoryRoom DirectoryRoom { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryCategory.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryCategory.Id))]
         public DirectoryCategory DirectoryCategory { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryDirection.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryDirection.Id))]
         public DirectoryDirection DirectoryDirection { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectorySupplier.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectorySupplier.Id))]
         public DirectorySupplier DirectorySupplier { get; set; }
 
-        [RelatedEntity(RelationType.Oneway, nameof(DirectoryDock.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryDock.Id))]
         public DirectoryDock DirectoryDock { get; set; }
 
-        [RelatedEntity(RelationType.Create, nameof(DirectoryId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryId))]
         public Directory Directory { get; set; }
         public new bool Deleted { get => base.Deleted; set => base.Deleted = value; }
-        [RelatedEntityList(RelationType.Edit, nameof(DirectoryEntryCategory.Id), false)]
+        [RelatedEntityList(RelationType.Child, nameof(DirectoryEntryCategory.Id), false)]
         public ICollection<DirectoryEntryCategory> Categories { get; set; }
 
-        [RelatedEntityList(RelationType.Create, nameof(DirectoryDock.Id), false)]
+        [RelatedEntityList(RelationType.Child, nameof(DirectoryDock.Id), false)]
         public ICollection<DirectoryDock> DirectoryDocks { get; set; }
 
         public ICollection<DirectoryScheduleEntrySubject> DirectoryScheduleEntrySubjects { get; set; }
         public ICollection<DirectoryScheduleEntryCategory> DirectoryScheduleEntryCategories { get; set; }
         public ICollection<DirectoryClipCategoryFilter> DirectoryClipCategoryFilters { get; set; }
 
-        [RelatedEntityList(RelationType.Create, nameof(ScheduleClipResourceFilter.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(ScheduleClipResourceFilter.Id))]
         public ICollection<ScheduleClipResourceFilter> ScheduleClipResourceFilters { get; set; }
         public ICollection<DirectoryScheduleEntry> DirectoryScheduleEntries { get; set; }
 
-        [RelatedEntityList(RelationType.OnewayWithoutDelete, nameof(DirectoryEntriesFontFamilies.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(Id))]
         public ICollection<DirectoryEntriesFontFamilies> DirectoryEntriesFontFamilies { get; set; }
     }
 }

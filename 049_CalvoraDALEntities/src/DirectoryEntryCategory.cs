@@ -9,10 +9,10 @@ namespace Calvora.DAL.Entities {
         public long DirectoryEntryId { get; set; }
         public long DirectoryCategoryId { get; set; }
 
-        [RelatedEntity(RelationType.Create, nameof(DirectoryEntryId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryEntryId))]
         public DirectoryEntry DirectoryEntry { get; set; }
 
-        [RelatedEntity(RelationType.Edit, nameof(DirectoryCategoryId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryCategoryId))]
         public DirectoryCategory DirectoryCategory { get; set; }
     }
 }

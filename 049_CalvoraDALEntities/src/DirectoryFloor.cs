@@ -21,29 +21,29 @@ namespace Calvora.DAL.Entities {
         public long? FloorImageRotated270Id { get; set; }
         public long? DirectoryBuildingId { get; set; }
 
-        [RelatedEntity(RelationType.Edit, nameof(DirectoryBuildingId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryBuildingId))]
         public DirectoryBuilding DirectoryBuilding { get; set; }
 
-        [RelatedEntity(RelationType.Edit, nameof(FloorImageId))]
+        [RelatedEntity(RelationType.Requirement, nameof(FloorImageId))]
         public File FloorImage { get; set; }
 
-        [RelatedEntity(RelationType.Edit, nameof(FloorImageRotated90Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(FloorImageRotated90Id))]
         public File FloorImageRotated90 { get; set; }
 
-        [RelatedEntity(RelationType.Edit, nameof(FloorImageRotated180Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(FloorImageRotated180Id))]
         public File FloorImageRotated180 { get; set; }
 
-        [RelatedEntity(RelationType.Edit, nameof(FloorImageRotated270Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(FloorImageRotated270Id))]
         public File FloorImageRotated270 { get; set; }
 
-        [RelatedEntityList(RelationType.Oneway, nameof(DirectoryFloorPoint.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(DirectoryFloorPoint.Id))]
         public ICollection<DirectoryFloorPoint> DirectoryFloorPoints { get; set; }
 
         /// <summary>
         /// Unlike the other links, this names the entry's own Id rather than a foreign-key property
         /// on the floor.
         /// </summary>
-        [RelatedEntity(RelationType.Create, nameof(Entities.DirectoryEntry.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(Entities.DirectoryEntry.Id))]
         public DirectoryEntry DirectoryEntry { get; set; }
     }
 }

@@ -1,5 +1,5 @@
 using Calvora.Common;
-using Calvora.DAL.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 
@@ -35,7 +35,7 @@ public class DirectoryFloorPoint : NorleTroEntity
     public byte? PointSubType { get; set; }
     public string DefinitionId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOneFromChild, nameof(DirectoryFloorId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryFloorId), false)]
     public DirectoryFloor DirectoryFloor { get; set; }
     public ICollection<DirectoryFloorPointLink> FloorPointLinksFloorPointId1Navigation { get; set; }
     public ICollection<DirectoryFloorPointLink> FloorPointLinksFloorPointId2Navigation { get; set; }

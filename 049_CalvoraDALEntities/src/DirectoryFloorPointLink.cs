@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.DAL.Common;
 
 namespace Calvora.DAL.Entities;
 

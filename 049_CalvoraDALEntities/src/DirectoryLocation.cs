@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.DAL.Common;
 
 namespace Calvora.DAL.Entities;
 
@@ -29,14 +28,14 @@ public class DirectoryLocation : NorleTroEntity
     public decimal? OrientationAngle { get; set; }
     public byte Type { get; set; }
 
-    [RelatedEntityList(RelationType.NoRelation, nameof(FloorPointId), false)]
+    [RelatedEntityList(RelationType.Child, nameof(FloorPointId), false)]
     public DirectoryFloorPoint FloorPoint { get; set; }
 
     /// <summary>
     /// The entry is matched on this location's own Id, not on a separate foreign key, so both share
     /// one key.
     /// </summary>
-    [RelatedEntity(RelationType.ManyToOneFromChild, nameof(Id), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(Id), false)]
     public DirectoryEntry DirectoryEntry { get; set; }
 
     public ICollection<DirectoryRoomLocationDirection> DirectoryRoomLocationDirections { get; set; }

@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.DAL.Common;
 
 namespace Calvora.DAL.Entities;
 
@@ -20,16 +19,16 @@ public class DirectoryOffer : NorleTroEntity
     /// </summary>
     public long? DirectoryPartnerId { get; set; }
 
-    [RelatedEntity(RelationType.NoRelation, nameof(ImageFileId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(ImageFileId), false)]
     public File ImageFile { get; set; }
 
     /// <summary>
     /// The entry is matched on this offer's own Id, so the offer and its entry share one key.
     /// </summary>
-    [RelatedEntity(RelationType.ManyToOneFromChild, nameof(Id), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(Id), false)]
     public DirectoryEntry DirectoryEntry { get; set; }
 
-    [RelatedEntity(RelationType.NoRelation, nameof(DirectoryPartnerId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(DirectoryPartnerId), false)]
     public DirectoryPartner DirectoryPartner { get; set; }
 
 }

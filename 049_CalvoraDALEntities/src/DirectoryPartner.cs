@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.DAL.Common;
 using System.ComponentModel.DataAnnotations;
 
 namespace Calvora.DAL.Entities;
@@ -51,34 +50,34 @@ public class DirectoryPartner : NorleTroEntity
     [StringLength(150)]
     public string Email { get; set; }
 
-    [RelatedEntity(RelationType.NoRelation, nameof(LogoFrFileId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(LogoFrFileId), false)]
     public File LogoFrFile { get; set; }
 
-    [RelatedEntity(RelationType.NoRelation, nameof(LogoEnFileId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(LogoEnFileId), false)]
     public File LogoEnFile { get; set; }
 
-    [RelatedEntity(RelationType.NoRelation, nameof(ContactFrFileId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(ContactFrFileId), false)]
     public File ContactFrFile { get; set; }
 
-    [RelatedEntity(RelationType.NoRelation, nameof(ContactEnFileId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(ContactEnFileId), false)]
     public File ContactEnFile { get; set; }
 
-    [RelatedEntity(RelationType.NoRelation, nameof(ImageFrFileId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(ImageFrFileId), false)]
     public File ImageFrFile { get; set; }
 
-    [RelatedEntity(RelationType.NoRelation, nameof(ImageEnFileId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(ImageEnFileId), false)]
     public File ImageEnFile { get; set; }
 
     /// <summary>
     /// The entry is matched on this partner's own Id, so the partner and its entry share one key.
     /// </summary>
-    [RelatedEntity(RelationType.ManyToOneFromChild, nameof(Id), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(Id), false)]
     public DirectoryEntry DirectoryEntry { get; set; }
 
     /// <summary>
     /// The city is optional. A null CityId leaves City unset.
     /// </summary>
-    [RelatedEntity(RelationType.NoRelation, nameof(CityId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(CityId), false)]
     public WeatherCity City { get; set; }
 
     public ICollection<DirectoryOffer> DirectoryOffers { get; set; }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 
 namespace Calvora.DAL.Entities;
@@ -30,19 +31,19 @@ public class DirectoryRoom : NorleTroEntity
     public string DescriptionFr { get; set; }
     public DirectoryBuilding DirectoryBuilding { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, "ImageFileId", false)]
+    [RelatedEntity(RelationType.Requirement, "ImageFileId", false)]
     public File ImageFile { get; set; }
 
-    [RelatedEntityList(RelationType.OneToMany, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public ICollection<DirectoryRoomFloorPoint> DirectoryRoomFloorPoints { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, "Id", false)]
+    [RelatedEntity(RelationType.Requirement, "Id", false)]
     public DirectoryEntry DirectoryEntry { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, "DirectoryBuildingId", false)]
+    [RelatedEntity(RelationType.Requirement, "DirectoryBuildingId", false)]
     public DirectoryBuilding DirectoryEntryBuilding { get; set; }
 
-    [RelatedEntityList(RelationType.OneToMany, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public ICollection<DirectoryRoomLocationDirection> DirectoryRoomLocationDirectionLinks { get; set; }
 
     public ICollection<DirectoryTenantRoom> DirectoryTenantRooms { get; set; }
@@ -71,13 +72,13 @@ public class DirectoryRoom : NorleTroEntity
                          .Where(db => !DirectoryRoomFloorPoints
                              .Any(l => l.DirectoryFloorPointsId == db.DirectoryFloorPointsId)))
             {
-                db.EntityState = EntityState.Delete;
+                db.EntityState = EntityState.Deleted;
                 changes.Add(db);
                 trackedDeletedIds.Add(db);
             }
 
             // Mark parent as updated so it gets flushed back to DB
-            EntityState = EntityState.Update;
+            EntityState = EntityState.Modified;
             // The changes list receives deletions first, then the room, then new links.
             changes.Add(this);
 
@@ -86,10 +87,10 @@ public class DirectoryRoom : NorleTroEntity
                 if (!dbItem.DirectoryRoomFloorPoints.Any(db => db.DirectoryFloorPointsId == point.DirectoryFloorPointsId))
                 {
                     // New child (no matching record in DB) - create it
-                    point.EntityState = EntityState.Create;
+                    point.EntityState = EntityState.Added;
                     changes.Add(point);
                 }
-                else if (!trackedDeletedIds.Contains(point) && point.EntityState != EntityState.Delete)
+                else if (!trackedDeletedIds.Contains(point) && point.EntityState != EntityState.Deleted)
                 {
                     // Detach child from change tracking to prevent unintended
                     // EF Core side effects when no explicit state is set
@@ -100,14 +101,14 @@ public class DirectoryRoom : NorleTroEntity
         else
         {
             // New record - mark self and all children for creation
-            EntityState = EntityState.Create;
+            EntityState = EntityState.Added;
             changes.Add(this);
 
             // Every child is created whatever state it already had. An empty set leaves only the
             // room in changes.
             foreach (var point in DirectoryRoomFloorPoints)
             {
-                point.EntityState = EntityState.Create;
+                point.EntityState = EntityState.Added;
                 changes.Add(point);
             }
         }

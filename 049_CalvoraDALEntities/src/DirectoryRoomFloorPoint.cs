@@ -10,9 +10,9 @@ public class DirectoryRoomFloorPoint : NorleTroEntity
     public long DirectoryRoomId { get; set; }
     public long DirectoryFloorPointsId { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, "DirectoryRoomId", false)]
+    [RelatedEntity(RelationType.Requirement, "DirectoryRoomId", false)]
     public DirectoryRoom DirectoryRoom { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, "DirectoryFloorPointsId", false)]
+    [RelatedEntity(RelationType.Requirement, "DirectoryFloorPointsId", false)]
     public DirectoryFloorPoint DirectoryFloorPoint { get; set; }
 }

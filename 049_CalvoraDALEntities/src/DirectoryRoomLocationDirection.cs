@@ -14,12 +14,12 @@ public class DirectoryRoomLocationDirection : NorleTroEntity
     public long DirectoryLocationId { get; set; }
     public long DirectoryDirectionId { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, "DirectoryRoomId", false)]
+    [RelatedEntity(RelationType.Requirement, "DirectoryRoomId", false)]
     public DirectoryRoom DirectoryRoom { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, "DirectoryLocationId", false)]
+    [RelatedEntity(RelationType.Requirement, "DirectoryLocationId", false)]
     public DirectoryLocation DirectoryLocation { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, "DirectoryDirectionId", false)]
+    [RelatedEntity(RelationType.Requirement, "DirectoryDirectionId", false)]
     public DirectoryDirection DirectoryDirection { get; set; }
 }

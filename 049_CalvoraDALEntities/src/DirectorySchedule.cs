@@ -26,13 +26,13 @@ namespace Calvora.DAL.Entities
             ResourceTypes = new HashSet<DirectoryScheduleResourceType>();
         }
         public long DirectoryId { get; set; }
-        [RelatedEntity(RelationType.ExclusiveOneToOne, nameof(Schedule.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(Schedule.Id))]
         public Schedule Schedule { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryId))]
         public Directory Directory { get; set; }
-        [RelatedEntityList(RelationType.OneToMany, nameof(Id))]
+        [RelatedEntityList(RelationType.Child, nameof(Id))]
         public ICollection<DirectoryScheduleSubjectType> SubjectTypes { get; set; }
-        [RelatedEntityList(RelationType.OneToMany, nameof(Id))]
+        [RelatedEntityList(RelationType.Child, nameof(Id))]
         public ICollection<DirectoryScheduleResourceType> ResourceTypes { get; set; }
 
         public override async Task BeforeTrackAsync(IxraNix context, List<IDataBaseEntity<IxraNix>> changes)
@@ -74,7 +74,7 @@ namespace Calvora.DAL.Entities
                 {
                     if (!original.DirectorySchedule.SubjectTypes.Any(db => db.SubjectType == filter.SubjectType))
                     {
-                        filter.EntityState = EntityState.Created;
+                        filter.EntityState = EntityState.Added;
                         changes.Add(filter);
                     }
                     else if (!subjectTypesChanged.Contains(filter))
@@ -88,7 +88,7 @@ namespace Calvora.DAL.Entities
                 {
                     if (!original.DirectorySchedule.ResourceTypes.Any(db => db.ResourceType == filter.ResourceType))
                     {
-                        filter.EntityState = EntityState.Created;
+                        filter.EntityState = EntityState.Added;
                         changes.Add(filter);
                     }
                     else if (!resourceTypesChanged.Contains(filter))
@@ -106,15 +106,15 @@ namespace Calvora.DAL.Entities
                 // new.
                 foreach (DirectoryScheduleSubjectType db in SubjectTypes)
                 {
-                    db.EntityState = EntityState.Created;
+                    db.EntityState = EntityState.Added;
                     changes.Add(db);
                 }
                 foreach (DirectoryScheduleResourceType db in ResourceTypes)
                 {
-                    db.EntityState = EntityState.Created;
+                    db.EntityState = EntityState.Added;
                     changes.Add(db);
                 }
-                EntityState = EntityState.Created;
+                EntityState = EntityState.Added;
             }
             // This entity is added after all of its type changes.
             changes.Add(this);

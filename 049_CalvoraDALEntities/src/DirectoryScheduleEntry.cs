@@ -12,9 +12,9 @@ namespace Calvora.DAL.Entities
         public DirectoryScheduleEntry() { }
         
         public long ResourceId { get; set; }
-        [RelatedEntity(RelationType.ExclusiveOneToOne, nameof(ScheduleEntry.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(ScheduleEntry.Id))]
         public ScheduleEntry ScheduleEntry { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, nameof(ResourceId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ResourceId))]
         public DirectoryEntry Resource { get; set; }
 
     }

@@ -12,9 +12,9 @@ namespace Calvora.DAL.Entities
     {
         public long ScheduleEntryId { get; set; }
         public long DirectoryEntryId { get; set; }
-        [RelatedEntity(RelationType.ExclusiveOneToOne, nameof(ScheduleEntryId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ScheduleEntryId))]
         public ScheduleEntry ScheduleEntry { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryEntryId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryEntryId))]
         public DirectoryEntry DirectoryEntry { get; set; }
 
         public override object GetIdentifier()

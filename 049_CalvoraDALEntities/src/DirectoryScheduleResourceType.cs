@@ -9,7 +9,7 @@ namespace Calvora.DAL.Entities
     {
         public long ScheduleId { get; set; }
         public byte ResourceType { get; set; }
-        [RelatedEntity(RelationType.ExclusiveOneToOne)]
+        [RelatedEntity(RelationType.Requirement)]
         public DirectorySchedule DirectorySchedule { get; set; }
         public override object GetIdentifier()
         {

@@ -12,7 +12,7 @@ namespace Calvora.DAL.Entities
         /// A byte, so it holds values 0 to 255.
         /// </summary>
         public byte SubjectType { get; set; }
-        [RelatedEntity(RelationType.ExclusiveOneToOne)]
+        [RelatedEntity(RelationType.Requirement)]
         public DirectorySchedule DirectorySchedule { get; set; }
         public override object GetIdentifier()
         {

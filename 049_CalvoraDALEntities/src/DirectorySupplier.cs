@@ -8,7 +8,7 @@ namespace Calvora.DAL.Entities
     /// </summary>
     public class DirectorySupplier : NorleTroEntity
     {
-        [RelatedEntity(RelationType.ExclusiveOneToOne, nameof(DirectoryEntry.Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryEntry.Id))]
         public DirectoryEntry DirectoryEntry { get; set; }
 
         public decimal Grade { get; set; }

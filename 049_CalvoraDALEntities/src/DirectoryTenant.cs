@@ -4,6 +4,7 @@ namespace Calvora.DAL.Entities
     using System.ComponentModel.DataAnnotations;
     using System.Linq;
     using Calvora.Common;
+    using EntityState = Calvora.Common.EntityState;
     using Microsoft.EntityFrameworkCore;
     using System.Threading.Tasks;
 
@@ -73,26 +74,26 @@ namespace Calvora.DAL.Entities
         /// <summary>
         ///     Relación a la entada directory a la cual tiene asociado
         /// </summary>
-        [RelatedEntity(RelationType.OneToMany, nameof(Id), false, false)]
+        [RelatedEntity(RelationType.Parent, nameof(Id), false, false)]
         public DirectoryEntry DirectoryEntry { get; set; }
 
         /// <summary>
         ///     Relación a la table DirectoryTenantRooms
         /// </summary>
-        [RelatedEntityList(RelationType.ManyToMany, nameof(Id), false)]
+        [RelatedEntityList(RelationType.Link, nameof(Id), false)]
         public ICollection<DirectoryTenantRoom> DirectoryTenantRooms { get; set; }
 
         /// <summary>
         ///     Relación al archivo logo en francés.
         /// </summary>
-        [RelatedEntity(RelationType.ToOne, nameof(LogoFrId), false, false)]
+        [RelatedEntity(RelationType.Requirement, nameof(LogoFrId), false, false)]
         public File LogoFr { get; set; }
 
 
         /// <summary>
         ///     Relación al archivo logo en inglés.
         /// </summary>
-        [RelatedEntity(RelationType.ToOne, nameof(LogoEnId), false, false)]
+        [RelatedEntity(RelationType.Requirement, nameof(LogoEnId), false, false)]
         public File LogoEn { get; set; }
 
         #endregion

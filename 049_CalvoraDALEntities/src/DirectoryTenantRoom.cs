@@ -15,7 +15,7 @@ namespace Calvora.DAL.Entities
         /// <summary>
         ///     Relación a  la table DirectoryTenant
         /// </summary>
-        [RelatedEntity(RelationType.OneToMany, nameof(DirectoryTenantId), false, false)]
+        [RelatedEntity(RelationType.Parent, nameof(DirectoryTenantId), false, false)]
         public DirectoryTenant DirectoryTenant { get; set; }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Calvora.DAL.Entities
         /// <summary>
         ///     Relación a la table DirectoryRoom
         /// </summary>
-        [RelatedEntity(RelationType.ToOne, nameof(DirectoryRoomId), false, false)]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryRoomId), false, false)]
         public DirectoryRoom DirectoryRoom { get; set; }
     }
 }

@@ -60,7 +60,7 @@ namespace Calvora.DAL.Entities
         /// <summary>
         ///     Player display
         /// </summary>
-        [RelatedEntity(RelationType.OneToMany, nameof(DisplayId), false, false)]
+        [RelatedEntity(RelationType.Parent, nameof(DisplayId), false, false)]
         public PlayerDisplay Display { get; set; }
 
         #endregion

@@ -5,6 +5,7 @@ namespace Calvora.DAL.Entities
     using Microsoft.EntityFrameworkCore;
     using System.Threading.Tasks;
     using Calvora.Common;
+    using EntityState = Calvora.Common.EntityState;
 
     /// <summary>
     ///     Determina los parámetros de monitoreo del display
@@ -62,7 +63,7 @@ namespace Calvora.DAL.Entities
         /// <summary>
         ///     Navigation property between display notifications configurations
         /// </summary>
-        [RelatedEntity(RelationType.OneToMany, nameof(DisplayId), false, false)]
+        [RelatedEntity(RelationType.Parent, nameof(DisplayId), false, false)]
         public PlayerDisplay Display { get; set; }
 
         /// <summary>

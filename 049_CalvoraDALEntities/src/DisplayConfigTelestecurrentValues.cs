@@ -26,7 +26,7 @@ namespace Calvora.DAL.Entities
 
         public byte OperationStatus { get; set; }
 
-        [RelatedEntity(Common.RelationType.OneToOne, "DisplayId")]
+        [RelatedEntity(Common.RelationType.Requirement, "DisplayId")]
         public PlayerDisplay Display { get; set; }
 
 

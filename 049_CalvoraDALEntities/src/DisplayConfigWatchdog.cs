@@ -27,7 +27,7 @@ namespace Calvora.DAL.Entities
         [ModificationDate]
 		public DateTimeOffset LastUpdate { get; set; }
 
-        [RelatedEntity(Common.RelationType.OneToOne, "DisplayId")]
+        [RelatedEntity(Common.RelationType.Requirement, "DisplayId")]
         public PlayerDisplay Display { get; set; }
 
 		/// <summary>

@@ -24,7 +24,7 @@ namespace Calvora.DAL.Entities
         public byte? StatusChecked { get; set; }
         public byte? OperationStatus { get; set; }
 
-        [RelatedEntity(Common.RelationType.OneToOne, "DisplayId")]
+        [RelatedEntity(Common.RelationType.Requirement, "DisplayId")]
         public PlayerDisplay Display { get; set; }
     }
 }

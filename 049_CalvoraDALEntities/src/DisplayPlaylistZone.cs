@@ -19,11 +19,11 @@ namespace Calvora.DAL.Entities
         [ModificationDate]
 		public DateTimeOffset LastUpdate { get; set; }
 
-        [RelatedEntity(Common.RelationType.OneToOne, "DisplayId")]
+        [RelatedEntity(Common.RelationType.Requirement, "DisplayId")]
         public PlayerDisplayTemplate Display { get; set; }
-        [RelatedEntity(Common.RelationType.OneToMany, "PlaylistId")]
+        [RelatedEntity(Common.RelationType.Parent, "PlaylistId")]
         public Playlist Playlist { get; set; }
-        [RelatedEntity(Common.RelationType.OneToMany, "TemplateComponentId")]
+        [RelatedEntity(Common.RelationType.Parent, "TemplateComponentId")]
         public TemplateComponent TemplateComponent { get; set; }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Calvora.DAL.Entities
                         // stored, or that row is already marked Deleted, it is not added here.
                         if (e.Id == this.Id)
                         {
-                            EntityState = EntityState.Upsert;
+                            EntityState = EntityState.Modified;
                             changes.Add(this);
                         }
                         else

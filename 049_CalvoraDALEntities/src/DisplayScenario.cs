@@ -23,14 +23,14 @@ namespace Calvora.DAL.Entities
         [ModificationDate]
 		public DateTimeOffset LastUpdate { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, "DataGroupId")]
+        [RelatedEntity(RelationType.ParentContainer, "DataGroupId")]
         public DataGroup DataGroup { get; set; }
-        [RelatedEntity(RelationType.OneToMany, "TemplateId")]
+        [RelatedEntity(RelationType.Parent, "TemplateId")]
         public Template Template { get; set; }
         /// <summary>
         /// The many-to-one link to PlayerDisplay is keyed on this scenario's Id.
         /// </summary>
-        [RelatedEntityList(RelationType.ManyToOne, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<PlayerDisplay> PlayerDisplay { get; set; }
     }
 }

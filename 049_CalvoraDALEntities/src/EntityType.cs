@@ -24,11 +24,11 @@ namespace Calvora.DAL.Entities
         [StringLength(200)]
         public string ClassName { get; set; }
 
-        [RelatedEntityList(RelationType.OneToOne, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<ApplicationSession> ApplicationSessions { get; set; }
-        [RelatedEntityList(RelationType.OneToOne, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<Log> Logs { get; set; }
-        [RelatedEntityList(RelationType.OneToOne, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<LogsEntityName> LogsEntityNames { get; set; }
     }
 }

@@ -40,7 +40,7 @@ namespace Calvora.DAL.Entities
 		/// </summary>
 		public long? UserId { get; set; }
 
-        [RelatedEntity(RelationType.OneToMany, "UserId")]
+        [RelatedEntity(RelationType.Parent, "UserId")]
         public Iuser User { get; set; }
 
 		public string Content { get; set; }

@@ -18,7 +18,7 @@ namespace Calvora.DAL.Entities
         [Required]
         public string Identifier { get; set; }
 
-        [RelatedEntity(RelationType.OneToMany, "EntityUpdateId")]
+        [RelatedEntity(RelationType.Parent, "EntityUpdateId")]
         public EntityUpdate EntityUpdate { get; set; }
     }
 }

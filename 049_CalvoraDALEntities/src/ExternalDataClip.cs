@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 
 namespace Calvora.DAL.Entities
@@ -48,16 +49,16 @@ namespace Calvora.DAL.Entities
         public string? DataProcessor { get; set; }
         public string? DataProcessorParameter { get; set; }
 
-        [RelatedEntity(RelationType.ParentEntity, nameof(DataNafileId))]
+        [RelatedEntity(RelationType.Parent, nameof(DataNafileId))]
         public File? DataNafile { get; set; }
 
-        [RelatedEntity(RelationType.ParentEntity, nameof(LinkedFileId))]
+        [RelatedEntity(RelationType.Parent, nameof(LinkedFileId))]
         public File? LinkedFile { get; set; }
 
-        [RelatedEntity(RelationType.ParentEntity, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Parent, nameof(TemplateId))]
         public Template Template { get; set; } = null!;
 
-        [RelatedEntity(RelationType.ChildEntity, nameof(PlaylistElementId))]
+        [RelatedEntity(RelationType.Parent, nameof(PlaylistElementId))]
         public PlaylistElement PlaylistElement { get; set; } = null!;
 
         [RelatedEntity(RelationType.Link, nameof(Id))]
@@ -83,12 +84,12 @@ namespace Calvora.DAL.Entities
                 context.Detach(this);
                 this.Id = db.Id;
 
-                this.EntityState = Common.EntityState.Updated;
+                this.EntityState = Common.EntityState.Modified;
                 changes.Add(this);
             }
             else
             {
-                this.EntityState = Common.EntityState.New;
+                this.EntityState = Common.EntityState.Added;
                 changes.Add(this);
             }
 
@@ -100,12 +101,12 @@ namespace Calvora.DAL.Entities
                 // inserted.
                 if(db?.ExternalDataClipParkingSettings == null)
                 {
-                    ExternalDataClipParkingSettings.EntityState = Common.EntityState.New;
+                    ExternalDataClipParkingSettings.EntityState = Common.EntityState.Added;
                     changes.Add(ExternalDataClipParkingSettings);
 
                     foreach(var status in ExternalDataClipParkingSettings.ExternalDataClipParkingSettingsStatusFilters)
                     {
-                        status.EntityState = Common.EntityState.New;
+                        status.EntityState = Common.EntityState.Added;
                         changes.Add(status);
                     }
                 }
@@ -126,7 +127,7 @@ namespace Calvora.DAL.Entities
                     // The settings row shares the clip's key. A clip with Id 42 has settings with
                     // Id 42.
                     ExternalDataClipParkingSettings.Id = Id;
-                    ExternalDataClipParkingSettings.EntityState = Common.EntityState.Updated;
+                    ExternalDataClipParkingSettings.EntityState = Common.EntityState.Modified;
                     changes.Add(ExternalDataClipParkingSettings);
 
                     foreach (var status in ExternalDataClipParkingSettings.ExternalDataClipParkingSettingsStatusFilters.ToList())
@@ -134,14 +135,14 @@ namespace Calvora.DAL.Entities
                         // A Status that is not stored yet is inserted.
                         if (!db.ExternalDataClipParkingSettings.ExternalDataClipParkingSettingsStatusFilters.Any(db => db.Status == status.Status))
                         {
-                            status.EntityState = Common.EntityState.New;
+                            status.EntityState = Common.EntityState.Added;
                             changes.Add(status);
                         }
                         else if(!added.Contains(status))
                         {
                             // A Status that is already stored is detached so it is not written
                             // again.
-                            context.Entry(status).State = EntityState.Detached;
+                            context.Entry(status).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
                         }
                     }
                 }

@@ -9,7 +9,7 @@ namespace Calvora.DAL.Entities
     [System.ComponentModel.DataAnnotations.Schema.Table("ExternalDataClipParkingSettings")]
     public class ExternalDataClipParkingSettings : NorleTroEntity
     {
-        [RelatedEntity(RelationType.ChildEntity, nameof(Id))]
+        [RelatedEntity(RelationType.Parent, nameof(Id))]
         public ExternalDataClip ExternalDataClip { get; set; } = null!;
         public int? MinimumAvailablePlaces { get; set; }
         public double? MinimumAvailablePlacesPercent { get; set; }
@@ -17,7 +17,7 @@ namespace Calvora.DAL.Entities
         /// <summary>
         /// Starts as an empty set, so it is not null unless it is assigned null.
         /// </summary>
-        [RelatedEntityList(RelationType.Link, nameof(ExternalDataClipParkingSettingsStatusFilter.Id))]
+        [RelatedEntityList(RelationType.Link, nameof(Id))]
         public ICollection<ExternalDataClipParkingSettingsStatusFilter> ExternalDataClipParkingSettingsStatusFilters
         {
             get; set;

@@ -8,7 +8,7 @@ namespace Calvora.DAL.Entities
         public long ExternalDataClipParkingSettingsId { get; set; }
         public byte Status { get; set; }
 
-        [RelatedEntity(RelationType.ChildEntity, nameof(ExternalDataClipParkingSettingsId))]
+        [RelatedEntity(RelationType.Parent, nameof(ExternalDataClipParkingSettingsId))]
         public ExternalDataClipParkingSettings ExternalDataClipParkingSettings { get; set; } = null!;
 
 

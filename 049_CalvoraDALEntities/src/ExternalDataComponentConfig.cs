@@ -50,15 +50,15 @@ namespace Calvora.DAL.Entities
         [System.ComponentModel.DataAnnotations.StringLength(1)]
         public string? Delimiter { get; set; }
 
-        [RelatedEntity(RelationType.ParentEntity, nameof(ComponentId))]
+        [RelatedEntity(RelationType.Parent, nameof(ComponentId))]
         public TemplateComponent Component { get; set; } = null!;
 
-        [RelatedEntity(RelationType.ChildEntity, nameof(DisplayTemplateId))]
+        [RelatedEntity(RelationType.Parent, nameof(DisplayTemplateId))]
         public PlayerDisplayTemplate DisplayTemplate { get; set; } = null!;
 
         public long? LinkedFileId { get; set; }
 
-        [RelatedEntity(RelationType.ParentEntity, nameof(LinkedFileId))]
+        [RelatedEntity(RelationType.Parent, nameof(LinkedFileId))]
         public File? LinkedFile { get; set; }
     }
 }

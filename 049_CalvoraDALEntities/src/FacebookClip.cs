@@ -12,10 +12,10 @@ namespace Calvora.DAL.Entities
         public long PlaylistElementId { get; set; }
         public long TemplateId { get; set; }
 
-        [RelatedEntity(RelationType.ParentEntity, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Parent, nameof(TemplateId))]
         public Template Template { get; set; } = null!;
 
-        [RelatedEntity(RelationType.ChildEntity, nameof(PlaylistElementId))]
+        [RelatedEntity(RelationType.Parent, nameof(PlaylistElementId))]
         public PlaylistElement PlaylistElement { get; set; } = null!;
 
         public byte ContentToDisplay { get; set; }
@@ -38,12 +38,12 @@ namespace Calvora.DAL.Entities
                 context.Detach(this);
                 this.Id = db.Id;
 
-                this.EntityState = Common.EntityState.Updated;
+                this.EntityState = Common.EntityState.Modified;
                 changes.Add(this);
             }
             else
             {
-                this.EntityState = Common.EntityState.New;
+                this.EntityState = Common.EntityState.Added;
                 changes.Add(this);
             }
         }

@@ -14,7 +14,7 @@ public class FileClip: NorleTroEntity
         public long FileId { get; set; }
         public byte PlaylengthDeterminedByFile { get; set; }
         public byte PlayFullScreen { get; set; }
-        [RelatedEntity(RelationType.Reference, "FileId", false, false)]
+        [RelatedEntity(RelationType.Requirement, "FileId", false, false)]
         public File File { get; set; }
         [RelatedEntity(RelationType.Parent, "PlaylistElementId", false, false)]
         public PlaylistElement PlaylistElement { get; set; }

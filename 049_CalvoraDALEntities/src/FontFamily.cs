@@ -27,21 +27,21 @@ public class FontFamily : NorleTroEntity
 	[ModificationDate]public DateTimeOffset DateUpdate { get; set; }
 
 	// RELACIONES
-	[RelatedEntity(RelationType.OneToMany,nameof(GroupAccountId))]
+	[RelatedEntity(RelationType.ParentContainer,nameof(GroupAccountId))]
 	public GroupAccount GroupAccount { get; set; }
-	[RelatedEntityList(RelationType.ManyToOne,nameof(Id))]
+	[RelatedEntityList(RelationType.Child,nameof(Id))]
 	public ICollection<FontFamilyMember> FontFamilyMembers { get; set; }
-	[RelatedEntityList(RelationType.OneToMany,nameof(Id))]
+	[RelatedEntityList(RelationType.Child,nameof(Id))]
 	public ICollection<DirectoryEntriesFontFamilies> DirectoryEntriesFontFamilies { get; set; }
-	[RelatedEntityList(RelationType.OneToMany,nameof(Id))]
+	[RelatedEntityList(RelationType.Child,nameof(Id))]
 	public ICollection<MessageItemFontFamilies> MessageItemFontFamilies { get; set; }
-	[RelatedEntityList(RelationType.OneToMany,nameof(Id))]
+	[RelatedEntityList(RelationType.Child,nameof(Id))]
 	public ICollection<TemplatesFontFamilies> TemplatesFontFamilies { get; set; }
-	[RelatedEntityList(RelationType.OneToMany,nameof(Id))]
+	[RelatedEntityList(RelationType.Child,nameof(Id))]
 	public ICollection<PlaylistElementsFontFamilies> PlaylistElementsFontFamilies { get; set; }
-	[RelatedEntityList(RelationType.OneToMany,nameof(Id))]
+	[RelatedEntityList(RelationType.Child,nameof(Id))]
 	public ICollection<PlayerDisplayTemplatesFontFamilies> PlayerDisplayTemplatesFontFamilies { get; set; }
-	[RelatedEntityList(RelationType.OneToMany,nameof(Id))]
+	[RelatedEntityList(RelationType.Child,nameof(Id))]
 	public ICollection<PlayerUrgentMessageConfigsFontFamilies> PlayerUrgentMessageConfigsFontFamilies { get; set; }
 
 	// MÉTODOS DE VALIDACIÓN

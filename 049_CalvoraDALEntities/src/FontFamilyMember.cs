@@ -18,15 +18,15 @@ public class FontFamilyMember : NorleTroEntity
 	public long FontStretchId { get; set; }
 
 	// RELACIONES
-	[RelatedEntity(RelationType.OneToMany,nameof(FontFamilyId))]
+	[RelatedEntity(RelationType.Parent,nameof(FontFamilyId))]
 	public FontFamily FontFamily { get; set; }
-	[RelatedEntity(RelationType.ManyToMany,nameof(FontFileId))]
+	[RelatedEntity(RelationType.Requirement,nameof(FontFileId))]
 	public FontFile FontFile { get; set; }
-	[RelatedEntity(RelationType.ManyToMany,nameof(FontStretchId))]
+	[RelatedEntity(RelationType.Requirement,nameof(FontStretchId))]
 	public FontStretch FontStretch { get; set; }
-	[RelatedEntity(RelationType.ManyToMany,nameof(FontStyleId))]
+	[RelatedEntity(RelationType.Requirement,nameof(FontStyleId))]
 	public FontStyle FontStyle { get; set; }
-	[RelatedEntity(RelationType.ManyToMany,nameof(FontWeightId))]
+	[RelatedEntity(RelationType.Requirement,nameof(FontWeightId))]
 	public FontWeight FontWeight { get; set; }
 
 	// MÉTODOS DE VALIDACIÓN

@@ -17,7 +17,7 @@ public class FontFile : NorleTroEntity
 	public string FileStyle { get; set; }
 
 	// RELACIONES
-	[RelatedEntityList(RelationType.OneToMany,nameof(Id))]
+	[RelatedEntityList(RelationType.Child,nameof(Id))]
 	public ICollection<FontFamilyMember> FontFamilyMembers { get; set; }
 
 	// MÉTODOS DE VALIDACIÓN

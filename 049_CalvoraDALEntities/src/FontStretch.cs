@@ -15,7 +15,7 @@ public class FontStretch : NorleTroEntity
 	public string Name { get; set; }
 
 	// RELACIONES
-	[RelatedEntityList(RelationType.OneToMany,nameof(Id))]
+	[RelatedEntityList(RelationType.Child,nameof(Id))]
 	public ICollection<FontFamilyMember> FontFamilyMembers { get; set; }
 
 	// MÉTODOS DE VALIDACIÓN

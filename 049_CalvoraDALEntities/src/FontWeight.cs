@@ -19,7 +19,7 @@ namespace Calvora.DAL.Entities
         public short Value { get; set; }
         public string Name { get; set; }
 
-        [RelatedEntityList(RelationType.OneToMany, "Id", false)]
+        [RelatedEntityList(RelationType.Child, "Id", false)]
         public ICollection<FontFamilyMember> FontFamilyMembers { get; set; }
 
         /// <summary>

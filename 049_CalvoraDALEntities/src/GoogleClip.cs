@@ -14,7 +14,7 @@ namespace Calvora.DAL.Entities
 
         public string Url { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, "PlaylistElementId", false, false)]
+        [RelatedEntity(RelationType.Requirement, "PlaylistElementId", false, false)]
         public PlaylistElement PlaylistElement { get; set; }
 
         public override async Task BeforeTrackAsync(IxraNix context, List<IDataBaseEntity<IxraNix>> changes)

@@ -1,4 +1,5 @@
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;

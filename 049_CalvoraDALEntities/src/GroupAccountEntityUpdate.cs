@@ -18,10 +18,10 @@ public class GroupAccountEntityUpdate : NorleTroEntity
     [ModificationDate]
     public DateTimeOffset LastUpdate { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(GroupAccountId))]
+    [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId))]
     public GroupAccount GroupAccount { get; set; } = null!;
 
-    [RelatedEntity(RelationType.OneToMany, nameof(EntityUpdateId))]
+    [RelatedEntity(RelationType.Parent, nameof(EntityUpdateId))]
     public EntityUpdate EntityUpdate { get; set; } = null!;
 
 }

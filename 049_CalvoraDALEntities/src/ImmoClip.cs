@@ -1,4 +1,5 @@
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
@@ -46,10 +47,10 @@ namespace Calvora.DAL.Entities
 
         #region Virtual
 
-        [RelatedEntity(RelationType.ManyToOne, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         public Template Template { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, "PlaylistElementId")]
+        [RelatedEntity(RelationType.Requirement, "PlaylistElementId")]
         public PlaylistElement PlaylistElement { get; set; }
 
         public ICollection<ImmoClipListingOptions> ImmoClipListingOptions { get; set; }

@@ -1,4 +1,5 @@
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
@@ -20,7 +21,7 @@ namespace Calvora.DAL.Entities
 
         #region Virtual
 
-        [RelatedEntity(RelationType.OneToOne, "PlaylistElementId")]
+        [RelatedEntity(RelationType.Requirement, "PlaylistElementId")]
         public PlaylistElement PlaylistElement { get; set; }
 
         /// <summary>

@@ -89,13 +89,13 @@ public class Iuser : NorleTroEntity, INorleTroEntityWithDates
     public int TwoFactorFailedCount { get; set; }
     public bool MustChangePassword { get; set; }
 
-    [RelatedEntity(RelationType.OneToMany, nameof(GroupAccountId), false)]
+    [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId), false)]
     public GroupAccount GroupAccount { get; set; }
 
     /// <summary>
     /// Linked through this user's own Id rather than a separate foreign key column.
     /// </summary>
-    [RelatedEntity(RelationType.JoinedManyToOne, nameof(Id))]
+    [RelatedEntity(RelationType.Requirement, nameof(Id))]
     public PlayerAlertUserPreferences PlayerAlertUserPreferences { get; set; }
 
     /// <summary>
@@ -104,28 +104,28 @@ public class Iuser : NorleTroEntity, INorleTroEntityWithDates
     /// </summary>
     public ICollection<File> Files { get; set; }
 
-    [RelatedEntityList(RelationType.JoinedManyToOne, nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<LinkIuserRole> LinkIuserRoles { get; set; }
 
-    [RelatedEntityList(RelationType.JoinedManyToOne, nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<LinkIuserWebPermission> LinkIuserWebPermissions { get; set; }
 
     public ICollection<UserLandingSettings> UserLandingSettings { get; set; }
 
-    [RelatedEntityList(RelationType.JoinedManyToOne, nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<UserObjectSpecialPermission> UserObjectSpecialPermissions { get; set; }
 
     public ICollection<PlayerActivationPin> PlayerActivationPins { get; set; }
     public ICollection<PlayerActivationSerial> PlayerActivationSerials { get; set; }
 
-    [RelatedEntityList(RelationType.JoinedManyToOne, nameof(Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<LinkIUserGroupAccount> LinkIUserGroupAccounts { get; set; }
 
     /// <summary>
     /// Many-to-many keyed on this user's Id. A landing page also carries its owner in
     /// LandingPage.UserId.
     /// </summary>
-    [RelatedEntityList(RelationType.ManyToMany, nameof(Id))]
+    [RelatedEntityList(RelationType.Link, nameof(Id))]
     public ICollection<LandingPage> LandingPages { get; set; }
 
     public ICollection<PlayerStatusMaintenance> PlayerStatusMaintenances { get; set; }
@@ -134,7 +134,7 @@ public class Iuser : NorleTroEntity, INorleTroEntityWithDates
     public ICollection<LinkPartnerUserPlayer> LinkPartnerUserPlayers { get; set; }
     public ICollection<PartnerForm> PartnerForms { get; set; }
 
-    [RelatedEntityList(RelationType.ManyToMany, nameof(Id))]
+    [RelatedEntityList(RelationType.Link, nameof(Id))]
     public ICollection<LinkIUserLoginProvider> LinkIUserLoginProviders { get; set; } // To Join with LinkIUserLoginProvider and LoginProvider
 
     public ICollection<TwoFactorRememberMeToken> TwoFactorRememberMeTokens { get; set; }

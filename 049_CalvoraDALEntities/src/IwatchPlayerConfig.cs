@@ -31,7 +31,7 @@ public class IwatchPlayerConfig : NorleTroEntity, INorleTroEntityWithDates
     /// Player is resolved through this config's own Id, so the config and its player share the same
     /// key value.
     /// </summary>
-    [RelatedEntity(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(Id), false)]
     public Player Player { get; set; }
 
     // IwatchPlayer Logs Sending configuartion

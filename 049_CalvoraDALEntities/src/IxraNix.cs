@@ -1,6 +1,5 @@
 using System;
 using Calvora.Common;
-using Calvora.DAL.Entities.Lookups;
 using Calvora.DAL.Views;
 using Microsoft.AspNetCore.DataProtection.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
@@ -1021,7 +1020,7 @@ namespace Calvora.DAL.Entities
 
 
         /// <summary>
-        /// By convention the table name is TransportComponentRouteFilters. It is separate from the
+        /// Mapped to the TransportComponentRouteFilter table. It is separate from the
         /// TransportComponentStopFilters set, and each set queries and tracks only its own entity
         /// type.
         /// </summary>

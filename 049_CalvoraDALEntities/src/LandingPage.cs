@@ -24,9 +24,9 @@ public class LandingPage : NorleTroEntity
     public long UserId { get; set; }
 
     // Relations 
-    [RelatedEntityList(RelationType.ManyToMany, nameof(Id))]
+    [RelatedEntityList(RelationType.Link, nameof(Id))]
     public ICollection<LandingPageParameter> LandingPageParameters { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(UserId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(UserId), false)]
     public Iuser User { get; set; }
 }

@@ -17,6 +17,6 @@ public class LandingPageParameter : NorleTroEntity
     public long LandingPageId { get; set; }
 
     // Relations
-    [RelatedEntity(RelationType.ManyToOne, nameof(LandingPageId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(LandingPageId), false)]
     public LandingPage LandingPage { get; set; }
 }

@@ -46,7 +46,7 @@ public class LicencesGroup : NorleTroEntity, INorleTroEntityWithDates
 
     public short TransitPremiumCount { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(GroupAccountId))]
+    [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId))]
     public GroupAccount GroupAccount { get; set; }
 
     /// <summary>

@@ -6,7 +6,7 @@ public class LicencesGroupPlayer : NorleTroEntity
 {
     public long LicencesGroupId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(LicencesGroupId))]
+    [RelatedEntity(RelationType.Requirement, nameof(LicencesGroupId))]
     public LicencesGroup LicencesGroup { get; set; }
 
     public long PlayerId { get; set; }
@@ -14,6 +14,6 @@ public class LicencesGroupPlayer : NorleTroEntity
     /// <summary>
     /// One-to-one on PlayerId, so each player relates to a single group link row.
     /// </summary>
-    [RelatedEntity(RelationType.OneToOne, nameof(PlayerId))]
+    [RelatedEntity(RelationType.Requirement, nameof(PlayerId))]
     public Player Player { get; set; }
 }

@@ -8,7 +8,7 @@ public class LinkGroupAccountLoginPartner : LinkNorleTroEntity
 
     public long GroupAccountId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(GroupAccountId))]
+    [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId))]
     public GroupAccount GroupAccount { get; set; }
 
     /// <summary>

@@ -9,9 +9,9 @@ public class LinkIUserGroupAccount : LinkNorleTroEntity
 
     public long GroupAccountId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(IuserId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(IuserId), false)]
     public Iuser Iuser { get; set; }
-    [RelatedEntity(RelationType.OneToOne, nameof(GroupAccountId))]
+    [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId))]
     public GroupAccount GroupAccount { get; set; }
 
     /// <summary>

@@ -17,13 +17,13 @@ public class LinkIUserLoginProvider : NorleTroEntity
     public string Email { get; set; }
     public string Subject { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(IUserId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(IUserId), false)]
     public Iuser User { get; set; }
     public byte Platform { get; set; }// 0 : web; 1:mobile; 2:tv; 3:player
     public DateTimeOffset CreationDate { get; set; }
     public long? LoginProviderId { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(LoginProviderId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(LoginProviderId), false)]
     public LoginProvider LoginProvider { get; set; }
     /// <summary>
     /// Re-declares the inherited Deleted flag while storing it in base.Deleted.

@@ -10,7 +10,7 @@ public class LinkImmoClipDataFilter : NorleTroEntity
     public long ImmoClipId { get; set; }
     public long ImmoDataFilterId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(ImmoClipId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ImmoClipId))]
     public ImmoClip ImmoClip { get; set; }
     public ImmoDataFilter ImmoDataFilter { get; set; }
 }

@@ -7,10 +7,10 @@ public class LinkIuserRole : LinkNorleTroEntity
     public long IuserId { get; set; }
     public long RoleId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(IuserId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(IuserId), false)]
     public Iuser Iuser { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(RoleId))]
+    [RelatedEntity(RelationType.Requirement, nameof(RoleId))]
     public Role Role { get; set; }
 
     /// <summary>

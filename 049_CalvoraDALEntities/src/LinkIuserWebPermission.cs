@@ -8,10 +8,10 @@ public class LinkIuserWebPermission : LinkNorleTroEntity
 
     public long WebPermissionId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(IuserId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(IuserId), false)]
     public Iuser Iuser { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(WebPermissionId))]
+    [RelatedEntity(RelationType.Requirement, nameof(WebPermissionId))]
     public WebPermission WebPermission { get; set; }
 
     /// <summary>

@@ -8,10 +8,10 @@ public class LinkPartnerUserPlayer : LinkNorleTroEntity
     public long IuserId { get; set; }
     public long PlayerId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(IuserId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(IuserId), false)]
     public Iuser Iuser { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(PlayerId))]
+    [RelatedEntity(RelationType.Requirement, nameof(PlayerId))]
     public Player Player { get; set; }
     /// <summary>
     /// Composite key text. For example, partner user 7 with player 90 gives "7_90".

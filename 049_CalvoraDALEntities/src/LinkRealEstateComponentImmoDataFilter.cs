@@ -10,7 +10,7 @@ public class LinkRealEstateComponentImmoDataFilter : NorleTroEntity
     public long RealEstateComponentId { get; set; }
     public long ImmoDataFilterId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(RealEstateComponentId))]
+    [RelatedEntity(RelationType.Requirement, nameof(RealEstateComponentId))]
     public RealEstateComponent RealEstateComponent { get; set; }
 
     public ImmoDataFilter ImmoDataFilter { get; set; }

@@ -17,6 +17,6 @@ public class LinkRoleGroup : NorleTroEntity
     [StringLength(50)]
     public string Value { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(RoleId))]
+    [RelatedEntity(RelationType.Requirement, nameof(RoleId))]
     public Role Role { get; set; }
 }

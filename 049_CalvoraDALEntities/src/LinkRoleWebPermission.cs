@@ -14,10 +14,10 @@ public class LinkRoleWebPermission : LinkNorleTroEntity
 
     public long WebPermissionId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(RoleId))]
+    [RelatedEntity(RelationType.Requirement, nameof(RoleId))]
     public Role Role { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(WebPermissionId))]
+    [RelatedEntity(RelationType.Requirement, nameof(WebPermissionId))]
     public WebPermission WebPermission { get; set; }
 
     /// <summary>

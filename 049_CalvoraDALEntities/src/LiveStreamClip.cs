@@ -18,7 +18,7 @@ public class LiveStreamClip : NorleTroEntity
 
     public bool IsAudio { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(PlaylistElementId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(PlaylistElementId), false)]
     public PlaylistElement PlaylistElement { get; set; }
 
     /// <summary>
@@ -39,7 +39,7 @@ public class LiveStreamClip : NorleTroEntity
         }
         else
         {
-            EntityState = EntityState.Create;
+            EntityState = EntityState.Added;
             changes.Add(this);
         }
     }

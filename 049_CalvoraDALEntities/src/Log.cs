@@ -19,12 +19,12 @@ public class Log : NorleTroEntity
 
     public long SubjectEntityTypeId { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(SubjectEntityTypeId))]
+    [RelatedEntity(RelationType.Requirement, nameof(SubjectEntityTypeId))]
     public EntityType SubjectEntityType { get; set; }
 
     public long ApplicationSessionId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(ApplicationSessionId), false)]
+    [RelatedEntity(RelationType.Requirement, nameof(ApplicationSessionId), false)]
     public ApplicationSession ApplicationSession { get; set; }
 
     public long LogCode { get; set; }

@@ -21,7 +21,7 @@ public class LoginProvider : NorleTroEntity, INorleTroEntityWithDates
     public string Name { get; set; }
     public long GroupAccountId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(GroupAccountId), false)]
+    [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId), false)]
     public GroupAccount GroupAccount { get; set; }
     public string ClientId { get; set; }
     public string ClientSecret { get; set; }

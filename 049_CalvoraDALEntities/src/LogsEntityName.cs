@@ -14,7 +14,7 @@ namespace Calvora.DAL.Entities
         [StringLength(50)]
         public string LanguageCode { get; set; }
 
-        [RelatedEntity(RelationType.OneToMany, "EntityTypeId")]
+        [RelatedEntity(RelationType.Parent, "EntityTypeId")]
         public EntityType EntityType { get; set; }
 
         public override object GetIdentifier()

@@ -87,19 +87,19 @@ namespace Calvora.DAL.Entities
 		/// <summary>
 		/// Template que utiliza el clip
 		/// </summary>
-		[RelatedEntity(relationType: RelationType.ManyToOne, localProperty: "TemplateId")]
+		[RelatedEntity(RelationType.Requirement, "TemplateId")]
 		public Template Template { get; set; }
 
 		/// <summary>
 		/// PlaylistElement de este clip
 		/// </summary>
-		[RelatedEntity(relationType: RelationType.OneToOne, localProperty: "PlaylistElementId")]
+		[RelatedEntity(RelationType.Requirement, "PlaylistElementId")]
 		public PlaylistElement PlaylistElement { get; set; }
 
 		/// <summary>
 		/// Filtros de stops
 		/// </summary>
-		[RelatedEntityList(RelationType.OneToMany, localProperty: "Id")]
+		[RelatedEntityList(RelationType.Child, "Id")]
 		public ICollection<TransportClipStopFilter> TransportClipStopFilters { get; set; }
 
 		/// <summary>
@@ -150,7 +150,7 @@ namespace Calvora.DAL.Entities
 				// deletion. An empty incoming set therefore deletes every stored stop filter.
 				foreach (var stopFilter in dbTransportClip.TransportClipStopFilters.Where(db => !TransportClipStopFilters.Any(i => i.StopKey == db.StopKey)))
 				{
-					stopFilter.EntityState = EntityState.DeleteIfExists;
+					stopFilter.EntityState = EntityState.Deleted;
 					changes.Add(stopFilter);
 					newStopsFilters.Add(stopFilter);
 				}
@@ -161,7 +161,7 @@ namespace Calvora.DAL.Entities
 				// removed filter and one new one.
 				foreach (var filter in dbTransportClip.TransportClipRouteFilters.Where(db => !TransportClipRouteFilters.Any(l => l.RouteId == db.RouteId && l.DirectionId == db.DirectionId && l.FilterType == db.FilterType)))
 				{
-					filter.EntityState = EntityState.DeleteIfExists;
+					filter.EntityState = EntityState.Deleted;
 					changes.Add(filter);
 					newRouteFilters.Add(filter);
 				}
@@ -170,7 +170,7 @@ namespace Calvora.DAL.Entities
 				// rather than as a new one.
 				context.Detach(this);
 				Id = dbTransportClip.Id;
-				EntityState = EntityState.Update;
+				EntityState = EntityState.Modified;
 				changes.Add(this);
 				//Recorremos los que llegaron, y nos fijamos que cambios hacer
 				foreach (var stopFilter in TransportClipStopFilters.ToList())
@@ -179,10 +179,10 @@ namespace Calvora.DAL.Entities
 					// incoming filters with the same new StopKey are both inserted.
 					if (!dbTransportClip.TransportClipStopFilters.Any(db => db.StopKey == stopFilter.StopKey))
 					{
-						stopFilter.EntityState = EntityState.Insert;
+						stopFilter.EntityState = EntityState.Added;
 						changes.Add(stopFilter);
 					}
-					else if (!newStopsFilters.Contains(stopFilter) && stopFilter.EntityState != EntityState.DeleteIfExists)
+					else if (!newStopsFilters.Contains(stopFilter) && stopFilter.EntityState != EntityState.Deleted)
 					{
 						// A filter that matches a stored one already exists, so it is detached and
 						// not written again.
@@ -196,10 +196,10 @@ namespace Calvora.DAL.Entities
 				{
 					if (!dbTransportClip.TransportClipRouteFilters.Any(db => db.RouteId == filter.RouteId && db.DirectionId == filter.DirectionId && db.FilterType == filter.FilterType))
 					{
-						filter.EntityState = EntityState.Insert;
+						filter.EntityState = EntityState.Added;
 						changes.Add(filter);
 					}
-					else if (!newRouteFilters.Any(r => r.RouteId == filter.RouteId && r.DirectionId == filter.DirectionId && r.FilterType == filter.FilterType) && filter.EntityState != EntityState.DeleteIfExists)
+					else if (!newRouteFilters.Any(r => r.RouteId == filter.RouteId && r.DirectionId == filter.DirectionId && r.FilterType == filter.FilterType) && filter.EntityState != EntityState.Deleted)
 					{
 						// A route filter equal to a stored one on all three fields is detached and
 						// left as it is.
@@ -210,19 +210,19 @@ namespace Calvora.DAL.Entities
 			else
 			{
 				//No traemos nada de la base con esos ids
-				EntityState = EntityState.Insert;
+				EntityState = EntityState.Added;
 				// No clip is stored for this PlaylistElementId, so the clip and every incoming
 				// filter are queued as inserts.
 				changes.Add(this);
 				foreach (var stopFilter in TransportClipStopFilters)
 				{
-					stopFilter.EntityState = EntityState.Insert;
+					stopFilter.EntityState = EntityState.Added;
 					changes.Add(stopFilter);
 				}
 
 				foreach (var filter in TransportClipRouteFilters)
 				{
-					filter.EntityState = EntityState.Insert;
+					filter.EntityState = EntityState.Added;
 					changes.Add(filter);
 				}
 			}
@@ -265,7 +265,7 @@ namespace Calvora.DAL.Entities
 		/// <summary>
 		/// Clip de transporte
 		/// </summary>
-		[RelatedEntity(relationType: RelationType.OneToOne, localProperty: "TransportClipId")]
+		[RelatedEntity(RelationType.Requirement, "TransportClipId")]
 		public TransportClip TransportClip { get; set; }
 	}
 
@@ -287,7 +287,7 @@ namespace Calvora.DAL.Entities
 		/// <summary>
 		/// Clip de transporte
 		/// </summary>
-		[RelatedEntity(relationType: RelationType.OneToOne, localProperty: "TransportClipId")]
+		[RelatedEntity(RelationType.Requirement, "TransportClipId")]
 		public TransportClip TransportClip { get; set; }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Transactions;
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 
 namespace Calvora.DAL.Entities
@@ -22,14 +23,14 @@ namespace Calvora.DAL.Entities
 
         public byte DisplayAllCollectionMessages { get; set; }
         public long? TemplateId { get; set; }
-        [RelatedEntity(RelationType.OneToMany, "MessageCollectionId")]
+        [RelatedEntity(RelationType.Parent, "MessageCollectionId")]
         public MessageCollection MessageCollection { get; set; }
-        [RelatedEntity(RelationType.OneToMany, "TemplateId")]
+        [RelatedEntity(RelationType.Parent, "TemplateId")]
         public Template Template { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, "PlaylistElementId")]
+        [RelatedEntity(RelationType.Requirement, "PlaylistElementId")]
         public PlaylistElement PlaylistElement { get; set; }
 
-        [RelatedEntityList(RelationType.ManyToMany, "Id")]
+        [RelatedEntityList(RelationType.Link, "Id")]
         public ICollection<MessageClipItem> MessageClipItems { get; set; }
 
         /// <summary>
@@ -50,7 +51,7 @@ namespace Calvora.DAL.Entities
                 // message is no longer selected is marked for deletion.
                 foreach (MessageClipItem mci in messageClip.MessageClipItems.Where(db => !MessageClipItems.Any(i => i.MessageItemId == db.MessageItemId)))
                 {
-                    mci.EntityState = EntityState.Delete;
+                    mci.EntityState = EntityState.Deleted;
                     changes.Add(mci);
                     deleted.Add(mci);
                 }
@@ -59,12 +60,12 @@ namespace Calvora.DAL.Entities
                 // as an update of that row rather than a second clip.
                 context.Detach(this);
                 Id = messageClip.Id;
-                EntityState = EntityState.Update;
+                EntityState = EntityState.Modified;
                 changes.Add(this);
             }
             else
             {
-                EntityState = EntityState.Add;
+                EntityState = EntityState.Added;
                 changes.Add(this);
             }
 
@@ -81,7 +82,7 @@ namespace Calvora.DAL.Entities
 
                     if (!mCIExistsInDB)
                     {
-                        clipItem.EntityState = EntityState.Add;
+                        clipItem.EntityState = EntityState.Added;
                         changes.Add(clipItem);
                     }
                     else if (!deleted.Contains(clipItem))
@@ -96,7 +97,7 @@ namespace Calvora.DAL.Entities
             {
                 foreach (MessageClipItem mci in MessageClipItems)
                 {
-                    mci.EntityState = EntityState.Add;
+                    mci.EntityState = EntityState.Added;
                     changes.Add(mci);
                 }
             }

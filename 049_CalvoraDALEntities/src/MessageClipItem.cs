@@ -9,9 +9,9 @@ namespace Calvora.DAL.Entities
     {
         public long MessageClipId { get; set; }
         public long MessageItemId { get; set; }        
-        [RelatedEntity(RelationType.ManyToOne, "MessageClipId")]
+        [RelatedEntity(RelationType.Requirement, "MessageClipId")]
         public MessageClip MessageClip { get; set; }
-        [RelatedEntity(RelationType.OneToMany, "MessageItemId")]
+        [RelatedEntity(RelationType.Parent, "MessageItemId")]
         public MessageItem MessageItem { get; set; }
     }
 }

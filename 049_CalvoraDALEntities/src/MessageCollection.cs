@@ -44,16 +44,16 @@ namespace Calvora.DAL.Entities
         [ModificationDate]
         public DateTimeOffset LastUpdate { get; set; }
 
-        [RelatedEntity(RelationType.ManyToOne, "AccountGroupId")]
+        [RelatedEntity(RelationType.ParentContainer, "AccountGroupId")]
         public GroupAccount AccountGroup { get; set; }
-        [RelatedEntity(RelationType.OneToMany, "TemplateId")]
+        [RelatedEntity(RelationType.Parent, "TemplateId")]
 
         public Template Template {  get; set; }
 
 
-        [RelatedEntityList(RelationType.ManyToOne, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<MessageClip> MessageClips { get; set; }
-        [RelatedEntityList(RelationType.ManyToMany, "Id")]
+        [RelatedEntityList(RelationType.Link, "Id")]
         public ICollection<MessageItem> MessageItems { get; set; }
     }
 }

@@ -30,13 +30,13 @@ public class MessageItem : NorleTroEntity, INorleTroEntityWithDates
     [CreationDate] public DateTimeOffset CreationDate { get; set; }
     [ModificationDate] public DateTimeOffset LastUpdate { get; set; }
     public byte IsPreview { get; set; }
-    [RelatedEntity(RelationType.InToOne, nameof(MessageCollectionId))]
+    [RelatedEntity(RelationType.Requirement, nameof(MessageCollectionId))]
     public MessageCollection MessageCollection { get; set; }
-    [RelatedEntityList(RelationType.InToOne, nameof(MessageClipItem.Id))]
+    [RelatedEntityList(RelationType.Child, nameof(MessageClipItem.Id))]
     public ICollection<MessageClipItem> MessageClipItems { get; set; }
-    [RelatedEntityList(RelationType.OneToMany, nameof(MessageItemInputValue.Id))]
+    [RelatedEntityList(RelationType.Child, nameof(MessageItemInputValue.Id))]
     public ICollection<MessageItemInputValue> MessageInputValues { get; set; }
-    [RelatedEntityList(RelationType.OneToMany, nameof(Calvora.DAL.Entities.MessageItemFontFamilies.Id))]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<MessageItemFontFamilies> MessageItemFontFamilies { get; set; }
 
     public override async Task BeforeTrackAsync(IxraNix context, List<IDataBaseEntity<IxraNix>> changes)
@@ -86,7 +86,7 @@ public class MessageItem : NorleTroEntity, INorleTroEntityWithDates
             {
                 if (!original.MessageItemFontFamilies.Any(db => db.FontFamilyId == messageFont.FontFamilyId))
                 {
-                    messageFont.EntityState = EntityState.New;
+                    messageFont.EntityState = EntityState.Added;
                     changes.Add(messageFont);
                 }
                 else if (!deletedFonts.Contains(messageFont))
@@ -101,7 +101,7 @@ public class MessageItem : NorleTroEntity, INorleTroEntityWithDates
             {
                 if (!original.MessageInputValues.Any(db => db.Id == messageItemValue.Id))
                 {
-                    messageItemValue.EntityState = EntityState.New;
+                    messageItemValue.EntityState = EntityState.Added;
                     changes.Add(messageItemValue);
                 }
                 else if (messageItemValue.EntityState != EntityState.Deleted && !deletedValues.Contains(messageItemValue))
@@ -114,17 +114,17 @@ public class MessageItem : NorleTroEntity, INorleTroEntityWithDates
         }
         else
         {
-            EntityState = EntityState.New;
+            EntityState = EntityState.Added;
             changes.Add(this);
             foreach (var mi in MessageItemFontFamilies)
             {
-                mi.EntityState = EntityState.New;
+                mi.EntityState = EntityState.Added;
                 changes.Add(mi);
             }
 
             foreach (var on in MessageInputValues)
             {
-                on.EntityState = EntityState.New;
+                on.EntityState = EntityState.Added;
                 changes.Add(on);
             }
         }

@@ -6,9 +6,9 @@ public class MessageItemFontFamilies : LinkNorleTroEntity
 {
     public long MessageItemId { get; set; }
     public long FontFamilyId { get; set; }
-    [RelatedEntity(RelationType.InToOne, nameof(MessageItemId))]
+    [RelatedEntity(RelationType.Requirement, nameof(MessageItemId))]
     public MessageItem MessageItem { get; set; }
-    [RelatedEntity(RelationType.OneToOne, nameof(FontFamilyId))]
+    [RelatedEntity(RelationType.Requirement, nameof(FontFamilyId))]
     public FontFamily FontFamily { get; set; }
 
     /// <summary>

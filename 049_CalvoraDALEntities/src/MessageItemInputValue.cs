@@ -1,4 +1,5 @@
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using Calvora.DAL;
 using Microsoft.EntityFrameworkCore;
 namespace Calvora.DAL.Entities
@@ -16,12 +17,12 @@ namespace Calvora.DAL.Entities
         /// In case the InputField is a file, the file Id of the uploaded file
         /// </summary>
         public long? FileId { get; set; }
-        [RelatedEntity(RelationType.OneToOne, nameof(InputFieldId))]
+        [RelatedEntity(RelationType.Requirement, nameof(InputFieldId))]
         public TemplateInputField InputField { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, nameof(MessageItemId))]
+        [RelatedEntity(RelationType.Requirement, nameof(MessageItemId))]
         public MessageItem MessageItem { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, nameof(FileId))]
+        [RelatedEntity(RelationType.Requirement, nameof(FileId))]
         public File? File { get; set; }
 
         /// <summary>
@@ -30,17 +31,17 @@ namespace Calvora.DAL.Entities
         /// </summary>
         public async override Task BeforeTrackAsync(IxraNix context, List<IDataBaseEntity<IxraNix>> changes)
         {
-            if (EntityState == EntityState.unknown)
+            if (EntityState == EntityState.Unknown)
             {
                 // An Id that has no stored row, such as zero on a new object, leads to an insert.
                 if (await context.MessageInputValues.Where(m => m.Id == Id).FirstOrDefaultAsync().ConfigureAwait(false) != null)
                 {
-                    EntityState = EntityState.modified;
+                    EntityState = EntityState.Modified;
                     changes.Add(this);
                 }
                 else
                 {
-                    EntityState = EntityState.creating;
+                    EntityState = EntityState.Added;
                     changes.Add(this);
                 }
             }

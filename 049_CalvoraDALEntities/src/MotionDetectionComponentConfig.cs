@@ -33,9 +33,9 @@ namespace Calvora.DAL.Entities
         [StringLength(255)]
         public string InstanceId { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, nameof(ComponentId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ComponentId))]
         public TemplateComponent Component { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, nameof(DisplayTemplateId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DisplayTemplateId))]
         public PlayerDisplayTemplate DisplayTemplate { get; set; }
     }
 }

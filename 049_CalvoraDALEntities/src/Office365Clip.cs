@@ -16,9 +16,9 @@ namespace Calvora.DAL.Entities
         public string FileExtension { get; set; }
         public string FileName { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, nameof(FileId))]
+        [RelatedEntity(RelationType.Requirement, nameof(FileId))]
         public File File { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, nameof(PlaylistElementId))]
+        [RelatedEntity(RelationType.Requirement, nameof(PlaylistElementId))]
         public PlaylistElement PlaylistElement { get; set; }
     }
 }

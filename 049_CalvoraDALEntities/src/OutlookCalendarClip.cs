@@ -11,14 +11,14 @@ namespace Calvora.DAL.Entities
     {
         public long PlaylistElementId { get; set; }
         public long TemplateId { get; set; }
-        [RelatedEntity(RelationType.OneToOne, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Requirement, nameof(TemplateId))]
         public Template Template { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, nameof(PlaylistElementId))]
+        [RelatedEntity(RelationType.Requirement, nameof(PlaylistElementId))]
         public PlaylistElement PlaylistElement { get; set; }
         public byte ScheduleLengthType { get; set; }
         public int NumberOfDays { get; set; }
 
-        [RelatedEntityList(RelationType.OneToMany, nameof(OutlookCalendarClipResourceFilter.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(OutlookCalendarClipResourceFilter.Id))]
         public ICollection<OutlookCalendarClipResourceFilter> OutlookCalendarClipResourceFilters { get; set; } = new HashSet<OutlookCalendarClipResourceFilter>();
     }
 }

@@ -14,7 +14,7 @@ namespace Calvora.DAL.Entities
 
         [StringLength(255)]
         public string ExternalId { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, nameof(OutlookCalendarClipId))]
+        [RelatedEntity(RelationType.Requirement, nameof(OutlookCalendarClipId))]
         public OutlookCalendarClip OutlookCalendarClip { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using Calvora.DAL;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
@@ -35,7 +36,7 @@ namespace Calvora.DAL.Entities
         public byte Active { get; set; }
 
         public long? GroupAccountId { get; set; }
-        [RelatedEntityList(RelationType.ManyToOne, nameof(GroupAccountId))]
+        [RelatedEntityList(RelationType.Child, nameof(GroupAccountId))]
         public GroupAccount GroupAccount { get; set; }
 
         [CreationDate]
@@ -49,9 +50,9 @@ namespace Calvora.DAL.Entities
         /// </summary>
         public ICollection<ParkingClipParking> ParkingClipParkings { get; set; }
 
-        [RelatedEntityList(RelationType.OneToManyOwned, nameof(ParkingAlertEmail.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(ParkingAlertEmail.Id))]
         public ICollection<ParkingAlertEmail> ParkingAlertEmails { get; set; } = new HashSet<ParkingAlertEmail>();
-        [RelatedEntityList(RelationType.OneToMany, nameof(ParkingEntry.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(ParkingEntry.Id))]
         public ICollection<ParkingEntry> ParkingEntries { get; set; } = new HashSet<ParkingEntry>();
         public ICollection<ParkingUserParking> ParkingUserParkings { get; set; } = new HashSet<ParkingUserParking>();
         public ICollection<ParkingClip> ParkingClips { get; set; } = new HashSet<ParkingClip>();
@@ -71,7 +72,7 @@ namespace Calvora.DAL.Entities
                 // Stored addresses that are missing from the incoming list are deleted.
                 foreach (var email in entity.ParkingAlertEmails.Where(db => !ParkingAlertEmails.Any(l => l.Email == db.Email)))
                 {
-                    email.EntityState = EntityState.deleting;
+                    email.EntityState = EntityState.Deleted;
                     changes.Add(email);
                     alreadyModified.Add(email);
                 }
@@ -81,7 +82,7 @@ namespace Calvora.DAL.Entities
                     var toDelete = !entity.ParkingAlertEmails.Any(db => db.Email == email.Email);
                     if (toDelete)
                     {
-                        email.EntityState = EntityState.creating;
+                        email.EntityState = EntityState.Added;
                         changes.Add(email);
                     }
                     else if (!alreadyModified.Contains(email))
@@ -96,11 +97,11 @@ namespace Calvora.DAL.Entities
             {
                 // A new parking is inserted together with every alert e-mail it carries. Duplicate
                 // addresses are each inserted.
-                EntityState = EntityState.creating;
+                EntityState = EntityState.Added;
                 changes.Add(this);
                 foreach (var email in ParkingAlertEmails)
                 {
-                    email.EntityState = EntityState.creating;
+                    email.EntityState = EntityState.Added;
                     changes.Add(email);
                 }
             }

@@ -15,7 +15,7 @@ namespace Calvora.DAL.Entities
         [StringLength(254)]
         public string Email { get; set; }
 
-        [RelatedEntity(RelationType.ManyToOne, nameof(ParkingId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ParkingId))]
         public Parking Parking { get; set; }
     }
 }

@@ -32,22 +32,22 @@ public class ParkingClip : NorleTroEntity
     public int? MinimumAvailablePlaces { get; set; }
     public double? MinimumAvailablePlacesPercent { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(DataNotAvailableFileId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DataNotAvailableFileId))]
     public File? DataNotAvailableFile { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(ParkingId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ParkingId))]
     public Parking? Parking { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(TemplateId))]
+    [RelatedEntity(RelationType.Requirement, nameof(TemplateId))]
     public Template? Template { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(PlaylistElementId))]
+    [RelatedEntity(RelationType.Requirement, nameof(PlaylistElementId))]
     public PlaylistElement? PlaylistElement { get; set; }
 
-    [RelatedEntityList(RelationType.OneToMany, nameof(ParkingClipStatusFilter.Id))]
+    [RelatedEntityList(RelationType.Child, nameof(ParkingClipStatusFilter.Id))]
     public ICollection<ParkingClipStatusFilter> ParkingClipStatusFilters { get; set; }
 
-    [RelatedEntityList(RelationType.OneToMany, nameof(ParkingClipParking.Id))]
+    [RelatedEntityList(RelationType.Child, nameof(ParkingClipParking.Id))]
     public ICollection<ParkingClipParking> ParkingClipParkings { get; set; }
 
     public override async Task BeforeTrackAsync(IxraNix context, List<IDataBaseEntity<IxraNix>> changes)

@@ -16,10 +16,10 @@ public class ParkingClipParking : NorleTroEntity
     [StringLength(255)]
     public string? ExternalParkingId { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(ParkingClipId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ParkingClipId))]
     public ParkingClip? ParkingClip { get; set; }
 
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(ParkingId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ParkingId))]
     public Parking? Parking { get; set; }
 }

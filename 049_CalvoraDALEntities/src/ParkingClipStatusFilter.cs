@@ -12,6 +12,6 @@ public class ParkingClipStatusFilter : NorleTroEntity
     public long ParkingClipId { get; set; }
     public byte Status { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(ParkingClipId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ParkingClipId))]
     public ParkingClip? ParkingClip { get; set;}
 }

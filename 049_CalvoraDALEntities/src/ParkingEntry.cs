@@ -25,9 +25,9 @@ public class ParkingEntry : NorleTroEntity
     [CreationDate]
     public DateTimeOffset CreationDate { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(ParkingId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ParkingId))]
     public Parking? Parking { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(ParkingUserId))]
+    [RelatedEntity(RelationType.Requirement, nameof(ParkingUserId))]
     public ParkingUser? ParkingUser { get; set; }
 }

@@ -1,3 +1,7 @@
+using Microsoft.EntityFrameworkCore;
+using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
+using System.ComponentModel.DataAnnotations;
 namespace Calvora.DAL.Entities;
 
 public class ParkingUser : NorleTroEntity, INorleTroEntityWithDates
@@ -10,7 +14,7 @@ public class ParkingUser : NorleTroEntity, INorleTroEntityWithDates
 
     public long GroupAccountId { get; set; }
 
-    [RelatedEntityList(RelationType.OneToMany, "GroupAccountId", false)]
+    [RelatedEntityList(RelationType.Child, "GroupAccountId", false)]
     public GroupAccount GroupAccount { get; set; }
 
     public ICollection<ParkingUserParking> ParkingUserParkings { get; set; } = new HashSet<ParkingUserParking>();

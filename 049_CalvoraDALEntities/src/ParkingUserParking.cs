@@ -7,10 +7,10 @@ public class ParkingUserParking : LinkNorleTroEntity
     public long ParkingUserId { get; set; }
     public long ParkingId { get;set; }
 
-    [RelatedEntity(RelationType.OneToMany, "ParkingUserId", false, false)]
+    [RelatedEntity(RelationType.Parent, "ParkingUserId", false, false)]
     public ParkingUser ParkingUser { get; set; }
 
-    [RelatedEntity(RelationType.ManyToMany, "ParkingId", false, false)]
+    [RelatedEntity(RelationType.Requirement, "ParkingId", false, false)]
     public Parking Parking { get; set; }
 
     /// <summary>

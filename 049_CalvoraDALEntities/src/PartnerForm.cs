@@ -1,3 +1,5 @@
+using Calvora.Common;
+using System.ComponentModel.DataAnnotations;
 namespace Calvora.DAL.Entities;
 
 public class PartnerForm : NorleTroEntity
@@ -10,7 +12,7 @@ public class PartnerForm : NorleTroEntity
     /// </summary>
     [Required] public long CompanyId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToMany, "CompanyId", false, false)]
+    [RelatedEntity(RelationType.ParentContainer, "CompanyId", false, false)]
     public GroupAccount GroupAccount { get; set; }
 
     public int NumberOfLicences { get; set; }
@@ -20,7 +22,7 @@ public class PartnerForm : NorleTroEntity
     /// </summary>
     public long PlayerModelId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToMany, "PlayerModelId", false, false)]
+    [RelatedEntity(RelationType.Requirement, "PlayerModelId", false, false)]
     public Player Player { get; set; }
 
     public bool ConditionsAccepted { get; set; }
@@ -37,7 +39,7 @@ public class PartnerForm : NorleTroEntity
 
     public long SiteId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToMany, "SiteId", false, false)]
+    [RelatedEntity(RelationType.Requirement, "SiteId", false, false)]
     public Site Site { get; set; }
 
     public string ErrorMessage { get; set; }
@@ -52,7 +54,7 @@ public class PartnerForm : NorleTroEntity
     /// </summary>
     public long? EndUserId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToMany, "EndUserId", false, false)]
+    [RelatedEntity(RelationType.Requirement, "EndUserId", false, false)]
     public Iuser User { get; set; }
 
     public bool Failed { get; set; }

@@ -1,3 +1,5 @@
+using Calvora.Common;
+using System.ComponentModel.DataAnnotations;
 namespace Calvora.DAL.Entities;
 
 /// <summary>
@@ -29,7 +31,7 @@ public class PendingEntityUpdate : NorleTroEntity
     /// </summary>
     public long? UserId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToMany, "UserId", false, false)]
+    [RelatedEntity(RelationType.Requirement, "UserId", false, false)]
     public Iuser User { get; set; }
 
     public string Content { get; set; }

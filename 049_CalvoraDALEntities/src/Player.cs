@@ -1,3 +1,6 @@
+using Calvora.Common;
+using System.ComponentModel.DataAnnotations;
+using Microsoft.EntityFrameworkCore;
 namespace Calvora.DAL.Entities;
 
 public class Player : NorleTroEntity
@@ -88,14 +91,14 @@ public class Player : NorleTroEntity
     [StringLength(64)]
     public string Timezone { get; set; }
 
-    [RelatedEntity(RelationType.OneToMany, "SiteId", false, false)]
+    [RelatedEntity(RelationType.Parent, "SiteId", false, false)]
     public Site Site { get; set; }
 
     public PlayerAdvanceDetails PlayerAdvanceDetails { get; set; }
 
     public ThresholdsConfiguration ThresholdsConfiguration { get; set; }
 
-    [RelatedEntityList(RelationType.OneToOne, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public ICollection<PlayerDisplay> DisplayDevices { get; set; }
 
     public ICollection<PlayerDisplayScreenshot> PlayerDisplayScreenshots { get; set; }
@@ -110,22 +113,22 @@ public class Player : NorleTroEntity
 
     public ICollection<PlayerEntityUpdate> PlayerEntityUpdates { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, "Id", false, false)]
+    [RelatedEntity(RelationType.Requirement, "Id", false, false)]
     public IwatchPlayerConfig IwatchPlayerConfig { get; set; }
 
 
-    [RelatedEntity(RelationType.OneToOne, "Id", false, false)]
+    [RelatedEntity(RelationType.Requirement, "Id", false, false)]
     public ICollection<PlayerLog> PlayerLogs { get; set; }
 
-    [RelatedEntityList(RelationType.OneToOne , "Id", false)]
+    [RelatedEntityList(RelationType.Child , "Id", false)]
     public ICollection<SignalConnection> SignalConnections { get; set; }
 
     public ICollection<PlayerPassword> PlayerPasswords { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, "Id", false, false)]
+    [RelatedEntity(RelationType.Requirement, "Id", false, false)]
     public PlayerDisplayOnOffSchedule PlayerDisplayOnOffSchedule { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, "Id", false, false)]
+    [RelatedEntity(RelationType.Requirement, "Id", false, false)]
     public PlayerUpgradeSchedule PlayerUpgradeSchedule { get; set; }
 
     public ICollection<PlayerStatusMaintenance> PlayerStatusMaintenances { get; set; }

@@ -1,3 +1,5 @@
+using Calvora.Common;
+using System.ComponentModel.DataAnnotations;
 namespace Calvora.DAL.Entities;
 
 /// <summary>

@@ -1,3 +1,6 @@
+using Calvora.Common;
+using System.ComponentModel.DataAnnotations;
+using Microsoft.EntityFrameworkCore;
 namespace Calvora.DAL.Entities;
 
 /// <summary>

@@ -83,6 +83,6 @@ public partial class PlayerAlertUserPreferences : NorleTroEntity
     /// <summary>
     /// Joined through the IuserId key named in the attribute.
     /// </summary>
-    [RelatedEntity(RelationType.One, "IuserId")]
+    [RelatedEntity(RelationType.Requirement, "IuserId")]
     public virtual Iuser? Iuser { get; set; }
 }

@@ -94,45 +94,45 @@ public partial class PlayerDisplay : NorleTroEntity
 
     public bool ForceDithering { get; set; }
 
-    [RelatedEntity(RelationType.One, "PlayerId")]
+    [RelatedEntity(RelationType.Requirement, "PlayerId")]
     public virtual Player? Player { get; set; }
 
-    [RelatedEntity(RelationType.One, "ScenarioId")]
+    [RelatedEntity(RelationType.Requirement, "ScenarioId")]
     public virtual DisplayScenario? Scenario { get; set; }
 
-    [RelatedEntity(RelationType.OneReverse, "Id", false)]
+    [RelatedEntity(RelationType.Requirement, "Id", false)]
     public virtual PlayerDisplayBrightSignConfigurations? PlayerDisplayBrightSignConfigurations { get; set; }
 
-    [RelatedEntity(RelationType.OneReverse, "Id", false)]
+    [RelatedEntity(RelationType.Requirement, "Id", false)]
     public virtual PlayerDisplayDigitalViewEInkConfigurations? PlayerDisplayDigitalViewEInkConfigurations { get; set; }
 
-    [RelatedEntityList(RelationType.OneReverse, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public virtual DisplayConfigCzled? DisplayConfigCzled { get; set; }
 
-    [RelatedEntityList(RelationType.OneReverse, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public virtual ICollection<DisplayConfigCzledcurrentValues> DisplayConfigCzledcurrentValues { get; set; }
 
-    [RelatedEntityList(RelationType.OneReverse, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public virtual DisplayConfigWatchdog? DisplayConfigWatchdog { get; set; }
 
     public virtual DisplayConfigLedNet? DisplayConfigLedNet { get; set; }
 
-    [RelatedEntityList(RelationType.OneReverse, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public virtual ICollection<DisplayConfigWatchdogCurrentValues> DisplayConfigWatchdogCurrentValues { get; set; }
 
     public virtual ICollection<DisplayConfigLedNetcurrentValues> DisplayConfigLedNetcurrentValues { get; set; }
 
     public virtual ICollection<DisplayConfigTelestecurrentValues> DisplayConfigTelestecurrentValues { get; set; }
 
-    [RelatedEntityList(RelationType.OneReverse, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public virtual ICollection<PlayerDisplayTemplate> PlayerDisplayTemplates { get; set; }
 
-    [RelatedEntityList(RelationType.OneReverse, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public virtual ICollection<PlayerDisplayScreenshot> PlayerDisplayScreenshots { get; set; }
 
     public virtual ICollection<PlayerUrgentMessageConfig> PlayerUrgentMessageConfigs { get; set; }
 
-    [RelatedEntityList(RelationType.Many, "Id", false)]
+    [RelatedEntityList(RelationType.Child, "Id", false)]
     public virtual ICollection<PlayerDisplayPreviewLink> PlayerDisplayPreviewLinks { get; set; }
 
     // Trata de relacionar con los display preview link.
@@ -167,7 +167,7 @@ public partial class PlayerDisplay : NorleTroEntity
                 var b = originalDisplay.PlayerDisplayPreviewLinks.FirstOrDefault(db => db.LinkId == link.LinkId);
                 if (b == null)
                 {
-                    link.EntityState = EntityState.New;
+                    link.EntityState = EntityState.Added;
                     changes.Add(link);
                 }
                 else if (!processed.Contains(link))
@@ -175,7 +175,7 @@ public partial class PlayerDisplay : NorleTroEntity
                     // EF Core rejects a key change on a tracked entity, so the incoming copy is
                     // detached before it takes the stored Id.
                     context.Entry(link).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
-                    link.EntityState = EntityState.Updated;
+                    link.EntityState = EntityState.Modified;
                     // The stored Id makes the save update the existing row instead of inserting a
                     // second one.
                     link.Id = b.Id;
@@ -187,8 +187,8 @@ public partial class PlayerDisplay : NorleTroEntity
             if (PlayerDisplayDigitalViewEInkConfigurations != null)
             {
                 PlayerDisplayDigitalViewEInkConfigurations.EntityState = originalDisplay.PlayerDisplayDigitalViewEInkConfigurations != null
-                    ? EntityState.Updated
-                    : EntityState.New;
+                    ? EntityState.Modified
+                    : EntityState.Added;
                 changes.Add(PlayerDisplayDigitalViewEInkConfigurations);
             }
         }
@@ -196,12 +196,12 @@ public partial class PlayerDisplay : NorleTroEntity
         {
             foreach (var preview in PlayerDisplayPreviewLinks)
             {
-                preview.EntityState = EntityState.New;
+                preview.EntityState = EntityState.Added;
                 changes.Add(preview);
             }
             if (PlayerDisplayDigitalViewEInkConfigurations != null)
             {
-                PlayerDisplayDigitalViewEInkConfigurations.EntityState = EntityState.New;
+                PlayerDisplayDigitalViewEInkConfigurations.EntityState = EntityState.Added;
                 changes.Add(PlayerDisplayDigitalViewEInkConfigurations);
             }
         }

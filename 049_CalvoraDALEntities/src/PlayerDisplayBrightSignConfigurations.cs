@@ -67,6 +67,6 @@ public partial class PlayerDisplayBrightSignConfigurations : NorleTroEntity, INo
     /// <summary>
     /// Linked to its display through Id.
     /// </summary>
-    [RelatedEntity(RelationType.One, "Id", false)]
+    [RelatedEntity(RelationType.Requirement, "Id", false)]
     public virtual PlayerDisplay Display { get; set; }
 }

@@ -17,6 +17,6 @@ public partial class PlayerDisplayDigitalViewEInkConfigurations : NorleTroEntity
     [ModificationDate]
     public DateTimeOffset LastUpdate { get; set; }
 
-    [RelatedEntity(RelationType.One, "Id", false)]
+    [RelatedEntity(RelationType.Requirement, "Id", false)]
     public virtual PlayerDisplay Display { get; set; }
 }

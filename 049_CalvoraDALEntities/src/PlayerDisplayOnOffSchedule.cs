@@ -11,10 +11,10 @@ public partial class PlayerDisplayOnOffSchedule : LinkNorleTroEntity
     public long ScheduleId { get; set; }
     public long PlayerId { get; set; }
 
-    [RelatedEntity(RelationType.One, "ScheduleId")]
+    [RelatedEntity(RelationType.Requirement, "ScheduleId")]
     public virtual Schedule Schedule { get; set; }
 
-    [RelatedEntity(RelationType.Many, "PlayerId")]
+    [RelatedEntity(RelationType.Requirement, "PlayerId")]
     public virtual Player Player { get; set; }
 
     /// <summary>

@@ -21,7 +21,7 @@ public partial class PlayerDisplayPreviewLink : NorleTroEntity
     public long? DisplayId { get; set; }
     public DateTimeOffset? ExpirationDate { get; set; }
 
-    [RelatedEntityList(RelationType.One, "DisplayId")]
+    [RelatedEntityList(RelationType.Child, "DisplayId")]
     public virtual PlayerDisplay PlayerDisplay { get; set; }
 
     /// <summary>

@@ -45,9 +45,9 @@ public partial class PlayerDisplayScreenshot : NorleTroEntity
 
     public bool OnDemand { get; set; }
 
-    [RelatedEntity(RelationType.One, "PlayerId")]
+    [RelatedEntity(RelationType.Requirement, "PlayerId")]
     public virtual Player Player { get; set; }
 
-    [RelatedEntity(RelationType.One, "PlayerDisplayId")]
+    [RelatedEntity(RelationType.Requirement, "PlayerDisplayId")]
     public virtual PlayerDisplay PlayerDisplay { get; set; }
 }

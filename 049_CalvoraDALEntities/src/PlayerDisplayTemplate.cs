@@ -69,31 +69,31 @@ namespace Calvora.DAL.Entities
 
 		#region Related Entities
 
-		[RelatedEntity(RelationType.ManyToOne, nameof(DisplayId), false, false)]
+		[RelatedEntity(RelationType.Requirement, nameof(DisplayId), false, false)]
 		public PlayerDisplay Display { get; set; }
 
-		[RelatedEntity(RelationType.OneToMany, nameof(TemplateId), false, false)]
+		[RelatedEntity(RelationType.Parent, nameof(TemplateId), false, false)]
 		public Template Template { get; set; }
 
-		[RelatedEntityList(RelationType.ManyToMany, nameof(Id), false)]
+		[RelatedEntityList(RelationType.Link, nameof(Id), false)]
 		public ICollection<DisplayPlaylistZone> DisplayPlaylistsZones { get; set; }
 
-		[RelatedEntityList(RelationType.ManyToMany, nameof(Id), false)]
+		[RelatedEntityList(RelationType.Link, nameof(Id), false)]
 		public ICollection<ExternalDataComponentConfig> ExternalDataComponentConfigs { get; set; }
 
-		[RelatedEntityList(RelationType.OneToManyOwned, nameof(Id), false)]
+		[RelatedEntityList(RelationType.Child, nameof(Id), false)]
 		public ICollection<PlayerDisplayTemplateDynamicInputValue> PlayerDisplayModelDynamicInputValues { get; set; }
 
 		public ICollection<WebComponentConfig> WebComponentConfigs { get; set; }
 
-		[RelatedEntityList(RelationType.ManyToMany, nameof(Id), false)]
+		[RelatedEntityList(RelationType.Link, nameof(Id), false)]
 		public ICollection<PlayerDisplayTemplateColorTheme> PlayerDisplayTemplateColorThemes { get; set; }
 
 		public ICollection<RealEstateComponent> RealEstateComponents { get; set; }
 
 		public ICollection<DirectoryComponentConfig> DirectoryComponentConfigs { get; set; }
 
-		[RelatedEntityList(RelationType.OneToManyOwned, nameof(Id), false)]
+		[RelatedEntityList(RelationType.Child, nameof(Id), false)]
 		public ICollection<PlayerDisplayTemplatesFontFamilies> PlayerDisplayTemplatesFontFamilies { get; set; }
 
 		public ICollection<MotionDetectionComponentConfig> MotionDetectionComponentConfigs { get; set; }
@@ -132,7 +132,7 @@ namespace Calvora.DAL.Entities
 				// remembered, so the second pass does not detach them.
 				foreach (var add in nuevoPlayerDisplayTemplate.PlayerDisplayTemplatesFontFamilies.Where(db => !PlayerDisplayTemplatesFontFamilies.Any(i => i.FontFamilyId == db.FontFamilyId)))
 				{
-					add.EntityState = TrackingState.Add;
+					add.EntityState = TrackingState.Added;
 					changes.Add(add);
 					linksFontFamilyToAdd.Add(add);
 				}
@@ -143,9 +143,9 @@ namespace Calvora.DAL.Entities
 				// both queued.
 				foreach (var add in nuevoPlayerDisplayTemplate.LinkDisplayModelRecurrenceOptions.Where(db => !LinkDisplayModelRecurrenceOptions.Any(l => l.RecurrenceOptionId == db.RecurrenceOptionId)))
 				{
-					add.EntityState = TrackingState.Add;
+					add.EntityState = TrackingState.Added;
 					changes.Add(add);
-					add.RecurrenceOption.EntityState = TrackingState.Add;
+					add.RecurrenceOption.EntityState = TrackingState.Added;
 					changes.Add(add.RecurrenceOption);
 					recurrencesToAdd.Add(add);
 				}
@@ -156,7 +156,7 @@ namespace Calvora.DAL.Entities
 				// and one Delete below rather than an edit.
 				foreach (var add in nuevoPlayerDisplayTemplate.PlayerDisplayTemplateDates.Where(db => !PlayerDisplayTemplateDates.Any(l => l.StartDate == db.StartDate && l.EndDate == db.EndDate)))
 				{
-					add.EntityState = TrackingState.Add;
+					add.EntityState = TrackingState.Added;
 					changes.Add(add);
 					linkDatesToAdd.Add(add);
 				}
@@ -165,7 +165,7 @@ namespace Calvora.DAL.Entities
 				var linkThemeToAdd = new List<PlayerDisplayTemplateColorTheme>();
 				foreach (var add in nuevoPlayerDisplayTemplate.PlayerDisplayTemplateColorThemes.Where(db => !PlayerDisplayTemplateColorThemes.Any(l => l.ColorThemeId == db.ColorThemeId)))
 				{
-					add.EntityState = TrackingState.Add;
+					add.EntityState = TrackingState.Added;
 					changes.Add(add);
 					linkThemeToAdd.Add(add);
 				}
@@ -174,14 +174,14 @@ namespace Calvora.DAL.Entities
 				context.Detach(this);
 
 				Id = nuevoPlayerDisplayTemplate.Id;
-				EntityState = TrackingState.Edit;
+				EntityState = TrackingState.Modified;
 				changes.Add(this);
 
 				foreach (var linkFontFamily in PlayerDisplayTemplatesFontFamilies.ToList())
 				{
 					if (nuevoPlayerDisplayTemplate.PlayerDisplayTemplatesFontFamilies.All(db => db.FontFamilyId != linkFontFamily.FontFamilyId))
 					{
-						linkFontFamily.EntityState = TrackingState.Delete;
+						linkFontFamily.EntityState = TrackingState.Deleted;
 						changes.Add(linkFontFamily);
 					}
 					else if (!linksFontFamilyToAdd.Contains(linkFontFamily))
@@ -198,12 +198,12 @@ namespace Calvora.DAL.Entities
 				{
 					if (nuevoPlayerDisplayTemplate.LinkDisplayModelRecurrenceOptions.All(db => db.RecurrenceOptionId != recurrence.RecurrenceOptionId))
 					{
-						recurrence.EntityState = TrackingState.Delete;
+						recurrence.EntityState = TrackingState.Deleted;
 						changes.Add(recurrence);
-						recurrence.RecurrenceOption.EntityState = TrackingState.Delete;
+						recurrence.RecurrenceOption.EntityState = TrackingState.Deleted;
 						changes.Add(recurrence.RecurrenceOption);
 					}
-					else if (!recurrencesToAdd.Contains(recurrence) && recurrence.EntityState != TrackingState.Add)
+					else if (!recurrencesToAdd.Contains(recurrence) && recurrence.EntityState != TrackingState.Added)
 					{
 						context.Entry(recurrence).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
 						// The link row is detached while its RecurrenceOption is marked Modified,
@@ -216,10 +216,10 @@ namespace Calvora.DAL.Entities
 				{
 					if (nuevoPlayerDisplayTemplate.PlayerDisplayTemplateDates.All(db => db.StartDate != date.StartDate || db.EndDate != date.EndDate))
 					{
-						date.EntityState = TrackingState.Delete;
+						date.EntityState = TrackingState.Deleted;
 						changes.Add(date);
 					}
-					else if (!linkDatesToAdd.Contains(date) && date.EntityState != TrackingState.Add)
+					else if (!linkDatesToAdd.Contains(date) && date.EntityState != TrackingState.Added)
 					{
 						context.Entry(date).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
 					}
@@ -229,10 +229,10 @@ namespace Calvora.DAL.Entities
 				{
 					if (!nuevoPlayerDisplayTemplate.PlayerDisplayTemplateColorThemes.Any(db => db.ColorThemeId == theme.ColorThemeId))
 					{
-						theme.EntityState = TrackingState.Delete;
+						theme.EntityState = TrackingState.Deleted;
 						changes.Add(theme);
 					}
-					else if (!linkThemeToAdd.Contains(theme) && theme.EntityState != TrackingState.Add)
+					else if (!linkThemeToAdd.Contains(theme) && theme.EntityState != TrackingState.Added)
 					{
 						context.Entry(theme).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
 					}
@@ -242,32 +242,32 @@ namespace Calvora.DAL.Entities
 			{
 				// With no stored row, this instance and every link it holds, recurrence options
 				// included, are queued for Delete.
-				EntityState = TrackingState.Delete;
+				EntityState = TrackingState.Deleted;
 				changes.Add(this);
 
 				foreach (var linkFontFamily in PlayerDisplayTemplatesFontFamilies)
 				{
-					linkFontFamily.EntityState = TrackingState.Delete;
+					linkFontFamily.EntityState = TrackingState.Deleted;
 					changes.Add(linkFontFamily);
 				}
 
 				foreach (var date in PlayerDisplayTemplateDates)
 				{
-					date.EntityState = TrackingState.Delete;
+					date.EntityState = TrackingState.Deleted;
 					changes.Add(date);
 				}
 
 				foreach (var recurrence in LinkDisplayModelRecurrenceOptions)
 				{
-					recurrence.EntityState = TrackingState.Delete;
+					recurrence.EntityState = TrackingState.Deleted;
 					changes.Add(recurrence);
-					recurrence.RecurrenceOption.EntityState = TrackingState.Delete;
+					recurrence.RecurrenceOption.EntityState = TrackingState.Deleted;
 					changes.Add(recurrence.RecurrenceOption);
 				}
 
 				foreach (var theme in PlayerDisplayTemplateColorThemes)
 				{
-					theme.EntityState = TrackingState.Delete;
+					theme.EntityState = TrackingState.Deleted;
 					changes.Add(theme);
 				}
 			}

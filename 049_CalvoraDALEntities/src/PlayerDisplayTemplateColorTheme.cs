@@ -1,3 +1,4 @@
+using Calvora.Common;
 namespace Calvora.DAL.Entities;
 
 /// <summary>
@@ -11,10 +12,10 @@ public class PlayerDisplayTemplateColorTheme : LinkNorleTroEntity
 
     #region Relations
 
-    [RelatedEntity(RelationType.ManyToOne, "ColorThemeId")]
+    [RelatedEntity(RelationType.Requirement, "ColorThemeId")]
     public ColorTheme ColorTheme { get; set; }
 
-    [RelatedEntity(RelationType.OneToMany, "PlayerDisplayTemplateId")]
+    [RelatedEntity(RelationType.Parent, "PlayerDisplayTemplateId")]
     public PlayerDisplayTemplate PlayerDisplayTemplate { get; set; }
     #endregion Relations
 

@@ -1,3 +1,4 @@
+using Calvora.Common;
 namespace Calvora.DAL.Entities;
 
 public class PlayerDisplayTemplateDates : NorleTroEntity
@@ -13,7 +14,7 @@ public class PlayerDisplayTemplateDates : NorleTroEntity
 
     #region Relations
 
-    [RelatedEntity(RelationType.OneToMany, "PlayerDisplayTemplateId")]
+    [RelatedEntity(RelationType.Parent, "PlayerDisplayTemplateId")]
     public PlayerDisplayTemplate PlayerDisplayTemplate { get; set; }
 
     #endregion Relations

@@ -1,3 +1,4 @@
+using Calvora.Common;
 using Microsoft.EntityFrameworkCore;
 using State = Calvora.Common.EntityState;
 
@@ -13,13 +14,13 @@ public class PlayerDisplayTemplateDynamicInputValue : NorleTroEntity
 
 	#region Relations
 
-	[RelatedEntity(RelationType.ManyToOne, "InputFieldId")]
+	[RelatedEntity(RelationType.Requirement, "InputFieldId")]
 	public TemplateInputField InputField { get; set; }
 
-	[RelatedEntity(RelationType.OneToMany, "PlayerDisplayTemplateId")]
+	[RelatedEntity(RelationType.Parent, "PlayerDisplayTemplateId")]
 	public PlayerDisplayTemplate PlayerDisplayTemplate { get; set; }
 
-	[RelatedEntity(RelationType.ManyToOne, "FileId")]
+	[RelatedEntity(RelationType.Requirement, "FileId")]
 	public File File { get; set; }
 
 	#endregion Relations
@@ -33,12 +34,12 @@ public class PlayerDisplayTemplateDynamicInputValue : NorleTroEntity
 	{
 		if (await context.PlayerDisplayTemplateDynamicInputValues.FirstOrDefaultAsync(m => m.Id == Id).ConfigureAwait(false) != null)
 		{
-			EntityState = State.Updated;
+			EntityState = State.Modified;
 			changes.Add(this);
 		}
 		else
 		{
-			EntityState = State.Created;
+			EntityState = State.Added;
 			changes.Add(this);
 		}
 	}

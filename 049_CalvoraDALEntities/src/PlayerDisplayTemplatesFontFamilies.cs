@@ -1,3 +1,4 @@
+using Calvora.Common;
 namespace Calvora.DAL.Entities;
 
 public class PlayerDisplayTemplatesFontFamilies : LinkNorleTroEntity
@@ -8,10 +9,10 @@ public class PlayerDisplayTemplatesFontFamilies : LinkNorleTroEntity
 
     #region Relations
 
-    [RelatedEntity(RelationType.OneToMany, "PlayerDisplayTemplateId")]
+    [RelatedEntity(RelationType.Parent, "PlayerDisplayTemplateId")]
     public PlayerDisplayTemplate PlayerDisplayTemplate { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, "FontFamilyId")]
+    [RelatedEntity(RelationType.Requirement, "FontFamilyId")]
     public FontFamily FontFamily { get; set; }
     #endregion Relations
 

@@ -1,3 +1,4 @@
+using Calvora.Common;
 namespace Calvora.DAL.Entities;
 
 /// <summary>
@@ -15,10 +16,10 @@ public class PlayerEntityUpdate : NorleTroEntity
 	#endregion Properties
 
 	#region Relations
-	[RelatedEntity(RelationType.OneToMany, "PlayerId")]
+	[RelatedEntity(RelationType.Parent, "PlayerId")]
 	public Player Player { get; set; }
 
-	[RelatedEntity(RelationType.ManyToOne, "EntityUpdateId")]
+	[RelatedEntity(RelationType.Requirement, "EntityUpdateId")]
 	public EntityUpdate EntityUpdate { get; set; }
 
 	#endregion Relations

@@ -1,3 +1,4 @@
+using Calvora.Common;
 namespace Calvora.DAL.Entities;
 
 public class PlayerLogFile : NorleTroEntity, INorleTroEntityWithDates

@@ -1,3 +1,4 @@
+using Calvora.Common;
 namespace Calvora.DAL.Entities;
 
 /// <summary>
@@ -17,7 +18,7 @@ public class PlayerPassword : NorleTroEntity, INorleTroEntityWithDates
 	#endregion Properties
 
 	#region Relations
-	[RelatedEntity(RelationType.ManyToOne, "PlayerId")]
+	[RelatedEntity(RelationType.Requirement, "PlayerId")]
 	public Player Player { get; set; }
 
 	#endregion Relations

@@ -1,3 +1,4 @@
+using Calvora.Common;
 namespace Calvora.DAL.Entities;
 
 public class PlayerStatusMaintenance : NorleTroEntity, INorleTroEntityWithDates
@@ -17,14 +18,14 @@ public class PlayerStatusMaintenance : NorleTroEntity, INorleTroEntityWithDates
     #endregion Properties
 
     #region Relations
-    [RelatedEntity(RelationType.OneToOne, "PlayerId")]
+    [RelatedEntity(RelationType.Requirement, "PlayerId")]
     public Player Player { get; set; }
     public long PlayerId { get; set; }
 
     /// <summary>
     /// LastUserId is nullable, so a record can have no last user.
     /// </summary>
-    [RelatedEntity(RelationType.ManyToOne, "LastUserId")]
+    [RelatedEntity(RelationType.Requirement, "LastUserId")]
     public Iuser LastUser { get; set; }
     public long? LastUserId { get; set; }
     #endregion Relations

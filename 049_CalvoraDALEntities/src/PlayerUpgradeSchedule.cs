@@ -1,3 +1,4 @@
+using Calvora.Common;
 namespace Calvora.DAL.Entities;
 
 public class PlayerUpgradeSchedule : LinkNorleTroEntity
@@ -8,10 +9,10 @@ public class PlayerUpgradeSchedule : LinkNorleTroEntity
 
     #region Relations
 
-    [RelatedEntity(RelationType.OneToMany, "ScheduleId")]
+    [RelatedEntity(RelationType.Parent, "ScheduleId")]
     public Schedule Schedule { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, "PlayerId")]
+    [RelatedEntity(RelationType.Requirement, "PlayerId")]
     public Player Player { get; set; }
 
     #endregion Relations

@@ -1,3 +1,6 @@
+using Microsoft.EntityFrameworkCore;
+using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 namespace Calvora.DAL.Entities;
 
 public class PlayerUrgentMessageConfig : NorleTroEntity, INorleTroEntityWithDates
@@ -36,16 +39,16 @@ public class PlayerUrgentMessageConfig : NorleTroEntity, INorleTroEntityWithDate
 
     public byte? Temporary { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(DisplayId), false, false)]
+    [RelatedEntity(RelationType.Requirement, nameof(DisplayId), false, false)]
     public PlayerDisplay Display { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne,  nameof(TemplateId), false, false)]
+    [RelatedEntity(RelationType.Requirement,  nameof(TemplateId), false, false)]
     public Template Template { get; set; }
 
-    [RelatedEntity(RelationType.OneToMany, nameof(Id), false, false)]
+    [RelatedEntity(RelationType.Parent, nameof(Id), false, false)]
     public ICollection<PlayerUrgentMessageConfigInputValue> PlayerUrgentMessageConfigInputValues { get; set; }
     
-    [RelatedEntityList(RelationType.OneToMany, nameof(Id), writeMode: false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<PlayerUrgentMessageConfigsFontFamilies> PlayerUrgentMessageConfigsFontFamilies { get; set; }
 
     private bool IsFontFamilyRemoved(PlayerUrgentMessageConfigsFontFamilies db) => !PlayerUrgentMessageConfigsFontFamilies.Any(i => i.FontFamilyId == db.FontFamilyId);
@@ -97,14 +100,14 @@ public class PlayerUrgentMessageConfig : NorleTroEntity, INorleTroEntityWithDate
             
             Id = current.Id;
 
-            EntityState = EntityState.Changed;
+            EntityState = EntityState.Modified;
             changes.Add(this);
 
             foreach (PlayerUrgentMessageConfigsFontFamilies urgentMessageFontFamily in PlayerUrgentMessageConfigsFontFamilies.ToList())
             {
                 if (!current.PlayerUrgentMessageConfigsFontFamilies.Any(db => db.FontFamilyId == urgentMessageFontFamily.FontFamilyId))
                 {
-                    urgentMessageFontFamily.EntityState = EntityState.New;
+                    urgentMessageFontFamily.EntityState = EntityState.Added;
                     changes.Add(urgentMessageFontFamily);
                 }
                 else if (!unchangedValues.Contains(urgentMessageFontFamily))
@@ -121,7 +124,7 @@ public class PlayerUrgentMessageConfig : NorleTroEntity, INorleTroEntityWithDate
                 // row.
                 if (!current.PlayerUrgentMessageConfigInputValues.Any(db => db.Id == messageItemValue.Id))
                 {
-                    messageItemValue.EntityState = EntityState.New;
+                    messageItemValue.EntityState = EntityState.Added;
                     changes.Add(messageItemValue);
                 }
                 else if (messageItemValue.EntityState != EntityState.Deleted && !deletedValues.Contains(messageItemValue))
@@ -135,18 +138,18 @@ public class PlayerUrgentMessageConfig : NorleTroEntity, INorleTroEntityWithDate
         else
         {
             // With no stored record, the config and all of its children are inserted as new.
-            EntityState = EntityState.New;
+            EntityState = EntityState.Added;
             changes.Add(this);
 
             foreach (PlayerUrgentMessageConfigsFontFamilies urgentMessageFontFamilies in PlayerUrgentMessageConfigsFontFamilies)
             {
-                urgentMessageFontFamilies.EntityState = EntityState.New;
+                urgentMessageFontFamilies.EntityState = EntityState.Added;
                 changes.Add(urgentMessageFontFamilies);
             }
 
             foreach (PlayerUrgentMessageConfigInputValue messageItemValue in PlayerUrgentMessageConfigInputValues)
             {
-                messageItemValue.EntityState = EntityState.New;
+                messageItemValue.EntityState = EntityState.Added;
                 changes.Add(messageItemValue);
             }
         }

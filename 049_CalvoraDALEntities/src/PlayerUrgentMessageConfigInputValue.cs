@@ -1,5 +1,5 @@
 using Calvora.Common;
-using Calvora.DAL.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 
 namespace Calvora.DAL.Entities;
@@ -16,12 +16,12 @@ public class PlayerUrgentMessageConfigInputValue : NorleTroEntity
 	
 	public long? FileId { get; set; }
 	
-	[RelatedEntity(RelationType.ManyToOne, nameof(InputValueFieldId))]
+	[RelatedEntity(RelationType.Requirement, nameof(InputValueFieldId))]
 	
 	public TemplateInputField InputValueField { get; set; }
-	[RelatedEntity(RelationType.MasterDetail, nameof(PlayerUrgentMessageConfigId))]
+	[RelatedEntity(RelationType.Parent, nameof(PlayerUrgentMessageConfigId))]
 	public PlayerUrgentMessageConfig PlayerUrgentMessageConfig { get; set; }
-	[RelatedEntity(RelationType.ManyToOne, nameof(FileId))]
+	[RelatedEntity(RelationType.Requirement, nameof(FileId))]
 	public File File { get; set; }
 	
 	
@@ -37,12 +37,12 @@ public class PlayerUrgentMessageConfigInputValue : NorleTroEntity
 			var item = await context.PlayerUrgentMessageConfigInputValues.Where(m => m.Id == Id).FirstOrDefaultAsync().ConfigureAwait(false);
 			if (item != null)
 			{
-				EntityState = EntityState.Edition;
+				EntityState = EntityState.Modified;
 				changes.Add(this);
 			}
 			else
 			{
-				EntityState = EntityState.Creation;
+				EntityState = EntityState.Added;
 				changes.Add(this);
 
 			}

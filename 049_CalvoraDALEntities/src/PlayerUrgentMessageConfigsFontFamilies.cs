@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.DAL.Common;
 using Microsoft.EntityFrameworkCore;
 using System.ComponentModel.DataAnnotations;
 
@@ -10,9 +9,9 @@ public class PlayerUrgentMessageConfigsFontFamilies : LinkNorleTroEntity
 	public long PlayerUrgentMessageConfigId { get; set; }
 	public long FontFamilyId { get; set; }
 
-	[RelatedEntity(RelationType.MasterDetail, nameof(PlayerUrgentMessageConfigId))]
+	[RelatedEntity(RelationType.Parent, nameof(PlayerUrgentMessageConfigId))]
 	public PlayerUrgentMessageConfig PlayerUrgentMessageConfig { get; set; }
-	[RelatedEntity(RelationType.ManyToOne, nameof(FontFamilyId))]
+	[RelatedEntity(RelationType.Requirement, nameof(FontFamilyId))]
 	public FontFamily FontFamily { get; set; }
 
 

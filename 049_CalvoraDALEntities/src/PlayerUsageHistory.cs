@@ -2,7 +2,6 @@ namespace Calvora.DAL.Entities;
 
 using System.ComponentModel.DataAnnotations;
 using Calvora.Common;
-using Calvora.DAL.Common;
 using Microsoft.EntityFrameworkCore;
 
 

@@ -1,3 +1,4 @@
+using Calvora.Common;
 using System.ComponentModel.DataAnnotations;
 
 namespace Calvora.DAL.Entities;
@@ -98,7 +99,7 @@ public class Playerhealth : NorleTroEntity
 	#endregion Properties
 
 	#region Relations
-	[RelatedEntity(RelationType.OneToMany, "PlayerId")]
+	[RelatedEntity(RelationType.Parent, "PlayerId")]
 	public Player? Player { get; set; }
 
 	#endregion Relations

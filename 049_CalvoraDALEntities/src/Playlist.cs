@@ -1,7 +1,7 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Calvora.Common;
-using Calvora.DAL.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 
 namespace Calvora.DAL.Entities;
@@ -32,15 +32,15 @@ public class Playlist : NorleTroEntity, INorleTroEntityWithDates
 	[StringLength(500)]
 	public string ControlServerUrl { get; set; }
 
-	[RelatedEntity(RelationType.MasterDetail, nameof(DataGroupId))]
+	[RelatedEntity(RelationType.ParentContainer, nameof(DataGroupId))]
 	public DataGroup DataGroup { get; set; }
-	[RelatedEntityList(RelationType.MasterDetail, nameof(DisplayPlaylistZone.Id))]
+	[RelatedEntityList(RelationType.Child, nameof(DisplayPlaylistZone.Id))]
 	public ICollection<DisplayPlaylistZone> DisplayPlaylistsZones { get; set; }
-	[RelatedEntityList(RelationType.IndependentMasterDetail, nameof(PlaylistElement.Id))]
+	[RelatedEntityList(RelationType.Child, nameof(PlaylistElement.Id))]
 	public ICollection<PlaylistElement> PlaylistElements { get; set; }
-	[RelatedEntityList(RelationType.MasterDetail, nameof(PlaylistSourceClip.Id))]
+	[RelatedEntityList(RelationType.Child, nameof(PlaylistSourceClip.Id))]
 	public ICollection<PlaylistSourceClip> PlaylistSourceClips { get; set; }
-	[RelatedEntityList(RelationType.ManyToMany, nameof(PlaylistTag.Id))]
+	[RelatedEntityList(RelationType.Link, nameof(PlaylistTag.Id))]
 	public ICollection<PlaylistTag> PlaylistTags { get; set; }
 
 	/// <summary>
@@ -61,9 +61,9 @@ public class Playlist : NorleTroEntity, INorleTroEntityWithDates
 				List<PlaylistTag> newTags = new List<PlaylistTag>();
 				// Stored tags whose TagId is absent from the incoming list, or whose incoming
 				// match is marked Conflict, are marked Conflict and queued.
-				foreach (var db in item.PlaylistTags.Where(db => !PlaylistTags.Any(l => l.TagId == db.TagId) || PlaylistTags.Any(l => l.TagId == db.TagId && l.EntityState == EntityState.Conflict)))
+				foreach (var db in item.PlaylistTags.Where(db => !PlaylistTags.Any(l => l.TagId == db.TagId) || PlaylistTags.Any(l => l.TagId == db.TagId && l.EntityState == EntityState.Deleted)))
 				{
-					db.EntityState = EntityState.Conflict;
+					db.EntityState = EntityState.Deleted;
 					changes.Add(db);
 					newTags.Add(db);
 				}
@@ -73,7 +73,7 @@ public class Playlist : NorleTroEntity, INorleTroEntityWithDates
 					// A TagId not yet stored is queued for creation.
 					if (!item.PlaylistTags.Any(db => db.TagId == tag.TagId))
 					{
-						tag.EntityState = EntityState.Creation;
+						tag.EntityState = EntityState.Added;
 						changes.Add(tag);
 					}
 					else
@@ -96,7 +96,7 @@ public class Playlist : NorleTroEntity, INorleTroEntityWithDates
 			{
 				foreach (var tag in PlaylistTags)
 				{
-					tag.EntityState = EntityState.Creation;
+					tag.EntityState = EntityState.Added;
 					changes.Add(tag);
 				}
 			}

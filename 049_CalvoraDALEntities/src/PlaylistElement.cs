@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations.Schema;
 using Calvora.Common;
-using Calvora.DAL.Common;
+using EntityState = Calvora.Common.EntityState;
 using Microsoft.EntityFrameworkCore;
 
 namespace Calvora.DAL.Entities;
@@ -76,66 +76,66 @@ public class PlaylistElement : NorleTroEntity, INorleTroEntityWithDates
     /// </summary>
     public static bool AllowPlaylistNull = false;
     
-    [RelatedEntity(RelationType.BelongsToOne)]
+    [RelatedEntity(RelationType.Requirement)]
     public Playlist Playlist { get; set; }
 
-    [RelatedEntity(RelationType.References, foreignKey: nameof(DataProviderId))]
+    [RelatedEntity(RelationType.Requirement, nameof(DataProviderId))]
     public DataProvider DataProvider { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public FileClip FileClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public FileClip FileClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public MessageClip MessageClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public MessageClip MessageClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public WebPageClip WebPageClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public WebPageClip WebPageClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public GoogleClip GoogleClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public GoogleClip GoogleClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public Office365Clip Office365Clip { get; set; }
+    [RelatedEntity(RelationType.Component)] public Office365Clip Office365Clip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public ImmoClip ImmoClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public ImmoClip ImmoClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public WeatherClip WeatherClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public WeatherClip WeatherClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public TemplateClip TemplateClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public TemplateClip TemplateClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public InputSourceClip InputSourceClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public InputSourceClip InputSourceClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public LiveStreamClip LiveStreamClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public LiveStreamClip LiveStreamClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public PlaylistSourceClip PlaylistSourceClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public PlaylistSourceClip PlaylistSourceClip { get; set; }
 
-    [RelatedEntityList]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<ClipDynamicInputValue> ClipDynamicInputValues { get; set; }
-    [RelatedEntityList]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<ExternalDataClip> ExternalDataClips { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public DirectoryClip DirectoryClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public DirectoryClip DirectoryClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public ScheduleClip ScheduleClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public ScheduleClip ScheduleClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public OutlookCalendarClip OutlookCalendarClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public OutlookCalendarClip OutlookCalendarClip { get; set; }
     
-    [RelatedEntity(RelationType.HasOne)] public TransportClip TransportClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public TransportClip TransportClip { get; set; }
     
-    [RelatedEntity(RelationType.HasOne)] public ParkingClip ParkingClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public ParkingClip ParkingClip { get; set; }
     
-    [RelatedEntity(RelationType.HasOne)] public FacebookClip FacebookClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public FacebookClip FacebookClip { get; set; }
 
-    [RelatedEntity(RelationType.HasOne)] public ReferenceClip ReferenceClip { get; set; }
+    [RelatedEntity(RelationType.Component)] public ReferenceClip ReferenceClip { get; set; }
 
-    [RelatedEntityList(RelationType.HasMany)]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<PlaylistElementsFontFamilies> PlaylistElementsFontFamilies { get; set; }
 
-    [RelatedEntityList(RelationType.HasMany)]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<PlaylistElementLanguage> PlaylistElementLanguages { get; set; }
 
-    [RelatedEntityList(RelationType.HasMany)]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<LinkClipRecurrenceOption> LinkClipRecurrenceOptions { get; set; }
 
-    [RelatedEntityList(RelationType.HasMany)]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<PlaylistElementDates> PlaylistElementDates { get; set; }
 
-    [RelatedEntityList(RelationType.HasMany)]
+    [RelatedEntityList(RelationType.Child, nameof(Id))]
     public ICollection<ReferenceClip> ReferenceClips { get; set; }
 
     /// <summary>

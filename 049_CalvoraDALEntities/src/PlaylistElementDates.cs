@@ -15,7 +15,7 @@ public class PlaylistElementDates : NorleTroEntity
     public DateTime? EndDate { get; set; }
 
     // Relationships
-    [RelatedEntity(RelationType.OneToMany, "PlaylistElementId")]
+    [RelatedEntity(RelationType.Parent, "PlaylistElementId")]
     public PlaylistElement PlaylistElement { get; set; } = null!;
 
 

@@ -14,7 +14,7 @@ public class PlaylistElementLanguage : NorleTroEntity
     public short Order { get; set; }
 
     // Relationships
-    [RelatedEntity(RelationType.OneToMany, "PlaylistElementId")]
+    [RelatedEntity(RelationType.Parent, "PlaylistElementId")]
     public PlaylistElement PlaylistElement { get; set; } = null!;
 
 

@@ -10,9 +10,9 @@ public class PlaylistElementsFontFamilies : LinkNorleTroEntity
     public long FontFamilyId { get; set; }
 
     // Relationships
-    [RelatedEntity(RelationType.OneToMany, "PlaylistElementId")]
+    [RelatedEntity(RelationType.Parent, "PlaylistElementId")]
     public PlaylistElement PlaylistElement { get; set; } = null!;
-    [RelatedEntity(RelationType.ManyToOne, "FontFamilyId")]
+    [RelatedEntity(RelationType.Requirement, "FontFamilyId")]
     public FontFamily FontFamily { get; set; } = null!;
 
     /// <summary>

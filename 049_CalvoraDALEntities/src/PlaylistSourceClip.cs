@@ -12,10 +12,10 @@ public class PlaylistSourceClip : NorleTroEntity
     public long TargetPlaylist { get; set; }
     
     // RELATIONSHIPS
-    [RelatedEntity(RelationType.OneToMany, "PlaylistElementId")]
+    [RelatedEntity(RelationType.Parent, "PlaylistElementId")]
     public PlaylistElement PlaylistElement { get; set; } = null!;
 
-    [RelatedEntity(RelationType.ManyToOne, "TargetPlaylist")]
+    [RelatedEntity(RelationType.Requirement, "TargetPlaylist")]
     public Playlist TargetPlaylistNavigation { get; set; } = null!;
 
 

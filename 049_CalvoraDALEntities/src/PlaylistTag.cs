@@ -10,11 +10,11 @@ public class PlaylistTag : NorleTroEntity
     /// <summary>
     /// Each row pairs one Tag and one Playlist through TagId and PlaylistId.
     /// </summary>
-    [RelatedEntity(RelationType.ManyToOne, "TagId")]
+    [RelatedEntity(RelationType.Requirement, "TagId")]
     public Tag Tag { get; set; } = null!;
     public long PlaylistId { get; set; }
 
     // Relationships
-    [RelatedEntity(RelationType.OneToMany, "PlaylistId")]
+    [RelatedEntity(RelationType.Parent, "PlaylistId")]
     public Playlist Playlist { get; set; } = null!;
 }

@@ -53,10 +53,10 @@ public class RealEstateComponent : NorleTroEntity, INorleTroEntityWithDates
     [ModificationDate]
     public DateTimeOffset LastUpdate { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, "ComponentId")]
+    [RelatedEntity(RelationType.Requirement, "ComponentId")]
     public TemplateComponent Component { get; set; } = null!;
 
-    [RelatedEntity(RelationType.OneToMany, "DisplayTemplateId")]
+    [RelatedEntity(RelationType.Parent, "DisplayTemplateId")]
     public PlayerDisplayTemplate DisplayTemplate { get; set; } = null!;
 
     public ICollection<LinkRealEstateComponentImmoDataFilter> LinkRealEstateComponentImmoDataFilters { get; set; }

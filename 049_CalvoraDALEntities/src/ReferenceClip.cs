@@ -14,10 +14,10 @@ namespace Calvora.DAL.Entities
         public long PlaylistElementId { get; set; }
         public long? TargetPlaylistElementId { get; set; }
 
-        [RelatedEntity(RelationType.ManyToOne, nameof(PlaylistElementId))]
+        [RelatedEntity(RelationType.Requirement, nameof(PlaylistElementId))]
         public PlaylistElement PlaylistElement { get; set; }
 
-        [RelatedEntity(RelationType.OneToMany, nameof(TargetPlaylistElementId))]
+        [RelatedEntity(RelationType.Parent, nameof(TargetPlaylistElementId))]
         public PlaylistElement TargetPlaylistElement { get; set; }
 
 

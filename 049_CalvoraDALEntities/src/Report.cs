@@ -28,10 +28,10 @@ namespace Calvora.DAL.Entities
         [ModificationDateAttribute]
         public DateTimeOffset LastUpdate { get; set; }
 
-        [RelatedEntity(RelationType.ManyToMany, nameof(GroupAccountId))]
+        [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId))]
         public GroupAccount GroupAccount { get; set; }
 
-        [RelatedEntityList(RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<ReportQuery> ReportQueries { get; set; }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace Calvora.DAL.Entities
         [ModificationDateAttribute]
         public DateTimeOffset LastUpdate { get; set; }
 
-        [RelatedEntity(RelationType.ManyToOne, nameof(ReportId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ReportId))]
         public Report Report { get; set; }
     }
 }

@@ -51,22 +51,22 @@ namespace Calvora.DAL.Entities
 
         public int EntityType { get; set; }
 
-        [RelatedEntity(RelationType.ManyToOne, nameof(GroupAccountId))]
+        [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId))]
         public GroupAccount GroupAccount { get; set; }
 
         public DirectorySchedule DirectorySchedule { get; set; }
 
-        [RelatedEntity(RelationType.OneToMany, "Id")]
+        [RelatedEntity(RelationType.Parent, "Id")]
         public PlayerDisplayOnOffSchedule PlayerDisplayOnOffSchedule { get; set; }
 
-        [RelatedEntity(RelationType.OneToMany, "Id")]
+        [RelatedEntity(RelationType.Parent, "Id")]
         public PlayerUpgradeSchedule PlayerUpgradeSchedule { get; set; }
 
 
-        [RelatedEntityList(RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<ScheduleEntry> ScheduleEntries { get; set; }
 
-        [RelatedEntityList(RelationType.ManyToOne, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<ScheduleClip> ScheduleClips { get; set; }
 
         public ICollection<DirectoryComponentConfig> DirectoryComponentConfigs { get; set; }

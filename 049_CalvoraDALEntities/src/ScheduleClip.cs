@@ -23,19 +23,19 @@ namespace Calvora.DAL.Entities
 
         public long? LocationId { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, nameof(ScheduleId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ScheduleId))]
         public Schedule Schedule { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Requirement, nameof(TemplateId))]
         public Template Template { get; set; }
 
-        [RelatedEntity(RelationType.ManyToOne, nameof(PlaylistElementId))]
+        [RelatedEntity(RelationType.Requirement, nameof(PlaylistElementId))]
         public PlaylistElement PlaylistElement { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, nameof(LocationId))]
+        [RelatedEntity(RelationType.Requirement, nameof(LocationId))]
         public DirectoryLocation DirectoryLocation { get; set; }
 
-        [RelatedEntityList(RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<ScheduleClipResourceFilter> ScheduleClipResourceFilters { get; set; }
 
         /// <summary>

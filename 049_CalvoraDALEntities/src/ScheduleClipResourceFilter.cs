@@ -28,9 +28,9 @@ namespace Calvora.DAL.Entities
         /// Optional navigation: it stays null when the filter uses ExternalId instead of a
         /// directory entry.
         /// </summary>
-        [RelatedEntity(RelationType.ManyToOne, nameof(DirectoryEntryId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DirectoryEntryId))]
         public DirectoryEntry? DirectoryEntry { get; set; }
-        [RelatedEntity(RelationType.OneToMany, nameof(ScheduleClipId))]
+        [RelatedEntity(RelationType.Parent, nameof(ScheduleClipId))]
         public ScheduleClip ScheduleClip { get; set; } = null!;
         #endregion
     }

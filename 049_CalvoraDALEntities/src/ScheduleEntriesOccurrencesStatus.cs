@@ -45,7 +45,7 @@ namespace Calvora.DAL.Entities
         /// <summary>
         /// The Schedule entry this occurrence belongs to
         /// </summary>
-        [RelatedEntity(RelationType.OneToMany, nameof(ScheduleEntryId))]
+        [RelatedEntity(RelationType.Parent, nameof(ScheduleEntryId))]
 
         public ScheduleEntry ScheduleEntry { get; set; } = null!;
 

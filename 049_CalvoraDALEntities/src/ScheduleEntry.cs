@@ -6,6 +6,7 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using System.Threading.Tasks;
 
 namespace Calvora.DAL.Entities
@@ -57,10 +58,10 @@ namespace Calvora.DAL.Entities
 
         public ScheduleEntry? OriginalScheduleEntry { get; set; }
 
-        [RelatedEntity(RelationType.N_1, nameof(ScheduleId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ScheduleId))]
         public Schedule Schedule { get; set; }
 
-        [RelatedEntityList(RelationType.N_M, nameof(Id))]
+        [RelatedEntityList(RelationType.Link, nameof(Id))]
         public ICollection<ScheduleEntriesOccurrencesStatus>
             ScheduleEntriesOccurenceStatuses
         { get; set; }
@@ -71,7 +72,7 @@ namespace Calvora.DAL.Entities
 
         public ICollection<DirectoryScheduleEntryCategory> Categories { get; set; }
 
-        [RelatedEntity(RelationType.N_M, nameof(Id))]
+        [RelatedEntity(RelationType.Requirement, nameof(Id))]
         public DirectoryScheduleEntry DirectoryScheduleEntry { get; set; }
 
         /// <summary>

@@ -19,7 +19,7 @@ public class SignalConnection : NorleTroEntity
     
     public DateTimeOffset? DisconnectionDate { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, "PlayerId", false)]
+    [RelatedEntity(RelationType.Requirement, "PlayerId", false)]
     public Player Player { get; set; }
     
     public DateTimeOffset LastSeenDate { get; set; }

@@ -65,7 +65,7 @@ namespace Calvora.DAL.Entities
 
         public ICollection<Player> Players { get; set; }
 
-        [RelatedEntityList(RelationType.OneToMany, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<PartnerForm> PartnerForms { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace Calvora.DAL.Entities
     {
         public string Name { get; set; }
         public long GroupAccountId { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, "GroupAccountId", false)]
+        [RelatedEntity(RelationType.ParentContainer, "GroupAccountId", false)]
         public GroupAccount GroupAccount { get; set; }
 
         /// <summary>

@@ -1,10 +1,10 @@
 using Calvora.Common;
+using EntityState = Calvora.Common.EntityState;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
-using Calvora.DAL.Common;
 
 namespace Calvora.DAL.Entities;
 
@@ -70,47 +70,47 @@ public class Template : NorleTroEntity, INorleTroEntityWithDates
     public decimal? IntroTransitionLength { get; set; }
     public byte? IntroTransitionType { get; set; }
     public string? IntroDefinition { get; set; }
-    [RelatedEntity(RelationType.ManyToOne, nameof(DataGroupId), false, false)]
+    [RelatedEntity(RelationType.ParentContainer, nameof(DataGroupId), false, false)]
     public DataGroup? DataGroup { get; set; }
     public ICollection<DisplayScenario> DisplayScenarios { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<ExternalDataClip> ExternalDataClips { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<ImmoClip> ImmoClips { get; set; }
     public ICollection<LinkedModel> LinkedModelsModel1 { get; set; }
     public ICollection<LinkedModel> LinkedModelsModel2 { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<MessageClip> MessageClips { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<MessageCollection> MessageCollection { get; set; }
     public ICollection<TemplateColorTheme> TemplateColorThemes { get; set; }
     public ICollection<TemplateComponent> TemplateComponents { get; set; }
-    [RelatedEntityList(RelationType.OneToMany, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<TemplateDatasourceLink> TemplateDatasourceLinks { get; set; }
-    [RelatedEntityList(RelationType.OneToMany, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<TemplateFile> TemplateFiles { get; set; }
-    [RelatedEntityList(RelationType.OneToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<TemplateInputField> TemplateInputFields { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<PlayerDisplayTemplate> PlayerDisplayTemplates { get; set; }
     public ICollection<PlayerUrgentMessageConfig> PlayerUrgentMessageConfigs { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<TemplateClip> TemplateClips { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<WeatherClip> WeatherClips { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<DirectoryClip> DirectoryClips { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<ScheduleClip> ScheduleClips { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<OutlookCalendarClip> OutlookCalendarClips { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<TransportClip> TransportClips { get; set; }
-    [RelatedEntityList(RelationType.OneToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<TemplatesFontFamilies> TemplatesFontFamilies { get; set; }
     public ICollection<ParkingClip> ParkingClips { get; set; }
     public ICollection<TemplateLanguage> TemplateLanguages { get; set; }
-    [RelatedEntityList(RelationType.ManyToOne, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Child, nameof(Id), false)]
     public ICollection<FacebookClip> FacebookClips { get; set; }
     public ICollection<TransportMessageCollectionPreviewTemplate> TransportMessageCollectionPreviewTemplates
     {

@@ -26,10 +26,10 @@ namespace Calvora.DAL.Entities
 
         public long TemplateId { get; set; }
 
-        [RelatedEntity(RelationType.Many, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         public Template Template { get; set; }
 
-        [RelatedEntity(RelationType.One, "PlaylistElementId")]
+        [RelatedEntity(RelationType.Requirement, "PlaylistElementId")]
         public PlaylistElement PlaylistElement { get; set; }
 
         /// <summary>
@@ -46,12 +46,12 @@ namespace Calvora.DAL.Entities
                 // the key is not changed on a tracked instance.
                 context.Detach(this);
                 this.Id = tpl.Id;
-                this.EntityState = EntityState.Update;
+                this.EntityState = EntityState.Modified;
                 changes.Add(this);
             }
             else
             {
-                this.EntityState = EntityState.Create;
+                this.EntityState = EntityState.Added;
                 changes.Add(this);
             }
         }

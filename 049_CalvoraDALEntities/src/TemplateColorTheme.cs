@@ -14,10 +14,10 @@ namespace Calvora.DAL.Entities
 
         public long ColorThemeId { get; set; }
 
-        [RelatedEntity(RelationType.Many, "ColorThemeId")]
+        [RelatedEntity(RelationType.Requirement, "ColorThemeId")]
         public ColorTheme ColorTheme { get; set; }
 
-        [RelatedEntity(RelationType.Many, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         public Template Template { get; set; }
 
         

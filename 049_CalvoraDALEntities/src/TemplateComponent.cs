@@ -50,7 +50,7 @@ namespace Calvora.DAL.Entities
         /// <summary>
         /// Many components can point at one template through TemplateId.
         /// </summary>
-        [RelatedEntity(RelationType.Many, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         public Template Template { get; set; }
 
         public ICollection<ExternalDataComponentConfig> ExternalDataComponentConfigs { get; set; }

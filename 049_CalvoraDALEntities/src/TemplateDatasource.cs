@@ -83,22 +83,22 @@ namespace Calvora.DAL.Entities
         /// </summary>
         public long? SourceFileId { get; set; }
 
-        [RelatedEntity(RelationType.Many, "SourceFileId")]
+        [RelatedEntity(RelationType.Requirement, "SourceFileId")]
         public File SourceFile { get; set; }
 
-        [RelatedEntity(RelationType.One, "GroupAccountId")]
+        [RelatedEntity(RelationType.ParentContainer, "GroupAccountId")]
         public GroupAccount GroupAccount { get; set; }
 
-        [RelatedEntityList(RelationType.One, "Id")]
+        [RelatedEntityList(RelationType.Child, "Id")]
         public ICollection<TemplateDatasourceLink> TemplateDatasourceLinks { get; set; }
 
         /// <summary>
         /// The Excel and CSV spec rows each point back to this datasource through the same Id.
         /// </summary>
-        [RelatedEntity(RelationType.None)]
+        [RelatedEntity(RelationType.Requirement)]
         public TemplateExcelDataSourceSpecs TemplateExcelDataSourceSpecs { get; set; }
 
-        [RelatedEntity(RelationType.None)]
+        [RelatedEntity(RelationType.Requirement)]
         public TemplateCsvDataSourceSpecs TemplateCsvDataSourceSpecs  { get; set; }
     }
 }

@@ -46,10 +46,10 @@ namespace Calvora.DAL.Entities
 
         public long TemplateId { get; set; }
 
-        [RelatedEntity(RelationType.Many, "DataSourceId")]
+        [RelatedEntity(RelationType.Requirement, "DataSourceId")]
         public TemplateDatasource DataSource { get; set; }
 
-        [RelatedEntity(RelationType.One, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         public Template Template { get; set; }
 
 

@@ -39,7 +39,7 @@ namespace Calvora.DAL.Entities
         /// <summary>
         /// This row shares its Id with its datasource.
         /// </summary>
-        [RelatedEntity(RelationType.One, "Id")]
+        [RelatedEntity(RelationType.Requirement, "Id")]
         public TemplateDatasource TemplateDatasource { get; set; }
         /// <summary>
         /// Matching is by this entity's own Id. A stored row with that Id turns the save into an
@@ -52,12 +52,12 @@ namespace Calvora.DAL.Entities
             {
                 context.Detach(this);
                 this.Id = tpl.Id;
-                this.EntityState = EntityState.Update;
+                this.EntityState = EntityState.Modified;
                 changes.Add(this);
             }
             else
             {
-                this.EntityState = EntityState.Create;
+                this.EntityState = EntityState.Added;
                 changes.Add(this);
             }
         }

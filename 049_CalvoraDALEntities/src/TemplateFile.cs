@@ -20,10 +20,10 @@ namespace Calvora.DAL.Entities
 
         public long FileId { get; set; }
 
-        [RelatedEntity(RelationType.Many, "FileId")]
+        [RelatedEntity(RelationType.Requirement, "FileId")]
         public File File { get; set; }
 
-        [RelatedEntity(RelationType.Many, "TemplateId")]
+        [RelatedEntity(RelationType.Requirement, "TemplateId")]
         public Template Template { get; set; }
 
         

@@ -34,15 +34,15 @@ namespace Calvora.DAL.Entities
         public long? WebPermissionId { get; set; }
         public byte? Generated { get; set; }
 
-        [RelatedEntity(RelationType.Father, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Parent, nameof(TemplateId))]
         public Template Template { get; set; }
         public WebPermission WebPermission { get; set; }
-        [RelatedEntityList(RelationType.Father, nameof(Calvora.Common.IBaseEntity.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(Id))]
         public ICollection<ClipDynamicInputValue> ClipDynamicInputValues { get; set; }
-        [RelatedEntityList(RelationType.Father, nameof(Calvora.Common.IBaseEntity.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(Id))]
         public ICollection<MessageItemInputValue> MessageInputValues { get; set; }
         public ICollection<TemplateInputFieldSelectValue> TemplateInputFieldSelectValues { get; set; }
-        [RelatedEntityList(RelationType.Father, nameof(Calvora.Common.IBaseEntity.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(Id))]
         public ICollection<PlayerDisplayTemplateDynamicInputValue> PlayerDisplayModelDynamicInputValues { get; set; }
         public ICollection<PlayerUrgentMessageConfigInputValue> PlayerUrgentMessageConfigInputValues { get; set; }
 
@@ -71,7 +71,7 @@ namespace Calvora.DAL.Entities
                     // Any Id not already stored, including an unsaved one, makes the value New.
                     if (!itemFromDb.TemplateInputFieldSelectValues.Any(db => db.Id == editedDbItem.Id))
                     {
-                        editedDbItem.EntityState = EntityState.New;
+                        editedDbItem.EntityState = EntityState.Added;
                         changes.Add(editedDbItem);
                     }
                     else if (!changed.Contains(editedDbItem))
@@ -85,11 +85,11 @@ namespace Calvora.DAL.Entities
             else
             {
                 // With no stored row, the field and every select value are inserted as New.
-                EntityState = EntityState.New;
+                EntityState = EntityState.Added;
                 changes.Add(this);
                 foreach (var selectValue in TemplateInputFieldSelectValues)
                 {
-                    selectValue.EntityState = EntityState.New;
+                    selectValue.EntityState = EntityState.Added;
                     changes.Add(selectValue);
                 }
             }

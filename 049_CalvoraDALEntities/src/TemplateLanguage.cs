@@ -9,7 +9,7 @@ namespace Calvora.DAL.Entities
         public string LanguageCode { get; set; }
         public string Name { get; set; }
 
-        [RelatedEntity(RelationType.Father, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Parent, nameof(TemplateId))]
         public Template Template { get; set; }
         
         /// <summary>

@@ -7,9 +7,9 @@ namespace Calvora.DAL.Entities
     {
         public long TemplateId { get; set; }
         public long FontFamilyId { get; set; }
-        [RelatedEntity(RelationType.Father, nameof(TemplateId))]
+        [RelatedEntity(RelationType.Parent, nameof(TemplateId))]
         public Template Template { get; set; }
-        [RelatedEntity(RelationType.Replica, nameof(FontFamilyId))]
+        [RelatedEntity(RelationType.Requirement, nameof(FontFamilyId))]
         public FontFamily FontFamily { get; set; }
         
         /// <summary>

@@ -53,13 +53,13 @@ namespace Calvora.DAL.Entities
         /// Only the display template is a Father relation. The file, provider and component are
         /// Replica links through the key properties above.
         /// </summary>
-        [RelatedEntity(RelationType.Replica, nameof(LexiconFileId))]
+        [RelatedEntity(RelationType.Requirement, nameof(LexiconFileId))]
         public File LexiconFile { get; set; }
-        [RelatedEntity(RelationType.Replica, nameof(DataProviderId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DataProviderId))]
         public DataProvider? DataProvider { get; set; }
-        [RelatedEntity(RelationType.Replica, nameof(ComponentId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ComponentId))]
         public TemplateComponent? Component { get; set; }
-        [RelatedEntity(RelationType.Father, nameof(DisplayTemplateId))]
+        [RelatedEntity(RelationType.Parent, nameof(DisplayTemplateId))]
         public PlayerDisplayTemplate? DisplayTemplate { get; set; }
     }
 }

@@ -18,7 +18,7 @@ namespace Calvora.DAL.Entities
         }        
         public string Name { get; set; }        
         public long GroupAccountId { get; set; }        
-        [RelatedEntity(RelationType.OneToOne, nameof(GroupAccountId))]
+        [RelatedEntity(RelationType.ParentContainer, nameof(GroupAccountId))]
         public GroupAccount GroupAccount { get; set; }
         [CreationDate]
         public DateTimeOffset CreationDate { get; set; }
@@ -48,19 +48,19 @@ namespace Calvora.DAL.Entities
                 var addedRecords = new List<ThresholdsConfigurationThreshold>();
                 foreach (var db in thresholdsConfigurationDB.ThresholdsConfigurationThresholds.Where(db => !ThresholdsConfigurationThresholds.Any(l => l.ThresholdsConfigurationId == db.ThresholdsConfigurationId)))
                 {                    
-                    db.EntityState = Common.EntityState.ToDelete;
+                    db.EntityState = Common.EntityState.Deleted;
                     changes.Add(db);
                     addedRecords.Add(db);
                 }
                 // Once a stored row exists, the configuration is always queued for update, even
                 // when only its thresholds differ.
-                EntityState = Common.EntityState.ToUpdate;
+                EntityState = Common.EntityState.Modified;
                 changes.Add(this);
                 foreach (var threshold in ThresholdsConfigurationThresholds.ToList())
                 {
                     if (!thresholdsConfigurationDB.ThresholdsConfigurationThresholds.Any(db => db.ThresholdsConfigurationId == threshold.ThresholdsConfigurationId))
                     {
-                        threshold.EntityState = Common.EntityState.ToSave;
+                        threshold.EntityState = Common.EntityState.Modified;
                         changes.Add(threshold);
                     }
                     else if (!addedRecords.Contains(threshold))
@@ -75,11 +75,11 @@ namespace Calvora.DAL.Entities
             {
                 // For a new configuration, it and every threshold it holds are queued for insert,
                 // the configuration first.
-                EntityState = Common.EntityState.ToSave;
+                EntityState = Common.EntityState.Modified;
                 changes.Add(this);
                 foreach (var bloc in ThresholdsConfigurationThresholds)
                 {
-                    bloc.EntityState = Common.EntityState.ToSave;
+                    bloc.EntityState = Common.EntityState.Modified;
                     changes.Add(bloc);
                 }
             }            

@@ -12,7 +12,7 @@ namespace Calvora.DAL.Entities
         {            
         }
         public long ThresholdsConfigurationId { get; set; }
-        [RelatedEntity(RelationType.OneToOne, nameof(ThresholdsConfigurationId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ThresholdsConfigurationId))]
         [IgnoreDataMember]
         public ThresholdsConfiguration ThresholdsConfiguration { get; set; }        
         public int AlertCode { get; set; }        

@@ -38,7 +38,7 @@ namespace Calvora.DAL.Entities
 
 
 
-        [RelatedEntityList(RelationType.OneToMany, nameof(TransportComponentStopFilter.Id))]
+        [RelatedEntityList(RelationType.Child, nameof(TransportComponentStopFilter.Id))]
         public ICollection<TransportComponentStopFilter> TransportComponentStopsFilters
         {
             get; set;
@@ -63,13 +63,13 @@ namespace Calvora.DAL.Entities
         
         
         public long? DataProviderId { get; set; }
-        [RelatedEntity(RelationType.ManyToOne, nameof(DataProviderId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DataProviderId))]
         public DataProvider DataProvider { get; set; }
 
-        [RelatedEntity(RelationType.ManyToOne, nameof(ComponentId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ComponentId))]
         public TemplateComponent Component { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, "DisplayTemplateId")]
+        [RelatedEntity(RelationType.Requirement, "DisplayTemplateId")]
         public PlayerDisplayTemplate DisplayTemplate { get; set; }
 
 

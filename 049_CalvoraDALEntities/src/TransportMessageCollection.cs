@@ -46,16 +46,16 @@ public class TransportMessageCollection : NorleTroEntity, INorleTroEntityWithDat
     [Calvora.Common.ModificationDateAttribute]
     public DateTimeOffset LastUpdate { get; set; }
 
-    [Calvora.Common.RelatedEntity(Calvora.Common.RelationType.ManyToOne, nameof(AccountGroupId), false, false)]
+    [Calvora.Common.RelatedEntity(Calvora.Common.RelationType.ParentContainer, nameof(AccountGroupId), false, false)]
     public GroupAccount AccountGroup { get; set; }
-    [Calvora.Common.RelatedEntity(Calvora.Common.RelationType.ManyToOne, nameof(DataGroupId), false, false)]
+    [Calvora.Common.RelatedEntity(Calvora.Common.RelationType.ParentContainer, nameof(DataGroupId), false, false)]
     public DataGroup DataGroup { get; set; }
 
 
-    [Calvora.Common.RelatedEntityList(Calvora.Common.RelationType.OneToMany, nameof(Calvora.DAL.Entities.TransportMessageItem.Id), false)]
+    [Calvora.Common.RelatedEntityList(Calvora.Common.RelationType.Child, nameof(Calvora.DAL.Entities.TransportMessageItem.Id), false)]
     public ICollection<TransportMessageItem> TransportMessageItems { get; set; }
 
-    [Calvora.Common.RelatedEntityList(Calvora.Common.RelationType.ManyToMany, nameof(Calvora.DAL.Entities.TransportMessageCollectionLanguage.Id), false)]
+    [Calvora.Common.RelatedEntityList(Calvora.Common.RelationType.Link, nameof(Id), false)]
     public ICollection<TransportMessageCollectionLanguage> TransportMessageCollectionLanguages { get; set; }
     public ICollection<TransportMessageCollectionDataProvider> TransportMessageCollectionDataProviders { get; set; }
     public ICollection<TransportMessageCollectionDisplayGroupCollection> TransportMessageCollectionDisplayGroupCollections { get; set; }

@@ -10,10 +10,10 @@ namespace Calvora.DAL.Entities
         public long TransportMessageCollectionId { get; set; }
         public long DataProviderId { get; set; }
 
-        [RelatedEntity(RelationType.ReferenceInclude, "DataProviderId")]
+        [RelatedEntity(RelationType.Requirement, "DataProviderId")]
         public virtual DataProvider DataProvider { get; set; } = null!;
 
-        [RelatedEntity(RelationType.ReferenceInclude, "TransportMessageCollectionId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
         public virtual TransportMessageCollection TransportMessageCollection { get; set; } = null!;
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Calvora.DAL.Entities
 
         public virtual TransportMessageDisplayGroupCollection TransportMessageDisplayGroupCollection { get; set; } = null!;
 
-        [RelatedEntity(RelationType.ReferenceInclude, "TransportMessageCollectionId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
         public virtual TransportMessageCollection TransportMessageCollection { get; set; } = null!;
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Calvora.DAL.Entities
         [Unicode(false)]
         public string LanguageCode { get; set; } = null!;
 
-        [RelatedEntity(RelationType.ReferenceInclude, "TransportMessageCollectionId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
         public virtual TransportMessageCollection TransportMessageCollection { get; set; } = null!;
 
         /// <summary>

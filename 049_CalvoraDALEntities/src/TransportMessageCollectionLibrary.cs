@@ -11,13 +11,13 @@ namespace Calvora.DAL.Entities
         public long TransportMessageCollectionId { get; set; }
         public long TransportMessageCollectionLibraryId { get; set; }
 
-        [RelatedEntity(RelationType.ReferenceInclude, "TransportMessageCollectionId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
         public virtual TransportMessageCollection TransportMessageCollection { get; set; } = null!;
 
         /// <summary>
         /// The library side uses ReferenceNoInclude, unlike the owning collection above.
         /// </summary>
-        [RelatedEntity(RelationType.ReferenceNoInclude, "TransportMessageCollectionLibraryId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionLibraryId")]
         public virtual TransportMessageCollection TransportMessageCollectionLibraryNavigation { get; set; } = null!;
 
         public override object GetIdentifier()

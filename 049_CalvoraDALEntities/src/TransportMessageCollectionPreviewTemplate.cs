@@ -12,7 +12,7 @@ namespace Calvora.DAL.Entities
 
         public virtual Template Template { get; set; }
 
-        [RelatedEntity(RelationType.ReferenceInclude, "TransportMessageCollectionId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageCollectionId")]
         public virtual TransportMessageCollection TransportMessageCollection { get; set; } = null!;
 
         /// <summary>

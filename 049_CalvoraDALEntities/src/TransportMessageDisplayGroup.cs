@@ -30,10 +30,10 @@ namespace Calvora.DAL.Entities
         [ModificationDate]
         public DateTimeOffset LastUpdate { get; set; }
 
-        [RelatedEntity(RelationType.ReferenceStandard, "TransportMessageDisplayGroupCollectionId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageDisplayGroupCollectionId")]
         public virtual TransportMessageDisplayGroupCollection? TransportMessageDisplayGroupCollection { get; set; }
 
-        [RelatedEntityList(RelationType.AllIncludes, "Id", includeUseModifiedImplementation: false)]
+        [RelatedEntityList(RelationType.Child, "Id", false)]
         public virtual ICollection<TransportMessageDisplayGroupTarget> TransportMessageDisplayGroupTargets { get; set; }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace Calvora.DAL.Entities
 
                 foreach (var messageTarget in toInsert)
                 {
-                    messageTarget.EntityState = Common.EntityState.New;
+                    messageTarget.EntityState = Common.EntityState.Added;
                     changes.Add(messageTarget);
                     newItems.Add(messageTarget);
                 }

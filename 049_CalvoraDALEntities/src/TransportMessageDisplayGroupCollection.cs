@@ -31,14 +31,14 @@ namespace Calvora.DAL.Entities
         [ModificationDate]
         public DateTimeOffset LastUpdate { get; set; }
 
-        [RelatedEntity(RelationType.ReferenceStandard, "DataGroupId")]
+        [RelatedEntity(RelationType.ParentContainer, "DataGroupId")]
         public virtual DataGroup? DataGroup { get; set; }
 
         /// <summary>
         /// Only the display groups carry a RelatedEntityList attribute. The provider and collection
         /// links below have none.
         /// </summary>
-        [RelatedEntityList(RelationType.ListStandard, "Id", includeUseModifiedImplementation: false)]
+        [RelatedEntityList(RelationType.Child, "Id", false)]
         public virtual ICollection<TransportMessageDisplayGroup> TransportMessageDisplayGroups { get; set; }
         public virtual ICollection<TransportMessageDisplayGroupCollectionDataProvider> TransportMessageDisplayGroupCollectionDataProviders { get; set; }
         public virtual ICollection<TransportMessageCollectionDisplayGroupCollection> TransportMessageCollectionDisplayGroupCollections { get; set; }

@@ -12,7 +12,7 @@ namespace Calvora.DAL.Entities
 
         public virtual DataProvider DataProvider { get; set; } = null!;
 
-        [RelatedEntity(RelationType.ReferenceInclude, "TransportMessageDisplayGroupCollectionId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageDisplayGroupCollectionId")]
         public virtual TransportMessageDisplayGroupCollection TransportMessageDisplayGroupCollection { get; set; } = null!;
 
         /// <summary>

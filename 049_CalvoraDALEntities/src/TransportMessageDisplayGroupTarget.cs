@@ -18,7 +18,7 @@ namespace Calvora.DAL.Entities
         /// </summary>
         public byte Type { get; set; }
 
-        [RelatedEntity(RelationType.ReferenceInclude, "TransportMessageDisplayGroupId")]
+        [RelatedEntity(RelationType.Requirement, "TransportMessageDisplayGroupId")]
         public virtual TransportMessageDisplayGroup TransportMessageDisplayGroup { get; set; } = null!;
     }
 }

@@ -45,16 +45,16 @@ public class TransportMessageItem : NorleTroEntity, INorleTroEntityWithDates
     [ModificationDate]
     public DateTimeOffset LastUpdate { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(TransportMessageCollectionId), false, false)]
+    [RelatedEntity(RelationType.Requirement, nameof(TransportMessageCollectionId), false, false)]
     public TransportMessageCollection TransportMessageCollection { get; set; }
 
-    [RelatedEntityList(RelationType.ManyToMany, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Link, nameof(Id), false)]
     public ICollection<TransportMessageItemContent> TransportMessageItemContents { get; set; }
 
-    [RelatedEntityList(RelationType.ManyToMany, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Link, nameof(Id), false)]
     public ICollection<TransportMessageItemTarget> TransportMessageItemTargets { get; set; }
 
-    [RelatedEntityList(RelationType.ManyToMany, nameof(Id), false)]
+    [RelatedEntityList(RelationType.Link, nameof(Id), false)]
     public ICollection<TransportMessageItemDate> TransportMessageItemDates { get; set; }
 
     public override async Task BeforeTrackAsync(IxraNix context, List<IDataBaseEntity<IxraNix>> changes)

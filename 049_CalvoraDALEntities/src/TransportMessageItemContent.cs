@@ -24,9 +24,9 @@ public class TransportMessageItemContent : NorleTroEntity
     /// </summary>
     public long? FileId { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(TransportMessageItemId), false, false)]
+    [RelatedEntity(RelationType.Requirement, nameof(TransportMessageItemId), false, false)]
     public TransportMessageItem TransportMessageItem { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(FileId), false, false)]
+    [RelatedEntity(RelationType.Requirement, nameof(FileId), false, false)]
     public File File { get; set; }
 }

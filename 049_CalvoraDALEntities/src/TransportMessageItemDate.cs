@@ -14,6 +14,6 @@ public class TransportMessageItemDate : NorleTroEntity
 
     public DateTime? StartDate { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(TransportMessageItemId), false, false)]
+    [RelatedEntity(RelationType.Requirement, nameof(TransportMessageItemId), false, false)]
     public TransportMessageItem TransportMessageItem { get; set; }
 }

@@ -15,6 +15,6 @@ public class TransportMessageItemTarget : NorleTroEntity
 
     public byte Type { get; set; }
 
-    [RelatedEntity(RelationType.OneToOne, nameof(TransportMessageItemId), false, false)]
+    [RelatedEntity(RelationType.Requirement, nameof(TransportMessageItemId), false, false)]
     public TransportMessageItem TransportMessageItem { get; set; }
 }

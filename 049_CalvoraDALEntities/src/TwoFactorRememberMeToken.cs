@@ -14,6 +14,6 @@ public class TwoFactorRememberMeToken : NorleTroEntity
 
     public long UserId { get; set; }
 
-    [RelatedEntity(RelationType.ManyToOne, nameof(UserId), false, false)]
+    [RelatedEntity(RelationType.Requirement, nameof(UserId), false, false)]
     public Iuser User { get; set; }
 }

@@ -14,7 +14,7 @@ namespace Calvora.DAL.Entities
         public byte CanWrite { get; set; }
         public byte CanDelete { get; set; }
         public byte? PermissionValue { get; set; }
-        [RelatedEntity(RelationType.OneToMany,nameof(IuserId))]
+        [RelatedEntity(RelationType.Parent,nameof(IuserId))]
         public Iuser Iuser { get; set; } = null!;
     }
 }

@@ -17,7 +17,7 @@ namespace Calvora.DAL.Entities
         public decimal? GpscoordLat { get; set; }
         public decimal? GpscoordLong { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne,nameof(ProvinceId))]
+        [RelatedEntity(RelationType.Requirement,nameof(ProvinceId))]
         public WeatherProvince? Province { get; set; } = null!;
         public ICollection<DirectoryBuilding> DirectoryBuildings { get; set; }
         public ICollection<DirectoryPartner> DirectoryPartners { get; set; }

@@ -17,9 +17,9 @@ namespace Calvora.DAL.Entities
         public decimal Latitude { get; set; }
         public decimal Longitude { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne,nameof(TemplateId))]
+        [RelatedEntity(RelationType.Requirement,nameof(TemplateId))]
         public Template Template { get; set; } = null!;
-        [RelatedEntity(RelationType.OneToMany,nameof(PlaylistElementId))]
+        [RelatedEntity(RelationType.Parent,nameof(PlaylistElementId))]
         public PlaylistElement PlaylistElement { get; set; } = null!;
         /// <summary>
         /// Keeps one weather clip per playlist element. Before tracking, it looks in the store for
@@ -47,7 +47,7 @@ namespace Calvora.DAL.Entities
             }
             else
             {
-                EntityState = Calvora.Common.EntityState.New;
+                EntityState = Calvora.Common.EntityState.Added;
                 changes.Add(this);
             }
         }

@@ -14,7 +14,7 @@ namespace Calvora.DAL.Entities
         public string Name { get; set; } = null!;
         public long? CountryId { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, nameof(CountryId))]
+        [RelatedEntity(RelationType.Requirement, nameof(CountryId))]
         public WeatherCountry? Country { get; set; }
         public ICollection<WeatherCity> WeatherCity { get; set; }
     }

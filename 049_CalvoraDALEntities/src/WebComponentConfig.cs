@@ -26,11 +26,11 @@ namespace Calvora.DAL.Entities
         public string? AllowedAddresses { get; set; }
         public string? AllowedDomainHosts { get; set; }
 
-        [RelatedEntity(RelationType.OneToOne, nameof(ComponentId))]
+        [RelatedEntity(RelationType.Requirement, nameof(ComponentId))]
         public TemplateComponent Component { get; set; } = null!;
-        [RelatedEntity(RelationType.OneToOne, nameof(DefaultFileId))]
+        [RelatedEntity(RelationType.Requirement, nameof(DefaultFileId))]
         public File? DefaultFile { get; set; }
-        [RelatedEntity(RelationType.OneToMany,nameof(DisplayTemplateId))]
+        [RelatedEntity(RelationType.Parent,nameof(DisplayTemplateId))]
         public PlayerDisplayTemplate DisplayTemplate { get; set; } = null!;
     }
 }

@@ -22,7 +22,7 @@ namespace Calvora.DAL.Entities
         public int? MainValidationTimeout { get; set; }
         public bool ValidateExtraUrls { get; set; }
 
-        [RelatedEntity(RelationType.OneToMany,nameof(PlaylistElementId))]
+        [RelatedEntity(RelationType.Parent,nameof(PlaylistElementId))]
         public PlaylistElement PlaylistElement { get; set; } = null!;
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace Calvora.DAL.Entities
             }
             else
             {
-                EntityState = Calvora.Common.EntityState.New;
+                EntityState = Calvora.Common.EntityState.Added;
                 changes.Add(this);
             }
         }

@@ -1,4 +1,3 @@
-using Calvora.DAL.Common;
 namespace Calvora.DAL.Entities
 {
     public class WebPermission : NorleTroEntity

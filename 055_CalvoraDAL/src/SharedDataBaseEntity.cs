@@ -57,7 +57,7 @@ public abstract class SharedDataBaseEntity<Context> : IDataBaseEntity<Context>
 	/// By default a record may not be copied; override to allow copies.
 	/// </summary>
 	public virtual CopyRestriction GetCopyRestriction()
-		=> CopyRestriction.NoCopies;
+		=> CopyRestriction.Never;
 
 	[NotMapped]
 	public bool Deleted { get; set; } = false;

@@ -9,8 +9,10 @@ namespace Calvora.DAL.Sqlite.Migrations
     {
         #region Protected Methods
 
-        /// <inheritdoc />
-        protected override void Up(MigrationBuilder migrationBuilder)
+        /// <summary>
+        /// Creates tables of this migration; called from <see cref="Up"/>.
+        /// </summary>
+        private void CreateRoomLocationDirectionTable(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "DirectoryRoomLocationDirection",

@@ -7,12 +7,12 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Calvora.DAL.Sqlite.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(IxraNixSqlite))]
-    [Migration("20260915134314_Initial")]
     public partial class Initial : Migration
     {
-        /// <inheritdoc />
-        protected override void Up(MigrationBuilder migrationBuilder)
+        /// <summary>
+        /// Creates tables of this migration; called from <see cref="Up"/>.
+        /// </summary>
+        private void CreateStatisticsPlaylistClipPlayerTable(MigrationBuilder migrationBuilder)
         {
             // Every column is a non-nullable SQLite INTEGER, so each key part and both counters
             // must be supplied on insert.

@@ -8,8 +8,10 @@ namespace Calvora.DAL.Sqlite.Migrations
     /// <inheritdoc />
     public partial class Initial : Migration
     {
-        /// <inheritdoc />
-        protected override void Up(MigrationBuilder migrationBuilder)
+        /// <summary>
+        /// Creates tables of this migration; called from <see cref="Up"/>.
+        /// </summary>
+        private void CreateFontFamilyAndDirectoryLinkTables(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "PlaylistElementsFontFamilies",

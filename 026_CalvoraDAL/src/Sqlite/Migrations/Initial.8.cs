@@ -7,8 +7,10 @@ namespace Calvora.DAL.Sqlite.Migrations
     /// <inheritdoc />
     public partial class Initial : Migration
     {
-        /// <inheritdoc />
-        protected override void Up(MigrationBuilder migrationBuilder)
+        /// <summary>
+        /// Creates tables of this migration; called from <see cref="Up"/>.
+        /// </summary>
+        private void CreateLinkAndDisplayModelTables(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "LinkImmoClipDataFilters",
@@ -125,24 +127,6 @@ namespace Calvora.DAL.Sqlite.Migrations
                         principalColumn: "Id",
                         onDelete: ReferentialAction.Cascade);
                 });
-        }
-
-        /// <inheritdoc />
-        protected override void Down(MigrationBuilder migrationBuilder)
-        {
-            // None of these tables references another, so they can be dropped in any order.
-            // Dropping them leaves the linked rows themselves in place.
-            migrationBuilder.DropTable(
-                name: "LinkImmoClipDataFilters");
-
-            migrationBuilder.DropTable(
-                name: "DirectoryTenantRooms");
-
-            migrationBuilder.DropTable(
-                name: "PlayerDisplayModelColorThemes");
-
-            migrationBuilder.DropTable(
-                name: "PlayerDisplayModelsFontFamilies");
         }
     }
 }

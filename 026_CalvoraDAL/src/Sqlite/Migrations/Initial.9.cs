@@ -7,8 +7,10 @@ namespace Calvora.DAL.Sqlite.Migrations
     /// <inheritdoc />
     public partial class Initial : Migration
     {
-        /// <inheritdoc />
-        protected override void Up(MigrationBuilder migrationBuilder)
+        /// <summary>
+        /// Creates tables of this migration; called from <see cref="Up"/>.
+        /// </summary>
+        private void CreateFilterAndFloorPointLinkTables(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "PlayerUrgentMessageConfigsFontFamilies",

@@ -12,9 +12,13 @@ namespace Calvora.DAL.Sqlite.Migrations
 {
     public partial class Initial : Migration
 	{
+		/// <inheritdoc />
+		protected override void BuildTargetModel(ModelBuilder modelBuilder)
+			=> new IxraNixSqliteModelSnapshot().BuildTargetModel(modelBuilder);
+
 		private sealed partial class TableConstraints
 		{
-			internal void ConfigureTransportMessageCollectionDisplayGroupCollections(CreateTableBuilder<db<OperationBuilder<AddColumnOperation>, OperationBuilder<AddColumnOperation>>> table)
+			internal void ConfigureTransportMessageCollectionDisplayGroupCollections(CreateTableBuilder<TransportMessageCollectionDisplayGroupCollectionColumns> table)
 			{
 				table.PrimaryKey("PK_TransportMessageCollectionDisplayGroupCollections", x => new { x.TransportMessageCollectionId, x.TransportMessageDisplayGroupCollectionId });
 				table.ForeignKey(
@@ -31,7 +35,7 @@ namespace Calvora.DAL.Sqlite.Migrations
 					onDelete: ReferentialAction.Restrict);
 			}
 
-			internal void ConfigureTransportMessageDisplayGroupCollectionDataProviders(CreateTableBuilder<dc<OperationBuilder<AddColumnOperation>, OperationBuilder<AddColumnOperation>>> table)
+			internal void ConfigureTransportMessageDisplayGroupCollectionDataProviders(CreateTableBuilder<TransportMessageDisplayGroupCollectionDataProviderColumns> table)
 			{
 				table.PrimaryKey("PK_TransportMessageDisplayGroupCollectionDataProviders", x => new { x.TransportMessageDisplayGroupCollectionId, x.DataProviderId });
 				table.ForeignKey(
@@ -48,7 +52,7 @@ namespace Calvora.DAL.Sqlite.Migrations
 					onDelete: ReferentialAction.Restrict);
 			}
 
-			internal void ConfigureDirectoryEntriesFontFamilies(CreateTableBuilder<df<OperationBuilder<AddColumnOperation>, OperationBuilder<AddColumnOperation>>> table)
+			internal void ConfigureDirectoryEntriesFontFamilies(CreateTableBuilder<DirectoryEntriesFontFamilyColumns> table)
 			{
 				table.PrimaryKey("PK_DirectoryEntriesFontFamilies", x => new { x.DirectoryEntryId, x.FontFamilyId });
 				table.ForeignKey(
@@ -65,7 +69,7 @@ namespace Calvora.DAL.Sqlite.Migrations
 					onDelete: ReferentialAction.Restrict);
 			}
 
-			internal void ConfigureModelFiles(CreateTableBuilder<dn<OperationBuilder<AddColumnOperation>, OperationBuilder<AddColumnOperation>, OperationBuilder<AddColumnOperation>>> table)
+			internal void ConfigureModelFiles(CreateTableBuilder<ModelFileColumns> table)
 			{
 				table.PrimaryKey("PK_ModelFiles", x => x.Id);
 				table.UniqueConstraint("AK_ModelFiles", x => new { x.ModelId, x.fileId });
@@ -82,6 +86,31 @@ namespace Calvora.DAL.Sqlite.Migrations
 					principalColumn: "Id",
 					onDelete: ReferentialAction.Cascade);
 			}
+		}
+
+		private sealed class TransportMessageCollectionDisplayGroupCollectionColumns
+		{
+			public OperationBuilder<AddColumnOperation> TransportMessageCollectionId { get; set; }
+			public OperationBuilder<AddColumnOperation> TransportMessageDisplayGroupCollectionId { get; set; }
+		}
+
+		private sealed class TransportMessageDisplayGroupCollectionDataProviderColumns
+		{
+			public OperationBuilder<AddColumnOperation> TransportMessageDisplayGroupCollectionId { get; set; }
+			public OperationBuilder<AddColumnOperation> DataProviderId { get; set; }
+		}
+
+		private sealed class DirectoryEntriesFontFamilyColumns
+		{
+			public OperationBuilder<AddColumnOperation> DirectoryEntryId { get; set; }
+			public OperationBuilder<AddColumnOperation> FontFamilyId { get; set; }
+		}
+
+		private sealed class ModelFileColumns
+		{
+			public OperationBuilder<AddColumnOperation> Id { get; set; }
+			public OperationBuilder<AddColumnOperation> ModelId { get; set; }
+			public OperationBuilder<AddColumnOperation> fileId { get; set; }
 		}
 	}
 }

@@ -13,5 +13,11 @@ namespace Calvora.DAL.Sqlite.Migrations
         public IxraNixSqliteModelSnapshot()
         {
         }
+
+        /// <summary>
+        /// The model this snapshot holds, which the Initial migration also targets.
+        /// </summary>
+        internal void BuildTargetModel(ModelBuilder modelBuilder)
+            => BuildModel(modelBuilder);
     }
 }

@@ -75,8 +75,8 @@ namespace Calvora.DAL
                         returnState = Microsoft.EntityFrameworkCore.EntityState.Modified;
                         break;
                     }
-                // The common New state corresponds to Entity Framework's Added.
-                case Calvora.Common.EntityState.New:
+                // The common Added state corresponds to Entity Framework's Added.
+                case Calvora.Common.EntityState.Added:
                     {
                         returnState = Microsoft.EntityFrameworkCore.EntityState.Added;
                         break;
@@ -91,9 +91,9 @@ namespace Calvora.DAL
                         returnState = Microsoft.EntityFrameworkCore.EntityState.Detached;
                         break;
                     }
-                // An entity in error maps to Unchanged, so saving neither inserts, updates nor
+                // An entity in an unknown state maps to Unchanged, so saving neither inserts, updates nor
                 // deletes it.
-                case Calvora.Common.EntityState.Error:
+                case Calvora.Common.EntityState.Unknown:
                     {
                         returnState = Microsoft.EntityFrameworkCore.EntityState.Unchanged;
                         break;
