@@ -184,4 +184,26 @@ public class FileStoreManager : IFileStoreManager
 		contentType = null;
 		return false;
 	}
+
+	/// <summary>
+	/// Get the base URL of a container instance
+	/// </summary>
+	/// <param name="containerName">Case sensitive name of the container</param>
+	/// <param name="instanceId">Instance id of the container, or null for the first one added with this name</param>
+	/// <returns>The container's Uri, or null if the container does not exist or has no Uri</returns>
+	public string GetBaseUrlForInstance(string containerName, int? instanceId = null)
+	{
+		var container = instanceId.HasValue ? GetContainerByNameSync(containerName, instanceId.Value) : GetContainerByNameSync(containerName);
+		return container?.Uri?.ToString();
+	}
+
+	/// <summary>
+	/// Get the base URL of every instance of a container, by instance id
+	/// </summary>
+	/// <param name="containerName">The name of the containers</param>
+	public async Task<Dictionary<byte, string>> GetBaseUrlForAllInstances(string containerName)
+	{
+		return (await GetContainerInstancesByName(containerName).ConfigureAwait(false))
+			.ToDictionary(c => c.InstanceId, c => c.Uri?.ToString());
+	}
 }

@@ -57,7 +57,7 @@ namespace Calvora.Common.DataHandler
 
                 if (entity != null)
                 {
-                    entity.EntityState = EntityState.New;
+                    entity.EntityState = EntityState.Added;
                     updateResult = UpdateResult.New;
                 }
                 else
@@ -73,16 +73,16 @@ namespace Calvora.Common.DataHandler
                 // If the update fetch fails, the local entity is kept and the result is NoUpdate.
                 if (tmpEntity != null)
                 {
-                    tmpEntity.EntityState = EntityState.Update;
+                    tmpEntity.EntityState = EntityState.Modified;
                     entity = tmpEntity;
                     updateResult = UpdateResult.Updated;
                 }
             }
 
             // Only an unset state is changed, so a state the local store already set is kept.
-            if (entity?.EntityState == EntityState.NoState)
+            if (entity?.EntityState == EntityState.Unknown)
             {
-                entity.EntityState = EntityState.NoUpdate;
+                entity.EntityState = EntityState.Unchanged;
             }
 
             return new RepositoryCheckResult

@@ -30,7 +30,7 @@ namespace Calvora.Common.DataHandler
             foreach (var localEntity in localList)
             {
                 // Local records left unmatched keep this state and end up in DeletedList.
-                localEntity.EntityState = EntityState.NotYetProcessed;
+                localEntity.EntityState = EntityState.Unknown;
             }
 
             if (checkForUpdate || localList.Count == 0)
@@ -46,11 +46,11 @@ namespace Calvora.Common.DataHandler
                                            l.GetIdentifier().Equals(entity.GetIdentifier()) &&
                                            localList.Remove(l)))
                     {
-                        entity.EntityState = EntityState.Update;
+                        entity.EntityState = EntityState.Modified;
                     }
                     else
                     {
-                        entity.EntityState = EntityState.New;
+                        entity.EntityState = EntityState.Added;
                     }
                     computedList.Add((Related)entity);
                 }
@@ -66,7 +66,7 @@ namespace Calvora.Common.DataHandler
             {
                 foreach (var localEntity in localList)
                 {
-                    localEntity.EntityState = EntityState.NoUpdate;
+                    localEntity.EntityState = EntityState.Unchanged;
                     computedList.Add((Related) localEntity);
                 }
                 updateResult = UpdateResult.NoUpdate;

@@ -440,8 +440,8 @@ namespace Calvora.Common.DataHandler
                         // are read from the property's declared type, not the runtime type of the
                         // value.
                         if ((blockedTypes == null || !blockedTypes.Any(t => t.IsAssignableFrom(property.PropertyType)))
-                            && !(isCopy && (property.PropertyType?.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction == CopyRestriction.NoCopy))
-                            && !(isExport && (property.PropertyType?.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction == CopyRestriction.NoExport)))
+                            && !(isCopy && (property.PropertyType?.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction == CopyRestriction.Never))
+                            && !(isExport && (property.PropertyType?.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction == CopyRestriction.Never)))
                         {
                             var cachedResult = GetResultFromCache(property.PropertyType, identifier);
                             if (cachedResult != null)
@@ -529,9 +529,9 @@ namespace Calvora.Common.DataHandler
 
                     if (related != null && !skipCheckRelated)
                     {
-                        // Nested crawls pass isExport as false, so NoExport only stops relations
-                        // of the entity handed to the public method. NoCopy applies at every
-                        // depth.
+                        // Nested crawls pass isExport as false, so Never only stops exported
+                        // relations of the entity handed to the public method. For copies it
+                        // applies at every depth.
                         await LoadRelatedEntitiesAsync(related, repositoryProvider, forceUpdate, blockedTypes, isCopy, false, cancellationToken).ConfigureAwait(false);
                     }
                     break;
@@ -580,8 +580,8 @@ namespace Calvora.Common.DataHandler
                     // A list is loaded only when it is null or empty. A list that already has
                     // items is kept and only reconciled with the cache.
                     if (relationType != RelationType.LinkSingle && (list == null || list.Count() == 0) && (blockedTypes == null || !blockedTypes.Any(t => t.IsAssignableFrom(typeOfList)))
-                        && !(isCopy && (typeOfList?.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction == CopyRestriction.NoCopy))
-                        && !(isExport && (typeOfList?.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction == CopyRestriction.NoExport)))
+                        && !(isCopy && (typeOfList?.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction == CopyRestriction.Never))
+                        && !(isExport && (typeOfList?.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction == CopyRestriction.Never)))
                     {
                         var repositoryRelated = repositoryProvider.GetRepositoryRelated(entity.GetType(), property.PropertyType);
                         if (repositoryRelated == null && !IgnoreMissingRepositories)

@@ -1,5 +1,4 @@
 using System;
-using Calvora.DAL.Common;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
 

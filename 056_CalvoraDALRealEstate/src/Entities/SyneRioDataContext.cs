@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using Calvora.DAL.Common.Entities;
 
 namespace Calvora.DAL.RealEstate.Entities
 {

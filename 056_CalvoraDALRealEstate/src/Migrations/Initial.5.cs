@@ -5,8 +5,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Calvora.DAL.RealEstate.Migrations
 {
-    [DbContext(typeof(SyneRioDataContext))]
-    [Migration("20190315132535_Initial")]
     public partial class Initial : Migration
     {
         /// <summary>
@@ -156,16 +154,13 @@ namespace Calvora.DAL.RealEstate.Migrations
                 name: "IX_caracteristiques_inscription_NO_INSCRIPTION",
                 table: "caracteristiques_inscription",
                 column: "NO_INSCRIPTION");
+
+            CreateListingMedia(migrationBuilder);
+            CreatePhotos(migrationBuilder);
         }
 
-        protected override void Down(MigrationBuilder migrationBuilder)
+        private static void DropListingSideTables(MigrationBuilder migrationBuilder)
         {
-            // This table is dropped first because it holds the foreign key to
-            // caracteristiques_dictionnaire_provider, which is dropped last. Reversing that order
-            // fails on the constraint. Down leaves inscriptions in place.
-            migrationBuilder.DropTable(
-                name: "caracteristiques_inscription");
-
             migrationBuilder.DropTable(
                 name: "composition_inscriptions");
 
@@ -180,12 +175,6 @@ namespace Calvora.DAL.RealEstate.Migrations
 
             migrationBuilder.DropTable(
                 name: "province_ville_v2");
-
-            migrationBuilder.DropTable(
-                name: "valeurs_fixes");
-
-            migrationBuilder.DropTable(
-                name: "caracteristiques_dictionnaire_provider");
         }
     }
 }

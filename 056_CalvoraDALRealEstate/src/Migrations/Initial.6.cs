@@ -4,15 +4,13 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Calvora.DAL.RealEstate.Migrations
 {
-    [DbContext(typeof(SyneRioDataContext))]
-    [Migration("20190315132535_Initial")]
     public partial class Initial : Migration
     {
         public Initial()
         {
         }
 
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private static void CreateListingMedia(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "ListingMedia",
@@ -42,12 +40,6 @@ namespace Calvora.DAL.RealEstate.Migrations
                         principalColumn: "NO_INSCRIPTION",
                         onDelete: ReferentialAction.Cascade);
                 });
-        }
-
-        protected override void Down(MigrationBuilder migrationBuilder)
-        {
-            // Removes the table, its keys and constraints, and every stored media row.
-            migrationBuilder.DropTable(name: "ListingMedia");
         }
     }
 }

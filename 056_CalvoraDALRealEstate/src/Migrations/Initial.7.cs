@@ -4,7 +4,7 @@ namespace Calvora.DAL.RealEstate.Migrations
 {
     public partial class Initial : Migration
     {
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private static void CreatePhotos(MigrationBuilder migrationBuilder)
         {
             // The nchar columns are fixed-length, so SQL Server pads shorter values with trailing
             // spaces when storing them.

@@ -113,6 +113,8 @@ namespace Calvora.DAL.RealEstate.Migrations
             // list.
             migrationBuilder.DropTable(
                 name: "dataproviders");
+
+            DropListingSideTables(migrationBuilder);
         }
     }
 }

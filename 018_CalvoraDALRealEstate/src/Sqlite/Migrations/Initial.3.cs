@@ -1,3 +1,4 @@
+using System;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 #nullable disable
@@ -10,12 +11,21 @@ namespace Calvora.DAL.RealEstate.Sqlite.Migrations
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {
+            CreateRemainingTables(migrationBuilder);
+
             migrationBuilder.CreateTable(
                 name: "valeurs_fixes",
                 columns: table => new
                 {
                     DOMAINE = table.Column<string>(type: "text", maxLength: 60, nullable: false, collation: "NOCASE"),
-                    VALEUR = table.Column<string>(type: "text", maxLength: 60, nullable: false, collation: "NOCASE")
+                    VALEUR = table.Column<string>(type: "text", maxLength: 60, nullable: false, collation: "NOCASE"),
+                    DATE_CREATE = table.Column<DateTime>(type: "datetime", nullable: true),
+                    DATE_MODIF_ENR = table.Column<DateTime>(type: "datetime", nullable: true),
+                    DATE_UPDATE = table.Column<DateTime>(type: "datetime", nullable: true),
+                    DESCRIPTION = table.Column<string>(type: "TEXT", unicode: false, maxLength: 150, nullable: true),
+                    DESCRIPTION_ABREGEE_ANGLAISE = table.Column<string>(type: "TEXT", unicode: false, maxLength: 15, nullable: true),
+                    DESCRIPTION_ABREGEE_FRANCAISE = table.Column<string>(type: "TEXT", unicode: false, maxLength: 15, nullable: true),
+                    DESCRIPTION_FRANCAISE = table.Column<string>(type: "TEXT", unicode: false, maxLength: 150, nullable: true)
                 },
                 constraints: table =>
                 {
@@ -52,6 +62,11 @@ namespace Calvora.DAL.RealEstate.Sqlite.Migrations
                         principalColumn: "NO_INSCRIPTION",
                         onDelete: ReferentialAction.Cascade);
                 });
+
+            CreateListingMedia(migrationBuilder);
+            CreatePhotos(migrationBuilder);
+            CreateRemarques(migrationBuilder);
+            CreateIndexes(migrationBuilder);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 #nullable disable
@@ -10,15 +11,19 @@ namespace Calvora.DAL.RealEstate.Sqlite.Migrations
     public partial class Initial : Migration
     {
         /// <inheritdoc />
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private static void CreateListingMedia(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "ListingMedia",
                 columns: table => new
                 {
                     Id = table.Column<long>(type: "INTEGER", nullable: false),
-                    NO_INSCRIPTION = table.Column<long>(type: "INTEGER", nullable: false),
-                    SEQ = table.Column<int>(type: "INTEGER", nullable: false)
+                    NO_INSCRIPTION = table.Column<string>(type: "TEXT", unicode: false, maxLength: 100, nullable: false),
+                    SEQ = table.Column<int>(type: "INTEGER", nullable: false),
+                    DATE_CREATE = table.Column<DateTime>(type: "datetime", nullable: false),
+                    DATE_UPDATE = table.Column<DateTime>(type: "datetime", nullable: false),
+                    MediaType = table.Column<byte>(type: "INTEGER", nullable: false),
+                    Url = table.Column<string>(type: "TEXT", unicode: false, maxLength: 500, nullable: true)
                 },
                 constraints: table =>
                 {

@@ -1,5 +1,6 @@
 #nullable disable
 
+using System;
 using Calvora.DAL.RealEstate.Entities;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
@@ -9,12 +10,10 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Calvora.DAL.RealEstate.Sqlite.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(SyneRioDataContextSqlite))]
-    [Migration("20250925234930_Initial")]
     public partial class Initial : Migration
     {
         /// <inheritdoc />
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private static void CreatePhotos(MigrationBuilder migrationBuilder)
         {
             // SQLite does not enforce these maxLength values, so over-long text is stored as
             // given.
@@ -22,21 +21,20 @@ namespace Calvora.DAL.RealEstate.Sqlite.Migrations
                 name: "photos",
                 columns: table => new
                 {
-                    Id = table.Column<long>(type: "INTEGER", nullable: false)
-                        .Annotation("Sqlite:Autoincrement", true),
-                    NO_INSCRIPTION = table.Column<string>(type: "TEXT", maxLength: 5, nullable: false),
-                    SEQ = table.Column<long>(type: "INTEGER", nullable: false),
-                    FILE_NAME = table.Column<string>(type: "TEXT", maxLength: 100, nullable: false),
-                    FILE_FORMAT = table.Column<string>(type: "TEXT", maxLength: 50, nullable: false),
-                    FILE_SIZE = table.Column<long>(type: "INTEGER", nullable: false),
-                    FILE_URL = table.Column<string>(type: "TEXT", maxLength: 200, nullable: false),
-                    CREATED_BY = table.Column<string>(type: "TEXT", nullable: false),
-                    DATE_CREATED = table.Column<long>(type: "INTEGER", nullable: false),
-                    MODIFIED_BY = table.Column<string>(type: "TEXT", nullable: true),
-                    DATE_MODIFIED = table.Column<long>(type: "INTEGER", nullable: true),
-                    DELETED_BY = table.Column<string>(type: "TEXT", nullable: true),
-                    DATE_DELETED = table.Column<long>(type: "INTEGER", nullable: true),
-                    DELETED = table.Column<bool>(type: "INTEGER", nullable: false)
+                    Id = table.Column<long>(type: "INTEGER", nullable: false),
+                    NO_INSCRIPTION = table.Column<string>(type: "TEXT", unicode: false, maxLength: 100, nullable: false),
+                    SEQ = table.Column<int>(type: "INTEGER", nullable: false),
+                    CODE_DESCRIPTION_PHOTO = table.Column<string>(type: "TEXT", unicode: false, maxLength: 50, nullable: true),
+                    DATE_CREATE = table.Column<DateTime>(type: "datetime", nullable: true),
+                    DATE_MODIF_ENR = table.Column<DateTime>(type: "datetime", nullable: true),
+                    DATE_MODIFICATION = table.Column<DateTime>(type: "datetime", nullable: true),
+                    DATE_UPDATE = table.Column<DateTime>(type: "datetime", nullable: true),
+                    DESCRIPTION_ANGLAISE = table.Column<string>(type: "TEXT", unicode: false, maxLength: 100, nullable: true),
+                    DESCRIPTION_FRANCAISE = table.Column<string>(type: "TEXT", unicode: false, maxLength: 100, nullable: true),
+                    NO_VERSION = table.Column<string>(type: "TEXT", unicode: false, maxLength: 255, nullable: true),
+                    NOM_FICHIER_PHOTO = table.Column<string>(type: "TEXT", unicode: false, maxLength: 255, nullable: true),
+                    PHOTO_URL = table.Column<string>(type: "TEXT", unicode: false, maxLength: 255, nullable: true),
+                    SUB_FOLDER = table.Column<string>(type: "TEXT", unicode: false, maxLength: 255, nullable: true)
                 },
                 constraints: table =>
                 {
@@ -46,8 +44,7 @@ namespace Calvora.DAL.RealEstate.Sqlite.Migrations
                     // Id is not the key, so this alternate key keeps it unique and lets other
                     // tables reference a photo by Id alone.
                     table.UniqueConstraint("AK_photos_Id", x => x.Id);
-                    // Deleting a listing removes its photo rows outright, whatever their DELETED
-                    // flag says.
+                    // Deleting a listing removes its photo rows outright.
                     table.ForeignKey(
                         name: "FK_photos_inscriptions_NO_INSCRIPTION",
                         column: x => x.NO_INSCRIPTION,
@@ -55,15 +52,6 @@ namespace Calvora.DAL.RealEstate.Sqlite.Migrations
                         principalColumn: "NO_INSCRIPTION",
                         onDelete: ReferentialAction.Cascade);
                 });
-        }
-
-        /// <inheritdoc />
-        protected override void Down(MigrationBuilder migrationBuilder)
-        {
-            // Dropping the table discards every photo row, and running Up again does not bring
-            // them back.
-            migrationBuilder.DropTable(
-                name: "photos");
         }
     }
 }

@@ -4,21 +4,25 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Calvora.DAL.RealEstate.Sqlite.Migrations;
 
 /// <inheritdoc />
-[DbContext(typeof(Calvora.DAL.RealEstate.Entities.SyneRioDataContextSqlite))]
-[Migration("20250925234930_Initial")]
 public partial class Initial : Microsoft.EntityFrameworkCore.Migrations.Migration
 {
     /// <inheritdoc />
-    protected override void Up(Microsoft.EntityFrameworkCore.Migrations.MigrationBuilder migrationBuilder)
+    private static void CreateRemarques(Microsoft.EntityFrameworkCore.Migrations.MigrationBuilder migrationBuilder)
     {
         migrationBuilder.CreateTable(
             name: "remarques",
             columns: table => new
             {
-                NO_INSCRIPTION = table.Column<int>(type: "INTEGER", nullable: false),
+                NO_INSCRIPTION = table.Column<string>(type: "TEXT", unicode: false, maxLength: 100, nullable: false),
                 NO_REMARQUE = table.Column<int>(type: "INTEGER", nullable: false),
                 CODE_LANGUE = table.Column<string>(type: "nvarchar(256)", nullable: false),
-                ORDRE_AFFICHAGE = table.Column<byte>(type: "tinyint", nullable: false)
+                ORDRE_AFFICHAGE = table.Column<byte>(type: "tinyint", nullable: false),
+                DATE_CREATE = table.Column<System.DateTime>(type: "datetime", nullable: true),
+                DATE_MODIF_ENR = table.Column<System.DateTime>(type: "datetime", nullable: true),
+                DATE_UPDATE = table.Column<System.DateTime>(type: "datetime", nullable: true),
+                IND_INTERNET = table.Column<string>(type: "TEXT", unicode: false, maxLength: 1, nullable: true),
+                IND_SIA = table.Column<string>(type: "TEXT", unicode: false, maxLength: 1, nullable: true),
+                TEXTE = table.Column<string>(type: "TEXT", unicode: false, maxLength: 2000, nullable: true)
             },
             constraints: table =>
             {
