@@ -2,7 +2,6 @@ using System.Collections;
 using System.Reflection;
 using System.Text.Json.Nodes;
 
-using Calvora.Common.Base;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.External;
@@ -79,7 +78,7 @@ namespace Calvora.EvtaVel.Iplayer
                 // Live service sources are only registered here; no data is fetched for them.
                 foreach (var ds in link.Template.DataSources)
                 {
-                    if (ds.DataSource != null && ds.DataSource.ProviderType == Template.DatasourceProviderType.LiveService)
+                    if (ds.DataSource != null && ds.DataSource.ProviderType == Template.DatasourceProviderType.Live)
                         playerData.AddLiveDatasource(ds.ModelDsName, ds.DataSource);
                 }
             }
@@ -94,7 +93,7 @@ namespace Calvora.EvtaVel.Iplayer
             {
                 var data = await clip.GetDataAsync(_filenameProvider).ConfigureAwait(false);
                 if (data != null)
-                    playerData.Add("items", data, status: DataSourceStatus.Complete);
+                    playerData.Add("items", data, status: DataSourceStatus.Available);
             }
 
             playerData.RemoveEmpty(specialClips, components.Select(c => c.Key).ToList(), display.UrgentMessage);
@@ -116,13 +115,13 @@ namespace Calvora.EvtaVel.Iplayer
                     specialClips.Add(clip);
             }
 
-            foreach (var clip in playlist.Clips.Where(c => c.ClipType == PlaylistClipType.Reference && c.IsActive && c is ReferenceClip r && r.TargetClip != null && r.TargetClip.UseData))
+            foreach (var clip in playlist.Clips.Where(c => c.ClipType == PlaylistClipType.ReferenceClip && c.IsActive && c is ReferenceClip r && r.TargetClip != null && r.TargetClip.UseData))
             {
                 if (!specialClips.Any(c => c.Id == ((ReferenceClip)clip).TargetClip!.Id))
                     specialClips.Add(((ReferenceClip)clip).TargetClip!);
             }
 
-            foreach (var clip in playlist.Clips.Where(c => c.ClipType == PlaylistClipType.Reference && c.IsActive && c is ReferenceClip && ((ReferenceClip)c).TargetClip != null && ((ReferenceClip)c).TargetClip!.ClipType == PlaylistClipType.Playlist))
+            foreach (var clip in playlist.Clips.Where(c => c.ClipType == PlaylistClipType.ReferenceClip && c.IsActive && c is ReferenceClip && ((ReferenceClip)c).TargetClip != null && ((ReferenceClip)c).TargetClip!.ClipType == PlaylistClipType.Playlist))
                 specialClips = GetSpecialClipInPlaylist(specialClips, ((PlaylistClip)((ReferenceClip)clip).TargetClip!).PlaylistClipPlaylist!);
 
             foreach (var clip in playlist.Clips.Where(c => c.IsActive && c.ClipType == PlaylistClipType.Playlist && c is PlaylistClip p && p.PlaylistClipPlaylist != null))
@@ -278,7 +277,7 @@ namespace Calvora.EvtaVel.Iplayer
                             var result = method.Invoke(dataProvider, [clip, _serviceProvider]);
                             foreach (var data in (await ((dynamic)result).ConfigureAwait(false)) as IEnumerable)
                             {
-                                var status = (data as IDatasourceDataWithStatus)?.Status ?? DataSourceStatus.Complete;
+                                var status = (data as IDatasourceDataWithStatus)?.Status ?? DataSourceStatus.Available;
                                 IDatasourceData ds = (data as IDatasourceData)!;
                                 var url = (data as Data.External.ExternalData)?.Url;
                                 var fileId = data is Data.External.ExternalData ? ((Data.External.ExternalData)data).FileId : null;
@@ -289,7 +288,7 @@ namespace Calvora.EvtaVel.Iplayer
                                 // A failed source is still added, with empty data that keeps its
                                 // identifier, last update and entities in use. The entry and its
                                 // Failed status stay in the player data.
-                                if (status == DataSourceStatus.Failed)
+                                if (status == DataSourceStatus.LoadError)
                                     ds = new EmptyDatasourceData(ds.UniqueIdentifier, ds.LastUpdate, ds.GetEntitiesInUse());
 
                                 if (clip is ExternalDataClip)
@@ -339,17 +338,17 @@ namespace Calvora.EvtaVel.Iplayer
                         else
                             throw new InvalidOperationException($"Could not resolve dataProvider {dataProviderType.Name}");
                     }
-                    else if (clip.ClipType == PlaylistClipType.Display)
+                    else if (clip.ClipType == PlaylistClipType.Message)
                     {
                         var data = await clip.GetDataAsync(_filenameProvider).ConfigureAwait(false);
                         if (data != null)
-                            playerData.Add("items", data, status: DataSourceStatus.Complete);
+                            playerData.Add("items", data, status: DataSourceStatus.Available);
                     }
                     else
                     {
                         var data = await clip.GetDataAsync(_filenameProvider).ConfigureAwait(false);
                         if (data != null)
-                            playerData.Add(name, data, status: DataSourceStatus.Complete);
+                            playerData.Add(name, data, status: DataSourceStatus.Available);
                     }
                 }
             }

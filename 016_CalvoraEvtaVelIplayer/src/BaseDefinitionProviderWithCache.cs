@@ -163,7 +163,7 @@ namespace Calvora.EvtaVel.Iplayer
                     // Falls back to the current time if LastUpdateTicks is null.
                     cache.IplayerDefinition = new IplayerDefinition(cache.DisplayDefinition, filePath, cache.PlayerDisplayOnOffSchedule, cache.PlayerUpgradeSchedule, cache.PlayerCommands, cache.AccountGroup)
                     {
-                        RetrievalDate = (cache.LastUpdateTicks ?? DateTimeOffset.UtcNow.UtcTicks).ConvertToTicksSince2020()
+                        RetrievalDate = EntityUpdate.ConvertToTicksSince2020(cache.LastUpdateTicks ?? DateTimeOffset.UtcNow.UtcTicks)
                     };
                 }
             }
@@ -174,7 +174,7 @@ namespace Calvora.EvtaVel.Iplayer
             return cache.IplayerDefinition;
         }
 
-        public override async Task<(IEnumerable<PlayerData.Datasource> NewDatasources, IEnumerable<DataProviderConfiguration> NewDataProviders)> UpdateClipDataAsync(long displayId, Clip clip)
+        public override async Task<(IEnumerable<PlayerData.Datasource>, IEnumerable<DataProviderConfiguration>)> UpdateClipDataAsync(long displayId, Clip clip)
         {
             await displaysLock.EnterLockAsync(displayId).ConfigureAwait(false);
             try
@@ -201,7 +201,7 @@ namespace Calvora.EvtaVel.Iplayer
             }
         }
 
-        public override async Task<(IEnumerable<PlayerData.Datasource> NewDatasources, IEnumerable<DataProviderConfiguration> NewDataProviders)> UpdateClipsDataAsync(long displayId, IEnumerable<Clip> clips)
+        public override async Task<(IEnumerable<PlayerData.Datasource>, IEnumerable<DataProviderConfiguration>)> UpdateClipsDataAsync(long displayId, IEnumerable<Clip> clips)
         {
             await displaysLock.EnterLockAsync(displayId).ConfigureAwait(false);
             try
@@ -230,7 +230,7 @@ namespace Calvora.EvtaVel.Iplayer
             }
         }
 
-        public override async Task<(IEnumerable<PlayerData.Datasource> NewDatasources, IEnumerable<DataProviderConfiguration> NewDataProviders)> GetPlayerDataUpdatesAsync(long displayId, IplayerFilePath filePath)
+        public override async Task<(IEnumerable<PlayerData.Datasource>, IEnumerable<DataProviderConfiguration>)> GetPlayerDataUpdatesAsync(long displayId, IplayerFilePath filePath)
         {
             await displaysLock.EnterLockAsync(displayId).ConfigureAwait(false);
             try

@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security;
-using Calvora.Common.Exceptions;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Template;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.Display;
 using Calvora.Common;
-using Calvora.EvtaVel.Config;
 using Calvora.EvtaVel.Data.Messages;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Components;
@@ -95,7 +93,7 @@ namespace Calvora.EvtaVel.Iplayer
             }
         }
 
-        public void Add(string key, IDatasourceData data, string URL = null, long? fileId = null, DataSourceStatus status = DataSourceStatus.OK,
+        public void Add(string key, IDatasourceData data, string URL = null, long? fileId = null, DataSourceStatus status = DataSourceStatus.Available,
             ExternalDataTypes? externalDataType = null,
             int refreshRate = 0,
             bool refreshOnDateChange = false,
@@ -433,8 +431,8 @@ namespace Calvora.EvtaVel.Iplayer
             public long Id { get; set; }
             public string DataSourceKey { get; set; }
             public string URL { get; set; }
-            public DataSourceStatus Status { get; set; } = DataSourceStatus.OK;
-            public DatasourceProviderType Type { get; set; } = DatasourceProviderType.Default;
+            public DataSourceStatus Status { get; set; } = DataSourceStatus.Available;
+            public DatasourceProviderType Type { get; set; } = DatasourceProviderType.Standard;
             public IDatasourceData Data { get; set; }
             public bool IsComponent { get; set; }
             public string GetUrl { get; set; }

@@ -1,7 +1,7 @@
 using Calvora.Common;
 using Calvora.Common.Extensions;
 using Calvora.Common.Logging;
-using Calvora.EvtaVel.Iclient.Common.Extensions;
+using Calvora.EvtaVel.Iclient.Extensions;
 using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs;
 using Calvora.EvtaVel.Products.Player;
 using Microsoft.Extensions.Logging;

@@ -4,7 +4,7 @@ using Calvora.Common.Extensions;
 using Calvora.Common.Logging;
 using Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex;
 using Calvora.EvtaVel.BusinessLayer.Front.Context;
-using Calvora.EvtaVel.Iclient.Common.Interface;
+using Calvora.EvtaVel.Iclient.Extensions;
 using Calvora.EvtaVel.Products.Chaine;
 using Calvora.EvtaVel.Products.Player;
 using Microsoft.Extensions.Logging;

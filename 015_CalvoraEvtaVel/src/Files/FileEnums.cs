@@ -3,15 +3,16 @@ namespace Calvora.EvtaVel.Files
     public enum FileType
     {
         OTHER,
-        IMAGE,
-        VIDEO,
-        AUDIO,
-        PDF,
-        ARCHIVE,
+        Image,
+        Video,
+        Audio,
+        Pdf,
+        Archive,
         CSV,
-        EXCEL,
+        Spreadsheet,
         JSON,
-        XML
+        XML,
+        PlayerFirmware
     }
 
     public enum FileStatus

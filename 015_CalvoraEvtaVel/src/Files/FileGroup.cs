@@ -53,14 +53,14 @@ public class FileGroup : BaseEntity, IBaseEntityWithDates
         
         switch (original.FileType)
         {
-            case FileType.VIDEO:
+            case FileType.Video:
                 // Video: the smallest converted avc1 version. The original is never returned here.
                 return Versions.Where(f => f.IsOriginal == false && f.CodecsInfo?.StartsWith("avc1") == true).OrderBy(f=>f.Bytes).FirstOrDefault();
-            case FileType.IMAGE:
+            case FileType.Image:
                 // Image: the smallest non-thumbnail version with one of these MIME types. This may
                 // be the original.
                 return Versions.Where(f => !f.Name.StartsWith("thumbnail") && (f.MimeType == "image/svg+xml" || f.MimeType == "image/png" || f.MimeType == "image/webp" || f.MimeType == "image/jpeg" || f.MimeType == "image/gif")).OrderBy(f=>f.Bytes).FirstOrDefault();
-            case FileType.PDF:
+            case FileType.Pdf:
                 return Versions.Where(f => f.IsOriginal).FirstOrDefault();
             default:
                 // PDF and every other type fall back to the original.

@@ -112,7 +112,7 @@ public class FileGroupVersion : BaseEntity
         int priority;
         switch (FileType)
         {
-            case FileType.VIDEO:
+            case FileType.Video:
                 priority = GetCodecPriority();
                 break;
             default:

@@ -3,18 +3,14 @@ using Calvora.EvtaVel.Playlist.Clips;
 using System;
 using System.Collections.Generic;
 using Calvora.EvtaVel.Data.Weather;
-using Calvora.EvtaVel.Data.StockMarket;
 using System.Linq;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Components;
-using Calvora.EvtaVel.Playlist.Settings;
 using Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil;
 using Calvora.EvtaVel.Data;
-using Calvora.EvtaVel.Playlist.Clips.Simulation;
 using Calvora.EvtaVel.Data.Messages;
 
-using Layouts = Calvora.EvtaVel.Iplayer.ModelDefinition.Layouts;
 
 namespace Calvora.EvtaVel.Iplayer.ModelDefinition
 {

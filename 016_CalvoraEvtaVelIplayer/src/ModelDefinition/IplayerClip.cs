@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Campaign.Audiences;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Messages;
@@ -7,7 +6,6 @@ using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Files;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Template;
-using Calvora.EvtaVel.Text;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -260,7 +258,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
             if (!string.IsNullOrEmpty(clipDefinition) && string.IsNullOrEmpty(clipDefinitionHtml))
             {
                 //Generate elements for EVVAVIO Player from clip definition XML file
-                jsonDefinition = XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.Converter(XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.InitialConvert(clipDefinition), out rect, isMessageClip);
+                jsonDefinition = XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.Converter(XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.InitialConvert(clipDefinition), ref rect, isMessageClip);
             }
             else if (!string.IsNullOrEmpty(clipDefinitionHtml))
             {
@@ -282,7 +280,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
                     Dictionary<string, object> xmlContent = XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.InitialConvert(clipDefinition);
                     // Without a definition XML, rect stays the fresh DataInfo, so the size is its
                     // default and the DataSource check below sees its initial list.
-                    XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.GetDataInfo(ref xmlContent, out rect);
+                    XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.GetDataInfo(ref xmlContent, ref rect);
                 }
 
                 // Only the first data source found in the XML is attached to the HTML layer.
@@ -337,7 +335,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
                     (jsonDefinition[0] as Dictionary<string, object>).Add("Load", true);
 
                 }
-                else if (clip.ClipType == PlaylistClipType.Web && clip is WebPageClip)
+                else if (clip.ClipType == PlaylistClipType.WebPage && clip is WebPageClip)
                 {
                     // Web pages also append their validation settings to Config, after the paging
                     // entries.
@@ -557,7 +555,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
             if (!string.IsNullOrEmpty(clipDefinition))
             {
                 //Generate elements for EVVAVIO Player from clip definition XML file
-                jsonDefinition = XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.Converter(XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.InitialConvert(clipDefinition), out rect, true);
+                jsonDefinition = XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.Converter(XmlToJsonConverterUtil.XmlToJsonDefinitionConverter.InitialConvert(clipDefinition), ref rect, true);
             }
 
             if (!string.IsNullOrEmpty(clipDefinitionHtml))

@@ -70,7 +70,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
         {
             Duration = 0;
             Length = 0;
-            Type = Playlist.Transitions.TransitionType.Instantaneous;
+            Type = Playlist.Transitions.TransitionType.None;
             Objects = null;
         }
 
@@ -450,7 +450,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
                 {
                     // Only Web-type template components whose name equals the entry Id become
                     // zones. The break keeps a name shared by several components down to one zone.
-                    if (templateComp.ComponentType == Components.TemplateComponentTypes.Web 
+                    if (templateComp.ComponentType == Components.TemplateComponentTypes.WebComponent 
                         && pageCompDic.ContainsKey("Id") && templateComp.TemplateComponent.Name == pageCompDic["Id"].ToString())
                     {
                         // When no Depth key is given, the web zone gets depth 0.
@@ -565,7 +565,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
                 // an inactive placeholder is added. Its Id is the target id and its OriginalId is
                 // the reference's id. An unresolved reference with an id of zero or less is
                 // dropped.
-                if (actualClip.ClipType == Playlist.Clips.PlaylistClipType.Reference)
+                if (actualClip.ClipType == Playlist.Clips.PlaylistClipType.ReferenceClip)
                 {
                     Playlist.Clips.Clip target = (actualClip as Playlist.Clips.ReferenceClip).TargetClip;
                     if (target == null && (element as Playlist.Clips.ReferenceClip).TargetClipId > 0)
@@ -602,7 +602,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
             // Id gets the _mockPlaylist suffix.
             Type = 2;
             Id = webComponent.ComponentId + "_mockPlaylist";
-            Transition = new Transition(Playlist.Transitions.TransitionType.Instantaneous, 0);
+            Transition = new Transition(Playlist.Transitions.TransitionType.None, 0);
             Elements = new List<IplayerClip>();
             Elements.Add(new IplayerClip(webComponent, modelLink));
             if (webComponent.LinkedFile != null)
@@ -635,7 +635,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
         {
             Id = urgentMessage.Id.ToString() + "_playlist";
             Type = 1;
-            Transition = new Transition(Playlist.Transitions.TransitionType.Instantaneous, 0);
+            Transition = new Transition(Playlist.Transitions.TransitionType.None, 0);
             Elements = new List<IplayerClip>();
             Elements.Add(new IplayerClip(urgentMessage));
             LastUpdate = urgentMessage.LastUpdate;

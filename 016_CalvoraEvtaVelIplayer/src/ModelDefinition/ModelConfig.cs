@@ -115,49 +115,36 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
             var calendarEvent = new CalendarEvent
             {
                 DtStart = new CalDateTime(entry.Start),
-                DtEnd = new CalDateTime(entry.End),
-                IsAllDay = entry.IsAllDay
+                DtEnd = new CalDateTime(entry.End)
             };
 
             if (!string.IsNullOrEmpty(entry.RecurrenceRule))
             {
-                RecurrencePattern pattern = new(entry.RecurrenceRule);
-                // A rule string that parses to no frequency is dropped, so the event carries no
-                // RRULE rather than an empty one.
-                if (pattern.Frequency != FrequencyType.None)
+                // A rule string without a frequency is dropped (Ical.Net 5 refuses to parse it), so
+                // the event carries no RRULE rather than an empty one.
+                try
                 {
-                    calendarEvent.RecurrenceRules = [pattern];
+                    calendarEvent.RecurrenceRules = [new RecurrencePattern(entry.RecurrenceRule)];
                 }
+                catch (ArgumentOutOfRangeException) { }
             }
 
             if (!string.IsNullOrEmpty(entry.RecurrenceException))
             {
-                PeriodList dates = new PeriodList();
-                // Each exception is moved to UTC and cut to its date, and HasTime makes it
-                // serialize as midnight date-time. For example, 01:00 local at UTC+2 is 23:00 UTC
-                // the day before, so the previous day is excluded.
+                // Each exception is moved to UTC and cut to its date, and serializes as midnight
+                // date-time. For example, 01:00 local at UTC+2 is 23:00 UTC the day before, so the
+                // previous day is excluded. If the exception text yields no dates, no EXDATE is written.
                 foreach (DateTime d in entry.GetRecurrenceException())
                 {
                     DateTime utc = d.ToUniversalTime();
-                    CalDateTime cal = new CalDateTime(utc.Year, utc.Month, utc.Day)
-                    {
-                        HasTime = true
-                    };
-                    dates.Add(new Period(cal));
-                }
-                // If the exception text yields no dates, no EXDATE is written.
-                if (dates.Count > 0)
-                {
-                    calendarEvent.ExceptionDates = [dates];
+                    calendarEvent.ExceptionDates.Add(new CalDateTime(utc.Year, utc.Month, utc.Day, 0, 0, 0));
                 }
             }
 
             // For all-day entries the end is recomputed as exactly one day after the start, so
             // entry.End is ignored.
-            if (calendarEvent.IsAllDay)
+            if (entry.IsAllday)
             {
-                calendarEvent.DtStart.HasTime = true;
-                calendarEvent.DtEnd.HasTime = true;
                 calendarEvent.DtEnd = calendarEvent.DtStart.AddDays(1);
             }
             return serializer.SerializeToString(calendarEvent).Replace("BEGIN:VEVENT\r\n", "").Replace("END:VEVENT\r\n", "");
@@ -456,7 +443,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
         {
             // The default is an instant cut with zero length.
             Length = 0;
-            Type = TransitionType.Cut;
+            Type = TransitionType.None;
         }
 
         public Transition(TransitionType type, decimal length)

@@ -78,7 +78,7 @@ namespace Calvora.EvtaVel.Iplayer.Update
         /// neither weather nor parking data, or is parking data with status WithData. Weather data
         /// alone never allows it, and data provider changes are not considered.
         /// </summary>
-        public bool AllowRestart => EntitysUpdates.Any() || Datasources.Any(d => d.Data == null || (!(d.Data is Data.Weather.WeatherData) && (!(d.Data is Playlist.Clips.ParkingClipData) || ((Playlist.Clips.ParkingClipData)d.Data).DatasourceStatus == Data.DataSourceStatus.WithData)));
+        public bool AllowRestart => EntitysUpdates.Any() || Datasources.Any(d => d.Data == null || (!(d.Data is Data.Weather.WeatherData) && (!(d.Data is Playlist.Clips.ParkingClipData) || ((Playlist.Clips.ParkingClipData)d.Data).DatasourceStatus == Data.DataSourceStatus.Available)));
 
         public string SerializeToJsonString()
         {

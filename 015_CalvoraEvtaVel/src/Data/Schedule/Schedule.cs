@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using Calvora.Common;
+using Ical.Net.CalendarComponents;
+using Ical.Net.DataTypes;
 
 namespace Calvora.EvtaVel.Data.Schedule
 {
@@ -120,6 +122,48 @@ namespace Calvora.EvtaVel.Data.Schedule
         public static IEnumerable<ScheduleEntry> FilterEntries(IEnumerable<ScheduleEntry> entries, DateTime start, DateTime end, string timezone)
         {
             return entries.Where(e => e != null && e.Start < end && e.End > start).OrderBy(e => e.Start).ToList();
+        }
+
+        /// <summary>
+        /// Whether an entry, or an occurrence of a recurring one, covers the given time; entry
+        /// times are read in the given timezone.
+        /// </summary>
+        public bool IsEntriesOnDate(DateTime date, string timezone)
+        {
+            var at = new CalDateTime(date, timezone);
+            return Entries.Where(e => e != null).Any(e =>
+            {
+                var evt = ScheduleEntryToCalendarEvent(e, timezone);
+                var from = new CalDateTime(date - (e.End - e.Start) - TimeSpan.FromDays(1), timezone);
+                return evt.GetOccurrences(from).TakeWhile(o => o.Period.StartTime.CompareTo(at) <= 0)
+                    .Any(o => o.Period.EffectiveEndTime.CompareTo(at) > 0);
+            });
+        }
+
+        /// <summary>
+        /// The entry as a calendar event, with its recurrence rule and exception dates.
+        /// </summary>
+        public static CalendarEvent ScheduleEntryToCalendarEvent(ScheduleEntry entry, string timezone)
+        {
+            var evt = new CalendarEvent
+            {
+                DtStart = new CalDateTime(entry.Start, timezone),
+                DtEnd = new CalDateTime(entry.End, timezone),
+                Summary = entry.Title
+            };
+            if (!string.IsNullOrEmpty(entry.RecurrenceRule))
+            {
+                evt.RecurrenceRules.Add(new RecurrencePattern(entry.RecurrenceRule));
+            }
+            if (!string.IsNullOrEmpty(entry.RecurrenceException))
+            {
+                // Exception dates are listed as iCalendar date-times (yyyyMMddTHHmmss[Z]), separated by ';' or ','.
+                foreach (var ex in entry.RecurrenceException.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    evt.ExceptionDates.Add(new CalDateTime(ex.Trim()));
+                }
+            }
+            return evt;
         }
 
         /// <summary>

@@ -48,6 +48,14 @@ namespace Calvora.EvtaVel.Data.Schedule
         public string RecurrenceException { get; set; }
 
         /// <summary>
+        /// The dates of RecurrenceException, listed as iCalendar date-times separated by ';' or ','.
+        /// </summary>
+        public List<DateTime> GetRecurrenceException()
+        {
+            return RecurrenceException.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(ex => new Ical.Net.DataTypes.CalDateTime(ex.Trim()).Value).ToList();
+        }
+
+        /// <summary>
         /// The recurring entry this one is an exception of; 0 when none.
         /// </summary>
         public long OriginalScheduleEntryId { get; set; }

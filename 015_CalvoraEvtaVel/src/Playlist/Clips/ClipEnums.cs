@@ -6,7 +6,9 @@ namespace Calvora.EvtaVel.Playlist.Clips
         ShowEmptyTemplate,
         ShowExpectedOutput,
         UseBackup,
-        Hidden
+        Hidden,
+        DeactivateClip,
+        NoDataAvailableScreen
     }
 
     public enum DataEmptyListHandlingOption

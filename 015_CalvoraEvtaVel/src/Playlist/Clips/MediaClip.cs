@@ -32,6 +32,13 @@ public class MediaClip : Clip
     public Files.File File { get; set; }
     public bool PlayLengthDeterminedByFile { get; set; }
 
+    /// <summary>
+    /// How a PDF file is shown: 1 for continuous pages, otherwise one page at a time.
+    /// </summary>
+    public int PdfViewType { get; set; }
+    public int PdfStartPage { get; set; }
+    public bool PdfAutoScale { get; set; }
+
     public override IDictionary<string, ICollection<object>> GetEntitiesInUse()
     {
         var entityUsage = base.GetEntitiesInUse();

@@ -37,6 +37,13 @@ namespace Calvora.EvtaVel.Playlist.Clips
         [RelatedEntityList(RelationType.Component, "Id")]
         public List<MessageClipItem> MessagesToShow { get; set; } = new List<MessageClipItem>();
         public MessageClip() : base(PlaylistClipType.Message) { }
+
+        public enum MessageClipReadResourceType { Message, Label }
+
+        /// <summary>
+        /// Whether the template reads the messages or their labels.
+        /// </summary>
+        public MessageClipReadResourceType ReadResourceType { get; set; }
         public MessageClip(PlaylistClipSubType clipSubType) : base(PlaylistClipType.Message, clipSubType) { }
         /// <summary>
         /// Latest change across the collection and each of its messages; returns MinValue, never

@@ -57,6 +57,18 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public override bool UseData => true;
 
         /// <summary>
+        /// The clip's one transport data feeds the four data sources of its template.
+        /// </summary>
+        [JsonIgnore]
+        public TransportClipDataSource TransportStopsDataSource => new TransportClipDataSource(UniqueIdentifier);
+        [JsonIgnore]
+        public TransportClipDataSource TransportTripsDataSource => new TransportClipDataSource(UniqueIdentifier);
+        [JsonIgnore]
+        public TransportClipDataSource TransportTripsStopsDataSource => new TransportClipDataSource(UniqueIdentifier);
+        [JsonIgnore]
+        public TransportClipDataSource TransportMessagesDataSource => new TransportClipDataSource(UniqueIdentifier);
+
+        /// <summary>
         /// Stop and route filters are sorted, so their order does not change the key. Flags are
         /// written as 1 or 0, a null NextGroupsCount as 0 and enums as numbers. A route filter with
         /// no direction renders as "0:12:".
