@@ -6,6 +6,7 @@ using System.IO.Compression;
 using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Text;
+using File = System.IO.File;
 
 namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
 {
@@ -260,7 +261,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
                         }
                         graphInput.Append(';');
                     }
-                    a.Add(graphInput.ToString());
+                    a.Add(graphInput.ToString().TrimEnd(';'));
                     foreach (var entry in entryByCrop)
                     {
                         for (var i = 0; i < entry.Value.Count(); i++)
@@ -383,7 +384,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
                         }
                         graphInput.Append(';');
                     }
-                    a.Add(graphInput.ToString());
+                    a.Add(graphInput.ToString().TrimEnd(';'));
                     foreach (var entry in entryByCrop)
                     {
                         for (var i = 0; i < entry.Value.Count(); i++)

@@ -51,6 +51,10 @@ namespace Calvora.Common
         public byte? MaximumAudioChannels { get; set; }
         public int? MaximumAudioSamplerate { get; set; }
         public byte? MaximumVideoBitDepth { get; set; }
+        public Calvora.EvtaVel.BusinessLayer.MediaConversion.VideoPreset? H264VideoPreset { get; set; }
+        public byte? H264VideoCrf { get; set; }
+        public Calvora.EvtaVel.BusinessLayer.MediaConversion.VideoPreset? H265VideoPreset { get; set; }
+        public byte? H265VideoCrf { get; set; }
 
         [CreationDate]
         public DateTimeOffset CreationDate { get; set; }

@@ -33,8 +33,8 @@ public class BitmovinVideoConverter : IVideoConverter
 		byte                                 videoBitDepthMax   = accountGroup?.MaximumVideoBitDepth     ?? 10;
 		byte                                 h264Crf            = accountGroup?.H264VideoCrf             ?? 25;
 		byte                                 h265Crf            = accountGroup?.H265VideoCrf             ?? 21;
-		VideoPreset                          h264Preset         = accountGroup?.H264VideoPreset          ?? VideoPreset.Superfast;
-		VideoPreset                          h265Preset         = accountGroup?.H265VideoPreset          ?? VideoPreset.Superfast;
+		VideoPreset                          h264Preset         = accountGroup?.H264VideoPreset          ?? VideoPreset.Standard;
+		VideoPreset                          h265Preset         = accountGroup?.H265VideoPreset          ?? VideoPreset.Standard;
 		int                                  maxResolution      = accountGroup?.MaximumVideoResolution   ?? 1920;
 		// Long side divided by 16:9 gives the short side of the bounding box, for example 1920 ->
 		// 1080 and 3840 -> 2160. An odd result is lowered by one because 4:2:0 chroma subsampling
@@ -82,7 +82,7 @@ public class BitmovinVideoConverter : IVideoConverter
 				// and an account max of at least 10.
 				fileGroupVersions.Add(new FileGroupVersion
 				{
-					FileType = FileType.Converted,
+					FileType = FileType.Video,
 					Framerate = (decimal?)framerateMain,
 					FileGroup = fileGroup,
 					Height = newValues.Height,
@@ -123,7 +123,7 @@ public class BitmovinVideoConverter : IVideoConverter
 		// the H.264 settings and framerateLow.
 		fileGroupVersions.Add(new FileGroupVersion
 		{
-			FileType = FileType.Converted,
+			FileType = FileType.Video,
 			Framerate = (decimal?)framerateMain,
 			FileGroup = fileGroup,
 			Height = hdNewValues.Height,
@@ -140,7 +140,7 @@ public class BitmovinVideoConverter : IVideoConverter
 
 		fileGroupVersions.Add(new FileGroupVersion
 		{
-			FileType = FileType.Converted,
+			FileType = FileType.Video,
 			Framerate = (decimal?)framerateLow,
 			FileGroup = fileGroup,
 			Height = hdNewValues.Height,
@@ -175,9 +175,9 @@ public class BitmovinVideoConverter : IVideoConverter
 	{
 		return videoPreset switch
 		{
-			VideoPreset.Faster => PresetConfiguration.VOD_HIGH_SPEED,
-			VideoPreset.Veryfast => PresetConfiguration.VOD_VERYHIGH_SPEED,
-			VideoPreset.Superfast => PresetConfiguration.VOD_EXTRAHIGH_SPEED,
+			VideoPreset.HighQuality => PresetConfiguration.VOD_HIGH_SPEED,
+			VideoPreset.Quality => PresetConfiguration.VOD_VERYHIGH_SPEED,
+			VideoPreset.Standard => PresetConfiguration.VOD_EXTRAHIGH_SPEED,
 			_ => PresetConfiguration.VOD_EXTRAHIGH_SPEED
 		};
 	}
@@ -230,7 +230,7 @@ public class BitmovinVideoConverter : IVideoConverter
 		FileGroupVersion? uhdVersion = versions.FirstOrDefault(v => v.Name == UHD_VERSION_NAME);
 		if (uhdVersion is not null)
 		{
-			H265VideoConfiguration h265VideoConfiguration = await CreateH265VideoConfiguration(EvvavioVideoPresetToBitmovinPreset(uhdVersion.VideoPreset.GetValueOrDefault(VideoPreset.Superfast)), uhdVersion.Width,
+			H265VideoConfiguration h265VideoConfiguration = await CreateH265VideoConfiguration(EvvavioVideoPresetToBitmovinPreset(uhdVersion.VideoPreset.GetValueOrDefault(VideoPreset.Standard)), uhdVersion.Width,
 				uhdVersion.Height, (double?)uhdVersion.Framerate, uhdVersion.PixelFormat!, uhdVersion.VideoCrf).ConfigureAwait(false);
 			Stream h265VideoStream = await CreateStream(encoding, input, uri.AbsolutePath, h265VideoConfiguration, StreamMode.STANDARD).ConfigureAwait(false);
 
@@ -245,7 +245,7 @@ public class BitmovinVideoConverter : IVideoConverter
 		FileGroupVersion? hdVersion = versions.FirstOrDefault(v => v.Name == HD_VERSION_NAME);
 		if (hdVersion is not null)
 		{
-			H265VideoConfiguration h265VideoConfiguration = await CreateH265VideoConfiguration(EvvavioVideoPresetToBitmovinPreset(hdVersion.VideoPreset.GetValueOrDefault(VideoPreset.Superfast)), hdVersion.Width, hdVersion.Height, (double?)hdVersion.Framerate, hdVersion.PixelFormat!, hdVersion.VideoCrf).ConfigureAwait(false);
+			H265VideoConfiguration h265VideoConfiguration = await CreateH265VideoConfiguration(EvvavioVideoPresetToBitmovinPreset(hdVersion.VideoPreset.GetValueOrDefault(VideoPreset.Standard)), hdVersion.Width, hdVersion.Height, (double?)hdVersion.Framerate, hdVersion.PixelFormat!, hdVersion.VideoCrf).ConfigureAwait(false);
 			Stream h265VideoStream = await CreateStream(encoding, input, uri.AbsolutePath, h265VideoConfiguration, StreamMode.STANDARD).ConfigureAwait(false);
 
 			List<Stream> videoStreams = [ h265VideoStream ];
@@ -261,7 +261,7 @@ public class BitmovinVideoConverter : IVideoConverter
 		// PrepareVersions always adds this version. Without it, the null-forgiving access throws a
 		// NullReferenceException.
 		FileGroupVersion hdLowVersion = versions.FirstOrDefault(v => v.Name == HD_LOW_VERSION_NAME)!;
-		H264VideoConfiguration h264VideoConfiguration = await CreateH264VideoConfiguration(EvvavioVideoPresetToBitmovinPreset(hdLowVersion.VideoPreset.GetValueOrDefault(VideoPreset.Superfast)), hdLowVersion.Width, hdLowVersion.Height, hdLowVersion.Framerate > maximumFps ? (double?)(hdLowVersion.Framerate / fpsReductionFactor) : (double?)hdLowVersion.Framerate, hdLowVersion.VideoCrf).ConfigureAwait(false);
+		H264VideoConfiguration h264VideoConfiguration = await CreateH264VideoConfiguration(EvvavioVideoPresetToBitmovinPreset(hdLowVersion.VideoPreset.GetValueOrDefault(VideoPreset.Standard)), hdLowVersion.Width, hdLowVersion.Height, hdLowVersion.Framerate > maximumFps ? (double?)(hdLowVersion.Framerate / fpsReductionFactor) : (double?)hdLowVersion.Framerate, hdLowVersion.VideoCrf).ConfigureAwait(false);
 		Stream h264VideoStream = await CreateStream(encoding, input, uri.AbsolutePath, h264VideoConfiguration, StreamMode.STANDARD).ConfigureAwait(false);
 
 		List<Stream> hdLowVersionVideoStreams = [ h264VideoStream ];

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Calvora.Common;
-using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.FFmpeg;
 using Calvora.EvtaVel.Files;
 using Microsoft.EntityFrameworkCore;
@@ -45,8 +44,8 @@ public class FFmpegVideoConverter : IVideoConverter
         var maximumVideoBitDepth = accountGroup?.MaximumVideoBitDepth ?? 10;
         var h264CrfCompressionRate = accountGroup?.H264VideoCrf ?? 25;
         var h265CrfCompressionRate = accountGroup?.H265VideoCrf ?? 21;
-        var h264Preset = accountGroup?.H264VideoPreset ?? VideoPreset.Medium;
-        var h265Preset = accountGroup?.H265VideoPreset ?? VideoPreset.Medium;
+        var h264Preset = accountGroup?.H264VideoPreset ?? VideoPreset.Standard;
+        var h265Preset = accountGroup?.H265VideoPreset ?? VideoPreset.Standard;
         
         var maxResolution = (int?)accountGroup?.MaximumVideoResolution ?? 1920;
         // Height of a 16:9 box, made even: 1920 gives 1080, 3840 gives 2160, 2000 gives 1125 and

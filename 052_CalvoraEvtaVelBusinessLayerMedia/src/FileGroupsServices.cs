@@ -13,8 +13,8 @@ public class FileGroupsServices(IxraNix context)
         var now = DateTimeOffset.Now;
         var status = (byte)fileStatus;
         // Ready always records full progress.
-        if (fileStatus == FileStatus.Ready) conversionProgress = 1;
-        var rollbackStatus = (byte)FileStatus.Ready;
+        if (fileStatus == FileStatus.Available) conversionProgress = 1;
+        var rollbackStatus = (byte)FileStatus.Available;
         // Skipped if progress would decrease, or if the row is already Ready and the new status is
         // not. Values are sent as parameters.
         await context.Database.ExecuteSqlAsync($@"

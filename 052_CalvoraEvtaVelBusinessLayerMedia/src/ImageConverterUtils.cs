@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Calvora.Common;
-using Calvora.DAL.Entities;
 using Calvora.EvtaVel.Files;
 
 #endregion

@@ -245,13 +245,13 @@ public class LibVipsImageConverter : IImageConverter
         switch (format.ToLower())
         {
             case "jpg" or "jpeg":
-                image.JpegsaveStream(outputStream, quality: quality);
+                image.JpegsaveStream(outputStream, q: quality);
                 break;
             case "png":
                 image.PngsaveStream(outputStream);
                 break;
             case "webp":
-                image.WebpsaveStream(outputStream, quality: quality);
+                image.WebpsaveStream(outputStream, q: quality);
                 break;
         }
     }

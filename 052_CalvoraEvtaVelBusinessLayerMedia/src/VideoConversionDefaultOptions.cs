@@ -1,5 +1,3 @@
-using Calvora.EvtaVel.Engines.Videos;
-
 namespace Calvora.EvtaVel.BusinessLayer.MediaConversion;
 
 /// <summary>
@@ -10,9 +8,9 @@ public static class VideoConversionDefaultOptions
 {
     public const int MAXIMUM_VIDEO_RESOLUTION = 1920;
     public const int MAXIMUM_VIDEO_FRAMERATE = 60;
-    public const VideoPreset H264_VIDEO_PRESET = VideoPreset.Medium;
+    public const VideoPreset H264_VIDEO_PRESET = VideoPreset.Standard;
     public const byte H264_VIDEO_CRF = 25;
-    public const VideoPreset H265_VIDEO_PRESET = VideoPreset.Medium;
+    public const VideoPreset H265_VIDEO_PRESET = VideoPreset.Standard;
     public const byte H265_VIDEO_CRF = 21;
     public const int MAXIMUM_AUDIO_CHANNEL = 2;
     public const int MAXIMUM_AUDIO_SAMPLERATE = 48000;

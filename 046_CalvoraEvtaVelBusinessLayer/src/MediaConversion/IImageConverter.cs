@@ -1,6 +1,7 @@
 using Calvora.EvtaVel.Files;
 using System.IO;
 using System.Threading.Tasks;
+using File = Calvora.EvtaVel.Files.File;
 
 namespace Calvora.EvtaVel.BusinessLayer.MediaConversion
 {
