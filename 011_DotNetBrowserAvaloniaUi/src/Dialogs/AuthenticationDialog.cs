@@ -1,0 +1,5 @@
+namespace DotNetBrowser.AvaloniaUi.Dialogs;
+
+internal class AuthenticationDialog : DialogWindow
+{
+}

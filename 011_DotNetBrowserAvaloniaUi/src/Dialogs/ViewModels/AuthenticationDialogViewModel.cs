@@ -1,0 +1,5 @@
+namespace DotNetBrowser.AvaloniaUi.Dialogs.ViewModels;
+
+public class AuthenticationDialogViewModel
+{
+}
