@@ -118,7 +118,7 @@ namespace Calvora.EvtaVel.Iwatch.Core
             _EventDispatcher.Subscribe(ConfigurationUpdateHandler, UpdateEvent.EventType, ConfigurationUpdateEvent.SubEventType);
 
             _EventDispatcher.Subscribe(UpdateProcess, IWatchCommand.EventType, "ForceUpdate");
-            _EventDispatcher.Subscribe(SendKeyPress, DisplaySoftwareEvent.EventType, DisplaySoftwareEvent.SubTypesList.SendKeyPress.ToString());
+            _EventDispatcher.Subscribe(SendKeyPress, DisplaySoftwareEvent.EventType, DisplaySoftwareEvent.SubTypesList.KeyPress.ToString());
             _IwatchScheduler = new IwatchScheduler(_EventDispatcher, logger);
             await _IwatchScheduler.Run().ConfigureAwait(false);
 
@@ -195,7 +195,7 @@ namespace Calvora.EvtaVel.Iwatch.Core
 
                         // This is not awaited, so the expiry timer starts without waiting for the
                         // close handlers to finish.
-                        _EventDispatcher.DispatchEventAsync(new IWatchEvent(IWatchCommand.EventType, "CloseDisplay", IWatchEventSource.Iwatch));
+                        _EventDispatcher.DispatchEventAsync(new IWatchEvent(IWatchCommand.EventType, "CloseDisplay", IWatchEventSource.Internal));
 
                         // Start a new expiry task that will reopen the display
                         _closeExpiryCts = new System.Threading.CancellationTokenSource();
@@ -211,7 +211,7 @@ namespace Calvora.EvtaVel.Iwatch.Core
                                 // in the general catch below and leaves the display closed.
                                 await Task.Delay(closeMessage.ValidityDuration, token);
                                 // Expiry elapsed and not cancelled — reopen the display
-                                var openEvent = new IWatchEvent(IWatchCommand.EventType, "OpenDisplay", IWatchEventSource.Iwatch);
+                                var openEvent = new IWatchEvent(IWatchCommand.EventType, "OpenDisplay", IWatchEventSource.Internal);
                                 await _EventDispatcher.DispatchEventAsync(openEvent).ConfigureAwait(false);
                                 logger?.LogInformation($"screen request to close display expired after {closeMessage.ValidityDuration.TotalMinutes} minutes. Display reopened.");
                             }
@@ -233,17 +233,17 @@ namespace Calvora.EvtaVel.Iwatch.Core
                         // is full resolution only when the request asks for it.
                         await _EventDispatcher.DispatchEventAsync(new IWatchEvent(HardwareMonitoringEvent.TypeName,
                             HardwareMonitoringEvent.SubTypesList.SendToServer.ToString(),
-                            IWatchEventSource.DisplayMonitor
+                            IWatchEventSource.OnDemand
                         ));
                         await _EventDispatcher.DispatchEventAsync(new IWatchEvent(SystemSpecsEvent.TypeName,
-                            SystemSpecsEvent.SubTypesList.SendToServer.ToString(),
-                            IWatchEventSource.DisplayMonitor
+                            SystemSpecsEvent.SubTypesList.Request.ToString(),
+                            IWatchEventSource.OnDemand
                         ));
                         await _EventDispatcher.DispatchEventAsync(new IWatchEvent(DisplayMonitoringEvent.TypeName,
                             DisplayMonitoringEvent.SubTypesList.SendToServer.ToString(),
-                            IWatchEventSource.DisplayMonitor
+                            IWatchEventSource.OnDemand
                         ));
-                        await _EventDispatcher.DispatchEventAsync(new ScreenshotEvent(ScreenshotEvent.SendToServerEvent, IWatchEventSource.DisplayMonitor, playerInfoRequestMessage?.RequestFullResolutionScreenshot ?? false));
+                        await _EventDispatcher.DispatchEventAsync(new ScreenshotEvent(ScreenshotEvent.SendToServerEvent, IWatchEventSource.OnDemand, playerInfoRequestMessage?.RequestFullResolutionScreenshot ?? false));
 
                         break;
                     case nameof(UpdateEntityInternalCommunicationMessage):
@@ -454,9 +454,9 @@ namespace Calvora.EvtaVel.Iwatch.Core
                 CommandsList.Remove(c);
             }
 
-            // EXECUTED commands are neither added nor updated. One that is already in CommandsList
+            // Done commands are neither added nor updated. One that is already in CommandsList
             // keeps its old data and schedule.
-            foreach (IWatchCommand command in commands.Where(c => c.CommandState != PlayerCommandState.EXECUTED))
+            foreach (IWatchCommand command in commands.Where(c => c.CommandState != PlayerCommandState.Done))
             {
                 IWatchCommand watchCommand = CommandsList.FirstOrDefault(c => c.Id == command.Id);
 

@@ -1,19 +1,14 @@
 using Calvora.Common;
 using Calvora.Common.Hardware.Display;
-using Calvora.Common.Requests;
 using Calvora.Common.Utils;
-using Calvora.EvtaVel.Analytics;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Iwatch.Commands;
 using Calvora.EvtaVel.Iwatch.Events;
 using Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring.Teleste;
-using Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring.Und5500x;
 using Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring.Watchdog;
 using Calvora.EvtaVel.Iwatch.Utils;
-using Calvora.EvtaVel.Iwatch.Utils.ClientCmds;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.Logger;
-using Calvora.Logger.Extensions;
 using Microsoft.Extensions.Logging;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
@@ -167,7 +162,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
 
         private void AttachBaseEvents()
         {
-            _EventsDispatcher.Subscribe(SendPlayerHealthToServer, HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.PlayerHealthInfoRequest.ToString());
+            _EventsDispatcher.Subscribe(SendPlayerHealthToServer, HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.SendToServer.ToString());
             _EventsDispatcher.Subscribe(ConfigurationUpdateHandler, UpdateEvent.EventType, ConfigurationUpdateEvent.SubEventType);
             _EventsDispatcher.Subscribe(DefinitionUpdateHandler, UpdateEvent.EventType, DisplaysUpdateEvent.SubEventType);
             if (PlayerConfig.HealthTimer)
@@ -176,16 +171,16 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
                 // HealthInterval seconds.
                 RegisterRequest(true);
             }
-            _EventsDispatcher.Subscribe(PlayerSpecsRequest, SystemSpecsEvent.TypeName, SystemSpecsEvent.SubTypesList.PlayerSpecInfoQuery.ToString());
+            _EventsDispatcher.Subscribe(PlayerSpecsRequest, SystemSpecsEvent.TypeName, SystemSpecsEvent.SubTypesList.Request.ToString());
             if(RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
-                _EventsDispatcher.Subscribe(PlayerSpecsProcessingLinux, SystemSpecsEvent.TypeName, SystemSpecsEvent.SubTypesList.PlayerSpecUpdate.ToString());                
+                _EventsDispatcher.Subscribe(PlayerSpecsProcessingLinux, SystemSpecsEvent.TypeName, SystemSpecsEvent.SubTypesList.Processing.ToString());                
             }
             // A one-off specs query 30 seconds after start.
-            _EventsScheduler.Register(DateTime.Now.AddSeconds(30), null, SystemSpecsEvent.TypeName, SystemSpecsEvent.SubTypesList.PlayerSpecInfoQuery.ToString(), true);
+            _EventsScheduler.Register(DateTime.Now.AddSeconds(30), null, SystemSpecsEvent.TypeName, SystemSpecsEvent.SubTypesList.Request.ToString(), true);
 
             //display monitoring
-            _EventsDispatcher.Subscribe(DisplayMonitoringRequest, DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.RequestDisplayDataToSend.ToString());
+            _EventsDispatcher.Subscribe(DisplayMonitoringRequest, DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.SendToServer.ToString());
             if (PlayerConfig.DisplayStatusTimer)
             {
                 RegisterDisplayMonitoirngRequest(true);
@@ -196,10 +191,10 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
 
 
             //health monitoring
-            _EventsDispatcher.Subscribe(SendPlayerHealthToStatusManager, HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.PlayerHealthInfo.ToString());
+            _EventsDispatcher.Subscribe(SendPlayerHealthToStatusManager, HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.Request.ToString());
             if(RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
-                _EventsDispatcher.Subscribe(PlayerHealthProcessingLinux, HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.PlayerHealthUpdate.ToString());
+                _EventsDispatcher.Subscribe(PlayerHealthProcessingLinux, HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.Processing.ToString());
                 _EventsDispatcher.Subscribe(OpenDisplay, IWatchCommand.EventType, "OpenDisplay");
                 _EventsDispatcher.Subscribe(CloseDisplay, IWatchCommand.EventType, "CloseDisplay");
                 _EventsDispatcher.Subscribe(RestartComputerHandlerLinux, IWatchCommand.EventType, "RestartComputer");
@@ -210,9 +205,9 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
 
             // Starts at the next whole minute: started at 10:15:42, it first fires at 10:16:00 and
             // then every minute.
-            _EventsScheduler.Register(new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, 0).AddMinutes(1), "FREQ=MINUTELY", HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.PlayerHealthInfo.ToString());
-            _EventsDispatcher.Subscribe(SendDisplayMonitoringValuesToStatusManager, DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.DisplaymonitoringValuesRequest.ToString());
-            _EventsScheduler.Register(new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, 0).AddMinutes(1), "FREQ=MINUTELY", DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.DisplaymonitoringValuesRequest.ToString());
+            _EventsScheduler.Register(new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, 0).AddMinutes(1), "FREQ=MINUTELY", HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.Request.ToString());
+            _EventsDispatcher.Subscribe(SendDisplayMonitoringValuesToStatusManager, DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.Request.ToString());
+            _EventsScheduler.Register(new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, 0).AddMinutes(1), "FREQ=MINUTELY", DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.Request.ToString());
 
             //daily Sending
             var rnd = new Random();
@@ -247,15 +242,15 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
 
             if (PlayerConfig.DailyOtherLogSending)
             {
-                _EventsDispatcher.Subscribe(SendDisplayMonitoringHistoryToServer, DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.SendHistoryFromFileToServer.ToString());
+                _EventsDispatcher.Subscribe(SendDisplayMonitoringHistoryToServer, DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.DailySendToServer.ToString());
                 // Random.Next excludes its upper bound, so the hour is always 0 and the minute and
                 // second fall in 0..58. Each daily upload therefore fires at a random moment in
                 // the first hour after midnight, starting tomorrow. The registrations below work
                 // the same way.
-                _EventsScheduler.Register(new DateTime(tomorrowMidnight.Year, tomorrowMidnight.Month, tomorrowMidnight.Day, rnd.Next(0, 1), rnd.Next(0, 59), rnd.Next(0, 59)), "FREQ=DAILY", DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.SendHistoryFromFileToServer.ToString());
+                _EventsScheduler.Register(new DateTime(tomorrowMidnight.Year, tomorrowMidnight.Month, tomorrowMidnight.Day, rnd.Next(0, 1), rnd.Next(0, 59), rnd.Next(0, 59)), "FREQ=DAILY", DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.DailySendToServer.ToString());
 
-                _EventsDispatcher.Subscribe(SendPlayerHealthHistoryToServer, HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.SendHistoryFromFileToServer.ToString());
-                _EventsScheduler.Register(new DateTime(tomorrowMidnight.Year, tomorrowMidnight.Month, tomorrowMidnight.Day, rnd.Next(0, 1), rnd.Next(0, 59), rnd.Next(0, 59)), "FREQ=DAILY", HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.SendHistoryFromFileToServer.ToString());
+                _EventsDispatcher.Subscribe(SendPlayerHealthHistoryToServer, HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.DailySendToServer.ToString());
+                _EventsScheduler.Register(new DateTime(tomorrowMidnight.Year, tomorrowMidnight.Month, tomorrowMidnight.Day, rnd.Next(0, 1), rnd.Next(0, 59), rnd.Next(0, 59)), "FREQ=DAILY", HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.DailySendToServer.ToString());
 
                 _EventsDispatcher.Subscribe(SendAnalyticsHistoryToServer, "AnalyticsLogsSendToServer", "AnalyticsLogsSendToServer");
                 _EventsScheduler.Register(new DateTime(tomorrowMidnight.Year, tomorrowMidnight.Month, tomorrowMidnight.Day, rnd.Next(0, 1), rnd.Next(0, 59), rnd.Next(0, 59)), "FREQ=DAILY", "AnalyticsLogsSendToServer", "AnalyticsLogsSendToServer");
@@ -288,12 +283,12 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
         {
             // HealthInterval is in seconds, and TimeSpan normalises values above 59, so 300 gives
             // five minutes. A re-registration starts at once instead of after 30 seconds.
-            requestEventKey = _EventsScheduler.Register(first ? DateTime.Now.AddSeconds(30) : DateTime.Now, new TimeSpan(0, 0, PlayerConfig.HealthInterval), HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.PlayerHealthInfoRequest.ToString());
+            requestEventKey = _EventsScheduler.Register(first ? DateTime.Now.AddSeconds(30) : DateTime.Now, new TimeSpan(0, 0, PlayerConfig.HealthInterval), HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.SendToServer.ToString());
         }
 
         private void RegisterDisplayMonitoirngRequest(bool first = false)
         {
-            displayMonitoringRequestEventKey = _EventsScheduler.Register(first ? DateTime.Now.AddSeconds(30) : DateTime.Now, new TimeSpan(0, 0, PlayerConfig.DisplayStatusInterval), DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.RequestDisplayDataToSend.ToString());
+            displayMonitoringRequestEventKey = _EventsScheduler.Register(first ? DateTime.Now.AddSeconds(30) : DateTime.Now, new TimeSpan(0, 0, PlayerConfig.DisplayStatusInterval), DisplayMonitoringEvent.TypeName, DisplayMonitoringEvent.SubTypesList.SendToServer.ToString());
         }
 
         private Task ConfigurationUpdateHandler(IWatchEvent e)
@@ -367,13 +362,13 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
         {
             var playerHealth = await GetBasePlayerHealthAsync().ConfigureAwait(false);            
             // Requests that come from the server are flagged OnDemand.
-            if (request.EventSource == IWatchEventSource.ServerToFront)
+            if (request.EventSource == IWatchEventSource.OnDemand)
             {
                 playerHealth.OnDemand = true;
             }
             // Dispatched first. On Linux, PlayerHealthProcessingLinux fills in free RAM, CPU
             // temperature, volume and displays on this same object.
-            var ev = new HardwareMonitoringEvent(HardwareMonitoringEvent.SubTypesList.PlayerHealthUpdate, playerHealth, request.EventSource);
+            var ev = new HardwareMonitoringEvent(HardwareMonitoringEvent.SubTypesList.Processing, playerHealth, request.EventSource);
             await _EventsDispatcher.DispatchEventAsync(ev).ConfigureAwait(false);
             healthLogger?.Log(playerHealth);
             playerStatusManager.AddPlayerHealth(playerHealth, true);
@@ -394,7 +389,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
         private async Task SendPlayerHealthToServer(IWatchEvent request)
         {
             var playerHealth = await GetBasePlayerHealthAsync().ConfigureAwait(false);
-            var ev = new HardwareMonitoringEvent(HardwareMonitoringEvent.SubTypesList.PlayerHealthUpdate, playerHealth, IWatchEventSource.Plugin);
+            var ev = new HardwareMonitoringEvent(HardwareMonitoringEvent.SubTypesList.Processing, playerHealth, IWatchEventSource.Internal);
             await _EventsDispatcher.DispatchEventAsync(ev).ConfigureAwait(false);
             await SendToServer(playerHealth).ConfigureAwait(false);
         }
@@ -565,7 +560,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
 
 
                     var fileName = Path.GetFileName(path);
-                    if (!fileName.IsValidFileName())
+                    if (!IoUtils.IsValidFileName(fileName))
                     {
                         throw new InvalidOperationException("Invalid file name: " + fileName);
                     }
@@ -693,7 +688,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
             // The same object is dispatched as PlayerSpecUpdate before upload. On Linux,
             // PlayerSpecsProcessingLinux subscribes to that event and fills in model, vendor and
             // display names on it.
-            var ev = new SystemSpecsEvent(SystemSpecsEvent.SubTypesList.PlayerSpecUpdate, playerSpecs, request.EventSource);
+            var ev = new SystemSpecsEvent(SystemSpecsEvent.SubTypesList.Processing, playerSpecs, request.EventSource);
             await _EventsDispatcher.DispatchEventAsync(ev).ConfigureAwait(false);
             await SendSpecsToServer(playerSpecs).ConfigureAwait(false);
 
@@ -1462,7 +1457,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
                             monitoringValues.Add(valuesInfo);
                             break;
                         }
-                    case EDisplayModel.Watchdog:
+                    case EDisplayModel.WatchdogAttached:
                         {
                             if (string.IsNullOrEmpty(display.IpAddress))
                             {
@@ -1531,12 +1526,12 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
                     // on HIGH.
                     if (e.State == "LOW")
                     {
-                        _EventsDispatcher.DispatchEvent(new DisplaySoftwareEvent(DisplaySoftwareEvent.SubTypesList.SendKey) { Data = key, SendKeyDown = true, SendKeyPress = true, SendKeyUp = false });
+                        _EventsDispatcher.DispatchEvent(new DisplaySoftwareEvent(DisplaySoftwareEvent.SubTypesList.KeyPress) { Data = key, SendKeyDown = true, SendKeyPress = true, SendKeyUp = false });
                         logger.LogInformation("Teleste Digital input {value} is pressed, sending keydown {key}", e.InputNumber, key);
                     }
                     else if (e.State == "HIGH")
                     {
-                        _EventsDispatcher.DispatchEvent(new DisplaySoftwareEvent(DisplaySoftwareEvent.SubTypesList.SendKey) { Data = key, SendKeyDown = false, SendKeyPress = false, SendKeyUp = true });
+                        _EventsDispatcher.DispatchEvent(new DisplaySoftwareEvent(DisplaySoftwareEvent.SubTypesList.KeyPress) { Data = key, SendKeyDown = false, SendKeyPress = false, SendKeyUp = true });
                         logger.LogInformation("Teleste Digital input {value} is released, sending keyup {key}", e.InputNumber, key);
                     }
                 };
@@ -1551,7 +1546,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
             foreach (var values in monitoringValues)
             {
                 DisplayMonitoringValues? current = null;
-                if (request.EventSource == IWatchEventSource.ServerToFront)
+                if (request.EventSource == IWatchEventSource.OnDemand)
                 {
                     values.OnDemand = true;
                 }
@@ -1559,7 +1554,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
                 {
                     current = info;
                 }
-                if (values.OperationStatus == DisplaySensorStatusResponse.Success)
+                if (values.OperationStatus == DisplaySensorStatusResponse.OK)
                 {
                     // A successful reading goes to the server only when HasChanged reports a
                     // difference from the last stored value. The first reading for a display is

@@ -45,8 +45,8 @@ public class LedNetSensorWrapper
     {
         Calvora.EvtaVel.Display.DisplayMonitoringValues state = new Calvora.EvtaVel.Display.DisplayMonitoringValues();
         state.CaptureDate = DateTimeOffset.Now;
-        state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.Running;
-        state.Type = Calvora.Common.Hardware.Display.EDisplayModel.Independent100cd;
+        state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.OK;
+        state.Type = Calvora.Common.Hardware.Display.EDisplayModel.LedNet;
         
         // TrimEnd keeps a configured trailing '/' from producing a double slash before "cgi-bin".
         string temp = $"{ControllerIP.TrimEnd('/')}/cgi-bin/exe?MAINID=6&SUBID=20&Operate=1&ID=<CONTROLLER_PASSWORD_HASH>";
@@ -63,7 +63,7 @@ public class LedNetSensorWrapper
 
                 var jsonResponse = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
-                state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.Running;
+                state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.OK;
 
                 var jsonDeserialized = Newtonsoft.Json.JsonConvert.DeserializeObject<Rootobject>(jsonResponse);
 
@@ -72,12 +72,12 @@ public class LedNetSensorWrapper
                 // ExecutionError, keeping any fields already set.
                 if (jsonDeserialized.success.ToLower() != "true")
                 {
-                    state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.ExecutionError;
+                    state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.UNKNOWN_ERROR;
                     return state;
                 }
                 // Any communicationStatus other than 1 gives CommunicationLost, but the component
                 // readings below are still filled in.
-                state.OperationStatus = jsonDeserialized.data.communicationStatus == 1 ? Calvora.EvtaVel.Display.DisplaySensorStatusResponse.Running : Calvora.EvtaVel.Display.DisplaySensorStatusResponse.CommunicationLost;
+                state.OperationStatus = jsonDeserialized.data.communicationStatus == 1 ? Calvora.EvtaVel.Display.DisplaySensorStatusResponse.OK : Calvora.EvtaVel.Display.DisplaySensorStatusResponse.CONNECTION_FAILED;
 
                 state.LightSensorStatus = jsonDeserialized.data.components.lightSensor.status == 1;
                 state.CpuTemperature = jsonDeserialized.data.components.mainBoard.CPUTemperature;
@@ -109,18 +109,18 @@ public class LedNetSensorWrapper
             {
                 if (wex.Status == WebExceptionStatus.ConnectFailure)
                 {
-                    state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.CommunicationLost;
+                    state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.CONNECTION_FAILED;
                 }
                 else
                 {
-                    state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.ExecutionError;
+                    state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.UNKNOWN_ERROR;
                     state.ResponseDetails = wex.Message;
                 }
                 return state;
             }
             catch (Exception ex)
             {
-                state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.ExecutionError;
+                state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.UNKNOWN_ERROR;
                 state.ResponseDetails = ex.Message;
                 return state;
             }

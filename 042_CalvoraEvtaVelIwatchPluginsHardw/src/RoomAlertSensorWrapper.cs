@@ -44,8 +44,8 @@ public class RoomAlertSensorWrapper
     {
         var vals = new Calvora.EvtaVel.Display.DisplayMonitoringValues();
         vals.CaptureDate = DateTimeOffset.Now;
-        vals.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.Running;
-        vals.Type = Calvora.Common.Hardware.Display.EDisplayModel.High100Cd;
+        vals.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.OK;
+        vals.Type = Calvora.Common.Hardware.Display.EDisplayModel.RoomAlert;
 
         string uri = $"{ControllerIP}/status.json";
         var request = new HttpRequestMessage(HttpMethod.Get, uri);
@@ -76,18 +76,18 @@ public class RoomAlertSensorWrapper
             {
                 if (wex.Status == WebExceptionStatus.ConnectFailure)
                 {
-                    vals.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.CommunicationLost;
+                    vals.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.CONNECTION_FAILED;
                 }
                 else
                 {
-                    vals.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.ExecutionError;
+                    vals.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.UNKNOWN_ERROR;
                     vals.ResponseDetails = wex.Message;
                 }
                 return vals;
             }
             catch (Exception ex)
             {
-                vals.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.ExecutionError;
+                vals.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.UNKNOWN_ERROR;
                 vals.ResponseDetails = ex.Message;
                 return vals;
             }

@@ -115,7 +115,7 @@ public class TelesteSensorWrapper : IDisposable
         var values = new DisplayMonitoringValues
         {
             CaptureDate = DateTimeOffset.Now,
-            OperationStatus = DisplaySensorStatusResponse.Ok,
+            OperationStatus = DisplaySensorStatusResponse.OK,
             Type = Calvora.Common.Hardware.Display.EDisplayModel.Teleste
         };
         try
@@ -124,7 +124,7 @@ public class TelesteSensorWrapper : IDisposable
             if (currentApiVersion == ApiVersion.Q7HalRest)
             {
                 // Q7 Rest API
-                values.OperationStatus = DisplaySensorStatusResponse.Ok;
+                values.OperationStatus = DisplaySensorStatusResponse.OK;
                 // Index 0 feeds InternalTemperature and index 2 ExternalTemperature; index 1 is
                 // not read.
                 values.InternalTemperature = await GetQ7TemperatureSensor(0)
@@ -230,7 +230,7 @@ public class TelesteSensorWrapper : IDisposable
         }
         catch (Exception ex)
         {
-            values.OperationStatus = DisplaySensorStatusResponse.Error;
+            values.OperationStatus = DisplaySensorStatusResponse.UNKNOWN_ERROR;
             values.Exception = ex;
             values.ResponseDetails = ex.Message;
             return values;

@@ -18,13 +18,22 @@ namespace Calvora.EvtaVel.Display
         Fullscreen,
         Frameless,
         Absolute,
-        Headless
+        Headless,
+        // The names the player's display windows switch on.
+        Standard,
+        Borderless,
+        FullScreenBorderless,
+        VideoWall
     }
 
     public enum FocusMode
     {
         Default,
         FocusOnStart,
-        FocusOnStartAndKeep
+        FocusOnStartAndKeep,
+        // The names the player's screen starter and display windows use.
+        Main,
+        PrimaryAudio,
+        AfterFirst
     }
 }

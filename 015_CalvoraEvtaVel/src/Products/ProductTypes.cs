@@ -12,6 +12,7 @@ namespace Calvora.EvtaVel.Products
         Teams,
         Tizen,
         Web,
-        WebOs
+        WebOs,
+        TemotionClosedPlayer
     }
 }

@@ -39,15 +39,15 @@ namespace Calvora.EvtaVel.Iwatch.Core.Commands
             // software event. Only the command gets a result code.
             _EventsDispatcher.Subscribe(CleanDatabases, IWatchCommand.EventType, nameof(CleanDatabases));
             _EventsDispatcher.Subscribe(GetPlayerInfo, IWatchCommand.EventType, nameof(GetPlayerInfo),0);
-            _EventsDispatcher.Subscribe(CleanDatabases, DisplaySoftwareEvent.EventType, DisplaySoftwareEvent.SubTypesList.BrokeDown.ToString());
+            _EventsDispatcher.Subscribe(CleanDatabases, DisplaySoftwareEvent.EventType, DisplaySoftwareEvent.SubTypesList.CleanDatabases.ToString());
         }
         private async Task GetPlayerInfo(IWatchEvent e)
         {
             // The four requests are awaited one after another. Result 0 is added only after all of
             // them have returned.
-            await _EventsDispatcher.DispatchEventAsync(new IWatchEvent(HardwareMonitoringEvent.TypeName,  HardwareMonitoringEvent.SubTypesList.TakeHardwareInfo.ToString()));
-            await _EventsDispatcher.DispatchEventAsync(new IWatchEvent(SystemSpecsEvent.TypeName, SystemSpecsEvent.SubTypesList.TakeSystemSpecsInfo.ToString()));
-            await _EventsDispatcher.DispatchEventAsync(new IWatchEvent(DisplayMonitoringEvent.TypeName,  DisplayMonitoringEvent.SubTypesList.TakeDisplaysInfo.ToString()));
+            await _EventsDispatcher.DispatchEventAsync(new IWatchEvent(HardwareMonitoringEvent.TypeName,  HardwareMonitoringEvent.SubTypesList.SendToServer.ToString()));
+            await _EventsDispatcher.DispatchEventAsync(new IWatchEvent(SystemSpecsEvent.TypeName, SystemSpecsEvent.SubTypesList.Request.ToString()));
+            await _EventsDispatcher.DispatchEventAsync(new IWatchEvent(DisplayMonitoringEvent.TypeName,  DisplayMonitoringEvent.SubTypesList.SendToServer.ToString()));
             await _EventsDispatcher.DispatchEventAsync(new IWatchEvent(ScreenshotEvent.TypeName, ScreenshotEvent.SendToServerEvent));
             if (e is IWatchCommand)
                 (e as IWatchCommand).AddResult(0);
@@ -57,7 +57,7 @@ namespace Calvora.EvtaVel.Iwatch.Core.Commands
         {
             // The second display program is stopped before the recursive delete. It is relaunched
             // afterwards whether the delete succeeded or threw.
-            await _EventsDispatcher.DispatchEventAsync(new DisplaySoftwareEvent(DisplaySoftwareEvent.SubTypesList.StopSecondSoftware)).ConfigureAwait(false);
+            await _EventsDispatcher.DispatchEventAsync(new DisplaySoftwareEvent(DisplaySoftwareEvent.SubTypesList.Stop)).ConfigureAwait(false);
             try
             {
                 if (Directory.Exists(GlobalConfiguration.BasePath))
@@ -75,7 +75,7 @@ namespace Calvora.EvtaVel.Iwatch.Core.Commands
                 if (e is IWatchCommand)
                     (e as IWatchCommand).AddResult(1);
             }
-            await _EventsDispatcher.DispatchEventAsync(new DisplaySoftwareEvent(DisplaySoftwareEvent.SubTypesList.LaunchSecondSoftware)).ConfigureAwait(false);
+            await _EventsDispatcher.DispatchEventAsync(new DisplaySoftwareEvent(DisplaySoftwareEvent.SubTypesList.Start)).ConfigureAwait(false);
         }
 
         public void Dispose()

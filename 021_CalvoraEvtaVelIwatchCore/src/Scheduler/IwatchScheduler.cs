@@ -85,7 +85,7 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
                         return;
                     }
                     // Set before dispatch so handlers see the command as started.
-                    command.CommandState = Products.Player.PlayerCommandState.Started;
+                    command.CommandState = Products.Player.PlayerCommandState.Executing;
                     _ = await DispatchAsync(command).ConfigureAwait(false);
                 } else
                     _ = await DispatchAsync(new(eventType, eventSubType, IWatchEventSource.Scheduler)).ConfigureAwait(false);
@@ -103,15 +103,15 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
                 }
 
                 // Command jobs never carry DoLog, so a null here means the trigger has no further
-                // fire time, and the command is then marked Played.
+                // fire time, and the command is then marked Done.
                 if (!IwatchScheduler._LogNextRun(context.Trigger, logger, context.MergedJobDataMap).HasValue && command != null)
                 {
-                    command.CommandState = Products.Player.PlayerCommandState.Played;
+                    command.CommandState = Products.Player.PlayerCommandState.Done;
                 }
 
                 if (command != null)
                 {
-                    _ = await DispatchAsync(new IwatchCommandExecutionEvent(command, IwatchCommandExecutionEvent.EventSubType.ExecutionTriggered)).ConfigureAwait(false);
+                    _ = await DispatchAsync(new IwatchCommandExecutionEvent(command, IwatchCommandExecutionEvent.EventSubType.Executed)).ConfigureAwait(false);
                 }
             }
 
@@ -235,7 +235,7 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
                 var pattern = new RecurrencePattern(recurrence);
 
                 // -1 is Quartz's "repeat indefinitely"; a positive COUNT becomes the repeat count.
-                var maxRepeatCount = pattern.Count > 0 ? pattern.Count : -1;
+                var maxRepeatCount = pattern.Count > 0 ? pattern.Count.Value : -1;
                 switch (pattern.Frequency)
                 {
                     case FrequencyType.Secondly:
@@ -269,9 +269,9 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
                         break;
                 }
 
-                // Until is DateTime.MinValue when the rule has no UNTIL, which leaves the trigger
+                // Until is null when the rule has no UNTIL, which leaves the trigger
                 // open-ended.
-                if (pattern.Until != DateTime.MinValue) builder.EndAt(pattern.Until);
+                if (pattern.Until != null) builder.EndAt(pattern.Until.Value);
             }            
             else            
                 builder.WithSimpleSchedule(x => x.WithMisfireHandlingInstructionFireNow());

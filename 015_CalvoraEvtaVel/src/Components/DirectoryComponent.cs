@@ -1,0 +1,59 @@
+using System.Runtime.Serialization;
+using System.Threading.Tasks;
+using Calvora.Common;
+using Calvora.EvtaVel.Components;
+using Calvora.EvtaVel.Data.Schedule;
+using Calvora.EvtaVel.Files;
+
+namespace Calvora.EvtaVel.Data.Directory
+{
+    /// <summary>
+    /// A template directory component: shows a directory, optionally narrowed to a building or a
+    /// location and filtered on a schedule. It supplies its own data.
+    /// </summary>
+    [ComponentType(TemplateComponentTypes.Directory)]
+    public class DirectoryComponent : TemplateComponentConfiguration
+    {
+        public DirectoryComponent()
+        {
+            ComponentType = TemplateComponentTypes.Directory;
+        }
+
+        public long? DirectoryId { get; set; }
+
+        [IgnoreDataMember]
+        [RelatedEntity(RelationType.Parent, nameof(DirectoryId))]
+        public Directory Directory { get; set; }
+
+        public long? DirectoryBuildingId { get; set; }
+
+        public long? DirectoryLocationId { get; set; }
+
+        [RelatedEntity(RelationType.Parent, nameof(DirectoryLocationId))]
+        public DirectoryLocation DirectoryLocation { get; set; }
+
+        public long? ScheduleId { get; set; }
+
+        [IgnoreDataMember]
+        [RelatedEntity(RelationType.Parent, nameof(ScheduleId))]
+        public Data.Schedule.Schedule Schedule { get; set; }
+
+        public ScheduleLengthType? ScheduleLengthType { get; set; }
+
+        public int? ScheduleCustomNumberDays { get; set; }
+
+        public bool? FilterBasedOnSchedule { get; set; }
+
+        public override bool UseData => true;
+
+        public override Task<IDatasourceData> GetDataAsync(IFilenameProvider filenameProvider)
+        {
+            return Task.FromResult<IDatasourceData>(
+                new DirectoryData(Directory, Schedule as DirectorySchedule,
+                    ScheduleLengthType ?? Data.Schedule.ScheduleLengthType.CURRENT_DAY,
+                    ScheduleCustomNumberDays ?? 1,
+                    FilterBasedOnSchedule ?? false,
+                    DirectoryLocation));
+        }
+    }
+}
