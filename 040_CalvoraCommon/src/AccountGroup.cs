@@ -45,6 +45,7 @@ namespace Calvora.Common
         public bool UnlimitedLicencesRealEstateInteractive { get; set; }
 
         public DateTimeOffset? DisableLicencesValidationUntil { get; set; }
+        public long? HubspotCompanyId { get; set; }
 
         public int? MaximumVideoResolution { get; set; }
         public byte? MaximumVideoFramerate { get; set; }
@@ -61,5 +62,19 @@ namespace Calvora.Common
 
         [ModificationDate]
         public DateTimeOffset LastUpdate { get; set; }
+
+        /// <summary>
+        /// Whole days left before the account expires, rounded up (0.4 day left gives 1); negative
+        /// once the date has passed by more than a day. An inactive account, or one without an
+        /// expiration date, gives 0.
+        /// </summary>
+        public static int GetDaysRemaining(DateTimeOffset? expirationDate, bool active)
+        {
+            if (!active || !expirationDate.HasValue)
+            {
+                return 0;
+            }
+            return (int)Math.Ceiling(expirationDate.Value.Subtract(DateTimeOffset.Now).TotalDays);
+        }
     }
 }

@@ -36,7 +36,16 @@ namespace Calvora.Common
     {
         User,
         Application,
-        Partner
+        Partner,
+        Administrator
+    }
+
+    /// <summary>
+    /// Value of a user's Active column; any other value (0 or none) is an inactive user.
+    /// </summary>
+    public enum EvvavioUserState
+    {
+        Active = 1
     }
 
     public enum TwoFactorAuthenticationChannel

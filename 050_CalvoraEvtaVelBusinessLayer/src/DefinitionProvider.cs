@@ -2,13 +2,11 @@ using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.EvtaVel.BusinessLayer.Players;
 using Calvora.EvtaVel.Data.Schedule;
-using Calvora.EvtaVel.DAL.Common.Products.Player;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Display.Preview;
 using Calvora.EvtaVel.Files;
+using Calvora.EvtaVel.Iclient.Common;
 using Calvora.EvtaVel.Iplayer;
-using Calvora.EvtaVel.Iplayer.Data.Health;
-using Calvora.EvtaVel.Iplayer.Messaging;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.Utils;
 using Microsoft.Extensions.Logging;
@@ -123,6 +121,30 @@ namespace Calvora.EvtaVel.BusinessLayer
         protected override async Task<AccountGroup?> GetPlayerAccountGroup(long playerId)
         {
             return await playersServices.GetPlayerMainAccountGroupAsync(playerId).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Drops from each group the versions the player cannot show: videos it cannot decode, and
+        /// images or PDFs it does not accept. Versions of other types are kept.
+        /// </summary>
+        public static async Task FilterFileGroupVersions(List<FileGroup> fileGroups, IMediaCapabilities mediaCapabilities)
+        {
+            foreach (var fileGroup in fileGroups)
+            {
+                var playable = new List<FileGroupVersion>();
+                foreach (var version in fileGroup.Versions)
+                {
+                    if (version.FileType == FileType.Video)
+                    {
+                        var result = await mediaCapabilities.DecodingInfo(MediaCapabilitiesUtils.FileGroupVersionToMediaDecodingConfiguration(version)).ConfigureAwait(false);
+                        if (result?.Supported != true) continue;
+                    }
+                    else if ((version.FileType == FileType.Image || version.FileType == FileType.Pdf) && !mediaCapabilities.ValidateFileVersion(version))
+                        continue;
+                    playable.Add(version);
+                }
+                fileGroup.Versions = playable;
+            }
         }
     }
 }

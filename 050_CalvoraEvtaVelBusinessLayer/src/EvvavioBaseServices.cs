@@ -27,6 +27,10 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using EntityState = Calvora.Common.EntityState;
+using DataProviderConfiguration = Calvora.EvtaVel.Data.DataProviderConfiguration;
+using MessageClip = Calvora.EvtaVel.Playlist.Clips.MessageClip;
+using TransportMessageCollection = Calvora.EvtaVel.Data.Transport.TransportMessageCollection;
+using TransportMessageCollectionDisplayGroupCollection = Calvora.EvtaVel.Data.Transport.TransportMessageCollectionDisplayGroupCollection;
 
 namespace Calvora.EvtaVel.BusinessLayer
 {
@@ -141,12 +145,12 @@ namespace Calvora.EvtaVel.BusinessLayer
             var entityHasPassedDirectValidation = false;
             // Entities in the NotChanged state get no direct check; only their relations are
             // walked, and only for write operations.
-            if (entity.EntityState != EntityState.NotChanged)
+            if (entity.EntityState != EntityState.Unchanged)
             {
                 // The first ONE_TO_MANY relation is taken as the parent. If its navigation is not
                 // loaded, the parent is looked up by its identifier among the entities already
                 // checked.
-                var relation = relatedProps.FirstOrDefault(p => (p.GetCustomAttribute<RelatedEntity>())?.RelationType == RelationType.ONE_TO_MANY);
+                var relation = relatedProps.FirstOrDefault(p => (p.GetCustomAttribute<RelatedEntity>())?.RelationType == RelationType.Parent);
                 var value = relation?.GetValue(entity) as IBaseEntity;
                 if (value == null && relation != null)
                 {
@@ -184,7 +188,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                     // Session-based and N_TO_M relations are never walked. After a direct check
                     // passes, the parent relations (ONE_TO_MANY, ONE_TO_ONE_REVERSE) are not
                     // checked again.
-                    if (!attribute.SessionBased && attribute.RelationType != RelationType.N_TO_M && (!entityHasPassedDirectValidation || (attribute.RelationType != RelationType.ONE_TO_MANY && attribute.RelationType != RelationType.ONE_TO_ONE_REVERSE)))
+                    if (!attribute.SessionBased && attribute.RelationType != RelationType.Link && (!entityHasPassedDirectValidation || (attribute.RelationType != RelationType.Parent && attribute.RelationType != RelationType.ParentContainer)))
                     {
                         var value = prop.GetValue(entity) as IBaseEntity;
                         // Plain references need Read. A ONE_TO_ONE_REVERSE target needs
@@ -192,11 +196,11 @@ namespace Calvora.EvtaVel.BusinessLayer
                         // without a positive identifier needs Create instead.
                         var subOperation = Operations.Read;
 
-                        if (attribute.RelationType == RelationType.ONE_TO_ONE_REVERSE)
+                        if (attribute.RelationType == RelationType.ParentContainer)
                         {
                             subOperation = Operations.InsertInto;
                         }
-                        else if (attribute.RelationType == RelationType.ONE_TO_MANY)
+                        else if (attribute.RelationType == RelationType.Parent)
                         {
                             subOperation = Operations.Update;
                         }
@@ -223,7 +227,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                                 identifierProperty.SetValue(entity, value.GetIdentifier());
                             }
                         }
-                        else if (identifierProperty != null && entity.EntityState != EntityState.NotChanged && !attribute.IndirectIdentifier)
+                        else if (identifierProperty != null && entity.EntityState != EntityState.Unchanged && !attribute.IndirectIdentifier)
                         {
                             // Handles the case where only the foreign key is set. A null, zero or
                             // negative key is skipped, and so is one already checked. Otherwise a
@@ -249,7 +253,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                 foreach (var prop in relatedListProps)
                 {
                     var attribute = prop.GetCustomAttribute<RelatedEntityList>();
-                    if (attribute.RelationType != RelationType.N_TO_M)
+                    if (attribute.RelationType != RelationType.Link)
                     {
                         var values = prop.GetValue(entity) as IEnumerable<IBaseEntity>;
                         if (values != null)
@@ -363,12 +367,12 @@ namespace Calvora.EvtaVel.BusinessLayer
             else if (await _context.Datagroups.AnyAsync(d => d.ParentGroup == dataGroupId).ConfigureAwait(false))
             {
                 //can't delete it since it has child datagroups and recursive was not set to true
-                return DataGroupDeleteResult.InUse;
+                return DataGroupDeleteResult.DATAGROUP_HAS_CHILDREN;
             }
 
             // The derived-class hook can stop the delete before anything is removed.
             var validationResult = await ValidateDataGroupDeleteAsync(dataGroupsIds).ConfigureAwait(false);
-            if (validationResult != DataGroupDeleteResult.Ok)
+            if (validationResult != DataGroupDeleteResult.OK)
             {
                 return validationResult;
             }
@@ -386,7 +390,7 @@ namespace Calvora.EvtaVel.BusinessLayer
             var batchResult = await repo.EndBatch().ConfigureAwait(false);
             // A failed batch rethrows its own exception, or InvalidOperationException when it has
             // none.
-            if (batchResult.Result == SaveResultTypes.Failure)
+            if (batchResult.Result == SaveResultTypes.Failed)
             {
                 if (batchResult.Exception != null)
                 {
@@ -394,7 +398,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                 }
                 throw new InvalidOperationException("Failed to delete datagroup");
             }
-            return DataGroupDeleteResult.Ok;
+            return DataGroupDeleteResult.OK;
         }
 
         /// <summary>
@@ -404,7 +408,7 @@ namespace Calvora.EvtaVel.BusinessLayer
         /// <returns></returns>
         protected virtual Task<DataGroupDeleteResult> ValidateDataGroupDeleteAsync(List<long> dataGroupsIds)
         {
-            return Task.FromResult(DataGroupDeleteResult.Ok);
+            return Task.FromResult(DataGroupDeleteResult.OK);
         }
 
         public async Task<IEnumerable<Calvora.Common.DataGroup>> GetDataGroupsInDataGroupAsync(long groupId, bool validateAccess = true)
@@ -514,7 +518,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                         var dataProviderRelatedEntities = EntitiesCrawler.GetAllRelatedEntities(dataProvider).Select(e => (e.Key.GetIdentifier(), e.Key, e.Value)).ToList();
                         // The provider is added with no referencing entities. Related entities are
                         // added only when the same object is not already listed.
-                        copyOptions.AllEntities.Add((((SharedBaseEntity)dataProvider).GetIdentifier(), dataProvider, new List<IBaseEntity>()));
+                        copyOptions.AllEntities.Add((((IBaseEntity)dataProvider).GetIdentifier(), dataProvider, new List<IBaseEntity>()));
                         foreach (var depEntity in dataProviderRelatedEntities)
                         {
                             if (!copyOptions.AllEntities.Any(e => e.Item2 == depEntity.Item2))
@@ -548,17 +552,17 @@ namespace Calvora.EvtaVel.BusinessLayer
                 // entities stay as they are and are never reset.
                 if (copyOptions.BeingReferenced.Contains(e) || (copyOptions.Mapping?.GetNewEntity(e.GetType(), entityIdentifier, ref mappedEntity) ?? false) && IsBeingReferenced(e))
                 {
-                    e.EntityState = EntityState.NotChanged;
+                    e.EntityState = EntityState.Unchanged;
                     continue;
                 }
-                var copyRestriction = e.GetType().GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction ?? CopyRestriction.Copy;
-                if (copyRestriction == CopyRestriction.ObjectSpecific)
+                var copyRestriction = e.GetType().GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction ?? CopyRestriction.NoRestriction;
+                if (copyRestriction == CopyRestriction.Conditional)
                 {
                     copyRestriction = e.GetCopyRestriction();
                 }
                 // DoNotCopy is always ignored. DoNotExport is handled the same way unless
                 // copyOptions.IsExport is set.
-                if (copyRestriction == CopyRestriction.DoNotCopy || (!copyOptions.IsExport && copyRestriction == CopyRestriction.DoNotExport))
+                if (copyRestriction == CopyRestriction.Never || (!copyOptions.IsExport && copyRestriction == CopyRestriction.ExportOnly))
                 {
                     Ignore(e);
                     continue;
@@ -566,7 +570,7 @@ namespace Calvora.EvtaVel.BusinessLayer
 
                 // With PreferReference, entities that no copied property points to are referenced
                 // instead of copied. The source itself is never referenced here.
-                if (copyOptions.SourceEntity != e && copyRestriction == CopyRestriction.Copy && copyOptions.PreferReference && IsBeingReferenced(e))
+                if (copyOptions.SourceEntity != e && copyRestriction == CopyRestriction.NoRestriction && copyOptions.PreferReference && IsBeingReferenced(e))
                 {
                     AddReference(e);
                     continue;
@@ -600,7 +604,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                 }
                 // An ObjectBased entity is copied only when it hangs under something being copied,
                 // or when it is a data provider linked to a copied transport message collection.
-                if (copyRestriction == CopyRestriction.ObjectBased && !IsCopyPartOfMainObject(e) && !IsLinkedToCopiedTransportMessageCollection(e))
+                if (copyRestriction == CopyRestriction.ExplicitOnly && !IsCopyPartOfMainObject(e) && !IsLinkedToCopiedTransportMessageCollection(e))
                 {
                     Ignore(e);
                     continue;
@@ -620,12 +624,12 @@ namespace Calvora.EvtaVel.BusinessLayer
                 {
                     switch (prop.GetCustomAttribute<CopyActionAttribute>().CopyAction)
                     {
-                        case CopyAction.Clear:
+                        case CopyAction.SetToDefault:
                             {
                                 prop.SetValue(e, null);
                                 break;
                             }
-                        case CopyAction.Hash:
+                        case CopyAction.NewGuid:
                             {
                                 if (prop.PropertyType == typeof(string))
                                 {
@@ -637,7 +641,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                                 }
                                 break;
                             }
-                        case CopyAction.Keep:
+                        case CopyAction.Nothing:
                             break;
                     }
                 }
@@ -690,13 +694,13 @@ namespace Calvora.EvtaVel.BusinessLayer
                         prop.SetValue(e, null);
                         continue;
                     }
-                    var relatedCopyRestriction = prop.PropertyType.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction ?? CopyRestriction.Copy;
+                    var relatedCopyRestriction = prop.PropertyType.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction ?? CopyRestriction.NoRestriction;
 
 
 
-                    if (relatedCopyRestriction == CopyRestriction.ObjectSpecific)
+                    if (relatedCopyRestriction == CopyRestriction.Conditional)
                     {
-                        relatedCopyRestriction = (prop.GetValue(e) as IBaseEntity)?.GetCopyRestriction() ?? CopyRestriction.Copy;
+                        relatedCopyRestriction = (prop.GetValue(e) as IBaseEntity)?.GetCopyRestriction() ?? CopyRestriction.NoRestriction;
                     }
 
                     // When the related object is already referenced, only the navigation is
@@ -709,7 +713,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                     }
 
                     //dangerous to clear this as it could make entities without parent
-                    if (relatedCopyRestriction == CopyRestriction.DoNotCopy || (!copyOptions.IsExport && relatedCopyRestriction == CopyRestriction.DoNotExport))
+                    if (relatedCopyRestriction == CopyRestriction.Never || (!copyOptions.IsExport && relatedCopyRestriction == CopyRestriction.ExportOnly))
                     {
                         if (prop.GetValue(e) == null)
                             continue;
@@ -721,7 +725,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                     // The related object is kept as a reference in three cases: it is copyable but
                     // PreferReference applies; it is ObjectBased but outside the copied object; or
                     // it is directly shareable. Its navigation is dropped.
-                    if (prop.GetValue(e) != null && ((relatedCopyRestriction == CopyRestriction.Copy && copyOptions.PreferReference && IsBeingReferenced(prop.GetValue(e) as IBaseEntity)) || (relatedCopyRestriction == CopyRestriction.ObjectBased && !IsCopyPartOfMainObject(prop.GetValue(e) as IBaseEntity)) || (await CanBeDirectlyReferencedAsync(prop.GetValue(e) as IBaseEntity).ConfigureAwait(false))))
+                    if (prop.GetValue(e) != null && ((relatedCopyRestriction == CopyRestriction.NoRestriction && copyOptions.PreferReference && IsBeingReferenced(prop.GetValue(e) as IBaseEntity)) || (relatedCopyRestriction == CopyRestriction.ExplicitOnly && !IsCopyPartOfMainObject(prop.GetValue(e) as IBaseEntity)) || (await CanBeDirectlyReferencedAsync(prop.GetValue(e) as IBaseEntity).ConfigureAwait(false))))
                     {
                         AddReference(prop.GetValue(e) as IBaseEntity);
                         prop.SetValue(e, null);
@@ -786,7 +790,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                         // original record. The one exception is the parent relation of the source
                         // entity, whose identifier is kept, so the copied root stays under the
                         // same parent as the original.
-                        if (!(attribute.RelationType == RelationType.ONE_TO_MANY || attribute.RelationType == RelationType.ONE_TO_ONE_REVERSE) || e != copyOptions.SourceEntity)
+                        if (!(attribute.RelationType == RelationType.Parent || attribute.RelationType == RelationType.ParentContainer) || e != copyOptions.SourceEntity)
                         {
                             identifierProperty.SetValue(e, (long?)null);
                         }
@@ -798,12 +802,12 @@ namespace Calvora.EvtaVel.BusinessLayer
                 {
                     var attribute = prop.GetCustomAttribute<RelatedEntityList>();
                     var type = prop.PropertyType.GetGenericArguments()[0];
-                    var relatedCopyRestriction = type.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction ?? CopyRestriction.Copy;
-                    if (relatedCopyRestriction == CopyRestriction.ObjectSpecific)
+                    var relatedCopyRestriction = type.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction ?? CopyRestriction.NoRestriction;
+                    if (relatedCopyRestriction == CopyRestriction.Conditional)
                     {
-                        relatedCopyRestriction = (prop.GetValue(e) as IBaseEntity)?.GetCopyRestriction() ?? CopyRestriction.Copy;
+                        relatedCopyRestriction = (prop.GetValue(e) as IBaseEntity)?.GetCopyRestriction() ?? CopyRestriction.NoRestriction;
                     }
-                    if (relatedCopyRestriction == CopyRestriction.DoNotCopy || (!copyOptions.IsExport && relatedCopyRestriction == CopyRestriction.DoNotExport))
+                    if (relatedCopyRestriction == CopyRestriction.Never || (!copyOptions.IsExport && relatedCopyRestriction == CopyRestriction.ExportOnly))
                     {
                         // Lists of non-copyable element types are emptied in place through
                         // ICollection<T>.Clear on the runtime list.
@@ -836,7 +840,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                         var group = new Calvora.Common.DataGroup() { GroupAccountId = copyOptions.MainAccountGroup.Id, GroupType = type, Name = type.ToString(), EntityState = EntityState.Added };
 
                         // Access checks are skipped here. A failed save stops the whole copy.
-                        if ((await SaveDataGroupAsync(group, validateAccess: false).ConfigureAwait(false)).Result == SaveResultTypes.Failure)
+                        if ((await SaveDataGroupAsync(group, validateAccess: false).ConfigureAwait(false)).Result == SaveResultTypes.Failed)
                             throw new InvalidOperationException("Failed to create datagroup");
                         dataGroup.Id = group.Id;
                     }
@@ -876,7 +880,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                 foreach (var prop in entity.GetType().GetProperties().Where(p => Attribute.IsDefined(p, typeof(RelatedEntity))))
                 {
                     var attribute = prop.GetCustomAttribute<RelatedEntity>();
-                    if (attribute.RelationType != RelationType.ONE_TO_MANY && attribute.RelationType != RelationType.ONE_TO_ONE_REVERSE)
+                    if (attribute.RelationType != RelationType.Parent && attribute.RelationType != RelationType.ParentContainer)
                         continue;
                     if (copyOptions.BeingCopied.Contains<object>(prop.GetValue(entity)))
                         return true;
@@ -890,10 +894,10 @@ namespace Calvora.EvtaVel.BusinessLayer
                         return true;
                     if ((copyOptions.Mapping?.GetNewEntity(prop.PropertyType, identifier, ref mappedIdentifier) ?? false) && IsBeingReferenced(parent))
                         continue;
-                    var parentCopyRestriction = prop.PropertyType.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction ?? CopyRestriction.Copy;
-                    if (parentCopyRestriction == CopyRestriction.ObjectSpecific)
+                    var parentCopyRestriction = prop.PropertyType.GetCustomAttribute<CopyRestrictionsAttribute>()?.CopyRestriction ?? CopyRestriction.NoRestriction;
+                    if (parentCopyRestriction == CopyRestriction.Conditional)
                         parentCopyRestriction = parent.GetCopyRestriction();
-                    if ((parentCopyRestriction == CopyRestriction.Copy && (!copyOptions.PreferReference || !IsBeingReferenced(parent))) || (parentCopyRestriction == CopyRestriction.ObjectBased && IsCopyPartOfMainObject(parent)))
+                    if ((parentCopyRestriction == CopyRestriction.NoRestriction && (!copyOptions.PreferReference || !IsBeingReferenced(parent))) || (parentCopyRestriction == CopyRestriction.ExplicitOnly && IsCopyPartOfMainObject(parent)))
                         return true;
                 }
                 return false;
@@ -938,14 +942,14 @@ namespace Calvora.EvtaVel.BusinessLayer
                 var shareType = AccessHierarchyUtils.AccessHierarchyTypeToObjectPermissionsObjectType(entityType);
                 var numericIdentifier = entity.GetNumericIdentifier();
                 // default(ObjectPermissionsObjectType) means the entity type has no share type.
-                if (shareType != default(ObjectPermissionsObjectType) && numericIdentifier.HasValue && shareType != ObjectPermissionsObjectType.Player && shareType != ObjectPermissionsObjectType.AccountGroup && copyOptions.Shares.Any(s => s.ObjectType == shareType && s.ObjectId == numericIdentifier.Value && s.CanRead))
+                if (shareType != default(ObjectPermissionsObjectType) && numericIdentifier.HasValue && shareType != ObjectPermissionsObjectType.PLAYER && shareType != ObjectPermissionsObjectType.ACCOUNT_GROUP && copyOptions.Shares.Any(s => s.ObjectType == shareType && s.ObjectId == numericIdentifier.Value && s.CanRead))
                 {
                     return copyOptions.Shares.Any(s => s.ObjectType == shareType && s.ObjectId == numericIdentifier.Value && s.CanRead && !copyOptions.AccountGroups.ContainsKey(s.AccountGroupId));
                 }
                 foreach (var prop in entityType.GetProperties().Where(p => Attribute.IsDefined(p, typeof(RelatedEntity))))
                 {
                     var attribute = prop.GetCustomAttribute<RelatedEntity>();
-                    if (attribute.RelationType != RelationType.ONE_TO_MANY && attribute.RelationType != RelationType.ONE_TO_ONE_REVERSE)
+                    if (attribute.RelationType != RelationType.Parent && attribute.RelationType != RelationType.ParentContainer)
                         continue;
                     var identifier = entityType.GetProperty(attribute.IdentifierPropertyName).GetValue(entity);
                     if (identifier == null)
@@ -970,7 +974,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                     // A share on any group in the returned path counts, and the result is cached
                     // per data group id for this call.
                     var path = (await DALUtils.GetPathToDataGroupAsync(_context, dataGroupId).ConfigureAwait(false)).Select(g => g.Id).ToList();
-                    isShared = copyOptions.Shares.Any(s => s.ObjectType == ObjectPermissionsObjectType.DataGroup && path.Contains(s.ObjectId) && s.CanRead);
+                    isShared = copyOptions.Shares.Any(s => s.ObjectType == ObjectPermissionsObjectType.FOLDER && path.Contains(s.ObjectId) && s.CanRead);
                     dataGroupIsSharedCache.Add(dataGroupId, isShared);
                 }
                 return isShared;
@@ -981,7 +985,7 @@ namespace Calvora.EvtaVel.BusinessLayer
             void AddReference(IBaseEntity entity)
             {
                 copyOptions.BeingReferenced.Add(entity);
-                entity.EntityState = EntityState.NotChanged;
+                entity.EntityState = EntityState.Unchanged;
                 foreach (var prop in entity.GetType().GetProperties().Where(p => Attribute.IsDefined(p, typeof(RelatedEntity))))
                 {
                     if (prop.GetCustomAttribute<RelatedEntity>().IdentifierPropertyName != null)
@@ -993,7 +997,7 @@ namespace Calvora.EvtaVel.BusinessLayer
             void Ignore(IBaseEntity entity)
             {
                 copyOptions.Ignored.Add(entity);
-                entity.EntityState = EntityState.NotChanged;
+                entity.EntityState = EntityState.Unchanged;
                 foreach (var prop in entity.GetType().GetProperties().Where(p => Attribute.IsDefined(p, typeof(RelatedEntity))))
                 {
                     if (prop.GetCustomAttribute<RelatedEntity>().IdentifierPropertyName != null)
@@ -1237,7 +1241,7 @@ namespace Calvora.EvtaVel.BusinessLayer
             // error.
             while ((copyState = copyStates.FirstOrDefault()) != null)
             {
-                if (await copyState.GetStatusAsync().ConfigureAwait(false) == CopyStatus.InProgress)
+                if (await copyState.GetStatusAsync().ConfigureAwait(false) == CopyStatus.Pending)
                 {
                     await Task.Delay(1000).ConfigureAwait(false);
                 }

@@ -75,7 +75,12 @@ namespace Calvora.EvtaVel.Template
         /// <summary>
         /// Select from a list of values based on the choosen Data Source
         /// </summary>
-        SelectList = 17
+        SelectList = 17,
+
+        /// <summary>
+        /// Choice of one of the pages of the signed-in Facebook account
+        /// </summary>
+        FacebookPage = 18
 	}
 
 	/// <summary>

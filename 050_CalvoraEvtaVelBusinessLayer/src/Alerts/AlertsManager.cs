@@ -180,7 +180,7 @@ public class AlertsManager
                     #region aditional dat
                     var accountGroups = await DALUtils.GetGroupAccountsHierarchy(context, CommonUtils.EvvavioGroupId, true).ConfigureAwait(false);
 
-                    Dictionary<long, AccountGroupHierarchy> accountGroupDictionary = accountGroups.ToDictionary(a => a.Id, a => a);
+                    Dictionary<long, AccountGroupHierarchy> accountGroupDictionary = accountGroups.ToDictionary(a => (long)a.Id, a => a);
 
                     if (playerAlerts.Any())
                     {
@@ -253,7 +253,7 @@ public class AlertsManager
                         }
 
 
-                        else if (item.AlertResourceType == AlertResourceType.All)
+                        else if (item.AlertResourceType == AlertResourceType.None)
                         {
                             // These alerts have no account group, so only super administrators are
                             // signalled about them.

@@ -1,9 +1,7 @@
 using AutoMapper;
 using Azure.Core;
 using Calvora.Common;
-using Calvora.Common.Access;
 using Calvora.Common.DataHandler;
-using Calvora.Common.Databases.Alias;
 using Calvora.Common.Hierarchy;
 using Calvora.DAL.Entities;
 using Calvora.DAL.Utils;
@@ -12,7 +10,6 @@ using Calvora.EvtaVel.BusinessLayer;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Identities;
 using Calvora.EvtaVel.BusinessLayer.Util;
-using Calvora.EvtaVel.Kits;
 using Calvora.EvtaVel.Products;
 using Calvora.EvtaVel.Products.Player.Alerts;
 using Calvora.ServerFileStore;
@@ -34,6 +31,7 @@ using ThresholdsConfigurationThreshold = Calvora.EvtaVel.Alerts.ThresholdsConfig
 
 namespace Calvora.EvtaVel.BusinessLayer.Alerts
 {
+    using Player = Calvora.DAL.Entities.Player;
     /// <summary>
     /// Reads and acknowledges player and account-group alerts with access checks, manages threshold
     /// configurations, and resolves the thresholds that apply to a player.
@@ -507,7 +505,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Alerts
             var dbAlerts = this._context.Alerts.Where(a => a.PlayerId.HasValue && players.Contains(a.PlayerId.Value));
             if (activeOnly)
             {
-                dbAlerts = dbAlerts.Where(a => a.AlertStatus == AlertStatus.Active);
+                dbAlerts = dbAlerts.Where(a => a.AlertStatus == (byte)AlertStatus.Active);
             }
             // The query is run first and the mapping happens in memory. UnknownAlert results are
             // kept here.

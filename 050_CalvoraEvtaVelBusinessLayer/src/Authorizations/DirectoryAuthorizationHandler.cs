@@ -8,9 +8,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Authorizations
     /// <summary>
     /// Passes every Directory check to the requirement's identity.
     /// </summary>
-    public class DirectoryAuthorizationHandler : EvvavioBaseAuthorizationHandler<Directory>
+    public class DirectoryAuthorizationHandler : EvvavioBaseAuthorizationHandler<Calvora.EvtaVel.Data.Directory.Directory>
     {
-        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Directory resource)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Calvora.EvtaVel.Data.Directory.Directory resource)
         {
             try
             {

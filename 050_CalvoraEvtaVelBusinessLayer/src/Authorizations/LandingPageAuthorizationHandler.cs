@@ -6,9 +6,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Authorizations
     /// Landing pages are checked by the caller's identity; any NullReferenceException raised on the
     /// way counts as a denial.
     /// </summary>
-    public class LandingPageAuthorizationHandler : EvvavioBaseAuthorizationHandler<LandingPage>
+    public class LandingPageAuthorizationHandler : EvvavioBaseAuthorizationHandler<Calvora.Common.LandingPage.LandingPage>
     {
-        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, LandingPage resource)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Calvora.Common.LandingPage.LandingPage resource)
         {
             try
             {

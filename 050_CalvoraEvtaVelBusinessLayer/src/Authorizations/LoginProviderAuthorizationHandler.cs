@@ -6,9 +6,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Authorizations
     /// Login providers are checked by the caller's identity; a NullReferenceException from that
     /// call fails the requirement instead of escaping.
     /// </summary>
-    public class LoginProviderAuthorizationHandler : EvvavioBaseAuthorizationHandler<Common.LoginProvider>
+    public class LoginProviderAuthorizationHandler : EvvavioBaseAuthorizationHandler<Calvora.Common.LoginProvider>
     {
-        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Common.LoginProvider resource)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Calvora.Common.LoginProvider resource)
         {
             try
             {

@@ -13,5 +13,6 @@ namespace Calvora.EvtaVel.BusinessLayer.Authorizations
         InsertInto = 4,
         Delete = 5,
         EditContent = 6,
+        ParkingQuery = 7,
     }
 }

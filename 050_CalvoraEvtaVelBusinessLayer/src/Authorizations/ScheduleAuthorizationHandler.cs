@@ -1,11 +1,12 @@
+using Microsoft.EntityFrameworkCore;
 using Calvora.EvtaVel.Data.Schedule;
 
 namespace Calvora.EvtaVel.BusinessLayer.Authorizations
 {
-    public class ScheduleAuthorizationHandler : EvvavioBaseAuthorizationHandler<Data.Schedule.Schedule>
+    public class ScheduleAuthorizationHandler : EvvavioBaseAuthorizationHandler<Calvora.EvtaVel.Data.Schedule.Schedule>
     {
         protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
-            JalbeNorAuthorizationRequirement requirement, Data.Schedule.Schedule resource)
+            JalbeNorAuthorizationRequirement requirement, Calvora.EvtaVel.Data.Schedule.Schedule resource)
         {
             try
             {
@@ -23,7 +24,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Authorizations
                 }
                 switch (scheduleType)
                 {
-                    case ScheduleTypes.PlayerDisplayOffSchedule:
+                    case ScheduleTypes.PlayerDisplayOnOff:
                         // Player kinds are rewrapped as their subtype so the identity's typed
                         // check runs; PlayerId is 0 unless the resource already is that subtype.
                         await requirement.Identity.HandleRequirementAsync(context, requirement,
@@ -33,7 +34,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Authorizations
                                 PlayerId = (resource as PlayerDisplayOnOffSchedule)?.PlayerId ?? 0
                             }).ConfigureAwait(false);
                         break;
-                    case ScheduleTypes.PlayerUpgradeSchedule:
+                    case ScheduleTypes.PlayerUpgrade:
                         await requirement.Identity.HandleRequirementAsync(context, requirement,
                             new PlayerUpgradeSchedule
                             {

@@ -32,7 +32,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
         /// Also static. It is entered with the cache key around disk uploads, metadata writes and
         /// removals. Dictionary changes in the put methods happen outside it.
         /// </summary>
-        private static RoundRobinLock roundRobinLock = new RoundRobinLock();
+        private static RoundRobinLock roundRobinLock = new RoundRobinLock(10);
 
         /// <summary>
         /// 52,428,800 bytes per entry. Larger data goes to disk even when memory was requested.
@@ -159,7 +159,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                             // are copied without this check.
                             if (stream.CanSeek && stream.Position > MaxBytesPerElementInMemory)
                             {
-                                logger?.LogCode(LogCode.CACHING_STORE_STREAM_SIZE_EXCEEDS_ALLOWED_LIMIT_FOR_MEMORY, ("Key", key), ("StreamLength", stream.Position.ToString()), ("MaxBytesPerElementInMemory", MaxBytesPerElementInMemory.ToString()));
+                                logger?.LogCode(LogCode.CachingStore_MaxMemorySizeError, ("Key", key), ("StreamLength", stream.Position.ToString()), ("MaxBytesPerElementInMemory", MaxBytesPerElementInMemory.ToString()));
                                 maxMemorySizeReached = true;
                                 break;
                             }
@@ -199,7 +199,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                     {
                         // Rejected on the caller's streamSize before anything is read. Logging
                         // Length here needs a seekable stream.
-                        logger?.LogCode(LogCode.CACHING_STORE_STREAM_SIZE_EXCEEDS_ALLOWED_LIMIT_FOR_MEMORY, ("Key", key), ("StreamLength", stream.Length.ToString()), ("MaxBytesPerElementInMemory", MaxBytesPerElementInMemory.ToString()));
+                        logger?.LogCode(LogCode.CachingStore_MaxMemorySizeError, ("Key", key), ("StreamLength", stream.Length.ToString()), ("MaxBytesPerElementInMemory", MaxBytesPerElementInMemory.ToString()));
                         maxMemorySizeReached = true;
                     }
                 }
@@ -290,7 +290,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                     // though disk stores them raw.
                     if (tempStream.Length > MaxBytesPerElementInMemory)
                     {
-                        logger?.LogCode(LogCode.CACHING_STORE_STREAM_SIZE_EXCEEDS_ALLOWED_LIMIT_FOR_MEMORY, ("Key", key), ("Object byte size", tempStream.Length.ToString()), ("MaxBytesPerElementInMemory", MaxBytesPerElementInMemory.ToString()));
+                        logger?.LogCode(LogCode.CachingStore_MaxMemorySizeError, ("Key", key), ("Object byte size", tempStream.Length.ToString()), ("MaxBytesPerElementInMemory", MaxBytesPerElementInMemory.ToString()));
                         maxMemorySizeReached = true;
                     }
 
@@ -401,7 +401,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                 {
                     if (!inMemoryCache.TryRemove(key, out _))
                     {
-                        logger?.LogCode(LogCode.CACHING_STORE_COULD_NOT_CLEAR_KEY, ("Key", key), ("Location", "memory"));
+                        logger?.LogCode(LogCode.CachingStore_CannotRemove, ("Key", key), ("Location", "memory"));
                         success = false;
                     }
                 }
@@ -433,7 +433,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                 {
                     if (!await memoryCachingData.TryRemoveObjectAsync().ConfigureAwait(false))
                     {
-                        logger?.LogCode(LogCode.CACHING_STORE_COULD_NOT_CLEAR_KEY, ("Key", key), ("Location", "memory"));
+                        logger?.LogCode(LogCode.CachingStore_CannotRemove, ("Key", key), ("Location", "memory"));
                         success = false;
                     }
                 }
@@ -444,14 +444,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                     DiskCachingData diskData = new DiskCachingData(await container.GetFileAsync(fileName, true).ConfigureAwait(false));
                     if (!await diskData.TryRemoveObjectAsync().ConfigureAwait(false))
                     {
-                        logger?.LogCode(LogCode.CACHING_STORE_COULD_NOT_CLEAR_KEY, ("Key", key), ("FileName", fileName), ("Location", "disk"));
+                        logger?.LogCode(LogCode.CachingStore_CannotRemove, ("Key", key), ("FileName", fileName), ("Location", "disk"));
                         success = false;
                     }
                 }
             }
             catch (Exception e)
             {
-                logger?.LogCode(LogCode.CACHING_STORE_COULD_NOT_CLEAR_KEY, e, ("Key", key));
+                logger?.LogCode(LogCode.CachingStore_CannotRemove, e, ("Key", key));
                 success = false;
             }
             finally

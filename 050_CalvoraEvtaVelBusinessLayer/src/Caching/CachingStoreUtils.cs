@@ -58,7 +58,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
 
                 // A recent validation whose data entry is missing falls through to a download
                 // rather than returning an empty result.
-                if (stream != null) return new StreamWithStatus() { Stream = stream, Status = StreamStatus.Success, ModificationDate = modificationDate, ContentType = cacheStatus?.ContentType };
+                if (stream != null) return new StreamWithStatus() { Stream = stream, Status = StreamStatus.CACHED, ModificationDate = modificationDate, ContentType = cacheStatus?.ContentType };
             }
 
             logger?.Log(LogLevel.Information, "Validating file: {file}", url);
@@ -107,7 +107,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                     var modificationDate = await cachingStore.GetLastModificationDateAsync(key).ConfigureAwait(false);
 
                     // cacheStatus is not null here, because lastValidation was read from it.
-                    return new StreamWithStatus() { Stream = stream, Status = StreamStatus.Success, ModificationDate = modificationDate, ContentType = cacheStatus.ContentType };
+                    return new StreamWithStatus() { Stream = stream, Status = StreamStatus.CACHED, ModificationDate = modificationDate, ContentType = cacheStatus.ContentType };
                 }
             }
 
@@ -165,10 +165,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                 response = await DownloadFileIfNewer(url, httpClient, logger, timeout, lastModificationDate, version, headerParams).ConfigureAwait(false);
                 if (response?.StatusCode == HttpStatusCode.NotFound)
                 {
-                    logger?.LogCode(LogCode.CalvoRaFileToDownloadNotFound, ("Url", url));
+                    logger?.LogCode(LogCode.File_DownloadFailedError, ("Url", url));
                     // A 404 still returns whatever copy is cached. The status is not rewritten, so
                     // the next call asks again.
-                    return new StreamWithStatus() { Stream = await cachingStore.GetStreamAsync(key, CachingDestination.Disk).ConfigureAwait(false), Status = StreamStatus.RemoteNotFound };
+                    return new StreamWithStatus() { Stream = await cachingStore.GetStreamAsync(key, CachingDestination.Disk).ConfigureAwait(false), Status = StreamStatus.NOTFOUND };
                 }
 
                 // The status is rewritten after any 2xx, 204 or 304 answer. LastValidation
@@ -181,25 +181,25 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                 // Host-not-found errors are not logged here, though they still end as RemoteError.
                 if ((httpex.InnerException as SocketException)?.SocketErrorCode != SocketError.HostNotFound)
                 {
-                    logger?.LogCode(LogCode.CalvoRaFileToDownloadNotFound, httpex, ("Url", url));
+                    logger?.LogCode(LogCode.File_DownloadFailedError, httpex, ("Url", url));
                 }
 
                 //Precondition failed - 412
                 if (httpex.StatusCode == HttpStatusCode.PreconditionFailed)
                 {
-                    logger?.LogCode(LogCode.FileModifiedRemoteCache, ("ETag", headerParams?.FirstOrDefault(h => h.Key == "If-Match").Value));
+                    logger?.LogCode(LogCode.File_DownloadFailed_WrongETag, ("ETag", headerParams?.FirstOrDefault(h => h.Key == "If-Match").Value));
                 }
-                return new StreamWithStatus() { Stream = await cachingStore.GetStreamAsync(key, CachingDestination.Disk).ConfigureAwait(false), Status = StreamStatus.RemoteError };
+                return new StreamWithStatus() { Stream = await cachingStore.GetStreamAsync(key, CachingDestination.Disk).ConfigureAwait(false), Status = StreamStatus.ERROR };
             }
             catch (TaskCanceledException tcex)
             {
-                logger?.LogCode(LogCode.CalvoRaFileToDownloadTimeout, tcex, ("Url", url));
-                return new StreamWithStatus() { Stream = await cachingStore.GetStreamAsync(key, CachingDestination.Disk).ConfigureAwait(false), Status = StreamStatus.RemoteTimeout };
+                logger?.LogCode(LogCode.File_DownloadFailed_TimeoutReach, tcex, ("Url", url));
+                return new StreamWithStatus() { Stream = await cachingStore.GetStreamAsync(key, CachingDestination.Disk).ConfigureAwait(false), Status = StreamStatus.TIMEOUT };
             }
             catch (MissingTokenException identityException)
             {
-                logger?.LogCode(LogCode.CalvoRaFileToDownloadNotFound, identityException, ("Url", url));
-                return new StreamWithStatus() { Stream = await cachingStore.GetStreamAsync(key, CachingDestination.Disk).ConfigureAwait(false), Status = StreamStatus.RemoteError };
+                logger?.LogCode(LogCode.File_DownloadFailedError, identityException, ("Url", url));
+                return new StreamWithStatus() { Stream = await cachingStore.GetStreamAsync(key, CachingDestination.Disk).ConfigureAwait(false), Status = StreamStatus.ERROR };
             }
 
             // This block only runs after a successful first block, so cacheStatus is assigned. Its
@@ -207,7 +207,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
             try
             {
                 //New file cached, marked as OK
-                var status = StreamStatus.Success;
+                var status = StreamStatus.CACHED;
 
                 //Take online file stream
                 //and put it  into storage 
@@ -229,7 +229,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                             ).ConfigureAwait(false);
                     }
 
-                    status = StreamStatus.NewVersionCached;
+                    status = StreamStatus.NEW;
                 }
 
                 //This is the stream we got from memory and filesystem caching store
@@ -242,7 +242,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                 if (stream == null)
                 {
                     //there is no caching-store cached version
-                    status = StreamStatus.RemoteError;
+                    status = StreamStatus.ERROR;
                 }
 
                 // ModificationDate comes from the store, not the response, so it is the same

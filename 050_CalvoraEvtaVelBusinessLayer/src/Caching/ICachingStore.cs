@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
         /// <summary>
         /// Returns the modification date with a version string; the date is nullable.
         /// </summary>
-        Task<(DateTimeOffset?, string)> GetLastModificationDateAndVersionAsync(string key);
+        Task<(DateTimeOffset? LastModificationDate, string LastVersion)> GetLastModificationDateAndVersionAsync(string key);
         Task SetLastModificationDateAsync(string key, DateTimeOffset newModificationDate);
         Task<bool> TryRemoveKeyAsync(string key);
     }

@@ -46,12 +46,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
         /// </summary>
         public virtual async Task UpdateEntityAsync(string entityName, object entityIdentifier)
         {
-            await UpdateEntityAsync(entityName, entityIdentifier, null, null, null, null, Calvora.Common.EntityState.None, null).ConfigureAwait(false);
+            await UpdateEntityAsync(entityName, entityIdentifier, null, null, null, null, Calvora.Common.EntityState.Unknown, null).ConfigureAwait(false);
         }
 
         private static Version weatherSupportedReferenceVersion = new Version(7, 2, 3, 0);
         public virtual async Task UpdateEntityAsync(string entityName, object entityIdentifier, string parentName = null, object parentIdentifier = null, IEvvavioIdentity identity = null,
-            string serializedContent = null, Calvora.Common.EntityState entityState = Calvora.Common.EntityState.None, DateTimeOffset? lastUpdate = null)
+            string serializedContent = null, Calvora.Common.EntityState entityState = Calvora.Common.EntityState.Unknown, DateTimeOffset? lastUpdate = null)
         {
             var relatedTypes = new List<Type> { typeof(AccountGroup), typeof(PlayerDefinition) };
             var includeTypes = new List<Type> { typeof(ReferenceClip) };
@@ -134,14 +134,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             }
             catch (Exception e)
             {
-                logger?.LogCode(LogCode.EntitySerializationFailed, type, (long)entity.GetIdentifier(), e);
+                logger?.LogCode(LogCode.SerializationError, type, (long)entity.GetIdentifier(), e);
             }
             var lastUpdate = (entity as IBaseEntityWithDates)?.LastUpdate;
             return UpdateEntityAsync(type.FullName, entity.GetIdentifier(), parent?.ParentType.FullName, parent?.ParentIdentifier, identity, serializedContent, entity.EntityState, lastUpdate);
         }
 
         protected async Task WriteToDatabaseAsync(string entityName, object entityIdentifier, string parentName = null, object parentIdentifier = null, IList<TypeWithIdentifier> typesWithIdentifier = null, IEvvavioIdentity identity = null,
-            string serializedContent = null, Calvora.Common.EntityState entityState = Calvora.Common.EntityState.None, DateTimeOffset? lastUpdate = null, List<TypeWithIdentifier> related = null)
+            string serializedContent = null, Calvora.Common.EntityState entityState = Calvora.Common.EntityState.Unknown, DateTimeOffset? lastUpdate = null, List<TypeWithIdentifier> related = null)
         {
             // The same timestamp goes on the update and on every player and group row below.
             DateTimeOffset d = lastUpdate.HasValue ? lastUpdate.GetValueOrDefault() : DateTimeOffset.Now;

@@ -14,14 +14,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             // A missing H.264 or H.265 preset stays null in both directions instead of becoming
             // the enum's default value.
             this.CreateMap<GroupAccount, AccountGroup>()
-                .ForMember(x => x.VideoPreset,
+                .ForMember(x => x.H264VideoPreset,
                         opts => opts.MapFrom(src => src.H264VideoPreset.HasValue ? (VideoPreset?)src.H264VideoPreset : null))
                 .ForMember(x => x.H265VideoPreset,
                         opts => opts.MapFrom(src => src.H265VideoPreset.HasValue ? (VideoPreset?)src.H265VideoPreset : null));
 
             this.CreateMap<AccountGroup, GroupAccount>()
                 .ForMember(x => x.H264VideoPreset,
-                        opts => opts.MapFrom(src => src.VideoPreset.HasValue ? (byte?)src.VideoPreset : null))
+                        opts => opts.MapFrom(src => src.H264VideoPreset.HasValue ? (byte?)src.H264VideoPreset : null))
                 .ForMember(x => x.H265VideoPreset,
                         opts => opts.MapFrom(src => src.H265VideoPreset.HasValue ? (byte?)src.H265VideoPreset : null));
 #nullable restore
@@ -31,16 +31,15 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
                 .ForMember(x => x.GroupType, opts => opts.MapFrom(src => Enum.Parse(typeof(Calvora.Common.DataGroupType), src.GroupType)));
 
             this.CreateMap<Iuser, EvvavioUser>()
-                .ForMember(x => x.PreferredLanguage, opts => opts.MapFrom(src => src.PreferredLanguage ?? (short)0))
-                .ForMember(x => x.BroadcastingAccounts, opts => opts.Ignore());
+                .ForMember(x => x.PreferredLanguage, opts => opts.MapFrom(src => src.PreferredLanguage ?? (short)0));
 
             // A null stored permission value falls back to the SharePermissions member with
             // underlying value 4; the user mapping below uses the same fallback.
             this.CreateMap<GroupObjectSpecialPermission, AccountGroupObjectSpecialPermission>()
-                .ForMember(x => x.Permission, opts => opts.MapFrom(src => (SharePermissions)(src.PermissionValue ?? (byte)4)));
+                .ForMember(x => x.PermissionValue, opts => opts.MapFrom(src => (SharePermissions)(src.PermissionValue ?? (byte)4)));
 
             this.CreateMap<UserObjectSpecialPermission, EvvavioUserObjectSpecialPermission>()
-                .ForMember(x => x.Permission, opts => opts.MapFrom(src => (SharePermissions)(src.PermissionValue ?? (byte)4)));
+                .ForMember(x => x.PermissionValue, opts => opts.MapFrom(src => (SharePermissions)(src.PermissionValue ?? (byte)4)));
         }
     }
 }

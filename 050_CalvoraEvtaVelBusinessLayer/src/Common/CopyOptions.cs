@@ -43,15 +43,15 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
                 var type = copiedEntity.GetType();
                 var copyRestrictionsAttribute = type.GetCustomAttribute<CopyRestrictionsAttribute>();
                 var copyRestriction = copyRestrictionsAttribute?.CopyRestriction ?? CopyRestriction.Always;
-                var mappingRestriction = copyRestrictionsAttribute?.MappingRestriction ?? MappingRestriction.None;
+                var mappingRestriction = copyRestrictionsAttribute?.MappingRestriction ?? MappingRestriction.NoRestriction;
 
                 // NoMapping never maps and Merge always does. Otherwise only types copied Always
                 // are mapped, plus data groups and account groups whatever their restriction.
                 switch (mappingRestriction)
                 {
-                    case MappingRestriction.NoMapping:
+                    case MappingRestriction.Never:
                         continue;
-                    case MappingRestriction.Merge:
+                    case MappingRestriction.Always:
                         break;
                     default:
                         if (copyRestriction != CopyRestriction.Always &&

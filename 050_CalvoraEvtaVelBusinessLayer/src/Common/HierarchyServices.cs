@@ -8,7 +8,7 @@ using Calvora.EvtaVel;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Identities;
 using Calvora.EvtaVel.BusinessLayer.Util;
-using Calvora.EvtaVel.Common;
+using Calvora.EvtaVel.BusinessLayer.Licences;
 using Calvora.EvtaVel.Products;
 using Calvora.EvtaVel.Template;
 using Calvora.EvtaVel.Utils.Hierarchy;
@@ -28,6 +28,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
     public class HierarchyServices : EvvavioBaseServices
     {
         private readonly IServiceProvider serviceProvider;
+
+        public HierarchyServices(IxraNix context, Microsoft.AspNetCore.Authorization.IAuthorizationService authorizationService, IMapper mapper, IRepositoryProvider repositoryProvider, IServiceProvider serviceProvider, Calvora.ServerFileStore.IFileStoreManager fileStoreManager = null, LicencesServices licencesServices = null)
+            : base(context, authorizationService, mapper, null, fileStoreManager, repositoryProvider, null, null, licencesServices)
+        {
+            this.serviceProvider = serviceProvider;
+        }
 
         /// <summary>
         /// Retrieves groups based on accountGroupId where the hierarchyDataEntityType is same as the dataGroupType.
@@ -206,7 +212,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             return folder != null ? folder.Id : 0;
         }
 
-        public async Task<long> CreateSubFolder(long folderId, string subFolderName, DataGroupType folderType = DataGroupType.VOD)
+        public async Task<long> CreateSubFolder(long folderId, string subFolderName, DataGroupType folderType = DataGroupType.files)
         {
             await CheckAccessToEntityAsync(new DataGroup { Id = folderId }, Operations.Create).ConfigureAwait(false);
 
@@ -228,7 +234,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
         /// Create a folder, if already exists it just returns the folder id.
         /// </summary>
         /// <returns>folder Id</returns>
-        public async Task<long> CreateFolderForGroupAccount(int accountGroupId, string folderName, DataGroupType folderType = DataGroupType.VOD)
+        public async Task<long> CreateFolderForGroupAccount(int accountGroupId, string folderName, DataGroupType folderType = DataGroupType.files)
         {
             // No need for validation because this method creates folder in GroupAccount, ie, only possible to create folder if you are admin in groupAccount.
 
@@ -268,8 +274,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
 
             copyOptions.Shares.AddRange(copy.SpecialPermissions);
 
-            copyOptions.AccountGroups = copyOptions.AllEntities.Where(e => typeof(AccountGroup).IsAssignableFrom(e.Entity.GetType())).ToDictionary(e => e.OriginalIdentifier, e => e);
-            copyOptions.DataGroups = copyOptions.AllEntities.Where(e => typeof(DataGroup).IsAssignableFrom(e.Entity.GetType())).ToList().ToDictionary(e => e.OriginalIdentifier, e => e);
+            copyOptions.AccountGroups = copyOptions.AllEntities.Where(e => typeof(AccountGroup).IsAssignableFrom(e.Entity.GetType())).ToDictionary(e => e.Key, e => e);
+            copyOptions.DataGroups = copyOptions.AllEntities.Where(e => typeof(DataGroup).IsAssignableFrom(e.Entity.GetType())).ToList().ToDictionary(e => e.Key, e => e);
 
 
             copyOptions.BeingCopied.AddRange(copyOptions.AccountGroups.Values.Select(e => e.Entity));
@@ -278,7 +284,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             foreach (var group in copyOptions.AccountGroups)
             {
 
-                var permissions = ((group.Value.Entity as AccountGroupWithChildren).SpecialPermissions).Where(s => s.ObjectType == ObjectPermissionsObjectType.DataGroup && copyOptions.DataGroups.ContainsKey(s.ObjectId)).ToList();
+                var permissions = ((group.Value.Entity as AccountGroupWithChildren).SpecialPermissions).Where(s => s.ObjectType == ObjectPermissionsObjectType.FOLDER && copyOptions.DataGroups.ContainsKey(s.ObjectId)).ToList();
                 foreach (var share in permissions)
                 {
                     if (!copyOptions.SharesToPatch.TryGetValue((long)group.Key, out var _share))
@@ -325,7 +331,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
 
                 if(includeSites == false)
                 {
-                    copyOptions.BlockedTypes = new List<Type>() { typeof(Site) };
+                    copyOptions.BlockedTypes = new List<Type>() { typeof(Calvora.EvtaVel.Products.Site) };
                 }
 
                 await RetrieveAllEntitiesForCopyAsync(copyOptions, cancellationToken).ConfigureAwait(false);
@@ -334,8 +340,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
                 copyOptions.Shares.AddRange(copy.SpecialPermissions);
                 
 
-                copyOptions.AccountGroups = copyOptions.AllEntities.Where(e => typeof(AccountGroup).IsAssignableFrom(e.Entity.GetType())).ToDictionary(e => e.OriginalIdentifier, e => e);
-                copyOptions.DataGroups = copyOptions.AllEntities.Where(e => typeof(DataGroup).IsAssignableFrom(e.Entity.GetType())).ToList().ToDictionary(e => e.OriginalIdentifier, e => e);
+                copyOptions.AccountGroups = copyOptions.AllEntities.Where(e => typeof(AccountGroup).IsAssignableFrom(e.Entity.GetType())).ToDictionary(e => e.Key, e => e);
+                copyOptions.DataGroups = copyOptions.AllEntities.Where(e => typeof(DataGroup).IsAssignableFrom(e.Entity.GetType())).ToList().ToDictionary(e => e.Key, e => e);
 
 
                 copyOptions.BeingCopied.AddRange(copyOptions.AccountGroups.Values.Select(e => e.Entity));
@@ -343,7 +349,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
 
                 foreach (var group in copyOptions.AccountGroups)
                 {
-                    var permissions = ((group.Value.Entity as AccountGroupWithChildren).SpecialPermissions).Where(s => s.ObjectType == ObjectPermissionsObjectType.DataGroup && copyOptions.DataGroups.ContainsKey(s.ObjectId)).ToList();
+                    var permissions = ((group.Value.Entity as AccountGroupWithChildren).SpecialPermissions).Where(s => s.ObjectType == ObjectPermissionsObjectType.FOLDER && copyOptions.DataGroups.ContainsKey(s.ObjectId)).ToList();
                     foreach (var share in permissions)
                     {
                         if (!copyOptions.SharesToPatch.TryGetValue((long)group.Key, out var _share))
@@ -364,7 +370,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
                 await PrepareEntityForCopyAsync(copyOptions).ConfigureAwait(false);
 
                 copy.Id = 0;
-                copy.EntityState = EntityState.New;
+                copy.EntityState = EntityState.Added;
                 copy.ParentGroup = targetGroupId;
                 copy.Name = groupName;
                 if (expirationDate.HasValue)
@@ -379,7 +385,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
 
 
                 var saveResult = await SaveAccountGroupAsync(copy).ConfigureAwait(false);
-                if (saveResult.Result == SaveResultTypes.Error)
+                if (saveResult.Result == SaveResultTypes.Failed)
                 {
                     throw saveResult.Exception;
                 }
@@ -477,7 +483,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             foreach (var dbObject in dbObjects)
             {
                 dbObject.Id = 0;
-                dbObject.EntityState = EntityState.New;
+                dbObject.EntityState = EntityState.Added;
                 dbObject.ObjectId = destinationId;
             }
 
@@ -556,7 +562,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             foreach (var dbObject in dbObjects)
             {
                 dbObject.Id = 0;
-                dbObject.EntityState = EntityState.New;
+                dbObject.EntityState = EntityState.Added;
                 dbObject.ObjectId = destinationId;
             }
 
@@ -663,22 +669,5 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             return await repo.EndBatch().ConfigureAwait(false);
         }
         #endregion
-
-        /// <summary>
-        /// Find all account groups that are deleted. Used only in management.
-        /// </summary>
-        public async Task<List<AccountGroupWithChildren>> GetAllDeletedAccountGroupsAsync()
-        {
-            if (!(Identity is SuperUser))
-            {
-                throw new ForbiddenActionException(Identity);
-            }
-
-            return (await _context.GroupAccounts.AsNoTracking()
-                    .Where(g => g.Deleted && g.BillingId != null)
-            .ToListAsync()
-            .ConfigureAwait(false))
-            .Select(g => _mapper.Map<AccountGroupWithChildren>(g)).ToList();
-        }
     }
 }

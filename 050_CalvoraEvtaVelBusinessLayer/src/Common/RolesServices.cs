@@ -9,13 +9,9 @@ using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Identities;
-using Calvora.EvtaVel.BusinessLayer.ResourcesManagers;
 using Calvora.EvtaVel.Iplayer;
 using Microsoft.EntityFrameworkCore;
-using Calvora.EvtaVel.BusinessLayer.WowzaMediaServer;
-using Calvora.Common.Iplayer.Messages;
 using Calvora.Common.Hierarchy;
-using Calvora.EvtaVel.BusinessLayer.Clients;
 using Calvora.EvtaVel.BusinessLayer.Common;
 
 namespace Calvora.EvtaVel.BusinessLayer.Common
@@ -189,7 +185,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             var res = await SaveRole(role).ConfigureAwait(false);
 
             // Only Failure throws; any other result returns the role.
-            if (res.Result == SaveResultTypes.Failure)
+            if (res.Result == SaveResultTypes.Failed)
             {
                 throw new InvalidOperationException("Failed to save role");
             }

@@ -312,7 +312,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             {
                 if (_logger != null)
                     _logger.LogError(e, "Failed to delete entity");
-                return new DeleteResult() { Identifier = linkUserId, Result = DeleteResultTypes.ConstraintConflict };
+                return new DeleteResult() { Identifier = linkUserId, Result = DeleteResultTypes.Conflict };
             }
         }
 
@@ -363,7 +363,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             }
             List<long> groupAccounts = (await Util.HierarchyUtils.GetPathToAccountGroupAsync(_context, _mapper, userMainAccount.Value).ConfigureAwait(false)).Select(p => p.Id).ToList();
             var list = await _context.LoginProviders.Where(p => (groupAccounts.Contains(p.GroupAccountId) && p.Inheritable == true) || p.GroupAccountId == userMainAccount.Value).ToListAsync().ConfigureAwait(false);
-            List<long> shared = await _context.GroupObjectSpecialPermissions.Where(g => g.ObjectType == (int)EvvavioObjectType.LoginProvider && groupAccounts.Contains(g.GroupAccountId)
+            List<long> shared = await _context.GroupObjectSpecialPermissions.Where(g => g.ObjectType == (int)ObjectPermissionsObjectType.LOGINPROVIDER && groupAccounts.Contains(g.GroupAccountId)
                 && (g.GroupAccountId == userMainAccount || g.AllDescendants == 1) && g.PermissionValue > 0).Select(g => g.ObjectId).ToListAsync().ConfigureAwait(false);
             shared = shared.Where(s => list.Any(l => l.Id == s) == false).ToList();
             list.AddRange(await _context.LoginProviders.Where(p => shared.Contains(p.Id)).ToListAsync().ConfigureAwait(false));

@@ -56,8 +56,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
             // Username are not written by this map.
             CreateMap<Calvora.EvtaVel.Components.ExternalDataComponent, DAL.Entities.ExternalDataComponentConfig>()
                 .PreserveReferences()
-                .IncludeBase<Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
-                .IncludeBase<Common.IBaseEntityWithDates, DAL.INorleTroEntityWithDates>()
+                .IncludeBase<Calvora.Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntityWithDates, DAL.INorleTroEntityWithDates>()
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
@@ -141,8 +141,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
             // never changes them on an existing entity.
             CreateMap<Calvora.EvtaVel.Components.WebFrameComponent, DAL.Entities.WebComponentConfig>()
                 .PreserveReferences()
-                .IncludeBase<Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
-                .IncludeBase<Common.IBaseEntityWithDates, DAL.INorleTroEntityWithDates>()
+                .IncludeBase<Calvora.Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntityWithDates, DAL.INorleTroEntityWithDates>()
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
@@ -183,7 +183,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
             // which also include the dates base.
             CreateMap<Calvora.EvtaVel.Data.Directory.DirectoryComponent, DAL.Entities.DirectoryComponentConfig>()
                 .PreserveReferences()
-                .IncludeBase<Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
@@ -213,7 +213,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
             // to 255.
             CreateMap<Calvora.EvtaVel.MotionDetection.MotionDetectionComponent, DAL.Entities.MotionDetectionComponentConfig>()
                 .PreserveReferences()
-                .IncludeBase<Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
@@ -241,7 +241,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
             // LexiconFileId 0 or below is stored as null.
             CreateMap<TextToSpeechComponent, DAL.Entities.TextToSpeechComponentConfig>()
                 .PreserveReferences()
-                .IncludeBase<Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
@@ -278,7 +278,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
             // state are set in AfterMap.
             CreateMap<Calvora.EvtaVel.Transport.TransportComponent, DAL.Entities.TransportComponentConfig>()
                 .PreserveReferences()
-                .IncludeBase<Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
@@ -306,7 +306,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                         // becomes Modified with Id 12. A new key on a component whose state is
                         // Modified becomes Detached with Id 0. Any other new key becomes Added
                         // with Id 0.
-                        return new DAL.Entities.TransportComponentStopFilter() { Id = stopsFilter?.Id ?? 0, TransportComponentId = src.Id, Stopkey = sf, EntityState = stopsFilter?.Id > 0 ? Common.EntityState.Modified : src.EntityState == Common.EntityState.Modified ? Common.EntityState.Detached : Common.EntityState.Added };
+                        return new DAL.Entities.TransportComponentStopFilter() { Id = stopsFilter?.Id ?? 0, TransportComponentId = src.Id, Stopkey = sf, EntityState = stopsFilter?.Id > 0 ? Calvora.Common.EntityState.Modified : src.EntityState == Calvora.Common.EntityState.Modified ? Calvora.Common.EntityState.Detached : Calvora.Common.EntityState.Added };
                     })
                         .ToList());
                     // Runs after the member maps, so this collection already holds the route
@@ -318,7 +318,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                         // A component in state None is treated as new, so its route filters become
                         // Added. Any other parent state is copied unchanged, including Modified
                         // and Deleted.
-                        routeFilter.EntityState = src.EntityState == Common.EntityState.None ? Common.EntityState.Added : src.EntityState;
+                        routeFilter.EntityState = src.EntityState == Calvora.Common.EntityState.Unknown ? Calvora.Common.EntityState.Added : src.EntityState;
                     }
                 });
             #endregion

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DataProviderConfiguration = Calvora.EvtaVel.Data.DataProviderConfiguration;
+using DataGroup = Calvora.Common.DataGroup;
 
 namespace Calvora.EvtaVel.BusinessLayer.Data
 {
@@ -144,7 +145,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data
             // expanded below.
             var accessList = Identity.GetAccessGraph().FlatHierarchy.Where(e => e.NodeType == typeof(AccountGroup) && e.CanRead).Select(g => Convert.ToInt64(g.ObjectId));
 
-            IEnumerable<long> dataGroupsInAccount = (await DALUtils.GetDataGroupHierarchyByAccountGroups(_context, accessList, DataGroupType.DataProvider.ToString()).ConfigureAwait(false)).Select(g => g.Id);
+            IEnumerable<long> dataGroupsInAccount = (await DALUtils.GetDataGroupHierarchyByAccountGroups(_context, accessList, DataGroupType.dataproviders.ToString()).ConfigureAwait(false)).Select(g => g.Id);
 
 
             // Data groups readable directly from the access graph form the starting set.

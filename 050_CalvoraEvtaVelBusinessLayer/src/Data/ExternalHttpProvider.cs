@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data
 
         public override bool SupportsIfModifiedSince => true;
 
-        public override async Task<(DateTimeOffset? lastUpdate, string version)> GetLastUpdateAsync()
+        public override async Task<(DateTimeOffset? ModificationDate, string version)> GetLastUpdateAsync()
         {
             // HEAD fetches only headers, and either returned value is null when the server omits
             // it.
@@ -89,7 +89,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data
                     {
                         throw new Exception(message, ex);
                     }
-                    logger?.LogCode(LogCode.FaileToDownloadDueToTimeoutAfterRetrying, ex, ("Url", Uri.ToString()), ("Retry", (retry + 1).ToString()));
+                    logger?.LogCode(LogCode.File_DownloadFailed_TimeoutReach, ex, ("Url", Uri.ToString()), ("Retry", (retry + 1).ToString()));
                 }
                 retry++;
             }

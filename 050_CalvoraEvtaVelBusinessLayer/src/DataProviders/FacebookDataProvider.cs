@@ -76,12 +76,12 @@ namespace Calvora.EvtaVel.BusinessLayer.DataProviders
                 },
                 new ConfigurationField()
                 {
-                    FieldType = Template.DynamicFieldType.LongText,
+                    FieldType = Template.DynamicFieldType.Text,
                     KeyName = "UserEmail"
                 },
                 new ConfigurationField()
                 {
-                    FieldType = Template.DynamicFieldType.LongText,
+                    FieldType = Template.DynamicFieldType.Text,
                     KeyName = "FacebookName"
                 },
                 new ConfigurationField()

@@ -1,13 +1,7 @@
 using AutoMapper;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Directory.Common;
-using Calvora.EvtaVel.BusinessLayer.MediaConversion.Common;
-using Calvora.EvtaVel.BusinessLayer.VisitorCount.modal;
 using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Directory.Wayfinding;
-using Calvora.EvtaVel.Data.MediaConversion;
-using Calvora.EvtaVel.Data.TrackingCodes.vue;
-using Calvora.EvtaVel.Data.VisitorCount.vue;
 using System.Linq;
 using System.Text.Json;
 using DirectoryFileMetaData = Calvora.EvtaVel.BusinessLayer.Council.Common.DirectoryFileMetaData;

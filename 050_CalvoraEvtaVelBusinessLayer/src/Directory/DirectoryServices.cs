@@ -46,11 +46,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
 
         public async Task<DeleteResult> DeleteDirectoryAsync(long directoryId)
         {
-            Data.Directory.Directory directory = new Data.Directory.Directory { Id = directoryId };
+            EvtaVel.Data.Directory.Directory directory = new EvtaVel.Data.Directory.Directory { Id = directoryId };
 
             await CheckAccessToEntityAsync(directory, Operations.Delete).ConfigureAwait(false);
 
-            return await _repositoryProvider.GetRepository(typeof(Data.Directory.Directory)).DeleteAsync(directory).ConfigureAwait(false);
+            return await _repositoryProvider.GetRepository(typeof(EvtaVel.Data.Directory.Directory)).DeleteAsync(directory).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
         /// </summary>
         public async Task<DeleteResult> DeleteDirectoryEntryAsync(long entryId)
         {
-            Data.Directory.DirectoryEntry entry = new Data.Directory.DirectoryEntry { Id = entryId };
+            EvtaVel.Data.Directory.DirectoryEntry entry = new EvtaVel.Data.Directory.DirectoryEntry { Id = entryId };
 
             // The access check runs before any reference is touched, so a denied caller changes
             // nothing.
@@ -85,7 +85,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                 }
 
                 var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                if (dbResult.Result == SaveResultTypes.Failed)
                 {
                     throw new InvalidOperationException("Failed to update DirectoryCategory");
                 }
@@ -107,7 +107,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                 }
 
                 var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                if (dbResult.Result == SaveResultTypes.Failed)
                 {
                     throw new InvalidOperationException("Failed to update DirectoryClip");
                 }
@@ -159,7 +159,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                 }
 
                 var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                if (dbResult.Result == SaveResultTypes.Failed)
                 {
                     throw new InvalidOperationException("Failed to update or delete ScheduleEntry");
                 }
@@ -181,7 +181,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                 }
 
                 var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                if (dbResult.Result == SaveResultTypes.Failed)
                 {
                     throw new InvalidOperationException("Failed to update ScheduleClip");
                 }
@@ -195,11 +195,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
             // after the earlier batches have been saved.
             var directoryEntry = await GetDirectoryEntryAsync(entryId, false, false).ConfigureAwait(false);
 
-            // Types without a case, along with TripAdvisor and Weather, go straight to the final
-            // delete.
+            // Types without a case go straight to the final delete.
             switch (directoryEntry.Type)
             {
-                case DirectoryElementType.DirectoryBuilding:
+                case DirectoryElementType.Building:
                     {
                         var entryIds = await _context.DirectoryComponentConfig.Where(c => c.DirectoryBuildingId == entryId).ToListAsync().ConfigureAwait(false);
 
@@ -215,7 +214,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await componentRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryBuilding");
                         }
@@ -235,7 +234,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryCategory");
                         }
@@ -255,13 +254,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryCategory");
                         }
                     }
                     break;
-                case DirectoryElementType.DirectoryCategory:
+                case DirectoryElementType.Category:
                     {
                         var entryIds = await _context.DirectoryEntryCategories.Where(c => c.DirectoryCategoryId == entryId).Select(c => c.DirectoryEntryId).ToListAsync().ConfigureAwait(false);
 
@@ -277,13 +276,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryCategory");
                         }
                     }
                     break;
-                case DirectoryElementType.DirectoryLocation:
+                case DirectoryElementType.Location:
                     {
                         // Clips that point at this location get LocationId 0, not null.
                         var entryIds = await _context.ScheduleClips.Where(c => c.LocationId == entryId).Select(c => c.Id).ToListAsync().ConfigureAwait(false);
@@ -300,7 +299,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryOffer");
                         }
@@ -322,13 +321,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await componentRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryBuilding");
                         }
                     }
                     break;
-                case DirectoryElementType.DirectoryMap:
+                case DirectoryElementType.Map:
                     {
                         // Finds the locations whose FloorPointId is one of this map's path points.
                         // The point ids come from the in-memory map entry, not from the database.
@@ -346,7 +345,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryClip");
                         }
@@ -358,7 +357,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         _ = await SaveDirectoryEntryAsync(directoryEntry).ConfigureAwait(false);
                     }
                     break;
-                case DirectoryElementType.DirectoryPartner:
+                case DirectoryElementType.Partner:
                     {
                         var entryIds = await _context.DirectoryOffers.Where(c => c.DirectoryPartnerId == entryId).Select(c => c.Id).ToListAsync().ConfigureAwait(false);
 
@@ -374,13 +373,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryOffer");
                         }
                     }
                     break;
-                case DirectoryElementType.DirectoryRoom:
+                case DirectoryElementType.Room:
                     {
                         // Floor points linked to this room. Their DirectoryFloorId names the maps
                         // that have to be reloaded and saved.
@@ -416,7 +415,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryRoom");
                         }
@@ -438,20 +437,15 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         }
 
                         var dbResult = await categoryRepo.EndBatch().ConfigureAwait(false);
-                        if (dbResult.Result == SaveResultTypes.DanglingRelationship)
+                        if (dbResult.Result == SaveResultTypes.Failed)
                         {
                             throw new InvalidOperationException("Failed to update DirectoryRoom");
                         }
                     }
                     break;
-                case DirectoryElementType.DirectoryTenant:
+                case DirectoryElementType.Tenant:
                     ((DirectoryTenant)directoryEntry).Rooms.Clear();
                     _ = await SaveDirectoryEntryAsync(directoryEntry).ConfigureAwait(false);
-                    break;
-                case DirectoryElementType.DirectoryTripAdvisor:
-                    break;
-                case DirectoryElementType.DirectoryWeather:
-                    // Nothing to do there
                     break;
             }
             
@@ -463,11 +457,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
         /// Returns null when the repository finds nothing. A directory marked deleted throws unless
         /// allowDeleted is true.
         /// </summary>
-        public async Task<Data.Directory.Directory> GetDirectoryAsync(long directoryId, bool allowDeleted = false)
+        public async Task<EvtaVel.Data.Directory.Directory> GetDirectoryAsync(long directoryId, bool allowDeleted = false)
         {
-            await CheckAccessToEntityAsync(new Data.Directory.Directory { Id = directoryId }, Operations.Read).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new EvtaVel.Data.Directory.Directory { Id = directoryId }, Operations.Read).ConfigureAwait(false);
 
-            Data.Directory.Directory directory = await _repositoryProvider.GetRepository(typeof(Data.Directory.Directory)).GetAsync(directoryId).ConfigureAwait(false) as Data.Directory.Directory;
+            EvtaVel.Data.Directory.Directory directory = await _repositoryProvider.GetRepository(typeof(EvtaVel.Data.Directory.Directory)).GetAsync(directoryId).ConfigureAwait(false) as EvtaVel.Data.Directory.Directory;
 
             // Only a directory that was found is tested for the deleted flag; null is returned as
             // it is.
@@ -483,21 +477,21 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
         /// The access check is made against the account group, not against each directory it
         /// returns.
         /// </summary>
-        public async Task<IEnumerable<Data.Directory.Directory>> GetDirectoriesInAccountGroup(long accountGroupId)
+        public async Task<IEnumerable<EvtaVel.Data.Directory.Directory>> GetDirectoriesInAccountGroup(long accountGroupId)
         {
             await CheckAccessToEntityAsync(new Calvora.Common.AccountGroup { Id = accountGroupId }, Operations.Read).ConfigureAwait(false);
 
-            return await _repositoryProvider.GetRepositoryRelated(typeof(Calvora.Common.AccountGroup), typeof(List<Data.Directory.Directory>))
-                            .GetAsync(accountGroupId).ConfigureAwait(false) as IEnumerable<Data.Directory.Directory>;
+            return await _repositoryProvider.GetRepositoryRelated(typeof(Calvora.Common.AccountGroup), typeof(List<EvtaVel.Data.Directory.Directory>))
+                            .GetAsync(accountGroupId).ConfigureAwait(false) as IEnumerable<EvtaVel.Data.Directory.Directory>;
         }
 
         /// <summary>
         /// Read access is checked on an id-only stub. The entry's real type comes from the query
         /// below.
         /// </summary>
-        public async Task<Data.Directory.DirectoryEntry> GetDirectoryEntryAsync(long directoryEntryId, bool allowDeleted = false, bool includeFiles = false)
+        public async Task<EvtaVel.Data.Directory.DirectoryEntry> GetDirectoryEntryAsync(long directoryEntryId, bool allowDeleted = false, bool includeFiles = false)
         {
-            Data.Directory.DirectoryEntry entry = new Data.Directory.DirectoryEntry(DirectoryElementType.DirectoryBuilding) { Id = directoryEntryId };
+            EvtaVel.Data.Directory.DirectoryEntry entry = new EvtaVel.Data.Directory.DirectoryEntry(DirectoryElementType.Building) { Id = directoryEntryId };
 
             await CheckAccessToEntityAsync(entry, Operations.Read).ConfigureAwait(false);
 
@@ -505,7 +499,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
             // ParseEntry.
             var dbDirectory = await DirectoryEntryRepository.GetQuery(_context, true, includeFiles).Where(e => e.Id == directoryEntryId).FirstOrDefaultAsync().ConfigureAwait(false);
 
-            Data.Directory.DirectoryEntry directoryEntry = DirectoryEntryRepository.ParseEntry(dbDirectory, _mapper);
+            EvtaVel.Data.Directory.DirectoryEntry directoryEntry = DirectoryEntryRepository.ParseEntry(dbDirectory, _mapper);
 
             // Deleted entries throw unless allowDeleted is true; a null result is returned as it
             // is.
@@ -536,24 +530,24 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
         /// Both checks run before anything is persisted. A null resourcesToDelete is passed on to
         /// the repository as it is.
         /// </summary>
-        public async Task<SaveResult> SaveDirectoryAsync(Data.Directory.Directory directory, IEnumerable<IBaseEntity> resourcesToDelete = null)
+        public async Task<SaveResult> SaveDirectoryAsync(EvtaVel.Data.Directory.Directory directory, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
             await CheckAccessToEntityAsync(directory, Operations.CreateOrUpdate).ConfigureAwait(false);
             await CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete).ConfigureAwait(false);
 
-            return await _repositoryProvider.GetRepository(typeof(Data.Directory.Directory)).PersistAsync(directory, resourcesToDelete).ConfigureAwait(false);
+            return await _repositoryProvider.GetRepository(typeof(EvtaVel.Data.Directory.Directory)).PersistAsync(directory, resourcesToDelete).ConfigureAwait(false);
         }
 
         /// <summary>
         /// Used by DeleteDirectoryEntryAsync as well. An entry saved from there needs
         /// CreateOrUpdate access, and not only Delete access.
         /// </summary>
-        public async Task<SaveResult> SaveDirectoryEntryAsync(Data.Directory.DirectoryEntry directoryEntry, IEnumerable<IBaseEntity> resourcesToDelete = null)
+        public async Task<SaveResult> SaveDirectoryEntryAsync(EvtaVel.Data.Directory.DirectoryEntry directoryEntry, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
             await CheckAccessToEntityAsync(directoryEntry, Operations.CreateOrUpdate).ConfigureAwait(false);
             await CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete).ConfigureAwait(false);
 
-            return await _repositoryProvider.GetRepository(typeof(Data.Directory.DirectoryEntry)).PersistAsync(directoryEntry, resourcesToDelete).ConfigureAwait(false);
+            return await _repositoryProvider.GetRepository(typeof(EvtaVel.Data.Directory.DirectoryEntry)).PersistAsync(directoryEntry, resourcesToDelete).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -561,16 +555,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
         /// </summary>
         public async Task<IEnumerable<PathPoint>> GetDirectoryMapPointsAsync(long mapId)
         {
-            await CheckAccessToEntityAsync(new Data.Directory.DirectoryEntry(DirectoryElementType.DirectoryMap) { Id = mapId }, Operations.Read).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new EvtaVel.Data.Directory.DirectoryEntry(DirectoryElementType.Map) { Id = mapId }, Operations.Read).ConfigureAwait(false);
 
             return await _repositoryProvider.GetRepositoryRelated(typeof(DirectoryMap), typeof(List<PathPoint>)).GetAsync(mapId).ConfigureAwait(false) as IEnumerable<PathPoint>;
         }
 
-        public async Task<IEnumerable<Data.Directory.DirectoryEntry>> GetDirectoryEntriesAsync(long directoryId)
+        public async Task<IEnumerable<EvtaVel.Data.Directory.DirectoryEntry>> GetDirectoryEntriesAsync(long directoryId)
         {
-            await CheckAccessToEntityAsync(new Data.Directory.Directory { Id = directoryId }, Operations.Read).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new EvtaVel.Data.Directory.Directory { Id = directoryId }, Operations.Read).ConfigureAwait(false);
 
-            return await _repositoryProvider.GetRepositoryRelated(typeof(Data.Directory.Directory), typeof(List<Data.Directory.DirectoryEntry>)).GetAsync(directoryId).ConfigureAwait(false) as IEnumerable<Data.Directory.DirectoryEntry>;
+            return await _repositoryProvider.GetRepositoryRelated(typeof(EvtaVel.Data.Directory.Directory), typeof(List<EvtaVel.Data.Directory.DirectoryEntry>)).GetAsync(directoryId).ConfigureAwait(false) as IEnumerable<EvtaVel.Data.Directory.DirectoryEntry>;
         }
 
         /// <summary>
@@ -586,9 +580,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                 return new List<DirectoryEntry>();
             }
 
-            await CheckAccessToEntitiesAsync(entriesIds, typeof(Data.Directory.DirectoryEntry), Operations.Read).ConfigureAwait(false);
+            await CheckAccessToEntitiesAsync(entriesIds, typeof(EvtaVel.Data.Directory.DirectoryEntry), Operations.Read).ConfigureAwait(false);
 
-            return await _repositoryProvider.GetRepository(typeof(Data.Directory.DirectoryEntry)).GetByListAsync(entriesIds).ConfigureAwait(false) as IEnumerable<Data.Directory.DirectoryEntry>;
+            return await _repositoryProvider.GetRepository(typeof(EvtaVel.Data.Directory.DirectoryEntry)).GetByListAsync(entriesIds).ConfigureAwait(false) as IEnumerable<EvtaVel.Data.Directory.DirectoryEntry>;
         }
 
         /// <summary>
@@ -597,7 +591,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
         /// </summary>
         public async Task<IEnumerable<DirectoryEntry>> GetDirectoryEntriesAsync(long directoryId, DirectoryElementType type, bool includeFiles = false)
         {
-            await CheckAccessToEntityAsync(new Data.Directory.Directory { Id = directoryId }, Operations.Read).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new EvtaVel.Data.Directory.Directory { Id = directoryId }, Operations.Read).ConfigureAwait(false);
 
             var dbEntries = await DirectoryEntryRepository
                 .GetQuery(_context, false, includeFiles)

@@ -389,7 +389,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
 
                 var validFileType = ValidateAndGetFileType(formFile.FileName, results, i);
 
-                if (!formFile.FileName.IsValidFileName())
+                if (!IoUtils.IsValidFileName(formFile.FileName))
                 {
                     results?.AddError(string.Format(_resourceManager.GetString("_MessageError_InvalidFileName_FileNameContainsInvalidCharacters"), formFile.FileName), new Calvora.EvtaVel.Files.File { Filename = formFile.FileName }, i);
                 }
@@ -567,7 +567,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                         {
                             directory = new DataGroup
                             {
-                                GroupType = DataGroupType.Page,
+                                GroupType = DataGroupType.OTHER,
                                 Name = directoryName,
                                 ParentGroup = dataGroupId
                             };
@@ -615,7 +615,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                     fileGroup = new FileGroup
                     {
                         Guid = Guid.NewGuid(),
-                        Status = FileStatus.Ok
+                        Status = FileStatus.Available
                     };
 
                     inputVersion = new FileGroupVersion
@@ -758,7 +758,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                     }
                     catch (Exception)
                     {
-                        file.Status = FileStatus.UploadFailed;
+                        file.Status = FileStatus.ConversionFailed;
                         results?.AddError(string.Format("Failed to read file"), file, index);
                         return null;
                     }
@@ -767,7 +767,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 if (validFileType.FileType == FileType.Image)
                 {
                     // Prepare file group versions
-                    var versionsToConvert = LibVipsImageConverter.PrepareVersions(fileGroup, inputVersion);
+                    var versionsToConvert = ImageConverterUtils.PrepareVersions(fileGroup, inputVersion);
 
                     if (versionsToConvert.Any(v => v.Name.StartsWith("thumbnail")) && imageConverter is IImageConverterWithQueue)
                     {
@@ -824,12 +824,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                     }
                 }
 
-                if (validFileType.FileType == FileType.Image && imageConverter != null && videoThumbnailProvider == null)
+                if (validFileType.FileType == FileType.Image && imageConverter != null && videoThumbnailProvider != null)
                 {
                     // Create thumbnail
                     try
                     {
-                        using (var thumbnailStream = await imageConverter.GetThumbnailAsync(localFilename).ConfigureAwait(false))
+                        using (var thumbnailStream = await videoThumbnailProvider.GetThumbnailAsync(localFilename, TimeSpan.Zero).ConfigureAwait(false))
                         {
                             var tempFilename = CreateTempFile();
                             using (var fileStream = File.OpenWrite(tempFilename))
@@ -873,7 +873,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
 
                 var saveResult = await repo.PersistAsync(file).ConfigureAwait(false);
 
-                if (saveResult.Result == SaveResultTypes.PersistFailed)
+                if (saveResult.Result == SaveResultTypes.Failed)
                 {
                     results?.AddError(string.Format(_resourceManager.GetString("_MessageError_FileSaveFailed"), filename), file, index);
                     return null;
@@ -909,7 +909,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                         }
                         catch (Exception ex)
                         {
-                            file.Status = FileStatus.UploadFailed;
+                            file.Status = FileStatus.ConversionFailed;
                             results?.AddError("Failed to convert file", file, index);
                             return null;
                         }
@@ -922,7 +922,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                         }
                         catch (Exception ex)
                         {
-                            file.Status = FileStatus.UploadFailed;
+                            file.Status = FileStatus.ConversionFailed;
                             results?.AddError("Failed to convert file", file, index);
                             return null;
                         }
@@ -979,7 +979,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
         private string GetFileProcessedFilename(string fileName)
         {
             var extension = Path.GetExtension(fileName);
-            fileName = fileName.MakeValidFileName();
+            fileName = IoUtils.MakeValidFileName(fileName);
 
             var fileExtension = SupportedFileExtensions.FirstOrDefault(f => f.Extension.Equals(extension, StringComparison.OrdinalIgnoreCase));
 
@@ -1222,7 +1222,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
 
         public Task<List<DataGroup>> GetDataGroupsByAccountGroup(long accountGroupId)
         {
-            return _hierarchyServices.GetDataGroupsByAccountGroup(accountGroupId, DataGroupType.Directory);
+            return _hierarchyServices.GetDataGroupsByAccountGroup(accountGroupId, DataGroupType.OTHER);
         }
 
         public async Task<StreamWithType> GetFileContent(long fileId, bool preferOriginal = false)
@@ -1271,7 +1271,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
         public async Task<DataGroup> GetDataGroup(long groupId)
         {
             var dataGroup = await _hierarchyServices.GetDataGroupById(groupId).ConfigureAwait(false);
-            if (dataGroup.GroupType == DataGroupType.Directory)
+            if (dataGroup.GroupType == DataGroupType.OTHER)
             {
                 return dataGroup;
             }
@@ -1469,7 +1469,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
             }
             else
             {
-                containers = containers.Where(s => s.Status == FileStoreContainerStatus.Enabled);
+                containers = containers.Where(s => s.Status == FileStoreContainerStatus.Available);
             }
 
             var contentType = default(string);
@@ -1481,7 +1481,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
             }
             if (contentType == null)
             {
-                _fileStoreManager.TryGetContentType(filename, ref contentType);
+                _fileStoreManager.TryGetContentType(filename, out contentType);
             }
 
             var savex = default(Exception);
@@ -1604,7 +1604,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
 
             if (await AreFilesInUseAsync(filesIds).ConfigureAwait(false))
             {
-                return DataGroupDeleteResult.FilesUsedByDevice;
+                return DataGroupDeleteResult.DATAGROUP_HAS_FILES_IN_USE;
             }
 
             foreach (var fileId in filesIds)
@@ -1612,7 +1612,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 await DeleteFileAsync(fileId).ConfigureAwait(false);
             }
 
-            return DataGroupDeleteResult.DirectoryOnly;
+            return DataGroupDeleteResult.OK;
         }
 
         public async Task<bool> AreFilesInUseAsync(IEnumerable<long> filesIds, bool ignorePlaylistsAndMessages = false, bool isUsedByPlayers = false)
@@ -1663,11 +1663,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
 
             if (!UpdateFileInfo(file, info, stream.Length))
             {
-                return (new SaveResult { Result = SaveResultTypes.PersistFailed }, 0);
+                return (new SaveResult { Result = SaveResultTypes.Failed }, 0);
             }
 
             var saveResult = await repo.PersistAsync(file).ConfigureAwait(false);
-            if (saveResult.Result == SaveResultTypes.PersistFailed)
+            if (saveResult.Result == SaveResultTypes.Failed)
             {
                 return (saveResult, 0);
             }
@@ -1689,7 +1689,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
 
             if (file == null)
             {
-                return (new SaveResult() { Result = SaveResultTypes.CopyFailed }, null);
+                return (new SaveResult() { Result = SaveResultTypes.Failed }, null);
             }
 
             var dataStore = await _fileStoreManager
@@ -1707,9 +1707,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 srcFileStoreThumbnailFile = await dataStore.GetFileAsync(file.RealThumbnailFileName).ConfigureAwait(false);
             }
 
-            if ((file == null || file.Status != FileStatus.Ok) && srcFileStoreFile == null)
+            if ((file == null || file.Status != FileStatus.Available) && srcFileStoreFile == null)
             {
-                return (new SaveResult() { Result = SaveResultTypes.CopyFailed }, null);
+                return (new SaveResult() { Result = SaveResultTypes.Failed }, null);
             }
 
             var fileCopy = new Calvora.EvtaVel.Files.File()
@@ -1724,14 +1724,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 AudioChannels = file.AudioChannels,
                 AudioSampleRate = file.AudioSampleRate,
                 Framerate = file.Framerate,
-                Status = FileStatus.Ok,
+                Status = FileStatus.Available,
                 ThumbnailFilename = file.ThumbnailFilename,
             };
 
             var result = await SaveFileAsync(fileCopy, validateAccess: validateAccess).ConfigureAwait(false);
 
             var copyStatus = default(CopyState);
-            if (result.Result != SaveResultTypes.PersistFailed)
+            if (result.Result != SaveResultTypes.Failed)
             {
                 if (srcFileStoreThumbnailFile != null)
                 {

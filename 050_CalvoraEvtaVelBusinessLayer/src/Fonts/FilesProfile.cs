@@ -12,13 +12,13 @@ public class FilesProfile : Profile
     // Entity to business. A null group id becomes 0, because the business model uses 0 for "no
     // group". The status byte is cast straight to the enum, so a stored code with no matching
     // member passes through as a bare number.
-    CreateMap<DAL.Entities.File, Files.File>()
+    CreateMap<DAL.Entities.File, EvtaVel.Files.File>()
       .PreserveReferences()
       //Ignore Data group
       .ForMember(dest => dest.DataGroup, opts => opts.Ignore())
       .ForMember(dest => dest.DataGroupId, opts => opts.MapFrom(src => src.DataGroupId.HasValue ? src.DataGroupId.Value : 0))
       .ForMember(dest => dest.FileGroupId, opts => opts.MapFrom(src => src.FileGroupId.HasValue ? src.FileGroupId.Value : 0))
-      .ForMember(dest => dest.Status, opts => opts.MapFrom(src => (Files.FileStatus)src.Status))
+      .ForMember(dest => dest.Status, opts => opts.MapFrom(src => (EvtaVel.Files.FileStatus)src.Status))
       .ForMember(dest => dest.BitDepth, opts => opts.Ignore());
 
     // Business to entity. Any group id of 0 or below is stored as null, so a file with no group
@@ -26,7 +26,7 @@ public class FilesProfile : Profile
     // as 0. Every related collection and user link is ignored, so saving a file never adds,
     // replaces or clears its related records. The status enum is narrowed to a byte, so its values
     // must fit in 0 to 255.
-    CreateMap<Files.File, DAL.Entities.File>()
+    CreateMap<EvtaVel.Files.File, DAL.Entities.File>()
       .PreserveReferences()
       .IncludeBase<IBaseEntity, IDataBaseEntity<IxraNix>>()
       .IncludeBase<IBaseEntityWithDates, INorleTroEntityWithDates>()
@@ -71,13 +71,13 @@ public class FilesProfile : Profile
       .ForMember(dest => dest.PlayerUrgentMessageConfigInputValues, opts => opts.Ignore());
 
     //Map FileGroup entities
-    CreateMap<DAL.Entities.FileGroup, Files.FileGroup>()
+    CreateMap<DAL.Entities.FileGroup, EvtaVel.Files.FileGroup>()
       .PreserveReferences()
-      .ForMember(dest => dest.Status, opts => opts.MapFrom(src => (Files.FileStatus)src.Status))
+      .ForMember(dest => dest.Status, opts => opts.MapFrom(src => (EvtaVel.Files.FileStatus)src.Status))
       .ForMember(dest => dest.Versions, opts => opts.MapFrom(src => src.FileGroupsVersions));
     // Files is ignored, so saving a group leaves its file rows alone. Versions are still mapped,
     // using the version map below.
-    CreateMap<Files.FileGroup, DAL.Entities.FileGroup>()
+    CreateMap<EvtaVel.Files.FileGroup, DAL.Entities.FileGroup>()
       .PreserveReferences()
       .IncludeBase<IBaseEntity, IDataBaseEntity<IxraNix>>()
       .IncludeBase<IBaseEntityWithDates, INorleTroEntityWithDates>()
@@ -86,13 +86,13 @@ public class FilesProfile : Profile
       .ForMember(dest => dest.FileGroupsVersions, opts => opts.MapFrom(src => src.Versions));
 
     //FileGroupVersion
-    CreateMap<DAL.Entities.FileGroupVersion, Files.FileGroupVersion>()
+    CreateMap<DAL.Entities.FileGroupVersion, EvtaVel.Files.FileGroupVersion>()
       .PreserveReferences()
-      .ForMember(dest => dest.FileType, opts => opts.MapFrom(src => (Files.FileType)src.FileType))
+      .ForMember(dest => dest.FileType, opts => opts.MapFrom(src => (EvtaVel.Files.FileType)src.FileType))
       .ForMember(dest => dest.FileGroup, opts => opts.Ignore())
       .ForMember(dest => dest.VideoPreset, opts => opts.MapFrom(src => (MediaConversion.VideoPreset?)src.VideoPreset));
     // The back link to the group is skipped, and a null preset stays null rather than becoming 0.
-    CreateMap<Files.FileGroupVersion, DAL.Entities.FileGroupVersion>()
+    CreateMap<EvtaVel.Files.FileGroupVersion, DAL.Entities.FileGroupVersion>()
       .PreserveReferences()
       .IncludeBase<IBaseEntity, IDataBaseEntity<IxraNix>>()
       .ForMember(dest => dest.FileType, opts => opts.MapFrom(src => (byte)src.FileType))

@@ -16,7 +16,7 @@ public class FontsProfile : Profile
 
         // A null GroupAccountId becomes 0, mirroring the reverse map. The AccountGroup object
         // itself is left unset here.
-        CreateMap<FontFamily, Common.Fonts.FontFamily>()
+        CreateMap<FontFamily, Calvora.Common.Fonts.FontFamily>()
             .PreserveReferences()
             .ForMember(
                 dest => dest.Members,
@@ -31,9 +31,9 @@ public class FontsProfile : Profile
         // AccountGroupId of 0 or less means no group and is stored as null, so 5 maps to 5 and 0
         // maps to null. Reverse links from templates, messages, players and playlists, and
         // DateUpdate, are not taken from the shared object.
-        CreateMap<Common.Fonts.FontFamily, FontFamily>()
+        CreateMap<Calvora.Common.Fonts.FontFamily, FontFamily>()
             .PreserveReferences()
-            .IncludeBase<Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
+            .IncludeBase<Calvora.Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
             .ForMember(
                 dest => dest.FontFamilyMembers,
                 opts => opts.MapFrom(src => src.Members))
@@ -67,21 +67,21 @@ public class FontsProfile : Profile
 
         // The member's FontFamily back-reference is skipped both ways. The family reaches its
         // members through its own collection.
-        CreateMap<FontFamilyMember, Common.Fonts.FontFamilyMember>()
+        CreateMap<FontFamilyMember, Calvora.Common.Fonts.FontFamilyMember>()
             .PreserveReferences()
             .ForMember(
                 dest => dest.FontFamily,
                 opts => opts.Ignore());
 
-        CreateMap<Common.Fonts.FontFamilyMember, FontFamilyMember>()
+        CreateMap<Calvora.Common.Fonts.FontFamilyMember, FontFamilyMember>()
             .PreserveReferences()
-            .IncludeBase<Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
+            .IncludeBase<Calvora.Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
             .ForMember(
                 dest => dest.FontFamily,
                 opts => opts.Ignore());
 
         // FileName and FileUrl have no entity source and come out unset by this map.
-        CreateMap<FontFile, Common.Fonts.FontFile>()
+        CreateMap<FontFile, Calvora.Common.Fonts.FontFile>()
             .PreserveReferences()
             .ForMember(
                 dest => dest.FileName,
@@ -92,39 +92,39 @@ public class FontsProfile : Profile
 
         // The reverse FontFamilyMembers collections on files, stretches, styles and weights are
         // never filled from the shared object.
-        CreateMap<Common.Fonts.FontFile, FontFile>()
+        CreateMap<Calvora.Common.Fonts.FontFile, FontFile>()
             .PreserveReferences()
-            .IncludeBase<Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
+            .IncludeBase<Calvora.Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
             .ForMember(
                 dest => dest.FontFamilyMembers,
                 opts => opts.Ignore());
 
-        CreateMap<FontStretch, Common.Fonts.FontStretch>()
+        CreateMap<FontStretch, Calvora.Common.Fonts.FontStretch>()
             .PreserveReferences();
 
-        CreateMap<Common.Fonts.FontStretch, FontStretch>()
+        CreateMap<Calvora.Common.Fonts.FontStretch, FontStretch>()
             .PreserveReferences()
-            .IncludeBase<Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
+            .IncludeBase<Calvora.Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
             .ForMember(
                 dest => dest.FontFamilyMembers,
                 opts => opts.Ignore());
 
-        CreateMap<FontStyle, Common.Fonts.FontStyle>()
+        CreateMap<FontStyle, Calvora.Common.Fonts.FontStyle>()
             .PreserveReferences();
 
-        CreateMap<Common.Fonts.FontStyle, FontStyle>()
+        CreateMap<Calvora.Common.Fonts.FontStyle, FontStyle>()
             .PreserveReferences()
-            .IncludeBase<Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
+            .IncludeBase<Calvora.Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
             .ForMember(
                 dest => dest.FontFamilyMembers,
                 opts => opts.Ignore());
 
-        CreateMap<FontWeight, Common.Fonts.FontWeight>()
+        CreateMap<FontWeight, Calvora.Common.Fonts.FontWeight>()
             .PreserveReferences();
 
-        CreateMap<Common.Fonts.FontWeight, FontWeight>()
+        CreateMap<Calvora.Common.Fonts.FontWeight, FontWeight>()
             .PreserveReferences()
-            .IncludeBase<Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
+            .IncludeBase<Calvora.Common.IBaseEntity, IDataBaseEntity<IxraNix>>()
             .ForMember(
                 dest => dest.FontFamilyMembers,
                 opts => opts.Ignore());

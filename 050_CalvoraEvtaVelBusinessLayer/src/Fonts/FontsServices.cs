@@ -10,11 +10,9 @@ using Calvora.Common;
 using Calvora.Common.Fonts;
 using Calvora.Common.DataHandler;
 using Calvora.DAL;
-using Calvora.DAL.Common;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using Calvora.EvtaVel.BusinessLayer.Templates;
-using Calvora.EvtaVel.BusinessLayer.Tools;
 using Calvora.EvtaVel.BusinessLayer.Util;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.Data.Directory;
@@ -251,7 +249,7 @@ public class FontsServices:EvvavioBaseServices
 
         //now let's look for a server to store it.
         //we will try to use the first one
-        var containers = (await _fileStoreManager.GetContainerInstancesByName(FileStoreBaseContainersName.Fonts).ConfigureAwait(false)).Where(i => i.Status == FileStoreContainerStatus.Running);
+        var containers = (await _fileStoreManager.GetContainerInstancesByName(FileStoreBaseContainersName.Fonts).ConfigureAwait(false)).Where(i => i.Status == FileStoreContainerStatus.Available);
         IFileStoreFile storedFile = null;
         Exception lastException = null;
         foreach (var container in containers)
@@ -643,7 +641,7 @@ public class FontsServices:EvvavioBaseServices
                 foreach (var entry in directoryEntries)
                 {
 
-                    var entryModel = (entry as IBaseEntity);
+                    var entryModel = (entry as BaseEntity);
                     System.Type type = entryModel.GetType();
                     var description = type.GetProperty("DescriptionEn")?.GetValue(entryModel)?.ToString();
                     List<long> fonts = new List<long>();
@@ -665,7 +663,7 @@ public class FontsServices:EvvavioBaseServices
                         {
                             _context.DirectoryEntriesFontFamilies.Add(new DAL.Entities.DirectoryEntriesFontFamilies
                             {
-                                EntityState = Calvora.Common.EntityState.New,
+                                EntityState = Calvora.Common.EntityState.Added,
                                 DirectoryEntryId = entryModel.Id,
                                 FontFamilyId = font
                             });
@@ -716,7 +714,7 @@ public class FontsServices:EvvavioBaseServices
                     {
                         _context.MessageItemFontFamilies.Add(new DAL.Entities.MessageItemFontFamilies
                         {
-                            EntityState = Calvora.Common.EntityState.New,
+                            EntityState = Calvora.Common.EntityState.Added,
                             MessageItemId = messageItem.Id,
                             FontFamilyId = fontFam
                         });
@@ -774,7 +772,7 @@ public class FontsServices:EvvavioBaseServices
                     {
                         _context.PlayerDisplayTemplatesFontFamilies.Add(new DAL.Entities.PlayerDisplayTemplatesFontFamilies
                         {
-                            EntityState = Calvora.Common.EntityState.New,
+                            EntityState = Calvora.Common.EntityState.Added,
                             PlayerDisplayTemplateId = displayLink.Id,
                             FontFamilyId = fontFam
                         });
@@ -811,7 +809,7 @@ public class FontsServices:EvvavioBaseServices
                     {
                         _context.TemplatesFontFamilies.Add(new DAL.Entities.TemplatesFontFamilies
                         {
-                            EntityState = Calvora.Common.EntityState.New,
+                            EntityState = Calvora.Common.EntityState.Added,
                             TemplateId = template.Id,
                             FontFamilyId = font
                         });
@@ -868,7 +866,7 @@ public class FontsServices:EvvavioBaseServices
                     {
                         _context.PlaylistElementsFontFamilies.Add(new DAL.Entities.PlaylistElementsFontFamilies
                         {
-                            EntityState = Calvora.Common.EntityState.New,
+                            EntityState = Calvora.Common.EntityState.Added,
                             PlaylistElementId = clip.Id,
                             FontFamilyId = fontFam
                         });
@@ -925,7 +923,7 @@ public class FontsServices:EvvavioBaseServices
                     {
                         _context.PlayerUrgentMessageConfigsFontFamilies.Add(new DAL.Entities.PlayerUrgentMessageConfigsFontFamilies
                         {
-                            EntityState = Calvora.Common.EntityState.New,
+                            EntityState = Calvora.Common.EntityState.Added,
                             PlayerUrgentMessageConfigId = urgentMessage.Id,
                             FontFamilyId = fontFam
                         });

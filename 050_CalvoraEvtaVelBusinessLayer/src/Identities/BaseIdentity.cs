@@ -2,7 +2,12 @@ using Calvora.Common;
 using Calvora.Common.Fonts;
 using Calvora.Common.Hierarchy;
 using Calvora.Common.Logging;
-using Calvora.DAL.Entities;
+using GroupAccount = Calvora.DAL.Entities.GroupAccount;
+using GroupObjectSpecialPermission = Calvora.DAL.Entities.GroupObjectSpecialPermission;
+using IxraNix = Calvora.DAL.Entities.IxraNix;
+using PlaylistElement = Calvora.DAL.Entities.PlaylistElement;
+using TemplateDatasource = Calvora.DAL.Entities.TemplateDatasource;
+using UserObjectSpecialPermission = Calvora.DAL.Entities.UserObjectSpecialPermission;
 using Calvora.EvtaVel.Alerts;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Players;
@@ -231,12 +236,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
             return DefaultHandleRequirementAsync(context, requirement);
         }
 
-        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Data.Messages.MessageCollection resource)
+        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Calvora.EvtaVel.Data.Messages.MessageCollection resource)
         {
             return DefaultHandleRequirementAsync(context, requirement);
         }
 
-        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Data.Transport.TransportMessageCollection resource)
+        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Calvora.EvtaVel.Data.Transport.TransportMessageCollection resource)
         {
             return DefaultHandleRequirementAsync(context, requirement);
         }
@@ -256,12 +261,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
             return DefaultHandleRequirementAsync(context, requirement);
         }
 
-        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Files.File resource)
+        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Calvora.EvtaVel.Files.File resource)
         {
             return DefaultHandleRequirementAsync(context, requirement);
         }
 
-        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Files.FileGroup resource)
+        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Calvora.EvtaVel.Files.FileGroup resource)
         {
             return DefaultHandleRequirementAsync(context, requirement);
         }
@@ -416,7 +421,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
             return DefaultHandleRequirementAsync(context, requirement);
         }
 
-        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Directory resource)
+        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Calvora.EvtaVel.Data.Directory.Directory resource)
         {
             return DefaultHandleRequirementAsync(context, requirement);
         }
@@ -426,7 +431,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
             return DefaultHandleRequirementAsync(context, requirement);
         }
 
-        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Schedule resource)
+        public virtual Task HandleRequirementAsync(AuthorizationHandlerContext context, JalbeNorAuthorizationRequirement requirement, Calvora.EvtaVel.Data.Schedule.Schedule resource)
         {
             return DefaultHandleRequirementAsync(context, requirement);
         }
@@ -654,7 +659,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
 
             switch (permissionObjectType)
             {
-                case ObjectPermissionsObjectType.Player:
+                case ObjectPermissionsObjectType.PLAYER:
                     DAL.Entities.Player player = await context.Players.Where(p => p.Id == permissionObjectId)
                         .Include(p => p.Site)
                         .ThenInclude(p => p.GroupAccount)
@@ -676,7 +681,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                         }
                     }
                     break;
-                case ObjectPermissionsObjectType.DataGroup:
+                case ObjectPermissionsObjectType.FOLDER:
                     DAL.Entities.DataGroup folder = await context.Datagroups.Where(p => p.Id == permissionObjectId).FirstOrDefaultAsync().ConfigureAwait(false);
                     if (folder != null)
                     {
@@ -689,7 +694,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                     }
                     break;
 
-                case ObjectPermissionsObjectType.Playlist:
+                case ObjectPermissionsObjectType.PLAYLIST:
                     Calvora.DAL.Entities.Playlist playlist = await context.Playlists.Where(p => p.Id == permissionObjectId).FirstOrDefaultAsync().ConfigureAwait(false);
                     if (playlist != null)
                     {
@@ -698,7 +703,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
 
                     break;
 
-                case ObjectPermissionsObjectType.Clip:
+                case ObjectPermissionsObjectType.CLIP:
                     // The Playlist navigation is loaded because AddPlaylistToGraph reads its Id
                     // and DataGroupId.
                     PlaylistElement clip = await context.PlaylistElements.Where(p => p.Id == permissionObjectId)
@@ -717,7 +722,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                     }
                     break;
 
-                case ObjectPermissionsObjectType.MessageCollection:
+                case ObjectPermissionsObjectType.MESSAGE_COLLECTION:
                     // AccountGroup is eager-loaded since ParseUpwardHierarchy dereferences it for
                     // Deleted, Id and ParentGroup. The same holds for the other GroupAccount
                     // includes below.
@@ -731,12 +736,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                         parentGroup = await ParseUpwardHierarchy(messageCollection.AccountGroup, root, context, true).ConfigureAwait(false);
                         if (parentGroup != null)
                         {
-                            graph = new AccessGraph(parentGroup, messageCollection.Name, messageCollection.Id, false, typeof(Data.Messages.MessageCollection));
+                            graph = new AccessGraph(parentGroup, messageCollection.Name, messageCollection.Id, false, typeof(Calvora.EvtaVel.Data.Messages.MessageCollection));
                             parentGroup.Add(graph);
                         }
                     }
                     break;
-                case ObjectPermissionsObjectType.TransportMessageCollection:
+                case ObjectPermissionsObjectType.TRANSPORT_MESSAGE_COLLECTION:
                     DAL.Entities.TransportMessageCollection transportMessageCollection = await context.TransportMessageCollections
                         .Where(p => p.Id == permissionObjectId)
                         .Include(p => p.AccountGroup)
@@ -747,12 +752,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                         parentGroup = await ParseUpwardHierarchy(transportMessageCollection.AccountGroup, root, context, true).ConfigureAwait(false);
                         if (parentGroup != null)
                         {
-                            graph = new AccessGraph(parentGroup, transportMessageCollection.Name, transportMessageCollection.Id, false, typeof(Data.Transport.TransportMessageCollection));
+                            graph = new AccessGraph(parentGroup, transportMessageCollection.Name, transportMessageCollection.Id, false, typeof(Calvora.EvtaVel.Data.Transport.TransportMessageCollection));
                             parentGroup.Add(graph);
                         }
                     }
                     break;
-                case ObjectPermissionsObjectType.FontFamily:
+                case ObjectPermissionsObjectType.FONTFAMILY:
                     DAL.Entities.FontFamily fontFamily = await context.FontFamilies.Where(p => p.Id == permissionObjectId)
                         .Include(f => f.GroupAccount)
                         .FirstOrDefaultAsync().ConfigureAwait(false);
@@ -767,7 +772,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                     }
 
                     break;
-                case ObjectPermissionsObjectType.LoginProvider:
+                case ObjectPermissionsObjectType.LOGINPROVIDER:
                     DAL.Entities.LoginProvider loginProvider = await context.LoginProviders
                         .Where(p => p.Id == permissionObjectId)
                         .Include(f => f.GroupAccount)
@@ -783,7 +788,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                         }
                     }
                     break;
-                case ObjectPermissionsObjectType.Role:
+                case ObjectPermissionsObjectType.ROLE:
                     DAL.Entities.Role role = await context.Roles.Where(p => p.Id == permissionObjectId)
                         .Include(f => f.GroupAccount)
                         .FirstOrDefaultAsync().ConfigureAwait(false);
@@ -797,7 +802,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                         }
                     }
                     break;
-                case ObjectPermissionsObjectType.TemplateDatasource:
+                case ObjectPermissionsObjectType.DATASOURCE:
                     TemplateDatasource datasource = await context.TemplateDatasources.Where(p => p.Id == permissionObjectId)
                         .Include(f => f.GroupAccount)
                         .FirstOrDefaultAsync().ConfigureAwait(false);
@@ -842,7 +847,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                     DAL.Entities.DataGroup playlistFolder = await context.Datagroups.Where(p => p.Id == playlist.DataGroupId).FirstOrDefaultAsync().ConfigureAwait(false);
                     AccessGraphNode parentFolder = await AddParentFolderToGraph(playlistFolder, parentGroup, context, groupPermission, userPermission).ConfigureAwait(false);
                     playlistGraph = new AccessGraph(parentFolder, playlist.Name, playlist.Id, false, typeof(Playlist.PlaylistDefinition));
-                    ParseFinalPermissionForNode(playlistGraph, parentFolder, playlist.Id, ObjectPermissionsObjectType.Playlist, groupPermission, userPermission);
+                    ParseFinalPermissionForNode(playlistGraph, parentFolder, playlist.Id, ObjectPermissionsObjectType.PLAYLIST, groupPermission, userPermission);
                     parentFolder.Add(playlistGraph);
                 }
             }
@@ -963,7 +968,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                         .ConfigureAwait(false);
                     AccessGraphNode grandParent = await AddParentFolderToGraph(parent, parentGroup, context, groupPermission, userPermission).ConfigureAwait(false);
                     parentFolder = new AccessGraph(grandParent, folder.Name, folder.Id, false, typeof(Calvora.Common.DataGroup));
-                    ParseFinalPermissionForNode(parentFolder, grandParent, folder.Id, ObjectPermissionsObjectType.DataGroup, groupPermission, userPermission);
+                    ParseFinalPermissionForNode(parentFolder, grandParent, folder.Id, ObjectPermissionsObjectType.FOLDER, groupPermission, userPermission);
                     grandParent.Add(parentFolder);
                 }
                 else if (folder.GroupAccountId != null)

@@ -1,7 +1,7 @@
 using Calvora.Common;
 using Calvora.Common.Hierarchy;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
-using Calvora.DAL.Entities;
+using IxraNix = Calvora.DAL.Entities.IxraNix;
 using Calvora.EvtaVel.Alerts;
 using System.Security.Claims;
 using Calvora.EvtaVel.Products.Player;

@@ -1,15 +1,14 @@
 namespace Calvora.EvtaVel.BusinessLayer.Identities;
 
 using Authorizations;
-using Common.Fonts;
-using Common.Hierarchy;
-using DAL.Entities;
-using Data.Messages;
-using Data.Parkings;
-using Data.Schedule;
-using Display;
-using Display.Preview;
-using Files;
+using Calvora.Common.Fonts;
+using Calvora.Common.Hierarchy;
+using Calvora.EvtaVel.Data.Messages;
+using Calvora.EvtaVel.Data.Parkings;
+using Calvora.EvtaVel.Data.Schedule;
+using Calvora.EvtaVel.Display;
+using Calvora.EvtaVel.Display.Preview;
+using Calvora.EvtaVel.Files;
 using Handlers;
 using EvtaVel.Alerts;
 using EvtaVel.Products.Player;
@@ -24,6 +23,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using Template;
 using IAuthorizationHandler = Calvora.EvtaVel.BusinessLayer.Identities.Handlers.IAuthorizationHandler;
+using IxraNix = Calvora.DAL.Entities.IxraNix;
+// The qualified names below mean the model namespaces, not this project's namespaces of the same name.
+using Common = Calvora.Common;
+using Data = Calvora.EvtaVel.Data;
+using Display = Calvora.EvtaVel.Display;
+using Components = Calvora.EvtaVel.Components;
+using TextToSpeech = Calvora.EvtaVel.TextToSpeech;
+using Transport = Calvora.EvtaVel.Transport;
 
 /// <summary>
 /// Represents an identity with handlers
@@ -392,28 +399,25 @@ public abstract class IdentityWithHandlers : BaseIdentity, IHandlerFactory
             // of such a group fails.
             switch(resource.GroupType)
             {
-                case Common.DataGroupType.ColorTheme:
+                case Common.DataGroupType.colorThemes:
                     hasPermission = CheckPermission("Templates.ColorThemeAdmin", requirement);
                     break;
-                case Common.DataGroupType.Playlist:
+                case Common.DataGroupType.playlists:
                     hasPermission = CheckPermission("Playlists.CreateFolders", requirement);
                     break;
-                case Common.DataGroupType.PlaylistAccess:
-                    hasPermission = CheckPermission("Playlists.ManagePlaylistAccess", requirement);
-                    break;
-                case Common.DataGroupType.Scenario:
+                case Common.DataGroupType.scenarios:
                     hasPermission = CheckPermission("Playlists.DisplayScenarioManagement", requirement);
                     break;
-                case Common.DataGroupType.Template:
+                case Common.DataGroupType.templates:
                     hasPermission = CheckPermission("Templates.EditTemplate", requirement);
                     break;
-                case Common.DataGroupType.DataProvider:
+                case Common.DataGroupType.dataproviders:
                     hasPermission = CheckPermission("DataProvider.Management", requirement);
                     break;
-                case Common.DataGroupType.MessageDisplayGroupCollection:
+                case Common.DataGroupType.transportdisplaygroupcollections:
                     hasPermission = CheckPermission("Transport.ManageMessageDisplayGroupCollections", requirement);
                     break;
-                case Common.DataGroupType.MessageLibrary:
+                case Common.DataGroupType.transportmessagecollections:
                     hasPermission = CheckPermission("Transport.ManageMessageLibraries", requirement);
                     break;
             }   

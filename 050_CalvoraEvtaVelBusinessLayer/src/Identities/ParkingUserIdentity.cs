@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.Data.Parkings;
 using Microsoft.AspNetCore.Authorization;
-using Operations = Calvora.EvtaVel.BusinessLayer.Authorizations.Operations;
 namespace Calvora.EvtaVel.BusinessLayer.Identities;
 
 /// <summary>

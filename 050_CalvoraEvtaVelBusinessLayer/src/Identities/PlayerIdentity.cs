@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
+using PlayerHeartbeat = Calvora.EvtaVel.BusinessLayer.Players.PlayerHeartbeat;
 
 namespace Calvora.EvtaVel.BusinessLayer.Identities
 {
@@ -50,7 +51,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities
         {
             // The site is included because its GroupAccountId picks the account the hierarchy walk
             // starts from.
-            Player player = await context.Players
+            Calvora.DAL.Entities.Player player = await context.Players
                               .AsNoTracking()
                               .Include(p => p.Site)
                               .FirstOrDefaultAsync(p => p.Id == this.Id)

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 
-using static Calvora.EvtaVel.BusinessLayer.Authorizations.AuthorizationPolicyConstants;
 
 namespace Calvora.EvtaVel.BusinessLayer.Identities
 {

@@ -6,9 +6,9 @@ using Calvora.DAL.Utils;
 using Calvora.EvtaVel.BusinessLayer.Alerts;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Identities;
-using Calvora.EvtaVel.BusinessLayer.Licences.LicencesTypesPermissions;
-using Calvora.EvtaVel.Common;
-using Calvora.EvtaVel.Common.Cache;
+using static Calvora.EvtaVel.BusinessLayer.Licences.LicencesTypesPermissions;
+using Calvora.EvtaVel.BusinessLayer.Licences;
+using Calvora.EvtaVel.Alerts;
 using Calvora.EvtaVel.Utils.Hierarchy;
 using Microsoft.EntityFrameworkCore;
 using System;
@@ -307,35 +307,35 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities
             {
                 if (group.HasFreeTrialLicence)
                 {
-                    licences.Add(LicenceTypes.FREE);
+                    licences.Add(LicenceTypes.FreeTrial);
                 }
                 if (group.HasStarterLicence)
                 {
-                    licences.Add(LicenceTypes.STARTER);
+                    licences.Add(LicenceTypes.Starter);
                 }
                 if (group.HasProLicence)
                 {
-                    licences.Add(LicenceTypes.PRO);
+                    licences.Add(LicenceTypes.Pro);
                 }
                 if (group.HasPremiumLicence)
                 {
-                    licences.Add(LicenceTypes.PREMIUM);
+                    licences.Add(LicenceTypes.Premium);
                 }
                 if (group.HasRealEstateStarterLicence)
                 {
-                    licences.Add(LicenceTypes.REAL_ESTATE_STARTER);
+                    licences.Add(LicenceTypes.RealEstateStarter);
                 }
                 if (group.HasRealEstateProLicence)
                 {
-                    licences.Add(LicenceTypes.REAL_ESTATE_PRO);
+                    licences.Add(LicenceTypes.RealEstatePro);
                 }
                 if (group.HasRealEstatePremiumLicence)
                 {
-                    licences.Add(LicenceTypes.REAL_ESTATE_PREMIUM);
+                    licences.Add(LicenceTypes.RealEstatePremium);
                 }
                 if (group.HasRealEstateInteractiveLicence)
                 {
-                    licences.Add(LicenceTypes.REAL_ESTATE_INTERACTIVE);
+                    licences.Add(LicenceTypes.RealEstateInteractive);
                 }
             }
 
@@ -352,14 +352,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities
                 return licencePermissions.Any(l => licencesValues.Contains(l.LicenceTypeId) && l.LicencePermissionId == licencePermissionValue);
             }
 
-            userAccessGraph.HasFreeTrialLicence = licencesValues.Contains((long)LicenceTypes.FREE);
-            userAccessGraph.HasStarterLicence = licencesValues.Contains((long)LicenceTypes.STARTER);
-            userAccessGraph.HasProLicence = licencesValues.Contains((long)LicenceTypes.PRO);
-            userAccessGraph.HasPremiumLicence = licencesValues.Contains((long)LicenceTypes.PREMIUM);
-            userAccessGraph.HasRealEstateStarterLicence = licencesValues.Contains((long)LicenceTypes.REAL_ESTATE_STARTER);
-            userAccessGraph.HasRealEstateProLicence = licencesValues.Contains((long)LicenceTypes.REAL_ESTATE_PRO);
-            userAccessGraph.HasRealEstatePremiumLicence = licencesValues.Contains((long)LicenceTypes.REAL_ESTATE_PREMIUM);
-            userAccessGraph.HasRealEstateInteractiveLicence = licencesValues.Contains((long)LicenceTypes.REAL_ESTATE_INTERACTIVE);
+            userAccessGraph.HasFreeTrialLicence = licencesValues.Contains((long)LicenceTypes.FreeTrial);
+            userAccessGraph.HasStarterLicence = licencesValues.Contains((long)LicenceTypes.Starter);
+            userAccessGraph.HasProLicence = licencesValues.Contains((long)LicenceTypes.Pro);
+            userAccessGraph.HasPremiumLicence = licencesValues.Contains((long)LicenceTypes.Premium);
+            userAccessGraph.HasRealEstateStarterLicence = licencesValues.Contains((long)LicenceTypes.RealEstateStarter);
+            userAccessGraph.HasRealEstateProLicence = licencesValues.Contains((long)LicenceTypes.RealEstatePro);
+            userAccessGraph.HasRealEstatePremiumLicence = licencesValues.Contains((long)LicenceTypes.RealEstatePremium);
+            userAccessGraph.HasRealEstateInteractiveLicence = licencesValues.Contains((long)LicenceTypes.RealEstateInteractive);
 
             userAccessGraph.LicenceCanUseReporting = LicenceAllows(LicencesTypesPermissionsTypes.REPORTING);
             userAccessGraph.LicenceCanUseWayfinding = LicenceAllows(LicencesTypesPermissionsTypes.WAYFINDDING);
@@ -420,7 +420,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities
         private async Task AddGroupChildrenToGraph(AccessGraphNode parentGraph, long parentGroupId, AccessGraph root, IxraNix context)
         {
             var children = await DALUtils.GetGroupAccountsHierarchy(context, parentGroupId, false).ConfigureAwait(false);
-            var groupAccountIds = children.Select(g => g.Id).ToList();
+            var groupAccountIds = children.Select(g => (long)g.Id).ToList();
             var groupAccounts = await context.GroupAccounts.Where(g => groupAccountIds.Contains(g.Id)).ToDictionaryAsync(g => g.Id, g => g).ConfigureAwait(false);
             // Entries without a parent are not attached here.
             foreach (var child in children.Where(c => c.ParentGroup != null))

@@ -7,7 +7,6 @@ namespace Calvora.EvtaVel.BusinessLayer.Licences
     using Calvora.Common.DataHandler;
     using Calvora.Common.Hierarchy;
     using Calvora.Common.Utils;
-    using Calvora.EvtaVel.Common;
     using Identities;
     using Microsoft.AspNetCore.Authorization;
     using Microsoft.EntityFrameworkCore;
@@ -17,6 +16,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Licences
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
+    using CommonUtils = Calvora.Common.Utils.CommonUtils;
 
     public class LicencesServices(
         IxraNix context,

@@ -27,5 +27,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Logs
             
             await logsServices.SaveLogs(logs).ConfigureAwait(false);
         }
+
+        /// <summary>
+        /// The server has no session of its own: logs without one are saved without a session.
+        /// </summary>
+        protected override ApplicationSession GetDefaultSession() => null;
     }
 }

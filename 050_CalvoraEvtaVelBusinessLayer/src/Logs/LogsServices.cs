@@ -124,13 +124,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Logs
         public async Task<ApplicationSession?> GetSession(long id)
         {
             // The stub carries only the id, so the check runs before the session is loaded.
-            await this.CheckAccessToEntityAsync(new ApplicationSession() { Id = id }, Operations.Read, doCheckEntityStates: false).ConfigureAwait(false);
+            await this.CheckAccessToEntityAsync(new ApplicationSession() { Id = id }, Operations.Read).ConfigureAwait(false);
             return (await _repositoryProvider.GetRepository(typeof(ApplicationSession)).GetAsync(id).ConfigureAwait(false) as ApplicationSession);
         }
 
         public async Task<Calvora.Common.Logging.Log?> GetLog(long logId)
         {
-            await this.CheckAccessToEntityAsync(new Calvora.Common.Logging.Log() { Id = logId }, Operations.Read, doCheckEntityStates: false).ConfigureAwait(false);
+            await this.CheckAccessToEntityAsync(new Calvora.Common.Logging.Log() { Id = logId }, Operations.Read).ConfigureAwait(false);
             return (await _repositoryProvider.GetRepository(typeof(Calvora.Common.Logging.Log)).GetAsync(logId).ConfigureAwait(false) as Calvora.Common.Logging.Log);
         }
 
@@ -248,7 +248,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Logs
                 if (dbSession == null)
                     return false;
                 _mapper.Map(dbSession, session);
-                await this.CheckAccessToEntityAsync(session, Operations.Update, doCheckEntityStates: false).ConfigureAwait(false);
+                await this.CheckAccessToEntityAsync(session, Operations.Update).ConfigureAwait(false);
                 // TryAdd does nothing if another request cached this Guid first.
                 _ = SessionCache.TryAdd(session.Guid, dbSession.Id);
             }

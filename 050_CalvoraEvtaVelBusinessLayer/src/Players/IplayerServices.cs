@@ -2,12 +2,9 @@ using AutoMapper;
 using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
-using Calvora.EvtaVel.BusinessLayer.Configurations;
 using Calvora.EvtaVel.BusinessLayer.Data.Messages;
 using Calvora.EvtaVel.BusinessLayer.Identities;
-using Calvora.EvtaVel.BusinessLayer.Logging;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
-using Calvora.EvtaVel.BusinessLayer.Playlists.Validators;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Messages;
 using Calvora.EvtaVel.Display;
@@ -28,16 +25,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Players;
 /// playlists, clips, messages and urgent messages. The crawler and player info are fields, so
 /// settings made by one call stay on this instance for the next.
 /// </summary>
-public  class IplayerServices(IEvvavioIdentityProvider evvavioIdentityProvider, ILogger<IplayerServices> logger, IRepositoryProvider repositoryProvider, IMapper mapper, IConfigurationProvider configurationProvider, ILoggingServices loggingServices, IServiceProvider services) : EvvavioBaseServices(evvavioIdentityProvider, logger, repositoryProvider, mapper, configurationProvider, loggingServices) {
+public  class IplayerServices(Calvora.DAL.Entities.IxraNix context, Microsoft.AspNetCore.Authorization.IAuthorizationService authorizationService, IRepositoryProvider repositoryProvider, IMapper mapper, IServiceProvider services) : EvvavioBaseServices(context, authorizationService, mapper, repositoryProvider: repositoryProvider) {
 	/// <summary>
 	/// PlayerId is overwritten by most entry points before crawling.
 	/// </summary>
 	private readonly PlayerInfo _playerInfo = new();
-	private readonly EntitiesCrawler _entitiesCrawler = new(Context, mapper);
+	private readonly EntitiesCrawler _entitiesCrawler = new();
 	private readonly IDefinitionProvider _definitionProvider = services.GetRequiredService<IDefinitionProvider>();
-	private readonly PlayersServices playersServices = new(evvavioIdentityProvider, logger, repositoryProvider, mapper, configurationProvider, loggingServices, services);
-	private readonly UrgentMessageServices urgentMessageServices = new(evvavioIdentityProvider, logger, repositoryProvider, mapper, configurationProvider, loggingServices, services);
-	private readonly PlaylistServices _playlistServices = new(evvavioIdentityProvider, logger, repositoryProvider, mapper, configurationProvider, loggingServices, services, services.GetRequiredService<PlaylistValidators>());
+	private readonly PlayersServices playersServices = ActivatorUtilities.CreateInstance<PlayersServices>(services);
+	private readonly UrgentMessageServices urgentMessageServices = ActivatorUtilities.CreateInstance<UrgentMessageServices>(services);
+	private readonly PlaylistServices _playlistServices = ActivatorUtilities.CreateInstance<PlaylistServices>(services);
 
 	public bool IncludeDataProviders { get; set; }
 
@@ -301,9 +298,9 @@ public  class IplayerServices(IEvvavioIdentityProvider evvavioIdentityProvider, 
 		await ((DefinitionProvider)_definitionProvider).SaveDisplayInCache(preview).ConfigureAwait(false);
 		Dictionary<IBaseEntity, List<IBaseEntity>> relatedCache = EntitiesCrawler.GetAllRelatedEntities(preview.GetDisplayDefinition(), true);
 		// Exact type comparison, so subclasses of File, FileGroup or FontFamily are not collected.
-		List<Files.File> files = [.. relatedCache.Where(e => e.Key.GetType() == typeof(Files.File)).Select(f => f.Key as Files.File)];
+		List<Calvora.EvtaVel.Files.File> files = [.. relatedCache.Where(e => e.Key.GetType() == typeof(Calvora.EvtaVel.Files.File)).Select(f => f.Key as Calvora.EvtaVel.Files.File)];
 		List<FileGroup> fileGroups = [.. relatedCache.Where(e => e.Key.GetType() == typeof(FileGroup)).Select(f => f.Key as FileGroup)];
-		var fonts = relatedCache.Keys.Where(v => v.GetType() == typeof(Common.Fonts.FontFamily)).Select(f => f as Common.Fonts.FontFamily).ToList();
+		var fonts = relatedCache.Keys.Where(v => v.GetType() == typeof(Calvora.Common.Fonts.FontFamily)).Select(f => f as Calvora.Common.Fonts.FontFamily).ToList();
 		PlayerData pData = await _definitionProvider.GetPlayerDataAsync(preview.DummyDisplayId, true, filePath).ConfigureAwait(false);
 
 		foreach (Clip clip in clips) { 
@@ -360,17 +357,17 @@ public  class IplayerServices(IEvvavioIdentityProvider evvavioIdentityProvider, 
 
 		await ((DefinitionProvider)_definitionProvider).SaveDisplayInCache(preview).ConfigureAwait(false);
 
-		_ = EntitiesCrawler.GetAllRelatedEntities(preview.GetDisplayDefinition(), true).Keys.Where(v => v.GetType() == typeof(Common.Fonts.FontFamily)).ToList();
+		_ = EntitiesCrawler.GetAllRelatedEntities(preview.GetDisplayDefinition(), true).Keys.Where(v => v.GetType() == typeof(Calvora.Common.Fonts.FontFamily)).ToList();
 
 
 		PlayerData pData = await _definitionProvider.GetPlayerDataAsync(preview.DummyDisplayId, true, filePath).ConfigureAwait(false);
 
-		var files = new List<Files.File>();
+		var files = new List<Calvora.EvtaVel.Files.File>();
 		var fileGroups = new List<FileGroup>();
 		foreach (UrgentMessageConfig urgentMessage in urgentMessages)
 		{
 			update.AddUrgentMessage(urgentMessage);
-			files.AddRange([.. EntitiesCrawler.GetAllRelatedEntities(urgentMessage, true).Where(e => e.Key.GetType() == typeof(Files.File)).Select(f => f.Key as Files.File)]);
+			files.AddRange([.. EntitiesCrawler.GetAllRelatedEntities(urgentMessage, true).Where(e => e.Key.GetType() == typeof(Calvora.EvtaVel.Files.File)).Select(f => f.Key as Calvora.EvtaVel.Files.File)]);
 			fileGroups.AddRange([.. EntitiesCrawler.GetAllRelatedEntities(urgentMessage, true).Where(e => e.Key.GetType() == typeof(FileGroup)).Select(f => f.Key as FileGroup)]);
 		}
 		update.AddDatasources(pData.DataWrapper);
@@ -445,7 +442,7 @@ public  class IplayerServices(IEvvavioIdentityProvider evvavioIdentityProvider, 
 			await ((DefinitionProvider)_definitionProvider).SaveDisplayInCache(previewDisplay).ConfigureAwait(false);
 
 			DisplayDefinition display = previewDisplay.GetDisplayDefinition();
-			_ = EntitiesCrawler.GetAllRelatedEntities(display, true).Keys.Where(v => v.GetType() == typeof(Common.Fonts.FontFamily)).ToList();
+			_ = EntitiesCrawler.GetAllRelatedEntities(display, true).Keys.Where(v => v.GetType() == typeof(Calvora.Common.Fonts.FontFamily)).ToList();
 			// Every zone playlist of every template link is checked, each with its own empty path.
 			if (display?.TemplateLinks?.Count > 0) {
 				foreach (DisplayTemplateLink tLink in display.TemplateLinks) {
@@ -465,5 +462,5 @@ public  class IplayerServices(IEvvavioIdentityProvider evvavioIdentityProvider, 
 	/// File paths are built from the configured base URLs instead of a caller-supplied
 	/// IplayerFilePath.
 	/// </summary>
-	internal async Task<IplayerDefinition> _GetDisplayDefinitionAsync(long id) => await _definitionProvider.GetPlayerDefinitionAsync(id, new IplayerFilePath(await GetEvvavioFilesBaseUrls().ConfigureAwait(false))).ConfigureAwait(false);
+	internal async Task<IplayerDefinition> _GetDisplayDefinitionAsync(long id) => await _definitionProvider.GetPlayerDefinitionAsync(id, new IplayerFilePath { FilesBaseUrlPerInstances = await GetEvvavioFilesBaseUrls().ConfigureAwait(false) }).ConfigureAwait(false);
 }

@@ -5,7 +5,6 @@ using Calvora.DAL;
 using Calvora.DAL.Entities;
 using Microsoft.EntityFrameworkCore;
 using Calvora.EvtaVel.BusinessLayer.Common;
-using Calvora.EvtaVel.Iplayer.Models;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {

@@ -10,20 +10,28 @@ using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.MotionDetection;
-using Calvora.EvtaVel.Notifications;
 using Calvora.EvtaVel.Products;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.Transport;
 using Calvora.EvtaVel.TextToSpeech;
-using Calvora.Messaging;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
-using static Calvora.EvtaVel.BizObjectConstants;
+using PlayerDisplayOnOffSchedule = Calvora.EvtaVel.Data.Schedule.PlayerDisplayOnOffSchedule;
+using PlayerUpgradeSchedule = Calvora.EvtaVel.Data.Schedule.PlayerUpgradeSchedule;
+using PlayerPassword = Calvora.EvtaVel.Products.Player.PlayerPassword;
+using Site = Calvora.EvtaVel.Products.Site;
+using ScheduleEntry = Calvora.EvtaVel.Data.Schedule.ScheduleEntry;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {
+    using Schedule = Calvora.EvtaVel.Data.Schedule.Schedule;
     public partial class PlayersServices : EvvavioBaseServices
     {
+        /// <summary>
+        /// Zips of log files go under the player's folder of the LogFiles store, one per upload.
+        /// </summary>
+        private const string LOG_FILES_CONTAINER_NAME_FORMAT = "players/{0}/LogFiles {0} {1:yyyy-MM-dd HHmmss}.zip";
+
         public async Task<MotionDetectionComponent> GetMotionDetectionComponentConfigurationAsync(long targetDisplayModelId, long targetComponentId)
         {
             var mdComponentId = await _context.MotionDetectionComponentConfigs
@@ -45,7 +53,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             await CheckAccessToEntityAsync(new TextToSpeechComponent { Id = id }, Operations.Read).ConfigureAwait(false);
 
             var tts = await _repositoryProvider.GetRepository(typeof(TextToSpeechComponent))
-                .GetAsync(id: id).ConfigureAwait(false);
+                .GetAsync(id).ConfigureAwait(false);
 
             return tts as TextToSpeechComponent;
         }
@@ -70,7 +78,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             await CheckAccessToEntityAsync(new TransportComponent { Id = id }, Operations.Read).ConfigureAwait(false);
 
             var transport = await _repositoryProvider.GetRepository(typeof(TransportComponent))
-                .GetAsync(id: id).ConfigureAwait(false);
+                .GetAsync(id).ConfigureAwait(false);
 
             return transport as TransportComponent;
         }
@@ -95,7 +103,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             await CheckAccessToEntityAsync(new WebFrameComponent { Id = id }, Operations.Read).ConfigureAwait(false);
 
             var webComponent = await _repositoryProvider.GetRepository(typeof(WebFrameComponent))
-                .GetAsync(id: id).ConfigureAwait(false);
+                .GetAsync(id).ConfigureAwait(false);
 
             return webComponent as WebFrameComponent;
         }
@@ -104,7 +112,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             await CheckAccessToEntityAsync(new DirectoryComponent { Id = id }, Operations.Read).ConfigureAwait(false);
 
             var directoryComponent = await _repositoryProvider.GetRepository(typeof(DirectoryComponent))
-                .GetAsync(id: id).ConfigureAwait(false);
+                .GetAsync(id).ConfigureAwait(false);
 
             return directoryComponent as DirectoryComponent;
         }
@@ -146,73 +154,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
             var mappedDisplays = await _repositoryProvider
                 .GetRepositoryRelated(typeof(PlayerDefinition), typeof(List<DisplayDefinition>))
-                .GetAsync(id: playerId).ConfigureAwait(false) as IEnumerable<DisplayDefinition>;
+                .GetAsync(playerId).ConfigureAwait(false) as IEnumerable<DisplayDefinition>;
 
             return mappedDisplays;
-        }
-        public async Task<PlayerDefinition> GetPlayerAsync(long playerId, bool includeDisplays = false, bool includeMaintenances = false, bool includeSpecs = false, bool includeThresholdsConfiguration = false, bool includeSite = false)
-        {
-            var mappedPlayer = await _repositoryProvider.GetRepository(typeof(PlayerDefinition))
-                .GetAsync(id: playerId).ConfigureAwait(false) as PlayerDefinition;
-
-            if (mappedPlayer is not null)
-            {
-                await CheckAccessToEntityAsync(mappedPlayer, Operations.Read).ConfigureAwait(false);
-            }
-
-            if (includeDisplays)
-            {
-                var mappedDisplays = (await _repositoryProvider
-                    .GetRepositoryRelated(typeof(PlayerDefinition), typeof(List<DisplayDefinition>))
-                    .GetAsync(id: playerId).ConfigureAwait(false) as IEnumerable<DisplayDefinition>).ToList();
-
-                if (mappedPlayer is not null)
-                {
-                    mappedPlayer.Displays = mappedDisplays;
-                }
-            }
-
-            if (includeSite)
-            {
-                var site = await GetSiteByPlayerAsync(playerId).ConfigureAwait(false);
-                if (mappedPlayer is not null)
-                {
-                    mappedPlayer.Site = site;
-                    mappedPlayer.SiteId = site?.Id;
-                }
-            }
-
-            if (includeMaintenances)
-            {
-                await SetPlayerMaintenancesAsync(mappedPlayer).ConfigureAwait(false);
-            }
-
-            if (includeSpecs)
-            {
-                var specs = _mapper.Map<PlayerAdvanceDetails>(await _context.PlayerAdvanceDetails
-                    .Where(d => d.PlayerId == playerId)
-                    .FirstOrDefaultAsync().ConfigureAwait(false));
-
-                if (mappedPlayer is not null)
-                {
-                    mappedPlayer.Specs = specs;
-                    mappedPlayer.PotentialUpgradeDate = specs?.PotentialUpgradeDate;
-                }
-            }
-
-            if (includeThresholdsConfiguration)
-            {
-                var thresholdsConfig = _mapper.Map<PlayerThresholdsConfiguration>(await _context.PlayerThresholdsConfigurations
-                    .Where(d => d.PlayerId == playerId)
-                    .FirstOrDefaultAsync().ConfigureAwait(false));
-
-                if (mappedPlayer is not null)
-                {
-                    mappedPlayer.ThresholdsConfig = thresholdsConfig;
-                }
-            }
-
-            return mappedPlayer;
         }
         public async Task<List<PlayerDefinition>> GetPlayersByAccountGroupAsync(long accountId)
         {
@@ -260,13 +204,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
             var mappedSchedule = await _repositoryProvider
                 .GetRepository(typeof(Schedule))
-                .GetAsync(id: schedule.ScheduleId).ConfigureAwait(false);
+                .GetAsync(schedule.ScheduleId).ConfigureAwait(false);
 
             var playerDisplayOnOffSchedule = mappedSchedule as PlayerDisplayOnOffSchedule;
 
             playerDisplayOnOffSchedule.Entries = (await _repositoryProvider
                 .GetRepositoryRelated(typeof(Schedule), typeof(List<ScheduleEntry>))
-                .GetAsync(id: playerDisplayOnOffSchedule.Id).ConfigureAwait(false) as IEnumerable<ScheduleEntry>).ToList();
+                .GetAsync(playerDisplayOnOffSchedule.Id).ConfigureAwait(false) as IEnumerable<ScheduleEntry>).ToList();
 
             return playerDisplayOnOffSchedule;
         }
@@ -285,7 +229,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
             var mappedSchedule = await _repositoryProvider
                 .GetRepository(typeof(Schedule))
-                .GetAsync(id: schedule.ScheduleId).ConfigureAwait(false);
+                .GetAsync(schedule.ScheduleId).ConfigureAwait(false);
 
             var playerUpgradeSchedule = mappedSchedule as PlayerUpgradeSchedule;
 
@@ -293,7 +237,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             {
                 playerUpgradeSchedule.Entries = (await _repositoryProvider
                     .GetRepositoryRelated(typeof(Schedule), typeof(List<ScheduleEntry>))
-                    .GetAsync(id: playerUpgradeSchedule.Id).ConfigureAwait(false) as IEnumerable<ScheduleEntry>).ToList();
+                    .GetAsync(playerUpgradeSchedule.Id).ConfigureAwait(false) as IEnumerable<ScheduleEntry>).ToList();
             }
 
             return playerUpgradeSchedule;
@@ -303,7 +247,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             await CheckAccessToEntityAsync(new PlayerDefinition { Id = playerId }, Operations.Read).ConfigureAwait(false);
 
             var playerPasswords = await _repositoryProvider.GetRepositoryRelated(typeof(PlayerDefinition), typeof(List<PlayerPassword>))
-                .GetAsync(id: playerId).ConfigureAwait(false) as IEnumerable<PlayerPassword>;
+                .GetAsync(playerId).ConfigureAwait(false) as IEnumerable<PlayerPassword>;
 
             return playerPasswords;
         }
@@ -312,7 +256,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             await CheckAccessToEntityAsync(new PlayerPassword { Id = passwordId }, Operations.Read).ConfigureAwait(false);
             var playerPassword = await _repositoryProvider
                 .GetRepository(typeof(PlayerPassword))
-                .GetAsync(id: passwordId).ConfigureAwait(false) as PlayerPassword;
+                .GetAsync(passwordId).ConfigureAwait(false) as PlayerPassword;
 
             return playerPassword;
         }
@@ -322,7 +266,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
             var persistResult = await _repositoryProvider
                 .GetRepository(typeof(PlayerPassword))
-                .PersistAsync(playerPassword, relatedEntities: null, callPostPersistRules: true).ConfigureAwait(false);
+                .PersistAsync(playerPassword, null, true).ConfigureAwait(false);
 
             return persistResult;
         }
@@ -334,7 +278,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
             var deleteResult = await _repositoryProvider
                 .GetRepository(typeof(PlayerPassword))
-                .DeleteAsync(password, callPostDeleteRules: true).ConfigureAwait(false);
+                .DeleteAsync(password, true).ConfigureAwait(false);
 
             return deleteResult;
         }
@@ -342,12 +286,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
         {
             if (zipFileStream.Length > 0)
             {
-                var containerName = string.Format(LOG_FILES_CONTAINER_NAME_FORMAT, playerId).Replace("toDelete_", string.Empty);
+                var containerName = string.Format(LOG_FILES_CONTAINER_NAME_FORMAT, playerId, DateTimeOffset.Now).Replace("toDelete_", string.Empty);
 
-                await _evtaVelAzureStorageService.PersistAsync(containerName, zipFileStream).ConfigureAwait(false);
+                var container = await _fileStoreManager.GetContainerByName(Calvora.ServerFileStore.FileStoreBaseContainersName.LogFiles).ConfigureAwait(false);
+                await container.UploadStreamAsync(zipFileStream, containerName, "application/zip").ConfigureAwait(false);
             }
 
-            return new SaveResult { Success = true };
+            return new SaveResult { Result = SaveResultTypes.Created };
         }
         public async Task<DeleteResult> DeletePlayerAsync(long playerId)
         {
@@ -357,7 +302,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
             var deleteResult = await _repositoryProvider
                 .GetRepository(typeof(PlayerDefinition))
-                .DeleteAsync(player, callPostDeleteRules: true).ConfigureAwait(false);
+                .DeleteAsync(player, true).ConfigureAwait(false);
 
             return deleteResult;
         }
@@ -369,7 +314,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
             var deleteResult = await _repositoryProvider
                 .GetRepository(typeof(Site))
-                .DeleteAsync(site, callPostDeleteRules: true).ConfigureAwait(false);
+                .DeleteAsync(site, true).ConfigureAwait(false);
 
             return deleteResult;
         }
@@ -386,7 +331,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             await CheckAccessToEntityAsync(new DisplayTemplateLink { Id = linkId }, Operations.Read).ConfigureAwait(false);
             var components = await _repositoryProvider
                 .GetRepositoryRelated(typeof(DisplayTemplateLink), typeof(List<TemplateComponentConfiguration>))
-                .GetAsync(id: linkId).ConfigureAwait(false) as IEnumerable<TemplateComponentConfiguration>;
+                .GetAsync(linkId).ConfigureAwait(false) as IEnumerable<TemplateComponentConfiguration>;
 
             return components;
         }

@@ -1,14 +1,11 @@
 using AutoMapper;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Common;
-using Calvora.EvtaVel.BusinessLayer.Models.Common;
 using Calvora.EvtaVel.BusinessLayer.Repositories;
-using Calvora.EvtaVel.BusinessLayer.Utils;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Products;
 using Calvora.EvtaVel.Products.Player;
-using Calvora.EvtaVel.Utils.Misc;
 using Calvora.ServerFileStore;
 
 using Microsoft.EntityFrameworkCore;
@@ -22,22 +19,16 @@ using System.Threading.Tasks;
 
 using Calvora.Common.Utils;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
-using Calvora.EvtaVel.BusinessLayer.MediaConversion.FFmpeg;
 using Calvora.Common;
-using Calvora.DAL.Common.Models;
 using Calvora.DAL.Utils;
-using Calvora.EvtaVel.BusinessLayer.Models.Misc;
 
 using Calvora.DAL;
 using System.Transactions;
 using Calvora.EvtaVel.Utils;
-using Calvora.EvtaVel.Components.Utils;
-using Calvora.EvtaVel.Products.Content;
-using Calvora.EvtaVel.Products.WhatsAppCommands;
-using Calvora.EvtaVel.Aps;
 using Calvora.Common.DataHandler;
-using Calvora.EvtaVel.Config;
 using Microsoft.Extensions.Logging;
+using Microsoft.AspNetCore.Authorization;
+using PlayerAdvanceDetails = Calvora.EvtaVel.Products.Player.PlayerAdvanceDetails;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {
@@ -92,7 +83,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
         {
             // The access check comes first, so the related repository is queried only after it
             // passes.
-            await CheckAccessToEntityAsync(new DisplayTemplateLink() { Id = linkId }, Operations.Read, checkUserAuthorization: false).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new DisplayTemplateLink() { Id = linkId }, Operations.Read, ignorePermissions: true).ConfigureAwait(false);
 
             var repo = _repositoryProvider.GetRepositoryRelated(typeof(DisplayTemplateLink), typeof(List<DisplayTemplateDynamicField>));
 
@@ -136,7 +127,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
         public async Task<IEnumerable<Players.PlayerDisplayScreenshot>> GetPlayerDisplayScreenshotsAsync(long playerId, int maxNumber = 10)
         {
-            await CheckAccessToEntityAsync(new Players.PlayerDefinition { Id = playerId }, Operations.Read, checkUserAuthorization: false).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new Players.PlayerDefinition { Id = playerId }, Operations.Read, ignorePermissions: true).ConfigureAwait(false);
 
             var playerDisplayScreenshots = new List<Players.PlayerDisplayScreenshot>();
             // Newest first by Id, capped at maxNumber. A maxNumber of 0 yields an empty list.
@@ -155,7 +146,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
         #region HEALTH
         public async Task<IEnumerable<PlayerHealth>> GetPlayerHealths(long playerId, int maxNumber = 10)
         {
-            await CheckAccessToEntityAsync(new PlayerDefinition { Id = playerId }, Operations.Read, checkUserAuthorization: false).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new PlayerDefinition { Id = playerId }, Operations.Read, ignorePermissions: true).ConfigureAwait(false);
 
             var playerHealths = new List<PlayerHealth>();
             // Newest first by Id, capped at maxNumber. A maxNumber of 0 yields an empty list.
@@ -170,9 +161,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
         public async Task<IEnumerable<PlayerHealth>> GetPlayerHealths(long playerId, DateTime from, DateTime to)
         {
-            await CheckAccessToEntityAsync(new PlayerDefinition { Id = playerId }, Operations.Read, checkUserAuthorization: false).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new PlayerDefinition { Id = playerId }, Operations.Read, ignorePermissions: true).ConfigureAwait(false);
 
-            var playerHealths = await _context.GetPlayerHealthReadingsByDatePeriod(playerId, from, to).ConfigureAwait(false);
+            var playerHealths = await GetPlayerStatusAsync(playerId, from, to).ConfigureAwait(false);
 
             return playerHealths;
         }
@@ -192,13 +183,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             if (playerId > 0)
             {
                 // Si nos dicen el player ID, lo cargamos y comprobamos qué tiene acceso de lectura a él
-                await CheckAccessToEntityAsync(new Players.PlayerDefinition { Id = playerId }, Operations.Read, checkUserAuthorization: false).ConfigureAwait(false);
+                await CheckAccessToEntityAsync(new Players.PlayerDefinition { Id = playerId }, Operations.Read, ignorePermissions: true).ConfigureAwait(false);
                 playerIds.Add(playerId);
             }
             else if (siteId > 0)
             {
                 // Si no nos indican el player pero sí el sitio, cargamso los players para ese sitio
-                await CheckAccessToEntityAsync(new global::Calvora.EvtaVel.Products.Site { Id = siteId }, Operations.Read, checkUserAuthorization: false).ConfigureAwait(false);
+                await CheckAccessToEntityAsync(new global::Calvora.EvtaVel.Products.Site { Id = siteId }, Operations.Read, ignorePermissions: true).ConfigureAwait(false);
                 // The site branch leaves out players flagged Deleted.
                 playerIds = await _context.Players.Where(p => !p.Deleted && p.SiteId == siteId).Select(p => p.Id).ToListAsync().ConfigureAwait(false);
             }
@@ -206,7 +197,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             {
                 // Si no nos indican el sitio ni el player, cargamos todos los dispositivos de la cuenta de grupo
                 await CheckAccessToAccountGroup(accountGroupId, Operations.Read).ConfigureAwait(false);
-                playerIds = await _context.GetAllPlayersIdsBelowAccountGroupAsync(accountGroupId).ConfigureAwait(false);
+                playerIds = await DALUtils.GetAllPlayersIdsBelowAccountGroupAsync(_context, accountGroupId).ConfigureAwait(false);
             }
             return playerIds;
         }
@@ -220,21 +211,21 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             if (playerId > 0)
             {
                 // Si nos dicen el player ID, lo cargamos y comprobamso qué tiene acceso de lectura a él
-                await CheckAccessToEntityAsync(new Players.PlayerDefinition { Id = playerId }, Operations.Read, checkUserAuthorization: false).ConfigureAwait(false);
-                dbPlayers = await PlayerDefinitionRepository.GetQuery(_context, forUpdate: false).Where(p => p.Id == playerId).ToListAsync().ConfigureAwait(false);
+                await CheckAccessToEntityAsync(new Players.PlayerDefinition { Id = playerId }, Operations.Read, ignorePermissions: true).ConfigureAwait(false);
+                dbPlayers = await PlayerDefinitionRepository.GetQuery(_context).Where(p => p.Id == playerId).ToListAsync().ConfigureAwait(false);
             }
             else if (siteId > 0)
             {
                 // Si no nos indican el player pero sí el sitio, cargamso los players para ese sitio
-                await CheckAccessToEntityAsync(new global::Calvora.EvtaVel.Products.Site { Id = siteId }, Operations.Read, checkUserAuthorization: false).ConfigureAwait(false);
-                dbPlayers = await PlayerDefinitionRepository.GetQuery(_context, forUpdate: false).Where(p => p.SiteId == siteId).ToListAsync().ConfigureAwait(false);
+                await CheckAccessToEntityAsync(new global::Calvora.EvtaVel.Products.Site { Id = siteId }, Operations.Read, ignorePermissions: true).ConfigureAwait(false);
+                dbPlayers = await PlayerDefinitionRepository.GetQuery(_context).Where(p => p.SiteId == siteId).ToListAsync().ConfigureAwait(false);
             }
             else if (accountGroupId > 0)
             {
                 // Si no nos indican el sitio ni el player, cargamos todos los dispositivos de la cuenta de grupo
                 await CheckAccessToAccountGroup(accountGroupId, Operations.Read).ConfigureAwait(false);
-                var playerIds = await _context.GetAllPlayersIdsBelowAccountGroupAsync(accountGroupId).ConfigureAwait(false);
-                dbPlayers = await PlayerDefinitionRepository.GetQuery(_context, forUpdate: false).Where(p => playerIds.Contains(p.Id)).ToListAsync().ConfigureAwait(false);
+                var playerIds = await DALUtils.GetAllPlayersIdsBelowAccountGroupAsync(_context, accountGroupId).ConfigureAwait(false);
+                dbPlayers = await PlayerDefinitionRepository.GetQuery(_context).Where(p => playerIds.Contains(p.Id)).ToListAsync().ConfigureAwait(false);
             }
 
             // This stays null unless includeSiteName is set. The && below keeps TryGetValue from
@@ -319,17 +310,17 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             if (includePlayerNames)
             {
                 var playerIdsInHealth = dbHealths.Select(h => h.PlayerId).Distinct().ToList();
-                playerNames = await _context.Players.Where(p => playerIdsInHealth.Contains(p.Id)).ToDictionaryAsync(p => p.Id, p => p.Name).ConfigureAwait(false);
+                playerNames = await _context.Players.Where(p => playerIdsInHealth.Contains(p.Id)).ToDictionaryAsync(p => p.Id, p => p.Description).ConfigureAwait(false);
             }
 
             foreach (var dbHealth in dbHealths)
             {
                 var health = _mapper.Map<PlayerHealth>(dbHealth);
                 // Names are looked up only for players that have a returned reading; a missing
-                // Players row leaves PlayerName unset.
+                // Players row leaves PlayerDescription unset.
                 if (playerNames != null && playerNames.TryGetValue(health.PlayerId, out var playerName))
                 {
-                    health.PlayerName = playerName;
+                    health.PlayerDescription = playerName;
                 }
                 playerHealths.Add(health);
             }
@@ -378,7 +369,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             if (includePlayerNames)
             {
                 var playerIdsInScreeenshots = dbScreenshots.Select(s => s.PlayerId).Distinct().ToList();
-                playerNames = await _context.Players.Where(p => playerIdsInScreeenshots.Contains(p.Id)).ToDictionaryAsync(p => p.Id, p => p.Name).ConfigureAwait(false);
+                playerNames = await _context.Players.Where(p => playerIdsInScreeenshots.Contains(p.Id)).ToDictionaryAsync(p => p.Id, p => p.Description).ConfigureAwait(false);
             }
 
             foreach (var dbScreenshot in dbScreenshots)
@@ -386,7 +377,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 var screenshot = _mapper.Map<Players.PlayerDisplayScreenshot>(dbScreenshot);
                 if (playerNames != null && playerNames.TryGetValue(screenshot.PlayerId, out var playerName))
                 {
-                    screenshot.PlayerName = playerName;
+                    screenshot.PlayerDescription = playerName;
                 }
                 playerDisplayScreenshots.Add(screenshot);
             }
@@ -472,7 +463,7 @@ SELECT v.* from @list l INNER JOIN PlayerDisplayScreenshots v ON v.Id = l.Id
         public async Task<PlayerAdvanceDetails> GetAdvanceDetailsAsync(long playerId)
         {
             var player = new Players.PlayerDefinition() { Id = playerId };
-            await CheckAccessToEntityAsync(player, Operations.Read, checkUserAuthorization: false).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(player, Operations.Read, ignorePermissions: true).ConfigureAwait(false);
 
             // The details are keyed by the player Id. If the repository returns something other
             // than PlayerAdvanceDetails, the result is null.
@@ -482,7 +473,7 @@ SELECT v.* from @list l INNER JOIN PlayerDisplayScreenshots v ON v.Id = l.Id
         public async Task<SaveResult> SaveAdvanceDetailsAsync(PlayerAdvanceDetails playerAdvanceDetails)
         {
             // Access is checked against the details object itself before it is persisted.
-            await CheckAccessToEntityAsync(playerAdvanceDetails, Operations.CreateOrUpdate, checkUserAuthorization: false).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(playerAdvanceDetails, Operations.CreateOrUpdate, ignorePermissions: true).ConfigureAwait(false);
 
             return await _repositoryProvider.GetRepository(typeof(PlayerAdvanceDetails)).PersistAsync(playerAdvanceDetails).ConfigureAwait(false);
         }

@@ -3,27 +3,15 @@ using Calvora.Common;
 using Calvora.EvtaVel.Alerts;
 using Calvora.EvtaVel.BusinessLayer.Alerts;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
-using Calvora.EvtaVel.BusinessLayer.Authorizations.Formats;
 using Calvora.EvtaVel.BusinessLayer.Identity;
-using Calvora.EvtaVel.Client;
-using Calvora.EvtaVel.Data.Format;
-using Calvora.EvtaVel.Directory;
-using Calvora.EvtaVel.Directory.Player.Components;
 using Calvora.EvtaVel.Display;
-using Calvora.EvtaVel.Display.Layer;
 using Calvora.EvtaVel.Display.Preview;
-using Calvora.EvtaVel.IPlayer.Controllers;
 using Calvora.EvtaVel.MotionDetection;
 using Calvora.EvtaVel.Products;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.TextToSpeech;
-using Calvora.Common.DataHandler.Enum;
 using Calvora.DAL;
-using Calvora.DAL.Common;
-using Calvora.DAL.Common.Entities;
-using Calvora.DAL.Common.Entities.Authentication;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Players.Criteria;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using System;
@@ -32,6 +20,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using PlayerActivationPin = Calvora.EvtaVel.Products.Player.PlayerActivationPin;
+using PlayerActivationSerial = Calvora.EvtaVel.Products.Player.PlayerActivationSerial;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {
@@ -294,7 +284,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
         throw new AuthorizationException("PlayerActivationLink", "", Operations.Update);
       }
 
-      return await _ValidatePreviewLinkAsync(identifier, type).ConfigureAwait(false);
+      return await GetPlayerIdByLinkAsync(identifier, type).ConfigureAwait(false);
     }
 
     /// <summary>
@@ -398,7 +388,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
       // The repository is chosen by the Data.Directory component type, matching the parameter
       // type.
-      return await this._repositoryProvider.GetRepository(typeof(Data.Directory.DirectoryComponent)).PersistAsync(directoryComponent, resourcesToDelete).ConfigureAwait(false);
+      return await this._repositoryProvider.GetRepository(typeof(Calvora.EvtaVel.Data.Directory.DirectoryComponent)).PersistAsync(directoryComponent, resourcesToDelete).ConfigureAwait(false);
     }
 
     public async Task<SaveResult> SaveMotionDetectionComponentAsync(MotionDetectionComponent directoryComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
@@ -416,7 +406,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
       await this.CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete).ConfigureAwait(false);
 
-      return await this._repositoryProvider.GetRepository(typeof(TextToSpeech.TextToSpeechComponent)).PersistAsync(directoryComponent, resourcesToDelete).ConfigureAwait(false);
+      return await this._repositoryProvider.GetRepository(typeof(Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent)).PersistAsync(directoryComponent, resourcesToDelete).ConfigureAwait(false);
     }
   }
 }

@@ -21,15 +21,14 @@ using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 using EvvavioEntities = Calvora.DAL.Entities.IxraNix;
+using PartnerForm = Calvora.Common.PartnerForm;
+using PlayerActivationPin = Calvora.DAL.Entities.PlayerActivationPin;
+using PlayerActivationSerial = Calvora.DAL.Entities.PlayerActivationSerial;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {
     public partial class PlayersServices : EvvavioBaseServices
     {
-        public Calvora.EvtaVel.BusinessLayer.Playlists.PlaylistServices _playlistServices
-        {
-            get;
-        }
 
         public async Task<SaveResult> SaveTransportComponentAsync(TransportComponent directoryComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
@@ -81,11 +80,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
         private async Task<bool> ValidatePlayerConfiguration(long playerId, string platform)
         {
-            PlayerConfiguration playerConfiguration = await _context.PlayerConfiguration.FirstOrDefaultAsync(p => p.PlayerId == playerId);
+            // The player's type is its ProductType; the generic Player type accepts any platform.
+            var playerType = (Calvora.EvtaVel.Products.ProductTypes)await _context.Players.Where(p => p.Id == playerId).Select(p => p.ProductType).FirstOrDefaultAsync();
 
-            if (playerConfiguration != null  && playerConfiguration.PlayerType != null)
+            if (playerType != Calvora.EvtaVel.Products.ProductTypes.Player)
             {
-                if (playerConfiguration.PlayerType.Name.ToLower() != platform.ToLower())
+                if (playerType.ToString().ToLower() != platform.ToLower())
                     return false;
             }
 
@@ -118,47 +118,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             return new PlayerActivationPinResult(false, "ERR_INVALID_SERIAL: failed to validate serial");
         }
 
-        private async Task<string> ActivatePlayerAsync(long playerId)
-        {
-            PlayerConfiguration configuration = await _context.PlayerConfiguration.FirstOrDefaultAsync(pc => pc.PlayerId == playerId).ConfigureAwait(false);
-
-            if(configuration == null)
-            {
-                configuration = new PlayerConfiguration()
-                {
-                    PlayerId = playerId
-                };
-
-                _context.PlayerConfiguration.Add(configuration);
-                await _context.SaveChangesAsync();
-            }
-
-            configuration.ActivationDateTime = new DateTimeOffset?(DateTimeOffset.Now);
-            await _context.SaveChangesAsync().ConfigureAwait(false);
-
-            return "SUCCESS";
-        }
 
 
-        /// <summary>
-        /// Validates and registers a display preview link
-        /// </summary>
-        /// <param name="identifier">The link id</param>
-        internal async Task<PlayerActivationLinkResult> _ValidatePreviewLinkAsync(string identifier, string linkType)
-        {
-            string trimmedGuid = identifier.Replace("-", "").ToLower();
-
-            PlayerDisplayPreviewLink dbLink = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<PlayerDisplayPreviewLink>((IQueryable<PlayerDisplayPreviewLink>)this._context.PlayerDisplayPreviewLinks, (Expression<Func<PlayerDisplayPreviewLink, bool>>)(p => p.Guid == trimmedGuid), new CancellationToken()).ConfigureAwait(false);
-            if (dbLink == null)
-                return new PlayerActivationLinkResult(false, "ERR_INVALID_LINK: Invalid link");
-
-            if (!string.IsNullOrEmpty(linkType) && dbLink.Platform != linkType)
-                return new PlayerActivationLinkResult(false, "ERR_INVALID_LINK_TYPE: Invalid link type");
-
-            dbLink.LastUsedDate = new DateTimeOffset?(DateTimeOffset.Now);
-            await this._context.SaveChangesAsync(new CancellationToken()).ConfigureAwait(false);
-            return new PlayerActivationLinkResult(true, dbLink.PlayerDisplay.PlayerId);
-        }
 
         /// <summary>
         /// Gets the player id from guid on new id link
@@ -263,7 +224,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             IEnumerable<IFileStoreContainer> containersResult = await this._fileStoreManager.GetContainerInstancesByName(FileStoreBaseContainersName.Screenshots).ConfigureAwait(false);
             byte? storageInstanceId = new byte?();
             Exception lastException = (Exception)null;
-            foreach (IFileStoreContainer container in containersResult.Where<IFileStoreContainer>((Func<IFileStoreContainer, bool>)(s => s.Status == FileStoreContainerStatus.Active)))
+            foreach (IFileStoreContainer container in containersResult.Where<IFileStoreContainer>((Func<IFileStoreContainer, bool>)(s => s.Status == FileStoreContainerStatus.Available)))
             {
                 try
                 {

@@ -14,23 +14,18 @@ using Calvora.EvtaVel.BusinessLayer.Identities;
 using Calvora.EvtaVel.BusinessLayer.Licences;
 using Calvora.EvtaVel.BusinessLayer.Players;
 using Calvora.EvtaVel.BusinessLayer.Util;
-using Calvora.EvtaVel.BusinessLayer.Util.Email;
-using Calvora.EvtaVel.Common;
 using Calvora.EvtaVel.Data.Messages;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Products;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.Products.Player.Alerts;
-using Calvora.EvtaVel.UIConfig;
-using Calvora.EvtaVel.Users;
 using Calvora.DAL;
-using Calvora.DAL.Configurations;
-using Calvora.DAL.InfluxDb;
 using Calvora.DAL.Entities;
-using Calvora.DAL.Enums;
 using Calvora.ServerFileStore;
 using Microsoft.EntityFrameworkCore;
+using PlayerActivationSerial = Calvora.DAL.Entities.PlayerActivationSerial;
+using PlayerActivationPin = Calvora.DAL.Entities.PlayerActivationPin;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {
@@ -54,7 +49,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
       EntitiesMapping mapping = null, bool monitorCopy = false, bool activateCopy = false)
     {
       // obtain the source player to copy
-      PlayerDefinition player = await this.GetPlayerAsync(sourcePlayerId, false, false, false, false, throwExceptionWhenDeleted: false).ConfigureAwait(false);
+      PlayerDefinition player = await this.GetPlayerAsync(sourcePlayerId, false, false, false, false).ConfigureAwait(false);
 
       // A zero target site means the copy stays on the source player's site.
       if (targetSiteId == 0)
@@ -137,7 +132,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
       //stop player activation when no available licences in the targetSiteId
       if (player.Active && player.LicenceTypeId > 0 && player.UseDedicatedLicence)
       {
-        var availableLicences = (await this._hierarchyServices.GetAvailableLicencesInGroup(targetAccountGroupId).ConfigureAwait(false)).Available;
+        var availableLicences = (await this._hierarchyServices.GetAvailableLicencesInGroup(targetAccountGroupId).ConfigureAwait(false)).Item1;
         // A licence type that is missing from the dictionary counts the same as zero available.
         if (!availableLicences.TryGetValue((LicenceTypes)player.LicenceTypeId, out int qty) || qty == 0)
         {
@@ -149,7 +144,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
       SaveResult res = await this.SavePlayerAsync(player).ConfigureAwait(false);
 
       // Only an Error result throws. Any other result returns the player.
-      if (res.Result == SaveResultTypes.Error)
+      if (res.Result == SaveResultTypes.Failed)
       {
         throw new InvalidOperationException("Failed to save player");
       }
@@ -322,7 +317,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
           _context.Alerts.Add(new Calvora.DAL.Entities.Alert
           {
             AlertCode = (int)alert.AlertCode,
-            AlertStatus = (byte)AlertStatus.Set,
+            AlertStatus = (byte)AlertStatus.Active,
             CreationDate = DateTimeOffset.Now,
             Details = alert.SerializeDetails(),
             LastRefresh = DateTimeOffset.Now,
@@ -364,16 +359,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
     public async Task SaveLogFileAsync(long playerId, string type, DateOnly date, Stream fileStream, string inputContentEncoding = null)
     {
       PlayerDefinition player = new PlayerDefinition() { Id = playerId };
-      string checkType;
+      Operations checkType;
       switch (type)
       {
-        // Debug, error and system logs share one permission. Traffic logs need their own, and any
-        // other type throws before the access check.
+        // A log file is inserted into the player, whatever its type; any other type throws before
+        // the access check.
         case "dbg" or "error" or "sys":
-          checkType = Authorizations.Operations.CreateLogFile;
+          checkType = Authorizations.Operations.InsertInto;
           break;
         case "traffic":
-          checkType = Authorizations.Operations.CreateTrafficLogFile;
+          checkType = Authorizations.Operations.InsertInto;
           break;
         default:
           throw new ArgumentException("Invalid type");
@@ -390,24 +385,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
       // date, then .txt.
       var serverLogFile = $"players/{playerId}/{type}/{date:yyyyMMdd}.txt";
       var container = await _fileStoreManager.GetContainerByName(FileStoreBaseContainersName.LogFiles).ConfigureAwait(false);
-      var file = container.GetFile(serverLogFile);
-      // Uploads for the same player, type and day always target the same file.
-      if (file == null)
-      {
-        file = container.CreateFile(serverLogFile);
-      }
-
-      file.ContentType = "text/plain";
-      if (inputContentEncoding != null)
-      {
-        // The encoding is only recorded as metadata. The bytes are copied as received.
-        file.SetMetadataValue("content-encoding", inputContentEncoding);
-      }
-
-      var stream = await file.GetStreamAsync().ConfigureAwait(false);
-      await fileStream.CopyToAsync(stream).ConfigureAwait(false);
-      await stream.FlushAsync().ConfigureAwait(false);
-      await file.CloseAsync().ConfigureAwait(false);
+      // Uploads for the same player, type and day always target the same file. The encoding is
+      // passed on with the bytes as received.
+      await container.UploadStreamAsync(fileStream, serverLogFile, "text/plain", inputContentEncoding).ConfigureAwait(false);
     }
 
     /// <summary>

@@ -8,42 +8,25 @@ using Calvora.Common.Extensions;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Common;
-using Calvora.EvtaVel.BusinessLayer.Content;
-using Calvora.EvtaVel.BusinessLayer.RolesAlerts;
 using Calvora.EvtaVel.BusinessLayer.Display;
-using Calvora.EvtaVel.BusinessLayer.Playlist;
-using Calvora.EvtaVel.BusinessLayer.Thresholds;
-using Calvora.EvtaVel.BusinessLayer.Playlist.PlayerTimeline;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Products;
-using Calvora.EvtaVel.Products.Alerts;
 using Calvora.EvtaVel.Products.Player;
-using Calvora.EvtaVel.Products.PlayerDownload;
-using Calvora.EvtaVel.Products.Playlist;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Logging;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.IdentityModel.Tokens;
-using Calvora.EvtaVel.BusinessLayer.Players.Models;
 using Microsoft.Extensions.Configuration;
 using QRCoder;
-using Calvora.EvtaVel.Iplayer.Commands;
-using static Calvora.EvtaVel.BusinessLayer.Common.ProductsConstants;
 using Calvora.Common.DataHandler;
-using Calvora.EvtaVel.Products.Enum;
 using Calvora.DAL;
 using System.Security.Cryptography;
 using System.Text;
-using Calvora.EvtaVel.BusinessLayer.Sites;
-using Calvora.EvtaVel.Products.Schedules;
-using Calvora.EvtaVel.BusinessLayer.PlayerDisplayDownloads;
-using Calvora.EvtaVel.BusinessLayer.FFmpeg.FFmpeg.Utils;
-using Calvora.ServerFileStore.Model;
-using Calvora.EvtaVel.Products.Bitmap;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {
+    using Player = Calvora.DAL.Entities.Player;
     public partial class PlayersServices : EvvavioBaseServices
     {
         public async Task<string> GenerateActivationPin()
@@ -119,60 +102,6 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             return playerDefinition!;
         }
 
-        public async Task<IEnumerable<Products.Player.PlayerDisplayScreenshot>> GetLatestPlayerDisplaysScreenShotsAsync(List<long> playerIds, int maximum, bool includePlayerNames = false)
-        {
-            List<Products.Player.PlayerDisplayScreenshot> playerDisplayScreenshots = [];
-
-            List<Calvora.DAL.Entities.PlayerDisplayScreenshot> screenshots = await _context.PlayerDisplayScreenshot
-                .Where(p => playerIds.Contains(p.PlayerId))
-                .ToListAsync().ConfigureAwait(false);
-
-            var displays = await base.GetAllDisplayGroupedByPlayer(playerIds).ConfigureAwait(false);
-            var playerInformation = await base.GetMultiplePlayersTimeZoneByDate(playerIds, false, false).ConfigureAwait(false);
-            var latestScreenShotsOrdered = screenshots.OrderByDescending(x => x.LastLogDateTime).ToList();
-            foreach(var item in latestScreenShotsOrdered)
-            {
-                Products.Player.PlayerDisplayScreenshot playerDisplayScreenshot = new();
-                playerDisplayScreenshot.Screenshot = item.ShotPath + item.ShotName;
-                playerDisplayScreenshot.LastLogDateTime = item.LastLogDateTime;
-                playerDisplayScreenshot.IwatchShotPath = item.IwatchShotPath;
-                playerDisplayScreenshot.IwatchShotName = item.IwatchShotName;
-                playerDisplayScreenshot.IwatchThumbnailShotName = item.IwatchThumbnailShotName;
-
-                //include mapping display
-                var dis = displays.Where(x => x.Key == item.PlayerId).FirstOrDefault().Value;
-                playerDisplayScreenshot.Display = _mapper.Map<List<Products.Display.Display>>(dis);
-
-                //include mapping time since updated
-                TimeSpan timeSince = DateTime.Now.ToUniversalTime() - item.LastLogDateTime.ToUniversalTime();
-                playerDisplayScreenshot.TimeSinceUpdated = string.Format("{0}:{1}:{2}", timeSince.Hours + (24 * timeSince.Days), timeSince.Minutes, timeSince.Seconds);
-
-                //include mapping for the player name
-                if(includePlayerNames)
-                {
-                    var playerNameList = new List<string>();
-                    foreach(var d in dis)
-                    {
-                        string playerName = string.Empty;
-                        playerName = await _context.Players.Where(p => p.Id == d.PlayerId).Select(p => p.Name).FirstOrDefaultAsync();
-
-                        if (!string.IsNullOrWhiteSpace(playerName))
-                            playerNameList.Add(playerName);
-                    }
-                    playerDisplayScreenshot.PlayerName = playerNameList;
-                }
-
-                var playerInfo = playerInformation.Where(x => x.Key == item.PlayerId).FirstOrDefault().Value;
-                playerDisplayScreenshot.Status = playerInfo.status;
-                playerDisplayScreenshot.Date = DateTime.Parse(playerInfo.card);
-                playerDisplayScreenshot.PlayerDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now.ToUniversalTime(), playerInfo.timezone);
-                playerDisplayScreenshot.PlayerName = [item.PlayerName];
-
-                playerDisplayScreenshots.Add(playerDisplayScreenshot);
-            }
-
-            return playerDisplayScreenshots.OrderByDescending(x => x.LastLogDateTime).Take(maximum);
-        }
         
 
     }

@@ -1,18 +1,10 @@
 using AutoMapper;
 using Calvora.Common;
-using Calvora.Common.Filters;
 using Calvora.Common.Utils;
 using Calvora.DAL;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
-using Calvora.EvtaVel.BusinessLayer.Mappers;
-using Calvora.EvtaVel.BusinessLayer.Players.Filter;
-using Calvora.EvtaVel.BusinessLayer.Security;
-using Calvora.EvtaVel.BusinessLayer.Utils;
-using Calvora.EvtaVel.Products.Filters;
 using Calvora.EvtaVel.Products.Player;
-using Calvora.EvtaVel.Products.Statistics;
-using Calvora.EvtaVel.Products.Stream;
 using Calvora.ServerFileStore;
 using Microsoft.EntityFrameworkCore;
 using System;
@@ -20,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
+using PlayerDisplayScreenshot = Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {
@@ -109,7 +102,7 @@ SELECT v.* from @list l INNER JOIN PlayerDisplayScreenshots v ON v.Id = l.Id
 			// A null or empty list returns an empty result without a query.
 			if (playerIds != null && playerIds.Any())
 			{
-				var slots = await _context.Playerhealth.Where(h => playerIds.Contains(h.PlayerId)).ToListAsync().ConfigureAwait(false);
+				var slots = await _context.Playerhealth.Where(h => h.PlayerId.HasValue && playerIds.Contains(h.PlayerId.Value)).ToListAsync().ConfigureAwait(false);
 				foreach (var slot in slots)
 				{
 					result.Add(_mapper.Map<PlayerHealth>(slot));
@@ -121,8 +114,7 @@ SELECT v.* from @list l INNER JOIN PlayerDisplayScreenshots v ON v.Id = l.Id
 						{
 							Id = p.Id,
 							Description = p.Description,
-							SiteName = p.Site.Name,
-							StatusTresholdInSeconds = p.StatusTresholdInSeconds
+							SiteName = p.Site.Name
 						})
 						.ToDictionaryAsync(p => p.Id, p => p).ConfigureAwait(false);
 					foreach (var r in result)
@@ -131,7 +123,6 @@ SELECT v.* from @list l INNER JOIN PlayerDisplayScreenshots v ON v.Id = l.Id
 						{
 							r.PlayerDescription = ss.Description;
 							r.SiteName = ss.SiteName;
-							r.StatusTresholdInSeconds = ss.StatusTresholdInSeconds;
 						}
 					}
 				}

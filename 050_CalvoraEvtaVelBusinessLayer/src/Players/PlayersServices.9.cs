@@ -1,7 +1,6 @@
 using AutoMapper;
 using CsvHelper;
 using CsvHelper.Configuration;
-using Calvora.Common.Interfaces;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Common;

@@ -4,46 +4,22 @@ using Ical.Net;
 using Ical.Net.DataTypes;
 using Calvora.Common;
 using Calvora.Common.Hierarchy;
-using Calvora.Common.Player.Models;
-using Calvora.Common.SubscriptionDomain;
 using Calvora.Common.Utils;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Common;
+using Calvora.EvtaVel.BusinessLayer.Licences;
 using Calvora.EvtaVel.BusinessLayer.Components;
-using Calvora.EvtaVel.BusinessLayer.Exceptions;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
-using Calvora.EvtaVel.BusinessLayer.SolutionDesign;
-using Calvora.EvtaVel.BusinessLayer.Subscriptions;
 using Calvora.EvtaVel.BusinessLayer.Templates;
-using Calvora.EvtaVel.BusinessLayer.TextFeed;
 using Calvora.EvtaVel.BusinessLayer.Util;
-using Calvora.EvtaVel.BusinessLayer.Utils;
-using Calvora.EvtaVel.Common;
-using Calvora.EvtaVel.ComponentConnectors;
-using Calvora.EvtaVel.ComponentConnectors.PortalConnectors;
-using Calvora.EvtaVel.ComponentConnectors.WorkFlowModels;
 using Calvora.EvtaVel.Components;
-using Calvora.EvtaVel.Configurations.Displays;
 using Calvora.EvtaVel.Display;
-using Calvora.EvtaVel.Locations;
-using Calvora.EvtaVel.MediaConversion;
 using Calvora.EvtaVel.MotionDetection;
 using Calvora.EvtaVel.Playlist;
-using Calvora.EvtaVel.Players.Configurations;
 using Calvora.EvtaVel.Products.Player;
-using Calvora.EvtaVel.RuleTriggers;
-using Calvora.EvtaVel.Scheduling;
 using Calvora.EvtaVel.Template;
-using Calvora.EvtaVel.Updates;
-using Calvora.EvtaVel.Weather.WeatherAlerts;
-using Calvora.EvtaVel.XmlUtilities;
 using Calvora.ServerFileStore;
 using Calvora.Weather;
-using Calvora.Weather.Accuweather;
-using Calvora.Weather.Gismeteo;
-using Calvora.Weather.Gismeteo.Models;
-using Calvora.Weather.Gismeteo.Models.Enums;
-using Calvora.Weather.WeatherAlerts;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.Extensions.DependencyInjection;
@@ -58,19 +34,22 @@ using System.Net.Http;
 using System.Security.Claims;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using static Calvora.EvtaVel.BusinessLayer.Common.Exceptions;
 using static Calvora.EvtaVel.BusinessLayer.Util.HierarchyUtils;
-using static Calvora.EvtaVel.BusinessLayer.Util.InventoryUtils;
-using static Calvora.EvtaVel.BusinessLayer.Util.ProgrammingUtils;
-using Operations = Calvora.EvtaVel.BusinessLayer.Authorizations.Operations;
 using PlayerDisplay = Calvora.DAL.Entities.PlayerDisplay;
 using Task = System.Threading.Tasks.Task;
+using CommonUtils = Calvora.Common.Utils.CommonUtils;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {
     public partial class PlayersServices : EvvavioBaseServices
     {
         private readonly IServiceProvider serviceProvider;
+
+        public PlayersServices(Calvora.DAL.Entities.IxraNix context, Microsoft.AspNetCore.Authorization.IAuthorizationService authorizationService, Calvora.Common.DataHandler.IRepositoryProvider repositoryProvider, IMapper mapper, IServiceProvider serviceProvider, HierarchyServices hierarchyServices = null, IFileStoreManager fileStoreManager = null)
+            : base(context, authorizationService, mapper, hierarchyServices, fileStoreManager, repositoryProvider)
+        {
+            this.serviceProvider = serviceProvider;
+        }
 
         public PlaylistServices _playlistServices
         {
@@ -170,7 +149,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             if (since != null)
             {
                 //Remove the delete events, as they no longer make sense to the client...
-                updates = updates.Where(u => u.Operation != (int)DataChangeType.DELETED).ToList();
+                updates = updates.Where(u => u.Operation != (byte)Calvora.Common.EntityState.Deleted).ToList();
             }
 
             var toReturn = new List<EntityUpdate>();
@@ -374,7 +353,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             // failures surface as exceptions, not through the returned result.
             await this.CheckAccessToEntityAsync(display, Operations.Delete).ConfigureAwait(false);
 
-            IRepository playerDisplayRepo = _repositoryProvider.GetRepository(typeof(DisplayDefinition));
+            Calvora.Common.DataHandler.IRepository<IBaseEntity> playerDisplayRepo = _repositoryProvider.GetRepository(typeof(DisplayDefinition));
 
             return await playerDisplayRepo.DeleteAsync(display, true).ConfigureAwait(false);
         }
@@ -530,7 +509,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             // Delete rights on the link are checked before the repository delete runs.
             await this.CheckAccessToEntityAsync(link, Operations.Delete).ConfigureAwait(false);
 
-            IRepository displayTemplateLinkRepository = _repositoryProvider.GetRepository(typeof(DisplayTemplateLink));
+            Calvora.Common.DataHandler.IRepository<IBaseEntity> displayTemplateLinkRepository = _repositoryProvider.GetRepository(typeof(DisplayTemplateLink));
 
             return await displayTemplateLinkRepository.DeleteAsync(link, true).ConfigureAwait(false);
         }

@@ -12,7 +12,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             // DataGroup is left unmapped in both directions, and Displays corresponds to
             // PlayerDisplay. PreserveReferences reuses the mapped object for a repeated source, so
             // cyclic graphs don't recurse endlessly.
-            CreateMap<DAL.Entities.DisplayScenario, Display.DisplayScenario>()
+            CreateMap<DAL.Entities.DisplayScenario, Calvora.EvtaVel.Display.DisplayScenario>()
                 .PreserveReferences()
                 .ForMember(dest => dest.Name, opts => opts.MapFrom(src => src.Name))
                 .ForMember(dest => dest.Template, opts => opts.MapFrom(src => src.Template))

@@ -3,16 +3,14 @@ using System.Linq;
 using AutoMapper;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.Data;
-using Calvora.EvtaVel.ExpectedOutput;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Playlist.Clips.Datasources;
-using Calvora.EvtaVel.Playlist.Layers;
 using Calvora.EvtaVel.Playlist.Transitions;
-using Calvora.EvtaVel.Playlists;
 using Calvora.EvtaVel.Template;
 using ParkingClip = Calvora.EvtaVel.Playlist.Clips.ParkingClip;
 using TransportClip = Calvora.EvtaVel.Playlist.Clips.TransportClip;
+using ExternalDataClip = Calvora.DAL.Entities.ExternalDataClip;
 
 namespace Calvora.EvtaVel.BusinessLayer.Playlists
 {

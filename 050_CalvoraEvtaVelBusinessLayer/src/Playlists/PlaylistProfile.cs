@@ -13,7 +13,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             // DataGroupId 0.
             CreateMap<Calvora.DAL.Entities.Playlist, Calvora.EvtaVel.Playlist.PlaylistDefinition>()
                 .PreserveReferences()
-                .ForMember(dest => dest.TransitionType, opts => opts.MapFrom(src => src.TransitionType.HasValue ? (Calvora.EvtaVel.Playlist.Transitions.TransitionType)src.TransitionType : Calvora.EvtaVel.Playlist.Transitions.TransitionType.Cut))
+                .ForMember(dest => dest.TransitionType, opts => opts.MapFrom(src => src.TransitionType.HasValue ? (Calvora.EvtaVel.Playlist.Transitions.TransitionType)src.TransitionType : Calvora.EvtaVel.Playlist.Transitions.TransitionType.None))
                 .ForMember(dest => dest.DataGroupId, opts => opts.MapFrom(src => src.DataGroupId.HasValue ? src.DataGroupId.Value : 0))
                 .ForMember(dest => dest.DataGroup, opts => opts.Ignore())
                 .ForMember(dest => dest.Clips, opts => opts.MapFrom(src => src.PlaylistElements))

@@ -9,7 +9,6 @@ using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.DAL;
 using Calvora.DAL.Entities;
-using Calvora.DAL.DataHandler;
 using Calvora.EvtaVel;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using Calvora.EvtaVel.BusinessLayer.Repositories;
@@ -27,10 +26,13 @@ using System.Threading.Tasks;
 using Calvora.Common.Hierarchy;
 using AccessGraphNode = Calvora.Common.Hierarchy.AccessGraphNode;
 using Calvora.EvtaVel.BusinessLayer.Logs;
-using EvvavioBaseServices = Calvora.EvtaVel.BusinessLayer.Common.EvvavioBaseServices;
+using EvvavioBaseServices = Calvora.EvtaVel.BusinessLayer.EvvavioBaseServices;
 using Microsoft.Data.SqlClient;
 using Playlist = Calvora.DAL.Entities.Playlist;
 using EntityState = Calvora.Common.EntityState;
+using DataGroup = Calvora.Common.DataGroup;
+using MessageClip = Calvora.EvtaVel.Playlist.Clips.MessageClip;
+using ReferenceClip = Calvora.EvtaVel.Playlist.Clips.ReferenceClip;
 
 namespace Calvora.EvtaVel.BusinessLayer.Playlists
 {
@@ -60,7 +62,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             {
                 // Reference targets are loaded in one query and attached to each reference clip. A
                 // reference whose target is not found keeps its TargetClip as it was.
-                List<ReferenceClip> referenceClips = clips.Where(c => c.ClipType == PlaylistClipType.Reference).Select(c => c as ReferenceClip).ToList();
+                List<ReferenceClip> referenceClips = clips.Where(c => c.ClipType == PlaylistClipType.ReferenceClip).Select(c => c as ReferenceClip).ToList();
                 var referenceClipsIds = referenceClips.Select(c => c.TargetClipId).Distinct();
                 var reference = await ClipRepository.GetQuery(_context).Where(c => referenceClipsIds.Contains(c.Id)).ToDictionaryAsync(c => c.Id, c => c).ConfigureAwait(false);
                 foreach (var r in referenceClips)
@@ -76,7 +78,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             {
                 // The reference targets are added so that the entries swapped in below also carry
                 // titles.
-                var referenceResource = clips.Where(c => c.ClipType == PlaylistClipType.Reference).Select(c => (c as ReferenceClip).TargetClip);
+                var referenceResource = clips.Where(c => c.ClipType == PlaylistClipType.ReferenceClip).Select(c => (c as ReferenceClip).TargetClip);
                 await GetClipsTitles(clips.Union(referenceResource)).ConfigureAwait(false);
             }
             if (replaceReferenceBySource)
@@ -86,7 +88,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 for (var i = 0; i < c.Count; i++)
                 {
                     var source = c[i];
-                    if (source.ClipType == PlaylistClipType.Reference)
+                    if (source.ClipType == PlaylistClipType.ReferenceClip)
                     {
                         // The target clip takes the reference's position and remembers the
                         // reference id, so the playlist order is unchanged after the swap.
@@ -194,7 +196,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
 
         public async Task<Clip> GetClipAsync(long clipId, bool calculateTitles = false)
         {
-            await CheckAccessToEntityAsync(new Clip(PlaylistClipType.EditableContent) { Id = clipId }, Operations.Read).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new Clip() { Id = clipId }, Operations.Read).ConfigureAwait(false);
             var retrieved = await _repositoryProvider.GetRepository(typeof(Clip)).GetAsync(clipId).ConfigureAwait(false);
             Clip clip = retrieved as Clip;
             if (calculateTitles)
@@ -206,13 +208,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
 
         public async Task<List<ClipDynamicField>> GetClipDynamicFieldsAsync(long clipId)
         {
-            await CheckAccessToEntityAsync(new Clip(PlaylistClipType.EditableContent) { Id = clipId }, Operations.Read).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new Clip() { Id = clipId }, Operations.Read).ConfigureAwait(false);
             return await _GetClipDynamicFieldsAsync(clipId).ConfigureAwait(false);
         }
 
         public async Task<List<ExternalDataSettings>> GetClipExternalDataSettingsAsync(long clipId)
         {
-            await CheckAccessToEntityAsync(new Clip(PlaylistClipType.ExternalDatasSupport) { Id = clipId }, Operations.Read).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new Clip() { Id = clipId }, Operations.Read).ConfigureAwait(false);
             return await _GetClipExternalDataSettingsAsync(clipId).ConfigureAwait(false);
         }
 
@@ -282,7 +284,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
 
         public Task<List<DataGroup>> GetDataGroupsByAccountGroup(long accountGroupId)
         {
-            return _hierarchyServices.GetDataGroupsByAccountGroup(accountGroupId, DataGroupType.Playlists);
+            return _hierarchyServices.GetDataGroupsByAccountGroup(accountGroupId, DataGroupType.playlists);
         }
 
         public async Task<SaveResult> SaveDataGroupAsync(DataGroup group, IEnumerable<IBaseEntity> resourcesToDelete = null)
@@ -312,7 +314,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
         public async Task<DataGroup> GetDataGroup(long groupId)
         {
             var group = await _hierarchyServices.GetDataGroupById(groupId).ConfigureAwait(false);
-            return (group.GroupType == DataGroupType.Playlists) ? group : null;
+            return (group.GroupType == DataGroupType.playlists) ? group : null;
         }
 
         /// <summary>
@@ -385,7 +387,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
 
         public async Task<PlaylistDefinition> GetPlaylistOfAClipAsync(long clipId)
         {
-            await CheckAccessToEntityAsync(new Clip(PlaylistClipType.EditableContent) { Id = clipId }, Operations.Read).ConfigureAwait(false);
+            await CheckAccessToEntityAsync(new Clip() { Id = clipId }, Operations.Read).ConfigureAwait(false);
 
             return await _GetPlaylistOfAClipAsync(clipId).ConfigureAwait(false);
         }
@@ -455,7 +457,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             {
                 return playlistsChecked[sourcePlaylistId];
             }
-            var playlistChildren = await _context.PlaylistElements.Where(p => p.PlaylistId == sourcePlaylistId && p.Type == PlaylistClipType.Playlist).Select(p => p.PlaylistSourceClip.TargetPlaylist).Distinct().ToListAsync();
+            var playlistChildren = await _context.PlaylistElements.Where(p => p.PlaylistId == sourcePlaylistId && p.Type == (int)PlaylistClipType.Playlist).Select(p => p.PlaylistSourceClip.TargetPlaylist).Distinct().ToListAsync();
             if (playlistChildren.Contains(childPlaylistId))
             {
                 return true;
@@ -537,7 +539,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 var clipsNames = clipsToDelete.Select(clipId => (clipId, (clipId, new List<LogsEntityName>()))).ToList();
                 await GetClipsTitles(clipsNames, (clip, titles) =>
                 {
-                    clip.Item2.AddRange(titles.Select(t => new LogsEntityName { LanguageCode = t.Key, Name = t.Value, EntityId = clip.Item1, EntityTypeId = clipTypeId.Value, EntityState = EntityState.Delete }));
+                    clip.Item2.AddRange(titles.Select(t => new LogsEntityName { LanguageCode = t.Key, Name = t.Value, EntityId = clip.Item1, EntityTypeId = clipTypeId.Value, EntityState = EntityState.Deleted }));
                 }, false).ConfigureAwait(false);
 
                 _context.AddRange(clipsNames.SelectMany(e => e.Item2.Item2));
@@ -605,16 +607,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 var recurrence = await _context.LinkClipRecurrenceOptions.Where(l => l.PlaylistElementId == clipId).FirstOrDefaultAsync().ConfigureAwait(false);
                 if (recurrence != null)
                 {
-                    recurrence.EntityState = EntityState.Delete;
+                    recurrence.EntityState = EntityState.Deleted;
                     _context.Remove(recurrence);
                     await _context.SaveChangesAsync().ConfigureAwait(false);
                 }
-                deleteResult = DeleteResultTypes.Success;
+                deleteResult = DeleteResultTypes.Deleted;
             }
             catch (DbUpdateException ex)
             {
                 _logger?.LogError(ex, "Failed to delete entity");
-                deleteResult = DeleteResultTypes.DatabaseError;
+                deleteResult = DeleteResultTypes.Failed;
             }
             return new DeleteResult { Identifier = clipId, Result = deleteResult };
         }
@@ -634,17 +636,17 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 {
                     foreach (var entity in dirClipFilters)
                     {
-                        entity.EntityState = EntityState.Delete;
+                        entity.EntityState = EntityState.Deleted;
                         _context.Remove(entity);
                     }
                     await _context.SaveChangesAsync().ConfigureAwait(false);
                 }
-                deleteResult = DeleteResultTypes.Success;
+                deleteResult = DeleteResultTypes.Deleted;
             }
             catch (DbUpdateException ex)
             {
                 _logger?.LogError(ex, "Failed to delete entity");
-                deleteResult = DeleteResultTypes.DatabaseError;
+                deleteResult = DeleteResultTypes.Failed;
             }
             return new DeleteResult { Identifier = clipId, Result = deleteResult };
         }
@@ -664,7 +666,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 {
                     _context.ClipDynamicInputValues.Add(new ClipDynamicInputValue
                     {
-                        EntityState = EntityState.New,
+                        EntityState = EntityState.Added,
                         Id = 0,
                         FileId = clipDynamicField.FileId,
                         InputFieldId = clipDynamicField.DefinitionId,
@@ -674,12 +676,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
 
                     await _context.SaveChangesAsync().ConfigureAwait(false);
                 }
-                saveResult = SaveResultTypes.Success;
+                saveResult = SaveResultTypes.Updated;
             }
             catch (DbUpdateException ex)
             {
                 _logger?.LogError(ex, "Failed to save entity");
-                saveResult = SaveResultTypes.DatabaseError;
+                saveResult = SaveResultTypes.Failed;
             }
             return new SaveResult { Identifier = clipId, Result = saveResult };
         }

@@ -27,7 +27,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         {
             //recursively delete all childs
             resource.EntityState = Calvora.Common.EntityState.Deleted;
-            dbEntity.EntityState = DAL.EntitiyState.Deleted;
+            dbEntity.EntityState = Calvora.Common.EntityState.Deleted;
             // Setting the tracked state back to Unchanged keeps the row from being removed. Change
             // tracking then saves the flags set below as updates.
             _context.Entry(dbEntity).State = Microsoft.EntityFrameworkCore.EntityState.Unchanged;

@@ -13,14 +13,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories;
 /// as the parent.
 /// </summary>
 public class AccountGroupScheduleRelatedRepository(IxraNix context, IAuthorizationService authorizationService, AutoMapper.IMapper mapper, IUpdateNotifierService? updateNotifierService = null, ILogger? logger = null) :
-    BaseJalbeNorRelatedRepository<Calvora.Common.AccountGroup, List<Data.Schedule.Schedule>, Data.Schedule.Schedule, DAL.Entities.Schedule>(context, authorizationService, mapper, updateNotifierService, logger)
+    BaseJalbeNorRelatedRepository<Calvora.Common.AccountGroup, List<EvtaVel.Data.Schedule.Schedule>, EvtaVel.Data.Schedule.Schedule, DAL.Entities.Schedule>(context, authorizationService, mapper, updateNotifierService, logger)
 {
     #region Abstract Methods Implementation
 
     public async override Task<IEnumerable<Calvora.Common.IBaseEntity>> GetAsync(object identifier, CancellationToken cancellationToken = default)
     {
         var schedules = await _GetDatabaseEntitiesAsync(identifier).ConfigureAwait(false);
-        var result = new List<Data.Schedule.Schedule>();
+        var result = new List<EvtaVel.Data.Schedule.Schedule>();
 
         foreach (var scheduleEntry in schedules)
             result.Add(ScheduleRepository.ParseSchedule(scheduleEntry, _mapper));

@@ -124,17 +124,17 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                 if (dbEntity != null)
                 {
                     _mapper.Map(entity, dbEntity);
-                    if (dbEntity.EntityState != Common.EntityState.Removed)
+                    if (dbEntity.EntityState != Calvora.Common.EntityState.Deleted)
                     {
-                        dbEntity.EntityState = Common.EntityState.Modified;
+                        dbEntity.EntityState = Calvora.Common.EntityState.Modified;
                     }
                     saveResult = SaveResultTypes.Updated;
                 }
                 else
                 {
                     dbEntity = _mapper.Map<DbType>(entity);
-                    dbEntity.EntityState = Common.EntityState.New;
-                    saveResult = SaveResultTypes.Inserted;
+                    dbEntity.EntityState = Calvora.Common.EntityState.Added;
+                    saveResult = SaveResultTypes.Created;
                 }
             }
             else
@@ -142,7 +142,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                 // Without the database check, the EntityState carried by the mapped entity alone
                 // decides between insert and update.
                 dbEntity = _mapper.Map<DbType>(entity);
-                saveResult = dbEntity.EntityState == Common.EntityState.New ? SaveResultTypes.Inserted : SaveResultTypes.Updated;
+                saveResult = dbEntity.EntityState == Calvora.Common.EntityState.Added ? SaveResultTypes.Created : SaveResultTypes.Updated;
             }
             // Attaches the whole object graph. Each node's tracking state is derived from its own
             // EntityState.
@@ -194,18 +194,18 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             isBatching = false;
             // Stays 0 unless the batch holds exactly one entity.
             object? identifier = 0;
-            var saveResult = SaveResultTypes.NoAction;
+            var saveResult = SaveResultTypes.Skipped;
             // The state is read before SaveChangesAsync. A specific result is only reported for a
             // single-entity batch; larger or empty batches report NoAction with identifier 0.
             if (batchedDbEntities.Count == 1)
             {
                 switch (batchedDbEntities.First().EntityState)
                 {
-                    case Common.EntityState.Modified:
+                    case Calvora.Common.EntityState.Modified:
                         saveResult = SaveResultTypes.Updated;
                         break;
-                    case Common.EntityState.New:
-                        saveResult = SaveResultTypes.Inserted;
+                    case Calvora.Common.EntityState.Added:
+                        saveResult = SaveResultTypes.Created;
                         break;
                 }
             }
@@ -265,13 +265,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                         // IEntitySoftDelete, state Removed, and not EvvavioUser. A hard-deleted
                         // entity can no longer be looked up, so its parent is notified instead.
                         if ((batchedEntities[i] is not IEntitySoftDelete &&
-                                batchedEntities[i].EntityState == Common.EntityState.Removed &&
+                                batchedEntities[i].EntityState == Calvora.Common.EntityState.Deleted &&
                                 batchedEntities[i] is not EvvavioUser) == false)
                         {
 
                             await _updateNotifierService.UpdateEntityByReferenceAsync(batchedEntities[i], Identity).ConfigureAwait(false);
                         }
-                        else if (batchedEntities[i].EntityState == Common.EntityState.Removed)
+                        else if (batchedEntities[i].EntityState == Calvora.Common.EntityState.Deleted)
                         {
                             // The parent is found by mapping the removed row back to CommonType.
                             var parent = _mapper.Map<CommonType>(batchedDbEntity).GetParent();
@@ -309,7 +309,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             foreach (var item in cdl.ChangeTracker.Entries().Where(e => e.Entity is IBaseEntity).ToList())
             {
                 var entity = (IBaseEntity)item.Entity;
-                entity.EntityState = Common.EntityState.Unchanged;
+                entity.EntityState = Calvora.Common.EntityState.Unchanged;
                 item.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
             }
 
@@ -454,7 +454,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                     {
                         await this.EndBatch().ConfigureAwait(false);
                     }
-                    deleteResult.Result = Common.DeleteResultTypes.Success;
+                    deleteResult.Result = Common.DeleteResultTypes.Deleted;
                 }
                 catch (DbUpdateException e)
                 {
@@ -484,8 +484,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             }
             else
             {
-                resource.EntityState = Common.EntityState.Removed;
-                dbEntity.EntityState = Common.EntityState.Removed;
+                resource.EntityState = Calvora.Common.EntityState.Deleted;
+                dbEntity.EntityState = Calvora.Common.EntityState.Deleted;
                 cdl.Remove(dbEntity);
             }
             return Task.CompletedTask;

@@ -6,7 +6,6 @@ using AutoMapper;
 using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.DAL;
-using Calvora.DAL.Common;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using Microsoft.AspNetCore.Authorization;

@@ -35,7 +35,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         /// </summary>
         protected override async Task _DeleteRelatedAsync(DbType dbEntity)
         {
-            if (ObjectShareType != ObjectPermissionsObjectType.None)
+            if (ObjectShareType != ObjectPermissionsObjectType.NONE)
             {
                 // The object type is stored as a byte, so the enum is cast once to compare with
                 // that column.

@@ -24,7 +24,7 @@ using Wayfinding = Calvora.EvtaVel.Data.Directory.Wayfinding;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {
-    public class DirectoryEntriesRelatedRepository : BaseJalbeNorRelatedRepository<Data.Directory.Directory, List<DirectoryEntry>, DirectoryEntry>
+    public class DirectoryEntriesRelatedRepository : BaseJalbeNorRelatedRepository<EvtaVel.Data.Directory.Directory, List<DirectoryEntry>, DirectoryEntry>
     {
         public DirectoryEntriesRelatedRepository(IxraNix context, IAuthorizationService authorizationService
             , IMapper mapper, IUpdateNotifierService updateNotifierService = null, ILogger logger = null)
@@ -59,7 +59,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         }
     }
 
-    public class AccountGroupDirectoriesRelatedRepository : BaseJalbeNorRelatedRepository<Calvora.Common.AccountGroup, List<Data.Directory.Directory>, Data.Directory.Directory, Calvora.DAL.Entities.Directory>
+    public class AccountGroupDirectoriesRelatedRepository : BaseJalbeNorRelatedRepository<Calvora.Common.AccountGroup, List<EvtaVel.Data.Directory.Directory>, EvtaVel.Data.Directory.Directory, Calvora.DAL.Entities.Directory>
     {
         public AccountGroupDirectoriesRelatedRepository(IxraNix context, IAuthorizationService authorizationService
             , IMapper mapper, IUpdateNotifierService updateNotifierService = null, ILogger logger = null)
@@ -75,7 +75,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         }
     }
 
-    public class DirectoryMapPointsRelatedRepository : BaseJalbeNorRelatedRepository<Data.Directory.DirectoryMap, List<Wayfinding.PathPoint>, Wayfinding.PathPoint, DirectoryFloorPoint>
+    public class DirectoryMapPointsRelatedRepository : BaseJalbeNorRelatedRepository<EvtaVel.Data.Directory.DirectoryMap, List<Wayfinding.PathPoint>, Wayfinding.PathPoint, DirectoryFloorPoint>
     {
         public DirectoryMapPointsRelatedRepository(IxraNix context, IAuthorizationService authorizationService
             , IMapper mapper, IUpdateNotifierService updateNotifierService = null, ILogger logger = null)

@@ -12,6 +12,19 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using DirectoryClip = Calvora.EvtaVel.Playlist.Clips.DirectoryClip;
+using ExternalDataClip = Calvora.EvtaVel.Playlist.Clips.ExternalDataClip;
+using FacebookClip = Calvora.EvtaVel.Playlist.Clips.FacebookClip;
+using GoogleClip = Calvora.EvtaVel.Playlist.Clips.GoogleClip;
+using InputSourceClip = Calvora.EvtaVel.Playlist.Clips.InputSourceClip;
+using LiveStreamClip = Calvora.EvtaVel.Playlist.Clips.LiveStreamClip;
+using MessageClip = Calvora.EvtaVel.Playlist.Clips.MessageClip;
+using ParkingClip = Calvora.EvtaVel.Playlist.Clips.ParkingClip;
+using ReferenceClip = Calvora.EvtaVel.Playlist.Clips.ReferenceClip;
+using ScheduleClip = Calvora.EvtaVel.Playlist.Clips.ScheduleClip;
+using TransportClip = Calvora.EvtaVel.Playlist.Clips.TransportClip;
+using WeatherClip = Calvora.EvtaVel.Playlist.Clips.WeatherClip;
+using WebPageClip = Calvora.EvtaVel.Playlist.Clips.WebPageClip;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {
@@ -28,7 +41,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         /// <summary>
         /// Access to clips is checked using the playlist share type.
         /// </summary>
-        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.Playlist;
+        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.PLAYLIST;
 
         public async override Task<IBaseEntity> GetAsync(object identifier, System.Threading.CancellationToken cancellationToken = default)
         {
@@ -154,7 +167,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                     clip = mapper.Map<PlaylistElement, PlaylistClip>(dataClip);
                     break;
 
-                case PlaylistClipType.Static:
+                case PlaylistClipType.StaticTemplate:
                     clip = mapper.Map<PlaylistElement, StaticClip>(dataClip);
                     break;
 
@@ -166,7 +179,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                     clip = mapper.Map<PlaylistElement, ParkingClip>(dataClip);
                     break;
 
-                case PlaylistClipType.Google:
+                case PlaylistClipType.GoogleSlides:
                     clip = mapper.Map<PlaylistElement, GoogleClip>(dataClip);
                     break;
 
@@ -218,7 +231,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             // loaded with tracking so the new positions are saved by base.EndBatch.
             foreach (var playlist in batchedDbEntities.GroupBy(c => c.PlaylistId))
             {
-                var dbClips = (await _context.PlaylistElements.AsTracking().Where(c => c.PlaylistId == playlist.Key).OrderBy(c => c.Position).ToListAsync().ConfigureAwait(false)).Where(c => c.EntityState != Calvora.Common.EntityState.Delete).ToList();
+                var dbClips = (await _context.PlaylistElements.AsTracking().Where(c => c.PlaylistId == playlist.Key).OrderBy(c => c.Position).ToListAsync().ConfigureAwait(false)).Where(c => c.EntityState != Calvora.Common.EntityState.Deleted).ToList();
 
                 // Stored clips that are not in the batch keep their relative order and are only
                 // shifted by the inserts below. They are flagged with SkipBeforeTrack.
@@ -228,7 +241,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                 // Ascending order matters: inserting lower positions first keeps each later
                 // requested position pointing at the intended slot. Clips marked Delete are left
                 // out, so the numbering closes their gap.
-                foreach (var clip in playlist.OrderBy(c => c.Position).Where(c => c.EntityState != Calvora.Common.EntityState.Delete))
+                foreach (var clip in playlist.OrderBy(c => c.Position).Where(c => c.EntityState != Calvora.Common.EntityState.Deleted))
                 {
                     var index = 0;
 

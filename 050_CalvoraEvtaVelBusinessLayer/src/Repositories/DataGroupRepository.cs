@@ -16,11 +16,11 @@ using Microsoft.Extensions.Logging;
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {
     /// <summary>
-    /// Data groups are shared and checked under ObjectPermissionsObjectType.DataGroup.
+    /// Data groups are shared and checked under ObjectPermissionsObjectType.FOLDER.
     /// </summary>
     public class DataGroupRepository : BaseJalbeNorRepository<Calvora.Common.DataGroup, DAL.Entities.DataGroup>
     {
-        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.DataGroup;
+        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.FOLDER;
 
         public DataGroupRepository(IxraNix context,
             IAuthorizationService authorizationService,

@@ -4,13 +4,13 @@ using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.Template;
-using Calvora.Utils;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using DataGroup = Calvora.Common.DataGroup;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories;
 

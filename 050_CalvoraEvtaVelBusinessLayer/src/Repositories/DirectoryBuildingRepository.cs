@@ -9,6 +9,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DirectoryBuilding = Calvora.EvtaVel.Data.Directory.DirectoryBuilding;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {

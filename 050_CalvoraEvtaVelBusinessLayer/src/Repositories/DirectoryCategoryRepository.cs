@@ -9,6 +9,7 @@ using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
+using DirectoryCategory = Calvora.EvtaVel.Data.Directory.DirectoryCategory;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {

@@ -12,7 +12,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
     /// <summary>
     /// Repository for directory widget settings stored per layout.
     /// </summary>
-    public class DirectoryComponentConfigRepository : BaseJalbeNorRepository<Data.Directory.DirectoryComponent, DirectoryComponentConfig>
+    public class DirectoryComponentConfigRepository : BaseJalbeNorRepository<EvtaVel.Data.Directory.DirectoryComponent, DirectoryComponentConfig>
     {
         public DirectoryComponentConfigRepository(
             IxraNix context,

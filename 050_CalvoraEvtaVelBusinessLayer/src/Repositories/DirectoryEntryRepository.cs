@@ -12,6 +12,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using DirectoryEntry = Calvora.EvtaVel.Data.Directory.DirectoryEntry;
+using DirectoryBuilding = Calvora.EvtaVel.Data.Directory.DirectoryBuilding;
+using DirectoryCategory = Calvora.EvtaVel.Data.Directory.DirectoryCategory;
+using DirectoryDock = Calvora.EvtaVel.Data.Directory.DirectoryDock;
+using DirectoryLocation = Calvora.EvtaVel.Data.Directory.DirectoryLocation;
+using DirectoryOffer = Calvora.EvtaVel.Data.Directory.DirectoryOffer;
+using DirectoryPartner = Calvora.EvtaVel.Data.Directory.DirectoryPartner;
+using DirectoryRoom = Calvora.EvtaVel.Data.Directory.DirectoryRoom;
+using DirectoryTenant = Calvora.EvtaVel.Data.Directory.DirectoryTenant;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {
@@ -83,7 +92,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         {
             // Each entry has a single parent, always reported as a Directory keyed by the entry's
             // DirectoryId.
-            var type = typeof(Directory);
+            var type = typeof(EvtaVel.Data.Directory.Directory);
             return await context.DirectoryEntries
                             .Where(c => c.Id == (long)identifier)
                             .Select(p => new TypeWithIdentifier
@@ -158,34 +167,34 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
             switch (type)
             {
-                case DirectoryElementType.BUILDING:
+                case DirectoryElementType.Building:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryBuilding>(dbEntry);
                     break;
-                case DirectoryElementType.CATEGORY:
+                case DirectoryElementType.Category:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryCategory>(dbEntry);
                     break;
-                case DirectoryElementType.DOCK:
+                case DirectoryElementType.Dock:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryDock>(dbEntry);
                     break;
-                case DirectoryElementType.LOCATION:
+                case DirectoryElementType.Location:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryLocation>(dbEntry);
                     break;
-                case DirectoryElementType.MAP:
+                case DirectoryElementType.Map:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryMap>(dbEntry);
                     break;
-                case DirectoryElementType.OFFER:
+                case DirectoryElementType.Offer:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryOffer>(dbEntry);
                     break;
-                case DirectoryElementType.PARTNER:
+                case DirectoryElementType.Partner:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryPartner>(dbEntry);
                     break;
-                case DirectoryElementType.ROOM:
+                case DirectoryElementType.Room:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryRoom>(dbEntry);
                     break;
-                case DirectoryElementType.STATUS:
+                case DirectoryElementType.Status:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryStatus>(dbEntry);
                     break;
-                case DirectoryElementType.TENANT:
+                case DirectoryElementType.Tenant:
                     entry = mapper.Map<DAL.Entities.DirectoryEntry, DirectoryTenant>(dbEntry);
                     break;
                 default:

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DirectoryLocation = Calvora.EvtaVel.Data.Directory.DirectoryLocation;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DirectoryOffer = Calvora.EvtaVel.Data.Directory.DirectoryOffer;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {

@@ -9,6 +9,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DirectoryEntry = Calvora.EvtaVel.Data.Directory.DirectoryEntry;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {

@@ -9,6 +9,8 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DirectoryEntry = Calvora.EvtaVel.Data.Directory.DirectoryEntry;
+using DirectoryTenant = Calvora.EvtaVel.Data.Directory.DirectoryTenant;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {

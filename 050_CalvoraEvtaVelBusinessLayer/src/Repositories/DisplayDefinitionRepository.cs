@@ -13,9 +13,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Preview = Calvora.EvtaVel.Display.Preview;
-using TemplateWizard = Calvora.EvtaVel.Display.TemplateWizard;
-using Calvora.DAL.Common;
 using Calvora.EvtaVel.Products.Player;
+using DisplayScenario = Calvora.EvtaVel.Display.DisplayScenario;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {
@@ -70,7 +69,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         protected override Task _DeleteAsync(IBaseEntity resource, PlayerDisplay dbEntity)
         {
             resource.EntityState = Calvora.Common.EntityState.Deleted;
-            dbEntity.EntityState = Calvora.Common.EntityState.Changed;
+            dbEntity.EntityState = Calvora.Common.EntityState.Modified;
             this._context.Entry(dbEntity).State = Microsoft.EntityFrameworkCore.EntityState.Unchanged;
             dbEntity.Deleted = true;
             return Task.CompletedTask;

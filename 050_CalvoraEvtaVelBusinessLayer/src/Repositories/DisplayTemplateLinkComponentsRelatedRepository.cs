@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using System.Reflection;
+using RealEstateComponent = Calvora.EvtaVel.Components.RealEstateComponent;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {
@@ -35,31 +36,31 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             foreach (NorleTroEntity linkOrComponentConfiguration in databaseEntities)
             {
                 TemplateComponentConfiguration templateComponentConfiguration = null;
-                TemplateComponentTypes templateComponentType = TemplateComponentTypes.UNKNOWN;
+                TemplateComponentTypes templateComponentType = TemplateComponentTypes.Unknown;
                 // Matching uses the simple name of the runtime type, so a derived or generated
                 // type with a different name falls to default and is left out.
                 switch (linkOrComponentConfiguration.GetType().Name)
                 {
                     case nameof(ExternalDataComponentConfig):
-                        templateComponentType = TemplateComponentTypes.EXTERNAL_DATA;
+                        templateComponentType = TemplateComponentTypes.ExternalData;
                         break;
                     case nameof(WebComponentConfig):
-                        templateComponentType = TemplateComponentTypes.WEB;
+                        templateComponentType = TemplateComponentTypes.WebComponent;
                         break;
                     case nameof(RealEstateComponent):
-                        templateComponentType = TemplateComponentTypes.REAL_STATE;
+                        templateComponentType = TemplateComponentTypes.RealEstate;
                         break;
                     case nameof(DirectoryComponentConfig):
-                        templateComponentType = TemplateComponentTypes.DIRECTORY;
+                        templateComponentType = TemplateComponentTypes.Directory;
                         break;
                     case nameof(MotionDetectionComponentConfig):
-                        templateComponentType = TemplateComponentTypes.MOTION_DETECTION;
+                        templateComponentType = TemplateComponentTypes.MotionDetection;
                         break;
                     case nameof(TextToSpeechComponentConfig):
-                        templateComponentType = TemplateComponentTypes.TEXT_TO_SPEECH;
+                        templateComponentType = TemplateComponentTypes.TextToSpeech;
                         break;
                     case nameof(TransportComponentConfig):
-                        templateComponentType = TemplateComponentTypes.TRANSPORT;
+                        templateComponentType = TemplateComponentTypes.Transport;
                         break;
                     // continue drops entities of any other type before the mapping step.
                     default: continue;

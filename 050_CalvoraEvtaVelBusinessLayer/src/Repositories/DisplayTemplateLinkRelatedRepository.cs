@@ -16,11 +16,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Calvora.EvtaVel.Iplayer;
-using Calvora.EvtaVel.Display.DisplayStyles;
 using Calvora.EvtaVel.Data;
-using Calvora.DAL.Common;
 using Calvora.EvtaVel.Data.Directory;
-using Calvora.EvtaVel.Data.Account;
 using Calvora.EvtaVel.Products.Player;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories

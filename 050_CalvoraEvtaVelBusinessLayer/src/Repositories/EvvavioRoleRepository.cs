@@ -17,7 +17,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         /// <summary>
         /// Permission entries for roles use the Role object type.
         /// </summary>
-        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.Role;
+        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.ROLE;
 
 		public EvvavioRoleRepository(IxraNix context, IAuthorizationService authorizationService, IRepositoryProvider repositoryProvider, IMapper mapper, IUpdateNotifierService updateNotifierService = null, ILogger logger = null) : base(context, authorizationService, repositoryProvider, mapper, updateNotifierService, logger)
 		{

@@ -8,11 +8,7 @@ using Microsoft.EntityFrameworkCore;
 using Calvora.EvtaVel.Files;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using Calvora.ServerFileStore;
-using Calvora.EvtaVel.ImageConversion.Component;
 using Calvora.EvtaVel.Display;
-using Calvora.EvtaVel.FFmpeg;
-using Calvora.EvtaVel.FFmpeg.Component;
-using Calvora.ServerFileStore.Client;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Logging;
 
@@ -22,7 +18,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
     /// Repository for media files. Deleting a record also removes its stored files, and the parent
     /// lookup lists everything that still references a file id.
     /// </summary>
-    public class FileRepository : BaseJalbeNorRepository<Files.File, DAL.Entities.File>
+    public class FileRepository : BaseJalbeNorRepository<EvtaVel.Files.File, DAL.Entities.File>
     {
        private IFileStoreManager fileStoreManager;
        /// <summary>
@@ -49,12 +45,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         {
             // The file is reloaded by identifier, so the storage names and group id come from the
             // database rather than from the caller's object.
-            var fileInDb = await base.GetAsync(resource.GetIdentifier()).ConfigureAwait(false) as Files.File;
+            var fileInDb = await base.GetAsync(resource.GetIdentifier()).ConfigureAwait(false) as EvtaVel.Files.File;
 
             var isRemoved=await base.DeleteAsync(fileInDb, saveChanges).ConfigureAwait(false);
             // Only files with a FileGroupId of zero have their stored files removed. Any other
             // value skips all storage cleanup.
-            if (isRemoved.Result == DeleteResultTypes.Success && fileInDb.FileGroupId == 0) // Not a virtual file
+            if (isRemoved.Result == DeleteResultTypes.Deleted && fileInDb.FileGroupId == 0) // Not a virtual file
             {
                 // A null StorageInstanceId falls back to instance 0.
                 var dataContainer = await fileStoreManager.GetContainerByName(Calvora.ServerFileStore.FileStoreBaseContainersName.Data, fileInDb.StorageInstanceId??0).ConfigureAwait(false);
@@ -114,7 +110,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             // A component config is reported through its display template, so the template link
             // appears as the parent.
             var componentConfigQuery = _context.ExternalDataComponentConfigs.Where(p => p.LinkedFileId == (long)identifier).Select(p => p.DisplayTemplateId);
-            await this._GetParentsTypeWithIdentifierAsync<long, Display.DisplayTemplateLink>(componentConfigQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Display.DisplayTemplateLink>(componentConfigQuery, parents).ConfigureAwait(false);
 
             var fileClipsQuery = _context.FileClips.Where(p => p.FileId == (long)identifier).Select(p => p.PlaylistElementId);
             await this._GetParentsTypeWithIdentifierAsync<long, Playlist.Clips.Clip>(fileClipsQuery, parents).ConfigureAwait(false);
@@ -124,10 +120,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
 
             var messageInputValueQuery = _context.MessageInputValues.Where(p => p.FileId == (long)identifier).Select(p => p.MessageItemId);
-            await this._GetParentsTypeWithIdentifierAsync<long, Data.Messages.MessageItem>(messageInputValueQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Messages.MessageItem>(messageInputValueQuery, parents).ConfigureAwait(false);
 
             var urgentMessageInputValueQuery = _context.PlayerUrgentMessageConfigInputValues.Where(p => p.FileId == (long)identifier).Select(p => p.PlayerUrgentMessageConfigId);
-            await this._GetParentsTypeWithIdentifierAsync<long, Data.Messages.UrgentMessageConfig>(urgentMessageInputValueQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Messages.UrgentMessageConfig>(urgentMessageInputValueQuery, parents).ConfigureAwait(false);
 
             var clipDynamicInputValuesQueryMessageInputValueQuery = _context.ClipDynamicInputValues.Where(p => p.FileId == (long)identifier).Select(p => p.PlaylistElementId);
             await this._GetParentsTypeWithIdentifierAsync<long, Playlist.Clips.Clip>(clipDynamicInputValuesQueryMessageInputValueQuery, parents).ConfigureAwait(false);
@@ -142,7 +138,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
 
             var displayTemplateInputVaulesQuery = _context.PlayerDisplayTemplateDynamicInputValues.Where(p => p.FileId == (long)identifier).Select(p => p.PlayerDisplayTemplateId);
-            await this._GetParentsTypeWithIdentifierAsync<long, Display.DisplayTemplateLink>(displayTemplateInputVaulesQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Display.DisplayTemplateLink>(displayTemplateInputVaulesQuery, parents).ConfigureAwait(false);
 
             // The data source itself is reported, keyed by its own id.
             var datasourceQuery = _context.TemplateDatasources.Where(p => p.SourceFileId == (long)identifier).Select(p => p.Id);
@@ -155,16 +151,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                                                                  (p.FloorImageRotated180Id == (long)identifier) ||
                                                                  (p.FloorImageRotated270Id == (long)identifier)||
                                                                  (p.FloorImageRotated90Id == (long)identifier)).Select(p => p.Id);
-            await this._GetParentsTypeWithIdentifierAsync<long, Data.Directory.DirectoryMap>(floorQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Directory.DirectoryMap>(floorQuery, parents).ConfigureAwait(false);
 
             var directoryRoomQuery = _context.DirectoryRooms.Where(p => p.ImageFileId == (long)identifier).Select(p => p.Id);
-            await this._GetParentsTypeWithIdentifierAsync<long, Data.Directory.DirectoryRoom>(directoryRoomQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Directory.DirectoryRoom>(directoryRoomQuery, parents).ConfigureAwait(false);
 
             var directoryDirectionQuery = _context.DirectoryDirections.Where(p => p.ImageId == (long)identifier).Select(p => p.Id);
-            await this._GetParentsTypeWithIdentifierAsync<long, Data.Directory.DirectoryDirection>(directoryDirectionQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Directory.DirectoryEntry>(directoryDirectionQuery, parents).ConfigureAwait(false);
 
             var directoryOfferQuery = _context.DirectoryOffers.Where(p => p.ImageFileId == (long)identifier).Select(p => p.Id);
-            await this._GetParentsTypeWithIdentifierAsync<long, Data.Directory.DirectoryOffer>(directoryOfferQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Directory.DirectoryOffer>(directoryOfferQuery, parents).ConfigureAwait(false);
 
             // Partner images and logos come in English and French variants, and each variant is
             // checked.
@@ -172,17 +168,17 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                                                                               p.ImageFrFileId == (long)identifier ||
                                                                               p.LogoEnFileId == (long)identifier ||
                                                                               p.LogoFrFileId == (long)identifier).Select(p => p.Id);
-            await this._GetParentsTypeWithIdentifierAsync<long, Data.Directory.DirectoryPartner>(directoryPartnerQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Directory.DirectoryPartner>(directoryPartnerQuery, parents).ConfigureAwait(false);
 
 
             var directoryTenantQuery = _context.DirectoryTenants.Where(p => p.LogoEnId == (long)identifier ||
                                                                             p.LogoFrId == (long)identifier).Select(p => p.Id);
-            await this._GetParentsTypeWithIdentifierAsync<long, Data.Directory.DirectoryTenant>(directoryTenantQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Directory.DirectoryTenant>(directoryTenantQuery, parents).ConfigureAwait(false);
 
 
 
             var webComponentConfigQuery = _context.WebComponentConfigs.Where(p => p.DefaultFileId == (long)identifier).Select(p => p.Id);
-            await this._GetParentsTypeWithIdentifierAsync<long, Components.WebFrameComponent>(webComponentConfigQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Components.WebFrameComponent>(webComponentConfigQuery, parents).ConfigureAwait(false);
 
 
             // The file's own data group counts as a parent. Files with no data group add nothing
@@ -195,10 +191,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             // Distinct, because one transport message item may hold several contents that use the
             // same file.
             var transportMessageItemsQuery = _context.TransportMessageItemContents.Where(c => c.FileId == (long)identifier).Select(c => c.TransportMessageItemId).Distinct();
-            await this._GetParentsTypeWithIdentifierAsync<long, Data.Transport.TransportMessageItem>(transportMessageItemsQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Transport.TransportMessageItem>(transportMessageItemsQuery, parents).ConfigureAwait(false);
 
             var textToSpeechQuery = _context.TextToSpeechComponentConfigs.Where(c => c.LexiconFileId == (long)identifier).Select(c=>c.Id);
-            await this._GetParentsTypeWithIdentifierAsync<long, TextToSpeech.TextToSpeechComponent>(textToSpeechQuery, parents).ConfigureAwait(false);
+            await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.TextToSpeech.TextToSpeechComponent>(textToSpeechQuery, parents).ConfigureAwait(false);
 
             // The list is empty when nothing references the file.
             return parents;

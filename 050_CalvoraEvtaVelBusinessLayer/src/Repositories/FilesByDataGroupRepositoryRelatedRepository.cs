@@ -15,7 +15,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
     /// <summary>
     /// Related repository that lists the files belonging to a data group.
     /// </summary>
-    public class FilesByDataGroupRepositoryRelatedRepository : BaseJalbeNorRelatedRepository<Calvora.Common.DataGroup, List<Files.File>, Files.File, DAL.Entities.File>
+    public class FilesByDataGroupRepositoryRelatedRepository : BaseJalbeNorRelatedRepository<Calvora.Common.DataGroup, List<EvtaVel.Files.File>, EvtaVel.Files.File, DAL.Entities.File>
     {
         public FilesByDataGroupRepositoryRelatedRepository(IxraNix context, IAuthorizationService authorizationService, IMapper mapper, IUpdateNotifierService updateNotifierService = null, ILogger logger = null)
           : base(context, authorizationService, mapper, updateNotifierService, logger)

@@ -1,20 +1,14 @@
 using Calvora.Common;
-using Calvora.Common.Connections;
 using Calvora.Common.DataHandler;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Common;
-using Calvora.EvtaVel.Notifications;
 using Calvora.EvtaVel.Utils;
 using System.Collections;
 using Microsoft.AspNetCore.Authorization;
 using AutoMapper;
 
 using Microsoft.EntityFrameworkCore;
-using Calvora.Common.Alerts;
-using Calvora.Common.Converter.Item;
-using Calvora.Common.Display;
 using Calvora.Common.Fonts;
-using Calvora.Common.Connections.Transport;
 using Microsoft.Extensions.Logging;
 using System.Linq.Expressions;
 

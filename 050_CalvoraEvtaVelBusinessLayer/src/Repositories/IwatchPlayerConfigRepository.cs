@@ -1,7 +1,6 @@
 using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Base;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
@@ -13,7 +12,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DbEntity = Calvora.DAL.Entities.IwatchPlayerConfig;
 using PlayerDefinition = Calvora.EvtaVel.Products.Player.PlayerDefinition;
-using IIwatchPlayerConfig = Calvora.EvtaVel.Products.Player.IIwatchPlayerConfig;
 using IwatchPlayerConfig = Calvora.EvtaVel.Products.Player.IwatchPlayerConfig;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories

@@ -10,6 +10,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using Microsoft.Extensions.Logging;
+using LiveStreamClip = Calvora.EvtaVel.Playlist.Clips.LiveStreamClip;
 
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories

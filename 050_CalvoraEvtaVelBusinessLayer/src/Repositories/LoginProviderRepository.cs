@@ -27,7 +27,7 @@ public class LoginProviderRepository(IxraNix context, IAuthorizationService auth
     {
         get
         {
-            return ObjectPermissionsObjectType.LoginProvider;
+            return ObjectPermissionsObjectType.LOGINPROVIDER;
         }
     }
 

@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         /// <summary>
         /// Permission sharing for message collections uses the MessageSet object type.
         /// </summary>
-        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.MessageSet;
+        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.MESSAGE_COLLECTION;
 
         public MessageCollectionRepository(IxraNix context, IAuthorizationService authorizationService,
             IRepositoryProvider repositoryProvider, IMapper mapper,

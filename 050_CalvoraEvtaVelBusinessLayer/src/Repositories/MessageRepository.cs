@@ -45,7 +45,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                 // picked up by the context. The New filter runs in memory after loading.
                 var orginalCollection = (await _context.MessageItem.AsTracking().Where(c => c.MessageCollectionId == collection.Key)
                     .OrderBy(c => c.Position).ToListAsync().ConfigureAwait(false))
-                    .Where(c => c.EntityState != EntityState.New).ToList();
+                    .Where(c => c.EntityState != EntityState.Added).ToList();
                 // Messages of the set that are not in the batch are still renumbered below. They
                 // are flagged with SkipBeforeTrack.
                 foreach (var messageItem in orginalCollection.Where(c=>!collection.Any(oc=>oc.Id == c.Id))) {
@@ -53,7 +53,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                 }
                 // Batched messages are placed in ascending Position order, and each insert shifts
                 // the ones after it. Entities in state New are not placed here.
-                foreach (var message in collection.OrderBy(c => c.Position).Where(c=>c.EntityState!=EntityState.New))
+                foreach (var message in collection.OrderBy(c => c.Position).Where(c=>c.EntityState!=EntityState.Added))
                 {
                     int newPosition = 0;
 

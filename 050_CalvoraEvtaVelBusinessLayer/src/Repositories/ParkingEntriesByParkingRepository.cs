@@ -1,6 +1,5 @@
 using Calvora.Common;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Base;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
@@ -17,7 +16,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories;
 /// <summary>
 /// Lists entries for one Parking. The Parking id is the identifier.
 /// </summary>
-public class ParkingEntriesByParkingRepository : BaseJalbeNorRelatedRepository<Data.Parkings.Parking, List<Data.Parkings.ParkingEntry>, Data.Parkings.ParkingEntry, DbEntity>
+public class ParkingEntriesByParkingRepository : BaseJalbeNorRelatedRepository<EvtaVel.Data.Parkings.Parking, List<EvtaVel.Data.Parkings.ParkingEntry>, EvtaVel.Data.Parkings.ParkingEntry, DbEntity>
 {
     #region Constructors
     public ParkingEntriesByParkingRepository(IxraNix context, IAuthorizationService authorizationService, IMapper mapper, IUpdateNotifierService updateNotifierService = null, ILogger logger = null) :

@@ -1,7 +1,6 @@
 using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Base;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
@@ -19,7 +18,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories;
 /// Repository for single parking entries. Permission checks resolve an entry's parent Parking
 /// through GetParentsTypeWithIdentifierAsync.
 /// </summary>
-public class ParkingEntryRepository : BaseJalbeNorRepository<Data.Parkings.ParkingEntry, DbEntity>
+public class ParkingEntryRepository : BaseJalbeNorRepository<EvtaVel.Data.Parkings.ParkingEntry, DbEntity>
 {
     #region Constructors
     public ParkingEntryRepository(IxraNix context, IAuthorizationService authorizationService, IRepositoryProvider repositoryProvider, IMapper mapper, IUpdateNotifierService updateNotifierService = null, ILogger logger = null) : base(context, authorizationService, repositoryProvider, mapper, updateNotifierService, logger)
@@ -37,7 +36,7 @@ public class ParkingEntryRepository : BaseJalbeNorRepository<Data.Parkings.Parki
         // unknown entry id selects no parent id.
         var parkingSiteQuery = _context.ParkingEntries.Where(e => e.Id == Convert.ToInt64(identifier)).Select(e => e.ParkingId);
 
-        await _GetParentsTypeWithIdentifierAsync<long, Data.Parkings.Parking>(parkingSiteQuery, result, true).ConfigureAwait(false);
+        await _GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Parkings.Parking>(parkingSiteQuery, result, true).ConfigureAwait(false);
         return result;
     }
 

@@ -18,8 +18,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
     /// Lists the parking users of an account group. The ParkingUser alias here is the DAL entity,
     /// and Data.Parkings.ParkingUser is the model returned.
     /// </summary>
-    public class ParkingUsersByAccountGroupRepository : BaseJalbeNorRelatedRepository<AccountGroup, List<Data.Parkings.ParkingUser>,
-        Data.Parkings.ParkingUser, ParkingUser>
+    public class ParkingUsersByAccountGroupRepository : BaseJalbeNorRelatedRepository<AccountGroup, List<EvtaVel.Data.Parkings.ParkingUser>,
+        EvtaVel.Data.Parkings.ParkingUser, ParkingUser>
     {
         public ParkingUsersByAccountGroupRepository(IxraNix context, IAuthorizationService authorizationService, IMapper mapper,
             IUpdateNotifierService updateNotifierService = null, ILogger logger = null) : base(context, authorizationService,

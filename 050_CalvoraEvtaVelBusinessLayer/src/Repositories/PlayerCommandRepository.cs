@@ -1,7 +1,6 @@
 using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Base;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
@@ -11,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DbEntity = Calvora.DAL.Entities.PlayerCommand;
-using IPlayerCommand = Calvora.EvtaVel.Products.Player.IPlayerCommand;
 using PlayerCommand = Calvora.EvtaVel.Products.Player.PlayerCommand;
 using PlayerDefinition = Calvora.EvtaVel.Products.Player.PlayerDefinition;
 
@@ -50,7 +48,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         /// </summary>
         protected override Task _DeleteAsync(IBaseEntity resource, DbEntity dbEntity)
         {
-            resource.EntityState = Calvora.Common.EntityState.Synced;
+            resource.EntityState = Calvora.Common.EntityState.Unchanged;
             dbEntity.EntityState = Calvora.Common.EntityState.Deleted;
             // The entry is reset to Unchanged, which drops any pending removal. Deleted is set
             // after that reset, so the save writes an update instead of removing the row.

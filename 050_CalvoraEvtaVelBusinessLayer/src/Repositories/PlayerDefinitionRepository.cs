@@ -1,6 +1,6 @@
 using Calvora.Common;
+using Calvora.Common.DataHandler;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Base;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
@@ -49,7 +49,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
         protected override IQueryable<DbEntity> GetQuery() => GetQuery(_context, true);
 
-        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.Player;
+        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.PLAYER;
 
         public override async Task<IList<TypeWithIdentifier>> GetParentsTypeWithIdentifierAsync(object identifier)
         {
@@ -67,7 +67,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         /// </summary>
         protected override Task _DeleteAsync(IBaseEntity resource, DbEntity dbEntity)
         {
-            resource.EntityState = Calvora.Common.EntityState.Synced;
+            resource.EntityState = Calvora.Common.EntityState.Unchanged;
             dbEntity.EntityState = Calvora.Common.EntityState.Deleted;
             _context.Entry<DbEntity>(dbEntity).State = Microsoft.EntityFrameworkCore.EntityState.Unchanged;
             dbEntity.Deleted = true;

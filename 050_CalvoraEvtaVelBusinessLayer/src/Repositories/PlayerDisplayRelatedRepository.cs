@@ -1,6 +1,5 @@
 using Calvora.Common;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Base;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
@@ -11,7 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DbEntity = Calvora.DAL.Entities.PlayerDisplay;
 using DisplayDefinition = Calvora.EvtaVel.Display.DisplayDefinition;
-using IDisplayDefinition = Calvora.EvtaVel.Display.IDisplayDefinition;
 using PlayerDefinition = Calvora.EvtaVel.Products.Player.PlayerDefinition;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories

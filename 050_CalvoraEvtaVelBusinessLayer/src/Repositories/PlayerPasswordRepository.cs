@@ -1,7 +1,6 @@
 using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Base;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using AutoMapper;
 using Microsoft.AspNetCore.Authorization;

@@ -1,6 +1,5 @@
 using Calvora.Common;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Base;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using AutoMapper;
 using Microsoft.AspNetCore.Authorization;

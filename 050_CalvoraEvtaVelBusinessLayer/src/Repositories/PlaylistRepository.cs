@@ -12,12 +12,13 @@ using Microsoft.Extensions.Logging;
 using PlaylistModel = Calvora.EvtaVel.Playlist.PlaylistDefinition;
 using Microsoft.EntityFrameworkCore;
 using Calvora.Common;
+using DataGroup = Calvora.Common.DataGroup;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {
     public class PlaylistRepository : BaseJalbeNorRepository<PlaylistModel, Calvora.DAL.Entities.Playlist>
     {
-        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.Playlist;
+        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.PLAYLIST;
 
         public PlaylistRepository(IxraNix context,
             IAuthorizationService authorizationService,

@@ -9,6 +9,7 @@ using Calvora.DAL;
 using Calvora.DAL.Entities;
 using PlaylistModel = Calvora.EvtaVel.Playlist.PlaylistDefinition;
 using Calvora.Common;
+using DataGroup = Calvora.Common.DataGroup;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {

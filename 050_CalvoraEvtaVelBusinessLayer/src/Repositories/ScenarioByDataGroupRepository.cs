@@ -10,6 +10,7 @@ using Calvora.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Logging;
 using Microsoft.EntityFrameworkCore;
+using DataGroup = Calvora.Common.DataGroup;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {

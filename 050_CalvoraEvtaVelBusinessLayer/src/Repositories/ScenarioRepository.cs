@@ -11,7 +11,7 @@ using Calvora.Common;
 using Microsoft.Extensions.Logging;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using Microsoft.AspNetCore.Authorization;
-using Calvora.Common.Security;
+using DataGroup = Calvora.Common.DataGroup;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {

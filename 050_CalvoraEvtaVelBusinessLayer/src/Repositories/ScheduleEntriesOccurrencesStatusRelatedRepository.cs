@@ -11,7 +11,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories;
 /// only the status rows themselves.
 /// </summary>
 public class ScheduleEntriesOccurrencesStatusRelatedRepository(IxraNix context, IAuthorizationService authorizationService, AutoMapper.IMapper mapper, IUpdateNotifierService? updateNotifierService = null, ILogger? logger = null) :
-    BaseJalbeNorRelatedRepository<Data.Schedule.ScheduleEntry, List<Data.Schedule.ScheduleEntriesOccurrencesStatus>, Data.Schedule.ScheduleEntriesOccurrencesStatus, DAL.Entities.ScheduleEntriesOccurrencesStatus>(context, authorizationService, mapper, updateNotifierService, logger)
+    BaseJalbeNorRelatedRepository<EvtaVel.Data.Schedule.ScheduleEntry, List<EvtaVel.Data.Schedule.ScheduleEntriesOccurrencesStatus>, EvtaVel.Data.Schedule.ScheduleEntriesOccurrencesStatus, DAL.Entities.ScheduleEntriesOccurrencesStatus>(context, authorizationService, mapper, updateNotifierService, logger)
 {
     #region Abstract Methods Implementation
 

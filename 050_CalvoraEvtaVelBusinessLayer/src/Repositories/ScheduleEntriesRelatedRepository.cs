@@ -11,14 +11,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories;
 /// Loads every entry of one schedule, with the Schedule as the parent.
 /// </summary>
 public class ScheduleEntriesRelatedRepository(IxraNix context, IAuthorizationService authorizationService, AutoMapper.IMapper mapper, IUpdateNotifierService? updateNotifierService = null, ILogger? logger = null) :
-    BaseJalbeNorRelatedRepository<Data.Schedule.Schedule, List<Data.Schedule.ScheduleEntry>, Data.Schedule.ScheduleEntry, DAL.Entities.ScheduleEntry>(context, authorizationService, mapper, updateNotifierService, logger)
+    BaseJalbeNorRelatedRepository<EvtaVel.Data.Schedule.Schedule, List<EvtaVel.Data.Schedule.ScheduleEntry>, EvtaVel.Data.Schedule.ScheduleEntry, DAL.Entities.ScheduleEntry>(context, authorizationService, mapper, updateNotifierService, logger)
 {
     #region Abstract Methods Implementation
 
     public async override Task<IEnumerable<Calvora.Common.IBaseEntity>> GetAsync(object identifier, CancellationToken cancellationToken = default)
     {
         var scheduleEntries = await _GetDatabaseEntitiesAsync(identifier).ConfigureAwait(false);
-        var result = new List<Data.Schedule.ScheduleEntry>();
+        var result = new List<EvtaVel.Data.Schedule.ScheduleEntry>();
 
         // Each row goes through ParseScheduleEntry, so directory entries keep their
         // DirectoryScheduleEntry type.

@@ -69,18 +69,18 @@ public class ScheduleEntryRepository(IxraNix context, IAuthorizationService auth
         return query;
     }
 
-    public static Data.Schedule.ScheduleEntry? ParseScheduleEntry(ScheduleEntry scheduleEntry, AutoMapper.IMapper mapper)
+    public static EvtaVel.Data.Schedule.ScheduleEntry? ParseScheduleEntry(ScheduleEntry scheduleEntry, AutoMapper.IMapper mapper)
     {
         if (scheduleEntry == null)
             return null;
 
-        Data.Schedule.ScheduleEntry? result = null;
+        EvtaVel.Data.Schedule.ScheduleEntry? result = null;
 
         // The model subtype depends only on whether the directory navigation is present, so that
         // navigation has to be loaded before this call.
         if (scheduleEntry.DirectoryScheduleEntry != null)
         {
-            result = mapper.Map<DAL.Entities.ScheduleEntry, Data.Schedule.DirectoryScheduleEntry>(scheduleEntry);
+            result = mapper.Map<DAL.Entities.ScheduleEntry, EvtaVel.Data.Schedule.DirectoryScheduleEntry>(scheduleEntry);
         }
         else
             result = mapper.Map<DAL.Entities.ScheduleEntry, Calvora.EvtaVel.Data.Schedule.ScheduleEntry>(scheduleEntry);

@@ -6,6 +6,7 @@ using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Logging;
 using Tag = Calvora.DAL.Entities.Tag;
+using IxraNix = Calvora.DAL.Entities.IxraNix;
 using Microsoft.EntityFrameworkCore;
 using PlaylistTag = Calvora.DAL.Entities.PlaylistTag;
 using tagPlaylistModel = Calvora.EvtaVel.Playlist.Tag.PlaylistDefinitionTag;

@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
     /// </summary>
     public class TemplateDataSourceRepository : BaseJalbeNorNumericalRepository<TemplateDataSource, DAL.Entities.TemplateDatasource>
     {
-        protected override Calvora.Common.ObjectPermissionsObjectType ObjectShareType => Calvora.Common.ObjectPermissionsObjectType.TemplateDatasource;
+        protected override Calvora.Common.ObjectPermissionsObjectType ObjectShareType => Calvora.Common.ObjectPermissionsObjectType.DATASOURCE;
         public TemplateDataSourceRepository(IxraNix context, IAuthorizationService authorizationService, IRepositoryProvider repositoryProvider, IMapper mapper, IUpdateNotifierService updateNotifierService = null, Microsoft.Extensions.Logging.ILogger logger = null) : base(context, authorizationService, repositoryProvider, mapper, updateNotifierService, logger)
         {
 

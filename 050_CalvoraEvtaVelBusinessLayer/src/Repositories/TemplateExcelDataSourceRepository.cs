@@ -1,13 +1,8 @@
 using AutoMapper;
 using Calvora.Common.DataHandler;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Alerts.ThresholdsConfigurations;
-using Calvora.EvtaVel.BusinessLayer.Charts.ChartsTimeGroups;
 using Calvora.EvtaVel.BusinessLayer.Common;
-using Calvora.EvtaVel.BusinessLayer.Repositories.TemplateDataSources;
-using Calvora.EvtaVel.BusinessLayer.Template;
 using Calvora.EvtaVel.Template;
-using Calvora.Utils;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using System;

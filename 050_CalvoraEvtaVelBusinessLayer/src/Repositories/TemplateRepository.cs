@@ -43,7 +43,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             await _GetParentsTypeWithIdentifierAsync<long, Clip>(messageClips, results, false).ConfigureAwait(false);
 
             var collections = _context.MessageCollection.Where(p => p.TemplateId == (long)identifier).Select(p => p.Id);
-            await _GetParentsTypeWithIdentifierAsync<long, Data.Messages.MessageCollection>(collections, results, false).ConfigureAwait(false);
+            await _GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Messages.MessageCollection>(collections, results, false).ConfigureAwait(false);
             
             var playerUrgentMessageConfig = _context.PlayerUrgentMessageConfigs.Where(p => p.TemplateId == (long)identifier).Select(p => p.Id);
             await _GetParentsTypeWithIdentifierAsync<long, UrgentMessageConfig>(playerUrgentMessageConfig, results, false).ConfigureAwait(false);
@@ -76,7 +76,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             await _GetParentsTypeWithIdentifierAsync<long, DisplayTemplateLink>(displayTemplateLink, results, false).ConfigureAwait(false);
 
             var displayScenario = _context.DisplayScenarios.Where(p => p.TemplateId == (long)identifier).Select(p => p.Id);
-            await _GetParentsTypeWithIdentifierAsync<long, Display.DisplayScenario>(displayScenario, results, false).ConfigureAwait(false);
+            await _GetParentsTypeWithIdentifierAsync<long, EvtaVel.Display.DisplayScenario>(displayScenario, results, false).ConfigureAwait(false);
 
             // Only a template with DataGroupId set has a data group parent. When it is null this
             // query is empty and nothing is added.

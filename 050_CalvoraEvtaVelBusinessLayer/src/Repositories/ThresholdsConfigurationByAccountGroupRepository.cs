@@ -1,17 +1,8 @@
 using AutoMapper;
 using Calvora.Common;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.BusinessLayer.Alerts.ThresholdsConfigurations;
 using Calvora.EvtaVel.BusinessLayer.Common;
-using Calvora.EvtaVel.BusinessLayer.Repositories.AccountGroupRoles;
-using Calvora.EvtaVel.BusinessLayer.Repositories.ClipDynamicInputValues;
-using Calvora.EvtaVel.BusinessLayer.Repositories.PlayerDisplays;
-using Calvora.EvtaVel.BusinessLayer.Repositories.PlayerDisplayTemplates;
-using Calvora.EvtaVel.BusinessLayer.Repositories.PlayerSchedules;
-using Calvora.EvtaVel.BusinessLayer.Repositories.Playlists;
-using Calvora.EvtaVel.BusinessLayer.Template;
 using Calvora.EvtaVel.Template;
-using Calvora.Utils;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using System;

@@ -20,7 +20,7 @@ public class ThresholdsConfigurationRepository : BaseJalbeNorRepository<
     /// <summary>
     /// Permissions on these configurations are shared under their own object type.
     /// </summary>
-    protected override ObjectPermissionsObjectType ObjectShareType { get { return ObjectPermissionsObjectType.ThresholdsConfiguration; } }
+    protected override ObjectPermissionsObjectType ObjectShareType { get { return ObjectPermissionsObjectType.THRESHOLDS_CONFIGURATION; } }
     public ThresholdsConfigurationRepository(IxraNix context, IAuthorizationService authorizationService, IRepositoryProvider repositoryProvider, IMapper mapper, IUpdateNotifierService updateNotifierService = null, Microsoft.Extensions.Logging.ILogger logger = null) : base(context, authorizationService, repositoryProvider, mapper, updateNotifierService, logger)
 	{
 

@@ -10,6 +10,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using Microsoft.Extensions.Logging;
+using TransportClip = Calvora.EvtaVel.Playlist.Clips.TransportClip;
 
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories

@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
     /// </summary>
     public class TransportMessageCollectionRepository : BaseJalbeNorRepository<EvtaVel.Data.Transport.TransportMessageCollection, DAL.Entities.TransportMessageCollection>
     {
-        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.TransportMessagesCollection;
+        protected override ObjectPermissionsObjectType ObjectShareType => ObjectPermissionsObjectType.TRANSPORT_MESSAGE_COLLECTION;
         public TransportMessageCollectionRepository(IxraNix context, 
             IAuthorizationService authorizationService,
             IRepositoryProvider repositoryProvider,

@@ -73,7 +73,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories {
                 // for delete are skipped. Example: rows 1 and 2 are stored as default for display
                 // 7, and the batch moves row 3 there with DefaultMessage 1. Rows 1 and 2 drop to
                 // 0.
-                foreach (var cc in defaultMessages.Where(c => c.EntityState != Calvora.Common.EntityState.Delete).ToList().Where(c => !display.Any(dc => dc.Id == c.Id && dc.DefaultMessage == 1))) {
+                foreach (var cc in defaultMessages.Where(c => c.EntityState != Calvora.Common.EntityState.Deleted).ToList().Where(c => !display.Any(dc => dc.Id == c.Id && dc.DefaultMessage == 1))) {
                     cc.DefaultMessage = 0;
                 }
             }
@@ -85,8 +85,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories {
         /// Soft delete: the row stays in the table.
         /// </summary>
         protected override Task _DeleteAsync(IBaseEntity resource, PlayerUrgentMessageConfig dbEntity) {
-            resource.EntityState = Calvora.Common.EntityState.Delete;
-            dbEntity.EntityState = Calvora.Common.EntityState.Update;
+            resource.EntityState = Calvora.Common.EntityState.Deleted;
+            dbEntity.EntityState = Calvora.Common.EntityState.Modified;
             // Resetting the entry to Unchanged keeps EF Core from removing the row. Deleted is set
             // after the reset, so it is the change left to save.
             _context.Entry(dbEntity).State = Microsoft.EntityFrameworkCore.EntityState.Unchanged;

@@ -12,7 +12,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
     /// <summary>
     /// Repository for web widget settings stored per layout.
     /// </summary>
-    public class WebComponentConfigRepository : BaseJalbeNorRepository<Components.WebFrameComponent, WebComponentConfig>
+    public class WebComponentConfigRepository : BaseJalbeNorRepository<EvtaVel.Components.WebFrameComponent, WebComponentConfig>
     {
         public WebComponentConfigRepository(
             IxraNix context,

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using DataGroup = Calvora.Common.DataGroup;
 
 namespace Calvora.EvtaVel.BusinessLayer.Scenario
 {
@@ -97,7 +98,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scenario
                 .ConfigureAwait(false);
 
             scenario.Id = 0;
-            scenario.EntityState = Calvora.Common.EntityState.dataManipulationInsert;
+            scenario.EntityState = Calvora.Common.EntityState.Added;
             scenario.Name = scenario.Name + " copy";
 
             if (targetDataGroupId > 0)
@@ -108,7 +109,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scenario
             foreach (var display in scenario.Displays)
             {
                 display.Id = 0;
-                display.EntityState = Calvora.Common.EntityState.dataManipulationInsert;
+                display.EntityState = Calvora.Common.EntityState.Added;
             }
 
             return await SaveScenarioAsync(scenario).ConfigureAwait(false);
@@ -124,9 +125,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Scenario
                               .ToListAsync()
                               .ConfigureAwait(false))
                 .Any())
-                return DataGroupDeleteResult.scenariosAssociated;
+                return DataGroupDeleteResult.DATAGROUP_HAS_SCENARIOS;
 
-            return DataGroupDeleteResult.success;
+            return DataGroupDeleteResult.OK;
         }
     }
 }

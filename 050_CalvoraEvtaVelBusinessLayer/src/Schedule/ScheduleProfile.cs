@@ -1,6 +1,7 @@
 using System.Linq;
 using AutoMapper;
 using Calvora.Common;
+using Calvora.DAL;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Schedule;
@@ -28,7 +29,7 @@ public class ScheduleProfile : Profile
     public ScheduleProfile()
     {
         // Schedule
-        CreateMap<DAL.Entities.Schedule, Data.Schedule.Schedule>()
+        CreateMap<DAL.Entities.Schedule, EvtaVel.Data.Schedule.Schedule>()
             .PreserveReferences()
             .ForCtorParam("scheduleType", opts => opts.MapFrom(src => (ScheduleTypes) src.EntityType))
             .ForMember(dest => dest.AccountGroupId, opts => opts.MapFrom(src =>
@@ -47,7 +48,7 @@ public class ScheduleProfile : Profile
         // DirectorySchedule
         CreateMap<DAL.Entities.Schedule, DirectorySchedule>()
             .PreserveReferences()
-            .IncludeBase<DAL.Entities.Schedule, Data.Schedule.Schedule>()
+            .IncludeBase<DAL.Entities.Schedule, EvtaVel.Data.Schedule.Schedule>()
             .ForMember(dest => dest.Id, opts => opts.MapFrom(src => src.DirectorySchedule.Id))
             .ForMember(dest => dest.DirectoryId, opts => opts.MapFrom(src => src.DirectorySchedule.DirectoryId))
             .ForMember(dest => dest.Directory, opts => opts.Ignore())
@@ -75,7 +76,7 @@ public class ScheduleProfile : Profile
             })
             .ReverseMap()
             .PreserveReferences()
-            .IncludeBase<Data.Schedule.Schedule, DAL.Entities.Schedule>()
+            .IncludeBase<EvtaVel.Data.Schedule.Schedule, DAL.Entities.Schedule>()
             .ForPath(dest => dest.DirectorySchedule.EntityState, opts => opts.MapFrom(src => src.EntityState))
             .ForMember(dest => dest.DirectorySchedule, opts => opts.MapFrom(src => src));
 
@@ -126,13 +127,13 @@ public class ScheduleProfile : Profile
         // PlayerDisplayOnOffSchedule
         CreateMap<DAL.Entities.Schedule, PlayerDisplayOnOffSchedule>()
             .PreserveReferences()
-            .IncludeBase<DAL.Entities.Schedule, Data.Schedule.Schedule>()
+            .IncludeBase<DAL.Entities.Schedule, EvtaVel.Data.Schedule.Schedule>()
             .ForMember(dest => dest.Id, opts => opts.MapFrom(src => src.PlayerDisplayOnOffSchedule.ScheduleId))
             .ForMember(dest => dest.PlayerId, opts => opts.MapFrom(src => src.PlayerDisplayOnOffSchedule.PlayerId))
             .ForMember(dest => dest.Player, opts => opts.Ignore())
             .ReverseMap()
             .PreserveReferences()
-            .IncludeBase<Data.Schedule.Schedule, DAL.Entities.Schedule>()
+            .IncludeBase<EvtaVel.Data.Schedule.Schedule, DAL.Entities.Schedule>()
             .ForPath(dest => dest.PlayerDisplayOnOffSchedule.EntityState, opts => opts.MapFrom(src => src.EntityState))
             .ForMember(dest => dest.PlayerDisplayOnOffSchedule, opts => opts.MapFrom(src => src));
 
@@ -148,13 +149,13 @@ public class ScheduleProfile : Profile
         // PlayerUpgradeSchedule
         CreateMap<DAL.Entities.Schedule, PlayerUpgradeSchedule>()
             .PreserveReferences()
-            .IncludeBase<DAL.Entities.Schedule, Data.Schedule.Schedule>()
+            .IncludeBase<DAL.Entities.Schedule, EvtaVel.Data.Schedule.Schedule>()
             .ForMember(dest => dest.Id, opts => opts.MapFrom(src => src.PlayerUpgradeSchedule.ScheduleId))
             .ForMember(dest => dest.PlayerId, opts => opts.MapFrom(src => src.PlayerUpgradeSchedule.PlayerId))
             .ForMember(dest => dest.Player, opts => opts.Ignore())
             .ReverseMap()
             .PreserveReferences()
-            .IncludeBase<Data.Schedule.Schedule, DAL.Entities.Schedule>()
+            .IncludeBase<EvtaVel.Data.Schedule.Schedule, DAL.Entities.Schedule>()
             .ForPath(dest => dest.PlayerUpgradeSchedule.EntityState, opts => opts.MapFrom(src => src.EntityState))
             .ForMember(dest => dest.PlayerUpgradeSchedule, opts => opts.MapFrom(src => src));
 
@@ -170,7 +171,7 @@ public class ScheduleProfile : Profile
             .ForMember(dest => dest.Schedule, opts => opts.MapFrom(src => src));
 
         // Entry
-        CreateMap<DAL.Entities.ScheduleEntry, Data.Schedule.ScheduleEntry>()
+        CreateMap<DAL.Entities.ScheduleEntry, EvtaVel.Data.Schedule.ScheduleEntry>()
             .PreserveReferences()
             .ForMember(dest => dest.Status, opts => opts.MapFrom(src => src.ScheduleEntriesOccurenceStatuses))
             .ForMember(dest => dest.OriginalScheduleEntryId,
@@ -198,7 +199,7 @@ public class ScheduleProfile : Profile
         // null to 0 convention as AccountGroupId, so null becomes 0 and 42 stays 42.
         CreateMap<DAL.Entities.ScheduleEntry, DirectoryScheduleEntry>()
             .PreserveReferences()
-            .IncludeBase<DAL.Entities.ScheduleEntry, Data.Schedule.ScheduleEntry>()
+            .IncludeBase<DAL.Entities.ScheduleEntry, EvtaVel.Data.Schedule.ScheduleEntry>()
             .ForMember(dest => dest.Id, opts => opts.MapFrom(src => src.Id))
             .ForMember(dest => dest.Schedule, opts => opts.Ignore())
             .ForMember(dest => dest.ResourceId, opts => opts.MapFrom(src => src.DirectoryScheduleEntry.ResourceId))
@@ -208,7 +209,7 @@ public class ScheduleProfile : Profile
             .ForPath(dest => dest.Categories, opts => opts.MapFrom(src => src.Categories))
             .ReverseMap()
             .PreserveReferences()
-            .IncludeBase<Data.Schedule.ScheduleEntry, DAL.Entities.ScheduleEntry>()
+            .IncludeBase<EvtaVel.Data.Schedule.ScheduleEntry, DAL.Entities.ScheduleEntry>()
             .ForMember(dest => dest.Schedule, opts => opts.Ignore())
             .ForPath(dest => dest.DirectoryScheduleEntry.EntityState, opts => opts.MapFrom(src => src.EntityState))
             .ForMember(dest => dest.DirectoryScheduleEntry, opts => opts.MapFrom(src => src))
@@ -219,7 +220,7 @@ public class ScheduleProfile : Profile
                 // Only Subjects are rewritten here, so no subject leaves this map in the NotFound
                 // state. Categories get the same NotFound to Modified rule from their own reverse
                 // map.
-                foreach (var subject in dest.Subjects.Where(s => s.EntityState == EntityState.NotFound))
+                foreach (var subject in dest.Subjects.Where(s => s.EntityState == EntityState.Unknown))
                 {
                     // NotFound is swapped for Modified. Every other state, including Added and
                     // Deleted, passes through unchanged.
@@ -229,7 +230,7 @@ public class ScheduleProfile : Profile
 
         // The ScheduleEntry navigation is ignored, so the link to the parent entry is set only by
         // the outer entry map, which also copies the entry's EntityState onto this child.
-        CreateMap<Data.Schedule.DirectoryScheduleEntry, DAL.Entities.DirectoryScheduleEntry>()
+        CreateMap<EvtaVel.Data.Schedule.DirectoryScheduleEntry, DAL.Entities.DirectoryScheduleEntry>()
             .PreserveReferences()
             .IncludeBase<IBaseEntity, IDataBaseEntity<IxraNix>>()
             .ForPath(dest => dest.Id, opts => opts.MapFrom(src => src.Id))
@@ -248,7 +249,7 @@ public class ScheduleProfile : Profile
             .PreserveReferences()
             .IncludeBase<IBaseEntity, IDataBaseEntity<IxraNix>>()
             .ForMember(dest => dest.EntityState,
-                opts => opts.MapFrom(src => src.EntityState != EntityState.NotFound ? src.EntityState : EntityState.Modified))
+                opts => opts.MapFrom(src => src.EntityState != EntityState.Unknown ? src.EntityState : EntityState.Modified))
             .ForMember(dest => dest.ScheduleEntry, opts => opts.Ignore())
             .ForMember(dest => dest.DirectoryEntryId, opts => opts.MapFrom(src => src.DirectoryEntryId))
             .ForMember(dest => dest.DirectoryEntry, opts => opts.MapFrom(src => src.DirectoryEntry))
@@ -265,7 +266,7 @@ public class ScheduleProfile : Profile
             .PreserveReferences()
             .IncludeBase<IBaseEntity, IDataBaseEntity<IxraNix>>()
             .ForMember(dest => dest.EntityState,
-                opts => opts.MapFrom(src => src.EntityState != EntityState.NotFound ? src.EntityState : EntityState.Modified))
+                opts => opts.MapFrom(src => src.EntityState != EntityState.Unknown ? src.EntityState : EntityState.Modified))
             .ForMember(dest => dest.ScheduleEntry, opts => opts.Ignore())
             .ForMember(dest => dest.DirectoryEntryId, opts => opts.MapFrom(src => src.DirectoryEntryId))
             .ForMember(dest => dest.DirectoryEntry, opts => opts.MapFrom(src => src.DirectoryEntry))
@@ -273,10 +274,9 @@ public class ScheduleProfile : Profile
 
         // Status is stored as a byte and cast to ScheduleOccurrenceStatusType in one direction and
         // back to byte in the other. An enum value must fit in a byte to survive the round trip.
-        CreateMap<DAL.Entities.ScheduleEntriesOccurrencesStatus, Data.Schedule.ScheduleEntriesOccurrencesStatus>()
+        CreateMap<DAL.Entities.ScheduleEntriesOccurrencesStatus, EvtaVel.Data.Schedule.ScheduleEntriesOccurrencesStatus>()
             .PreserveReferences()
             .ForMember(dest => dest.Status, opts => opts.MapFrom(src => (ScheduleOccurrenceStatusType) src.Status))
-            .ForMember(dest => dest.ScheduleEntry, opts => opts.Ignore())
             .ReverseMap()
             .PreserveReferences()
             .IncludeBase<IBaseEntity, IDataBaseEntity<IxraNix>>()

@@ -11,6 +11,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ScheduleEntriesOccurrencesStatus = Calvora.EvtaVel.Data.Schedule.ScheduleEntriesOccurrencesStatus;
+using ScheduleEntry = Calvora.EvtaVel.Data.Schedule.ScheduleEntry;
 
 namespace Calvora.EvtaVel.BusinessLayer.Schedule
 {
@@ -23,44 +25,42 @@ namespace Calvora.EvtaVel.BusinessLayer.Schedule
 
 
 
-        public async Task<IEnumerable<Data.Schedule.Schedule>> GetSchedulesByAccountGroupAsync(long accountId, bool validateAccess = true)
+        public async Task<IEnumerable<EvtaVel.Data.Schedule.Schedule>> GetSchedulesByAccountGroupAsync(long accountId, bool validateAccess = true)
         {
             if (validateAccess)
             {
                 await CheckAccessToEntityAsync(new AccountGroup() { Id = accountId }, Operations.Read);
             }
-            var result = (await _repositoryProvider.GetRepositoryRelated(typeof(Calvora.Common.AccountGroup), typeof(List<Data.Schedule.Schedule>)).
+            var result = (await _repositoryProvider.GetRepositoryRelated(typeof(Calvora.Common.AccountGroup), typeof(List<EvtaVel.Data.Schedule.Schedule>)).
                 GetAsync(accountId).
                 ConfigureAwait(false))
-                as IEnumerable<Data.Schedule.Schedule>;
+                as IEnumerable<EvtaVel.Data.Schedule.Schedule>;
 
-            return result.
-                Where(s => s.EntityType != ScheduleTypes.icsImported &&
-                           s.EntityType != ScheduleTypes.autoFill);
+            return result;
         }
 
 
 
-        public async Task<Data.Schedule.Schedule> GetScheduleAsync(long scheduleId)
+        public async Task<EvtaVel.Data.Schedule.Schedule> GetScheduleAsync(long scheduleId)
         {
-            await CheckAccessToEntityAsync(new Data.Schedule.Schedule() { Id = scheduleId }, Operations.Read);
+            await CheckAccessToEntityAsync(new EvtaVel.Data.Schedule.Schedule() { Id = scheduleId }, Operations.Read);
 
             return await
                 _repositoryProvider.
-                GetRepository(typeof(Data.Schedule.Schedule)).GetAsync(scheduleId)
-                as Data.Schedule.Schedule;
+                GetRepository(typeof(EvtaVel.Data.Schedule.Schedule)).GetAsync(scheduleId)
+                as EvtaVel.Data.Schedule.Schedule;
         }
 
 
 
         public async Task<DeleteResult> DeleteScheduleAsync(long scheduleId)
         {
-            await CheckAccessToEntityAsync(new Data.Schedule.Schedule() { Id = scheduleId }, Operations.Delete);
+            await CheckAccessToEntityAsync(new EvtaVel.Data.Schedule.Schedule() { Id = scheduleId }, Operations.Delete);
 
             var res = await GetScheduleAsync(scheduleId);
 
             return await _repositoryProvider.
-                GetRepository(typeof(Data.Schedule.Schedule)).
+                GetRepository(typeof(EvtaVel.Data.Schedule.Schedule)).
                 DeleteAsync(res).
                 ConfigureAwait(false);
         }
@@ -93,13 +93,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Schedule
 
 
 
-        public async Task<SaveResult> SaveScheduleAsync(Data.Schedule.Schedule schedule, IEnumerable<IBaseEntity> resourcesToDelete = null)
+        public async Task<SaveResult> SaveScheduleAsync(EvtaVel.Data.Schedule.Schedule schedule, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
             await CheckAccessToEntityAsync(schedule, Operations.CreateOrUpdate);
             await CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete, true);
 
             return await _repositoryProvider.
-                GetRepository(typeof(Data.Schedule.Schedule)).PersistAsync(schedule, resourcesToDelete).
+                GetRepository(typeof(EvtaVel.Data.Schedule.Schedule)).PersistAsync(schedule, resourcesToDelete).
                 ConfigureAwait(false);
         }
 
@@ -122,7 +122,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Schedule
                                                                                DateTime? starDate = null,
                                                                                DateTime? endDate = null)
         {
-            await CheckAccessToEntityAsync(new Data.Schedule.Schedule() { Id = scheduleId }, Operations.Read);
+            await CheckAccessToEntityAsync(new EvtaVel.Data.Schedule.Schedule() { Id = scheduleId }, Operations.Read);
 
             var timezone = await _context
                 .Schedules.Where(s => s.Id == scheduleId)
@@ -131,18 +131,18 @@ namespace Calvora.EvtaVel.BusinessLayer.Schedule
                 .ConfigureAwait(false);
 
             var res =
-                (await _repositoryProvider.GetRepositoryRelated(typeof(Data.Schedule.Schedule), typeof(List<ScheduleEntry>)).GetAsync(scheduleId)
+                (await _repositoryProvider.GetRepositoryRelated(typeof(EvtaVel.Data.Schedule.Schedule), typeof(List<ScheduleEntry>)).GetAsync(scheduleId)
                 .ConfigureAwait(false))
                 as IEnumerable<ScheduleEntry>;
 
             if (filterExpired)
             {
-                res = Data.Schedule.Schedule.RemoveExpired(res, timezone);
+                res = EvtaVel.Data.Schedule.Schedule.RemoveExpired(res, timezone);
             }
 
             if (starDate.HasValue && endDate.HasValue)
             {
-                res = Data.Schedule.Schedule.FilterEntries(res, starDate.Value, endDate.Value, timezone);
+                res = EvtaVel.Data.Schedule.Schedule.FilterEntries(res, starDate.Value, endDate.Value, timezone);
             }
 
             return res;

@@ -190,7 +190,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
             {
                 var pattern = new RecurrencePattern(recurrence);
                 // A Count of zero or less becomes -1, which repeats without end.
-                var count = pattern.Count > 0 ? pattern.Count : -1;
+                var count = pattern.Count > 0 ? pattern.Count.Value : -1;
                 switch (pattern.Frequency)
                 {
                     case Ical.Net.FrequencyType.Secondly:
@@ -228,10 +228,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
                     default:
                         break;
                 }
-                // MinValue means the pattern has no UNTIL.
-                if (pattern.Until != DateTime.MinValue)
+                // Null means the pattern has no UNTIL.
+                if (pattern.Until != null)
                 {
-                    builder.EndAt(pattern.Until);
+                    builder.EndAt(pattern.Until.AsUtc);
                 }
             }
             else

@@ -16,7 +16,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
 
         public override bool SupportsIfModifiedSince => false;
 
-        public override Task<(DateTimeOffset? lastUpdate, string version)> GetLastUpdateAsync()
+        public override Task<(DateTimeOffset? ModificationDate, string version)> GetLastUpdateAsync()
         {
             // The version is always null, so change detection rests only on the file's last write
             // time in UTC.

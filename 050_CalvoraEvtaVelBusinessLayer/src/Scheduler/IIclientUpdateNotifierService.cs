@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Calvora.EvtaVel.BusinessLayer.ExternalData;
 
 namespace Calvora.EvtaVel.BusinessLayer.Scheduler
 {

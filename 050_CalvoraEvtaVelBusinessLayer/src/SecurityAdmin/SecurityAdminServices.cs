@@ -1,6 +1,5 @@
 using AutoMapper;
 using Calvora.Common;
-using Calvora.Common.Util;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Util;
@@ -8,6 +7,7 @@ using Microsoft.AspNetCore.Authorization;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using EntityUpdate = Calvora.Common.EntityUpdate;
 
 namespace Calvora.EvtaVel.BusinessLayer.SecurityAdmin
 {
@@ -17,7 +17,7 @@ namespace Calvora.EvtaVel.BusinessLayer.SecurityAdmin
         public SecurityAdminServices
             (IxraNix context
             , IAuthorizationService authorizationService
-            , Common.DataHandler.IRepositoryProvider repositoryProvider
+            , Calvora.Common.DataHandler.IRepositoryProvider repositoryProvider
             , IMapper mapper)
             : base(context, authorizationService, mapper, null, null, repositoryProvider)
         {

@@ -4,6 +4,7 @@ using Calvora.Common;
 using Calvora.DAL;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.Playlist.Clips;
+using Calvora.EvtaVel.Playlist.Transitions;
 using Dal = Calvora.DAL.Entities;
 using Tpl = Calvora.EvtaVel.Template;
 
@@ -322,4 +323,30 @@ public partial class TemplatesProfile : Profile
 			.ForMember(dest => dest.TemplateInputField, opts => opts.Ignore())
 			.ForMember(dest => dest.FieldValue, opts => opts.MapFrom(src => src.Value));
 	}
+
+	private static void ConfigureIntroTransitionType(IMemberConfigurationExpression<Dal.Template, Tpl.TemplateDefinition, TransitionType> opts)
+		=> opts.MapFrom(src => (TransitionType)(src.IntroTransitionType ?? 0));
+
+	private static void ConfigureIntroTransitionLength(IMemberConfigurationExpression<Dal.Template, Tpl.TemplateDefinition, decimal> opts)
+		=> opts.MapFrom(src => (decimal)(src.IntroTransitionLength ?? 0));
+
+	// Stored codes are cast to nullable enums so that a missing code stays null instead of
+	// becoming the zero member.
+	private static void ConfigureDataSourceDataType(IMemberConfigurationExpression<Dal.TemplateDatasource, Tpl.TemplateDataSource, Tpl.DataType?> opts)
+		=> opts.MapFrom(src => (Tpl.DataType?)src.DataType);
+
+	private static void ConfigureDataSourceSourceType(IMemberConfigurationExpression<Dal.TemplateDatasource, Tpl.TemplateDataSource, Tpl.ExternalDataSourceEntryType> opts)
+		=> opts.MapFrom(src => (Tpl.ExternalDataSourceEntryType?)src.SourceType);
+
+	private static void ConfigureDataSourceExternalDataType(IMemberConfigurationExpression<Dal.TemplateDatasource, Tpl.TemplateDataSource, EvtaVel.Data.ExternalDataTypes> opts)
+		=> opts.MapFrom(src => (EvtaVel.Data.ExternalDataTypes?)src.ExternalDataType);
+
+	private static void ConfigureDataSourceProviderType(IMemberConfigurationExpression<Dal.TemplateDatasource, Tpl.TemplateDataSource, Tpl.DatasourceProviderType> opts)
+		=> opts.MapFrom(src => (Tpl.DatasourceProviderType?)src.ProviderType);
+
+	private static void ConfigureDatasourceEntitySourceType(IMemberConfigurationExpression<Tpl.TemplateDataSource, Dal.TemplateDatasource, byte?> opts)
+		=> opts.MapFrom(src => (byte?)src.SourceType);
+
+	private static void ConfigureDatasourceEntityExternalDataType(IMemberConfigurationExpression<Tpl.TemplateDataSource, Dal.TemplateDatasource, byte?> opts)
+		=> opts.MapFrom(src => (byte?)src.ExternalDataType);
 }

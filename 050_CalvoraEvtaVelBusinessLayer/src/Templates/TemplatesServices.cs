@@ -31,6 +31,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Templates
 	{
 		private readonly IServiceProvider serviceProvider;
 
+		public TemplatesServices(Calvora.DAL.Entities.IxraNix context, IAuthorizationService authorizationService, IRepositoryProvider repositoryProvider, IMapper mapper, IServiceProvider serviceProvider, HierarchyServices hierarchyServices = null, IFileStoreManager fileStoreManager = null)
+			: base(context, authorizationService, mapper, hierarchyServices, fileStoreManager, repositoryProvider)
+		{
+			this.serviceProvider = serviceProvider;
+		}
+
 		/// <summary>
 		/// Callers that pass validateAccess false must already hold Read access to the template.
 		/// </summary>
@@ -55,7 +61,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Templates
 			// A soft-deleted template moves its child templates into its own folder. AsTracking is
 			// needed so the changed rows are written by SaveChangesAsync. This second save runs
 			// after the persist call has already completed.
-			if(result.Result == SaveResultTypes.SoftDeleted)
+			if(result.Result == SaveResultTypes.Updated && template.Deleted)
 			{
 				var childTemplates = await _context.Templates.Where(t=> t.ParentTemplateId == template.Id).AsTracking().ToListAsync().ConfigureAwait(false);
 				if (childTemplates.Any())
@@ -287,7 +293,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Templates
 		/// </summary>
 		public Task<List<DataGroup>> GetDataGroupsByAccountGroup(long accountGroupId)
 		{
-			return _hierarchyServices.GetDataGroupsByAccountGroup(accountGroupId, DataGroupType.Template);
+			return _hierarchyServices.GetDataGroupsByAccountGroup(accountGroupId, DataGroupType.templates);
 		}
 
 		public async Task<SaveResult> SaveDataGroupAsync(DataGroup group, IEnumerable<IBaseEntity> resourcesToDelete = null)
@@ -303,7 +309,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Templates
 		{
 			var group = await _hierarchyServices.GetDataGroupById(groupId).ConfigureAwait(false);
 			// Only groups of type Media are returned; any other group type gives null.
-			if (group.GroupType == DataGroupType.Media)
+			if (group.GroupType == DataGroupType.files)
 				return group;
 			return null;
 		}
@@ -485,7 +491,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Templates
 
 			// Only a validation error aborts here; any other save result lets the post-copy
 			// patches run.
-			if ((await SaveTemplateAsync(template).ConfigureAwait(false)).Result == SaveResultTypes.ValidationError)
+			if ((await SaveTemplateAsync(template).ConfigureAwait(false)).Result == SaveResultTypes.Failed)
 				throw new InvalidOperationException($"Failed to save template");
 
 			await PatchesAfterCopyAsync(copyOptions, serviceProvider).ConfigureAwait(false);
@@ -510,8 +516,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Templates
 		{
 			var templatesCount = await _context.Templates.Where(f => f.DataGroupId.HasValue && dataGroupsIds.Contains(f.DataGroupId.Value)).Select(f => f.Id).ToListAsync().ConfigureAwait(false);
 			if (templatesCount.Any())
-				return DataGroupDeleteResult.ItemsInDataGroups;
-			return DataGroupDeleteResult.Success;
+				return DataGroupDeleteResult.DATAGROUP_HAS_TEMPLATES;
+			return DataGroupDeleteResult.OK;
 		}
 
 		/// <summary>

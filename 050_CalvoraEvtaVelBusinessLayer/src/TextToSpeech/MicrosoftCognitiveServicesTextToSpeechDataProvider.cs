@@ -1,3 +1,4 @@
+using System.IO;
 using System.Globalization;
 using System.Text.RegularExpressions;
 
@@ -93,7 +94,7 @@ public class MicrosoftCognitiveServicesTextToSpeechDataProvider : BaseTextToSpee
         }
 
         // No asynchronous work is done here, so the result is wrapped in a completed task.
-        return Task.FromResult<MicrosoftCognitiveServicesTextToSpeechData?>(new MicrosoftCognitiveServicesTextToSpeechData(TextToSpeechProvider.MicrosoftCognitiveServices, Configuration.Id, lastUpdate,
+        return Task.FromResult<MicrosoftCognitiveServicesTextToSpeechData?>(new MicrosoftCognitiveServicesTextToSpeechData(TextToSpeechProvider.AzureSpeechService, Configuration.Id, lastUpdate,
             regionName!, key!, component.Address, component.Voice, component.Language, component.Format, component.Style, component.Rate, component.Pitch, component.LexiconFileId, fileUrl, component.Voices));
     }
 

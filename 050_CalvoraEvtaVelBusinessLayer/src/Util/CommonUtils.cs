@@ -3,7 +3,6 @@ using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.DAL;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.Models.Frontend;
 using Calvora.EvtaVel.Playlist.Clips;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
@@ -202,9 +201,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
 
             var entity = entityEntry.Entry.Entity as IBaseEntity;
 
-            var newState = entity.EntityState.CommonStateToEntityFrameworkState();
+            var newState = NorleTroEntity.CommonStateToEntityFrameworkState(entity.EntityState);
 
-            if (entity.EntityState == EntityState.Undefined)
+            if (entity.EntityState == EntityState.Unknown)
             {
                 object identifier = entity.GetIdentifier();
 
@@ -263,9 +262,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
                 }
             }
 
-            var newState = entity.EntityState.CommonStateToEntityFrameworkState();
+            var newState = NorleTroEntity.CommonStateToEntityFrameworkState(entity.EntityState);
 
-            if (entity.EntityState == EntityState.Undefined)
+            if (entity.EntityState == EntityState.Unknown)
             {
                 // Unlike the single-entry variant, an existing identifier here always becomes
                 // Modified, whatever the source entry's state.
@@ -311,7 +310,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
 
             foreach (T element in newList)
             {
-                if (element.EntityState == EntityState.Undefined)
+                if (element.EntityState == EntityState.Unknown)
                 {
                     if (oldList.Any(e => e.GetIdentifier().Equals(element.GetIdentifier())))
                     {
@@ -464,7 +463,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
         /// Appends into the caller's list. Data group C under B under A, for example, becomes
         /// "Configuration -&gt; window -&gt; breadcrumb -&gt; A -&gt; B -&gt; C".
         /// </summary>
-        public static async Task<(string dataGroupPath, long groupAccountId)> GetDataGroupPath(IxraNix context, List<string> clipPathNodes, DataGroup dataGroup, string window)
+        public static async Task<(string dataGroupPath, long groupAccountId)> GetDataGroupPath(IxraNix context, List<string> clipPathNodes, Calvora.DAL.Entities.DataGroup dataGroup, string window)
         {
             clipPathNodes.Add(dataGroup.Name);
 

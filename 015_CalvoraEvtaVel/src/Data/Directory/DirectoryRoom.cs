@@ -13,5 +13,7 @@ namespace Calvora.EvtaVel.Data.Directory
         public DirectoryRoom() : base(DirectoryElementType.Room)
         {
         }
+
+        public long? BuildingId { get; set; }
     }
 }

@@ -13,5 +13,10 @@ namespace Calvora.EvtaVel.Data.Directory
         public DirectoryTenant() : base(DirectoryElementType.Tenant)
         {
         }
+
+        /// <summary>
+        /// The rooms the tenant occupies.
+        /// </summary>
+        public List<DirectoryTenantRoom> Rooms { get; set; } = new List<DirectoryTenantRoom>();
     }
 }

@@ -23,6 +23,9 @@ namespace Calvora.EvtaVel.Data.Facebook
         public string id { get; set; }
 
         [JsonProperty]
+        public DateTime created_time { get; set; }
+
+        [JsonProperty]
         public List<Caption> captions { get; set; }
 
         [JsonProperty]
@@ -43,7 +46,7 @@ namespace Calvora.EvtaVel.Data.Facebook
 
     public class Summary
     {
-        public long total_count { get; set; }
+        public uint total_count { get; set; }
     }
 
     public class Paging

@@ -57,4 +57,16 @@ namespace Calvora.EvtaVel.Playlist.Clips
         RealtimeOnly,
         ScheduleOnly
     }
+
+    /// <summary>
+    /// How a transport clip groups its trips; stored as an int in TransportClip.GroupBy.
+    /// </summary>
+    public enum TransportClipGroupBy
+    {
+        None,
+        Route,
+        Destination,
+        AllDayByRoute,
+        AllDayByDestination
+    }
 }

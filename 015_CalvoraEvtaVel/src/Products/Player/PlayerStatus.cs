@@ -13,6 +13,7 @@ namespace Calvora.EvtaVel.Products.Player
         Disconnected = 4,
         PlayerOff = 5,
         NoConnectionScreenControllingUnit = 6,
-        Maintenance = 7
+        Maintenance = 7,
+        New = 8
     }
 }

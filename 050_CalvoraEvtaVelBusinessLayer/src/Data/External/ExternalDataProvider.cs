@@ -9,7 +9,6 @@ using System.Xml;
 
 using Calvora.Common.Logging;
 using Calvora.EvtaVel.BusinessLayer.Caching;
-using Calvora.EvtaVel.BusinessLayer.Data.PluginBuilding;
 using Calvora.EvtaVel.BusinessLayer.Repositories;
 using Calvora.EvtaVel.BusinessLayer.Scheduler;
 using Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler;
@@ -388,7 +387,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
                 // Try to convert Input Data [XML,CSV,Excel,JSON] to DataTable 
                 switch (settings.DataType)
                 {
-                    case ExternalDataTypes.XML:
+                    case ExternalDataTypes.Xml:
                     case ExternalDataTypes.XLST:
                         data = GetXmlDatasourceData(versionStream, version);
 
@@ -410,7 +409,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
                     case ExternalDataTypes.Json:
                         data = await GetJsonDatasourceDataAsync(versionStream).ConfigureAwait(false);
                         break;
-                    case ExternalDataTypes.CSV:
+                    case ExternalDataTypes.Csv:
                         data = await GetCsvDatasourceDataAsync(versionStream, settings).ConfigureAwait(false);
                         break;
                 }
@@ -658,7 +657,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
                 {
                     // Malformed XML is logged and yields null, so no data is returned for this
                     // source.
-                    logger?.LogCode(EvtaVelLogCodes.MalformedExternalXml, e);
+                    logger?.LogCode(LogCode.InvalidXmlFile, e);
                 }
             }
 

@@ -85,7 +85,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
                 .ReverseMap()
                 .PreserveReferences()
                 .IncludeBase<Calvora.Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
-                .ForMember(dest => dest.EntityState, opts => opts.MapFrom(src => Calvora.Common.EntityState.Default))
+                .ForMember(dest => dest.EntityState, opts => opts.MapFrom(src => Calvora.Common.EntityState.Unknown))
                 .ForMember(dest => dest.MessageItem, opts => opts.Ignore());
         }
     }

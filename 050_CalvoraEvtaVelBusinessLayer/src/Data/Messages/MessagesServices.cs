@@ -3,7 +3,6 @@ using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.DAL.Entities;
-using Calvora.EvtaVel.Data.Collect.Contacts.Lists;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using System;
@@ -16,6 +15,7 @@ using SaveResult = Calvora.Common.SaveResult;
 using EntityState = Calvora.Common.EntityState;
 using MessageItem = Calvora.EvtaVel.Data.Messages.MessageItem;
 using MessageCollection = Calvora.EvtaVel.Data.Messages.MessageCollection;
+using MessageClip = Calvora.EvtaVel.Playlist.Clips.MessageClip;
 
 namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
 {
@@ -168,7 +168,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
                 message.Active = false;
                 // Without marking the entity as Updated, PersistAsync would not treat the edited
                 // copy as a change to an existing row.
-                message.EntityState = EntityState.Updated;
+                message.EntityState = EntityState.Modified;
                 await repo.PersistAsync(message).ConfigureAwait(false);
             }
             await repo.EndBatch().ConfigureAwait(false);
@@ -203,7 +203,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
             // This applies a read check, and SaveCollectionAsync applies a create-or-update check,
             // so the caller needs both.
             var c = await GetCollectionByIdAsync(collectionId).ConfigureAwait(false);
-            c.EntityState = EntityState.Updated;
+            c.EntityState = EntityState.Modified;
             c.TemplateId = templateId;
 
             return await SaveCollectionAsync(c).ConfigureAwait(false);

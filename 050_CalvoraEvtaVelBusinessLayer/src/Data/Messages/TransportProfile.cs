@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using AutoMapper;
-using Calvora.EvtaVel.BusinessLayer.Data.Media;
 using Calvora.DAL;
 using Calvora.DAL.Entities;
 using File = Calvora.DAL.Entities.File;
@@ -274,7 +273,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
                 .ForMember(dest => dest.TransportMessageCollection,
                     opts => opts.MapFrom(src => src.TransportMessageCollection))
                 .ForMember(dest => dest.EntityState,
-                    opts => opts.MapFrom(src => EntityState.Untouched));
+                    opts => opts.MapFrom(src => EntityState.Unchanged));
 
             // Links between a message collection and its display group collections. The reverse
             // map always marks the link Untouched and leaves the parent collection unset.
@@ -288,7 +287,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
                 .ForMember(dest => dest.TransportMessageCollection,
                     opts => opts.Ignore())
                 .ForMember(dest => dest.EntityState,
-                    opts => opts.MapFrom(src => EntityState.Untouched));
+                    opts => opts.MapFrom(src => EntityState.Unchanged));
 
             // Preview template links, named TransportMessageCollectionTemplate on the working
             // side. The reverse map always marks the link Untouched.
@@ -302,7 +301,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
                 .ForMember(dest => dest.TransportMessageCollection,
                     opts => opts.Ignore())
                 .ForMember(dest => dest.EntityState,
-                    opts => opts.MapFrom(src => EntityState.Untouched));
+                    opts => opts.MapFrom(src => EntityState.Unchanged));
 
             // Library links use different names on each side. TransportMessageCollectionLibraryId
             // on the stored record pairs with TransportMessageLibraryId on the working object, and
@@ -328,7 +327,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
                 .ForMember(dest => dest.TransportMessageCollectionLibraryId,
                     opts => opts.MapFrom(src => src.TransportMessageLibraryId))
                 .ForMember(dest => dest.EntityState,
-                    opts => opts.MapFrom(src => EntityState.Untouched));
+                    opts => opts.MapFrom(src => EntityState.Unchanged));
 
             // Data-provider links for display group collections. The reverse map always marks the
             // link Untouched and never sets DataProvider.
@@ -346,7 +345,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
                 .ForMember(dest => dest.TransportMessageDisplayGroupCollection,
                     opts => opts.MapFrom(src => src.TransportMessageDisplayGroupCollection))
                 .ForMember(dest => dest.EntityState,
-                    opts => opts.MapFrom(src => EntityState.Untouched));
+                    opts => opts.MapFrom(src => EntityState.Unchanged));
         }
     }
 }

@@ -161,12 +161,12 @@ public abstract class
 
 
     /// <summary>
-    /// Success as soon as one current parking passes all filters, Offline if any was stale, and
-    /// NotFound otherwise, including for an empty list.
+    /// Available as soon as one current parking passes all filters, DownloadError if any was stale,
+    /// and NoValue otherwise, including for an empty list.
     /// </summary>
     protected virtual DataSourceStatus GetStatus(ParkingClip clip, ParkingClipData data)
     {
-        var status = DataSourceStatus.NotFound;
+        var status = DataSourceStatus.NoValue;
         foreach (var parkingData in data.Parkings)
         {
             var parking = clip.ParkingClipParkings.Select(p => p.Parking)
@@ -177,11 +177,11 @@ public abstract class
             if (!parking.Blocked && expectedRefreshRate.HasValue)
             {
                 // Age is in seconds, so refresh rates are seconds. Example: an update 90 s old
-                // against a rate of 60 gives Offline.
+                // against a rate of 60 gives DownloadError.
                 var diff = DateTimeOffset.Now.Subtract(parkingData.LastUpdate).TotalSeconds;
                 if (diff > expectedRefreshRate)
                 {
-                    status = DataSourceStatus.Offline;
+                    status = DataSourceStatus.DownloadError;
                     continue;
                 }
             }
@@ -206,10 +206,17 @@ public abstract class
             if (!clip.ParkingStatusFilters.Any() ||
                 clip.ParkingStatusFilters.Any(s => s.Status == parkingData.Status))
             {
-                return DataSourceStatus.Success;
+                return DataSourceStatus.Available;
             }
         }
 
         return status;
     }
+}
+
+/// <summary>
+/// Marks a parking provider that reads the parkings stored in the application itself.
+/// </summary>
+public interface IParkingClipDataProviderWithBaseParking : IParkingClipDataProvider
+{
 }

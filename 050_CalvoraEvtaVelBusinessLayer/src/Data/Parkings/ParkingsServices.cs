@@ -2,12 +2,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Parkings
 {
     using Authorizations;
     using Calvora.Common;
-    using Calvora.Common.Authorization;
-    using Calvora.Common.Data;
     using Calvora.Common.DataHandler;
-    using Calvora.EvtaVel.BusinessLayer.Authorizations.Entities;
-    using Calvora.EvtaVel.BusinessLayer.Data.Notifications;
-    using Calvora.EvtaVel.BusinessLayer.Enums;
     using Calvora.EvtaVel.BusinessLayer.Identities;
     using Calvora.EvtaVel.BusinessLayer.Repositories;
     using Calvora.EvtaVel.Data;
@@ -225,7 +220,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Parkings
 
             var result = await _repositoryProvider.GetRepository(typeof(Parking)).PersistAsync(parking, resourcesToDelete).ConfigureAwait(false);
 
-            if (result.Result == SaveResultTypes.Success)
+            if (result.Result == SaveResultTypes.Updated)
                 await GenerateParkingKeyForParkingAsync(parking.Id).ConfigureAwait(false);
 
             return result;
@@ -270,7 +265,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Parkings
 
             var result = await repo.PersistAsync(parkingEntry, resourcesToDelete).ConfigureAwait(false);
 
-            if (result.Result != SaveResultTypes.SuccessNoModified && creatingParking)
+            if (result.Result != SaveResultTypes.Skipped && creatingParking)
             {
                 DAL.Entities.ParkingEntry entry = await _context.ParkingEntries.FindAsync(result.Identifier).ConfigureAwait(false);
                 await GenerateParkingKeyForParkingAsync(entry.ParkingId).ConfigureAwait(false);

@@ -29,27 +29,27 @@ public class IcsScheduleClipData : ScheduleClipData<ScheduleEntry>
 
         switch (scheduleClip.ScheduleLengthType)
         {
-            case ScheduleLengthType.Day:
+            case ScheduleLengthType.CURRENT_DAY:
                 endDate = DateTime.Today.AddDays(1);
                 break;
-            case ScheduleLengthType.Month:
+            case ScheduleLengthType.CURRENT_MONTH:
                 // The window runs from today to the 1st of next month; on the 17th it covers the
                 // 17th to the end of the month.
                 endDate = new DateTime(startDate.Year, startDate.Month, 1).AddMonths(1);
                 break;
-            case ScheduleLengthType.WeekStartDay:
+            case ScheduleLengthType.CURRENT_WEEK_SUNDAY:
                 // Steps back to the most recent Sunday, then strips the time of day.
                 startDate = DateTime.Now.AddDays(-(int)DateTime.Now.DayOfWeek);
                 startDate = new DateTime(startDate.Year, startDate.Month, startDate.Day);
                 endDate = startDate.AddDays(7);
                 break;
-            case ScheduleLengthType.WeekStartMonday:
+            case ScheduleLengthType.CURRENT_WEEK_MONDAY:
                 // Steps back to Monday. Wednesday (3) goes back 2 days; Sunday (7) goes back 6.
                 startDate = DateTime.Now.AddDays(-today + 1);
                 startDate = new DateTime(startDate.Year, startDate.Month, startDate.Day);
                 endDate = startDate.AddDays(7);
                 break;
-            case ScheduleLengthType.Days:
+            case ScheduleLengthType.CUSTOM:
                 // Covers NumberOfDays starting today; zero gives an empty window.
                 endDate = startDate.AddDays(scheduleClip.NumberOfDays);
                 break;

@@ -48,7 +48,7 @@ public class IcsScheduleDataProvider : BaseScheduleDataProvider<IcsScheduleClipD
             },
             new ConfigurationField
             {
-                FieldType = Calvora.EvtaVel.Template.DynamicFieldType.Integer,
+                FieldType = Calvora.EvtaVel.Template.DynamicFieldType.Number,
                 KeyName = ICS_REFRESH_RATE,
                 AllowNegativeValue = false,
                 DefaultValue = "3600",
@@ -83,8 +83,8 @@ public class IcsScheduleDataProvider : BaseScheduleDataProvider<IcsScheduleClipD
         {
             var stream = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger, refreshRate).ConfigureAwait(false);
 
-            // Only streams reported as New or Modified are parsed; any other status is skipped.
-            if (stream.Status == StreamStatus.Modified || stream.Status == StreamStatus.New)
+            // Only streams reported as NEW or CACHED are parsed; any other status is skipped.
+            if (stream.Status == StreamStatus.CACHED || stream.Status == StreamStatus.NEW)
             {
                 using (stream.Stream)
                 {

@@ -20,7 +20,7 @@ class IcsSchedulingData : SchedulingData<ScheduleEntry>
         {
             // A non-recurring event is kept only if it lies wholly inside the window. Recurring
             // events are always kept and expanded below.
-            var occurences = calendar.Events.Where(e => (e.DtStart.AsDateTimeOffset >= start && e.DtEnd.AsDateTimeOffset < end) || e.RecurrenceRules.Any());
+            var occurences = calendar.Events.Where(e => (e.DtStart.AsUtc >= start.ToUniversalTime() && e.DtStart.Add(e.EffectiveDuration).AsUtc < end.ToUniversalTime()) || e.RecurrenceRules.Any());
             foreach (var evnt in occurences)
             {
                 // One room per event, shared by all its occurrences; the location text fills both
@@ -31,17 +31,17 @@ class IcsSchedulingData : SchedulingData<ScheduleEntry>
                     NameFr = evnt.Location
                 };
 
-                foreach (var i in evnt.GetOccurrences(start, end))
+                foreach (var i in evnt.GetOccurrences(new CalDateTime(start)).TakeWhileBefore(new CalDateTime(end)))
                 {
 
-                    // Taking .DateTime drops the offset, so the clock time is kept as-is.
+                    // Value is the clock time in the event's own zone, without the offset.
                     entries.Add(new DirectoryScheduleEntry
                     {
-                        Start = i.Period.StartTime.AsDateTimeOffset.DateTime,
-                        End = i.Period.EndTime.AsDateTimeOffset.DateTime,
+                        Start = i.Period.StartTime.Value,
+                        End = i.Period.EffectiveEndTime.Value,
                         Title = evnt.Summary,
                         Description = evnt.Description?.Trim(),
-                        IsAllDay = evnt.IsAllDay,
+                        IsAllday = evnt.IsAllDay,
                         Status = new List<ScheduleEntriesOccurrencesStatus> { new ScheduleEntriesOccurrencesStatus{  Status = evnt.Transparency == "TRANSPARENT" ? ScheduleOccurrenceStatusType.Available : ScheduleOccurrenceStatusType.Unavailable} },
                         Resource = room,
                     });

@@ -66,4 +66,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Transport
         }
 
     }
+
+    /// <summary>
+    /// Marks a schedule provider that reads the schedules stored in the application itself.
+    /// </summary>
+    public interface IScheduleClipDataProviderWithBaseSchedule : IScheduleClipDataProvider
+    {
+    }
 }

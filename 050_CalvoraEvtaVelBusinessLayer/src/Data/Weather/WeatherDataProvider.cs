@@ -186,8 +186,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Weather
                 // and the forecast for 239 minutes, each fetch being limited to 20 seconds.
                 var tasks = new[]
                 {
-                    CachingStoreUtils.GetFileStreamAsync(currentWeatherUrl, cachingStore, this.httpClient, this.logger, TimeSpan.FromMinutes(14), fetchTimeout: TimeSpan.FromSeconds(20), headers: this.headersValues, cachingDestination: CachingDestination.Disk),
-                    CachingStoreUtils.GetFileStreamAsync(forecastUrl, cachingStore, this.httpClient, this.logger, TimeSpan.FromMinutes(239), fetchTimeout: TimeSpan.FromSeconds(20), headers: this.headersValues, cachingDestination: CachingDestination.Disk)
+                    CachingStoreUtils.GetFileStreamAsync(currentWeatherUrl, cachingStore, this.httpClient, this.logger, TimeSpan.FromMinutes(14), timeout: TimeSpan.FromSeconds(20), headerParams: this.headersValues, cachingDestination: CachingDestination.Disk),
+                    CachingStoreUtils.GetFileStreamAsync(forecastUrl, cachingStore, this.httpClient, this.logger, TimeSpan.FromMinutes(239), timeout: TimeSpan.FromSeconds(20), headerParams: this.headersValues, cachingDestination: CachingDestination.Disk)
                 };
 
                 await Task.WhenAll(tasks).ConfigureAwait(false);

@@ -9,8 +9,6 @@ using Microsoft.EntityFrameworkCore;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using IWeatherCity = Calvora.EvtaVel.Data.Weather.IWeatherCity;
-using IWeatherCountry = Calvora.EvtaVel.Data.Weather.IWeatherCountry;
 using SaveResult = Calvora.Common.SaveResult;
 using IBaseEntity = Calvora.Common.IBaseEntity;
 using WeatherCity = Calvora.EvtaVel.Data.Weather.WeatherCity;

@@ -2,7 +2,6 @@ using AutoMapper;
 
 using Calvora.Common;
 using Calvora.Common.DataHandler;
-using Calvora.Common.Security;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 
@@ -17,9 +16,9 @@ using System.Threading.Tasks;
 
 namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
 {
-    internal sealed class AccountGroupHandler : BaseAuthorizationHandler<Common.AccountGroup, long>
+    internal sealed class AccountGroupHandler : BaseAuthorizationHandler<Calvora.Common.AccountGroup, long>
     {
-        public AccountGroupHandler(Common.AccountGroup entity, JalbeNorAuthorizationRequirement requirement, AuthorizationHandlerContext context, IdentityWithHandlers identity, Operations? operation = null) : base(entity, requirement, context, identity, operation)
+        public AccountGroupHandler(Calvora.Common.AccountGroup entity, JalbeNorAuthorizationRequirement requirement, AuthorizationHandlerContext context, IdentityWithHandlers identity, Operations? operation = null) : base(entity, requirement, context, identity, operation)
         {
         }
 

@@ -2,7 +2,6 @@ using AutoMapper;
 
 using Calvora.Common;
 using Calvora.Common.DataHandler;
-using Calvora.Common.Security;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 
@@ -17,9 +16,9 @@ using System.Threading.Tasks;
 
 namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
 {
-    internal sealed class AccountGroupObjectSpecialPermissionHandler : BaseAuthorizationHandler<Common.AccountGroupObjectSpecialPermission, long>
+    internal sealed class AccountGroupObjectSpecialPermissionHandler : BaseAuthorizationHandler<Calvora.Common.AccountGroupObjectSpecialPermission, long>
     {
-        public AccountGroupObjectSpecialPermissionHandler(Common.AccountGroupObjectSpecialPermission entity, JalbeNorAuthorizationRequirement requirement, AuthorizationHandlerContext context, IdentityWithHandlers identity, Operations? operation = null) : base(entity, requirement, context, identity, operation)
+        public AccountGroupObjectSpecialPermissionHandler(Calvora.Common.AccountGroupObjectSpecialPermission entity, JalbeNorAuthorizationRequirement requirement, AuthorizationHandlerContext context, IdentityWithHandlers identity, Operations? operation = null) : base(entity, requirement, context, identity, operation)
         {
         }
 
@@ -27,7 +26,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
         {
             AccountGroupObjectSpecialPermission share = await DbContext.GroupObjectSpecialPermissions
                 .Where(d => d.Id == Entity.Id)
-                .Select(d => new Common.AccountGroupObjectSpecialPermission()
+                .Select(d => new Calvora.Common.AccountGroupObjectSpecialPermission()
                 {
                     Id = d.Id,
                     AccountGroupId = d.GroupAccountId
@@ -46,8 +45,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
             return new ParentDefinition()
             {
                 ParentIdentifier = share.AccountGroupId,
-                ParentType = typeof(Common.AccountGroup),
-                Parent = new Common.AccountGroup() { Id = share.AccountGroupId }
+                ParentType = typeof(Calvora.Common.AccountGroup),
+                Parent = new Calvora.Common.AccountGroup() { Id = share.AccountGroupId }
             };
         }
     }

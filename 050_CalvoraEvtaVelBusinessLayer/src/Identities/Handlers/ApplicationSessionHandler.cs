@@ -13,9 +13,9 @@ using System.Threading.Tasks;
 
 namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
 {
-    internal sealed class ApplicationSessionHandler : BaseAuthorizationHandler<Common.Logging.ApplicationSession, long>
+    internal sealed class ApplicationSessionHandler : BaseAuthorizationHandler<Calvora.Common.Logging.ApplicationSession, long>
     {
-        public ApplicationSessionHandler(Common.Logging.ApplicationSession entity, JalbeNorAuthorizationRequirement requirement, AuthorizationHandlerContext context, IdentityWithHandlers identity, Operations? operation = null)
+        public ApplicationSessionHandler(Calvora.Common.Logging.ApplicationSession entity, JalbeNorAuthorizationRequirement requirement, AuthorizationHandlerContext context, IdentityWithHandlers identity, Operations? operation = null)
             : base(entity, requirement, context, identity, operation)
         {
         }
@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
         protected override async Task<ParentDefinition> GetDataBaseParentDefinition()
         {
             var session = await DbContext.ApplicationSessions.Where(d => d.Id == Entity.ParentSessionId)
-                .Select(d => new Common.Logging.ApplicationSession()
+                .Select(d => new Calvora.Common.Logging.ApplicationSession()
                 {
                     Id = d.Id,
                     SourceEntityTypeId = d.SourceEntityTypeId,
@@ -95,7 +95,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
             return await Identity.GetHandler(sourceEntity, Requirement, Context, Operations.Read).ValidateAsync().ConfigureAwait(false);
         }
 
-        private async Task<ParentDefinition> _GetParentDefinition(Common.Logging.ApplicationSession session)
+        private async Task<ParentDefinition> _GetParentDefinition(Calvora.Common.Logging.ApplicationSession session)
         {
             ParentDefinition def;
             if (session.ParentSessionId.HasValue)
@@ -103,8 +103,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
                 def = new ParentDefinition()
                 {
                     ParentIdentifier = session.ParentSessionId.Value,
-                    ParentType = typeof(Common.Logging.ApplicationSession),
-                    Parent = new Common.Logging.ApplicationSession() { Id = session.ParentSessionId.Value }
+                    ParentType = typeof(Calvora.Common.Logging.ApplicationSession),
+                    Parent = new Calvora.Common.Logging.ApplicationSession() { Id = session.ParentSessionId.Value }
                 };
             }
             else
@@ -121,7 +121,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
             return def;
         }
 
-        private async Task<IBaseEntity> GetObject(Common.Logging.ApplicationSession session)
+        private async Task<IBaseEntity> GetObject(Calvora.Common.Logging.ApplicationSession session)
         {
             string entityName;
             if (session.SourceEntityTypeId.HasValue)

@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.Common.Security;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 

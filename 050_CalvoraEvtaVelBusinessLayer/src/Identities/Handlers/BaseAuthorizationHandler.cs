@@ -1,7 +1,6 @@
 using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.Common.Hierarchy;
-using Calvora.Common.Security;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 

@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
         {
             // The DirectoryEntry constructor takes the entry type, so Type is passed through even
             // though only the ids are used afterwards.
-            Calvora.EvtaVel.Data.Directory.DirectoryEntry entry = await DbContext.DirectoryEntries.Where(d => d.Id == Entity.Id).Select(d => new Calvora.EvtaVel.Data.Directory.DirectoryEntry(d.Type) { Id = d.Id, DirectoryId = d.DirectoryId }).FirstOrDefaultAsync().ConfigureAwait(false);
+            Calvora.EvtaVel.Data.Directory.DirectoryEntry entry = await DbContext.DirectoryEntries.Where(d => d.Id == Entity.Id).Select(d => new Calvora.EvtaVel.Data.Directory.DirectoryEntry((Calvora.EvtaVel.Data.Directory.DirectoryElementType)d.Type) { Id = d.Id, DirectoryId = d.DirectoryId }).FirstOrDefaultAsync().ConfigureAwait(false);
 
             // If no row has this Id, the result is null, the same as having no parent.
             if (entry is null)

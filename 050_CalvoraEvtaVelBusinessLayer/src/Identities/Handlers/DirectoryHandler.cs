@@ -51,7 +51,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
                 ParentType = typeof(global::Calvora.Common.AccountGroup),
                 Parent = new global::Calvora.Common.AccountGroup()
                 {
-                    Id = directory.AccountGroupId
+                    Id = directory.AccountGroupId ?? 0
                 }
 
             };

@@ -10,9 +10,7 @@ using System.Threading.Tasks;
 
 using Authorizations;
 
-using Common;
-
-using DAL.Entities;
+using Calvora.Common;
 
 /// <summary>
 /// Checks access through the account groups linked to an update, not through a parent record.

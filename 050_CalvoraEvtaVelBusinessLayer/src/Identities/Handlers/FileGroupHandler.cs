@@ -8,9 +8,9 @@ using System.Threading.Tasks;
 
 using Authorizations;
 
-using Common;
+using Calvora.Common;
 
-using Files;
+using Calvora.EvtaVel.Files;
 
 /// <summary>
 /// Both lookups yield a null definition, so no parent is ever given for a file group.

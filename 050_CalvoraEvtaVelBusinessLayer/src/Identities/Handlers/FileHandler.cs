@@ -9,9 +9,9 @@ using System.Threading.Tasks;
 
 using Authorizations;
 
-using Common;
+using Calvora.Common;
 
-using Files;
+using Calvora.EvtaVel.Files;
 
 /// <summary>
 /// A file's parent is the data group it belongs to.

@@ -56,8 +56,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
             var playlist = await DbContext
                 .MessageClips.Where(d =>
                     d.MessageCollectionId == messageCollection.Id &&
-                    d.PlaylistElement.Type == (int)Playlist.PlaylistElementTypes.Message &&
-                    d.PlaylistElement.SubType == (byte)Playlist.PlaylistElementSubTypes.Message)
+                    d.PlaylistElement.Type == (int)Playlist.Clips.PlaylistClipType.Message &&
+                    d.PlaylistElement.SubType == (byte)Playlist.Clips.PlaylistClipSubType.NoSubType)
                 .Select(d => d.PlaylistElement.PlaylistId)
                 .Distinct().ToListAsync()
                 .ConfigureAwait(false);
@@ -81,8 +81,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
             return new ParentDefinition
             {
                 ParentIdentifier = messageCollection.AccountGroupId,
-                ParentType = typeof(Common.AccountGroup),
-                Parent = new Common.AccountGroup
+                ParentType = typeof(Calvora.Common.AccountGroup),
+                Parent = new Calvora.Common.AccountGroup
                 {
                     Id = messageCollection.AccountGroupId
                 }

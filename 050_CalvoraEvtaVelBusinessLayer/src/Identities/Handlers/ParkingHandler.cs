@@ -1,7 +1,6 @@
 using Calvora.Common;
 using Calvora.DAL;
 using Calvora.EvtaVel.Data.Parkings;
-using Calvora.EvtaVel.Utils.Texts;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using System.Threading.Tasks;

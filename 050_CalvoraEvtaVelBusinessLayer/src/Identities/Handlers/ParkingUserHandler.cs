@@ -1,6 +1,5 @@
 using Calvora.Common;
 using Calvora.EvtaVel.Data.Parkings;
-using Calvora.EvtaVel.Utils.Texts;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using System.Threading.Tasks;

@@ -2,7 +2,6 @@ using Calvora.Common;
 using Calvora.DAL;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.Products.Player;
-using Calvora.EvtaVel.Utils.Texts;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using System.Linq.Expressions;

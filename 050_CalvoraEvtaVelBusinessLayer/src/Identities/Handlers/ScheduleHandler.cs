@@ -36,10 +36,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
 
             switch (type)
             {
-                // Account and group-account schedules are owned by their account group. Rows with
+                // Directory schedules are owned by their account group. Rows with
                 // no GroupAccountId are filtered out and yield null.
-                case ScheduleTypes.AccountSchedule:
-                case ScheduleTypes.GroupAccountSchedule:
+                case ScheduleTypes.Directory:
                     schedule = await DbContext.Schedules.Where(d => d.Id == Entity.Id && d.GroupAccountId != null).Select(d => new Calvora.EvtaVel.Data.Schedule.Schedule
                     {
                         Id = d.Id,
@@ -49,7 +48,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
                     return schedule == null ? null : _GetParentDefinition(schedule);
                 // Display on/off schedules are owned by a player, found through the table keyed by
                 // ScheduleId.
-                case ScheduleTypes.PlayerDisplayOnOffSchedule:
+                case ScheduleTypes.PlayerDisplayOnOff:
                     schedule = await DbContext.PlayerDisplayOnOffSchedules.Where(d => d.ScheduleId == Entity.Id).Select(d => new PlayerDisplayOnOffSchedule
                     {
                         Id = d.ScheduleId,
@@ -59,7 +58,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
                     // The cast selects the player overload. Passing the base type would pick the
                     // account-group overload and read AccountGroupId instead of PlayerId.
                     return schedule == null ? null : _GetParentDefinition(schedule as PlayerDisplayOnOffSchedule);
-                case ScheduleTypes.PlayerAppUpgradeSchedule:
+                case ScheduleTypes.PlayerUpgrade:
                     schedule = await DbContext.PlayerUpgradeSchedules.Where(d => d.ScheduleId == Entity.Id).Select(d => new PlayerUpgradeSchedule
                     {
                         Id = d.ScheduleId,

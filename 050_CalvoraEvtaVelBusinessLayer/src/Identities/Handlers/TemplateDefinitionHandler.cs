@@ -4,7 +4,6 @@ using Calvora.EvtaVel.Playlist.Tag;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using Calvora.Common;
-using Calvora.DAL.Entities;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;

@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.Data.Weather;
 using Microsoft.AspNetCore.Authorization;

@@ -1,5 +1,7 @@
 namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers;
 
+using Calvora.EvtaVel.Data.Weather;
+
 /// <summary>
 /// Weather countries are lookup data readable by every identity; any other operation is left to the
 /// base handler's rules.

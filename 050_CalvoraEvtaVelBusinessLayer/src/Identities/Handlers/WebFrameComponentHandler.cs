@@ -1,3 +1,5 @@
+using Calvora.EvtaVel.Components;
+using Calvora.EvtaVel.Display;
 using Calvora.Common;
 
 using Microsoft.EntityFrameworkCore;

@@ -3,24 +3,19 @@ using Calvora.Common;
 using Calvora.Common.Hardware.Display;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
-using Calvora.EvtaVel.BusinessLayer.Media.Destinations;
-using Calvora.EvtaVel.BusinessLayer.Products.Player;
-using Calvora.EvtaVel.Common;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Display.CzLed;
 using Calvora.EvtaVel.Display.LedNet;
-using Calvora.EvtaVel.Display.Telestec;
 using Calvora.EvtaVel.Display.Watchdog;
-using Calvora.EvtaVel.Products.Destinations;
 using Calvora.EvtaVel.Products.Player;
-using Calvora.EvtaVel.Products.Sites;
-using Calvora.EvtaVel.Stats.Player;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using DisplayConfigWatchdog = Calvora.EvtaVel.Display.Watchdog.DisplayConfigWatchdog;
+using DisplayConfigLedNet = Calvora.EvtaVel.Display.LedNet.DisplayConfigLedNet;
 
 namespace Calvora.EvtaVel.BusinessLayer.Player.Display
 {
@@ -63,17 +58,17 @@ namespace Calvora.EvtaVel.BusinessLayer.Player.Display
                     czLed.EntityState = Calvora.Common.EntityState.Added;
                     _context.DisplayConfigCzledcurrentValues.Add(czLed);
                     break;
-                case EDisplayModel.WATCHDOG:
+                case EDisplayModel.WatchdogAttached:
                     var watchdog = _mapper.Map<DisplayConfigWatchdogCurrentValues>(values);
                     watchdog.EntityState = Calvora.Common.EntityState.Added;
                     _context.DisplayConfigWatchdogCurrentValues.Add(watchdog);
                     break;
-                case EDisplayModel.LEDNET:
+                case EDisplayModel.LedNet:
                     var ledNet = _mapper.Map<DisplayConfigLedNetcurrentValues>(values);
                     ledNet.EntityState = Calvora.Common.EntityState.Added;
                     _context.DisplayConfigLedNetcurrentValues.Add(ledNet);
                     break;
-                case EDisplayModel.TELESTEC:
+                case EDisplayModel.Teleste:
                     var telestec = _mapper.Map<DisplayConfigTelestecurrentValues>(values);
                     telestec.EntityState = Calvora.Common.EntityState.Added;
                     _context.DisplayConfigTelestecurrentValues.Add(telestec);
@@ -90,7 +85,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Player.Display
 
             // Failures surface as exceptions, so the result is always Ok when this line is
             // reached.
-            return new SaveResult { Result = SaveResultTypes.Ok };
+            return new SaveResult { Result = SaveResultTypes.Updated };
         }
 
         /// <summary>
@@ -115,7 +110,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Player.Display
                 {
                     PlayerId = playerId.Value,
                     LocalTime = values.CaptureDate,
-                    LogLevel = (byte)PlayerLogLevels.Error,
+                    LogLevel = (byte)PlayerLogLevel.Error,
                     LogCategory = (byte)PlayerLogCategories.Display,
                     LogSource = (byte)PlayerLogSources.Server,
                     LogMessageCode = 90,
@@ -185,13 +180,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Player.Display
                     // The highest Id is taken as the latest reading, not the capture date.
                     var czLed = await _context.DisplayConfigCzledcurrentValues.Where(v => v.DisplayId == displayId).OrderByDescending(d => d.Id).FirstOrDefaultAsync().ConfigureAwait(false);
                     return _mapper.Map<DisplayMonitoringValues>(czLed);
-                case EDisplayModel.WATCHDOG:
+                case EDisplayModel.WatchdogAttached:
                     var watchdog = await _context.DisplayConfigWatchdogCurrentValues.Where(v => v.DisplayId == displayId).OrderByDescending(d => d.Id).FirstOrDefaultAsync().ConfigureAwait(false);
                     return _mapper.Map<DisplayMonitoringValues>(watchdog);
-                case EDisplayModel.LEDNET:
+                case EDisplayModel.LedNet:
                     var ledNet = await _context.DisplayConfigLedNetcurrentValues.Where(v => v.DisplayId == displayId).OrderByDescending(d => d.Id).FirstOrDefaultAsync().ConfigureAwait(false);
                     return _mapper.Map<DisplayMonitoringValues>(ledNet);
-                case EDisplayModel.TELESTEC:
+                case EDisplayModel.Teleste:
                     var telestec = await _context.DisplayConfigTelestecurrentValues.Where(v => v.DisplayId == displayId).OrderByDescending(d => d.Id).FirstOrDefaultAsync().ConfigureAwait(false);
                     return _mapper.Map<DisplayMonitoringValues>(telestec);
                 default:
@@ -308,7 +303,7 @@ SELECT v.* from @list l INNER JOIN DisplayConfig_CZLEDCurrentValues v ON v.Id = 
                             AddEntityToReturn(czLed, czLed.DisplayId);
                         }
                         break;
-                    case EDisplayModel.WATCHDOG:
+                    case EDisplayModel.WatchdogAttached:
                         var watchdogs = await _context.DisplayConfigWatchdogCurrentValues.FromSql(
                          $@"
 declare @list listOfIds
@@ -330,7 +325,7 @@ SELECT v.* from @list l INNER JOIN DisplayConfig_WatchdogCurrentValues v ON v.Id
                             AddEntityToReturn(watchdog, watchdog.DisplayId);
                         }
                         break;
-                    case EDisplayModel.LEDNET:
+                    case EDisplayModel.LedNet:
                         var ledNets = await _context.DisplayConfigLedNetcurrentValues.FromSql(
                             $@"
 declare @list listOfIds
@@ -352,7 +347,7 @@ SELECT v.* from @list l INNER JOIN DisplayConfig_LedNetCurrentValues v ON v.Id =
                             AddEntityToReturn(ledNet, ledNet.DisplayId);
                         }
                         break;
-                    case EDisplayModel.TELESTEC:
+                    case EDisplayModel.Teleste:
                         // Same query as the other models, run against the Telestec readings table.
                         foreach (var tele in await _context.DisplayConfigTelestecurrentValues.FromSql(
                             $@"

@@ -3,7 +3,6 @@ using CsvHelper.Configuration;
 using Calvora.Common.Extensions;
 using Calvora.Common.Logging;
 using Calvora.EvtaVel.Data;
-using Calvora.Utils;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -78,8 +77,8 @@ internal class CsvDataHandler : ExternalDataHandler
                                 if (dataProcessors.Any()) foreach (var dataProcessor in dataProcessors) field = dataProcessor.ProcessString(field);
                                 if (uriMatchers.Any() && Uri.TryCreate(field, UriKind.Absolute, out var uri) && ValidateUri(uri))
                                 {
-                                    var relatedFileInfo = await DownloadFileAsync(uri, false, externalFileInfo.DataSourceStatus, folder: FOLDER_RELATED_FILES).ConfigureAwait(false);
-                                    if (relatedFileInfo != null && relatedFileInfo.DataSourceStatus == DataSourceStatus.Online)
+                                    var relatedFileInfo = await DownloadFileAsync(uri, false, externalFileInfo.DataSourceStatus, subFolder: FOLDER_RELATED_FILES).ConfigureAwait(false);
+                                    if (relatedFileInfo != null && relatedFileInfo.DataSourceStatus == DataSourceStatus.Available)
                                     {
                                         // The upload happens only when content changed, but the
                                         // field is rewritten either way so it always points to the

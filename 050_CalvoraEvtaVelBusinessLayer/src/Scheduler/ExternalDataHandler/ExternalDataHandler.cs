@@ -141,7 +141,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                 // Success is logged for every status except DownloadError.
                 if (retExternalFileInfo.DataSourceStatus != DataSourceStatus.DownloadError)
                 {
-                    this.logger.LogCode(LogCode.ExternalDataDownloadSuccess, uri.ToString());
+                    this.logger.LogCode(LogCode.ExternalData_DownloadSuccess, uri.ToString());
                 }
 
                 return retExternalFileInfo;
@@ -149,7 +149,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
             catch (Exception ex)
             {
                 logger.Log(LogLevel.Warning, ex, "Failed to download external data {Uri}", uri);
-                logger.LogCode(LogCode.ExternalDataDownloadFailed, uri.ToString(), ex);
+                logger.LogCode(LogCode.ExternalData_DownloadFailed, uri.ToString(), ex);
                 externalFileInfo.DataSourceStatus = DataSourceStatus.DownloadError;
                 return externalFileInfo;
             }
@@ -211,7 +211,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                     externalFileInfo.LastModificationDate < lastUpdate))
                 {
                     logger?.Log(LogLevel.Debug, "Skipped update of external data source because it has not been updated remotely: " + externalFileInfo.Uri.ToString());
-                    externalFileInfo.DataSourceStatus = DataSourceStatus.OK;
+                    externalFileInfo.DataSourceStatus = DataSourceStatus.Available;
                     return externalFileInfo;
                 }
             }
@@ -250,7 +250,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
 
                     logger?.Log(LogLevel.Debug, "Skipped update of external data source because no content was returned: " + externalFileInfo.Uri.ToString());
                 }
-                externalFileInfo.DataSourceStatus = DataSourceStatus.OK;
+                externalFileInfo.DataSourceStatus = DataSourceStatus.Available;
             }
             catch (TaskCanceledException)
             {
@@ -267,7 +267,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
             catch (Exception ex)
             {
                 logger?.Log(LogLevel.Warning, ex, "Failed to update external data for url {0}", externalFileInfo.Uri.ToString());
-                logger.LogCode(LogCode.ExternalDataDownloadFailed, externalFileInfo.Uri.ToString());
+                logger.LogCode(LogCode.ExternalData_DownloadFailed, externalFileInfo.Uri.ToString());
                 externalFileInfo.DataSourceStatus = DataSourceStatus.DownloadError;
             }
 

@@ -85,7 +85,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                                     // Fetched into the related_files folder, with the parent's
                                     // status as the starting status.
                                     ExternalFileInfo relatedFileInfo = await DownloadFileAsync(uri, false, externalFileInfo.DataSourceStatus, subFolder: FOLDER_RELATED_FILES).ConfigureAwait(false);
-                                    if (relatedFileInfo != null && relatedFileInfo.DataSourceStatus == DataSourceStatus.OK)
+                                    if (relatedFileInfo != null && relatedFileInfo.DataSourceStatus == DataSourceStatus.Available)
                                     {
                                         // Uploads only when new content arrived; otherwise the
                                         // stored copy is kept. The remote date is copied onto the

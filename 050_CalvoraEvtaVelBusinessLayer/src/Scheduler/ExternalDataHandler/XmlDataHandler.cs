@@ -82,7 +82,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                         // starting status.
                         ExternalFileInfo relatedFileInfo = await DownloadFileAsync(uri, false, externalFileInfo.DataSourceStatus, subFolder: FOLDER_RELATED_FILES).ConfigureAwait(false);
 
-                        if (relatedFileInfo != null && relatedFileInfo.DataSourceStatus == DataSourceStatus.OK)
+                        if (relatedFileInfo != null && relatedFileInfo.DataSourceStatus == DataSourceStatus.Available)
                         {
                             // Uploads only when new content arrived and copies the remote date
                             // onto the stored file.

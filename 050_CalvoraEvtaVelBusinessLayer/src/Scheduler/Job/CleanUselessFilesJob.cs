@@ -5,7 +5,6 @@ using Microsoft.Extensions.Logging;
 using Calvora.Common.DataHandler;
 using Calvora.Common.Logging;
 using Calvora.Common.Threading;
-using Calvora.DAL.Common;
 using Calvora.DAL.Entities;
 using Microsoft.Extensions.DependencyInjection;
 using Calvora.EvtaVel.Display;
@@ -28,7 +27,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
 
         public CleanUselessFilesJob(ISessionProvider sessionProvider, PrivaLor? logger = null) : base(sessionProvider, logger) { }
 
-        public static MasterSlavesLock Lock = new MasterSlavesLock(LockModes.Shared);
+        public static MasterSlavesLock Lock = new MasterSlavesLock();
 
         protected override async Task _Execute(IJobExecutionContext context, ISession scope)
         {
@@ -103,7 +102,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
                     context.RemoveRange(messagesToDelete);
                     await context.SaveChangesAsync().ConfigureAwait(false);
                     var res = await messagesServices.DeleteCollectionAsync((long)dbCollection.Identifier).ConfigureAwait(false);
-                    if (res.Result != DeleteResultTypes.Success)
+                    if (res.Result != DeleteResultTypes.Deleted)
                     {
                         logger.Log(LogLevel.Warning, "Failed to delete message collections {0}", dbCollection.Identifier);
                     }
@@ -149,7 +148,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
                 {
                     var res = await playlistServices.DeleteClipAsync((long)dbClip.Identifier).ConfigureAwait(false);
 
-                    if (res.Result != DeleteResultTypes.Success)
+                    if (res.Result != DeleteResultTypes.Deleted)
                     {
                         logger.Log(LogLevel.Warning, "Failed to delete orphaned clip {0}", dbClip.Identifier);
                     }
@@ -173,7 +172,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
                 {
                     var res = await playlistServices.DeletePlaylistAsync((long)dbClip.Identifier, true).ConfigureAwait(false);
 
-                    if (res.Result != DeleteResultTypes.Success)
+                    if (res.Result != DeleteResultTypes.Deleted)
                     {
                         logger.Log(LogLevel.Warning, "Failed to delete playlist {0}", dbClip.Identifier);
                     }
@@ -247,7 +246,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
                 if (entities.Any() == false)
                 {
                     var res = await templatesServices.DeleteTemplateAsync((long)dbTemplate.Identifier).ConfigureAwait(false);
-                    if (res.Result != DeleteResultTypes.Success)
+                    if (res.Result != DeleteResultTypes.Deleted)
                     {
                         logger.Log(LogLevel.Warning, "Failed to delete template {0}", dbTemplate.Identifier);
                     }
@@ -275,7 +274,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
                 if (entities.Any() == false)
                 {
                     var res = await directoryServices.DeleteDirectoryAsync((long)dbDirectory.Identifier).ConfigureAwait(false);
-                    if (res.Result != DeleteResultTypes.Success)
+                    if (res.Result != DeleteResultTypes.Deleted)
                     {
                         logger.Log(LogLevel.Warning, "Failed to delete directory {0}", dbDirectory.Identifier);
                     }

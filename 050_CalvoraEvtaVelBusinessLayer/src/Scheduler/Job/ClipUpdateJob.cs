@@ -5,12 +5,12 @@ using Calvora.EvtaVel.BusinessLayer.Display;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
 using Calvora.EvtaVel.BusinessLayer.Identities;
 using Quartz;
+using Microsoft.Extensions.DependencyInjection;
 using Calvora.Common.Logging;
 using Calvora.Common;
 using Calvora.EvtaVel.Iplayer;
 using Calvora.Common.DataHandler;
 using Calvora.EvtaVel.BusinessLayer.Players;
-using Calvora.EvtaVel.Display.PlaylistDisplays;
 using Calvora.Common.Utils;
 using System.Threading.Tasks;
 
@@ -89,7 +89,7 @@ public class ClipUpdateJobDefinition : BaseJobDefinition<ClipUpdateJob>
         ClipId = info.ClipId;
 
         // The key is the property name that ClipUpdateJob reads back from MergedJobDataMap.
-        JobValues = [];
+        JobValues = new Dictionary<string, object>();
         JobValues.Add(nameof(ClipId), ClipId);
     }
 

@@ -2,6 +2,7 @@ using Calvora.Common;
 using Calvora.Common.Logging;
 using Calvora.EvtaVel.BusinessLayer.Data.External;
 using Quartz;
+using Microsoft.Extensions.DependencyInjection;
 using System.Threading.Tasks;
 using Calvora.EvtaVel.Data;
 using Newtonsoft.Json;
@@ -58,7 +59,7 @@ public class ExternalDataProviderUpdateJobDefinition : BaseJobDefinition<Externa
     {
         ExternalUpdateInfo = externalUpdateInfo;
         // Stored as a JSON string, so the job data map holds only a string value.
-        JobValues = new()
+        JobValues = new Dictionary<string, object>()
         {
             {
                 ExternalDataProviderUpdateJob.EXTERNAL_UPDATE_INFO_KEY, JsonConvert.SerializeObject(externalUpdateInfo)

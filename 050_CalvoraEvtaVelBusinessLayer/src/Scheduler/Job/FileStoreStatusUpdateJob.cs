@@ -2,6 +2,7 @@ using Calvora.Common;
 using Calvora.Common.Logging;
 using Calvora.ServerFileStore;
 using Quartz;
+using Microsoft.Extensions.DependencyInjection;
 using System.Linq;
 using System.Threading.Tasks;
 

@@ -3,6 +3,7 @@ using Calvora.Common.Logging;
 using Calvora.DAL.Entities;
 using System.Linq;
 using Quartz;
+using Microsoft.Extensions.DependencyInjection;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using System.Collections.Generic;

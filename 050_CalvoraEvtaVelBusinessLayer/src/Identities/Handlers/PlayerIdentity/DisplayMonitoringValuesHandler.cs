@@ -1,4 +1,5 @@
 namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers.PlayerIdentity;
+using Calvora.EvtaVel.Display;
 using Microsoft.EntityFrameworkCore;
 
 using System.Threading.Tasks;

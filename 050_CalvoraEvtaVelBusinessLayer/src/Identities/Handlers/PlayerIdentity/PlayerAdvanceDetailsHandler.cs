@@ -1,3 +1,4 @@
+using Calvora.EvtaVel.Products.Player;
 using System.Threading.Tasks;
 
 namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers.PlayerIdentity;

@@ -1,3 +1,4 @@
+using Calvora.EvtaVel.Products.Player;
 using Microsoft.EntityFrameworkCore;
 
 using System.Threading.Tasks;

@@ -1,5 +1,6 @@
 namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers.PlayerIdentity;
 
+using Calvora.EvtaVel.Products.Player;
 using System.Threading.Tasks;
 
 /// <summary>

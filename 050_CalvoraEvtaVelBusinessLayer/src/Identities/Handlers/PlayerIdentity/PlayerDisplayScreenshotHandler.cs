@@ -1,3 +1,4 @@
+using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.Display;
 
 using Microsoft.EntityFrameworkCore;
