@@ -71,7 +71,7 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
         {
             // Lock the main request queue just in case we have multiple transport clips using this extension, in a clear cache situation this would result in making multiple calls to the external API.
             if (cachingEnabled)
-                await BusTimePredictionLock.EnterLockAsync(lockKey: lookupKey);
+                await BusTimePredictionLock.EnterLockAsync(element: lookupKey);
 
             apiData = await BusTrackerApi.GetBusTimesForStops(stopsFilters);
 
@@ -118,7 +118,7 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
         finally
         {
             if (cachingEnabled)
-                await BusTimePredictionLock.ExitLockAsync(lockKey: lookupKey);
+                await BusTimePredictionLock.ExitLockAsync(element: lookupKey);
         }
 
         // Apply route filters
@@ -135,7 +135,7 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
 
         var hasRouteFilters = includedRoutes.Count > 0 || excludedRoutes.Count > 0;
 
-        var useGroups = transportClip.GroupBy.HasFlag(TransportClipGroupByFlags.GroupRoutesByStopName) || transportClip.GroupBy.HasFlag(TransportClipGroupByFlags.GroupRoutesByHeadsign);
+        var useGroups = ((TransportClipGroupByFlags)transportClip.GroupBy).HasFlag(TransportClipGroupByFlags.GroupByRoute) || ((TransportClipGroupByFlags)transportClip.GroupBy).HasFlag(TransportClipGroupByFlags.GroupByHeadsign);
 
         // Each destination group is cut to NextTripsCount before filtering, so trips skipped below
         // still use up slots.
@@ -360,7 +360,7 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
         // reading from the shared store avoid the per-route fan-out.
         var cached = await cachingStore.GetObjectAsync<Dictionary<string, List<string>>>(
             BUSTRACKER_DIRECTIONS_CACHE_KEY,
-            CachingDestination.Both).ConfigureAwait(false);
+            CachingDestination.MemoryAndDisk).ConfigureAwait(false);
 
         Dictionary<string, List<string>?> directionsByRoute;
 
@@ -393,7 +393,7 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
             await cachingStore.PutAsync(
                 BUSTRACKER_DIRECTIONS_CACHE_KEY,
                 directionsByRoute,
-                new CachingOptions(CachingDestination.Both, DateTimeOffset.Now, BusTrackerDirectionsCacheTtl)).ConfigureAwait(false);
+                new CachingOptions(CachingDestination.MemoryAndDisk, DateTimeOffset.Now, BusTrackerDirectionsCacheTtl)).ConfigureAwait(false);
         }
         else
         {

@@ -1,6 +1,7 @@
 using Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker.Api;
 using Calvora.EvtaVel.BusinessLayer.Util;
 using System.Net.Http.Json;
+using Microsoft.AspNetCore.WebUtilities;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 

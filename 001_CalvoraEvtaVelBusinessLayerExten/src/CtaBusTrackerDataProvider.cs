@@ -6,6 +6,7 @@ using Calvora.EvtaVel.BusinessLayer.Scheduler;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.Playlist.Clips;
+using Calvora.EvtaVel.Template;
 using Microsoft.Extensions.Logging;
 using System.Text.Json;
 using Calvora.Common.Logging;
@@ -111,7 +112,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker
                         SeverityScore = int.TryParse(alert.SeverityScore, out var score) ? score : 0,
                         TBD = alert.TBD == "1",
                         Impact = alert.Impact,
-                        Type = TransportMessageItemType.Alert.ToString(),
+                        Type = TransportMessageItemType.Urgent.ToString(),
                         Content = new List<TransportMessageContent>(1)
                         {
                             new TransportMessageContent

@@ -3,6 +3,7 @@ using Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker.CtaCustomerAlerts;
 using System.Text.Json.Serialization;
 using Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker.Api;
 using System.Net.Http.Json;
+using Microsoft.AspNetCore.WebUtilities;
 using System.Text.Json;
 
 namespace Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker

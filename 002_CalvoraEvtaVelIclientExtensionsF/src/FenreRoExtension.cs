@@ -43,7 +43,7 @@ public class FenreRoExtension : IIclientExtension
                     // consumers share one provider instance.
                     Type = typeof(FenreRoDataProvider),
                     AsType = typeof(FenreRoDataProvider),
-                    Lifetime = DependencyInjectionLifetime.Singleton
+                    Lifetime = DependencyInjectionLifetime.SingleInstance
                 }
             }
         };

@@ -3,8 +3,6 @@ using Calvora.Common.Extensions;
 using Calvora.Common.Logging;
 using Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa;
 using Calvora.EvtaVel.Products.Player;
-using Calvora.EvtaVel.Products.Schedules.Interfaces;
-using Calvora.EvtaVel.Services.BusinessLayer;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Reflection;
@@ -47,7 +45,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.MelraRa
                         // scoped means one instance per scope.
                         Type = typeof(MelraRaScheduleDataProvider),
                         AsType = typeof(MelraRaScheduleDataProvider),
-                        Lifetime = DependencyInjectionLifetime.Scoped,
+                        Lifetime = DependencyInjectionLifetime.PerSession,
                     },
                 }
             };

@@ -34,7 +34,7 @@ public class AmiliaExtension : IIclientExtension
                     // with one instance per scope.
                     Type = typeof(AmiliaScheduleDataProvider),
                     AsType = typeof(AmiliaScheduleDataProvider),
-                    Lifetime = DependencyInjectionLifetime.Scoped
+                    Lifetime = DependencyInjectionLifetime.PerSession
                 }
             }
         };

@@ -45,28 +45,28 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
 
             switch (scheduleClip.ScheduleLengthType)
             {
-                case ScheduleLengthType.Day:
+                case ScheduleLengthType.CURRENT_DAY:
                     end = now.Date.AddDays(1);
                     break;
-                case ScheduleLengthType.Month:
+                case ScheduleLengthType.CURRENT_MONTH:
                     // This window starts today, not on the first of the month, and ends at
                     // midnight on the first of next month.
                     end = new DateTime(start.Year, start.Month, 1).AddMonths(1);
                     break;
-                case ScheduleLengthType.CurrentWeek:
+                case ScheduleLengthType.CURRENT_WEEK_SUNDAY:
                     // Sunday is 0, so this goes back to the Sunday on or before today.
                     start = now.AddDays(-((int)now.DayOfWeek));
                     start = start.Date;
                     end = start.AddDays(7);
                     break;
-                case ScheduleLengthType.UpcomingWeek:
+                case ScheduleLengthType.CURRENT_WEEK_MONDAY:
                     // On a Sunday this goes back six days, to the Monday of the week that Sunday
                     // ends.
                     start = now.AddDays(-((int)weekday) + 1);
                     start = new DateTime(start.Year, start.Month, start.Day);
                     end = start.AddDays(7);
                     break;
-                case ScheduleLengthType.CustomSetDays:
+                case ScheduleLengthType.CUSTOM:
                     // The end is truncated to midnight later. NumberOfDays 1 covers today only,
                     // and 0 gives an empty window.
                     end = now.AddDays(scheduleClip.NumberOfDays);
@@ -106,7 +106,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
                         Start = occurrence.Start.DateTime,
                         End = occurrence.End.DateTime,
                         Id = occurrence.Id,
-                        IsAllDay = (occurrence.Start.DateTime.TimeOfDay.TotalSeconds == 0 && occurrence.End.DateTime.Subtract(occurrence.Start.DateTime).TotalDays == 1),
+                        IsAllday = (occurrence.Start.DateTime.TimeOfDay.TotalSeconds == 0 && occurrence.End.DateTime.Subtract(occurrence.Start.DateTime).TotalDays == 1),
                         Title = activitites.FirstOrDefault(a => a.Id == occurrence.ActivityId)?.Name,
                         Description = activitites.FirstOrDefault(a => a.Id == occurrence?.ActivityId)?.Description,
                         ResourceId = room.Id,
@@ -117,7 +117,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
                             {
                                // A Hidden activity is always Closed. Otherwise only state "Normal"
                                // is Open.
-                               Status = activitites.FirstOrDefault(a => a.Id == occurrence.ActivityId)?.Status == "Hidden"? ScheduleOccurrenceStatusType.Closed: occurrence.State == "Normal" ?  ScheduleOccurrenceStatusType.Open : ScheduleOccurrenceStatusType.Closed
+                               Status = activitites.FirstOrDefault(a => a.Id == occurrence.ActivityId)?.Status == "Hidden"? ScheduleOccurrenceStatusType.Unavailable: occurrence.State == "Normal" ?  ScheduleOccurrenceStatusType.Available : ScheduleOccurrenceStatusType.Unavailable
                             }
                         ]
 
@@ -153,7 +153,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
                         Start = occurrence.Start.DateTime,
                         End = occurrence.End.DateTime,
                         Id = StringToLongId(occurrence.ReservationId),
-                        IsAllDay = occurrence.AllDay,
+                        IsAllday = occurrence.AllDay,
                         Title = occurrence.Title,
                         Description = occurrence.AdminBooking?.Description,
                         ResourceId = room.Id,
@@ -162,7 +162,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
                         Status = [
                             new ScheduleEntriesOccurrencesStatus()
                             {
-                               Status = ScheduleOccurrenceStatusType.Open
+                               Status = ScheduleOccurrenceStatusType.Available
                             }
                         ]
 

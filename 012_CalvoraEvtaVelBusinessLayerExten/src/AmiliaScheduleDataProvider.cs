@@ -1,5 +1,4 @@
 using Calvora.Common;
-using Calvora.Common.Host.Configuration;
 using Calvora.Common.Logging;
 using Calvora.Common.Scheduler;
 using Calvora.Common.Utils;
@@ -125,39 +124,39 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
             {
                 new ConfigurationField()
                 {
-                    FieldType = DynamicFieldType.ShortTextField,
+                    FieldType = DynamicFieldType.SingleLineText,
                     KeyName = AMILIA_API_URL
                 },
                 new ConfigurationField()
                 {
-                    FieldType = DynamicFieldType.ShortTextField,
+                    FieldType = DynamicFieldType.SingleLineText,
                     KeyName = API_KEY
                 },
                 new ConfigurationField()
                 {
-                    FieldType = DynamicFieldType.ShortTextField,
+                    FieldType = DynamicFieldType.SingleLineText,
                     KeyName = API_SECRET
                 },
                 new ConfigurationField
                 {
-                    FieldType = DynamicFieldType.IntegerField,
+                    FieldType = DynamicFieldType.Number,
                     AllowNegativeValue = false,
                     KeyName = AMILIA_REFRESH_RATE,
                     DefaultValue = "3600"
                 },
                 new ConfigurationField()
                 {
-                    FieldType = DynamicFieldType.ShortTextField,
+                    FieldType = DynamicFieldType.SingleLineText,
                     KeyName = ORGANISATION_ID
                 },
                 new ConfigurationField
                 {
-                    FieldType = DynamicFieldType.BooleanField,
+                    FieldType = DynamicFieldType.Checkbox,
                     KeyName = SHOWRESERVATIONS,
                 },
                 new ConfigurationField()
                 {
-                    FieldType = DynamicFieldType.ShortTextField,
+                    FieldType = DynamicFieldType.SingleLineText,
                     KeyName = TIMEZONE
                 }
             };
@@ -189,11 +188,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
             // not served.
             await ValidateCacheValidationForUrl(url).ConfigureAwait(false);
             var amiliaDataResult = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger,
-                cacheLifeSpan: TimeSpan.FromSeconds(amiliaRefreshRate), headers: headers)
+                checkEvery: TimeSpan.FromSeconds(amiliaRefreshRate), headerParams: headers)
                 .ConfigureAwait(false);
 
             // Any other status leaves amiliaData null, and an empty room list is returned.
-            if (amiliaDataResult.Status == StreamStatus.ExistingContent || amiliaDataResult.Status == StreamStatus.NewContent)
+            if (amiliaDataResult.Status == StreamStatus.CACHED || amiliaDataResult.Status == StreamStatus.NEW)
             {
                 using (amiliaDataResult.Stream)
                 {
@@ -262,10 +261,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
 
                     await ValidateCacheValidationForUrl(url).ConfigureAwait(false);
                     var amiliaDataResult = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger,
-                        cacheLifeSpan: refreshRate, headers: headers)
+                        checkEvery: refreshRate, headerParams: headers)
                         .ConfigureAwait(false);
 
-                    if (amiliaDataResult.Status == StreamStatus.ExistingContent || amiliaDataResult.Status == StreamStatus.NewContent)
+                    if (amiliaDataResult.Status == StreamStatus.CACHED || amiliaDataResult.Status == StreamStatus.NEW)
                     {
                         using (amiliaDataResult.Stream)
                         {
@@ -317,12 +316,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
 
                 await ValidateCacheValidationForUrl(url).ConfigureAwait(false);
                 var amiliaDataResult = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger,
-                    cacheLifeSpan: TimeSpan.FromSeconds(amiliaRefreshRate), headers: headers)
+                    checkEvery: TimeSpan.FromSeconds(amiliaRefreshRate), headerParams: headers)
                     .ConfigureAwait(false);
 
                 // A location whose fetch returns another status adds nothing, and the loop goes on
                 // with the next one.
-                if (amiliaDataResult.Status == StreamStatus.ExistingContent || amiliaDataResult.Status == StreamStatus.NewContent)
+                if (amiliaDataResult.Status == StreamStatus.CACHED || amiliaDataResult.Status == StreamStatus.NEW)
                 {
                     using (amiliaDataResult.Stream)
                     {
@@ -357,10 +356,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
 
                 await ValidateCacheValidationForUrl(url).ConfigureAwait(false);
                 var amiliaDataResult = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger,
-                    cacheLifeSpan: TimeSpan.FromSeconds(amiliaRefreshRate), headers: headers)
+                    checkEvery: TimeSpan.FromSeconds(amiliaRefreshRate), headerParams: headers)
                     .ConfigureAwait(false);
 
-                if (amiliaDataResult.Status == StreamStatus.ExistingContent || amiliaDataResult.Status == StreamStatus.NewContent)
+                if (amiliaDataResult.Status == StreamStatus.CACHED || amiliaDataResult.Status == StreamStatus.NEW)
                 {
                     using (amiliaDataResult.Stream)
                     {

@@ -136,7 +136,7 @@ public abstract class BaseEvtaVelTransitTransportDataProvider<TransportDataType,
 
         var url = serviceUrl + "/Schedule/GetStopsForDataProviders?dataproviders=" + string.Join(',', dataProviders);
         return (await httpClient.GetFromJsonAsync<IEnumerable<Calvora.EvtaVel.Transit.Stop>>(url).ConfigureAwait(false))
-            .Select(s => new Data.Transport.Stop()
+            .Select(s => new Calvora.EvtaVel.Data.Transport.Stop()
             {
                 Key = s.StopId,
                 Code = s.StopId.Substring(s.StopId.IndexOf(':') + 1),
@@ -151,7 +151,7 @@ public abstract class BaseEvtaVelTransitTransportDataProvider<TransportDataType,
 
         var url = serviceUrl + "/Schedule/GetRoutesForDataProviders?dataproviders=" + string.Join(',', dataProviders);
         return (await httpClient.GetFromJsonAsync<IEnumerable<Calvora.EvtaVel.Transit.Route>>(url).ConfigureAwait(false))
-            .Select(s => new Data.Transport.Route()
+            .Select(s => new Calvora.EvtaVel.Data.Transport.Route()
             {
                 Key = s.RouteId,
                 RouteNumber = s.RouteId.Substring(s.RouteId.IndexOf(':') + 1),
@@ -281,7 +281,7 @@ public abstract class BaseEvtaVelTransitTransportDataProvider<TransportDataType,
                 
                 // The cache key is derived from the zip URL, so each import id gets its own cached
                 // manager. The ETag is passed along with the import.
-                var gtfsManager = await GetGtfsManager(zipFileUrl, CachingStoreUtils.CalculateKey(zipFileUrl) + "_Manager", etag: importInfo.ETag).ConfigureAwait(false);
+                var gtfsManager = await GetGtfsManagerAsync(CachingStoreUtils.CalculateKey(zipFileUrl) + "_Manager", zipFileUrl, importInfo.ETag).ConfigureAwait(false);
                 // A manager that failed to load is not counted, so it does not trim older imports
                 // of the same provider.
                 if (gtfsManager != null)

@@ -2,7 +2,7 @@ using System.Globalization;
 using System.Net.Http.Json;
 using System.Runtime.CompilerServices;
 using Calvora.Common;
-using Calvora.Common.Helpers;
+using Calvora.EvtaVel.BusinessLayer.Alerts;
 using Calvora.EvtaVel.BusinessLayer.Data.Transport;
 using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsEntries;
 using Calvora.EvtaVel.Data.Transport;
@@ -92,6 +92,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
         }
     }
 
+#if OTHER_VARIANT // another variant of this method, built on types this tree lacks; not compiled
     private Task<FeedMessage> GetFeedMessageAsync(Func<HttpRequestMessage> getRequest, TransportClip transportClip)
     {
         return Rescue.RetryAsync(async () =>
@@ -127,9 +128,9 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
                 // when a miss triggers a download and the eviction below.
                 if (_feedMessageCache.TryGetValue(cacheKey, out var entry))
                 {
-                    // Refreshing LastUsed on a hit means eviction measures time since the last
+                    // Refreshing timeCreated on a hit means eviction measures time since the last
                     // read, not since the download.
-                    _feedMessageCache[cacheKey] = (entry.Message, timeProvider.GetUtcNow(), entry.AccessCount + 1);
+                    _feedMessageCache[cacheKey] = (entry.Message, timeProvider.GetUtcNow(), entry.size + 1);
                     return entry.Message;
                 }
             }
@@ -148,6 +149,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
         },
         100);
     }
+#endif
 
     private static void EvictStaleFeedMessageCacheEntries(int persistGtfsRTDataForXSeconds, TimeProvider timeProvider)
     {
@@ -158,7 +160,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
         foreach (var entry in _feedMessageCache)
         {
-            if ((now - entry.Value.LastUsed).TotalSeconds > ttlSeconds)
+            if ((now - entry.Value.timeCreated).TotalSeconds > ttlSeconds)
             {
                 // Removing by key and value pair drops the entry only if it still holds the value
                 // that was read, so an entry refreshed by a concurrent hit stays.
@@ -181,11 +183,11 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
         var data = await Task.WhenAll(tasks).ConfigureAwait(false);
 
-        var tripsUpdate = data[0].Entity.ToList();
+        var tripsUpdate = data[0].Entities.ToList();
 
         if (data.Length >= 2)
         {
-            var vehiclePositionsUpdates = data[1].Entity.ToList();
+            var vehiclePositionsUpdates = data[1].Entities.ToList();
             foreach (var vehiclePositionsUpdate in vehiclePositionsUpdates)
             {
                 // The check looks only at entities that carry a Vehicle, so TripUpdate-only
@@ -240,6 +242,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
         return GetData(transportClip, serviceProvider);
     }
 
+#if OTHER_VARIANT // another variant of this method, built on types this tree lacks; not compiled
     private async Task<TransportDataType> GetData(TransportClip transportClip, IServiceProvider serviceProvider, List<FeedEntity> liveData = null)
     {
         var gtfsManagers = await GetGtfsManagers().ConfigureAwait(false);
@@ -429,6 +432,18 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
         return data;
     }
+#endif
+
+    /// <summary>
+    /// Builds the clip's data from the timetables with the live entities applied, then adds the
+    /// feed's service alerts.
+    /// </summary>
+    private async Task<TransportDataType> GetData(TransportClip transportClip, IServiceProvider serviceProvider, List<FeedEntity> liveData = null)
+    {
+        var data = await GenerateScheduledData(transportClip, liveData).ConfigureAwait(false);
+        await GetTransportDataServiceAlerts(data, transportClip, liveData).ConfigureAwait(false);
+        return data;
+    }
 
     public override async Task<BaseTransportData> GetDataForClipAsync(TransportClip clip, IServiceProvider serviceProvider)
     {
@@ -437,7 +452,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
         if (clip.RetrieveMessages)
         {
-            await AddManualMessages(data as TransportDataType, clip).ConfigureAwait(false);
+            await LoadData(data as TransportDataType, clip).ConfigureAwait(false);
         }
 
         // Applied whether or not manual messages were retrieved.
@@ -446,6 +461,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
         return data;
     }
 
+#if OTHER_VARIANT // another variant of this method, built on types this tree lacks; not compiled
     protected async Task AddManualMessages(TransportDataType mainData, TransportClip clip)
     {
         var data = mainData;
@@ -585,6 +601,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
             }
         }
     }
+#endif
 
     protected virtual async Task<List<string>> GetValidRoutesForClip(TransportClip clip)
     {
@@ -762,7 +779,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
     protected override async Task AddServicesOutagesToDataAsync(TransportDataType data, TransportClip transportClip)
     {
-        var transportMessages = data.Messages.Where(m => m.Type == TransportMessageItemType.ServiceOutage.ToString()).ToList();
+        var transportMessages = data.Messages.Where(m => m.Type == TransportMessageItemType.Urgent.ToString()).ToList();
 
         // Disruptions are rebuilt from scratch on each call, one per affected route of each
         // ServiceOutage message.
@@ -775,7 +792,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
             {
                 data.ServiceDisruptions.Add(new ServiceDisruptionType()
                 {
-                    RouteId = route.RouteId,
+                    AffectedRoutes = { route.RouteId },
                 });
             }
         }

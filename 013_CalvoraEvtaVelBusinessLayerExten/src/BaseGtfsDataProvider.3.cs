@@ -1,17 +1,9 @@
-using Google.Protobuf;
-using Google.Protobuf.Collections;
-using GtfsRealtimeBindings;
-using Calvora.Common.AsyncEvents;
-using Calvora.Common.IO;
-using Calvora.Common.Mathematics;
-using Calvora.Common.Structures;
 using Calvora.Common.Threading;
 using Calvora.Common.Utils;
 using Calvora.EvtaVel.BusinessLayer.Data.Transport;
 using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsEntries;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Transport;
-using Calvora.EvtaVel.Media;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Transport;
@@ -22,7 +14,6 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
 using System.Net.Http.Json;
-using System.Runtime.Caching;
 using System.Runtime.InteropServices;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -63,6 +54,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 			return now >= start || now < end;
 		}
 	}
+#if OTHER_VARIANT // another variant of this method, built on types this tree lacks; not compiled
 	public override async Task<TransportComponentData?> GetDataForComponentAsync(TransportComponent component)
 	{
 		string? zipDownloadTimeOfDayStr = null;
@@ -95,6 +87,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 		return data;
 	}
+#endif
 
 	protected void ApplyBilingualChanges(TransportDataType data)
 	{
@@ -192,7 +185,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 		}
 	}
 
-	private static string? Next(
+	private static string? GetValueAndOverride(
 	string fieldName,
 	string languageCode,
 	string? fallBackValue,
@@ -208,7 +201,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 			: fallBackValue ?? defaultValue;
 	}
 
-	private static List<TranslationValue> SwapOver(string fieldName, IEnumerable<TranslationValue> defaultTranslations, ref (string? overrideValue, Dictionary<(string, string), string?>? overrides, IReadOnlyDictionary<string, List<TranslationValue>>? overridesTranslationsByField) _)
+	private static List<TranslationValue> GetTranslationsAndOverride(string fieldName, IEnumerable<TranslationValue> defaultTranslations, ref (string? overrideValue, Dictionary<(string, string), string?>? overrides, IReadOnlyDictionary<string, List<TranslationValue>>? overridesTranslationsByField) _)
 	{
 		// When present, the stored list itself is returned, so changes to it affect the stored
 		// list. Otherwise the defaults are copied.
@@ -217,7 +210,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 				: defaultTranslations.ToList() ?? [];
 	}
 
-	private static void Out(Regex? regex, List<TranslationValue> input, ref (string? overrideValue, Dictionary<(string, string), string?>? overrides, IReadOnlyDictionary<string, List<TranslationValue>>? overridesTranslationsByField) _)
+	private static void ApplyRegexToTranslations(Regex? regex, List<TranslationValue> input, ref (string? overrideValue, Dictionary<(string, string), string?>? overrides, IReadOnlyDictionary<string, List<TranslationValue>>? overridesTranslationsByField) _)
 	{
 		if (regex != null && input.Any())
 		{

@@ -1,7 +1,5 @@
-using Calvora.EvtaVel.BusinessLayer.CoreSpecific;
 using Calvora.EvtaVel.BusinessLayer.Data.Transport;
 using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsEntries;
-using Calvora.EvtaVel.Configuration;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.Playlist.Clips;

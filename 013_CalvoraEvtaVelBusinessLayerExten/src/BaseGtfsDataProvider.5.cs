@@ -2,7 +2,6 @@ using TransitRealtime;
 using Calvora.EvtaVel.BusinessLayer.Data.Transport;
 using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsEntries;
 using Calvora.EvtaVel.Data.Transport;
-using Calvora.Common.Extensions.Objects;
 using Microsoft.Extensions.Logging;
 using Calvora.EvtaVel.Transit;
 
@@ -52,7 +51,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                 {
                     // Unless all alerts are shown, only trips calling at a filtered stop supply
                     // the known routes and trip ids used for matching.
-                    var trips = !showAllServiceAlerts ? calendar.Trips.Values.Where(f => transportClip.StopsFilters.Contains(f.StopId)) :
+                    var trips = !showAllServiceAlerts ? calendar.Trips.Values.Where(f => f.Stops.Any(s => transportClip.StopsFilters.Contains(s))) :
                         calendar.Trips.Values;
 
                     foreach (var trip in trips)
@@ -164,7 +163,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                             Cause = alert.cause,
                             Effect = alert.effect,
                             SeverityLevel = alert.severity_level,
-                            Type = TransportMessageItemType.Disruption.ToString()
+                            Type = TransportMessageItemType.Urgent.ToString()
                         };
 
                         // Every informed entity is listed, including ones that did not match the

@@ -26,7 +26,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
         /// in the clip's window, applies text rewrites, adds live vehicle details and files the
         /// trips into route entries grouped per the clip's flags.
         /// </summary>
-        public override async Task<TransportDataType> GenerateScheduledData(TransportClip transportClip, bool liveData)
+        public async Task<TransportDataType> GenerateScheduledData(TransportClip transportClip, List<FeedEntity> liveData)
         {
             var gtfsManagers = await GetGtfsManagers().ConfigureAwait(false);
 
@@ -36,7 +36,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
 
             if (!gtfsManagers.Any())
             {
-                logger.LogWarning("Could not generate scheduled data because the required files are not available");
+                logger.Log(LogLevel.Warning, "Could not generate scheduled data because the required files are not available");
                 return toReturn;
             }
 
@@ -209,15 +209,18 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                                 overrides = new Dictionary<(string, string), string>();
                             }
 
-                            ApplyRegexToTranslations(routeLongNameRegexObj, route?.RouteLongName, ref overrides);
-                            ApplyRegexToTranslations(routeDescRegexObj, route?.RouteDesc, ref overrides);
-                            ApplyRegexToTranslations(tripHeadsignRegexObj, trip.Trip.TripHeadsign, ref overrides);
-                            ApplyRegexToTranslations(tripShortNameRegexObj, trip.Trip.TripShortName, ref overrides);
-                            ApplyRegexToTranslations(stopHeadsignRegexObj, trip.StopTime.StopHeadsign, ref overrides);
-                            ApplyRegexToTranslations(stopLabelRegexObj, gtfsManager.GetStopLabel(stopId), ref overrides);
+                            var overridesState = (overrideValue: (string)null, overrides, overridesTranslationsByField: (IReadOnlyDictionary<string, List<TranslationValue>>)null);
+
+                            ApplyRegexToTranslations(routeLongNameRegexObj, route?.RouteLongName, ref overridesState);
+                            ApplyRegexToTranslations(routeDescRegexObj, route?.RouteDesc, ref overridesState);
+                            ApplyRegexToTranslations(tripHeadsignRegexObj, trip.Trip.TripHeadsign, ref overridesState);
+                            ApplyRegexToTranslations(tripShortNameRegexObj, trip.Trip.TripShortName, ref overridesState);
+                            ApplyRegexToTranslations(stopHeadsignRegexObj, trip.StopTime.StopHeadsign, ref overridesState);
+                            ApplyRegexToTranslations(stopLabelRegexObj, gtfsManager.GetStopLabel(stopId), ref overridesState);
 
 
-                            var overridesTranslationsByField = overrides?.GroupBy(x => x.Key.Item1).ToDictionary(x => x.Key, x => x.Select(y => new TranslationValue(y.Key.Item2, y.Value)).ToList());
+                            var overridesTranslationsByField = overrides?.GroupBy(x => x.Key.Item1).ToDictionary(x => x.Key, x => x.Select(y => new TranslationValue { LanguageCode = y.Key.Item2, Value = y.Value }).ToList());
+                            overridesState.overridesTranslationsByField = overridesTranslationsByField;
 
                             var language = gtfsManager.Language;
 
@@ -235,10 +238,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                                 ScheduledDepartureDateTime = trip.ScheduledDepartureTime.DateTime,
                                 TimeToArrive = (int)arrivalTime,
                                 TimeToDepart = (int)departureTime,
-                                Destination = GetValueAndOverride(nameof(GtfsTripData.Destination), language, headsign?.FirstOrDefault().Value, "", ref overrides),
-                                DestinationTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.Destination), headsign, ref overrides),
-                                Headsign = GetValueAndOverride(nameof(GtfsTripData.Headsign), language, trip.Trip.TripHeadsign?.FirstOrDefault().Value, "", ref overrides),
-                                HeadsignTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.Headsign), trip.Trip.TripHeadsign, ref overrides),
+                                Destination = GetValueAndOverride(nameof(GtfsTripData.Destination), language, headsign?.FirstOrDefault().Value, "", ref overridesState),
+                                DestinationTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.Destination), headsign, ref overridesState),
+                                Headsign = GetValueAndOverride(nameof(GtfsTripData.Headsign), language, trip.Trip.TripHeadsign?.FirstOrDefault().Value, "", ref overridesState),
+                                HeadsignTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.Headsign), trip.Trip.TripHeadsign, ref overridesState),
                                 NextStopName = trip.NextStopName,
                                 NextStopCode = trip.NextStopCode,
                                 IsCancelled = trip.IsCancelled,
@@ -250,15 +253,15 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                                 WheelchairAccessible = GetTripAcessibility(trip),
                                 BikesAllowed = trip.Trip.BikesAllowed ?? 0,
                                 DirectionId = trip.Trip.DirectionId != null ? (int?)trip.Trip.DirectionId : null,
-                                TripShortName = GetValueAndOverride(nameof(GtfsTripData.TripShortName), language, trip.Trip.TripShortName?.FirstOrDefault().Value, null, ref overrides),
-                                TripShortNameTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.TripShortName), trip.Trip.TripShortName, ref overrides),
-                                RouteLabel = GetValueAndOverride(nameof(GtfsTripData.RouteLabel), language, route?.RouteLongName.FirstOrDefault().Value, null, ref overrides),
-                                RouteLabelTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.RouteLabel), route?.RouteLongName, ref overrides),
-                                RouteShortName = GetValueAndOverride(nameof(GtfsTripData.RouteShortName), language, route?.RouteShortName.FirstOrDefault().Value, null, ref overrides),
-                                RouteShortNameTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.RouteShortName), route?.RouteShortName, ref overrides),
+                                TripShortName = GetValueAndOverride(nameof(GtfsTripData.TripShortName), language, trip.Trip.TripShortName?.FirstOrDefault().Value, null, ref overridesState),
+                                TripShortNameTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.TripShortName), trip.Trip.TripShortName, ref overridesState),
+                                RouteLabel = GetValueAndOverride(nameof(GtfsTripData.RouteLabel), language, route?.RouteLongName.FirstOrDefault().Value, null, ref overridesState),
+                                RouteLabelTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.RouteLabel), route?.RouteLongName, ref overridesState),
+                                RouteShortName = GetValueAndOverride(nameof(GtfsTripData.RouteShortName), language, route?.RouteShortName.FirstOrDefault().Value, null, ref overridesState),
+                                RouteShortNameTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.RouteShortName), route?.RouteShortName, ref overridesState),
                                 LastTripOfSchedule = trip.LastTripOfSchedule,
-                                Platform = GetValueAndOverride(nameof(GtfsTripData.Platform), language, gtfsManager.GetStopPlatform(stopId)?.FirstOrDefault().Value, null, ref overrides),
-                                PlatformTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.Platform), gtfsManager.GetStopPlatform(stopId), ref overrides),
+                                Platform = GetValueAndOverride(nameof(GtfsTripData.Platform), language, gtfsManager.GetStopPlatform(stopId)?.FirstOrDefault().Value, null, ref overridesState),
+                                PlatformTranslations = GetTranslationsAndOverride(nameof(GtfsTripData.Platform), gtfsManager.GetStopPlatform(stopId), ref overridesState),
                                 StopSequence = trip.StopSequence,
                                 Vehicle = trip.Vehicle != null ? new GtfsVehicle()
                                 {
@@ -271,12 +274,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                                     Label = trip.Vehicle.Vehicle?.Label ?? "",
                                     LicencePlate = trip.Vehicle.Vehicle?.LicensePlate ?? "",
                                     Timestamp = trip.Vehicle.Timestamp <= 0 ? DateTime.MinValue : TimeZoneInfo.ConvertTime(DateTimeOffset.FromUnixTimeSeconds((long)trip.Vehicle.Timestamp), TimeZone).DateTime,
-                                    CongestionLevel = trip.Vehicle.congestion_level,
-                                    OccupancyStatus = trip.Vehicle.occupancy_status,
+                                    CongestionLevel = (CongestionLevel)(int)trip.Vehicle.congestion_level,
+                                    OccupancyStatus = (OccupancyStatus)(int)trip.Vehicle.occupancy_status,
                                     Status = trip.Vehicle.StopId == stopId
                                         || trip.Vehicle.CurrentStopSequence == trip.StopTime.StopSequence
                                         ? (VehicleStopStatus)(int)trip.Vehicle.CurrentStatus : VehicleStopStatus.InTransitTo,
-                                    WheelchairAccessible = trip.Vehicle.Vehicle?.wheelchair_accessible ?? VehicleDescriptor.WheelchairAccessible.NoValue
+                                    WheelchairAccessible = (WheelchairAccessible)(int)(trip.Vehicle.Vehicle?.wheelchair_accessible ?? VehicleDescriptor.WheelchairAccessible.NO_VALUE)
                                 } : null
                             };
 

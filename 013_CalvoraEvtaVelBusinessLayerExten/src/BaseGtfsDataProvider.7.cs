@@ -29,7 +29,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 	where ServiceDisruptionType : GtfsServiceDisruption, new()
 	where MessageDataType : GtfsTransportMessage, new()
 {
-	private async Task<TransportComponentData> _GetScheduledData(TransportComponent component)
+	public override async Task<TransportComponentData> GetDataForComponentAsync(TransportComponent component)
 	{
 		knownStops.AddRange(component.StopsFilters);
 
@@ -217,7 +217,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 		return csd;
 	}
 
-	private async Task<TransitRealtime.FeedMessage?> _GetFeedMessage(Func<HttpRequestMessage?> getRequest, TransportClip transportClip)
+	private async Task<TransitRealtime.FeedMessage?> GetFeedMessageAsync(Func<HttpRequestMessage?> getRequest, TransportClip transportClip)
 	{
 		var request = getRequest();
 
@@ -247,11 +247,11 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 					if (!string.IsNullOrEmpty(cacheKey) && transportClip.RefreshRate > 0 &&
 						_feedMessageCache.TryGetValue(cacheKey, out var cacheEntry))
 					{
-						var staleness = timeProvider.GetUtcNow() - cacheEntry.fetchedAt;
+						var staleness = timeProvider.GetUtcNow() - cacheEntry.timeCreated;
 
 						if (staleness.TotalSeconds < refreshRate)
 						{
-							var age = timeProvider.GetUtcNow() - cacheEntry.fetchedAt;
+							var age = timeProvider.GetUtcNow() - cacheEntry.timeCreated;
 
 							// The request was never sent, so it is disposed here.
 							request.Dispose();
@@ -262,7 +262,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 							// Returning from inside the try still runs the finally block, so the
 							// lock is released.
-							return cacheEntry.value;
+							return cacheEntry.Message;
 						}
 					}
 				}
@@ -276,7 +276,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 				if (!string.IsNullOrEmpty(cacheKey) && (shouldPersistData || reuseGtfsRTData))
 				{
-					_feedMessageCache.AddOrUpdate(cacheKey, (data, timeProvider.GetUtcNow(), data.Header.Timestamp), (_, cached) => cached with { fetchedAt = timeProvider.GetUtcNow(), fetchedAga = data.Header.Timestamp });
+					_feedMessageCache.AddOrUpdate(cacheKey, (data, timeProvider.GetUtcNow(), data.Header.Timestamp), (_, cached) => cached with { timeCreated = timeProvider.GetUtcNow(), size = data.Header.Timestamp });
 				}
 			}
 			catch (Exception)
@@ -289,7 +289,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 				// Age is measured from the feed header timestamp in Unix seconds, not from the
 				// fetch time. With persistGtfsRTDataForXSeconds at 120, a header 100 s old is
 				// served and one 120 s old is rethrown.
-				var cacheAge = timeProvider.GetUtcNow() - DateTimeOffset.FromUnixTimeSeconds((long)cache.fetchedAga);
+				var cacheAge = timeProvider.GetUtcNow() - DateTimeOffset.FromUnixTimeSeconds((long)cache.size);
 
 				if (cacheAge.TotalSeconds >= persistGtfsRTDataForXSeconds)
 				{
@@ -298,7 +298,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 				logger?.Log(LogLevel.Information, "Unable to retrieve data from Gtfs Rt provider for transport clip {clip.id}, using cached data", transportClip.Id);
 
-				data = cache.value;
+				data = cache.Message;
 			}
 		}
 		finally
@@ -319,6 +319,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 		return data;
 	}
 
+#if OTHER_VARIANT // another variant of this method, built on types this tree lacks; not compiled
 	private async Task<GtfsManager?> _LoadGtfsManager(string url,
 		string? etag = null, string? cacheKey = null)
 	{
@@ -382,4 +383,5 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 		return result;
 	}
+#endif
 }

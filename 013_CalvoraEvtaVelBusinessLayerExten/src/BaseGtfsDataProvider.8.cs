@@ -1,7 +1,6 @@
 using Calvora.Common;
 using Calvora.EvtaVel.BusinessLayer.Caching;
 using Calvora.EvtaVel.BusinessLayer.Data.Transport;
-using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.Extensions;
 using Calvora.EvtaVel.Playlist.Clips;
 using System;
 using System.Collections.Concurrent;
@@ -11,7 +10,7 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using TransitRealtime;
-using static Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsEntries;
+using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsEntries;
 using static Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsManager;
 
 namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
@@ -49,7 +48,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
             try
             {
                 try {
-                    gtfsManager = await cachingStore.GetObjectAsync<GtfsManager>(cacheKey, CachingDestination.InMemory).ConfigureAwait(false);
+                    gtfsManager = await cachingStore.GetObjectAsync<GtfsManager>(cacheKey, CachingDestination.Memory).ConfigureAwait(false);
                 }
                 catch(Exception ex)
                 {
@@ -64,11 +63,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                     // otherwise it is fetched on the daily schedule.
                     if(string.IsNullOrEmpty(zipDownloadTimeOfDay))
                     {
-                        zipStream = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger, gtfsFileUpdateFrequency, headers: headers).ConfigureAwait(false);
+                        zipStream = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger, gtfsFileUpdateFrequency, headerParams: headers).ConfigureAwait(false);
                     }
                     else
                     {
-                        zipStream = await CachingStoreUtils.GetFileStreamDailyUpdateAsync(url, gtfsFileTimeOfDay, cachingStore, httpClient, logger, headers: headers).ConfigureAwait(false);
+                        zipStream = await CachingStoreUtils.GetFileStreamDailyUpdateAsync(url, gtfsFileTimeOfDay, cachingStore, httpClient, logger, headerParams: headers).ConfigureAwait(false);
                     }
                     
 
@@ -86,7 +85,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
 
                 // The cached manager is reused only when the zip is unchanged and its schedule
                 // window still starts yesterday; otherwise the schedule is reparsed.
-                if (gtfsManager != null && (zipStream == null || zipStream.Status != StreamStatus.Modified) && gtfsManager.FromDate == CurrentTime.Date.AddDays(-1))
+                if (gtfsManager != null && (zipStream == null || zipStream.Status != StreamStatus.NEW) && gtfsManager.FromDate == CurrentTime.Date.AddDays(-1))
                 {
                     return gtfsManager;
                 }
@@ -103,7 +102,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                 gtfsManager = new GtfsManager(logger);
 
                 await gtfsManager.ParseGtfsDataAsync(zipStream.Stream, CurrentTime.Date.AddDays(-departureDateBuffer), CurrentTime.Date.AddDays(1)).ConfigureAwait(false);
-                await cachingStore.PutAsync(cacheKey, gtfsManager, new CachingOptions(CachingDestination.Default, DateTimeOffset.Now, TimeSpan.FromMinutes(15))).ConfigureAwait(false);
+                await cachingStore.PutAsync(cacheKey, gtfsManager, new CachingOptions(CachingDestination.Memory, DateTimeOffset.Now, TimeSpan.FromMinutes(15))).ConfigureAwait(false);
 
             }
             finally
@@ -125,7 +124,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
             return gtfsManager;
         }
 
-        internal override async Task<TransportDataType> GetDataAsync(TransportClip transportClip, IServiceProvider serviceProvider)
+        internal async Task<TransportDataType> GetDataAsync(TransportClip transportClip, IServiceProvider serviceProvider)
         {
             // Cleared on each call so entities from an earlier feed never mix into this result.
             currentLiveData.Clear();

@@ -1,12 +1,9 @@
 using Calvora.EvtaVel.BusinessLayer.Data.Transport;
-using Calvora.EvtaVel.BusinessLayer.Predictions;
-using Calvora.EvtaVel.Consts;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.BusinessLayer.Caching;
 using Calvora.EvtaVel.BusinessLayer.Scheduler;
 using Calvora.Common;
-using Calvora.Common.Comparison;
 using Calvora.Common.Logging;
 using Calvora.Common.Scheduler;
 using System;
@@ -221,7 +218,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
 
         public async Task<GtfsManager> GetGtfsManager()
         {
-            return await GetGtfsManager(urlToZipFile, gtfsDataCacheKey).ConfigureAwait(false);
+            return await GetGtfsManagerAsync(gtfsDataCacheKey, urlToZipFile, null).ConfigureAwait(false);
         }
 
         public override Type GetSortEnumType()

@@ -24,7 +24,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
             // messages the dictionary comes back empty.
             foreach (var file in Messages.Where(m => m is TransportMessage).SelectMany(m => (m as TransportMessage)!.Files).Distinct())
             {
-                AddEntityUsage(dictionary, typeof(Files.File).FullName, file);
+                AddEntityUsage(dictionary, typeof(Calvora.EvtaVel.Files.File).FullName, file);
             }
 
             return dictionary;

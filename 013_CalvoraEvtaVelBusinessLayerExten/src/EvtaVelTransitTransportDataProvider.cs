@@ -27,7 +27,7 @@ public class EvtaVelTransitTransportDataProvider
     /// </summary>
     public EvtaVelTransitTransportDataProvider(HttpClient httpClient, ICachingStore cachingStore, PrivaLor logger,
         ExternalDataUpdateTracker externalDataUpdateTracker = null,
-        Common.Scheduler.IScheduler scheduler = null)
+        Calvora.Common.Scheduler.IScheduler scheduler = null)
         : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
     {
     }
@@ -50,50 +50,50 @@ public class EvtaVelTransitTransportDataProvider
         // Message fields, so their patterns are not checked here.
         return new List<ConfigurationField>
         {
-            new ConfigurationField { FieldType = DynamicFieldType.Message, KeyName = SERVICE_URL },
-            new ConfigurationField { FieldType = DynamicFieldType.Message, KeyName = TRANSPORT_DATAPROVIDERS_IDS },
-            new ConfigurationField { FieldType = DynamicFieldType.Message, KeyName = GTFS_UPDATE_FREQUENCY },
-            new ConfigurationField { FieldType = DynamicFieldType.Message, KeyName = ZIP_DOWNLOAD_TIME_OF_DAY },
+            new ConfigurationField { FieldType = DynamicFieldType.Text, KeyName = SERVICE_URL },
+            new ConfigurationField { FieldType = DynamicFieldType.Text, KeyName = TRANSPORT_DATAPROVIDERS_IDS },
+            new ConfigurationField { FieldType = DynamicFieldType.Text, KeyName = GTFS_UPDATE_FREQUENCY },
+            new ConfigurationField { FieldType = DynamicFieldType.Text, KeyName = ZIP_DOWNLOAD_TIME_OF_DAY },
             new ConfigurationField
                 { FieldType = DynamicFieldType.Number, KeyName = DELAYS_BUFFER, AllowNegativeValue = false },
             new ConfigurationField
                 { FieldType = DynamicFieldType.Number, KeyName = NEXT_STOPTIME_BUFFER, AllowNegativeValue = false },
             new ConfigurationField
-                { FieldType = DynamicFieldType.CheckBox, KeyName = ASSUME_LAST_STOP_NOPICKUP },
+                { FieldType = DynamicFieldType.Checkbox, KeyName = ASSUME_LAST_STOP_NOPICKUP },
             new ConfigurationField
                 { FieldType = DynamicFieldType.Number, KeyName = DEPARTURE_DATE_BUFFER, DefaultValue = "1", AllowNegativeValue = false },
             new ConfigurationField
-                { FieldType = DynamicFieldType.CheckBox, KeyName = BILINGUAL_ROUTES },
+                { FieldType = DynamicFieldType.Checkbox, KeyName = BILINGUAL_ROUTES },
             new ConfigurationField
-                { FieldType = DynamicFieldType.CheckBox, KeyName = BILINGUAL_TRIPS },
+                { FieldType = DynamicFieldType.Checkbox, KeyName = BILINGUAL_TRIPS },
             new ConfigurationField
-                { FieldType = DynamicFieldType.Message, KeyName = BILINGUAL_GROUP_DELIMITER },
+                { FieldType = DynamicFieldType.Text, KeyName = BILINGUAL_GROUP_DELIMITER },
             new ConfigurationField
-                { FieldType = DynamicFieldType.Message, KeyName = BILINGUAL_SUBGROUP_DELIMITER },
+                { FieldType = DynamicFieldType.Text, KeyName = BILINGUAL_SUBGROUP_DELIMITER },
             new ConfigurationField
-                { FieldType = DynamicFieldType.CheckBox, KeyName = ROUND_ARRIVAL_DEPARTURE_TO_ONE_MINUTE },
+                { FieldType = DynamicFieldType.Checkbox, KeyName = ROUND_ARRIVAL_DEPARTURE_TO_ONE_MINUTE },
             new ConfigurationField
-                { FieldType = DynamicFieldType.CheckBox, KeyName = APPLY_RT_DELAY_TO_ARRIVAL_AND_DEPARTURE },
+                { FieldType = DynamicFieldType.Checkbox, KeyName = APPLY_RT_DELAY_TO_ARRIVAL_AND_DEPARTURE },
             new ConfigurationField
-                { FieldType = DynamicFieldType.CheckBox, KeyName = STRICT_TRIP_ID_MATCHING },
+                { FieldType = DynamicFieldType.Checkbox, KeyName = STRICT_TRIP_ID_MATCHING },
             new ConfigurationField
-                { FieldType = DynamicFieldType.Message, KeyName = ROUTE_LONG_NAME_REGEX },
+                { FieldType = DynamicFieldType.Text, KeyName = ROUTE_LONG_NAME_REGEX },
             new ConfigurationField
-                { FieldType = DynamicFieldType.Message, KeyName = ROUTE_DESC_REGEX },
+                { FieldType = DynamicFieldType.Text, KeyName = ROUTE_DESC_REGEX },
             new ConfigurationField
-                { FieldType = DynamicFieldType.Message, KeyName = TRIP_HEADSIGN_REGEX },
+                { FieldType = DynamicFieldType.Text, KeyName = TRIP_HEADSIGN_REGEX },
             new ConfigurationField
-                { FieldType = DynamicFieldType.Message, KeyName = TRIP_SHORT_NAME_REGEX },
+                { FieldType = DynamicFieldType.Text, KeyName = TRIP_SHORT_NAME_REGEX },
             new ConfigurationField
-                { FieldType = DynamicFieldType.Message, KeyName = STOP_HEADSIGN_REGEX },
+                { FieldType = DynamicFieldType.Text, KeyName = STOP_HEADSIGN_REGEX },
             new ConfigurationField
-                { FieldType = DynamicFieldType.Message, KeyName = STOP_LABEL_REGEX },
+                { FieldType = DynamicFieldType.Text, KeyName = STOP_LABEL_REGEX },
             new ConfigurationField
-                { FieldType = DynamicFieldType.CheckBox, KeyName = REUSE_GTFS_RT_RESPONSE },
+                { FieldType = DynamicFieldType.Checkbox, KeyName = REUSE_GTFS_RT_RESPONSE },
             new ConfigurationField
                 { FieldType = DynamicFieldType.Number, KeyName = PERSIST_GTFS_RT_RESPONSE_FOR_X_SECONDS, AllowNegativeValue = false },
             new ConfigurationField
-                { FieldType = DynamicFieldType.CheckBox, KeyName = SHOW_ALL_SERVICE_ALERTS, DefaultValue = "true" }
+                { FieldType = DynamicFieldType.Checkbox, KeyName = SHOW_ALL_SERVICE_ALERTS, DefaultValue = "true" }
         };
     }
 

@@ -11,12 +11,11 @@ using Calvora.EvtaVel.Data.Transport;
 using Microsoft.Extensions.Logging;
 using TimeZoneConverter;
 using TransitRealtime;
-using DayOfWeek = Calvora.EvtaVel.Transit.DayOfWeek;
-using Parameter = Calvora.EvtaVel.Transit.Parameter;
-using Route = Calvora.EvtaVel.Data.Transport.Route;
-using Stop = Calvora.EvtaVel.Data.Transport.Stop;
 
 namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs;
+
+using Route = Calvora.EvtaVel.Data.Transport.Route;
+using Stop = Calvora.EvtaVel.Data.Transport.Stop;
 
 using System;
 using System.Collections.Generic;
@@ -70,6 +69,11 @@ public class GtfsManager
     public DateTime FromDate { get; private set; }
 
     public TimeZoneInfo Timezone { get; private set; }
+
+    /// <summary>
+    /// The feed's agency when it names exactly one.
+    /// </summary>
+    public string AgencyId => Agencies.Count() == 1 ? Agencies.First().AgencyId : null;
 
     public string Language { get; private set; }
 

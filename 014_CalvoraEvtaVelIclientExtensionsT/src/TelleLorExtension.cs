@@ -40,7 +40,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.TelleLor
                         // resolving TelleLorDataProvider shares one instance.
                         Type = typeof(BusinessLayer.Extensions.TelleLor.TelleLorDataProvider),
                         AsType = typeof(BusinessLayer.Extensions.TelleLor.TelleLorDataProvider),
-                        Lifetime = DependencyInjectionLifetime.Singleton
+                        Lifetime = DependencyInjectionLifetime.SingleInstance
                     },
                 }
             };

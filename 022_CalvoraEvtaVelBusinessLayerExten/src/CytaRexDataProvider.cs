@@ -9,8 +9,9 @@ using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs;
 using Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex.Api;
 using Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex.Hastus;
 using Calvora.EvtaVel.BusinessLayer.Scheduler;
+using Calvora.EvtaVel.BusinessLayer.Transport;
+using Calvora.EvtaVel.BusinessLayer.Alerts;
 using Calvora.EvtaVel.Data;
-using Calvora.EvtaVel.Data.DataProviderModel;
 using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Template;
@@ -107,64 +108,64 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
         {
             return new List<ConfigurationField>() {
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.Dropdown,
+                    FieldType = DynamicFieldType.ValueList,
                     KeyName = API_VERSION,
                     ValuesList = new List<string>() {"1.3", "2.0" },
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = API_BASE_URL,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = API_APP_ID,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = API_KEY,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = TIS_DATA_URL,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = TIS_CALENDAR_URL,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = TIS_CALENDAR_DATES_URL,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = NIGHT_STOP_START_TIME,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = NIGHT_STOP_END_TIME,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = UPDATES_PIDS_URL,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = GTFS_URL,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = GTFS_UPDATE_FREQUENCY,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = ZIP_DOWNLOAD_TIME_OF_DAY,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = STO_BUSTRACKER_API_URL,
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.textbox,
+                    FieldType = DynamicFieldType.Text,
                     KeyName = STO_BUSTRACKER_API_KEY,
                 }
             };
@@ -172,7 +173,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
 
         public override Array GetGroupBySupportedValues()
         {
-            return new TransportClipGroupBy[] { TransportClipGroupBy.Route, TransportClipGroupBy.RouteDestination };
+            return new TransportClipGroupBy[] { TransportClipGroupBy.Route, TransportClipGroupBy.Destination };
         }
 
         public override async Task<BaseTransportData> GetDataForClipAsync(TransportClip clip, IServiceProvider serviceProvider)
@@ -489,7 +490,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
                         throw new DataProviderException("Empty response from api");
                     }
 
-                    bool groupByRoute = transportClip.GroupBy.HasFlag(TransportClipGroupByFlags.Route);
+                    bool groupByRoute = ((TransportClipGroupByFlags)transportClip.GroupBy).HasFlag(TransportClipGroupByFlags.GroupByRoute);
                     foreach (Api.Route route in routesAPIResponse.Routes)
                     {
                         //Make sure there are no trips with the same destinations
@@ -610,7 +611,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
             // clip's stops.
             IEnumerable<HastusTripOccurence> hastusTripOccurences = hastusManager.GetTrips(new TripsRequest(this.CurrentTime.DateTime, this.CurrentTime.AddMinutes(transportClip.MinutesBeforeNextTrips).DateTime, transportClip.StopsFilters));
 
-            bool groupByRoute = transportClip.GroupBy.HasFlag(TransportClipGroupByFlags.Route);
+            bool groupByRoute = ((TransportClipGroupByFlags)transportClip.GroupBy).HasFlag(TransportClipGroupByFlags.GroupByRoute);
             foreach (var tripsByRoute in hastusTripOccurences.GroupBy(t => t.Trip.RouteNumber))
             {
                 foreach (var tripsByRouteDestination in tripsByRoute.GroupBy(t => t.Trip.RouteDestination))
@@ -762,9 +763,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
                     {
                         // Only reload the data if the files have been updated
                         if (hastusManager != null
-                            && tisDataStream.Status == StreamStatus.Fresh
-                            && tisCalendarStream.Status == StreamStatus.Fresh
-                            && tisCalendarDatesStream.Status == StreamStatus.Fresh)
+                            && tisDataStream.Status == StreamStatus.CACHED
+                            && tisCalendarStream.Status == StreamStatus.CACHED
+                            && tisCalendarDatesStream.Status == StreamStatus.CACHED)
                         {
                             return hastusManager;
                         }
@@ -784,7 +785,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
                     }
                     // Held in memory for 15 minutes; after that the next call finds nothing cached
                     // and rebuilds from the files.
-                    await this.cachingStore.PutAsync(this.HASTUS_TRIPS_KEY, hastusManager, new CachingOptions(cachingType: CachingDestination.Memory, timestamp: DateTimeOffset.Now, absoluteExpiration: TimeSpan.FromMinutes(15))).ConfigureAwait(false);
+                    await this.cachingStore.PutAsync(this.HASTUS_TRIPS_KEY, hastusManager, new CachingOptions(destination: CachingDestination.Memory, lastModificationDate: DateTimeOffset.Now, timeToLive: TimeSpan.FromMinutes(15))).ConfigureAwait(false);
                 }
             }
             finally

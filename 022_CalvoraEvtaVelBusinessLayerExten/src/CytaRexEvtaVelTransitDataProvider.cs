@@ -86,23 +86,23 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
             {
                 new ConfigurationField() {
                     FieldType = DynamicFieldType.Text,
-                    KeyName = nameof(BaseGtfsDataProvider<CytaRexTransportData, CytaRexTripData, CytaRexRouteData, CytaRexServiceDisruption, GtfsTransportMessage>.ServiceUrl)
+                    KeyName = SERVICE_URL
                 },
                 new ConfigurationField() {
                     FieldType = DynamicFieldType.Text,
-                    KeyName = nameof(BaseGtfsDataProvider<CytaRexTransportData, CytaRexTripData, CytaRexRouteData, CytaRexServiceDisruption, GtfsTransportMessage>.TransportDataProvidersIds)
+                    KeyName = TRANSPORT_DATAPROVIDERS_IDS
                 },
                 new ConfigurationField() {
                     FieldType = DynamicFieldType.Text,
-                    KeyName = nameof(BaseGtfsDataProvider<CytaRexTransportData, CytaRexTripData, CytaRexRouteData, CytaRexServiceDisruption, GtfsTransportMessage>.ZipDownloadFrequency)
+                    KeyName = GTFS_UPDATE_FREQUENCY
                 },
                 new ConfigurationField() {
                     FieldType = DynamicFieldType.Text,
-                    KeyName = nameof(BaseGtfsDataProvider<CytaRexTransportData, CytaRexTripData, CytaRexRouteData, CytaRexServiceDisruption, GtfsTransportMessage>.ZipDownloadTimeOfDay)
+                    KeyName = ZIP_DOWNLOAD_TIME_OF_DAY
                 },
                 new ConfigurationField() {
-                    FieldType = DynamicFieldType.UnsignedInteger,
-                    KeyName = nameof(BaseEvtaVelTransitTransportDataProvider<CytaRexTransportData, CytaRexTripData, CytaRexRouteData, CytaRexServiceDisruption, GtfsTransportMessage>.DelaysBuffer),
+                    FieldType = DynamicFieldType.Number,
+                    KeyName = DELAYS_BUFFER,
                     AllowNegativeValue = false
                 },
                 new ConfigurationField()
@@ -296,7 +296,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
 
                     // When grouped, each route and destination pair becomes one route entry
                     // holding its trips. Otherwise every trip gets its own route entry.
-                    bool groupByRoute = transportClip.GroupBy.HasFlag(TransportClipGroupByFlags.RouteNo);
+                    bool groupByRoute = ((TransportClipGroupByFlags)transportClip.GroupBy).HasFlag(TransportClipGroupByFlags.GroupByRoute);
 
                     foreach (var apiRoute in routesAPIResponse.Routes)
                     {
@@ -332,7 +332,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
                                         IsLive = true,
                                         TimeToArrive = timeToArrive,
                                         ArrivalDateTime = CurrentTime.AddMinutes(apiTrip.AdjustedScheduleTime).Subtract(opsOffset).DateTime,
-                                        TripScheduleType = Convert.ToDecimal(apiTrip.AdjustmentAge, CultureInfo.InvariantCulture) > 0 ? 1 : 2, // 1 = "real-time adjusted time" / 2 = "scheduled time"
+                                        TripScheduleType = Convert.ToDecimal(apiTrip.AdjustmentAge, CultureInfo.InvariantCulture) > 0 ? TripScheduleType.Live : TripScheduleType.Scheduled, // 1 = "real-time adjusted time" / 2 = "scheduled time"
                                         Destination = apiTrip.TripDestination,
                                         TripAdjustmentAge = Convert.ToDecimal(apiTrip.AdjustmentAge, CultureInfo.InvariantCulture),
                                         LastTripOfSchedule = apiTrip.LastTrip,

@@ -41,7 +41,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.MellaVex
                         // instance.
                         Type = typeof(MellaVexDataProvider),
                         AsType = typeof(MellaVexDataProvider),
-                        Lifetime = DependencyInjectionLifetime.Transient
+                        Lifetime = DependencyInjectionLifetime.PerDependency
                     }
                 ]
             };

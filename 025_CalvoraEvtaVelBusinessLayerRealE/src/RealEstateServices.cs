@@ -141,16 +141,16 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
             Group group = null;
             switch (dbGroup.Type)
             {
-                case (int)RealEstateGroupType.Member:
+                case (int)RealEstateGroupType.ByMember:
                     group = _mapper.Map<GroupByMember>(dbGroup);
                     break;
-                case (int)RealEstateGroupType.Office:
+                case (int)RealEstateGroupType.ByOffice:
                     group = _mapper.Map<GroupByOffice>(dbGroup);
                     break;
-                case (int)RealEstateGroupType.Firm:
+                case (int)RealEstateGroupType.ByFirme:
                     group = _mapper.Map<GroupByFirm>(dbGroup);
                     break;
-                case (int)RealEstateGroupType.IDX:
+                case (int)RealEstateGroupType.BySuscription:
                     group = _mapper.Map<GroupByIdx>(dbGroup);
                     break;
                 default:
@@ -206,7 +206,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
 
             switch ((RealEstateGroupType)dbGroupes.Type)
             {
-                case RealEstateGroupType.Member:
+                case RealEstateGroupType.ByMember:
 
                     // The group was found just above, so this reload only adds the GroupesMembres
                     // link rows that the first query did not include.
@@ -233,7 +233,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
 
                     break;
 
-                case RealEstateGroupType.Office:
+                case RealEstateGroupType.ByOffice:
 
                     List<GroupesBureaux> dbGOffices = await _context.GroupesBureaux.Where(g => g.GroupeId == groupId).Include(g => g.Bureau).ToListAsync();
 
@@ -252,7 +252,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
 
                     break;
 
-                case RealEstateGroupType.Firm:
+                case RealEstateGroupType.ByFirme:
 
                     List<GroupesFirmes> dbGFirms = await _context.GroupesFirmes.Where(g => g.GroupeId == groupId).Include(g => g.Firme).ToListAsync();
 
@@ -269,7 +269,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
 
                     break;
 
-                case RealEstateGroupType.IDX:
+                case RealEstateGroupType.BySuscription:
 
                     List<GroupesIdx> dbGIdxs = await _context.GroupesIdx.Where(g => g.GroupeId == groupId).ToListAsync();
 
@@ -367,15 +367,15 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
 
             switch ((RealEstateGroupType)dbGroupes.Type)
             {
-                case RealEstateGroupType.Firm:
+                case RealEstateGroupType.ByFirme:
                     // A member is kept when it was updated at or after the provider's last update,
                     // or has AlwaysShow == 1. When activeOnly is false, the Actif test is skipped
                     // entirely. For firm groups, membership is reached through the member's office
                     // and that office's firm.
                     return await context.Membres.Where(m => m.BurCodeNavigation.FirmeCodeNavigation.GroupesFirmes.Any(gf => gf.GroupeId == groupId) && (m.DateUpdate >= lastUpdate || m.AlwaysShow == 1) && ((!activeOnly) || (activeOnly && m.Actif == 1))).ToListAsync();
-                case RealEstateGroupType.Office:
+                case RealEstateGroupType.ByOffice:
                     return await context.Membres.Where(m => m.BurCodeNavigation.GroupesBureaux.Any(gf => gf.GroupeId == groupId) && (m.DateUpdate >= lastUpdate || m.AlwaysShow == 1) && ((!activeOnly) || (activeOnly && m.Actif == 1))).ToListAsync();
-                case RealEstateGroupType.Member:
+                case RealEstateGroupType.ByMember:
                     return await context.Membres.Where(m => m.GroupesMembres.Any(gf => gf.GroupeId == groupId) && (m.DateUpdate >= lastUpdate || m.AlwaysShow == 1) && ((!activeOnly) || (activeOnly && m.Actif == 1))).ToListAsync();
                 default:
                     // IDX groups and unknown types are rejected here, whereas the instance method
@@ -506,8 +506,8 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
                     LastUpdated = DateTime.Now,
                 };
 
-                _context.Entry(playerGroup).State = EntityState.Added;
-                result = SaveResultTypes.Inserted;
+                _context.Entry(playerGroup).State = Microsoft.EntityFrameworkCore.EntityState.Added;
+                result = SaveResultTypes.Created;
             }
             else
             {

@@ -50,12 +50,12 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Gtfs
                         // lifetime, so resolving it needs that exact class.
                         Type = typeof(GtfsDataProvider), 
                         AsType = typeof(GtfsDataProvider), 
-                        Lifetime=  DependencyInjectionLifetime.Scoped 
+                        Lifetime=  DependencyInjectionLifetime.PerSession 
                     },
                     new DependencyInjectionType() {
                         Type = typeof(EvtaVelTransitTransportDataProvider),
                         AsType = typeof(EvtaVelTransitTransportDataProvider),
-                        Lifetime=  DependencyInjectionLifetime.Scoped
+                        Lifetime=  DependencyInjectionLifetime.PerSession
                     }
                 }
             };

@@ -40,7 +40,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.TeltaTia
                         // TeltaTiaDataProvider itself; Singleton shares one instance.
                         Type = typeof(TeltaTiaDataProvider),
                         AsType = typeof(TeltaTiaDataProvider),
-                        Lifetime = DependencyInjectionLifetime.Singleton
+                        Lifetime = DependencyInjectionLifetime.SingleInstance
                     }
                 }
             };

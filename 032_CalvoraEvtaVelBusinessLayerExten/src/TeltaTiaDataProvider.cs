@@ -3,6 +3,7 @@ using Calvora.Common.Logging;
 using Calvora.Common.Scheduler;
 using Calvora.Common.Serialization;
 using Calvora.Identity;
+using Calvora.EvtaVel.BusinessLayer.Alerts;
 using Calvora.EvtaVel.BusinessLayer.Caching;
 using Calvora.EvtaVel.BusinessLayer.Data.Transport;
 using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs;
@@ -10,7 +11,6 @@ using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsEntries;
 using Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia.Api;
 using Calvora.EvtaVel.BusinessLayer.Scheduler;
 using Calvora.EvtaVel.Data;
-using Calvora.EvtaVel.Data.Alerting;
 using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Template;
@@ -92,7 +92,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
         /// Static, so the cache is shared across all provider instances. Entries are keyed by every
         /// auth setting and are never removed.
         /// </summary>
-        private static readonly ConcurrentDictionary<string, Calvora.Identity.OnDemandClientCredentialsTokenClient> tokenClients = new ConcurrentDictionary<string, Identity.OnDemandClientCredentialsTokenClient>();
+        private static readonly ConcurrentDictionary<string, Calvora.Identity.OnDemandClientCredentialsTokenClient> tokenClients = new ConcurrentDictionary<string, Calvora.Identity.OnDemandClientCredentialsTokenClient>();
 
         private static JsonSerializerOptions serializerOptions = new JsonSerializerOptions();
 
@@ -196,7 +196,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
 
         public override Array GetGroupBySupportedValues()
         {
-            return new TransportClipGroupBy[] { TransportClipGroupBy.Route, TransportClipGroupBy.Stop };
+            return new TransportClipGroupBy[] { TransportClipGroupBy.Route, TransportClipGroupBy.None };
         }
 
         private async Task<HttpRequestMessage> GetRequestForClip(TransportClip transportClip)
@@ -325,7 +325,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
                     Arret = m.Arret,
                     Date = m.Date,
                     OPTC = m.OPTC,
-                    Type = TransportMessageItemType.Interruption.ToString(),
+                    Type = TransportMessageItemType.Urgent.ToString(),
                     Content = new List<TransportMessageContent>() { new TransportMessageContent() { LanguageCode = "fr-CA", Text = m.Text } }
                 }).ToList() ?? new List<TeltaTiaTransportMessage>(), Status = passageResponse.Status
             };
@@ -339,7 +339,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
 
             // When grouped, passages sharing line, direction and destination go into one route.
             // Otherwise every passage becomes its own route.
-            var isGrouped = transportClip.GroupBy.HasFlag(TransportClipGroupByFlags.Route);
+            var isGrouped = ((TransportClipGroupByFlags)transportClip.GroupBy).HasFlag(TransportClipGroupByFlags.GroupByRoute);
             var trips = new Dictionary<(string, string, string), TeltaTiaRouteData>();
 
             // Filters are (route, direction) pairs. A null direction matches every direction of
@@ -404,7 +404,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
                 {
                     DateTimeFormat = "H:mm",
                     DepartureTimeOverride = passage.Horaire,
-                    WheelchairAccessible = passage.Accessibilite ? WheelchairAccessible.Yes : WheelchairAccessible.No,
+                    WheelchairAccessible = passage.Accessibilite ? 1 : 2,
                     Congestion = passage.Congestion,
                     Destination = passage.Destination,
                     NotesVoyage = passage.NotesVoyage,
@@ -753,16 +753,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
                 if (string.IsNullOrEmpty(zipDownloadTimeOfDay))
                 {
                     stream = await CachingStoreUtils.GetFileStreamAsync(StopsUrl, cachingStore, httpClient, logger,
-                        gtfsFileUpdateFrequency, headers: headers.ToList(), destination: CachingDestination.GtfsCache).ConfigureAwait(false);
+                        gtfsFileUpdateFrequency, headerParams: headers.ToList(), cachingDestination: CachingDestination.Disk).ConfigureAwait(false);
                 }
                 else
                 {
                     stream = await CachingStoreUtils.GetFileStreamDailyUpdateAsync(StopsUrl, gtfsFileTimeOfDay, cachingStore, httpClient, logger,
-                        headers: headers.ToList(), destination: CachingDestination.GtfsCache).ConfigureAwait(false);
+                        headerParams: headers.ToList(), cachingDestination: CachingDestination.Disk).ConfigureAwait(false);
                 }
 
                 // Only a freshly updated file or a confirmed unchanged cached file may be parsed.
-                if (stream.Status != StreamStatus.Updated && stream.Status != StreamStatus.NotModified)
+                if (stream.Status != StreamStatus.NEW && stream.Status != StreamStatus.CACHED)
                 {
                     throw new InvalidOperationException($"Invalid stream status: {stream.Status}");
                 }
@@ -806,11 +806,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
                     // earlier one, even with null.
                     if (manager.GetAgency(arret.OPTC) != null)
                     {
-                        name = manager.GetStopLabel(arret.StopId).FirstOrDefault()?.Value;
+                        name = manager.GetStopLabel(arret.StopId).FirstOrDefault().Value;
 
                         if (string.IsNullOrEmpty(name))
                         {
-                            name = manager.GetStopsByCode(arret.StopId).FirstOrDefault()?.StopName.FirstOrDefault()?.Value;
+                            name = manager.GetStopsByCode(arret.StopId).FirstOrDefault()?.StopName.FirstOrDefault().Value;
                         }
                     }
                 }
@@ -823,13 +823,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
                     foreach (var manager in managers)
                     {
                         // If this manager has an agency that looks like the OPTC (loose match), try to get the name
-                        if (manager.Agencies.Any(a => a.AgencyName.FirstOrDefault()?.Value.StartsWith(arret.OPTC, StringComparison.OrdinalIgnoreCase) == true))
+                        if (manager.Agencies.Any(a => a.AgencyName.FirstOrDefault().Value?.StartsWith(arret.OPTC, StringComparison.OrdinalIgnoreCase) == true))
                         {
-                            name = manager.GetStopLabel(arret.StopId).FirstOrDefault()?.Value;
+                            name = manager.GetStopLabel(arret.StopId).FirstOrDefault().Value;
 
                             if (string.IsNullOrEmpty(name))
                             {
-                                name = manager.GetStopsByCode(arret.StopId).FirstOrDefault()?.StopName.FirstOrDefault()?.Value;
+                                name = manager.GetStopsByCode(arret.StopId).FirstOrDefault()?.StopName.FirstOrDefault().Value;
                             }
                         }
                     }

@@ -35,26 +35,26 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa
 
             switch (scheduleClip.ScheduleLengthType)
             {
-                case ScheduleLengthType.Custom:
+                case ScheduleLengthType.CURRENT_DAY:
                     var date = DateTimeProvider.Now().Date;
                     end = date.AddDays(1);
                     break;
-                case ScheduleLengthType.Month:
+                case ScheduleLengthType.CURRENT_MONTH:
                     date = new DateTime(start.Year, start.Month, 1);
                     end = date.AddMonths(1);
                     break;
-                case ScheduleLengthType.RestOfWeek:
+                case ScheduleLengthType.CURRENT_WEEK_SUNDAY:
                     // Rest of week goes back to Sunday, not to Monday as Week does.
                     start = DateTimeProvider.Now().AddDays(-(int)DateTimeProvider.Now().DayOfWeek);
                     start = new DateTime(start.Year, start.Month, start.Day);
                     end = start.AddDays(7);
                     break;
-                case ScheduleLengthType.Week:
+                case ScheduleLengthType.CURRENT_WEEK_MONDAY:
                     start = DateTimeProvider.Now().AddDays(-currentDow + 1);
                     start = new DateTime(start.Year, start.Month, start.Day);
                     end = start.AddDays(7);
                     break;
-                case ScheduleLengthType.NextNumberOfDays:
+                case ScheduleLengthType.CUSTOM:
                     // Start keeps today's date, so NumberOfDays 3 covers today and the next two
                     // days, and 0 gives an empty window.
                     end = start.AddDays(scheduleClip.NumberOfDays);
@@ -97,7 +97,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa
                             Start = ludikEvent.StartDateTime,
                             End = ludikEvent.EndDateTime,
                             Id = id,
-                            IsAllDay = ludikEvent.StartDateTime.TimeOfDay.TotalSeconds == 0
+                            IsAllday = ludikEvent.StartDateTime.TimeOfDay.TotalSeconds == 0
                                 ? ludikEvent.EndDateTime.Subtract(ludikEvent.StartDateTime).TotalDays == 1
                                 : false,
                             Title = ludikEvent.Reservation?.EventName,
@@ -108,8 +108,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa
                             Status = new List<ScheduleEntriesOccurrencesStatus> { new() { Status = ludikEvent.FacilityEventStatus == FacilityEventStatus.InPlanification
                                 ? ScheduleOccurrenceStatusType.DisplayedHighlighted
                                 : (ludikEvent.FacilityEventStatus == FacilityEventStatus.Cancelled)
-                                    ? ScheduleOccurrenceStatusType.Cancelled
-                                    : ScheduleOccurrenceStatusType.Displayed } }
+                                    ? ScheduleOccurrenceStatusType.Unavailable
+                                    : ScheduleOccurrenceStatusType.Available } }
                         });
                     }
 

@@ -96,56 +96,56 @@ public class MelraRaScheduleDataProvider : BaseScheduleDataProvider<LudikSchedul
         return [
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.URL,
+                FieldType = DynamicFieldType.SingleLineText,
                 KeyName = LUDIK_API_URL,
             },
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.URL,
+                FieldType = DynamicFieldType.SingleLineText,
                 KeyName = LUDIK_TOKEN_URL,
             },
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.URL,
+                FieldType = DynamicFieldType.SingleLineText,
                 KeyName = LUDIK_TOKEN_USERNAME,
             },
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.URL,
+                FieldType = DynamicFieldType.SingleLineText,
                 KeyName = LUDIK_TOKEN_PASSWORD,
             },
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.Int,
+                FieldType = DynamicFieldType.Number,
                 KeyName = LUDIK_EVENTS_DAYS_BUFFER,
                 AllowNegativeValue = false,
                 DefaultValue = "30",
             },
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.Int,
+                FieldType = DynamicFieldType.Number,
                 KeyName = LUDIK_REFRESH_RATE,
                 AllowNegativeValue = false,
                 DefaultValue = "3600",
             },
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.URL,
+                FieldType = DynamicFieldType.SingleLineText,
                 KeyName = LUDIK_API_KEY,
             },
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.URL,
+                FieldType = DynamicFieldType.SingleLineText,
                 KeyName = LUDIK_LOADBALANCER_ID,
             },
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.TextArea,
+                FieldType = DynamicFieldType.Text,
                 KeyName = LUDIK_FILTERS_CODES,
             },
             new ConfigurationField
             {
-                FieldType = DynamicFieldType.URL,
+                FieldType = DynamicFieldType.SingleLineText,
                 KeyName = LUDIK_EVENT_STATUS,
             },
         ];
@@ -201,7 +201,7 @@ public class MelraRaScheduleDataProvider : BaseScheduleDataProvider<LudikSchedul
         httpResponse.EnsureSuccessStatusCode();
 
         await using var responseStream = await httpResponse.Content.ReadAsStreamAsync().ConfigureAwait(false);
-        response = responseStream.DeserializeJsonFromStream<TokenResponse>();
+        response = StreamUtils.DeserializeJsonFromStream<TokenResponse>(responseStream);
         
         // The entry lives in memory for 15 minutes whatever ExpiresAt says.
         await cachingStore.PutAsync(key, response, new CachingOptions(CachingDestination.Memory, null, TimeSpan.FromMinutes(15))).ConfigureAwait(false);
@@ -224,10 +224,10 @@ public class MelraRaScheduleDataProvider : BaseScheduleDataProvider<LudikSchedul
             // Runs before the fetch so a configuration change discards a stale cached response.
             await ValidateCacheValidityForUrl(url).ConfigureAwait(false);
             
-            var result = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger, TimeSpan.FromMinutes(ludikRefreshRate), headers: headers).ConfigureAwait(false);
-            if (result.Status == StreamStatus.FromCache || result.Status == StreamStatus.FreshResult) {
+            var result = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger, TimeSpan.FromMinutes(ludikRefreshRate), headerParams: headers).ConfigureAwait(false);
+            if (result.Status == StreamStatus.CACHED || result.Status == StreamStatus.NEW) {
                 await using (result.Stream) {
-                    ludikData = result.Stream.DeserializeJsonFromStream<LazerEntityServiceResponseOfSiteWithFacilities>();
+                    ludikData = StreamUtils.DeserializeJsonFromStream<LazerEntityServiceResponseOfSiteWithFacilities>(result.Stream);
                 }
             }
 
@@ -279,10 +279,10 @@ public class MelraRaScheduleDataProvider : BaseScheduleDataProvider<LudikSchedul
 
     private string GetCacheKey(IEnumerable<long> facilities, ScheduleClip clip)
     {
-        // NumberOfDays only enters the key for the NumberOfDays length type; other types use 0.
+        // NumberOfDays only enters the key for the CUSTOM length type; other types use 0.
         // Facility order matters: [1,2] and [2,1] give different keys. Example:
-        // "{url}_EVENTS_RESPONSE_NumberOfDays_7_1,2".
-        return string.Format(CACHE_KEY_TEMPLATE, ludikApiUrl, clip.ScheduleLengthType, (clip.ScheduleLengthType == Calvora.EvtaVel.Data.Schedule.ScheduleLengthType.NumberOfDays ? clip.NumberOfDays : 0), string.Join(",", facilities));
+        // "{url}_EVENTS_RESPONSE_CUSTOM_7_1,2".
+        return string.Format(CACHE_KEY_TEMPLATE, ludikApiUrl, clip.ScheduleLengthType, (clip.ScheduleLengthType == Calvora.EvtaVel.Data.Schedule.ScheduleLengthType.CUSTOM ? clip.NumberOfDays : 0), string.Join(",", facilities));
     }
 
     private string GetUrl(string path)
@@ -325,11 +325,11 @@ public class MelraRaScheduleDataProvider : BaseScheduleDataProvider<LudikSchedul
         }
         
         await ValidateCacheValidityForKey(key).ConfigureAwait(false);
-        var result = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger, refreshRate, headers: headers, cachingKey: key).ConfigureAwait(false);
+        var result = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger, refreshRate, headerParams: headers, key: key).ConfigureAwait(false);
         // Any other stream status leaves data null, and null is returned.
-        if (result.Status == StreamStatus.FromCache || result.Status == StreamStatus.FreshResult) {
+        if (result.Status == StreamStatus.CACHED || result.Status == StreamStatus.NEW) {
             await using (result.Stream) {
-                var response = result.Stream.DeserializeJsonFromStream<LazerEntityServiceResponseOfFacilityEventCalendar>();
+                var response = StreamUtils.DeserializeJsonFromStream<LazerEntityServiceResponseOfFacilityEventCalendar>(result.Stream);
                 // Falls back to the current time when the stream carries no modification date.
                 data = new LudikScheduleClipData(clip, response.ProcessedEntityList, result.ModificationDate ?? DateTimeOffset.Now, ludikEventStatus.ToList());
             }

@@ -1,7 +1,6 @@
 using System;
 using Calvora.EvtaVel.BusinessLayer.Caching;
 using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs;
-using Calvora.EvtaVel.BusinessLayer.Playlist.Clips.Transport.JsonLayout;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.Playlist.Clips;
@@ -40,7 +39,7 @@ public class RenravoDataProvider : BaseGtfsDataProvider<RenravoTransportData, Re
     protected override TimeZoneInfo TimeZone => TimeZoneInfo.FindSystemTimeZoneById("Morocco Standard Time");
 
     public RenravoDataProvider(HttpClient httpClient, ICachingStore cachingStore,
-        PrivaLor logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, Common.Scheduler.IScheduler? scheduler = null)
+        PrivaLor logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, Calvora.Common.Scheduler.IScheduler? scheduler = null)
         : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
     {
     }
@@ -49,7 +48,7 @@ public class RenravoDataProvider : BaseGtfsDataProvider<RenravoTransportData, Re
     {
         return new List<ConfigurationField>
             {
-                new ConfigurationField() { FieldType = DynamicFieldType.String, KeyName = XML_URL }
+                new ConfigurationField() { FieldType = DynamicFieldType.Text, KeyName = XML_URL }
             };
     }
 
@@ -60,15 +59,15 @@ public class RenravoDataProvider : BaseGtfsDataProvider<RenravoTransportData, Re
 
     public override int GetDefaultGroupBy()
     {
-        return (int)TransportClipGroupBy.NotGrouped;
+        return (int)TransportClipGroupBy.None;
     }
 
     public override Array GetGroupBySupportedValues()
     {
         return new TransportClipGroupBy[]
         {
-            TransportClipGroupBy.NotGrouped,
-            TransportClipGroupBy.RouteShortName,
+            TransportClipGroupBy.None,
+            TransportClipGroupBy.Route,
         };
     }
 

@@ -55,7 +55,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Renravo
                         // the default RenravoDataProvider does not implement interfaces, so the type and asType are the same.
                         Type = typeof(RenravoDataProvider),
                         AsType = typeof(RenravoDataProvider),
-                        Lifetime = DependencyInjectionLifetime.Scoped
+                        Lifetime = DependencyInjectionLifetime.PerSession
                     }
                 }
             };

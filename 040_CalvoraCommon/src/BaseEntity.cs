@@ -18,6 +18,11 @@ namespace Calvora.Common
     [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public abstract class BaseEntity : IBaseEntity
     {
+        /// <summary>
+        /// The key the services find by its attribute, e.g. to authorize an entity known only by
+        /// its foreign key.
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Key]
         public long Id { get; set; }
 
         [CopyRestrictions(CopyRestriction.Never, mappingRestriction: MappingRestriction.Never)]

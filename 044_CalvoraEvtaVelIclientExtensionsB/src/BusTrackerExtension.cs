@@ -45,13 +45,13 @@ namespace Calvora.EvtaVel.Iclient.Extensions.BusTracker
                         // concrete type. Singleton gives every consumer one shared instance.
                         Type = typeof(BusinessLayer.Extensions.BusTracker.BusTrackerDataProvider),
                         AsType =  typeof(BusinessLayer.Extensions.BusTracker.BusTrackerDataProvider),
-                        Lifetime = DependencyInjectionLifetime.Singleton
+                        Lifetime = DependencyInjectionLifetime.SingleInstance
                     },
                     new DependencyInjectionType()
                     {
                         Type = typeof(BusinessLayer.Extensions.BusTracker.CtaBusTrackerDataProvider),
                         AsType =  typeof(BusinessLayer.Extensions.BusTracker.CtaBusTrackerDataProvider),
-                        Lifetime = DependencyInjectionLifetime.Singleton
+                        Lifetime = DependencyInjectionLifetime.SingleInstance
                     }
                 }
             };

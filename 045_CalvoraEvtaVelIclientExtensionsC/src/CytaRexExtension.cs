@@ -1,11 +1,8 @@
 using Calvora.Common;
-using Calvora.Common.Configuration;
 using Calvora.Common.Extensions;
 using Calvora.Common.Logging;
 using Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex;
-using Calvora.EvtaVel.BusinessLayer.Front.Context;
 using Calvora.EvtaVel.Iclient.Extensions;
-using Calvora.EvtaVel.Products.Chaine;
 using Calvora.EvtaVel.Products.Player;
 using Microsoft.Extensions.Logging;
 using System;
@@ -42,16 +39,16 @@ namespace Calvora.EvtaVel.Iclient.Extensions.CytaRex
                 Types = new List<DependencyInjectionType> {
                     new DependencyInjectionType {
                         // Type and AsType match, so consumers resolve the concrete class itself,
-                        // one instance per tenant.
+                        // one instance per session.
                         Type = typeof(CytaRexDataProvider),
                         AsType = typeof(CytaRexDataProvider),
-                        Lifetime = DependencyInjectionLifetime.Tenant
+                        Lifetime = DependencyInjectionLifetime.PerSession
                     },
                     new DependencyInjectionType
                     {
                         Type = typeof(CytaRexEvtaVelTransitDataProvider),
                         AsType = typeof(CytaRexEvtaVelTransitDataProvider),
-                        Lifetime = DependencyInjectionLifetime.Tenant
+                        Lifetime = DependencyInjectionLifetime.PerSession
                     }
                 }
             };

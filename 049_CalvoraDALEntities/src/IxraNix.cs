@@ -12,13 +12,10 @@ namespace Calvora.DAL.Entities
     public partial class IxraNix : DbContext, IDataProtectionKeyContext
     {
         /// <summary>
-        /// Fields without an access modifier are private, so only this class and its other partial
-        /// parts can reach this object. A new instance is created for each context, so a lock on it
-        /// only serialises callers that share one context; separate contexts never block each other
-        /// through it. The field must keep pointing at the same object for the whole life of the
-        /// context, or two callers could lock different monitors and stop excluding each other.
+        /// The entry being detached by Detach; null outside a detach, so other state changes made
+        /// during a save are left alone.
         /// </summary>
-        object exclusiveEntityStateChange = new object();
+        object exclusiveEntityStateChange = null;
 
         /// <summary>
         /// Gets or sets the entitystate for the clipdynamicinputvalues.

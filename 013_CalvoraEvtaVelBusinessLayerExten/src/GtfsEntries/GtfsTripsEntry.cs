@@ -217,8 +217,8 @@ public class GtfsTripsEntry
         bool? isLive = default;
         List<GtfsTripOccurence> interList = [];
         bool mightBeLive = false;
-        bool isCancelled = tripUpdate?.Trip?.schedule_relationship == TripDescriptor.ScheduleRelationship.CANCELED;
-        bool isDuplicated = tripUpdate?.Trip?.schedule_relationship == TripDescriptor.ScheduleRelationship.DUPLICATED;
+        bool isCancelled = tripUpdate?.Trip?.schedule_relationship == TripDescriptor.ScheduleRelationship.Canceled;
+        bool isDuplicated = tripUpdate?.Trip?.schedule_relationship == TripDescriptor.ScheduleRelationship.Duplicated;
         for (int i = 0; i < stopTimes.Count; ++i)
         {
             bool isSkipped = false;

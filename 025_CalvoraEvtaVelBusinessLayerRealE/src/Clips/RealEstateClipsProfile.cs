@@ -16,7 +16,6 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Clips
         {
             // A null stored ClipDataOrderBy maps to the ImmoOrderBy value 0.
             CreateMap<PlaylistElement, RealEstateClip>()
-                .IncludeBase<PlaylistElement, Clip>()
                 .ForCtorParam("subType", opts => opts.MapFrom(src => (PlaylistClipSubType) src.SubType))
                 .ForMember(dest => dest.TemplateId, opts => opts.MapFrom(src => src.ImmoClip.TemplateId))
                 .ForMember(dest => dest.Template, opts => opts.MapFrom(src => src.ImmoClip.Template))
@@ -36,7 +35,6 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Clips
             // The ImmoClip shares the element's id. The flag is stored as 1 or 0, and the enums
             // are stored as bytes.
             CreateMap<RealEstateClip, PlaylistElement>()
-                .IncludeBase<Clip, PlaylistElement>()
                 .ForPath(dest => dest.ImmoClip.Id, opts => opts.MapFrom(src => src.Id))
                 .ForPath(dest => dest.ImmoClip.EntityState, opts => opts.MapFrom(src => src.EntityState))
                 .ForPath(dest => dest.ImmoClip.TemplateId, opts => opts.MapFrom(src => src.TemplateId))
@@ -72,7 +70,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Clips
                         // A link that already has a stored id is Changed. A filter with no stored
                         // link is New only when the clip itself is Changed, and Deleted in every
                         // other clip state.
-                        link.EntityState = link.Id > 0 ? EntityState.Changed : (src.EntityState == EntityState.Changed ? EntityState.New : EntityState.Deleted);
+                        link.EntityState = link.Id > 0 ? EntityState.Modified : (src.EntityState == EntityState.Modified ? EntityState.Added : EntityState.Deleted);
                         // The filter entity always takes the link's state, overwriting any state
                         // it had when it was reused from a match.
                         link.ImmoDataFilter.EntityState = link.EntityState;

@@ -3,7 +3,7 @@ using Calvora.DAL.RealEstate.Entities;
 using Calvora.RealEstate.Firms;
 
 
-namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Firm;
+namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Firms;
 
 public class FirmsProfile : Profile
 {

@@ -4,7 +4,7 @@ using AutoMapper;
 
 namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Listings
 {
-    public class ListingsProfile : Profile
+    public partial class ListingsProfile : Profile
     {
         /// <summary>
         /// All work is synchronous; the returned task is already complete.

@@ -1,14 +1,5 @@
 using AutoMapper;
-using Calvora.Common.String;
-using Calvora.DAL.Query;
 using Calvora.DAL.RealEstate;
-using Calvora.EvtaVel.RealEstate.Listings.QueryResults;
-using Calvora.EvtaVel.RealEstate.Listings.Resources;
-using Calvora.RealEstate.EvtaVel.Listings.Commands;
-using Calvora.RealEstate.EvtaVel.Listings.QueryResults;
-using Calvora.RealEstate.EvtaVel.Shared.BusinessProcessingQuery;
-using Calvora.RealEstate.EvtaVel.Shared.Resources;
-using LoneWolf.API.Client.Model;
 
 namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Listings;
 

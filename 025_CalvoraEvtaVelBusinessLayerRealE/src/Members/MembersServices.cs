@@ -297,13 +297,13 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Members
                 var status = statuses.FirstOrDefault(m => m.MembreCode == member.Code);
                 // Without a status filter, every member is returned. This includes members whose
                 // only row is older than "since" or who have no row at all; they are reported as
-                // DISCONNECTED with the current time.
+                // OUT_OF_OFFICE with the current time.
                 if (statusFilter < 0 || status != null)
                 {
                     output.Add(new RealEstateMemberAttendance()
                     {
                         MemberCode = member.Code,
-                        Status = (MEMBER_STATUS)(status?.Pstatus ?? (int)MEMBER_STATUS.DISCONNECTED), // If no row in the status table, we consider the member DISCONNECTED
+                        Status = (MEMBER_STATUS)(status?.Pstatus ?? (int)MEMBER_STATUS.OUT_OF_OFFICE), // If no row in the status table, we consider the member out of office
                         LastUpdate = status != null ? TimeZoneInfo.ConvertTimeToUtc(status.ChangedDate, easternTimeZone) : DateTimeOffset.UtcNow,
                         FirstName = member.Prenom,
                         LastName = member.Nom,

@@ -2,7 +2,6 @@ using System;
 
 using AutoMapper;
 
-using Calvora.EvtaVel.BusinessLayer.Common.DataHandler;
 using Calvora.EvtaVel.BusinessLayer.RealEstate.Firms;
 using Calvora.EvtaVel.BusinessLayer.RealEstate.Members;
 using Calvora.RealEstate.Offices;

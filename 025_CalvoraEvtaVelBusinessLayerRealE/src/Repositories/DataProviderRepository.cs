@@ -25,10 +25,10 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories
         /// </summary>
         public async override Task<IList<TypeWithIdentifier>> GetParentsTypeWithIdentifierAsync(object identifier)
         {
-            Type type = typeof(Data.RealEstate.Group);
+            Type type = typeof(Calvora.EvtaVel.Data.RealEstate.Group);
             // The identifier must be a boxed long; any other boxed type, even int, throws
             // InvalidCastException on the unbox.
-            return await _context.Groupes.Where(c => c.ProviderId == (long)identifier).Select(p => new TypeWithIdentifier(){ EntityType = type, Identifier = p.Id }).ToListAsync();
+            return await cdl.Groupes.Where(c => c.ProviderId == (long)identifier).Select(p => new TypeWithIdentifier(){ EntityType = type, Identifier = p.Id }).ToListAsync();
         }
     }
 }

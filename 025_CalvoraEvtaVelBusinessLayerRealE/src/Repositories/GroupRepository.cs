@@ -14,7 +14,7 @@ using Calvora.EvtaVel.Products.Player;
 
 namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories
 {
-    public class GroupRepository : BaseDataRepository<RealEstateContext, Data.RealEstate.Group, Groupes>
+    public class GroupRepository : BaseDataRepository<RealEstateContext, Calvora.EvtaVel.Data.RealEstate.Group, Groupes>
     {
         public GroupRepository(RealEstateContext context, IRepositoryProvider repositoryProvider, IMapper mapper, IUpdateNotifierService updateNotifierService = null, ILogger logger = null) : base(context, repositoryProvider, mapper, updateNotifierService, logger)
         {
@@ -28,7 +28,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories
             Type type = typeof(PlayerDefinition);
             // The identifier must be a boxed long; each link row gives one entry, so duplicates
             // come through.
-            return await _context.PlayersGroupes.Where(c => c.GroupeId == (long)identifier).Select(p => new TypeWithIdentifier(){ EntityType = type, Identifier = p.PlayerId }).ToListAsync();
+            return await cdl.PlayersGroupes.Where(c => c.GroupeId == (long)identifier).Select(p => new TypeWithIdentifier(){ EntityType = type, Identifier = p.PlayerId }).ToListAsync();
         }
     }
 }

@@ -16,7 +16,7 @@ using System.Threading.Tasks;
 
 namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories
 {
-    public class RealEstateComponentRepository : BaseJalbeNorRepository<Components.RealEstateComponent, DAL.Entities.RealEstateComponent>
+    public class RealEstateComponentRepository : BaseJalbeNorRepository<Calvora.EvtaVel.Components.RealEstateComponent, DAL.Entities.RealEstateComponent>
     {
         private PlayerInfo _playerInfo;
         public RealEstateComponentRepository(IxraNix context, IAuthorizationService authorizationService, IRepositoryProvider repositoryProvider,
@@ -63,7 +63,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories
                 if (id > 0)
                 {
                     var result = await GetAsync(id, cancellationToken);
-                    SessionData = result as Components.RealEstateComponent;
+                    SessionData = result as Calvora.EvtaVel.Components.RealEstateComponent;
                 }
 
                 SessionChecked = true;
@@ -72,12 +72,12 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories
             return SessionData;
         }
 
-        private Components.RealEstateComponent SessionData { get; set; }
+        private Calvora.EvtaVel.Components.RealEstateComponent SessionData { get; set; }
         private bool SessionChecked { get; set; }
 
         public override async Task<System.Collections.Generic.IList<TypeWithIdentifier>> GetParentsTypeWithIdentifierAsync(object identifier)
         {
-            var parentType = typeof (Display.DisplayTemplateLink);
+            var parentType = typeof (Calvora.EvtaVel.Display.DisplayTemplateLink);
 
             var parents = await _context.RealEstateComponents
                 .Where(c => c.Id == (long) identifier)

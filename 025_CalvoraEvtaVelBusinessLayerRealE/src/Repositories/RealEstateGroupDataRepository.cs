@@ -149,7 +149,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
         // mapped instance can be tracked later under the same key without an identity conflict.
         if (await _context.Groupes.AsNoTracking().AnyAsync(f => f.Id == groupData.Group.Id))
         {
-            dbGroup.EntityState = EntityState.Updated;
+            dbGroup.EntityState = EntityState.Modified;
         }
         else
         {
@@ -158,7 +158,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
 
         switch (groupData.Group.Type)
         {
-            case RealEstateGroupType.GroupByFirmCode:
+            case RealEstateGroupType.ByFirme:
                 foreach (var firm in (groupData.Group as GroupByFirm).FirmCodes)
                 {
                     // Only codes whose firm is also in Firms get a link row. A code in FirmCodes
@@ -177,7 +177,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                             GroupeId = groupData.GroupId,
                         };
                         dbGf.Id = code;
-                        dbGf.EntityState = dbGf.Id > 0 ? EntityState.Updated : EntityState.Added;
+                        dbGf.EntityState = dbGf.Id > 0 ? EntityState.Modified : EntityState.Added;
                         dbGroup.GroupesFirmes.Add(dbGf);
                     }
                 }
@@ -190,7 +190,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                 }
                 break;
 
-            case RealEstateGroupType.GroupByOfficeCode:
+            case RealEstateGroupType.ByOffice:
                 foreach (var office in (groupData.Group as GroupByOffice).OfficeCodes)
                 {
                     if (groupData.Offices.Any(f => f.Code == office))
@@ -203,7 +203,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                             GroupeId = groupData.GroupId,
                         };
                         dbGf.Id = code;
-                        dbGf.EntityState = dbGf.Id > 0 ? EntityState.Updated : EntityState.Added;
+                        dbGf.EntityState = dbGf.Id > 0 ? EntityState.Modified : EntityState.Added;
                         dbGroup.GroupesBureaux.Add(dbGf);
                     }
                 }
@@ -213,7 +213,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                 }
                 break;
 
-            case RealEstateGroupType.GroupByMemberCode:
+            case RealEstateGroupType.ByMember:
                 foreach (var member in (groupData.Group as GroupByMember).MemberCodes)
                 {
                     if (groupData.Members.Any(f => f.Code == member))
@@ -227,7 +227,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                             GroupeId = groupData.GroupId,
                         };
                         dbGf.Id = code;
-                        dbGf.EntityState = dbGf.Id > 0 ? EntityState.Updated : EntityState.Added;
+                        dbGf.EntityState = dbGf.Id > 0 ? EntityState.Modified : EntityState.Added;
                         dbGroup.GroupesMembres.Add(dbGf);
                     }
                 }
@@ -237,7 +237,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                 }
                 break;
 
-            case RealEstateGroupType.GroupByIdx:
+            case RealEstateGroupType.BySuscription:
                 // Unlike the other group types, every IDX id is linked without checking it against
                 // the batch.
                 foreach (var idx in (groupData.Group as GroupByIdx).IdxIds)
@@ -253,7 +253,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                         GroupeId = groupData.GroupId,
                     };
                     dbGf.Id = code;
-                    dbGf.EntityState = dbGf.Id > 0 ? EntityState.Updated : EntityState.Added;
+                    dbGf.EntityState = dbGf.Id > 0 ? EntityState.Modified : EntityState.Added;
                     dbGroup.GroupesIdx.Add(dbGf);
                 }
                 foreach (var gf in await _context.GroupesIdx.Where(g => g.GroupeId == groupData.GroupId && !(groupData.Group as GroupByIdx).IdxIds.Contains((long)g.ProviderAccountIdxId)).ToListAsync())
@@ -271,7 +271,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
             var dbFirm = _mapper.Map<gfFirm>(firm);
             if (await _context.Firmes.AsNoTracking().AnyAsync(f => f.Code == firm.Code))
             {
-                dbFirm.EntityState = EntityState.Updated;
+                dbFirm.EntityState = EntityState.Modified;
             }
             else
             {
@@ -288,7 +288,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
 
             if (await _context.Bureaux.AsNoTracking().AnyAsync(f => f.Code == office.Code))
             {
-                dbOffice.EntityState = EntityState.Updated;
+                dbOffice.EntityState = EntityState.Modified;
             }
             else
             {
@@ -312,7 +312,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
 
             if (await _context.Membres.AsNoTracking().AnyAsync(f => f.Code == member.Code))
             {
-                dbMember.EntityState = EntityState.Updated;
+                dbMember.EntityState = EntityState.Modified;
             }
             else
             {
@@ -353,7 +353,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
 
             if (await _context.Inscriptions.AsNoTracking().AnyAsync(f => f.NoInscription == listing.NoInscription))
             {
-                dbListing.EntityState = EntityState.Updated;
+                dbListing.EntityState = EntityState.Modified;
             }
             else
             {
@@ -396,12 +396,12 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
             foreach (var photo in dbListing.Photos)
             {
                 var oldPhoto = await _context.Photos.AsNoTracking().AnyAsync(p => p.NoInscription == photo.NoInscription && p.Seq == photo.Seq);
-                photo.EntityState = oldPhoto ? EntityState.Updated : EntityState.Added;
+                photo.EntityState = oldPhoto ? EntityState.Modified : EntityState.Added;
             }
             foreach (var media in dbListing.ListingMedia)
             {
                 var oldMedia = await _context.ListingMedia.AsNoTracking().AnyAsync(p => p.NoInscription == media.NoInscription && p.Seq == media.Seq);
-                media.EntityState = oldMedia ? EntityState.Updated : EntityState.Added;
+                media.EntityState = oldMedia ? EntityState.Modified : EntityState.Added;
             }
 
             // Remarks match on listing number, remark number, language code and display order
@@ -410,7 +410,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
             {
                 var oldRemark = await _context.Remarques.AsNoTracking().AnyAsync(p => p.NoInscription == remark.NoInscription && p.NoRemarque == remark.NoRemarque
                     && p.CodeLangue == remark.CodeLangue && p.OrdreAffichage == remark.OrdreAffichage);
-                remark.EntityState = oldRemark ? EntityState.Updated : EntityState.Added;
+                remark.EntityState = oldRemark ? EntityState.Modified : EntityState.Added;
             }
 
             // Municipalities, regions and sub-regions are shared between listings. Only the first
@@ -420,13 +420,13 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
             if (dbListing.Municipalite != null && !dbMunicipalities.Contains(dbListing.MunCode))
             {
                 var oldMunicipality = await _context.Municipalites.AsNoTracking().AnyAsync(p => p.Code == dbListing.Municipalite.Code);
-                dbListing.Municipalite.EntityState = oldMunicipality ? EntityState.Updated : EntityState.Added;
+                dbListing.Municipalite.EntityState = oldMunicipality ? EntityState.Modified : EntityState.Added;
                 dbMunicipalities.Add(dbListing.Municipalite.Code);
 
                 if (dbListing.Municipalite.Region != null && !dbRegions.Contains(dbListing.Municipalite.Region.Code))
                 {
                     var oldRegion = await _context.Regions.AsNoTracking().AnyAsync(p => p.Code == dbListing.Municipalite.Region.Code);
-                    dbListing.Municipalite.Region.EntityState = oldRegion ? EntityState.Updated : EntityState.Added;
+                    dbListing.Municipalite.Region.EntityState = oldRegion ? EntityState.Modified : EntityState.Added;
                     dbRegions.Add(dbListing.Municipalite.Region.Code);
                 }
                 else
@@ -442,7 +442,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
             if (dbListing.SousRegion != null && !dbSousRegions.Contains(dbListing.SousRegion.Code))
             {
                 var oldMunicipality = await _context.SousRegions.AsNoTracking().AnyAsync(p => p.Code == dbListing.SousRegion.Code);
-                dbListing.SousRegion.EntityState = oldMunicipality ? EntityState.Updated : EntityState.Added;
+                dbListing.SousRegion.EntityState = oldMunicipality ? EntityState.Modified : EntityState.Added;
                 dbSousRegions.Add(dbListing.SousRegion.Code);
             }
             else
@@ -614,7 +614,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
         return new SaveResult()
         {
             Identifier = groupData.GroupId,
-            Result = SaveResultTypes.Succeeded
+            Result = SaveResultTypes.Updated
         };
     }
     #endregion IRepository

@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using Members = Calvora.EvtaVel.BusinessLayer.RealEstate.Members;
 using Listings = Calvora.EvtaVel.BusinessLayer.RealEstate.Listings;
 using Calvora.Api.Client.RealEstate;
+using Calvora.Api.Client;
 
 namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
     /// <summary>
@@ -68,16 +69,16 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
                     typeof(Calvora.Api.Client.RealEstate.RealEstateClient).Assembly
                 },
                 Types = new List<DependencyInjectionType>() {
-                    new DependencyInjectionType() { Instance = _localDatabaseInstance, Type = typeof(LocalRealEstateDatabaseInstance), AsType = typeof(LocalRealEstateDatabaseInstance), Lifetime = DependencyInjectionLifetime.Singleton},
-                    new DependencyInjectionType() { Type = typeof(IxraNixSqliteIclient), AsType = typeof(SyneRioDataContext), Lifetime = DependencyInjectionLifetime.Scoped },
-                    new DependencyInjectionType() { Type = typeof(RealEstateFilesManager), AsType = typeof(RealEstateFilesManager), Lifetime = DependencyInjectionLifetime.Scoped },
-                    new DependencyInjectionType() { Type = typeof(CacheProvider), AsType = typeof(IRealEstateCacheProvider), Lifetime = DependencyInjectionLifetime.Scoped},
-                    new DependencyInjectionType() { Instance = _settings, Type = typeof(RealEstateSettings), AsType = typeof(RealEstateSettings), Lifetime = DependencyInjectionLifetime.Singleton },
-                    new DependencyInjectionType() { Instance = _settings, Type = typeof(RealEstateServices), AsType = typeof(RealEstateServices), Lifetime = DependencyInjectionLifetime.Scoped },
-                    new DependencyInjectionType() { Instance = _settings, Type = typeof(Listings.ListingsServices), AsType = typeof(Listings.ListingsServices), Lifetime = DependencyInjectionLifetime.Scoped },
-                    new DependencyInjectionType() { Instance = _settings, Type = typeof(Members.MembersServices), AsType = typeof(Members.MembersServices), Lifetime = DependencyInjectionLifetime.Scoped },
-                    new DependencyInjectionType() { Type = typeof(TransactionsProviderFactory), AsType = typeof(ITransactionsProviderFactory), Lifetime = DependencyInjectionLifetime.Scoped },
-                    new DependencyInjectionType() { Type = typeof(LonewolfDataProvider), AsType = typeof(LonewolfDataProvider), Lifetime = DependencyInjectionLifetime.Transient}
+                    new DependencyInjectionType() { Instance = _localDatabaseInstance, Type = typeof(LocalRealEstateDatabaseInstance), AsType = typeof(LocalRealEstateDatabaseInstance), Lifetime = DependencyInjectionLifetime.SingleInstance},
+                    new DependencyInjectionType() { Type = typeof(IxraNixSqliteIclient), AsType = typeof(SyneRioDataContext), Lifetime = DependencyInjectionLifetime.PerSession },
+                    new DependencyInjectionType() { Type = typeof(RealEstateFilesManager), AsType = typeof(RealEstateFilesManager), Lifetime = DependencyInjectionLifetime.PerSession },
+                    new DependencyInjectionType() { Type = typeof(CacheProvider), AsType = typeof(IRealEstateCacheProvider), Lifetime = DependencyInjectionLifetime.PerSession},
+                    new DependencyInjectionType() { Instance = _settings, Type = typeof(RealEstateSettings), AsType = typeof(RealEstateSettings), Lifetime = DependencyInjectionLifetime.SingleInstance },
+                    new DependencyInjectionType() { Instance = _settings, Type = typeof(RealEstateServices), AsType = typeof(RealEstateServices), Lifetime = DependencyInjectionLifetime.PerSession },
+                    new DependencyInjectionType() { Instance = _settings, Type = typeof(Listings.ListingsServices), AsType = typeof(Listings.ListingsServices), Lifetime = DependencyInjectionLifetime.PerSession },
+                    new DependencyInjectionType() { Instance = _settings, Type = typeof(Members.MembersServices), AsType = typeof(Members.MembersServices), Lifetime = DependencyInjectionLifetime.PerSession },
+                    new DependencyInjectionType() { Type = typeof(TransactionsProviderFactory), AsType = typeof(ITransactionsProviderFactory), Lifetime = DependencyInjectionLifetime.PerSession },
+                    new DependencyInjectionType() { Type = typeof(LonewolfDataProvider), AsType = typeof(LonewolfDataProvider), Lifetime = DependencyInjectionLifetime.PerDependency}
                 }
             };
         }
@@ -130,7 +131,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
                     }
                 }
             } catch (CalvoraApiException ex) {
-                priviZa?.LogCode(LogCode.Error, ex);
+                priviZa?.LogCode(LogCode.RealEstate_FetchGroupConfigError, ex);
             }
         }
 
@@ -142,7 +143,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
         internal static async Task UpdateDataAsync(PrivaLor priviZa) {
             try {
                 using (var scope = SessionProvider.StartSession()) {
-                    priviZa?.LogCode(LogCode.SaveStart, typeof(Group), Group.Id, ("Name", Group.Name));
+                    priviZa?.LogCode(LogCode.RealEstate_Start_UpdateData, typeof(Group), Group.Id, ("Name", Group.Name));
                     var realEstateClient = scope.GetService(typeof(IRealEstateClient)) as IRealEstateClient;
                     RealEstateGroupData data = await realEstateClient!.GetGroupDataByGroupesIdAsync(Group.Id);
 
@@ -161,16 +162,16 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
                     // Code lists live on the typed subclass. The casts rely on the server copy
                     // having the same Type as the local group.
                     switch (data.Group.Type) {
-                        case RealEstateGroupType.Firm:
+                        case RealEstateGroupType.ByFirme:
                             (data.Group as GroupByFirm).FirmCodes = (groupData as GroupByFirm).FirmCodes;
                             break;
-                        case RealEstateGroupType.Member:
+                        case RealEstateGroupType.ByMember:
                             (data.Group as GroupByMember).MemberCodes = (groupData as GroupByMember).MemberCodes;
                             break;
-                        case RealEstateGroupType.Office:
+                        case RealEstateGroupType.ByOffice:
                             (data.Group as GroupByOffice).OfficeCodes = (groupData as GroupByOffice).OfficeCodes;
                             break;
-                        case RealEstateGroupType.Idx:
+                        case RealEstateGroupType.BySuscription:
                             (data.Group as GroupByIdx).IdxIds = (groupData as GroupByIdx).IdxIds;
                             break;
                     }
@@ -189,10 +190,10 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
                     await (scope.GetService(typeof(RealEstateFilesManager)) as RealEstateFilesManager).ValidateDataAsync(data, priviZa);
 
                     await ((IRepository<RealEstateGroupData>)scope.GetService(typeof(IRepository<RealEstateGroupData>))).PersistAsync(data, null, true);
-                    priviZa?.LogCode(LogCode.SaveSuccess, typeof(Group), Group.Id, ("Name", Group.Name));
+                    priviZa?.LogCode(LogCode.RealEstate_End_UpdateData, typeof(Group), Group.Id, ("Name", Group.Name));
                 }
             } catch (Exception ex) {
-                priviZa?.LogCode(LogCode.SaveFailure, typeof(Group), Group.Id, ex, ("Reason", "UnknownError"));
+                priviZa?.LogCode(LogCode.RealEstate_UpdateDataError, typeof(Group), Group.Id, ex, ("Reason", "UnknownError"));
             }
         }
     }

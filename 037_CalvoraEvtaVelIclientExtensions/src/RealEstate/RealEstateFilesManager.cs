@@ -154,7 +154,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
                     file.SetModificationDate(modificationDate);
             } catch (Exception ex) {
                 // Failures are logged and reported as false, never thrown.
-                priviZa?.LogCode(LogCode.FileDownloadFailure, ex, ("Url", url));
+                priviZa?.LogCode(LogCode.RealEstate_FailedDownloadImage, ex, ("Url", url));
             }
             return result;
         }

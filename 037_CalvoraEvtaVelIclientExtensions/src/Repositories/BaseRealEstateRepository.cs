@@ -83,7 +83,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
             {
                 if (identifier is long)
                 {
-                    _logger?.LogCode(LogCode.FetchingEntityFromApi, typeof(T), (long)identifier);
+                    _logger?.LogCode(LogCode.Iclient_FetchEntity, typeof(T), (long)identifier);
                 }
 
                 var resource = await _FetchAsync(identifier, cancellationToken);
@@ -99,11 +99,11 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
                 // gets null.
                 if (ex.StatusCode == 403)
                 {
-                    _logger?.LogCode(LogCode.RessourceNotAvailable, typeof(T), (long)identifier, ex);
+                    _logger?.LogCode(LogCode.Api_Unauthorized_Exception, typeof(T), (long)identifier, ex);
                 }
                 else
                 {
-                    _logger?.LogCode(LogCode.ErrorFetchingEntity, typeof(T), (long)identifier, ex);
+                    _logger?.LogCode(LogCode.Api_Unexpected_Exception, typeof(T), (long)identifier, ex);
                 }
             }
 
@@ -173,15 +173,20 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
         {
             try
             {
-                _logger?.LogCode(LogCode.INFO_PersistingEntity, typeof(T), (long)resource.GetIdentifier());
+                _logger?.LogCode(LogCode.Iclient_SaveEntity, typeof(T), (long)resource.GetIdentifier());
                 return await _PersistAsync(resource, resourcesToDelete);
             }
             catch (Exception ex)
             {
-                _logger?.LogCode(LogCode.ERROR_PersistingEntity, typeof(T), (long)resource.GetIdentifier(), ex);
+                _logger?.LogCode(LogCode.Iclient_SaveEntityError, typeof(T), (long)resource.GetIdentifier(), ex);
             }
 
             return null;
+        }
+
+        public override Task<IEnumerable<IBaseEntity>> GetByListAsync(IEnumerable<object> identifiers, CancellationToken cancellationToken = default)
+        {
+            throw new NotImplementedException();
         }
     }
 }

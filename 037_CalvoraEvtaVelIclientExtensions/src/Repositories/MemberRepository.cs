@@ -51,7 +51,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
             return Task.FromResult(new SaveResult()
             {
                 Identifier = resource.GetIdentifier(),
-                Result = SaveResultTypes.UnknownResult
+                Result = SaveResultTypes.Skipped
             });
         }
     }

@@ -34,7 +34,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
             return Task.FromResult(new SaveResult()
             {
                 Identifier = resource.GetIdentifier(),
-                Result = SaveResultTypes.UnknownResult
+                Result = SaveResultTypes.Skipped
             });
         }
     }

@@ -109,6 +109,8 @@ namespace Calvora.Common.Logging
                 {
                     // syntax: {variableName[:type:format]}
                     var detailKey = match.Groups[1].Value;
+                    // A placeholder with no detail of its name (e.g. a resource's {0}) is left as it is.
+                    if (!log.DetailsDictionnary.ContainsKey(detailKey)) continue;
                     // Groups 2 and 3 are empty for a plain {foo}, so it falls through to the raw
                     // value replacement below.
                     var type = match.Groups[2].Value;

@@ -10,6 +10,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
     {
         public CommonProfile()
         {
+            // The base maps the entity maps include: links to related records replaced by another id
+            // are dropped, and stored creation dates are kept.
+            this.CreateMap<IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .ForMember(x => x.MappedFrom, opts => opts.Ignore())
+                .ForMember(x => x.SkipBeforeTrack, opts => opts.Ignore())
+                .AfterMap((src, dest) => SetNullToChangedRelated(src, dest));
+            this.CreateMap<IBaseEntityWithDates, Calvora.DAL.INorleTroEntityWithDates>()
+                .BeforeMap((src, dest) => KeepDates(src, dest));
 #nullable disable
             // A missing H.264 or H.265 preset stays null in both directions instead of becoming
             // the enum's default value.

@@ -280,7 +280,6 @@ public class ScheduleProfile : Profile
             .ReverseMap()
             .PreserveReferences()
             .IncludeBase<IBaseEntity, IDataBaseEntity<IxraNix>>()
-            .IncludeBase<IBaseEntityWithDates, INorleTroEntityWithDates>()
             .ForMember(dest => dest.Status, opts => opts.MapFrom(src => (byte) src.Status))
             .ForMember(dest => dest.ScheduleEntry, opts => opts.Ignore());
     }

@@ -67,7 +67,8 @@ namespace Calvora.EvtaVel.Data.Schedule
     public enum ScheduleOccurrenceStatusType
     {
         Available,
-        Unavailable
+        Unavailable,
+        DisplayedHighlighted
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using Calvora.Common.Logging;
 using Calvora.EvtaVel.BusinessLayer.Caching;
 using Calvora.EvtaVel.BusinessLayer.RealEstate.Transactions;
 using Calvora.EvtaVel.Data;
-using Calvora.EvtaVel.Data.Repositories;
 using Calvora.EvtaVel.Data.RealEstate;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.RealEstate.Offices;
@@ -36,7 +35,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
         {
             TransactionsProviderRequest request = new TransactionsProviderRequest();
             // A missing or non-numeric Days filter leaves NumberOfTransactionDays at its default.
-            if (int.TryParse(clip.Filters.FirstOrDefault(f => f.ObjectType == ImmoFilterObjectType.Days)?.FilterValue,
+            if (int.TryParse(clip.Filters.FirstOrDefault(f => f.ObjectType == ImmoFilterObjectType.TRANSACTIONS_NUMBER_DAYS)?.FilterValue,
                     out int numberOfDays))
             {
                 request.NumberOfTransactionDays = numberOfDays;
@@ -53,12 +52,12 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
             // one. When both are set, the year branch below wins.
             request.GetTopAgentYear = clip.ClipDynamicFieldList.FirstOrDefault(f =>
                                           f.Definition.Name == "TopAgentYear")?.Value == "1" ||
-                                      clip.Filters.FirstOrDefault(f => f.ObjectType == ImmoFilterObjectType.PlaylistFilterData)?
+                                      clip.Filters.FirstOrDefault(f => f.ObjectType == ImmoFilterObjectType.TOP_AGENTS_PERIOD_TYPE)?
                                           .FilterValue == "2";
 
             request.GetTopAgentMonth = clip.ClipDynamicFieldList.FirstOrDefault(f =>
                                            f.Definition.Name == "TopAgentPeriod")?.Value == "1" ||
-                                       clip.Filters.FirstOrDefault(f => f.ObjectType == ImmoFilterObjectType.PlaylistFilterData)?
+                                       clip.Filters.FirstOrDefault(f => f.ObjectType == ImmoFilterObjectType.TOP_AGENTS_PERIOD_TYPE)?
                                            .FilterValue == "1";
 
             //If the user wants the total amount of money made
@@ -139,7 +138,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
 
             //Figure out if there is a specific office id to fetch transactions from
             var officeIdFilter =
-                clip.Filters.FirstOrDefault(f => f.ObjectType == ImmoFilterObjectType.OfficeNumberFilter);
+                clip.Filters.FirstOrDefault(f => f.ObjectType == ImmoFilterObjectType.TOP_AGENTS_TARGET_OFFICE);
             // If the filter's id matches no office, the code is null and every office of the clip
             // is fetched, just as with no filter.
             var selectedOfficeCode = officeIdFilter != null
@@ -163,8 +162,8 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
                     await cachingStore.GetLastModificationDateAsync(key) ?? DateTimeOffset.MinValue;
                 TransactionsList officeTransactions;
                 // A missing entry reads as MinValue, so it and any entry at least a day old are
-                // refetched from the provider and rewritten to Redis. Younger entries are read
-                // back from Redis instead.
+                // refetched from the provider and rewritten to the disk cache. Younger entries are read
+                // back from the disk cache instead.
                 if (lastModificationDate.AddDays(1) <= DateTimeOffset.Now)
                 {
                     var provider =
@@ -175,13 +174,13 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
                     if (provider != null)
                     {
                         officeTransactions = await provider.GetTransactionsForOfficeAsync(officeCode, request);
-                        await cachingStore.PutAsync(key, officeTransactions, new CachingOptions(CachingDestination.Redis));
+                        await cachingStore.PutAsync(key, officeTransactions, new CachingOptions(CachingDestination.Disk));
                         transactions.Merge(officeTransactions);
                     }
                 }
                 else
                 {
-                    officeTransactions = await cachingStore.GetObjectAsync<TransactionsList>(key, CachingDestination.Redis);
+                    officeTransactions = await cachingStore.GetObjectAsync<TransactionsList>(key, CachingDestination.Disk);
                     transactions.Merge(officeTransactions);
                 }
             }

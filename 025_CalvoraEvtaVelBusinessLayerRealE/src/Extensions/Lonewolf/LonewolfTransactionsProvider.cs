@@ -49,7 +49,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
         }
 
         /// <summary>
-        /// Null or unknown codes count as New, so they never qualify for the Approved-only agent
+        /// Null or unknown codes count as Open, so they never qualify for the approved-only (FirmWritten) agent
         /// totals.
         /// </summary>
         private TransactionStatusEnum TranslateTrxStatus(string? statusCode)
@@ -57,17 +57,17 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
             switch (statusCode)
             {
                 case "N":
-                    return TransactionStatusEnum.New;
+                    return TransactionStatusEnum.Open;
                 case "A":
-                    return TransactionStatusEnum.Approved;
+                    return TransactionStatusEnum.FirmWritten;
                 case "P":
-                    return TransactionStatusEnum.Pending;
+                    return TransactionStatusEnum.Open;
                 case "B":
-                    return TransactionStatusEnum.BackedOff;
+                    return TransactionStatusEnum.FallenThroughBecauseOfCondition;
                 case "C":
-                    return TransactionStatusEnum.Cancelled;
+                    return TransactionStatusEnum.FallenThrough;
                 default:
-                    return TransactionStatusEnum.New;
+                    return TransactionStatusEnum.Open;
 
             }
         }
@@ -270,7 +270,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
                             // Per-agent sales are only gathered when the clip asked for a top
                             // agent, and only for Approved transactions with no open conditions.
                             if (request.CalculateTransactionVolumes &&
-                                transactionStatus == TransactionStatusEnum.Approved && !hasUnapprovedConditions)
+                                transactionStatus == TransactionStatusEnum.FirmWritten && !hasUnapprovedConditions)
                             {
                                 // A missing close date makes this lifted comparison false, so such
                                 // transactions add nothing, and the .Value reads below rely on

@@ -1,11 +1,9 @@
 using Calvora.Common;
-using Calvora.EvtaVel.Authorizations;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Identities.Handlers;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.BusinessLayer.Identities;
-using Calvora.EvtaVel.Identities;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 

@@ -35,7 +35,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate.Repositories
         /// </summary>
         protected override Task<SaveResult> _PersistAsync(IBaseEntity resource, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
-            return Task.FromResult(new SaveResult { Identifier = resource.GetIdentifier(), Result = SaveResultTypes.success });
+            return Task.FromResult(new SaveResult { Identifier = resource.GetIdentifier(), Result = SaveResultTypes.Updated });
         }
     }
 }

@@ -31,7 +31,8 @@ class IcsSchedulingData : SchedulingData<ScheduleEntry>
                     NameFr = evnt.Location
                 };
 
-                foreach (var i in evnt.GetOccurrences(new CalDateTime(start)).TakeWhileBefore(new CalDateTime(end)))
+                // The window is read as floating (local clock) times; CalDateTime takes no Local kind.
+                foreach (var i in evnt.GetOccurrences(new CalDateTime(DateTime.SpecifyKind(start, DateTimeKind.Unspecified))).TakeWhileBefore(new CalDateTime(DateTime.SpecifyKind(end, DateTimeKind.Unspecified))))
                 {
 
                     // Value is the clock time in the event's own zone, without the offset.

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Calvora.EvtaVel.BusinessLayer.Data.External;
+using Calvora.EvtaVel.BusinessLayer.Data.Schedule;
+using Calvora.EvtaVel.BusinessLayer.Data.Weather;
+using Calvora.EvtaVel.Data;
+using Calvora.EvtaVel.Data.Directory;
+using Calvora.EvtaVel.Data.Schedule;
+using Calvora.EvtaVel.Data.Weather;
+using Calvora.EvtaVel.Playlist.Clips;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Program.Tests.BusinessLayer
+{
+    /// <summary>Each clip's data fetched as the definition provider fetches it: BaseDataProvider.GetDataForClip in a session.</summary>
+    public class DataProvidersTests : IDisposable
+    {
+        private readonly BusinessLayerFixture fixture = new BusinessLayerFixture();
+
+        public void Dispose() => fixture.Dispose();
+
+        private string Serve(string path, string contentType, string body)
+        {
+            fixture.Served[path] = (contentType, Encoding.UTF8.GetBytes(body));
+            return fixture.ServerUrl + path;
+        }
+
+        private async Task<T> GetDataAsync<T>(Clip clip, Type provider, DataProviderConfiguration configuration = null)
+        {
+            using var session = fixture.StartSession();
+            return (T)await BaseDataProvider.GetDataForClip(clip, session, provider, configuration);
+        }
+
+        private static ExternalDataClip ExternalClip(string url, ExternalDataTypes type) => new ExternalDataClip
+        {
+            ExternalDataSettings = new List<ExternalDataSettings> { new ExternalDataSettings { Url = url, DataType = type, Delimiter = ";", HasHeaders = true, ModelDsName = "feed" } }
+        };
+
+        [Fact]
+        public async Task Weather_clip_gets_current_conditions_and_the_days_left_in_the_forecast()
+        {
+            var today = DateTime.UtcNow.Date;
+            const string condition = "\"Condition\":{\"Code\":\"1000\",\"Languages\":[]}";
+            Serve("/weather/Current", "application/json", "{\"Location\":{\"Name\":\"Montreal\",\"TimezoneId\":\"UTC\"},\"CurrentWeather\":{\"LastUpdate\":\"" + DateTimeOffset.UtcNow.ToString("O") +
+                "\",\"TempC\":21.5,\"FeelslikeC\":20,\"Humidity\":40,\"VisibilityKm\":10,\"WindDegree\":90,\"WindKph\":12.4,\"IsDay\":true," + condition + "}}");
+            Serve("/weather/Forecast", "application/json", "{\"Location\":{\"Name\":\"Montreal\",\"TimezoneId\":\"UTC\"},\"Days\":[" +
+                string.Join(",", new[] { -1, 0, 1 }.Select(d => "{\"Date\":\"" + today.AddDays(d).ToString("yyyy-MM-dd") + "\",\"MaxTempC\":" + (25 + d) + ",\"MinTempC\":10," + condition + "}")) + "]}");
+
+            var data = await GetDataAsync<WeatherData>(new WeatherClip { FriendlyName = "Home", Latitude = 45.5m, Longitude = -73.6m }, typeof(WeatherDataProvider));
+
+            Assert.Equal(("Montreal", 21.5m, 12), (data.LocationName, data.CurrentWeather.Temperature, data.CurrentWeather.WindSpeed));
+            Assert.Equal(new[] { 25m, 26m }, data.Days.Select(d => d.MaxTemperature));
+        }
+
+        [Fact]
+        public async Task Csv_external_data_becomes_a_table_named_by_its_header()
+        {
+            var url = Serve("/menu.csv", "text/csv", "Dish;Price\nSoup;4.50\n# a comment\nSalad;6\n");
+
+            var data = await GetDataAsync<CsvDatasourceData>(ExternalClip(url, ExternalDataTypes.Csv), typeof(ExternalDataProvider));
+
+            Assert.Equal(new[] { "Dish", "Price" }, data.DataTable.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new[] { "Soup|4.50", "Salad|6" }, data.DataTable.Rows.Cast<DataRow>().Select(r => r[0] + "|" + r[1]));
+            Assert.Equal((DataSourceStatus.Available, "feed"), (data.Status, data.Name));
+        }
+
+        [Fact]
+        public async Task Xml_external_data_is_loaded_as_a_document()
+        {
+            var url = Serve("/news.xml", "application/xml", "<news><item>First</item><item>Second</item></news>");
+
+            var data = await GetDataAsync<XmlDatasourceData>(ExternalClip(url, ExternalDataTypes.Xml), typeof(ExternalDataProvider));
+
+            Assert.Equal(new[] { "First", "Second" }, data.XmlDocument.SelectNodes("/news/item").Cast<System.Xml.XmlNode>().Select(n => n.InnerText));
+            Assert.Equal(DataSourceStatus.Available, data.Status);
+        }
+
+        [Fact]
+        public async Task Ics_schedule_expands_recurring_events_within_the_clip_days()
+        {
+            var start = DateTime.Today.AddHours(10).ToString("yyyyMMdd'T'HHmmss");
+            var url = Serve("/rooms.ics", "text/calendar", "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:test\r\nBEGIN:VEVENT\r\nUID:1\r\nDTSTART:" + start +
+                "\r\nDURATION:PT1H\r\nRRULE:FREQ=DAILY;COUNT=5\r\nSUMMARY:Standup\r\nLOCATION:Room 2\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+            var configuration = new DataProviderConfiguration { ConfigurationValues = { new DataProviderConfigurationValue { Key = "IcsFileUrls", Value = url } } };
+
+            var data = await GetDataAsync<IcsScheduleClipData>(new ScheduleClip { ScheduleLengthType = ScheduleLengthType.CUSTOM, NumberOfDays = 2 }, typeof(IcsScheduleDataProvider), configuration);
+
+            var entries = data.Scheduling.Entries.Cast<DirectoryScheduleEntry>().ToList();
+            Assert.Equal(new[] { DateTime.Today.AddHours(10), DateTime.Today.AddDays(1).AddHours(10) }, entries.Select(e => e.Start));
+            Assert.All(entries, e => Assert.Equal(("Standup", "Room 2", ScheduleOccurrenceStatusType.Unavailable), (e.Title, e.Resource.NameEn, e.Status.Single().Status)));
+        }
+    }
+}

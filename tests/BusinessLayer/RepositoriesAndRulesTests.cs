@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Claims;
+using System.Threading.Tasks;
+using Calvora.Common;
+using Calvora.Common.DataHandler;
+using Calvora.DAL.Entities;
+using Calvora.EvtaVel.BusinessLayer;
+using Calvora.EvtaVel.BusinessLayer.Authorizations;
+using Calvora.EvtaVel.BusinessLayer.Identities;
+using Calvora.EvtaVel.BusinessLayer.Scheduler;
+using Calvora.EvtaVel.BusinessLayer.Scheduler.Job;
+using Calvora.EvtaVel.Products.Player;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.Extensions.DependencyInjection;
+using Quartz;
+using Quartz.Impl;
+using Xunit;
+using File = System.IO.File;
+using Schedule = Calvora.EvtaVel.Data.Schedule.Schedule;
+
+namespace Program.Tests.BusinessLayer
+{
+    public class RepositoriesAndRulesTests : IDisposable
+    {
+        private readonly BusinessLayerFixture fixture = new BusinessLayerFixture(s => s.AddTransient<CleanUselessFilesJob>());
+
+        public void Dispose() => fixture.Dispose();
+
+        [Fact]
+        public async Task Repository_persists_in_a_batch_reads_updates_and_deletes_through_the_mapped_local_database()
+        {
+            await fixture.SeedAsync(new GroupAccount { Id = 3, Name = "Account" }, new Site { Id = 2, GroupAccountId = 3, Name = "Site" }, new Player { Id = 1, SiteId = 2, Description = "Player" });
+            using var scope = fixture.Container.CreateScope();
+            var repository = scope.ServiceProvider.GetRequiredService<IRepositoryProvider>().GetRepository(typeof(Schedule));
+            var opening = new Calvora.EvtaVel.Data.Schedule.PlayerDisplayOnOffSchedule { AccountGroupId = 3, PlayerId = 1, Name = "Opening", Timezone = "UTC", EntityState = EntityState.Added };
+            var upgrades = new Calvora.EvtaVel.Data.Schedule.PlayerUpgradeSchedule { AccountGroupId = 3, PlayerId = 1, Name = "Upgrades", Timezone = "UTC", EntityState = EntityState.Added };
+
+            repository.BeginBatch();
+            await repository.PersistAsync(opening, null);
+            await repository.PersistAsync(upgrades, null);
+            await repository.EndBatch();
+
+            var both = await repository.GetByListAsync(new object[] { opening.Id, upgrades.Id });
+            Assert.Equal(new[] { typeof(Calvora.EvtaVel.Data.Schedule.PlayerDisplayOnOffSchedule), typeof(Calvora.EvtaVel.Data.Schedule.PlayerUpgradeSchedule) }, both.OrderBy(s => s.GetIdentifier()).Select(s => s.GetType()));
+            opening.Name = "Opening hours";
+            opening.EntityState = EntityState.Modified;
+            Assert.Equal(SaveResultTypes.Updated, (await repository.PersistAsync(opening, null)).Result);
+            Assert.Equal("Opening hours", ((Schedule)await repository.GetAsync(opening.Id)).Name);
+            Assert.Equal(DeleteResultTypes.Deleted, (await repository.DeleteAsync(upgrades)).Result);
+            Assert.Null(await repository.GetAsync(upgrades.Id));
+        }
+
+        [Fact]
+        public async Task Player_identity_may_read_its_own_definition_and_not_another_players()
+        {
+            using var scope = fixture.Container.CreateScope();
+            var sp = scope.ServiceProvider;
+            var identity = new PlayerIdentity(1, new ClaimsPrincipal(), BusinessLayerFixture.Mapper);
+            Task Check(long id) => EvvavioBaseServices.CheckAccessToEntityAsync(new PlayerDefinition { Id = id }, Operations.Read,
+                sp.GetRequiredService<IxraNix>(), sp.GetRequiredService<IAuthorizationService>(), identity, sp.GetRequiredService<IRepositoryProvider>());
+
+            await Check(1);
+            await Assert.ThrowsAsync<AuthorizationException>(() => Check(2));
+        }
+
+        [Fact]
+        public async Task Weekly_recurrence_becomes_a_cron_trigger_on_its_days_at_the_start_time()
+        {
+            var quartz = await new StdSchedulerFactory().GetScheduler();
+            using var scheduler = new EvvavioScheduler(quartz);
+
+            var key = scheduler.Register(new CleanUselessFilesJobDefinition(), new DateTime(2030, 1, 7, 14, 5, 30), "FREQ=WEEKLY;BYDAY=MO,WE;UNTIL=20300301T000000Z");
+
+            var trigger = (ICronTrigger)await quartz.GetTrigger(new TriggerKey(key.Split('.')[1], key.Split('.')[0]));
+            Assert.Equal("30 5 14 ? * 2,4", trigger.CronExpressionString);
+            Assert.Equal(new DateTimeOffset(2030, 3, 1, 0, 0, 0, TimeSpan.Zero), trigger.EndTimeUtc);
+        }
+
+        [Fact]
+        public async Task Clean_useless_files_job_run_by_the_scheduler_deletes_stored_files_no_record_uses()
+        {
+            var data = Path.Combine(fixture.Dir, "data");
+            File.WriteAllText(Path.Combine(data, "12.mp4"), "unused");
+            File.WriteAllText(Path.Combine(data, "notes.txt"), "not a file record");
+            var quartz = await new StdSchedulerFactory().GetScheduler();
+            quartz.JobFactory = new QuartzJobFactory(fixture.Container);
+            using var scheduler = new EvvavioScheduler(quartz);
+
+            scheduler.Register(new CleanUselessFilesJobDefinition(), DateTime.Now, (string)null);
+
+            for (var i = 0; i < 100 && File.Exists(Path.Combine(data, "12.mp4")); i++) await Task.Delay(100);
+            Assert.False(File.Exists(Path.Combine(data, "12.mp4")));
+            Assert.True(File.Exists(Path.Combine(data, "notes.txt")));
+        }
+    }
+}

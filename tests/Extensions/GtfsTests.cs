@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Calvora.Common.Logging;
+using Calvora.EvtaVel.BusinessLayer.Caching;
+using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs;
+using Calvora.EvtaVel.Data;
+using Calvora.EvtaVel.Playlist.Clips;
+using Calvora.ServerFileStore;
+using Calvora.ServerFileStore.FileSystem;
+using Microsoft.Extensions.Logging;
+using ProtoBuf;
+using TransitRealtime;
+using Xunit;
+
+namespace Program.Tests.Extensions
+{
+    /// <summary>Serves fixed answers by path on 127.0.0.1.</summary>
+    public sealed class FeedServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        public readonly string Url;
+
+        public FeedServer(Dictionary<string, byte[]> answers)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = $"http://127.0.0.1:{port}/";
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = await listener.GetContextAsync(); } catch { return; }
+                    var found = answers.TryGetValue(ctx.Request.Url.AbsolutePath, out var body);
+                    ctx.Response.StatusCode = found ? 200 : 404;
+                    if (found) await ctx.Response.OutputStream.WriteAsync(body);
+                    ctx.Response.Close();
+                }
+            });
+        }
+
+        public void Dispose() => listener.Close();
+    }
+
+    /// <summary>A log kept in memory.</summary>
+    public sealed class ExtensionsLog : BasePriviZa
+    {
+        public readonly List<string> Errors = new();
+        public override void Log(LogLevel logLevel, Exception exception, string message, params object[] parameters)
+        {
+            if (logLevel >= LogLevel.Error) lock (Errors) Errors.Add(message + " " + exception);
+        }
+        protected override void _LogCode(ApplicationSession session, LogCode logCode, Type subjectType, long subjectId, string subjectDetail, Exception exception, IDictionary<string, string> details)
+        {
+            lock (Errors) Errors.Add(logCode + " " + exception);
+        }
+        protected override ApplicationSession GetDefaultSession() => null;
+    }
+
+    public class GtfsTests
+    {
+        internal static CachingStore NewCache(ExtensionsLog log)
+        {
+            var dir = Directory.CreateTempSubdirectory("ext-cache").FullName;
+            var files = new FileStoreManager();
+            files.AddContainer(new FileSystemContainer(CachingStore.CACHING_STORE_NAME, Directory.CreateDirectory(Path.Combine(dir, "cache")).FullName, files));
+            return new CachingStore(files, log);
+        }
+
+        private static byte[] Zip(Dictionary<string, string> entries)
+        {
+            var ms = new MemoryStream();
+            using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+                foreach (var e in entries)
+                    using (var w = new StreamWriter(zip.CreateEntry(e.Key).Open(), new UTF8Encoding(false)))
+                        w.Write(e.Value);
+            return ms.ToArray();
+        }
+
+        private static string Time(DateTime t, DateTime day) { var s = (int)(t - day).TotalSeconds; return $"{s / 3600:00}:{s / 60 % 60:00}:{s % 60:00}"; }
+
+        [Fact]
+        public async Task StaticZipAndTripUpdatesBecomeClipData()
+        {
+            var now = DateTime.UtcNow;
+            var day = now.Date;
+            var at = now.AddMinutes(10);
+            var zip = Zip(new Dictionary<string, string>
+            {
+                ["agency.txt"] = "agency_id,agency_name,agency_url,agency_timezone\nA1,Transit,http://127.0.0.1/,UTC\n",
+                ["stops.txt"] = "stop_id,stop_name,stop_lat,stop_lon\nS1,Central,45.5,-73.5\nS2,Harbour,45.6,-73.6\n",
+                ["routes.txt"] = "route_id,agency_id,route_short_name,route_long_name,route_type\nR1,A1,10,Downtown,3\n",
+                ["trips.txt"] = "route_id,service_id,trip_id,trip_headsign\nR1,WK,T1,Harbour\nR1,WK,T2,Harbour\n",
+                ["calendar.txt"] = $"service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\nWK,1,1,1,1,1,1,1,{day.AddDays(-2):yyyyMMdd},{day.AddDays(30):yyyyMMdd}\n",
+                ["stop_times.txt"] = "trip_id,arrival_time,departure_time,stop_id,stop_sequence\n" +
+                    $"T1,{Time(at, day)},{Time(at, day)},S1,1\nT1,{Time(at.AddMinutes(5), day)},{Time(at.AddMinutes(5), day)},S2,2\n" +
+                    $"T2,{Time(at.AddMinutes(30), day)},{Time(at.AddMinutes(30), day)},S1,1\nT2,{Time(at.AddMinutes(35), day)},{Time(at.AddMinutes(35), day)},S2,2\n",
+            });
+            var feed = new FeedMessage { Header = new FeedHeader { Timestamp = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds() } };
+            var update = new TripUpdate { Trip = new TripDescriptor { TripId = "T1", RouteId = "R1" }, Timestamp = feed.Header.Timestamp };
+            update.StopTimeUpdates.Add(new TripUpdate.StopTimeUpdate { StopSequence = 1, StopId = "S1", Arrival = new TripUpdate.StopTimeEvent { Delay = 180 }, Departure = new TripUpdate.StopTimeEvent { Delay = 180 } });
+            feed.Entities.Add(new FeedEntity { TripUpdate = update });
+            var pb = new MemoryStream();
+            Serializer.Serialize(pb, feed);
+
+            using var server = new FeedServer(new() { ["/gtfs.zip"] = zip, ["/trips.pb"] = pb.ToArray() });
+            var log = new ExtensionsLog();
+            var provider = new GtfsDataProvider(new HttpClient(), NewCache(log), log);
+            provider.SetConfiguration(new DataProviderConfiguration
+            {
+                Id = 9013,
+                ConfigurationValues =
+                {
+                    new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.GTFS_URL, Value = server.Url + "gtfs.zip" },
+                    new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.GTFS_RT_URL, Value = server.Url + "trips.pb" },
+                }
+            });
+            var clip = new TransportClip { StopsFilters = { "S1" }, MinutesBeforeNextTrips = 120, NextTripsCount = 5 };
+
+            var data = (GtfsTransportData)await provider.GetDataForClipAsync(clip, null);
+
+            var trips = data.Routes.SelectMany(r => r.Trips).ToList();
+            Assert.Equal(new[] { "T1", "T2" }, trips.Select(t => t.Id).OrderBy(i => i));
+            var live = trips.Single(t => t.Id == "T1");
+            Assert.True(live.IsLive);
+            Assert.Equal(180, live.ArrivalDelay);
+            Assert.Equal("Harbour", live.Destination);
+            Assert.Equal("10", data.Routes.First().RouteShortName);
+            Assert.Empty(log.Errors);
+        }
+    }
+}
