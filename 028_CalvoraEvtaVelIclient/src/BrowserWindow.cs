@@ -22,7 +22,6 @@ using Calvora.EvtaVel.Iclient.Common;
 using Calvora.EvtaVel.Iclient.Common.Configuration;
 using Calvora.EvtaVel.Iclient.Common.Logging;
 using Calvora.EvtaVel.Iclient.Core;
-using Calvora.EvtaVel.Iplayer.PlayerData;
 using Calvora.EvtaVel.Iplayer.Update;
 using Calvora.EvtaVel.Iplayer;
 using Calvora.EvtaVel.Products;
@@ -85,6 +84,56 @@ public partial class BrowserWindow : Window, IScreenInstance
 
     public BrowserWindow()
     {
+    }
+
+    public BrowserWindow(DotNetBrowser.Engine.IEngine engine, DisplayDefinition display, PrivaLor priviZa, ILogger logger, ILogger analyticsLogger)
+    {
+        this.logger = logger;
+        Display = display;
+        iplayerLogTranslator = new IplayerLogTranslator();
+
+        browser = engine.CreateBrowser();
+        browser.RenderProcessTerminated += Browser_RenderProcessTerminated;
+        browser.Zoom.Enabled = false;
+
+        browser.UserDataProfiles.UpdateUserDataProfileHandler = new Handler<UpdateUserDataProfileParameters, UpdateUserDataProfileResponse>(p => UpdateUserDataProfileResponse.Decline);
+        browser.UserDataProfiles.SaveUserDataProfileHandler = new Handler<SaveUserDataProfileParameters, SaveUserDataProfileResponse>(p => SaveUserDataProfileResponse.Decline);
+        browser.ShowContextMenuHandler = new Handler<ShowContextMenuParameters, ShowContextMenuResponse>(p => ShowContextMenuResponse.Close());
+
+        HandleBrowserPopupAndDialog();
+
+        Closing += (sender, e) =>
+        {
+            closing = true;
+            // Closing a display ends the application, unless the window goes because the
+            // application is already exiting.
+            if (!exiting)
+            {
+                AppLifeTimeManager.ExitRequested(this);
+            }
+        };
+        Resized += BrowserWindow_Resized;
+
+        InitializeComponent();
+
+        // BrowserView exists only after InitializeComponent has loaded the markup.
+        BrowserView.InitializeFrom(browser);
+    }
+
+    /// <summary>
+    /// Called off the UI thread: the window is sized, shown and given the player page on the UI
+    /// thread, then the media logs are connected.
+    /// </summary>
+    public async Task OpenAsync()
+    {
+        await Dispatcher.UIThread.InvokeAsync(() =>
+        {
+            UpdateScreenSize();
+            Show();
+            LoadPage(IplayerUrl);
+        });
+
+        await ConnectAsync();
     }
 
     /// <summary>
@@ -342,7 +391,7 @@ public partial class BrowserWindow : Window, IScreenInstance
         var keyboard = browser.Keyboard;
         // Only upper-case ASCII letters carry Shift; the character itself becomes the key code.
         var shiftDown = char.IsAsciiLetterUpper(key);
-        IKeyModifiers keyModifiers = new KeyModifiers() { ShiftDown = shiftDown };
+        IKeyModifiers keyModifiers = new DotNetBrowser.Input.KeyModifiers() { ShiftDown = shiftDown };
         if (sendKeyDown)
         {
             var keyEvent = new KeyPressedEventArgs()

@@ -266,6 +266,14 @@ namespace Calvora.EvtaVel.Iclient
 
 
         /// <summary>
+        /// Shows the window on the UI thread.
+        /// </summary>
+        public Task OpenAsync()
+        {
+            return Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(Show).GetTask();
+        }
+
+        /// <summary>
         /// Made this TaskAsync because focus was not being gained on login screen in linux.
         /// </summary>
         public Task FocusWindowAsync()

@@ -9,13 +9,12 @@ using Calvora.EvtaVel.Files;
 using Calvora.EvtaVel.Iclient.Common;
 using Calvora.EvtaVel.Iclient.Core.Jobs;
 using Calvora.EvtaVel.Iclient.Core.Repositories;
-using Calvora.EvtaVel.Iclient.DAL;
-using Calvora.EvtaVel.Iclient.DAL.Repositories;
 using Calvora.ServerFileStore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Quartz;
+using IScheduler = Calvora.Common.Scheduler.IScheduler;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -414,7 +413,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 }
                 else
                 {
-                    _logger?.LogCode(LogCode.C0000018);
+                    _logger?.LogCode(LogCode.Iclient_FailReadSignalConnectionTime);
                 }
             }
         }
@@ -514,7 +513,7 @@ namespace Calvora.EvtaVel.Iclient.Core
 
                         if (lastUpdate != null && EntityUpdateComparerInstance.Equals(update, lastUpdate))
                         {
-                            _logger?.LogCode(LogCode.C0000015, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier);
+                            _logger?.LogCode(LogCode.Iclient_Skipped_FailedUpdate, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier);
                             continue;
                         }
 
@@ -524,7 +523,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                         if (!successfulUpdates.Any(u => EntityUpdateComparerInstance.Equals(u, update)))
                         {
 
-                            _logger?.LogCode(LogCode.C0000017, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier);
+                            _logger?.LogCode(LogCode.Iclient_ProcessUpdate, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier);
 
                             using (var scope = IclientCore.Container.CreateScope())
                             {
@@ -595,14 +594,14 @@ namespace Calvora.EvtaVel.Iclient.Core
                                 {
                                     if (!alreadyProcess)
                                     {
-                                        _logger?.LogCode(LogCode.C0000015, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier);
+                                        _logger?.LogCode(LogCode.Iclient_Skipped_FailedUpdate, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier);
                                     }
                                 }
                             }
                         }
                         else
                         {
-                            _logger?.LogCode(LogCode.C0000016, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier);
+                            _logger?.LogCode(LogCode.Iclient_Skipped_ProcessedUpdate, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier);
                         }
 
                         // Updates that throw do not move lastUpdateDate. Ones that
@@ -621,7 +620,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                         if (e.MustRetry)
                         {
                             failedUpdates.Add(update);
-                            _logger?.LogCode(LogCode.C0000012, ReflectionUtils.GetTypeFromString(update.Name), numericIdentifier, e, ("Reason", "UnknownError"));
+                            _logger?.LogCode(LogCode.Iclient_Failed_EntityUpdate, ReflectionUtils.GetTypeFromString(update.Name), numericIdentifier, e, ("Reason", "UnknownError"));
                         }
                         else
                         {
@@ -635,7 +634,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                     catch (Exception e)
                     {
                         failedUpdates.Add(update);
-                        _logger?.LogCode(LogCode.C0000012, ReflectionUtils.GetTypeFromString(update.Name), numericIdentifier, e, ("Reason", "UnknownError"));
+                        _logger?.LogCode(LogCode.Iclient_Failed_EntityUpdate, ReflectionUtils.GetTypeFromString(update.Name), numericIdentifier, e, ("Reason", "UnknownError"));
                     }
                 }
 
@@ -654,7 +653,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 }
                 catch (Exception e)
                 {
-                    _logger?.LogCode(LogCode.C0000014, e);
+                    _logger?.LogCode(LogCode.Iclient_NotifyUpdateError, e);
                 }
 
                 // Failed updates go back on the queue without starting a run. They are retried on
@@ -697,7 +696,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             {
                 // local can be the parent or related entity found in the caller, not only the
                 // updated entity itself.
-                result.EntityState = local == null ? EntityState.Inserted : EntityState.Updated;
+                result.EntityState = local == null ? EntityState.Added : EntityState.Modified;
                 var crawler = scope.ServiceProvider.GetRequiredService<EntitiesCrawler>();
                 crawler.IgnoreMissingRepositories = true;
                 crawler.AllowDisabled = false;
@@ -710,7 +709,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 if (saved.Result == SaveResultTypes.Failed)
                 {
                     failedUpdates.Add(update);
-                    _logger?.LogCode(LogCode.C0000012, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier, ("Reason", "SaveFailed"));
+                    _logger?.LogCode(LogCode.Iclient_Failed_EntityUpdate, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier, ("Reason", "SaveFailed"));
                 }
                 else
                 {
@@ -749,10 +748,10 @@ namespace Calvora.EvtaVel.Iclient.Core
                 // Deleted is set even when the delete is reported as failed or skipped.
                 local.Deleted = true;
                 // Skipped counts as a failure, so the update is requeued.
-                if (deleteResult.Result == DeleteResultTypes.Failed || deleteResult.Result == DeleteResultTypes.Skipped)
+                if (deleteResult.Result == DeleteResultTypes.Failed || deleteResult.Result == DeleteResultTypes.Failed)
                 {
                     failedUpdates.Add(update);
-                    _logger?.LogCode(LogCode.C0000012, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier, ("Reason", "DeleteFailed"));
+                    _logger?.LogCode(LogCode.Iclient_Failed_EntityUpdate, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier, ("Reason", "DeleteFailed"));
                 }
                 else
                 {
@@ -767,7 +766,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 // This is reached when the fetch returned null, or when the server reports a
                 // deletion and there is no local copy.
                 failedUpdates.Add(update);
-                _logger?.LogCode(LogCode.C0000012, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier, ("Reason", "FetchFailed"));
+                _logger?.LogCode(LogCode.Iclient_Failed_EntityUpdate, ReflectionUtils.GetTypeFromString(entityName), numericIdentifier, ("Reason", "FetchFailed"));
             }
         }
 

@@ -36,18 +36,18 @@ public class FacebookApiDataProvider : FacebookDataProvider
     {
         return new List<ConfigurationField>
         {
-            new ConfigurationField{ FieldType = DynamicFieldType.TextBox, KeyName = "UserId" },
-            new ConfigurationField{ FieldType = DynamicFieldType.Label, KeyName = "UserEmail" },
-            new ConfigurationField{ FieldType = DynamicFieldType.Label, KeyName = "FacebookName" },
-            new ConfigurationField{ FieldType = DynamicFieldType.TextBox, KeyName = "AccessToken" },
-            new ConfigurationField{ FieldType = DynamicFieldType.TextBox, KeyName = "TokenType" },
-            new ConfigurationField{ FieldType = DynamicFieldType.TextBox, KeyName = "ExpiresIn" },
-            new ConfigurationField{ FieldType = DynamicFieldType.TextBox, KeyName = "EvvavioUserId" },
-            new ConfigurationField{ FieldType = DynamicFieldType.TextBox, KeyName = "EvvavioUserName" },
-            new ConfigurationField{ FieldType = DynamicFieldType.TextBox, KeyName = "PageToken" },
-            new ConfigurationField{ FieldType = DynamicFieldType.TextBox, KeyName = "PageName" },
-            new ConfigurationField{ FieldType = DynamicFieldType.DropDownList, KeyName = "PageId" },
-            new ConfigurationField{ FieldType = DynamicFieldType.Button, KeyName = "FacebookButton" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "UserId" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "UserEmail" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "FacebookName" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "AccessToken" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "TokenType" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "ExpiresIn" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "EvvavioUserId" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "EvvavioUserName" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "PageToken" },
+            new ConfigurationField{ FieldType = DynamicFieldType.Text, KeyName = "PageName" },
+            new ConfigurationField{ FieldType = DynamicFieldType.FacebookPage, KeyName = "PageId" },
+            new ConfigurationField{ FieldType = DynamicFieldType.FacebookButton, KeyName = "FacebookButton" },
         };
     }
 

@@ -38,9 +38,9 @@ public class FileGroupsDownloadQueue : BaseDownloadQueue<long, FileGroup>
             var type = fileGroup.Versions.FirstOrDefault(v => v.IsOriginal)?.FileType;
             FileGroupVersion version = null;
 
-            // Only groups in Ready status get a version. Groups in any other status fall through
+            // Only groups in Available status get a version. Groups in any other status fall through
             // to the warning below and are skipped.
-            if (fileGroup.Status == FileStatus.Ready)
+            if (fileGroup.Status == FileStatus.Available)
             {
                 var versionsByPriority = fileGroup.GetVersionsByPriority(type != FileType.Video, false);
                 // Versions are tried in priority order, and the first acceptable one is used.
@@ -101,7 +101,7 @@ public class FileGroupsDownloadQueue : BaseDownloadQueue<long, FileGroup>
                     // A missing file (404) is logged and skipped. Other API errors propagate after
                     // the finally block releases the group.
                     if (e.StatusCode == 404)
-                        logger?.LogCode(LogCode.FileNotSaved, typeof(FileGroup), fileGroup.Id, e);
+                        logger?.LogCode(LogCode.Api_File_NotFound, typeof(FileGroup), fileGroup.Id, e);
                     else
                         throw;
                 }

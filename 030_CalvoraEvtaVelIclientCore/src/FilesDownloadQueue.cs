@@ -42,7 +42,7 @@ public class FilesDownloadQueue : BaseDownloadQueue<long, File>
                     // A 404 is logged and swallowed, leaving the file unsaved. Any other API error
                     // is rethrown.
                     if (e.StatusCode == 404)
-                        logger?.LogCode(LogCode.FileNotSaved, typeof(File), file.Id, e);
+                        logger?.LogCode(LogCode.Api_File_NotFound, typeof(File), file.Id, e);
                     else
                         throw;
                 }

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Microsoft.Extensions.Logging;
+using System.IO;
 
 namespace Calvora.EvtaVel.Iclient.Core;
 

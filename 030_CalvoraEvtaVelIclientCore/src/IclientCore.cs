@@ -8,7 +8,6 @@ using Calvora.Common.Extensions;
 using Calvora.Common.Logging;
 using Calvora.Common.Scheduler;
 using Calvora.Identity;
-using Calvora.Identity.Configuration;
 using Calvora.EvtaVel.BusinessLayer;
 using Calvora.EvtaVel.BusinessLayer.Authorizations;
 using Calvora.EvtaVel.BusinessLayer.Caching;
@@ -57,11 +56,9 @@ using System.Net.Http.Headers;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using Calvora.EvtaVel.Iclient.Common.Exceptions;
 using H.Formatters;
 using H.Pipes;
 using Calvora.EvtaVel.Iclient.Core.Update;
-using Calvora.EvtaVel.DAL.Entities;
 using Calvora.DAL.Entities;
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Cryptography.X509Certificates;
@@ -71,6 +68,10 @@ using System.Threading;
 using Quartz.Spi;
 using H.Pipes.Args;
 using IScheduler = Calvora.Common.Scheduler.IScheduler;
+using Calvora.EvtaVel.Data.External;
+using Directory = System.IO.Directory;
+using FileGroup = Calvora.EvtaVel.Files.FileGroup;
+using RepositoryProvider = Calvora.EvtaVel.Iclient.Core.Repositories.RepositoryProvider;
 
 namespace Calvora.EvtaVel.Iclient.Core
 {
@@ -138,7 +139,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             // background.
             Ready = false;
             PlaylistElement.AllowPlaylistNull = true;
-            FileRepository.UseIdAsFileName = true;
+            Calvora.EvtaVel.BusinessLayer.Repositories.FileRepository.UseIdAsFileName = true;
             RequestExit = requestExit;
             _logger = logger;
             this.extensionsFolder = extensionsFolder;
@@ -175,7 +176,7 @@ namespace Calvora.EvtaVel.Iclient.Core
 
             if (_httpClientHandlerWithToken is null)
             {
-                _httpClientHandlerWithToken = new LoggableHttpClientHandlerWithToken("logs", "iclient-", maxRequestLogCount: 10);
+                _httpClientHandlerWithToken = new LoggableHttpClientHandlerWithToken("logs", "iclient-", maxFiles: 10);
             }
             if (_httpClient is null)
             {
@@ -264,8 +265,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 mapper = new MapperConfiguration(cfg =>
                 {
                     cfg.AddMaps(assembliesToScan);
-                    cfg.LicenseKey = "YOUR_AUTOMAPPER_LICENSE_KEY";
-                }, loggerFactory).CreateMapper();
+                }).CreateMapper();
                 AutoMapperInitialized = true;
             }
 
@@ -346,7 +346,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             });
 
 
-            var businessLayerAssemblies = assembliesToScan.Where(a => a.FullName.Contains("BusinessLayer")).ToArray();
+            var businessLayerAssemblies = assembliesToScan.Where(a => a.FullName.Contains("BusinessLayer")).ToList();
             services.AddScoped<IRepositoryProvider>(sp =>
             {
                 return ActivatorUtilities.CreateInstance<BusinessLayerRepositoryProvider>(sp, businessLayerAssemblies);
@@ -437,10 +437,11 @@ namespace Calvora.EvtaVel.Iclient.Core
             // Extensions dependency injection
             foreach (var t in extensionsConfiguration.SelectMany(ec => ec.Types))
             {
-                // Lifetimes other than these three are not registered.
+                // The player serves one tenant: a per-tenant type lives as long as a session, like
+                // the scoped services its providers take.
                 switch (t.Lifetime)
                 {
-                    case DependencyInjectionLifetime.Singleton:
+                    case DependencyInjectionLifetime.SingleInstance:
                         if (t.Instance != null)
                         {
                             services.AddSingleton(t.AsType, t.Instance);
@@ -450,10 +451,11 @@ namespace Calvora.EvtaVel.Iclient.Core
                             services.AddSingleton(t.AsType, t.Type);
                         }
                         break;
-                    case DependencyInjectionLifetime.Scoped:
+                    case DependencyInjectionLifetime.Tenant:
+                    case DependencyInjectionLifetime.PerSession:
                         services.AddScoped(t.AsType, t.Type);
                         break;
-                    case DependencyInjectionLifetime.Transient:
+                    case DependencyInjectionLifetime.PerDependency:
                         services.AddTransient(t.AsType, t.Type);
                         break;
                 }
@@ -615,7 +617,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             }
             catch (Exception e)
             {
-                logger?.LogCode(LogCode.Iw1001, e);
+                logger?.LogCode(LogCode.Iclient_FailedToStart, e);
                 throw;
             }
         }
@@ -709,7 +711,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 // it is not cached, and then it is marked as new.
                 if (player is null)
                 {
-                    priviZa?.LogCode(LogCode.Iw1002);
+                    priviZa?.LogCode(LogCode.Iclient_DownloadPlayerData);
                     var fetchResult = await repo.GetOrFetchAsync(PlayerId, false).ConfigureAwait(false);
 
                     if (fetchResult.Entity is null)
@@ -730,14 +732,14 @@ namespace Calvora.EvtaVel.Iclient.Core
 
                 _screenStarter.AllowHEVC = player.AllowHEVC;
 
-                priviZa?.LogCode(LogCode.Iw1003, ("ReferenceNumber", player.ReferenceNumber), ("Description", player.Description));
+                priviZa?.LogCode(LogCode.Iclient_PlayerStart, ("ReferenceNumber", player.ReferenceNumber), ("Description", player.Description));
 
                 // Displays of a new player come from the server and are marked New, so the persist
                 // below writes them. Cached displays are marked Unchanged.
                 if (isNew)
                 {
                     player.DisplayDevices = (await displaysRepo.FetchAsync(player.Id).ConfigureAwait(false)) as List<DisplayDefinition>;
-                    player.DisplayDevices.ForEach(d => d.EntityState = Calvora.Common.EntityState.New);
+                    player.DisplayDevices.ForEach(d => d.EntityState = Calvora.Common.EntityState.Added);
                 }
                 else
                 {
@@ -775,7 +777,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                                 }
                                 var repoProvider = new RepositoryProvider(RepositoriesAssemblies, scope);
 
-                                deletedList = await crawler.LoadRelatedEntitiesAsync(player, repoProvider, stopAtFirstError: false, disallowedTypes: null, entityMustExist: false, checkOnlyLog: false, cancellationToken: this.cancellationTokenSource.Token).ConfigureAwait(false);
+                                deletedList = await crawler.LoadRelatedEntitiesAsync(player, repoProvider, blockedTypes: null, cancellationToken: this.cancellationTokenSource.Token).ConfigureAwait(false);
 
                                 if (isNew)
                                 {
@@ -786,7 +788,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                                         return;
                                     }
 
-                                    if (result.Result == SaveResultTypes.SaveFailed)
+                                    if (result.Result == SaveResultTypes.Failed)
                                     {
                                         throw new InvalidOperationException("Failed to save player definition to local database");
                                     }
@@ -866,8 +868,8 @@ namespace Calvora.EvtaVel.Iclient.Core
                             return;
                         }
                         var fileGroupDownloadQueue = scope.ServiceProvider.GetRequiredService<FileGroupsDownloadQueue>();
-                        // Only groups whose status is Ready are queued.
-                        fileGroupDownloadQueue.DownloadFiles(EntitiesCrawler.GetAllRelatedEntities(player, true, null).Where(e => e.Key is FileGroup && (e.Key as FileGroup).Status == FileStatus.Ready).Select(e => (FileGroup)e.Key).ToList());
+                        // Only groups whose status is Available are queued.
+                        fileGroupDownloadQueue.DownloadFiles(EntitiesCrawler.GetAllRelatedEntities(player, true, null).Where(e => e.Key is FileGroup && (e.Key as FileGroup).Status == FileStatus.Available).Select(e => (FileGroup)e.Key).ToList());
 
 
 

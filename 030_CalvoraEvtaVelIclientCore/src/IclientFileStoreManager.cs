@@ -10,13 +10,11 @@ namespace Calvora.EvtaVel.Iclient.Core
         {
             // The Data container's root also holds the "fonts" and "external" subfolders, which
             // get their own containers below.
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: Calvora.ServerFileStore.FileStoreBaseContainersName.Data, path: pathsConfiguration.Content, containerIdentifier: this, returningPath: "", useContentType: false));
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: Calvora.ServerFileStore.FileStoreBaseContainersName.Fonts, path: global::System.IO.Path.Combine(path1: pathsConfiguration.Content, path2: "fonts"), containerIdentifier: this, returningPath: "", useContentType: false));
-            // Only ExternalData returns paths under the data scheme; the other containers return
-            // an empty prefix.
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "ExternalData", path: global::System.IO.Path.Combine(path1: pathsConfiguration.Content, path2: "external"), containerIdentifier: this, returningPath: Calvora.EvtaVel.Iclient.Common.Configuration.PathsConfiguration.DataScheme + "external/ ", useContentType: true));
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "Database", path: pathsConfiguration.Data, containerIdentifier: this, returningPath: "", useContentType: true));
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "Caching", path: global::System.IO.Path.Combine(path1: pathsConfiguration.Data, path2: "cache"), containerIdentifier: this, returningPath: "", useContentType: true));
+            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: Calvora.ServerFileStore.FileStoreBaseContainersName.Data, path: pathsConfiguration.Content, fileStoreManager: this));
+            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: Calvora.ServerFileStore.FileStoreBaseContainersName.Fonts, path: global::System.IO.Path.Combine(path1: pathsConfiguration.Content, path2: "fonts"), fileStoreManager: this));
+            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "ExternalData", path: global::System.IO.Path.Combine(path1: pathsConfiguration.Content, path2: "external"), fileStoreManager: this));
+            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "Database", path: pathsConfiguration.Data, fileStoreManager: this));
+            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "Caching", path: global::System.IO.Path.Combine(path1: pathsConfiguration.Data, path2: "cache"), fileStoreManager: this));
         }
 
         /// <summary>

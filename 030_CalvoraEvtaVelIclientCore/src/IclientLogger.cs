@@ -32,7 +32,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             return new ApplicationSession()
             {
                 Guid = applicationSessionGuid,
-                OwnerType = OwnerType.External,
+                OwnerType = OwnerType.IClient,
                 SourceStartDate = DateTimeOffset.Now,
                 SourceEntityId = IclientCore.PlayerId,
                 SourceEntityType = new Calvora.Common.Logging.EntityType()

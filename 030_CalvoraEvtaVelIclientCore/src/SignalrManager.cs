@@ -82,7 +82,7 @@ namespace Calvora.EvtaVel.Iclient.Core
         {
             // Both raise sites in this class pass a previous state, so Value is always present
             // here.
-            logger?.LogCode(LogCode.SignalrManager_SignalStateChange, ("PreviousState", e.PreviousState.Value.ToString()), ("ConnectionState", e.ConnectionState.ToString()));
+            logger?.LogCode(LogCode.SignalR_StatusChange, ("PreviousState", e.PreviousState.Value.ToString()), ("ConnectionState", e.ConnectionState.ToString()));
         }
 
         private async Task UpdateEntity(SimpleEntityUpdate entityUpdate)
@@ -175,7 +175,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             }
             catch (Exception ex)
             {
-                logger?.LogCode(LogCode.SignalrManager_ConnectToSignalAsync_SignalRConnectionFailed, ex);
+                logger?.LogCode(LogCode.SignalR_ConnectionError, ex);
                 // A new source is created on each failure. DisposeAsync cancels only the latest
                 // one.
                 signalrRetryToken = new CancellationTokenSource();
@@ -308,7 +308,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 }
                 else
                 {
-                    logger?.LogCode(LogCode.SignalrManager_ReadLastConnectionTimeFromDisk_Failed);
+                    logger?.LogCode(LogCode.Iclient_FailReadSignalConnectionTime);
                 }
             }
             else

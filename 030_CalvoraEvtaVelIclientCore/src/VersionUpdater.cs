@@ -23,6 +23,7 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Polly;
 using Polly.Retry;
+using DriveInfo = System.IO.DriveInfo;
 
 namespace Calvora.EvtaVel.Iclient.Core
 {

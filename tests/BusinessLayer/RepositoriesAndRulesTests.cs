@@ -31,7 +31,7 @@ namespace Program.Tests.BusinessLayer
         [Fact]
         public async Task Repository_persists_in_a_batch_reads_updates_and_deletes_through_the_mapped_local_database()
         {
-            await fixture.SeedAsync(new GroupAccount { Id = 3, Name = "Account" }, new Site { Id = 2, GroupAccountId = 3, Name = "Site" }, new Player { Id = 1, SiteId = 2, Description = "Player" });
+            await fixture.SeedAsync(new GroupAccount { Id = 3, Name = "Account" }, new Site { Id = 2, GroupAccountId = 3, Name = "Site" }, new Calvora.DAL.Entities.Player { Id = 1, SiteId = 2, Description = "Player" });
             using var scope = fixture.Container.CreateScope();
             var repository = scope.ServiceProvider.GetRequiredService<IRepositoryProvider>().GetRepository(typeof(Schedule));
             var opening = new Calvora.EvtaVel.Data.Schedule.PlayerDisplayOnOffSchedule { AccountGroupId = 3, PlayerId = 1, Name = "Opening", Timezone = "UTC", EntityState = EntityState.Added };

@@ -53,6 +53,15 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
             EvtaVelLinkFormat = evtaVelLinkFormat;
             YoutubeEmbedUrlFormat = youtubeEmbedUrlFormat;
         }
+
+        /// <summary>
+        /// Keys of FilesBaseUrlPerInstances: File is the storage instance of files kept in a
+        /// file-system store, whose containers all have instance id 1.
+        /// </summary>
+        public enum FileType : byte
+        {
+            File = 1
+        }
     }
 
 

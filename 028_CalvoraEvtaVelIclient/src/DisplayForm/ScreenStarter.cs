@@ -24,6 +24,7 @@ using Calvora.Identity;
 using Calvora.EvtaVel.BusinessLayer.Display;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Files;
+using File = System.IO.File;
 using Calvora.EvtaVel.Iclient.Common;
 using Calvora.EvtaVel.Iclient.Common.Configuration;
 using Calvora.EvtaVel.Iplayer;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Calvora.Common;
 using Calvora.Common.Logging;
 using Calvora.EvtaVel.BusinessLayer.Scheduler.Job;
-using Calvora.EvtaVel.BusinessLayer.Scheduler.Job.RunEntityUpdateQueueJob;
 using Calvora.EvtaVel.Iclient.Common;
 using Calvora.EvtaVel.Iclient.Common.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -38,7 +37,7 @@ public class RunEntityUpdateQueueJob : BaseJob
             // A missing update manager is logged and the run ends without error.
             if (updateManager == null)
             {
-                logger?.LogCode(LogCodes.JobServiceNotFound, ("JobName", nameof(RunEntityUpdateQueueJob)));
+                logger?.LogCode(LogCode.Iclient_FailedStartJob, ("JobName", nameof(RunEntityUpdateQueueJob)));
                 return;
             }
             await updateManager.RunAsync().ConfigureAwait(false);
@@ -46,7 +45,7 @@ public class RunEntityUpdateQueueJob : BaseJob
         catch (Exception e)
         {
             
-            logger?.LogCode(LogCodes.JobExecutionError, e, ("JobName", nameof(RunEntityUpdateQueueJob)));
+            logger?.LogCode(LogCode.Iclient_JobError, e, ("JobName", nameof(RunEntityUpdateQueueJob)));
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             {
                 // Only long identifiers are logged.
                 if (identifier is long)
-                    _logger?.LogCode(LogCode.FetchEntity, typeof(T), (long)identifier);
+                    _logger?.LogCode(LogCode.Iclient_FetchEntity, typeof(T), (long)identifier);
                 var result = await this._FetchAsync(identifier, cancellationToken).ConfigureAwait(false);
                 _AddToCache(identifier, result, GetMethod.Fetch);
                 return result;
@@ -80,7 +80,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
                 {
                     case 403:
                         if (identifier is long)
-                            _logger?.LogCode(LogCode.UnauthorizedFetchEntity, typeof(T), (long)identifier, apiException);
+                            _logger?.LogCode(LogCode.Api_Unauthorized_Exception, typeof(T), (long)identifier, apiException);
                         throw new RepositoryException("Not authorized to retrieve the request resource", apiException, false);
                     case 410:
                         throw new EvtaVel.BusinessLayer.DeletedEntityException("Entity is deleted", apiException);
@@ -142,13 +142,13 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         {
             try
             {
-                _logger?.LogCode(LogCode.SaveEntity, typeof(T), (long)resource.GetIdentifier());
+                _logger?.LogCode(LogCode.Iclient_SaveEntity, typeof(T), (long)resource.GetIdentifier());
                 return await _PersistAsync(resource, resourcesToDelete).ConfigureAwait(false);
             }
             catch (Exception exception)
             {
-                _logger?.LogCode(LogCode.FailSaveEntity, typeof(T), (long)resource.GetIdentifier(), exception);
-                return new SaveResult { Identifier = 0, Result = SaveResultTypes.Fail };
+                _logger?.LogCode(LogCode.Iclient_SaveEntityError, typeof(T), (long)resource.GetIdentifier(), exception);
+                return new SaveResult { Identifier = 0, Result = SaveResultTypes.Failed };
             }
         }
 
@@ -159,13 +159,13 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         {
             try
             {
-                _logger?.LogCode(LogCode.SaveEntity, typeof(T), (long)resource.GetIdentifier());
+                _logger?.LogCode(LogCode.Iclient_SaveEntity, typeof(T), (long)resource.GetIdentifier());
                 return await _DeleteAsync(resource).ConfigureAwait(false);
             }
             catch (Exception exception)
             {
-                _logger?.LogCode(LogCode.FailSaveEntity, typeof(T), (long)resource.GetIdentifier(), exception);
-                return new DeleteResult { Identifier = 0, Result = DeleteResultTypes.Fail };
+                _logger?.LogCode(LogCode.Iclient_SaveEntityError, typeof(T), (long)resource.GetIdentifier(), exception);
+                return new DeleteResult { Identifier = 0, Result = DeleteResultTypes.Failed };
             }
         }
 

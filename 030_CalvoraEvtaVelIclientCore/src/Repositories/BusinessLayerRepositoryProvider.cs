@@ -1,5 +1,4 @@
 using Calvora.Common.DataHandler;
-using Calvora.Common.SecurityCore;
 using Calvora.DAL.Entities;
 using Microsoft.Extensions.DependencyInjection;
 using System;
@@ -49,22 +48,23 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             serviceCollection.AddSingleton<IMapper>(IclientCore.mapper);
 
             // Extension registrations follow the defaults, so a single-service resolve returns the
-            // extension's type for a service registered by both. Lifetimes outside the three cases
-            // below are skipped.
+            // extension's type for a service registered by both. A per-tenant type is scoped, as in
+            // the player's container.
             foreach (var t in baseScope.GetRequiredService<IEnumerable<IIclientExtension>>().Select(e => e.GetDependencyInjectionConfiguration()).SelectMany(ec => ec.Types))
             {
                 switch(t.Lifetime)
                 {
-                    case Calvora.Common.Extensions.DependencyInjectionLifetime.Singleton:
+                    case Calvora.Common.Extensions.DependencyInjectionLifetime.SingleInstance:
                         if(t.Instance != null)
                             serviceCollection.AddSingleton(t.AsType, t.Instance);
                         else
                             serviceCollection.AddSingleton(t.AsType, t.Type);
                         break;
-                    case Calvora.Common.Extensions.DependencyInjectionLifetime.Scoped:
+                    case Calvora.Common.Extensions.DependencyInjectionLifetime.Tenant:
+                    case Calvora.Common.Extensions.DependencyInjectionLifetime.PerSession:
                         serviceCollection.AddScoped(t.AsType, t.Type);
                         break;
-                    case Calvora.Common.Extensions.DependencyInjectionLifetime.Transient:
+                    case Calvora.Common.Extensions.DependencyInjectionLifetime.PerDependency:
                         serviceCollection.AddTransient(t.AsType, t.Type);
                         break;
                 }

@@ -1,5 +1,4 @@
 using Calvora.Api.Client;
-using Calvora.Api.Client.Filters;
 using Calvora.Common;
 using Calvora.Common.Logging;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
@@ -99,7 +98,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             var entity = await this._playlistsClient.GetClipAsync(Convert.ToInt64(identifier), cancellationToken).ConfigureAwait(false);
             // API results are marked Saved; local service results are marked EntityStateGet.
             if (entity != null)
-                SetEntityState(entity, EntityState.Saved);
+                SetEntityState(entity, EntityState.Unchanged);
             return entity;
         }
 
@@ -107,7 +106,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         {
             var entity = await _playlistsServices.GetClipAsync(Convert.ToInt64(identifier), false).ConfigureAwait(false);
             if (entity != null)
-                SetEntityState(entity, EntityState.EntityStateGet);
+                SetEntityState(entity, EntityState.Unchanged);
             return entity;
         }
 

@@ -8,7 +8,6 @@ using Calvora.EvtaVel.BusinessLayer.Players;
 using Calvora.EvtaVel.BusinessLayer.Templates;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Display;
-using Calvora.EvtaVel.Directory.Common;
 using Calvora.EvtaVel.Template;
 using System;
 using System.Collections.Generic;

@@ -39,7 +39,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
                 {
                     // Every configuration value from the server is tagged IgnoreOnPersist before
                     // the record is returned. Records from the local read get no such tag.
-                    cv.EntityState = EntityState.IgnoreOnPersist;
+                    cv.EntityState = EntityState.Detached;
                 }
                 // Like the tags above, this is set only on server results. GetAsync returns
                 // whatever the store holds.

@@ -6,7 +6,6 @@ using Calvora.EvtaVel.BusinessLayer.Directory;
 using Calvora.EvtaVel.BusinessLayer.Identities;
 using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Directory.Wayfinding;
-using Calvora.EvtaVel.Directory.Common;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

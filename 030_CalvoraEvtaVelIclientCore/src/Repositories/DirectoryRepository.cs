@@ -7,7 +7,6 @@ using Calvora.EvtaVel.BusinessLayer.Identities;
 
 using Calvora.EvtaVel.BusinessLayer.Templates;
 using Calvora.EvtaVel.Data.Directory;
-using Calvora.EvtaVel.Directory.Common;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -37,5 +37,13 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             // Returns every font the local store holds for that display, not just one family.
             return await _fontsServices.GetAllFontForDisplayIdAsync(Convert.ToInt64(identifier)).ConfigureAwait(false);
         }
+
+        /// <summary>
+        /// The API has no list of a display's fonts, so a fetch reads the local store as well.
+        /// </summary>
+        public override Task<IEnumerable<IBaseEntity>> FetchAsync(object identifier, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            return GetAsync(identifier, cancellationToken);
+        }
     }
 }

@@ -41,7 +41,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             {
                 // Links from the server are tagged IgnoreOnPersist, matching how the data provider
                 // fetch tags its configuration values.
-                DisplayTemplateLinkRepository.SetEntityState(v, EntityState.IgnoreOnPersist);
+                DisplayTemplateLinkRepository.SetEntityState(v, EntityState.Detached);
             }
 
             return result;

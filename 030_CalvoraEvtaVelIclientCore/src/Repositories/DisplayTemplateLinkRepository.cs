@@ -43,7 +43,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             // A null result is returned without any state being set.
             if (displayTemplateLink != null)
             {
-                SetEntityState(displayTemplateLink, EntityState.Synchronized);
+                SetEntityState(displayTemplateLink, EntityState.Unchanged);
 
             }
 
@@ -62,7 +62,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             {
                 // Links read from the local store are marked New. Links fetched from the server
                 // are marked Synchronized.
-                SetEntityState(displayTemplateLink, EntityState.New);
+                SetEntityState(displayTemplateLink, EntityState.Added);
             }
             return displayTemplateLink;
         }

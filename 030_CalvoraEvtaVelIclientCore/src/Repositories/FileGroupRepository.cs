@@ -48,9 +48,9 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
 
             if (fileGroup != null)
             {
-                SetEntityState(fileGroup, EntityState.Synchronized);
-                // Only Pending groups are queued, but the group is returned either way.
-                if (fileGroup.Status == FileStatus.Pending)
+                SetEntityState(fileGroup, EntityState.Unchanged);
+                // Only groups waiting for conversion are queued, but the group is returned either way.
+                if (fileGroup.Status == FileStatus.WaitingForConversion)
                 {
                     fileGroupsDownloadQueue.DownloadFile(fileGroup);
                 }
@@ -66,7 +66,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             FileGroup fileGroup = await _filesServices.GetFileGroup(Convert.ToInt64(identifier), 0).ConfigureAwait(false);
             if (fileGroup != null)
             {
-                SetEntityState(fileGroup, EntityState.New);
+                SetEntityState(fileGroup, EntityState.Added);
             }
             return fileGroup;
         }

@@ -38,7 +38,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             // otherwise.
             foreach (MessageItem message in messages)
             {
-                MessageItemRepository.SetEntityState(message, EntityState.ReadOnly);
+                MessageItemRepository.SetEntityState(message, EntityState.Unchanged);
             }
             return messages;
         }

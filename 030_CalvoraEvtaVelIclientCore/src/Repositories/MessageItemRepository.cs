@@ -35,7 +35,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             if (msg != null)
             {
                 // The message and its fields are marked ReadOnly as they come from the server.
-                SetEntityState(msg, EntityState.ReadOnly);
+                SetEntityState(msg, EntityState.Unchanged);
             }
             return msg;
         }

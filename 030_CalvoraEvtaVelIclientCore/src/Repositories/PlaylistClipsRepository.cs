@@ -38,7 +38,7 @@ public class PlaylistClipsRepository : BaseRepositoryRelated<PlaylistDefinition,
 		foreach (var clip in clips)
 		{
 			// Every fetched clip is marked NotModified; an empty list is returned unchanged.
-			ClipRepository.SetEntityState(clip, EntityState.NotModified);
+			ClipRepository.SetEntityState(clip, EntityState.Unchanged);
 		}
 
 		return clips;
@@ -51,7 +51,7 @@ public class PlaylistClipsRepository : BaseRepositoryRelated<PlaylistDefinition,
 		foreach (var clip in clips)
 		{
 			// Locally loaded clips are marked New, the opposite of the fetch path above.
-			ClipRepository.SetEntityState(clip, EntityState.New);
+			ClipRepository.SetEntityState(clip, EntityState.Added);
 		}
 
 		return clips;

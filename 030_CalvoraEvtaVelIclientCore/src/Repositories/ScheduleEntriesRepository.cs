@@ -38,7 +38,7 @@ public class ScheduleEntriesRepository : BaseRepositoryRelated<Schedule, List<Sc
 		entries.ForEach(e =>
 		{
 			e.OriginalScheduleEntryId = 0;
-			ScheduleEntryRepository.SetEntityState(e, EntityState.NotModified);
+			ScheduleEntryRepository.SetEntityState(e, EntityState.Unchanged);
 		});
 		return entries;
 	}
@@ -50,7 +50,7 @@ public class ScheduleEntriesRepository : BaseRepositoryRelated<Schedule, List<Sc
 		var entries = (await _scheduleServices.GetScheduleEntriesAsync(Convert.ToInt64(identifier)).ConfigureAwait(false)).ToList();
 		entries.ForEach(e =>
 		{
-			ScheduleEntryRepository.SetEntityState(e, EntityState.New);
+			ScheduleEntryRepository.SetEntityState(e, EntityState.Added);
 		});
 		return entries;
 	}

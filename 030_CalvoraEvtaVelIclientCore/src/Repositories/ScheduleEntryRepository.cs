@@ -43,7 +43,7 @@ public class ScheduleEntryRepository : BaseIClientRepository<ScheduleEntry>
 			// The link is cleared before the state is set; a null entry is returned without either
 			// step.
 			entry.OriginalScheduleEntryId = 0;
-			SetEntityState(entry, EntityState.NotModified);
+			SetEntityState(entry, EntityState.Unchanged);
 		}
 		return entry;
 	}
@@ -56,7 +56,7 @@ public class ScheduleEntryRepository : BaseIClientRepository<ScheduleEntry>
 		if(entry != null)
 		{
 			entry.OriginalScheduleEntryId = 0;
-			SetEntityState(entry, EntityState.New);
+			SetEntityState(entry, EntityState.Added);
 		}
 		return entry;
 	}

@@ -46,7 +46,7 @@ public class TemplateRepository : BaseIClientRepository<TemplateDefinition>
 			// no data group or parent template from the server.
 			template.DataGroupId = 0;
 			template.ParentTemplateDefinitionId = 0;
-			SetEntityState(template, EntityState.NotModified);
+			SetEntityState(template, EntityState.Unchanged);
 		}
 
 		return template;
@@ -59,7 +59,7 @@ public class TemplateRepository : BaseIClientRepository<TemplateDefinition>
 		var template = await _templatesServices.GetTemplateAsync(Convert.ToInt64(identifier), true).ConfigureAwait(false);
 		if (template != null)
 		{
-			SetEntityState(template, EntityState.New);
+			SetEntityState(template, EntityState.Added);
 		}
 		return template;
 	}

@@ -90,7 +90,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             // A null result is returned without a state being set.
             if(transportMessage!=null)
             {
-                SetEntityState(transportMessage, EntityState.Clean);
+                SetEntityState(transportMessage, EntityState.Unchanged);
             }
             return transportMessage;
         }
@@ -185,7 +185,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
                 await this.transportClient.GetTransportDisplayGroupAsync(Convert.ToInt64(identifier),cancellationToken).ConfigureAwait(false);
             if(transportMessage!=null)
             {
-                SetEntityState(transportMessage, EntityState.Clean);
+                SetEntityState(transportMessage, EntityState.Unchanged);
             }
             return transportMessage;
         }
@@ -243,7 +243,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             var c = await this.transportClient.GetTransportMessageCollectionsMessagesAsync(Convert.ToInt64(identifier),cancellationToken).ConfigureAwait(false);
             foreach (TransportMessageItem transportMessage in c)
             {
-                TransportMessageItemRepository.SetEntityState(transportMessage, EntityState.Clean);
+                TransportMessageItemRepository.SetEntityState(transportMessage, EntityState.Unchanged);
             }
             return c;
         }
@@ -290,7 +290,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             var c = await this.transportClient.GetTransportMessageDisplayGroupCollectionDisplayGroupsAsync(Convert.ToInt64(identifier),cancellationToken).ConfigureAwait(false);
             foreach (TransportMessageDisplayGroup transportMessage in c)
             {
-                TransportMessageDisplayGroupRepository.SetEntityState(transportMessage, EntityState.Clean);
+                TransportMessageDisplayGroupRepository.SetEntityState(transportMessage, EntityState.Unchanged);
             }
             return c;
         }

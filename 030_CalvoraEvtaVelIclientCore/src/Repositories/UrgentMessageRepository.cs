@@ -39,7 +39,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
                 await this._urgentMessageClient.GetUrgentMessageAsync(Convert.ToInt64(identifier),cancellationToken).ConfigureAwait(false);
             if (urgentMessageConfig != null)
             {
-                SetEntityState(urgentMessageConfig, EntityState.Clean);
+                SetEntityState(urgentMessageConfig, EntityState.Unchanged);
             }
 
             return urgentMessageConfig;
@@ -122,7 +122,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
                 await this._urgentMessageClient.GetUrgentMessageForDisplayAsync(Convert.ToInt64(identifier),cancellationToken).ConfigureAwait(false);
             foreach (UrgentMessageConfig urgentMessage in urgentMessageConfig)
             {
-                UrgentMessageRepository.SetEntityState(urgentMessage, EntityState.Clean);
+                UrgentMessageRepository.SetEntityState(urgentMessage, EntityState.Unchanged);
             }
             return urgentMessageConfig;
         }

@@ -12,12 +12,12 @@ using Calvora.EvtaVel.Files;
 using Calvora.EvtaVel.Iclient.Common;
 using Calvora.EvtaVel.Iclient.Core.Repositories;
 using Calvora.EvtaVel.Iplayer;
-using Calvora.EvtaVel.Iplayer.Definitions;
 using Calvora.EvtaVel.Iplayer.Update;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Template;
 using Microsoft.Extensions.DependencyInjection;
+using RepositoryProvider = Calvora.EvtaVel.Iclient.Core.Repositories.RepositoryProvider;
 
 namespace Calvora.EvtaVel.Iclient.Core.Update
 {

@@ -3,6 +3,7 @@ using Calvora.EvtaVel.BusinessLayer.Players;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Iclient.Common;
 using Calvora.EvtaVel.Products.Player;
+using Ical.Net;
 using Ical.Net.DataTypes;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -159,7 +160,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Update
                 schedule.Entries.ForEach((ScheduleEntry e) =>
                 {
                     var calEvent = Calvora.EvtaVel.Data.Schedule.Schedule.ScheduleEntryToCalendarEvent(e, TimeZoneInfo.Local.Id);
-                    var o = calEvent.GetOccurrences(from, to);
+                    var o = calEvent.GetOccurrences(new CalDateTime(from)).TakeWhileBefore(new CalDateTime(to));
                     entries.AddRange(o.ToList());
                 });
                 // Only the earliest occurrence across all entries is used.
@@ -170,7 +171,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Update
                     await versionUpdater.ScheduleUdateAsync(null).ConfigureAwait(false);
                     return;
                 }
-                var entryDate = entry.Period.StartTime.AsDateTimeOffset;
+                var entryDate = new DateTimeOffset(entry.Period.StartTime.AsUtc);
                 // An occurrence already handed over is never scheduled again by this instance.
                 if (validatedEntries.Contains(entryDate))
                     return;

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Calvora.Common;
+using Calvora.Common.DataHandler;
+using Calvora.Common.Extensions;
+using Calvora.Common.Logging;
+using Calvora.EvtaVel.Display;
+using Calvora.EvtaVel.Iclient.Common;
+using Calvora.EvtaVel.Iclient.Common.Configuration;
+using Calvora.EvtaVel.Iclient.Core;
+using Calvora.EvtaVel.Iclient.Extensions;
+using Calvora.EvtaVel.Products.Player;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
+
+namespace Program.Tests.Player
+{
+    /// <summary>
+    /// A plug-in the player finds in its Extensions folder (this test assembly, copied there).
+    /// </summary>
+    public class TestExtension : IIclientExtension
+    {
+        public static TestExtension Loaded { get; private set; }
+        public ISessionProvider SessionProvider { get; }
+        public PlayerDefinition StartedWith { get; private set; }
+
+        public TestExtension(ISessionProvider sessionProvider, ILogger logger)
+        {
+            SessionProvider = sessionProvider;
+            Loaded = this;
+        }
+
+        public DependencyInjectionConfiguration GetDependencyInjectionConfiguration() =>
+            new DependencyInjectionConfiguration { AssembliesToScan = new[] { GetType().Assembly }, Types = new DependencyInjectionType[0] };
+
+        public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        {
+            StartedWith = player;
+            return Task.CompletedTask;
+        }
+    }
+
+    public class TestHub : Hub { }
+
+    /// <summary>
+    /// One player started against a local server: player 5 with displays 7 and 8.
+    /// </summary>
+    public class PlayerCoreFixture : IAsyncLifetime
+    {
+        public const long PlayerId = 5;
+        public WebApplication Server { get; private set; }
+        public IclientCore Core { get; private set; }
+        public PlayerDefinition Player { get; private set; }
+        /// <summary>
+        /// Display 7 is deleted on the server once this is set.
+        /// </summary>
+        public volatile bool Display7Deleted;
+        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+
+        public async Task InitializeAsync()
+        {
+            var builder = WebApplication.CreateSlimBuilder();
+            builder.WebHost.UseUrls("http://127.0.0.1:0");
+            builder.Logging.ClearProviders();
+            builder.Services.AddSignalR().AddNewtonsoftJsonProtocol();
+            Server = builder.Build();
+            Server.Use(async (context, next) => { Requests.Enqueue(context.Request.Path + context.Request.QueryString); await next(); });
+            Server.MapHub<TestHub>("/iclienthub");
+            Server.MapGet("/api/players/5", () => Results.Json(new { Id = PlayerId, Active = true, ReferenceNumber = "P-5", Description = "Lobby" }));
+            Server.MapGet("/api/players/5/displays", () => Results.Json(new[] { Display(7, "Entrance"), Display(8, "Hall") }));
+            Server.MapGet("/api/displays/{id}", (long id) => id == 7 && Display7Deleted ? Results.StatusCode(410) : Results.Json(Display(id, id == 8 ? "Hall, renamed" : "Entrance")));
+            // The update check after connecting reports display 8 as changed.
+            Server.MapGet("/api/signals/entityupdates", () => Results.Json(new
+            {
+                VerificationTime = DateTimeOffset.Now,
+                EntityUpdates = new[] { new { Name = typeof(DisplayDefinition).FullName, Identifier = 8, LastUpdateTicksSince2020 = 1 } }
+            }));
+            // The displays have no template links and no urgent messages.
+            Server.MapGet("/api/displays/{id}/links", () => Results.Json(new object[0]));
+            Server.MapGet("/api/urgentmessages", () => Results.Json(new object[0]));
+            Server.MapFallback(() => Results.StatusCode(404));
+            await Server.StartAsync();
+            var serverUrl = Server.Services.GetRequiredService<Microsoft.AspNetCore.Hosting.Server.IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+
+            var dir = Directory.CreateTempSubdirectory("player-core").FullName;
+            var extensions = Directory.CreateDirectory(Path.Combine(dir, "Extensions")).FullName;
+            File.Copy(typeof(TestExtension).Assembly.Location, Path.Combine(extensions, Path.GetFileName(typeof(TestExtension).Assembly.Location)));
+            Directory.CreateDirectory(Path.Combine(dir, "data"));
+            var screens = new TestScreenStarter();
+            var paths = new PathsConfiguration { Content = Directory.CreateDirectory(Path.Combine(dir, "content")).FullName, Data = Directory.CreateDirectory(Path.Combine(dir, "db")).FullName, WorkingDirectory = dir };
+
+            Core = new IclientCore($"Data Source={Path.Combine(dir, "iclient.db")}", extensions, new TestTokenProvider { LastValidTokenDate = DateTimeOffset.Now }, serverUrl, paths, screens, _ => Task.CompletedTask,
+                new VersionUpdater(new HttpClient(), null, TimeProvider.System, dir, "1.0.0"), screens, NullLogger.Instance);
+            Core.SetPlayerId(PlayerId);
+            await Core.InitAsync();
+            Player = await Core.RunAsync();
+        }
+
+        private static object Display(long id, string name) => new { Id = id, PlayerId = PlayerCoreFixture.PlayerId, Active = true, Name = name };
+
+        /// <summary>
+        /// The player's local copy of a display, or null.
+        /// </summary>
+        public async Task<DisplayDefinition> LocalDisplayAsync(long id)
+        {
+            using var scope = IclientCore.Container.CreateScope();
+            return await scope.ServiceProvider.GetRequiredService<IRepository<DisplayDefinition>>().GetAsync(id) as DisplayDefinition;
+        }
+
+        public static async Task WaitForAsync(Func<Task<bool>> condition)
+        {
+            for (int i = 0; i < 300 && !await condition(); i++)
+            {
+                await Task.Delay(100);
+            }
+        }
+
+        public async Task DisposeAsync()
+        {
+            await Core.DisposeAsync(true);
+            await Server.StopAsync();
+        }
+    }
+
+    [CollectionDefinition("Player")]
+    public class PlayerCollection : ICollectionFixture<PlayerCoreFixture> { }
+
+    [Collection("Player")]
+    public class PlayerCoreTests
+    {
+        private readonly PlayerCoreFixture player;
+
+        public PlayerCoreTests(PlayerCoreFixture player)
+        {
+            this.player = player;
+        }
+
+        [Fact]
+        public async Task Extension_from_the_extensions_folder_is_loaded_and_started_with_the_player()
+        {
+            await PlayerCoreFixture.WaitForAsync(() => Task.FromResult(TestExtension.Loaded?.StartedWith != null));
+
+            Assert.NotNull(TestExtension.Loaded.SessionProvider);
+            Assert.Equal(PlayerCoreFixture.PlayerId, TestExtension.Loaded.StartedWith.Id);
+        }
+
+        [Fact]
+        public async Task Initial_sync_stores_the_player_and_its_displays_then_applies_the_entity_updates_list()
+        {
+            Assert.Equal("P-5", player.Player.ReferenceNumber);
+            Assert.Equal(new long[] { 7, 8 }, player.Player.DisplayDevices.Select(d => d.Id).OrderBy(i => i));
+
+            await PlayerCoreFixture.WaitForAsync(async () => (await player.LocalDisplayAsync(8))?.Name == "Hall, renamed");
+
+            Assert.Equal("Hall, renamed", (await player.LocalDisplayAsync(8)).Name);
+            Assert.Contains(player.Requests, r => r.StartsWith("/api/signals/entityupdates?playerId=5"));
+        }
+
+        [Fact]
+        public async Task SignalR_update_of_an_entity_deleted_on_the_server_deletes_it_locally()
+        {
+            await PlayerCoreFixture.WaitForAsync(async () => IclientCore.Ready && await player.LocalDisplayAsync(7) != null && player.Requests.Any(r => r.StartsWith("/api/signals/entityupdates")));
+            Assert.NotNull(await player.LocalDisplayAsync(7));
+
+            player.Display7Deleted = true;
+            await player.Server.Services.GetRequiredService<IHubContext<TestHub>>().Clients.All.SendAsync("UpdateEntityV2", new { Name = typeof(DisplayDefinition).FullName, Identifier = 7L, LastUpdateTicksSince2020 = 2 });
+
+            await PlayerCoreFixture.WaitForAsync(async () => await player.LocalDisplayAsync(7) == null);
+            Assert.Null(await player.LocalDisplayAsync(7));
+        }
+    }
+}
