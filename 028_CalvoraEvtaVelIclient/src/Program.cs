@@ -36,7 +36,7 @@ namespace Calvora.EvtaVel.Iclient
     private static IclientCore _IclientCore;
     private static PlayerIdentityProvider _LoginProvider;
     private static bool _Exiting = false;
-    private static ILogger _Logger;
+    internal static ILogger _Logger;
     private static ILogger _AnalyticsLogger;
     private static HttpClient httpClient;
     private static ScreenStarter screenStarter;
@@ -204,7 +204,7 @@ namespace Calvora.EvtaVel.Iclient
       app.Run(AppLifeTimeManager.appCancellationToken.Token);
     }
 
-    static async Task StartWebServer()
+    internal static async Task StartWebServer()
     {
       string streamingUrl;
       try

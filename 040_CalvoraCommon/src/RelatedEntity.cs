@@ -61,7 +61,7 @@ namespace Calvora.Common
         public string IdentifierPropertyName { get; }
         public bool DoNotCrawl { get; }
         public bool Lazyload { get; }
-        public RelatedEntityList(RelationType relationType, string identifierPropertyName = null, bool doNotCrawl = false, bool lazyload = false) : base(relationType)
+        public RelatedEntityList(RelationType relationType, string identifierPropertyName = "Id", bool doNotCrawl = false, bool lazyload = false) : base(relationType)
         {
             IdentifierPropertyName = identifierPropertyName;
             DoNotCrawl = doNotCrawl;

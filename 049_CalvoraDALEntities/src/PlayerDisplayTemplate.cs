@@ -128,11 +128,11 @@ namespace Calvora.DAL.Entities
 			{
 				//Proceso para limpiar los datos de FontFamilies
 				var linksFontFamilyToAdd = new List<PlayerDisplayTemplatesFontFamilies>();
-				// Stored links with no FontFamilyId match in this instance are queued as Add and
+				// Stored links with no FontFamilyId match in this instance are queued as Deleted and
 				// remembered, so the second pass does not detach them.
 				foreach (var add in nuevoPlayerDisplayTemplate.PlayerDisplayTemplatesFontFamilies.Where(db => !PlayerDisplayTemplatesFontFamilies.Any(i => i.FontFamilyId == db.FontFamilyId)))
 				{
-					add.EntityState = TrackingState.Added;
+					add.EntityState = TrackingState.Deleted;
 					changes.Add(add);
 					linksFontFamilyToAdd.Add(add);
 				}
@@ -143,20 +143,20 @@ namespace Calvora.DAL.Entities
 				// both queued.
 				foreach (var add in nuevoPlayerDisplayTemplate.LinkDisplayModelRecurrenceOptions.Where(db => !LinkDisplayModelRecurrenceOptions.Any(l => l.RecurrenceOptionId == db.RecurrenceOptionId)))
 				{
-					add.EntityState = TrackingState.Added;
+					add.EntityState = TrackingState.Deleted;
 					changes.Add(add);
-					add.RecurrenceOption.EntityState = TrackingState.Added;
+					add.RecurrenceOption.EntityState = TrackingState.Deleted;
 					changes.Add(add.RecurrenceOption);
 					recurrencesToAdd.Add(add);
 				}
 
 				//Proceso para limpiar los datos de Fechas de emisión personalizadas
 				var linkDatesToAdd = new List<PlayerDisplayTemplateDates>();
-				// Dates match only when both ends are equal, so a changed range gives one Add here
-				// and one Delete below rather than an edit.
+				// Dates match only when both ends are equal, so a changed range gives one delete here
+				// and one add below rather than an edit.
 				foreach (var add in nuevoPlayerDisplayTemplate.PlayerDisplayTemplateDates.Where(db => !PlayerDisplayTemplateDates.Any(l => l.StartDate == db.StartDate && l.EndDate == db.EndDate)))
 				{
-					add.EntityState = TrackingState.Added;
+					add.EntityState = TrackingState.Deleted;
 					changes.Add(add);
 					linkDatesToAdd.Add(add);
 				}
@@ -165,7 +165,7 @@ namespace Calvora.DAL.Entities
 				var linkThemeToAdd = new List<PlayerDisplayTemplateColorTheme>();
 				foreach (var add in nuevoPlayerDisplayTemplate.PlayerDisplayTemplateColorThemes.Where(db => !PlayerDisplayTemplateColorThemes.Any(l => l.ColorThemeId == db.ColorThemeId)))
 				{
-					add.EntityState = TrackingState.Added;
+					add.EntityState = TrackingState.Deleted;
 					changes.Add(add);
 					linkThemeToAdd.Add(add);
 				}
@@ -181,7 +181,7 @@ namespace Calvora.DAL.Entities
 				{
 					if (nuevoPlayerDisplayTemplate.PlayerDisplayTemplatesFontFamilies.All(db => db.FontFamilyId != linkFontFamily.FontFamilyId))
 					{
-						linkFontFamily.EntityState = TrackingState.Deleted;
+						linkFontFamily.EntityState = TrackingState.Added;
 						changes.Add(linkFontFamily);
 					}
 					else if (!linksFontFamilyToAdd.Contains(linkFontFamily))
@@ -198,12 +198,12 @@ namespace Calvora.DAL.Entities
 				{
 					if (nuevoPlayerDisplayTemplate.LinkDisplayModelRecurrenceOptions.All(db => db.RecurrenceOptionId != recurrence.RecurrenceOptionId))
 					{
-						recurrence.EntityState = TrackingState.Deleted;
+						recurrence.EntityState = TrackingState.Added;
 						changes.Add(recurrence);
-						recurrence.RecurrenceOption.EntityState = TrackingState.Deleted;
+						recurrence.RecurrenceOption.EntityState = TrackingState.Added;
 						changes.Add(recurrence.RecurrenceOption);
 					}
-					else if (!recurrencesToAdd.Contains(recurrence) && recurrence.EntityState != TrackingState.Added)
+					else if (!recurrencesToAdd.Contains(recurrence) && recurrence.EntityState != TrackingState.Deleted)
 					{
 						context.Entry(recurrence).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
 						// The link row is detached while its RecurrenceOption is marked Modified,
@@ -216,10 +216,10 @@ namespace Calvora.DAL.Entities
 				{
 					if (nuevoPlayerDisplayTemplate.PlayerDisplayTemplateDates.All(db => db.StartDate != date.StartDate || db.EndDate != date.EndDate))
 					{
-						date.EntityState = TrackingState.Deleted;
+						date.EntityState = TrackingState.Added;
 						changes.Add(date);
 					}
-					else if (!linkDatesToAdd.Contains(date) && date.EntityState != TrackingState.Added)
+					else if (!linkDatesToAdd.Contains(date) && date.EntityState != TrackingState.Deleted)
 					{
 						context.Entry(date).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
 					}
@@ -229,10 +229,10 @@ namespace Calvora.DAL.Entities
 				{
 					if (!nuevoPlayerDisplayTemplate.PlayerDisplayTemplateColorThemes.Any(db => db.ColorThemeId == theme.ColorThemeId))
 					{
-						theme.EntityState = TrackingState.Deleted;
+						theme.EntityState = TrackingState.Added;
 						changes.Add(theme);
 					}
-					else if (!linkThemeToAdd.Contains(theme) && theme.EntityState != TrackingState.Added)
+					else if (!linkThemeToAdd.Contains(theme) && theme.EntityState != TrackingState.Deleted)
 					{
 						context.Entry(theme).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
 					}
@@ -241,33 +241,33 @@ namespace Calvora.DAL.Entities
 			else
 			{
 				// With no stored row, this instance and every link it holds, recurrence options
-				// included, are queued for Delete.
-				EntityState = TrackingState.Deleted;
+				// included, are queued as Added.
+				EntityState = TrackingState.Added;
 				changes.Add(this);
 
 				foreach (var linkFontFamily in PlayerDisplayTemplatesFontFamilies)
 				{
-					linkFontFamily.EntityState = TrackingState.Deleted;
+					linkFontFamily.EntityState = TrackingState.Added;
 					changes.Add(linkFontFamily);
 				}
 
 				foreach (var date in PlayerDisplayTemplateDates)
 				{
-					date.EntityState = TrackingState.Deleted;
+					date.EntityState = TrackingState.Added;
 					changes.Add(date);
 				}
 
 				foreach (var recurrence in LinkDisplayModelRecurrenceOptions)
 				{
-					recurrence.EntityState = TrackingState.Deleted;
+					recurrence.EntityState = TrackingState.Added;
 					changes.Add(recurrence);
-					recurrence.RecurrenceOption.EntityState = TrackingState.Deleted;
+					recurrence.RecurrenceOption.EntityState = TrackingState.Added;
 					changes.Add(recurrence.RecurrenceOption);
 				}
 
 				foreach (var theme in PlayerDisplayTemplateColorThemes)
 				{
-					theme.EntityState = TrackingState.Deleted;
+					theme.EntityState = TrackingState.Added;
 					changes.Add(theme);
 				}
 			}

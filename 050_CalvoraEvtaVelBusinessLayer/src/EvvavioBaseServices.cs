@@ -233,10 +233,11 @@ namespace Calvora.EvtaVel.BusinessLayer
                             // negative key is skipped, and so is one already checked. Otherwise a
                             // stub of the property type is built with only its [Key] property set
                             // and authorized. The property type needs a parameterless constructor
-                            // and a [Key] property.
+                            // and a [Key] property; an abstract type has no stub and is skipped.
                             var identifier = identifierProperty.GetValue(entity);
                             if ((identifier is int && (int)identifier <= 0) || (identifier is long && (long)identifier <= 0) || identifier == null) continue;
                             if (GetEntityInList(listOfChecked, prop.PropertyType, identifier) != null) continue;
+                            if (prop.PropertyType.IsAbstract) continue;
                             var test = Activator.CreateInstance(prop.PropertyType);
                             prop.PropertyType.GetProperties().FirstOrDefault(p => Attribute.IsDefined(p, typeof(KeyAttribute))).SetValue(test, identifier);
                             if ((await authorizationService.AuthorizeAsync(identity.User, test, GetJalbeNorAuthorizationRequirement(context, authorizationService, identity, repositoryProvider, subOperation, true)).ConfigureAwait(false)).Succeeded == false)

@@ -95,8 +95,12 @@ namespace Program.Tests.BusinessLayer
             var connection = "Data Source=" + Path.Combine(Dir, "local.db") + ";Pooling=False";
             using (var context = new IxraNixSqlite(connection)) context.Database.Migrate();
             var files = new FileStoreManager();
+            // Each folder is also its container's uri, which the video conversion reads the upload from.
             foreach (var name in new[] { FileStoreBaseContainersName.Data, FileStoreBaseContainersName.Temp, CachingStore.CACHING_STORE_NAME })
-                files.AddContainer(new FileSystemContainer(name, Directory.CreateDirectory(Path.Combine(Dir, name.ToLower())).FullName, files));
+            {
+                var folder = Directory.CreateDirectory(Path.Combine(Dir, name.ToLower())).FullName;
+                files.AddContainer(new FileSystemContainer(name, folder, files, new Uri(folder + "/").AbsoluteUri));
+            }
 
             var services = new ServiceCollection();
             services.AddScoped<IxraNix>(_ => new IxraNixSqlite(connection) { ChangeTracker = { QueryTrackingBehavior = QueryTrackingBehavior.NoTracking } });

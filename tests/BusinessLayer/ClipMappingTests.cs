@@ -4,6 +4,8 @@ using Calvora.Common;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Playlist.Clips;
+using EntityState = Calvora.Common.EntityState;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -18,19 +20,29 @@ namespace Program.Tests.BusinessLayer
         [Fact]
         public async Task Playlist_clips_are_saved_and_read_back_as_their_clip_types()
         {
+            await fixture.SeedAsync(new Calvora.DAL.Entities.File { Id = 7, Filename = "video.mp4", SourceFilename = "video.mp4" });
             using var scope = fixture.Container.CreateScope();
             var services = scope.ServiceProvider.GetRequiredService<PlaylistServices>();
             var playlist = new PlaylistDefinition { Name = "Lobby", EntityState = EntityState.Added };
             Assert.Equal(SaveResultTypes.Created, (await services.SavePlaylistAsync(playlist)).Result);
 
-            var media = new MediaClip { PlaylistId = playlist.Id, ClipTitle = "Video", PlayLength = 25, EntityState = EntityState.Added };
+            var media = new MediaClip { PlaylistId = playlist.Id, ClipTitle = "Video", PlayLength = 25, FileId = 7, PlayLengthDeterminedByFile = true, EntityState = EntityState.Added };
             var web = new WebPageClip { PlaylistId = playlist.Id, ClipTitle = "Menu", Url = "http://127.0.0.1/menu", EntityState = EntityState.Added };
             Assert.NotEqual(SaveResultTypes.Failed, (await services.SaveClipsAsync(new Clip[] { media, web }, false)).Result);
 
             var clips = (await services.GetClipsForPlaylistAsync(playlist.Id)).ToList();
             Assert.Equal(2, clips.Count);
-            Assert.Equal(25u, Assert.Single(clips.OfType<MediaClip>()).PlayLength);
-            Assert.Equal("Menu", Assert.Single(clips.OfType<WebPageClip>()).ClipTitle);
+            var readMedia = Assert.Single(clips.OfType<MediaClip>());
+            Assert.Equal((25u, 7L, true), (readMedia.PlayLength, readMedia.FileId, readMedia.PlayLengthDeterminedByFile));
+            var readWeb = Assert.Single(clips.OfType<WebPageClip>());
+            Assert.Equal(("Menu", "http://127.0.0.1/menu"), (readWeb.ClipTitle, readWeb.Url));
+
+            // Saving again updates the kind's row rather than adding a second one.
+            readWeb.Url = "http://127.0.0.1/menu2";
+            readWeb.EntityState = EntityState.Modified;
+            Assert.Equal(SaveResultTypes.Updated, (await services.SaveClipAsync(readWeb)).Result);
+            Assert.Equal("http://127.0.0.1/menu2", ((WebPageClip)await services.GetClipAsync(web.Id)).Url);
+            Assert.Equal(1, await scope.ServiceProvider.GetRequiredService<Calvora.DAL.Entities.IxraNix>().WebPageClips.CountAsync());
         }
     }
 }

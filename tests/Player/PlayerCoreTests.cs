@@ -14,6 +14,7 @@ using Calvora.EvtaVel.Iclient.Common.Configuration;
 using Calvora.EvtaVel.Iclient.Core;
 using Calvora.EvtaVel.Iclient.Extensions;
 using Calvora.EvtaVel.Products.Player;
+using Calvora.EvtaVel.Template;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server.Features;
@@ -63,9 +64,9 @@ namespace Program.Tests.Player
         public IclientCore Core { get; private set; }
         public PlayerDefinition Player { get; private set; }
         /// <summary>
-        /// Display 7 is deleted on the server once this is set.
+        /// Colour theme 12 is deleted on the server once this is set.
         /// </summary>
-        public volatile bool Display7Deleted;
+        public volatile bool ColorThemeDeleted;
         public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
 
         public async Task InitializeAsync()
@@ -79,7 +80,9 @@ namespace Program.Tests.Player
             Server.MapHub<TestHub>("/iclienthub");
             Server.MapGet("/api/players/5", () => Results.Json(new { Id = PlayerId, Active = true, ReferenceNumber = "P-5", Description = "Lobby" }));
             Server.MapGet("/api/players/5/displays", () => Results.Json(new[] { Display(7, "Entrance"), Display(8, "Hall") }));
-            Server.MapGet("/api/displays/{id}", (long id) => id == 7 && Display7Deleted ? Results.StatusCode(410) : Results.Json(Display(id, id == 8 ? "Hall, renamed" : "Entrance")));
+            Server.MapGet("/api/displays/{id}", (long id) => Results.Json(Display(id, id == 8 ? "Hall, renamed" : "Entrance")));
+            Server.MapGet("/api/colorthemes/12", () => ColorThemeDeleted ? Results.StatusCode(410) : Results.Json(new { Id = 12, Name = "Brand" }));
+            Server.MapGet("/api/colorthemes/12/entries", () => Results.Json(new object[0]));
             // The update check after connecting reports display 8 as changed.
             Server.MapGet("/api/signals/entityupdates", () => Results.Json(new
             {
@@ -110,13 +113,15 @@ namespace Program.Tests.Player
         private static object Display(long id, string name) => new { Id = id, PlayerId = PlayerCoreFixture.PlayerId, Active = true, Name = name };
 
         /// <summary>
-        /// The player's local copy of a display, or null.
+        /// The player's local copy of an entity, or null.
         /// </summary>
-        public async Task<DisplayDefinition> LocalDisplayAsync(long id)
+        public async Task<T> LocalAsync<T>(long id) where T : class, IBaseEntity
         {
             using var scope = IclientCore.Container.CreateScope();
-            return await scope.ServiceProvider.GetRequiredService<IRepository<DisplayDefinition>>().GetAsync(id) as DisplayDefinition;
+            return await scope.ServiceProvider.GetRequiredService<IRepository<T>>().GetAsync(id) as T;
         }
+
+        public Task<DisplayDefinition> LocalDisplayAsync(long id) => LocalAsync<DisplayDefinition>(id);
 
         public static async Task WaitForAsync(Func<Task<bool>> condition)
         {
@@ -168,16 +173,20 @@ namespace Program.Tests.Player
         }
 
         [Fact]
-        public async Task SignalR_update_of_an_entity_deleted_on_the_server_deletes_it_locally()
+        public async Task SignalR_updates_store_a_new_entity_then_delete_it_locally_once_the_server_answers_410()
         {
-            await PlayerCoreFixture.WaitForAsync(async () => IclientCore.Ready && await player.LocalDisplayAsync(7) != null && player.Requests.Any(r => r.StartsWith("/api/signals/entityupdates")));
-            Assert.NotNull(await player.LocalDisplayAsync(7));
+            await PlayerCoreFixture.WaitForAsync(() => Task.FromResult(IclientCore.Ready && player.Requests.Any(r => r.StartsWith("/api/signals/entityupdates"))));
+            var hub = player.Server.Services.GetRequiredService<IHubContext<TestHub>>();
 
-            player.Display7Deleted = true;
-            await player.Server.Services.GetRequiredService<IHubContext<TestHub>>().Clients.All.SendAsync("UpdateEntityV2", new { Name = typeof(DisplayDefinition).FullName, Identifier = 7L, LastUpdateTicksSince2020 = 2 });
+            await hub.Clients.All.SendAsync("UpdateEntityV2", new { Name = typeof(ColorTheme).FullName, Identifier = 12L, LastUpdateTicksSince2020 = 2 });
+            await PlayerCoreFixture.WaitForAsync(async () => await player.LocalAsync<ColorTheme>(12) != null);
+            Assert.Equal("Brand", (await player.LocalAsync<ColorTheme>(12)).Name);
 
-            await PlayerCoreFixture.WaitForAsync(async () => await player.LocalDisplayAsync(7) == null);
-            Assert.Null(await player.LocalDisplayAsync(7));
+            player.ColorThemeDeleted = true;
+            await hub.Clients.All.SendAsync("UpdateEntityV2", new { Name = typeof(ColorTheme).FullName, Identifier = 12L, LastUpdateTicksSince2020 = 3 });
+
+            await PlayerCoreFixture.WaitForAsync(async () => await player.LocalAsync<ColorTheme>(12) == null);
+            Assert.Null(await player.LocalAsync<ColorTheme>(12));
         }
     }
 }

@@ -38,6 +38,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             this.CreateMap<Calvora.DAL.Entities.DataGroup, Calvora.Common.DataGroup>()
                 .ForMember(x => x.GroupType, opts => opts.MapFrom(src => Enum.Parse(typeof(Calvora.Common.DataGroupType), src.GroupType)));
 
+            this.CreateMap<Calvora.Common.DataGroup, Calvora.DAL.Entities.DataGroup>()
+                .ForMember(x => x.GroupType, opts => opts.MapFrom(src => src.GroupType.ToString()));
+
+            this.CreateMap<Calvora.DAL.Entities.EntityUpdate, Calvora.Common.EntityUpdate>()
+                .ForMember(x => x.Operation, opts => opts.MapFrom(src => (Calvora.Common.EntityState)src.Operation));
+
             this.CreateMap<Iuser, EvvavioUser>()
                 .ForMember(x => x.PreferredLanguage, opts => opts.MapFrom(src => src.PreferredLanguage ?? (short)0));
 

@@ -19,26 +19,54 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             // A record with monitoring switched off (MonitoringEnabled is 0) always reads as
             // Inactive, whatever status is stored. A null stored status reads as New.
             CreateMap<Player, PlayerDefinition>()
-            .ForMember(opts => opts.PlayerStatus, opt => opt.MapFrom(src => src.MonitoringEnabled == 0 ? PlayerStatus.Inactive : src.PlayerStatus != null ? (PlayerStatus)src.PlayerStatus : PlayerStatus.New));
+            .ForMember(opts => opts.PlayerStatus, opt => opt.MapFrom(src => src.MonitoringEnabled == 0 ? PlayerStatus.Inactive : src.PlayerStatus != null ? (PlayerStatus)src.PlayerStatus : PlayerStatus.New))
+            .ForMember(opts => opts.MainPowerSource, opt => opt.MapFrom(src => (Calvora.Common.PowerSource)src.MainPowerSource))
+            .ForMember(opts => opts.LogLevel, opt => opt.MapFrom(src => (PlayerLogLevel)src.LogLevel));
+
+            CreateMap<PlayerDefinition, Player>()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .ForMember(opts => opts.PlayerStatus, opt => opt.MapFrom(src => (byte)src.PlayerStatus))
+                .ForMember(opts => opts.MainPowerSource, opt => opt.MapFrom(src => (byte)src.MainPowerSource))
+                .ForMember(opts => opts.LogLevel, opt => opt.MapFrom(src => (byte)src.LogLevel))
+                .ForMember(opts => opts.SiteId, opt => opt.MapFrom(src => src.SiteId > 0L ? src.SiteId : (long?)null));
+
+            // The site's fields are stored under the database's own names; the account group object is not mapped.
+            CreateMap<Site, Calvora.EvtaVel.Products.Site>()
+                .ForMember(dest => dest.AccountGroupId, opts => opts.MapFrom(src => src.GroupAccountId))
+                .ForMember(dest => dest.Address, opts => opts.MapFrom(src => src.Street))
+                .ForMember(dest => dest.ZipOrPostalCode, opts => opts.MapFrom(src => src.ZipCode))
+                .ForMember(dest => dest.GPSLatitude, opts => opts.MapFrom(src => src.GpscoordLat))
+                .ForMember(dest => dest.GPSLongitude, opts => opts.MapFrom(src => src.GpscoordLong))
+                .ForMember(dest => dest.AccountGroup, opts => opts.Ignore())
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntityWithDates, Calvora.DAL.INorleTroEntityWithDates>()
+                .ForMember(dest => dest.GroupAccount, opts => opts.Ignore());
 
             // A null ConfigurationType maps to EDisplayModel.None.
             CreateMap<PlayerDisplay, DisplayDefinition>()
                 .ForMember(opts => opts.ComConfig,
-                           opts => opts.MapFrom(src => src.ConfigurationType != null ? (EDisplayModel)src.ConfigurationType : EDisplayModel.None));
+                           opts => opts.MapFrom(src => src.ConfigurationType != null ? (EDisplayModel)src.ConfigurationType : EDisplayModel.None))
+                .ForMember(opts => opts.DisplayMode, opts => opts.MapFrom(src => (DisplayMode)src.DisplayMode))
+                .ForMember(opts => opts.FocusMode, opts => opts.MapFrom(src => (FocusMode)src.FocusMode));
 
             // Each "as" cast yields null unless the configuration is of that type, so usually only
-            // one of the three config members gets a value.
+            // one of the three config members gets a value. A ScenarioId of 0 means no scenario.
             CreateMap<DisplayDefinition, PlayerDisplay>()
                 .ForMember(opts => opts.DisplayConfigCzled,
                            opt => opt.MapFrom(src => src.DisplayMonitoringConfiguration as DisplayConfigCzLed))
                 .ForMember(opts => opts.DisplayConfigLedNet,
                            opts => opts.MapFrom(src => src.DisplayMonitoringConfiguration as Calvora.EvtaVel.Display.LedNet.DisplayConfigLedNet))
                 .ForMember(opts => opts.DisplayConfigWatchdog,
-                           opts => opts.MapFrom(src => src.DisplayMonitoringConfiguration as Calvora.EvtaVel.Display.Watchdog.DisplayConfigWatchdog));
+                           opts => opts.MapFrom(src => src.DisplayMonitoringConfiguration as Calvora.EvtaVel.Display.Watchdog.DisplayConfigWatchdog))
+                .ForMember(opts => opts.DisplayMode, opts => opts.MapFrom(src => (byte)src.DisplayMode))
+                .ForMember(opts => opts.FocusMode, opts => opts.MapFrom(src => (byte)src.FocusMode))
+                .ForMember(opts => opts.ScenarioId, opts => opts.MapFrom(src => src.ScenarioId > 0L ? src.ScenarioId : (long?)null));
 
             // Schedules are taken from the linked recurrence-option rows.
             CreateMap<PlayerDisplayTemplate, DisplayTemplateLink>()
-               .ForMember(opts => opts.Schedules, src => src.MapFrom(src => src.LinkDisplayModelRecurrenceOptions.Select(r => r.RecurrenceOption)));
+               .ForMember(opts => opts.Schedules, src => src.MapFrom(src => src.LinkDisplayModelRecurrenceOptions.Select(r => r.RecurrenceOption)))
+               .ForMember(opts => opts.TransitionType, src => src.MapFrom(src => (Calvora.EvtaVel.Playlist.Transitions.TransitionType)(src.TransitionType ?? 0)));
 
             // Components are sorted into six lists by ComponentType. A component whose type is
             // not listed here lands in none of them.
@@ -48,15 +76,35 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                .ForMember(opts => opts.DirectoryComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.Directory)))
                .ForMember(opts => opts.MotionDetectionComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.MotionDetection)))
                .ForMember(opts => opts.TextToSpeechComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.TextToSpeech)))
-               .ForMember(opts => opts.TransportComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.Transport)));
+               .ForMember(opts => opts.TransportComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.Transport)))
+               .ForMember(opts => opts.TransitionType, src => src.MapFrom(src => (byte?)src.TransitionType));
+
+            // A zone stores its display link under DisplayId.
+            CreateMap<DisplayPlaylistZone, DisplayTemplateLinkPlaylist>()
+               .ForMember(opts => opts.DisplayLinkId, opts => opts.MapFrom(src => src.DisplayId))
+               .ForMember(opts => opts.DisplayLink, opts => opts.MapFrom(src => src.Display))
+               .ReverseMap()
+               .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+               .IncludeBase<Calvora.Common.IBaseEntityWithDates, Calvora.DAL.INorleTroEntityWithDates>();
 
             // TimeDifference is in milliseconds, so 250 becomes a TimeDifference of 0.25 seconds, and
-            // null stays null. A missing FreeRamNum becomes 0.
+            // null stays null. A missing FreeRamNum becomes 0. UpTime is in minutes.
             CreateMap<Playerhealth, PlayerHealth>()
                 .ForMember(opts => opts.TimeDifference, src => src.MapFrom(src => src.TimeDifference.HasValue ? TimeSpan.FromMilliseconds(src.TimeDifference.Value) : (TimeSpan?)null))
                 .ForMember(opts => opts.FreeRam, opts => opts.MapFrom(src => src.FreeRamNum ?? 0))
                 .ForMember(opts => opts.WirelessConnectionType, opts => opts.MapFrom(src => src.WirelessConnectionType != null ? (WirelessConnectionType?)src.WirelessConnectionType : null))
-                .ForMember(opts => opts.WirelessConnectionStatus, opts => opts.MapFrom(src => src.WirelessConnectionStatus != null ? (WirelessConnectionStatus?)src.WirelessConnectionStatus : null));
+                .ForMember(opts => opts.WirelessConnectionStatus, opts => opts.MapFrom(src => src.WirelessConnectionStatus != null ? (WirelessConnectionStatus?)src.WirelessConnectionStatus : null))
+                .ForMember(opts => opts.DisplaySensorStatus, opts => opts.MapFrom(src => (DisplaySensorStatusResponse?)src.DisplaySensorStatus))
+                .ForMember(opts => opts.Uptime, opts => opts.MapFrom(src => TimeSpan.FromMinutes((double)(src.UpTime ?? 0))));
+
+            // The same conversions back: TimeDifference is stored in milliseconds, UpTime in minutes.
+            CreateMap<PlayerHealth, Playerhealth>()
+                .ForMember(opts => opts.TimeDifference, src => src.MapFrom(src => src.TimeDifference.HasValue ? (long)src.TimeDifference.Value.TotalMilliseconds : (long?)null))
+                .ForMember(opts => opts.FreeRamNum, opts => opts.MapFrom(src => (decimal)src.FreeRam))
+                .ForMember(opts => opts.WirelessConnectionType, opts => opts.MapFrom(src => (byte?)src.WirelessConnectionType))
+                .ForMember(opts => opts.WirelessConnectionStatus, opts => opts.MapFrom(src => (byte?)src.WirelessConnectionStatus))
+                .ForMember(opts => opts.DisplaySensorStatus, opts => opts.MapFrom(src => (byte?)src.DisplaySensorStatus))
+                .ForMember(opts => opts.UpTime, opts => opts.MapFrom(src => (decimal)src.Uptime.TotalMinutes));
         }
     }
 }

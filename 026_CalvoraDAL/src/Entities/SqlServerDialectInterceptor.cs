@@ -1,0 +1,44 @@
+using System.Data.Common;
+using System.Text.RegularExpressions;
+using Microsoft.EntityFrameworkCore.Diagnostics;
+
+namespace Calvora.DAL.Entities;
+
+/// <summary>
+/// The business layer's raw queries are written for SQL Server (dbo. schema, TOP(n), CONVERT); on the
+/// local Sqlite database each command is put into Sqlite's forms just before it runs.
+/// </summary>
+public class SqlServerDialectInterceptor : DbCommandInterceptor
+{
+    public static string ToSqlite(string sql)
+    {
+        sql = Regex.Replace(sql, @"\[?dbo\]?\.", "", RegexOptions.IgnoreCase);
+        sql = Regex.Replace(sql, @"\bCONVERT\(\s*(\w+)\s*,\s*([^()]+?)\)", "CAST($2 AS $1)", RegexOptions.IgnoreCase);
+        var top = Regex.Match(sql, @"\bSELECT\s+TOP\s*\(?\s*([\w@]+)\s*\)?", RegexOptions.IgnoreCase);
+        return top.Success ? sql.Remove(top.Index, top.Length).Insert(top.Index, "SELECT ").TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[1].Value : sql;
+    }
+
+    public override InterceptionResult<DbDataReader> ReaderExecuting(DbCommand command, CommandEventData eventData, InterceptionResult<DbDataReader> result)
+    {
+        command.CommandText = ToSqlite(command.CommandText);
+        return result;
+    }
+
+    public override ValueTask<InterceptionResult<DbDataReader>> ReaderExecutingAsync(DbCommand command, CommandEventData eventData, InterceptionResult<DbDataReader> result, CancellationToken cancellationToken = default)
+    {
+        command.CommandText = ToSqlite(command.CommandText);
+        return ValueTask.FromResult(result);
+    }
+
+    public override InterceptionResult<int> NonQueryExecuting(DbCommand command, CommandEventData eventData, InterceptionResult<int> result)
+    {
+        command.CommandText = ToSqlite(command.CommandText);
+        return result;
+    }
+
+    public override ValueTask<InterceptionResult<int>> NonQueryExecutingAsync(DbCommand command, CommandEventData eventData, InterceptionResult<int> result, CancellationToken cancellationToken = default)
+    {
+        command.CommandText = ToSqlite(command.CommandText);
+        return ValueTask.FromResult(result);
+    }
+}

@@ -1,0 +1,190 @@
+// Stands in for the central servers the player, the iwatch and the updater call: the API (answered
+// through the business layer on a server-side database), its SignalR hub, the identity server, the
+// update server and the weather API, all on one port.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using AutoMapper;
+using Calvora.Common;
+using Calvora.Common.DataHandler;
+using Calvora.Common.Logging;
+using IxraNix = Calvora.DAL.Entities.IxraNix;
+using IxraNixSqlite = Calvora.DAL.Entities.IxraNixSqlite;
+using Calvora.EvtaVel.BusinessLayer;
+using Calvora.EvtaVel.BusinessLayer.Alerts;
+using Calvora.EvtaVel.BusinessLayer.Authorizations;
+using Calvora.EvtaVel.BusinessLayer.Caching;
+using Calvora.EvtaVel.BusinessLayer.Common;
+using Calvora.EvtaVel.BusinessLayer.Configuration;
+using Calvora.EvtaVel.BusinessLayer.Identities;
+using Calvora.EvtaVel.BusinessLayer.Logs;
+using Calvora.EvtaVel.BusinessLayer.MediaConversion;
+using Calvora.EvtaVel.BusinessLayer.Scheduler;
+using Calvora.EvtaVel.BusinessLayer.Scheduler.Job;
+using Calvora.EvtaVel.Data.External;
+using Calvora.ServerFileStore;
+using Calvora.ServerFileStore.FileSystem;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Quartz.Impl;
+
+namespace CentralServer
+{
+    public static class CentralServerHost
+    {
+        public static async Task Main(string[] args)
+        {
+            var app = Build(args);
+            await InitAsync(app);
+            await app.RunAsync();
+        }
+
+        /// <summary>
+        /// Settings come from appsettings.json beside the program, overridable on the command line
+        /// (--Port=0 takes a free port; app.Urls gives it once started).
+        /// </summary>
+        public static WebApplication Build(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+            var config = builder.Configuration;
+            string dataFolder = Path.GetFullPath(config["DataFolder"] ?? "data", AppContext.BaseDirectory);
+            string storeFolder = Path.GetFullPath(config["StoreFolder"] ?? "store", AppContext.BaseDirectory);
+            Directory.CreateDirectory(storeFolder);
+            builder.WebHost.UseUrls($"http://127.0.0.1:{config["Port"] ?? "5080"}");
+
+            var services = builder.Services;
+            services.AddSignalR().AddNewtonsoftJsonProtocol();
+            services.AddHttpContextAccessor();
+            services.AddSingleton(new ServerFolders(dataFolder, storeFolder));
+            services.AddSingleton(new TokenIssuer(Path.Combine(storeFolder, "refreshtokens.json"), config["ClientSecret"] ?? "", int.Parse(config["TokenLifetimeSeconds"] ?? "3600")));
+            services.AddSingleton<IUpdateSignalNotifierService, HubSignalNotifier>();
+            services.AddScoped<RequestIdentity>();
+            AddBusinessLayer(services, storeFolder);
+
+            var app = builder.Build();
+            app.Services.GetRequiredService<Quartz.IScheduler>().JobFactory = new QuartzJobFactory(app.Services);
+            app.UseWebSockets();
+            app.UseMiddleware<BearerTokenMiddleware>();
+            IdentityEndpoints.Map(app);
+            UpdateEndpoints.Map(app);
+            FeedEndpoints.Map(app);
+            ApiRoutes.Map(app);
+            app.MapHub<ClientHub>("/iclienthub");
+            return app;
+        }
+
+        /// <summary>
+        /// Migrates the database as the player does, seeds it on first start and schedules the
+        /// server-side jobs.
+        /// </summary>
+        public static async Task InitAsync(WebApplication app)
+        {
+            using (var scope = app.Services.CreateScope())
+            {
+                var context = scope.ServiceProvider.GetRequiredService<IxraNix>();
+                await context.Database.MigrateAsync().ConfigureAwait(false);
+                await Seed.RunAsync(scope.ServiceProvider, app.Services.GetRequiredService<ServerFolders>()).ConfigureAwait(false);
+            }
+            var scheduler = app.Services.GetRequiredService<Calvora.Common.Scheduler.IScheduler>();
+            scheduler.Register(new AlertsUpdateJobDefinition(), TimeSpan.FromMinutes(1));
+            scheduler.Register(new FileStoreStatusUpdateJobDefinition(), TimeSpan.FromMinutes(5));
+            scheduler.Register(new UpdateUsersLastActiviyJobDefinition(), TimeSpan.FromMinutes(1));
+        }
+
+        private static void AddBusinessLayer(IServiceCollection services, string storeFolder)
+        {
+            var businessLayer = typeof(EvvavioBaseServices).Assembly;
+            RepositoryProvider.AddAssembly(businessLayer);
+            foreach (var type in businessLayer.GetTypes().Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters))
+            {
+                if (type.GetInterfaces().Any(i => i.IsGenericType && (i.GetGenericTypeDefinition() == typeof(IRepository<>) || i.GetGenericTypeDefinition() == typeof(IRepositoryRelated<,,>))))
+                {
+                    services.AddScoped(type);
+                    foreach (var serviceInterface in type.GetInterfaces().Where(i => i.Namespace == null || !i.Namespace.StartsWith("System")))
+                        services.AddScoped(serviceInterface, sp => sp.GetRequiredService(type));
+                }
+                else if (type.IsSubclassOf(typeof(BaseServices)))
+                {
+                    // Each service runs as the caller: the player the request's token names, or
+                    // the server itself (jobs, seed, identity server).
+                    services.AddScoped(type, sp =>
+                    {
+                        var service = ActivatorUtilities.CreateInstance(sp, type);
+                        (service as EvvavioBaseServices)?.AttachIdentity(sp.GetRequiredService<RequestIdentity>().Identity);
+                        return service;
+                    });
+                }
+                else if (typeof(Quartz.IJob).IsAssignableFrom(type))
+                    services.AddTransient(type);
+                else if (type.BaseType == typeof(BaseExternalProvider))
+                    services.AddTransient(type);
+            }
+
+            var fileStoreManager = new FileStoreManager();
+            foreach (var name in new[] { FileStoreBaseContainersName.Data, FileStoreBaseContainersName.Temp, FileStoreBaseContainersName.WebContent, FileStoreBaseContainersName.TemplateIcons, FileStoreBaseContainersName.Screenshots, FileStoreBaseContainersName.Fonts, FileStoreBaseContainersName.LogFiles })
+            {
+                var path = Path.Combine(storeFolder, "files", name);
+                Directory.CreateDirectory(path);
+                fileStoreManager.AddContainer(new FileSystemContainer(name, path, fileStoreManager, new Uri(path + "/").AbsoluteUri));
+            }
+            var connectionString = "Data Source=" + Path.Combine(storeFolder, "central.db");
+            IxraNix NewContext()
+            {
+                var context = new IxraNixSqlite(connectionString, null);
+                context.ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
+                return context;
+            }
+            services.AddScoped(_ => NewContext());
+            services.AddSingleton<IFileStoreManager>(fileStoreManager);
+            services.AddSingleton<IAuthorizationService>(new SimpleAuthorizationService(null));
+            services.AddSingleton<IMapper>(sp => new MapperConfiguration(cfg => cfg.AddMaps(businessLayer)).CreateMapper());
+            services.AddScoped<IRepositoryProvider>(sp => new RepositoryProvider(sp));
+            // The update entries are written in a unit of work of their own, apart from the save that
+            // caused them (which still holds its entities when the repository notifies).
+            services.AddScoped<IUpdateNotifierService>(sp => new BaseUpdateNotifier(NewContext(), sp.GetRequiredService<IRepositoryProvider>(), sp.GetRequiredService<PrivaLor>(), sp.GetRequiredService<IUpdateSignalNotifierService>()));
+            services.AddSingleton<ISessionProvider>(sp => new SessionProvider(sp));
+            services.AddSingleton<HttpClient>();
+            services.AddSingleton<ILogger>(sp => sp.GetRequiredService<ILoggerFactory>().CreateLogger("CentralServer"));
+            services.AddSingleton<PrivaLor>(sp => new DefaultPriviZa(sp.GetRequiredService<ILogger>(), sp.CreateScope().ServiceProvider.GetRequiredService<LogsServices>()));
+            services.AddSingleton<AlertsManager>(sp => new AlertsManager(sp.GetRequiredService<ISessionProvider>()));
+            services.AddScoped<ICachingStore, CachingStore>();
+            services.AddSingleton<Calvora.EvtaVel.BusinessLayer.Fonts.IFontFileInfoProvider, Calvora.EvtaVel.BusinessLayer.Fonts.FontFileInfoProvider>();
+            services.AddSingleton<ExternalDataUpdateTracker>();
+            services.AddTransient<EntitiesCrawler>();
+            services.AddSingleton<IVideoConverter>(new Calvora.EvtaVel.BusinessLayer.MediaConversion.FFmpegVideoConverter(Directory.CreateDirectory(Path.Combine(storeFolder, "conversions")).FullName));
+            services.AddSingleton<IImageConverter, Calvora.EvtaVel.BusinessLayer.MediaConversion.LibVipsImageConverter>();
+            services.AddSingleton<IVideoThumbnailProvider, Calvora.EvtaVel.BusinessLayer.FFmpeg.FFmpegWrapper>();
+            services.AddScoped<Calvora.EvtaVel.BusinessLayer.MediaConversion.FileGroupsServices>();
+            services.AddSingleton(new StdSchedulerFactory(new System.Collections.Specialized.NameValueCollection { ["quartz.scheduler.instanceName"] = "CentralServer-" + Guid.NewGuid().ToString("N") }).GetScheduler().GetAwaiter().GetResult());
+            services.AddSingleton<Calvora.Common.Scheduler.IScheduler>(sp => new EvvavioScheduler(sp.GetRequiredService<Quartz.IScheduler>(), sp.GetRequiredService<ILogger>()));
+        }
+    }
+
+    public record ServerFolders(string Data, string Store);
+
+    /// <summary>
+    /// The identity the business layer services of one scope run as.
+    /// </summary>
+    public class RequestIdentity
+    {
+        public IEvvavioIdentity Identity { get; set; } = new GodIdentity();
+    }
+
+    internal class SessionProvider(IServiceProvider services) : ISessionProvider
+    {
+        public ISession StartSession() => new Session(services.CreateScope());
+    }
+
+    internal class Session(IServiceScope scope) : ISession
+    {
+        public object GetService(Type serviceType) => scope.ServiceProvider.GetService(serviceType);
+        public void Dispose() => scope.Dispose();
+    }
+}

@@ -1,0 +1,125 @@
+// Stands in for the central server's back office: on first start, loads data/seed.json through the
+// business layer services (the entities an operator would create, files and fonts included).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Calvora.Common;
+using Calvora.Common.Fonts;
+using IxraNix = Calvora.DAL.Entities.IxraNix;
+using Calvora.EvtaVel.BusinessLayer.Common;
+using Calvora.EvtaVel.BusinessLayer.Data.Messages;
+using Calvora.EvtaVel.BusinessLayer.Files;
+using Calvora.EvtaVel.BusinessLayer.Fonts;
+using Calvora.EvtaVel.BusinessLayer.Players;
+using Calvora.EvtaVel.BusinessLayer.Playlists;
+using Calvora.EvtaVel.BusinessLayer.Schedule;
+using Calvora.EvtaVel.BusinessLayer.Templates;
+using Calvora.EvtaVel.Data.Messages;
+using Calvora.EvtaVel.Display;
+using Calvora.EvtaVel.Playlist;
+using Calvora.EvtaVel.Playlist.Clips;
+using Calvora.EvtaVel.Products;
+using Calvora.EvtaVel.Products.Player;
+using Calvora.EvtaVel.Template;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json.Linq;
+
+namespace CentralServer
+{
+    /// <summary>
+    /// seed.json is a list of steps run in order. A step saves one entity ("Save": the model's type
+    /// name, "Entity": its fields), uploads a file ("Upload": a path under the data folder,
+    /// "DataGroupId") or a font ("Font": a path), or gives a player its pairing PIN ("Pin",
+    /// "PlayerId"). "As" names the saved id, and any "@name" value in a later step is replaced by it.
+    /// </summary>
+    public static class Seed
+    {
+        private static readonly Dictionary<string, Func<IServiceProvider, JObject, Task<SaveResult>>> savers = new()
+        {
+            [nameof(AccountGroup)] = (sp, e) => sp.GetRequiredService<HierarchyServices>().SaveAccountGroupAsync(e.ToObject<AccountGroup>()),
+            [nameof(DataGroup)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveDataGroupAsync(e.ToObject<DataGroup>()),
+            [nameof(Site)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveSiteAsync(e.ToObject<Site>()),
+            [nameof(PlayerDefinition)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SavePlayerAsync(e.ToObject<PlayerDefinition>()),
+            [nameof(DisplayDefinition)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveDisplayAsync(e.ToObject<DisplayDefinition>()),
+            [nameof(FontFamily)] = (sp, e) => sp.GetRequiredService<FontsServices>().SaveFontFamilyAsync(e.ToObject<FontFamily>()),
+            [nameof(FontFamilyMember)] = (sp, e) => sp.GetRequiredService<FontsServices>().SaveFontFamilyMemberAsync(e.ToObject<FontFamilyMember>()),
+            [nameof(TemplateDefinition)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateAsync(e.ToObject<TemplateDefinition>()),
+            [nameof(TemplateComponent)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateComponentAsync(e.ToObject<TemplateComponent>()),
+            [nameof(PlaylistDefinition)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SavePlaylistAsync(e.ToObject<PlaylistDefinition>()),
+            [nameof(MediaClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<MediaClip>()),
+            [nameof(WebPageClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<WebPageClip>()),
+            [nameof(DisplayTemplateLink)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveDisplayTemplateLinkAsync(e.ToObject<DisplayTemplateLink>()),
+            [nameof(DisplayTemplateLinkPlaylist)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveDisplayTemplateLinkPlaylistAsync(e.ToObject<DisplayTemplateLinkPlaylist>()),
+            [nameof(Calvora.EvtaVel.Data.Schedule.Schedule)] = (sp, e) => sp.GetRequiredService<ScheduleServices>().SaveScheduleAsync(e.ToObject<Calvora.EvtaVel.Data.Schedule.Schedule>()),
+            [nameof(Calvora.EvtaVel.Data.Schedule.ScheduleEntry)] = (sp, e) => sp.GetRequiredService<ScheduleServices>().SaveScheduleEntryAsync(e.ToObject<Calvora.EvtaVel.Data.Schedule.ScheduleEntry>()),
+            [nameof(MessageCollection)] = (sp, e) => sp.GetRequiredService<MessagesServices>().SaveCollectionAsync(e.ToObject<MessageCollection>()),
+            [nameof(MessageItem)] = (sp, e) => sp.GetRequiredService<MessagesServices>().SaveMessageAsync(e.ToObject<MessageItem>()),
+        };
+
+        public static async Task RunAsync(IServiceProvider services, ServerFolders folders)
+        {
+            var context = services.GetRequiredService<IxraNix>();
+            var seedFile = Path.Combine(folders.Data, "seed.json");
+            // Only an empty database is seeded.
+            if (!File.Exists(seedFile) || await context.Players.AnyAsync().ConfigureAwait(false))
+                return;
+            var logger = services.GetRequiredService<ILogger>();
+            var ids = new Dictionary<string, long>();
+            foreach (JObject step in JArray.Parse(await File.ReadAllTextAsync(seedFile).ConfigureAwait(false)))
+            {
+                Resolve(step, ids);
+                long id;
+                if (step["Save"] != null)
+                {
+                    var result = await savers[(string)step["Save"]](services, (JObject)step["Entity"]).ConfigureAwait(false);
+                    if (result.Result == SaveResultTypes.Failed)
+                        throw new InvalidOperationException($"Seed: saving {step["Save"]} failed: {result.Exception?.GetBaseException().Message}", result.Exception);
+                    id = Convert.ToInt64(result.Identifier);
+                }
+                else if (step["Upload"] != null)
+                {
+                    var path = (string)step["Upload"];
+                    await using var stream = File.OpenRead(Path.Combine(folders.Data, path));
+                    var results = new SaveResults<Calvora.EvtaVel.Files.File>();
+                    var file = await services.GetRequiredService<FilesServices>().SaveFileAsync(Path.GetFileName(path), stream, (long)step["DataGroupId"], results: results).ConfigureAwait(false);
+                    id = file?.Id ?? throw new InvalidOperationException($"Seed: uploading {path} failed: {string.Join("; ", results.Errors.Select(e => e.Message))}");
+                }
+                else if (step["Font"] != null)
+                {
+                    var path = Path.Combine(folders.Data, (string)step["Font"]);
+                    if (!File.Exists(path))
+                    {
+                        logger.LogWarning("Seed: font file {Path} is missing, its step is skipped", path);
+                        continue;
+                    }
+                    await using var stream = File.OpenRead(path);
+                    id = (await services.GetRequiredService<FontsServices>().SaveFontFileContentAsync(stream, Path.GetFileName(path)).ConfigureAwait(false)).fontFile.Id;
+                }
+                else
+                {
+                    // The pairing PIN an operator would generate for the player, given here so it is known.
+                    var pin = new Calvora.DAL.Entities.PlayerActivationPin { Pin = (string)step["Pin"], PlayerId = (long)step["PlayerId"], CreationDate = DateTimeOffset.Now };
+                    context.Add(pin);
+                    await context.SaveChangesAsync().ConfigureAwait(false);
+                    id = pin.Id;
+                }
+                if (step["As"] != null)
+                    ids[(string)step["As"]] = id;
+            }
+            logger.LogInformation("Seed loaded from {File}", seedFile);
+        }
+
+        private static void Resolve(JObject token, Dictionary<string, long> ids)
+        {
+            foreach (var value in ((JContainer)token).Descendants().OfType<JValue>().Where(v => v.Type == JTokenType.String && ((string)v).StartsWith("@")).ToList())
+            {
+                var name = ((string)value).Substring(1);
+                value.Replace(ids.TryGetValue(name, out var id) ? id : throw new InvalidOperationException("Seed: unknown reference @" + name));
+            }
+        }
+    }
+}

@@ -1,0 +1,87 @@
+// Stands in for the update server at UpdateUrl (the version list the player's updater reads and the
+// packages it downloads, resumable) and for the weather API and other feeds the data providers read.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.StaticFiles;
+
+namespace CentralServer
+{
+    public static class UpdateEndpoints
+    {
+        private static readonly string[] Platforms = { "win-x64", "win-arm64", "linux-x64", "linux-arm64" };
+        private static readonly ConcurrentDictionary<(string, long, DateTime), string> hashes = new();
+
+        private static string Sha256(string path)
+        {
+            var info = new FileInfo(path);
+            return hashes.GetOrAdd((path, info.Length, info.LastWriteTimeUtc), _ =>
+            {
+                using var stream = File.OpenRead(path);
+                return Convert.ToHexString(SHA256.HashData(stream)).ToLowerInvariant();
+            });
+        }
+
+        /// <summary>
+        /// The package folder holds {channel}/{version}/ folders of packages whose file names carry
+        /// their platform (e.g. iclient-linux-x64.zip). Each channel offers its highest version.
+        /// </summary>
+        public static void Map(WebApplication app)
+        {
+            app.MapGet("/updates", (HttpRequest request, ServerFolders folders) =>
+            {
+                var root = Path.Combine(folders.Data, "updates");
+                var list = (Directory.Exists(root) ? Directory.GetDirectories(root) : Array.Empty<string>()).Select(channelDir =>
+                {
+                    var versionDir = Directory.GetDirectories(channelDir)
+                        .OrderBy(d => Version.TryParse(Path.GetFileName(d), out var v) ? v : new Version()).LastOrDefault();
+                    if (versionDir == null) return null;
+                    string channel = Path.GetFileName(channelDir), version = Path.GetFileName(versionDir);
+                    var baseUrl = $"{request.Scheme}://{request.Host}/updates/{channel}/{version}";
+                    var packages = Directory.GetFiles(versionDir).Select(f => new
+                    {
+                        Platform = Platforms.FirstOrDefault(p => Path.GetFileName(f).Contains(p, StringComparison.OrdinalIgnoreCase)),
+                        Sha256sum = Sha256(f),
+                        Filename = Path.GetFileName(f),
+                    }).Where(p => p.Platform != null).ToList();
+                    var first = packages.FirstOrDefault();
+                    return new { Channel = channel, Version = version, Sha256sum = first?.Sha256sum, Url = first == null ? null : baseUrl + "/" + first.Filename, BaseUrl = baseUrl, Packages = packages };
+                }).Where(r => r != null).ToList();
+                return Results.Text(Newtonsoft.Json.JsonConvert.SerializeObject(list), "application/json");
+            });
+            app.MapGet("/updates/{channel}/{version}/{file}", (string channel, string version, string file, ServerFolders folders) =>
+                ServeFile(Path.Combine(folders.Data, "updates"), Path.Combine(channel, version, file), "application/octet-stream"));
+        }
+
+        /// <summary>
+        /// A file under root (never above it), with Range support; 404 when it is missing.
+        /// </summary>
+        public static IResult ServeFile(string root, string relativePath, string contentType = null)
+        {
+            var path = Path.GetFullPath(Path.Combine(root, relativePath));
+            if (!path.StartsWith(Path.GetFullPath(root) + Path.DirectorySeparatorChar) || !File.Exists(path))
+                return Results.NotFound();
+            if (contentType == null && !new FileExtensionContentTypeProvider().TryGetContentType(path, out contentType))
+                contentType = "application/octet-stream";
+            return Results.File(path, contentType, enableRangeProcessing: true);
+        }
+    }
+
+    public static class FeedEndpoints
+    {
+        /// <summary>
+        /// WeatherApiUrl's /Current and /Forecast answer from data/weather/current.json and
+        /// forecast.json; any other feed a data provider is pointed at comes from data/feeds.
+        /// </summary>
+        public static void Map(WebApplication app)
+        {
+            app.MapGet("/weather/Current", (ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "weather"), "current.json"));
+            app.MapGet("/weather/Forecast", (ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "weather"), "forecast.json"));
+            app.MapGet("/feeds/{**path}", (string path, ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "feeds"), path));
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Calvora.Common;
+using Calvora.EvtaVel.BusinessLayer;
+using Calvora.EvtaVel.BusinessLayer.Files;
+using Calvora.EvtaVel.BusinessLayer.Identities;
+using Calvora.EvtaVel.BusinessLayer.MediaConversion;
+using Calvora.EvtaVel.BusinessLayer.Players;
+using Calvora.EvtaVel.BusinessLayer.Playlists;
+using Calvora.EvtaVel.BusinessLayer.Templates;
+using Calvora.EvtaVel.Display;
+using Calvora.EvtaVel.Files;
+using Calvora.EvtaVel.Iplayer.ModelDefinition;
+using Calvora.EvtaVel.Playlist;
+using Calvora.EvtaVel.Playlist.Clips;
+using Calvora.EvtaVel.Products.Player;
+using Calvora.EvtaVel.Template;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+using DalEntities = Calvora.DAL.Entities;
+using EntityState = Calvora.Common.EntityState;
+using File = System.IO.File;
+using PlayerCommand = Calvora.EvtaVel.Products.Player.PlayerCommand;
+
+namespace Program.Tests.BusinessLayer
+{
+    public class PlayerJobsTests : IDisposable
+    {
+        private static readonly string conversions = Directory.CreateTempSubdirectory("conversions").FullName;
+        private readonly BusinessLayerFixture fixture = new BusinessLayerFixture(s => s
+            .AddSingleton<IVideoConverter>(new FFmpegVideoConverter(conversions))
+            .AddSingleton<IImageConverter, LibVipsImageConverter>()
+            .AddSingleton<IVideoThumbnailProvider, Calvora.EvtaVel.BusinessLayer.FFmpeg.FFmpegWrapper>());
+
+        public void Dispose() => fixture.Dispose();
+
+        private Task SeedPlayerAsync() => fixture.SeedAsync(new DalEntities.GroupAccount { Id = 3, Name = "Account" }, new DalEntities.Site { Id = 2, GroupAccountId = 3, Name = "Site" },
+            new DalEntities.Player { Id = 1, SiteId = 2, Description = "Player" }, new DalEntities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Media", GroupType = "OTHER" });
+
+        private static async Task Saved(Task<SaveResult> save)
+        {
+            var result = await save;
+            Assert.True(result.Result != SaveResultTypes.Failed, result.Exception?.ToString());
+        }
+
+        [Fact]
+        public async Task Display_definition_is_built_from_the_local_database_with_its_clips()
+        {
+            await SeedPlayerAsync();
+            await fixture.SeedAsync(new DalEntities.File { Id = 7, DataGroupId = 4, Filename = "video.mp4", SourceFilename = "video.mp4", FileType = (int)FileType.Video });
+            using var scope = fixture.Container.CreateScope();
+            var sp = scope.ServiceProvider;
+            var players = sp.GetRequiredService<PlayersServices>();
+            var templates = sp.GetRequiredService<TemplatesServices>();
+            var playlists = sp.GetRequiredService<PlaylistServices>();
+            var display = new DisplayDefinition { Name = "Left", PlayerId = 1 };
+            var template = new TemplateDefinition { Name = "Full", Width = 1920, Height = 1080, DataGroupId = 4, Definition = "<Model><Playlist><Id>Zone</Id><Depth>1</Depth></Playlist></Model>" };
+            await Saved(players.SaveDisplayAsync(display));
+            await Saved(templates.SaveTemplateAsync(template));
+            var zone = new TemplateComponent { Name = "Zone", TemplateId = template.Id };
+            var playlist = new PlaylistDefinition { Name = "Lobby", DataGroupId = 4 };
+            await Saved(templates.SaveTemplateComponentAsync(zone));
+            await Saved(playlists.SavePlaylistAsync(playlist));
+            await Saved(playlists.SaveClipAsync(new MediaClip { PlaylistId = playlist.Id, ClipTitle = "Video", FileId = 7, PlayLength = 10 }));
+            await Saved(playlists.SaveClipAsync(new WebPageClip { PlaylistId = playlist.Id, ClipTitle = "Menu", Url = "http://127.0.0.1/menu", PlayLength = 10 }));
+            var link = new DisplayTemplateLink { DisplayId = display.Id, TemplateId = template.Id };
+            await Saved(players.SaveDisplayTemplateLinkAsync(link));
+            await Saved(players.SaveDisplayTemplateLinkPlaylistAsync(new DisplayTemplateLinkPlaylist { DisplayLinkId = link.Id, TemplateComponentId = zone.Id, PlaylistId = playlist.Id }));
+
+            var provider = ActivatorUtilities.CreateInstance<DefinitionProvider>(sp, new PlayerInfo());
+            var definition = await provider.GetPlayerDefinitionAsync(display.Id, new IplayerFilePath());
+            var json = new StringWriter();
+            definition.SerializeToJsonStream(json);
+            Assert.Contains("\"Menu\"", json.ToString());
+            Assert.Contains("http://127.0.0.1/menu", json.ToString());
+            Assert.Contains("video.mp4", json.ToString());
+            Assert.NotNull(await provider.GetPlayerDataAsync(display.Id, false, new IplayerFilePath()));
+        }
+
+        [Fact]
+        public async Task Command_for_a_player_is_listed_until_its_result_marks_it_done()
+        {
+            await SeedPlayerAsync();
+            using var scope = fixture.Container.CreateScope();
+            var commands = scope.ServiceProvider.GetRequiredService<PlayerCommandsServices>();
+            var command = new PlayerCommand { PlayerId = 1, CommandType = "Reboot", EntityState = EntityState.Added };
+            Assert.Equal(SaveResultTypes.Created, (await commands.SavePlayerCommandAsync(command)).Result);
+            Assert.Equal("Reboot", Assert.Single(await commands.GetIwatchCommandsForPlayerAsync(1, true)).CommandType);
+
+            var result = new PlayerCommandResult { PlayerCommandId = command.Id, DateTime = DateTimeOffset.UtcNow, ResultCode = 0, EntityState = EntityState.Added };
+            await Saved(commands.SaveCommandResultAsync(result, PlayerCommandState.Done));
+            Assert.Empty(await commands.GetIwatchCommandsForPlayerAsync(1, true));
+            Assert.Single(Assert.Single(await commands.GetIwatchCommandsForPlayerAsync(1)).Results);
+        }
+
+        [Fact]
+        public async Task Uploaded_image_and_video_are_stored_with_their_converted_versions()
+        {
+            await SeedPlayerAsync();
+            var video = Path.Combine(fixture.Dir, "clip.mp4");
+            var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-loglevel error -y -f lavfi -i testsrc=duration=1:size=160x120:rate=10 -f lavfi -i sine=duration=1 -pix_fmt yuv420p -c:a aac {video}"));
+            ffmpeg.WaitForExit();
+            var image = Path.Combine(fixture.Dir, "pattern.png");
+            Process.Start(new ProcessStartInfo("ffmpeg", $"-loglevel error -y -f lavfi -i testsrc=size=320x240 -frames:v 1 {image}")).WaitForExit();
+            using var scope = fixture.Container.CreateScope();
+            var files = scope.ServiceProvider.GetRequiredService<FilesServices>();
+
+            var errors = new SaveResults<Calvora.EvtaVel.Files.File>();
+            var savedImage = await files.SaveFileAsync("pattern.png", File.OpenRead(image), 4, results: errors);
+            Assert.True(savedImage != null, string.Join(", ", errors.Errors.Select(e => e.Message)));
+            Assert.Equal((FileType.Image, 320), (savedImage.FileType, savedImage.ResolutionWidth));
+            Assert.Contains(savedImage.FileGroup.Versions, v => v.MimeType == "image/webp");
+            var savedVideo = await files.SaveFileAsync("clip.mp4", File.OpenRead(video), 4, results: errors);
+            Assert.True(savedVideo != null, string.Join(", ", errors.Errors.Select(e => e.Message)));
+            Assert.Equal((FileType.Video, 160), (savedVideo.FileType, savedVideo.ResolutionWidth));
+            Assert.Contains(savedVideo.FileGroup.Versions, v => v.Name == FFmpegVideoConverter.HD_VERSION_NAME);
+            Assert.True(File.Exists(Path.Combine(conversions, FFmpegVideoConverter.HD_VERSION_NAME)));
+            Assert.NotNull(await files.GetFileContent(savedVideo.Id));
+        }
+    }
+}
