@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Calvora.Common;
+using Calvora.Common.DataHandler;
 using Calvora.Common.Fonts;
 using IxraNix = Calvora.DAL.Entities.IxraNix;
 using Calvora.EvtaVel.BusinessLayer.Common;
@@ -44,6 +45,7 @@ namespace CentralServer
             [nameof(DataGroup)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveDataGroupAsync(e.ToObject<DataGroup>()),
             [nameof(Site)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveSiteAsync(e.ToObject<Site>()),
             [nameof(PlayerDefinition)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SavePlayerAsync(e.ToObject<PlayerDefinition>()),
+            [nameof(IwatchPlayerConfig)] = (sp, e) => sp.GetRequiredService<IRepositoryProvider>().GetRepository(typeof(IwatchPlayerConfig)).PersistAsync(e.ToObject<IwatchPlayerConfig>()),
             [nameof(DisplayDefinition)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveDisplayAsync(e.ToObject<DisplayDefinition>()),
             [nameof(FontFamily)] = (sp, e) => sp.GetRequiredService<FontsServices>().SaveFontFamilyAsync(e.ToObject<FontFamily>()),
             [nameof(FontFamilyMember)] = (sp, e) => sp.GetRequiredService<FontsServices>().SaveFontFamilyMemberAsync(e.ToObject<FontFamilyMember>()),

@@ -91,6 +91,15 @@ namespace Program.Tests.CentralServer
         }
 
         [Fact]
+        public async Task Iwatch_reads_its_configuration_and_open_commands()
+        {
+            var players = new PlayersClient(server.Url, server.Api);
+            Assert.Equal(60, (await players.GetPlayerIwatchConfigAsync(server.Login.PlayerId)).CommandsInterval);
+            // Without results, the newest result of each command comes from the OPENJSON query.
+            Assert.Empty(await players.GetPlayercommandsAsync(server.Login.PlayerId, true, false));
+        }
+
+        [Fact]
         public async Task Display_link_leads_to_the_playlist_clips_and_the_converted_files()
         {
             var displaysClient = new DisplaysClient(server.Url, server.Api);

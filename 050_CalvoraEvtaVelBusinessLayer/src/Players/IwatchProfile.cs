@@ -43,6 +43,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 .ForMember(dest => dest.PlayerCommandsResults, opts => opts.MapFrom(s => s.Results))
                 .ForMember(dest => dest.State, opts => opts.MapFrom(s => (int)s.CommandState))
                 .PreserveReferences();
+
+            // The config shares its id with the player; the player itself is not mapped.
+            CreateMap<Calvora.DAL.Entities.IwatchPlayerConfig, Calvora.EvtaVel.Products.Player.IwatchPlayerConfig>()
+                .ForMember(dest => dest.Player, opts => opts.Ignore())
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntityWithDates, Calvora.DAL.INorleTroEntityWithDates>();
         }
 
     }

@@ -61,7 +61,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                            opts => opts.MapFrom(src => src.DisplayMonitoringConfiguration as Calvora.EvtaVel.Display.Watchdog.DisplayConfigWatchdog))
                 .ForMember(opts => opts.DisplayMode, opts => opts.MapFrom(src => (byte)src.DisplayMode))
                 .ForMember(opts => opts.FocusMode, opts => opts.MapFrom(src => (byte)src.FocusMode))
-                .ForMember(opts => opts.ScenarioId, opts => opts.MapFrom(src => src.ScenarioId > 0L ? src.ScenarioId : (long?)null));
+                .ForMember(opts => opts.ScenarioId, opts => opts.MapFrom(src => src.ScenarioId > 0L ? src.ScenarioId : (long?)null))
+                .ForMember(opts => opts.PlayerDisplayTemplates, opts => opts.MapFrom(src => src.TemplateLinks));
 
             // Schedules are taken from the linked recurrence-option rows.
             CreateMap<PlayerDisplayTemplate, DisplayTemplateLink>()
@@ -77,7 +78,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                .ForMember(opts => opts.MotionDetectionComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.MotionDetection)))
                .ForMember(opts => opts.TextToSpeechComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.TextToSpeech)))
                .ForMember(opts => opts.TransportComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.Transport)))
-               .ForMember(opts => opts.TransitionType, src => src.MapFrom(src => (byte?)src.TransitionType));
+               .ForMember(opts => opts.TransitionType, src => src.MapFrom(src => (byte?)src.TransitionType))
+               .ForMember(opts => opts.DisplayPlaylistsZones, src => src.MapFrom(src => src.Playlists));
 
             // A zone stores its display link under DisplayId.
             CreateMap<DisplayPlaylistZone, DisplayTemplateLinkPlaylist>()

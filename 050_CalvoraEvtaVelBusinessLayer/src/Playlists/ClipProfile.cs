@@ -98,7 +98,6 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<Clips.WebPageClip, PlaylistElement>().ForMember(d => d.WebPageClip, opts => opts.MapFrom(src => src));
             Row<Clips.MediaClip, FileClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
-                .ForMember(d => d.File, opts => opts.Ignore())
                 .ReverseMap()
                 .ForMember(d => d.FileStatus, opts => opts.MapFrom(src => (Calvora.EvtaVel.Files.FileStatus)src.File.Status));
             Row<Clips.MessageClip, Dal.MessageClip>()
