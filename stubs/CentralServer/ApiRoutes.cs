@@ -17,10 +17,14 @@ using Calvora.EvtaVel.BusinessLayer.Fonts;
 using Calvora.EvtaVel.BusinessLayer.Player.Display;
 using Calvora.EvtaVel.BusinessLayer.Players;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
+using Calvora.EvtaVel.BusinessLayer.RealEstate;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Members;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Transactions;
 using Calvora.EvtaVel.BusinessLayer.Schedule;
 using Calvora.EvtaVel.BusinessLayer.Templates;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Messages;
+using Calvora.EvtaVel.Data.RealEstate;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.Data.Weather;
@@ -98,6 +102,7 @@ namespace CentralServer
             var api = app.MapGroup("/api").AddEndpointFilter(Guard);
             MapPlayers(api);
             MapDisplays(api);
+            MapRealEstate(api);
             MapContent(api);
             MapPlaylistsAndTemplates(api);
             MapData(api);
@@ -174,12 +179,25 @@ namespace CentralServer
             api.MapGet("components/texttospeech/{id:long}", (long id, PlayersServices s) => Json(s.GetTextToSpeechComponentConfigurationAsync(id)));
             api.MapGet("components/transport/{id:long}", (long id, PlayersServices s) => Json(s.GetTransportComponentConfigurationAsync(id)));
             api.MapGet("components/web/{id:long}", (long id, PlayersServices s) => Json(s.GetWebComponentConfigurationAsync(id)));
-            // The real-estate business layer (025) is not in the build: its routes answer 501.
-            foreach (var route in new[] { "components/realestate/{id}", "realestate/{**rest}" })
+            api.MapGet("components/realestate/{id:long}", (long id, RealEstateServices s) => Json(s.GetRealEstateComponentConfigurationAsync(id)));
+        }
+
+        private static void MapRealEstate(RouteGroupBuilder api)
+        {
+            api.MapGet("realestate/players/{playerId:long}/group", (long playerId, RealEstateServices s) => Json(s.GetGroupForPlayerAsync(playerId)));
+            api.MapGet("realestate/groups/{id:int}", (int id, RealEstateServices s) => Json(s.GetGroupAsync(id)));
+            api.MapGet("realestate/groups/{id:long}/data", (long id, RealEstateServices s) => Json(s.GetGroupDataByGroupesId(id)));
+            api.MapGet("realestate/groups/{id:long}/firms", (long id, RealEstateServices s) => Json(s.GetGroupFirmsAsync(id)));
+            api.MapGet("realestate/groups/{id:long}/members", (long id, RealEstateServices s) => Json(s.GetGroupMembersAsync(id)));
+            api.MapGet("realestate/groups/{id:long}/offices", (long id, RealEstateServices s) => Json(s.GetGroupOfficesAsync(id)));
+            api.MapGet("realestate/firms/{code}", (string code, RealEstateServices s) => Json(s.GetFirmAsync(code)));
+            api.MapGet("realestate/offices/{code}", (string code, RealEstateServices s) => Json(s.GetOfficeAsync(code)));
+            api.MapGet("realestate/members/{code}", (string code, MembersServices s) => Json(s.GetMemberAsync(code)));
+            api.MapPost("realestate/groups/{groupId:long}/offices/{officeCode}/transactions", async (long groupId, string officeCode, HttpRequest r, ITransactionsProviderFactory f) =>
             {
-                api.MapGet(route, () => Results.StatusCode(StatusCodes.Status501NotImplemented));
-                api.MapPost(route, () => Results.StatusCode(StatusCodes.Status501NotImplemented));
-            }
+                var provider = await f.GetTransactionProviderForGroupAsync(groupId).ConfigureAwait(false);
+                return provider == null ? Results.NotFound() : await Json(provider.GetTransactionsForOfficeAsync(officeCode, await Body<TransactionsProviderRequest>(r)));
+            });
         }
 
         private static void MapContent(RouteGroupBuilder api)

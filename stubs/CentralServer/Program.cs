@@ -20,6 +20,13 @@ using Calvora.EvtaVel.BusinessLayer.Common;
 using Calvora.EvtaVel.BusinessLayer.Configuration;
 using Calvora.EvtaVel.BusinessLayer.Identities;
 using Calvora.EvtaVel.BusinessLayer.Logs;
+using Calvora.EvtaVel.BusinessLayer.RealEstate;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Listings;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Members;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Transactions;
+using Calvora.DAL.RealEstate.Entities;
 using Calvora.EvtaVel.BusinessLayer.MediaConversion;
 using Calvora.EvtaVel.BusinessLayer.Scheduler;
 using Calvora.EvtaVel.BusinessLayer.Scheduler.Job;
@@ -67,6 +74,7 @@ namespace CentralServer
             services.AddSingleton<IUpdateSignalNotifierService, HubSignalNotifier>();
             services.AddScoped<RequestIdentity>();
             AddBusinessLayer(services, storeFolder);
+            AddRealEstate(services, storeFolder, config);
 
             var app = builder.Build();
             app.Services.GetRequiredService<Quartz.IScheduler>().JobFactory = new QuartzJobFactory(app.Services);
@@ -90,6 +98,7 @@ namespace CentralServer
             {
                 var context = scope.ServiceProvider.GetRequiredService<IxraNix>();
                 await context.Database.MigrateAsync().ConfigureAwait(false);
+                await scope.ServiceProvider.GetRequiredService<SyneRioDataContext>().Database.MigrateAsync().ConfigureAwait(false);
                 await Seed.RunAsync(scope.ServiceProvider, app.Services.GetRequiredService<ServerFolders>()).ConfigureAwait(false);
             }
             var scheduler = app.Services.GetRequiredService<Calvora.Common.Scheduler.IScheduler>();
@@ -144,7 +153,7 @@ namespace CentralServer
             services.AddScoped(_ => NewContext());
             services.AddSingleton<IFileStoreManager>(fileStoreManager);
             services.AddSingleton<IAuthorizationService>(new SimpleAuthorizationService(null));
-            services.AddSingleton<IMapper>(sp => new MapperConfiguration(cfg => cfg.AddMaps(businessLayer)).CreateMapper());
+            services.AddSingleton<IMapper>(sp => new MapperConfiguration(cfg => cfg.AddMaps(businessLayer, typeof(RealEstateServices).Assembly)).CreateMapper());
             services.AddScoped<IRepositoryProvider>(sp => new RepositoryProvider(sp));
             // The update entries are written in a unit of work of their own, apart from the save that
             // caused them (which still holds its entities when the repository notifies).
@@ -164,6 +173,27 @@ namespace CentralServer
             services.AddScoped<Calvora.EvtaVel.BusinessLayer.MediaConversion.FileGroupsServices>();
             services.AddSingleton(new StdSchedulerFactory(new System.Collections.Specialized.NameValueCollection { ["quartz.scheduler.instanceName"] = "CentralServer-" + Guid.NewGuid().ToString("N") }).GetScheduler().GetAwaiter().GetResult());
             services.AddSingleton<Calvora.Common.Scheduler.IScheduler>(sp => new EvvavioScheduler(sp.GetRequiredService<Quartz.IScheduler>(), sp.GetRequiredService<ILogger>()));
+        }
+
+        /// <summary>
+        /// The real-estate business layer (025) on its own Sqlite file in the store folder; the
+        /// LoneWolf transactions provider reads its settings from the "Lonewolf" section.
+        /// </summary>
+        private static void AddRealEstate(IServiceCollection services, string storeFolder, IConfiguration config)
+        {
+            RepositoryProvider.AddAssembly(typeof(RealEstateServices).Assembly);
+            var connectionString = "Data Source=" + Path.Combine(storeFolder, "realestate.db");
+            services.AddScoped<SyneRioDataContext>(_ => new SyneRioDataContextSqlite(connectionString));
+            services.AddSingleton(config.GetSection("RealEstate").Get<RealEstateSettings>() ?? new RealEstateSettings());
+            services.AddSingleton(config.GetSection("Lonewolf").Get<LonewolfSettings>() ?? new LonewolfSettings());
+            services.AddScoped<IRealEstateCacheProvider, CacheProvider>();
+            services.AddScoped<MembersServices>();
+            services.AddScoped<ListingsServices>();
+            services.AddScoped<RealEstateServices>();
+            services.AddScoped<IRealEstateServices>(sp => sp.GetRequiredService<RealEstateServices>());
+            services.AddScoped<RealEstateComponentRepository>();
+            services.AddScoped<ITransactionsProviderFactory, TransactionsProviderFactory>();
+            services.AddTransient<LonewolfTransactionsProvider>();
         }
     }
 

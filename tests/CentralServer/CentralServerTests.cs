@@ -137,6 +137,17 @@ namespace Program.Tests.CentralServer
             var updates = await signals.GetEntityUpdatesListAsync(server.Login.PlayerId, ticksSince2020: 0);
             Assert.True(updates.VerificationTimeTicksSince2020 > 0);
         }
+
+        [Fact]
+        public async Task Real_estate_routes_answer_through_the_real_estate_business_layer()
+        {
+            await Program.Tests.RealEstate.RealEstateServicesTests.SeedFirmGroupAsync("Data Source=" + Path.Combine(server.Root, "store", "realestate.db"));
+            var realEstate = new Calvora.Api.Client.RealEstate.RealEstateClient(server.Url, server.Api);
+            Assert.Equal("Maison Realty", (await realEstate.GetFirmAsync("B_F1")).Name);
+            Assert.Equal("B_F1", (await realEstate.GetGroupFirmsAsync(10)).Single().Code);
+            var missing = await Assert.ThrowsAsync<CalvoraApiException>(() => new Calvora.Api.Client.RealEstate.MembersClient(server.Url, server.Api).GetMemberAsync("none"));
+            Assert.Equal(404, missing.StatusCode);
+        }
     }
 
     public class CentralServerUpdateTests
