@@ -30,7 +30,7 @@ namespace Program.Tests.CentralServer
         public PlayerIdentityProviderWithValidation Login { get; private set; }
         public HttpClient Api { get; private set; }
 
-        public async Task InitializeAsync()
+        public virtual async Task InitializeAsync()
         {
             var data = Path.Combine(Root, "data");
             foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data"), "*", SearchOption.AllDirectories))
@@ -40,6 +40,7 @@ namespace Program.Tests.CentralServer
                 File.Copy(file, target);
             }
             App = CentralServerHost.Build(new[] { "--Port=0", "--DataFolder=" + data, "--StoreFolder=" + Path.Combine(Root, "store") });
+            Configure(App);
             await CentralServerHost.InitAsync(App);
             await App.StartAsync();
             Url = App.Urls.First();
@@ -51,7 +52,12 @@ namespace Program.Tests.CentralServer
             Api = new HttpClient(handler);
         }
 
-        public async Task DisposeAsync()
+        /// <summary>
+        /// Runs before the stand-in starts: a fixture may put its own middleware in front.
+        /// </summary>
+        protected virtual void Configure(WebApplication app) { }
+
+        public virtual async Task DisposeAsync()
         {
             await App.StopAsync();
             await App.DisposeAsync();

@@ -1,0 +1,128 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Calvora.EvtaVel.Login.LoginProviders;
+using Microsoft.AspNetCore.Builder;
+using Program.Tests.CentralServer;
+using Xunit;
+
+namespace Program.Tests.Player
+{
+    /// <summary>
+    /// The built player in a folder of its own (hard links to the test output), its settings
+    /// pointing at a paired central server stand-in that can be made unreachable.
+    /// </summary>
+    public class PlayerProgramFixture : CentralServerFixture
+    {
+        public string Folder { get; } = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "iclient-" + Guid.NewGuid().ToString("N")));
+        public volatile bool Down;
+
+        protected override void Configure(WebApplication app) =>
+            app.Use(async (context, next) => { if (Down) context.Abort(); else await next(context); });
+
+        public override async Task InitializeAsync()
+        {
+            await base.InitializeAsync();
+            using (var copy = Process.Start("cp", new[] { "-al", AppContext.BaseDirectory.TrimEnd('/'), Folder }))
+            {
+                copy.WaitForExit();
+                Assert.Equal(0, copy.ExitCode);
+            }
+            var config = Path.Combine(Folder, "iclient.dll.config");
+            var text = File.ReadAllText(config).Replace("http://127.0.0.1:5080", Url);
+            File.Delete(config);
+            File.WriteAllText(config, text);
+            Directory.Delete(Path.Combine(Folder, "data"), true);
+            Directory.CreateDirectory(Path.Combine(Folder, "data"));
+            var token = new PlayerIdentityProviderWithValidation(new HttpClient(), Path.Combine(Folder, "data", "player.json"), Url + "/connect/token", "Calvora.Iclient", "", 300);
+            Assert.True(await token.SetRefreshToken(Login.RefreshToken));
+            Assert.True(token.Persist());
+        }
+
+        /// <summary>
+        /// The player under a virtual X display, as the README starts it.
+        /// </summary>
+        public Process Start(params string[] args)
+        {
+            var info = new ProcessStartInfo("xvfb-run") { WorkingDirectory = Folder, RedirectStandardOutput = true };
+            foreach (var arg in new[] { "-a", Path.Combine(Folder, "iclient") }.Concat(args)) info.ArgumentList.Add(arg);
+            return Process.Start(info);
+        }
+
+        public string Log() => string.Concat(Directory.GetFiles(Path.Combine(Folder, "logs"), "iClient_log-*.txt").Select(file =>
+        {
+            using var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+            return reader.ReadToEnd();
+        }));
+
+        public override async Task DisposeAsync()
+        {
+            await base.DisposeAsync();
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    [Collection("Player")]
+    public class PlayerProgramTests : IClassFixture<PlayerProgramFixture>
+    {
+        private readonly PlayerProgramFixture player;
+
+        public PlayerProgramTests(PlayerProgramFixture player) => this.player = player;
+
+        private static async Task<bool> WaitFor(Func<bool> condition, int seconds)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(seconds); !condition(); await Task.Delay(500))
+                if (DateTime.UtcNow > end) return false;
+            return true;
+        }
+
+        [Fact]
+        public async Task Failed_start_is_retried_then_a_window_per_display_shows_its_pages_from_the_local_server()
+        {
+            player.Down = true;
+            using var process = player.Start();
+            string localServer = null;
+            process.OutputDataReceived += (sender, e) =>
+            {
+                var match = Regex.Match(e.Data ?? "", @"Now listening on: (\S+)");
+                if (match.Success) localServer = match.Groups[1].Value;
+            };
+            process.BeginOutputReadLine();
+            try
+            {
+                Assert.True(await WaitFor(() => Directory.Exists(Path.Combine(player.Folder, "logs")) && player.Log().Contains("Fatal error while starting iClient"), 120));
+                player.Down = false;
+                Assert.True(await WaitFor(() => player.Log().Contains("Display monitor started"), 120), player.Log());
+
+                // The seeded displays are 960x540 side by side: each window takes its display's size.
+                Assert.Equal(2, Regex.Matches(player.Log(), "Setting ClientSize, was: .* to: 960:540").Count);
+                using var client = new HttpClient { BaseAddress = new Uri(localServer) };
+                Assert.Contains("/definition/2", await client.GetStringAsync("/index/2"));
+                Assert.StartsWith("var _localAdapter_playerDefinition = ", await client.GetStringAsync("/definition/1"));
+                Assert.Contains("Lobby playlist", await client.GetStringAsync("/definition/1"));
+                Assert.Contains("\"DisplayName\":\"Left screen\"", await client.GetStringAsync("/data/1"));
+            }
+            finally
+            {
+                // The player first: xvfb-run then reaps it and closes its X server.
+                Process.Start("pkill", new[] { "-KILL", "-P", process.Id.ToString(), "-x", "iclient" }).WaitForExit();
+                process.WaitForExit();
+            }
+        }
+
+        [Fact]
+        public void Login_mode_exits_0_with_the_stored_token_and_starts_nothing_else()
+        {
+            var before = Directory.Exists(Path.Combine(player.Folder, "logs")) ? player.Log().Length : 0;
+            using var process = player.Start("/login");
+
+            Assert.True(process.WaitForExit(120000));
+            Assert.Equal(0, process.ExitCode);
+            Assert.DoesNotContain("Loading extensions", player.Log().Substring(before));
+        }
+    }
+}
