@@ -18,6 +18,12 @@ namespace Calvora.Common
     [CopyRestrictions(CopyRestriction.Never, MappingRestriction.NoRestriction)]
     public abstract class BaseEntity : IBaseEntity
     {
+#if OTHER_VARIANT // the cache of the other variant of GetParent below, built on types this tree lacks; not compiled
+        /// <summary>
+        /// Shared by all instances of a type and safe for concurrent access.
+        /// </summary>
+        private static readonly ConcurrentDictionary<Type, ParentDefinition> typeParentMap = new ConcurrentDictionary<Type, ParentDefinition>();
+#endif
         /// <summary>
         /// The key the services find by its attribute, e.g. to authorize an entity known only by
         /// its foreign key.
@@ -127,6 +133,63 @@ namespace Calvora.Common
             }
         }
 
+#if OTHER_VARIANT // another variant of this method, built on types this tree lacks; not compiled
+        /// <summary>
+        /// ParentColumnValue defaults to "ParentId" unless a ParentKey property renames it.
+        /// InheritanceColumn and ParentValue set the column and take this instance's value.
+        /// </summary>
+        public virtual ParentDefinition GetParent()
+        {
+            var thisType = GetType();
+            if (typeParentMap.TryGetValue(thisType, out var parentCached))
+            {
+                return parentCached;
+            }
+
+            var result = new ParentDefinition { ParentColumnValue = "ParentId" };
+            foreach (PropertyInfo propertyInfo in thisType.GetProperties())
+            {
+                var inheritanceColumnAttribute = (InheritanceColumn)propertyInfo.GetCustomAttributes(typeof(InheritanceColumn), false).FirstOrDefault();
+                if (inheritanceColumnAttribute != null)
+                {
+                    result.ParentTableColumn = inheritanceColumnAttribute.Name;
+                    if (propertyInfo.GetValue(this, null) != null)
+                    {
+                        result.ParentTableColumnValueList = new List<object> { propertyInfo.GetValue(this, null) };
+                    }
+
+                    continue;
+                }
+
+                var parentKeyAttribute = (ParentKey)propertyInfo.GetCustomAttributes(typeof(ParentKey), false).FirstOrDefault();
+                if (parentKeyAttribute != null)
+                {
+                    result.ParentColumnValue = parentKeyAttribute.Name;
+                    continue;
+                }
+
+                var parentValueAttribute = (ParentValue)propertyInfo.GetCustomAttributes(typeof(ParentValue), false).FirstOrDefault();
+                if (parentValueAttribute != null)
+                {
+                    result.ParentTableColumn = parentValueAttribute.Name;
+                    if (propertyInfo.GetValue(this, null) != null)
+                    {
+                        result.ParentTableColumnValueList = new List<object> { propertyInfo.GetValue(this, null) };
+                    }
+                }
+            }
+
+            // Cached only when a column or value was found, so types without them are rescanned on
+            // every call. The cached object, values included, is returned to every instance of the
+            // type.
+            if (!(result.ParentTableColumn == null && result.ParentTableColumnValueList == null))
+            {
+                typeParentMap.AddOrUpdate(thisType, result, (a, b) => result);
+            }
+
+            return result;
+        }
+#else
         /// <summary>
         /// The first Parent or ParentContainer relation, as SharedBaseEntity finds it.
         /// </summary>
@@ -134,6 +197,7 @@ namespace Calvora.Common
         {
             return SharedBaseEntity.GetParent(this);
         }
+#endif
 
         /// <summary>
         /// Maps each entity reached through RelatedEntity and RelatedEntityList properties to the

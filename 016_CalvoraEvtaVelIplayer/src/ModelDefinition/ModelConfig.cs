@@ -112,6 +112,56 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
         /// </summary>
         private string GetScheduleEntryAsString(ScheduleEntry entry, EventSerializer serializer)
         {
+#if OTHER_VARIANT // another variant of this method body, built on Ical.Net 4 members (settable IsAllDay and HasTime, FrequencyType.None, Period(CalDateTime)) that the referenced Ical.Net 5 lacks; not compiled
+            var calendarEvent = new CalendarEvent
+            {
+                DtStart = new CalDateTime(entry.Start),
+                DtEnd = new CalDateTime(entry.End),
+                IsAllDay = entry.IsAllDay
+            };
+
+            if (!string.IsNullOrEmpty(entry.RecurrenceRule))
+            {
+                RecurrencePattern pattern = new(entry.RecurrenceRule);
+                // A rule string that parses to no frequency is dropped, so the event carries no
+                // RRULE rather than an empty one.
+                if (pattern.Frequency != FrequencyType.None)
+                {
+                    calendarEvent.RecurrenceRules = [pattern];
+                }
+            }
+
+            if (!string.IsNullOrEmpty(entry.RecurrenceException))
+            {
+                PeriodList dates = new PeriodList();
+                // Each exception is moved to UTC and cut to its date, and HasTime makes it
+                // serialize as midnight date-time. For example, 01:00 local at UTC+2 is 23:00 UTC
+                // the day before, so the previous day is excluded.
+                foreach (DateTime d in entry.GetRecurrenceException())
+                {
+                    DateTime utc = d.ToUniversalTime();
+                    CalDateTime cal = new CalDateTime(utc.Year, utc.Month, utc.Day)
+                    {
+                        HasTime = true
+                    };
+                    dates.Add(new Period(cal));
+                }
+                // If the exception text yields no dates, no EXDATE is written.
+                if (dates.Count > 0)
+                {
+                    calendarEvent.ExceptionDates = [dates];
+                }
+            }
+
+            // For all-day entries the end is recomputed as exactly one day after the start, so
+            // entry.End is ignored.
+            if (calendarEvent.IsAllDay)
+            {
+                calendarEvent.DtStart.HasTime = true;
+                calendarEvent.DtEnd.HasTime = true;
+                calendarEvent.DtEnd = calendarEvent.DtStart.AddDays(1);
+            }
+#else
             var calendarEvent = new CalendarEvent
             {
                 DtStart = new CalDateTime(entry.Start),
@@ -147,6 +197,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
             {
                 calendarEvent.DtEnd = calendarEvent.DtStart.AddDays(1);
             }
+#endif
             return serializer.SerializeToString(calendarEvent).Replace("BEGIN:VEVENT\r\n", "").Replace("END:VEVENT\r\n", "");
         }
 

@@ -669,5 +669,24 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             return await repo.EndBatch().ConfigureAwait(false);
         }
         #endregion
+
+#if OTHER_VARIANT // another variant of this method, built on types this tree lacks (SuperUser, ForbiddenActionException, GroupAccount.BillingId); not compiled
+        /// <summary>
+        /// Find all account groups that are deleted. Used only in management.
+        /// </summary>
+        public async Task<List<AccountGroupWithChildren>> GetAllDeletedAccountGroupsAsync()
+        {
+            if (!(Identity is SuperUser))
+            {
+                throw new ForbiddenActionException(Identity);
+            }
+
+            return (await _context.GroupAccounts.AsNoTracking()
+                    .Where(g => g.Deleted && g.BillingId != null)
+            .ToListAsync()
+            .ConfigureAwait(false))
+            .Select(g => _mapper.Map<AccountGroupWithChildren>(g)).ToList();
+        }
+#endif
     }
 }

@@ -2,6 +2,17 @@ using AutoMapper;
 using Calvora.DAL.Entities;
 using Calvora.EvtaVel.Data.Directory.Wayfinding;
 using System.Linq;
+#if OTHER_VARIANT // imports of the other variant's maps below: most of these namespaces are in no file of this tree, and Calvora.EvtaVel.Data.Directory would make DirectoryEntry ambiguous here
+using Calvora.EvtaVel.BusinessLayer.Directory.Common;
+using Calvora.EvtaVel.BusinessLayer.MediaConversion.Common;
+using Calvora.EvtaVel.BusinessLayer.VisitorCount.modal;
+using Calvora.EvtaVel.Data.Directory;
+using Calvora.EvtaVel.Data.MediaConversion;
+using Calvora.EvtaVel.Data.TrackingCodes.vue;
+using Calvora.EvtaVel.Data.VisitorCount.vue;
+using System.Text.Json;
+using DirectoryFileMetaData = Calvora.EvtaVel.BusinessLayer.Council.Common.DirectoryFileMetaData;
+#endif
 using DirectoryLocation = Calvora.DAL.Entities.DirectoryLocation;
 namespace Calvora.EvtaVel.BusinessLayer.Directory
 {
@@ -12,6 +23,49 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
     {
         public DirectoryProfile()
         {
+#if OTHER_VARIANT // another variant of these maps, built on types this tree lacks; not compiled
+            CreateMap<DirectoryCategory, DirectoryCategoryDto>();
+            CreateMap<DirectoryCategory, DirectoryCategoryCheckDto>();
+            CreateMap<DirectoryCategory, SettingsDirectoryCategory>();
+            CreateMap<DirectoryCategory, SettingsDirectoryCategoryApp>();
+            CreateMap<DirectoryEntry, DirectoryEntryCheckDto>();
+            CreateMap<DirectoryEntry, SettingsDirectoryEntry>();
+            CreateMap<DirectoryEntry, SettingsDirectoryEntryApp>();
+            CreateMap<CreateSettingsDirectoryCategoryDto, DirectoryCategory>();
+            CreateMap<DirectoryLocation, DirectoryLocationCheckDto>();
+            CreateMap<DirectoryLocation, SettingsDirectoryLocation>();
+            CreateMap<DirectoryLocation, SettingsDirectoryLocationApp>();
+            CreateMap<CreateSettingsDirectoryLocationDto, DirectoryLocation>();
+            CreateMap<DirectoryRoom, DirectoryRoomDto>();
+            CreateMap<CreateSettingsDirectoryRoomDto, DirectoryRoom>();
+            CreateMap<DirectoryRoom, SettingsDirectoryRoom>();
+            CreateMap<DirectoryRoom, SettingsDirectoryRoomApp>();
+            CreateMap<DirectoryEntry, DirectoryEntrySpeedDatingDto>();
+            CreateMap<DirectoryEntry, DirectoryEntryAgendaLiveDto>();
+            CreateMap<DirectoryEntry, DirectoryEntryDto>();
+            CreateMap<DirectoryEntry, DirectoryEntrySkyDataDto>();
+            CreateMap<DirectoryEntry, DirectoryEntryApiDto>();
+            CreateMap<DirectoryEntry, DirectoryEntryLookupDto>();
+            // Both descriptions come from the entry's related category and location records.
+            CreateMap<DirectoryEntry, VisitorSearchResultDto>()
+                .ForMember(dest => dest.categoryDescription, 
+                    opt => opt.MapFrom(src => src.DirectoryCategory.Description.ToString()))
+                .ForMember(dest => dest.locationDescription, 
+                    opt => opt.MapFrom(src => src.DirectoryLocation.Description.ToString()));
+            
+            CreateMap<DirectoryEntry, DirectoryEntryVisitorCountDto>()
+                .ForMember(dest => dest.categoryId, opt => opt.MapFrom(src => src.CategoryId))
+                .ForMember(dest => dest.locationId, opt => opt.MapFrom(src => src.LocationId))
+                .ForMember(dest => dest.name, opt => opt.MapFrom(src => src.Name));
+            CreateMap<CreateSettingsDirectoryEntryDto, DirectoryEntry>();
+            CreateMap<EditSettingsDirectoryEntryDto, DirectoryEntry>();
+            // List names are cut to their first 25 characters plus "...", while nameLength keeps
+            // the full length. For example, a 30-character name shows as 28 characters with
+            // nameLength 30. Null or empty names pass through unchanged with nameLength 0.
+            CreateMap<DirectoryEntry, DirectoryEntryListDto>()
+                .ForMember(dest => dest.nameLength, opt => opt.MapFrom(src => !string.IsNullOrEmpty(src.Name) ? src.Name.Length : 0))
+                .ForMember(dest => dest.name, opt => opt.MapFrom(src => !string.IsNullOrEmpty(src.Name) && src.Name.Length > 25 ? src.Name.Substring(0, 25) + "..." : src.Name));
+#endif
             // Room ids are flattened from the join rows. A null join collection gives a null list,
             // not an empty one.
             CreateMap<DirectoryFloorPoint, PathPoint>()
@@ -24,6 +78,27 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
             CreateMap<DirectoryEntry, Calvora.EvtaVel.Data.Directory.DirectoryLocation>()
                 .ForMember(dest => dest.OrientationAngle,
                     opt => opt.MapFrom(src => src.DirectoryLocation.OrientationAngle ?? 0.0m));
+#if OTHER_VARIANT // another variant of these maps, built on types this tree lacks; not compiled
+            // Uses the same room-id flattening as PathPoint: a null join collection yields null.
+            CreateMap<DirectoryFloorPoint, RoutePointDto>()
+                .ForMember(dest => dest.directoryRoomIds, opt => opt.MapFrom(src =>
+                    src.DirectoryRoomFloorPoints != null
+                        ? src.DirectoryRoomFloorPoints.Select(d => d.DirectoryRoomId).ToList()
+                        : null))
+                .ReverseMap();
+
+            // MetaData is parsed as JSON with default serializer options. JsonSerializer throws on
+            // a null string or malformed JSON, so one bad record fails the whole mapping.
+            CreateMap<DirectoryFile, SettingsDirectoryFile>()
+                .ForMember(dest => dest.mediaContent, opt => opt.MapFrom(src => JsonSerializer.Deserialize<MediaContentDescriptor>(src.MetaData, (JsonSerializerOptions)null)));
+
+            CreateMap<DirectoryEntry, CreateSettingsDirectoryEntryDto>();
+            // metaData is parsed from the join record's own MetaData with default options, not
+            // from the linked DirectoryFile's. It throws on null or malformed JSON.
+            CreateMap<DirectoryEntryFile, AssetFile>()
+                .ForMember(dest => dest.file, opt => opt.MapFrom(src => src.DirectoryFile))
+                .ForMember(dest => dest.metaData, opt => opt.MapFrom(src => JsonSerializer.Deserialize<DirectoryFileMetaData>(src.MetaData, (JsonSerializerOptions)null)));
+#endif
         }
     }
 }

@@ -447,6 +447,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                     ((DirectoryTenant)directoryEntry).Rooms.Clear();
                     _ = await SaveDirectoryEntryAsync(directoryEntry).ConfigureAwait(false);
                     break;
+#if OTHER_VARIANT // another variant of these cases, built on DirectoryElementType members this tree lacks; not compiled
+                case DirectoryElementType.DirectoryTripAdvisor:
+                    break;
+                case DirectoryElementType.DirectoryWeather:
+                    // Nothing to do there
+                    break;
+#endif
             }
             
             // The final delete uses the id-only stub that was checked at the start.

@@ -405,6 +405,11 @@ public abstract class IdentityWithHandlers : BaseIdentity, IHandlerFactory
                 case Common.DataGroupType.playlists:
                     hasPermission = CheckPermission("Playlists.CreateFolders", requirement);
                     break;
+#if OTHER_VARIANT // another variant's group type; DataGroupType here has no PlaylistAccess
+                case Common.DataGroupType.PlaylistAccess:
+                    hasPermission = CheckPermission("Playlists.ManagePlaylistAccess", requirement);
+                    break;
+#endif
                 case Common.DataGroupType.scenarios:
                     hasPermission = CheckPermission("Playlists.DisplayScenarioManagement", requirement);
                     break;

@@ -158,6 +158,72 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
             return mappedDisplays;
         }
+#if OTHER_VARIANT // a repeat of GetPlayerAsync in PlayersServices.7.cs; one copy is built
+        public async Task<PlayerDefinition> GetPlayerAsync(long playerId, bool includeDisplays = false, bool includeMaintenances = false, bool includeSpecs = false, bool includeThresholdsConfiguration = false, bool includeSite = false)
+        {
+            var mappedPlayer = await _repositoryProvider.GetRepository(typeof(PlayerDefinition))
+                .GetAsync(id: playerId).ConfigureAwait(false) as PlayerDefinition;
+
+            if (mappedPlayer is not null)
+            {
+                await CheckAccessToEntityAsync(mappedPlayer, Operations.Read).ConfigureAwait(false);
+            }
+
+            if (includeDisplays)
+            {
+                var mappedDisplays = (await _repositoryProvider
+                    .GetRepositoryRelated(typeof(PlayerDefinition), typeof(List<DisplayDefinition>))
+                    .GetAsync(id: playerId).ConfigureAwait(false) as IEnumerable<DisplayDefinition>).ToList();
+
+                if (mappedPlayer is not null)
+                {
+                    mappedPlayer.Displays = mappedDisplays;
+                }
+            }
+
+            if (includeSite)
+            {
+                var site = await GetSiteByPlayerAsync(playerId).ConfigureAwait(false);
+                if (mappedPlayer is not null)
+                {
+                    mappedPlayer.Site = site;
+                    mappedPlayer.SiteId = site?.Id;
+                }
+            }
+
+            if (includeMaintenances)
+            {
+                await SetPlayerMaintenancesAsync(mappedPlayer).ConfigureAwait(false);
+            }
+
+            if (includeSpecs)
+            {
+                var specs = _mapper.Map<PlayerAdvanceDetails>(await _context.PlayerAdvanceDetails
+                    .Where(d => d.PlayerId == playerId)
+                    .FirstOrDefaultAsync().ConfigureAwait(false));
+
+                if (mappedPlayer is not null)
+                {
+                    mappedPlayer.Specs = specs;
+                    mappedPlayer.PotentialUpgradeDate = specs?.PotentialUpgradeDate;
+                }
+            }
+
+            if (includeThresholdsConfiguration)
+            {
+                var thresholdsConfig = _mapper.Map<PlayerThresholdsConfiguration>(await _context.PlayerThresholdsConfigurations
+                    .Where(d => d.PlayerId == playerId)
+                    .FirstOrDefaultAsync().ConfigureAwait(false));
+
+                if (mappedPlayer is not null)
+                {
+                    mappedPlayer.ThresholdsConfig = thresholdsConfig;
+                }
+            }
+
+            return mappedPlayer;
+        }
+#endif
         public async Task<List<PlayerDefinition>> GetPlayersByAccountGroupAsync(long accountId)
         {
             var allChildAccountGroups = await HierarchyUtils.GetAllPlayersBelowAccountGroupAsync(Identity, _context, _mapper, accountId).ConfigureAwait(false);

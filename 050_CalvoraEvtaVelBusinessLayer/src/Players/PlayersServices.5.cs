@@ -29,6 +29,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 {
     public partial class PlayersServices : EvvavioBaseServices
     {
+#if OTHER_VARIANT // a repeat of _playlistServices in PlayersServices.cs; one copy is built
+        public Calvora.EvtaVel.BusinessLayer.Playlists.PlaylistServices _playlistServices
+        {
+            get;
+        }
+#endif
 
         public async Task<SaveResult> SaveTransportComponentAsync(TransportComponent directoryComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
@@ -118,8 +124,51 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             return new PlayerActivationPinResult(false, "ERR_INVALID_SERIAL: failed to validate serial");
         }
 
+#if OTHER_VARIANT // a repeat of ActivatePlayerAsync in PlayersServices.6.cs; one copy is built
+        private async Task<string> ActivatePlayerAsync(long playerId)
+        {
+            PlayerConfiguration configuration = await _context.PlayerConfiguration.FirstOrDefaultAsync(pc => pc.PlayerId == playerId).ConfigureAwait(false);
+
+            if(configuration == null)
+            {
+                configuration = new PlayerConfiguration()
+                {
+                    PlayerId = playerId
+                };
+
+                _context.PlayerConfiguration.Add(configuration);
+                await _context.SaveChangesAsync();
+            }
+
+            configuration.ActivationDateTime = new DateTimeOffset?(DateTimeOffset.Now);
+            await _context.SaveChangesAsync().ConfigureAwait(false);
+
+            return "SUCCESS";
+        }
+#endif
 
 
+#if OTHER_VARIANT // another variant of this method, built on members this tree lacks; not compiled
+        /// <summary>
+        /// Validates and registers a display preview link
+        /// </summary>
+        /// <param name="identifier">The link id</param>
+        internal async Task<PlayerActivationLinkResult> _ValidatePreviewLinkAsync(string identifier, string linkType)
+        {
+            string trimmedGuid = identifier.Replace("-", "").ToLower();
+
+            PlayerDisplayPreviewLink dbLink = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<PlayerDisplayPreviewLink>((IQueryable<PlayerDisplayPreviewLink>)this._context.PlayerDisplayPreviewLinks, (Expression<Func<PlayerDisplayPreviewLink, bool>>)(p => p.Guid == trimmedGuid), new CancellationToken()).ConfigureAwait(false);
+            if (dbLink == null)
+                return new PlayerActivationLinkResult(false, "ERR_INVALID_LINK: Invalid link");
+
+            if (!string.IsNullOrEmpty(linkType) && dbLink.Platform != linkType)
+                return new PlayerActivationLinkResult(false, "ERR_INVALID_LINK_TYPE: Invalid link type");
+
+            dbLink.LastUsedDate = new DateTimeOffset?(DateTimeOffset.Now);
+            await this._context.SaveChangesAsync(new CancellationToken()).ConfigureAwait(false);
+            return new PlayerActivationLinkResult(true, dbLink.PlayerDisplay.PlayerId);
+        }
+#endif
 
         /// <summary>
         /// Gets the player id from guid on new id link

@@ -385,6 +385,26 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
       // date, then .txt.
       var serverLogFile = $"players/{playerId}/{type}/{date:yyyyMMdd}.txt";
       var container = await _fileStoreManager.GetContainerByName(FileStoreBaseContainersName.LogFiles).ConfigureAwait(false);
+#if OTHER_VARIANT // another variant of this block, built on file-store members this tree lacks (GetFile, CreateFile, SetMetadataValue, CloseAsync); not compiled
+      var file = container.GetFile(serverLogFile);
+      // Uploads for the same player, type and day always target the same file.
+      if (file == null)
+      {
+        file = container.CreateFile(serverLogFile);
+      }
+
+      file.ContentType = "text/plain";
+      if (inputContentEncoding != null)
+      {
+        // The encoding is only recorded as metadata. The bytes are copied as received.
+        file.SetMetadataValue("content-encoding", inputContentEncoding);
+      }
+
+      var stream = await file.GetStreamAsync().ConfigureAwait(false);
+      await fileStream.CopyToAsync(stream).ConfigureAwait(false);
+      await stream.FlushAsync().ConfigureAwait(false);
+      await file.CloseAsync().ConfigureAwait(false);
+#endif
       // Uploads for the same player, type and day always target the same file. The encoding is
       // passed on with the bytes as received.
       await container.UploadStreamAsync(fileStream, serverLogFile, "text/plain", inputContentEncoding).ConfigureAwait(false);

@@ -102,6 +102,62 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             return playerDefinition!;
         }
 
+#if OTHER_VARIANT // another variant of this method, built on members this tree lacks; not compiled
+        public async Task<IEnumerable<Products.Player.PlayerDisplayScreenshot>> GetLatestPlayerDisplaysScreenShotsAsync(List<long> playerIds, int maximum, bool includePlayerNames = false)
+        {
+            List<Products.Player.PlayerDisplayScreenshot> playerDisplayScreenshots = [];
+
+            List<Calvora.DAL.Entities.PlayerDisplayScreenshot> screenshots = await _context.PlayerDisplayScreenshot
+                .Where(p => playerIds.Contains(p.PlayerId))
+                .ToListAsync().ConfigureAwait(false);
+
+            var displays = await base.GetAllDisplayGroupedByPlayer(playerIds).ConfigureAwait(false);
+            var playerInformation = await base.GetMultiplePlayersTimeZoneByDate(playerIds, false, false).ConfigureAwait(false);
+            var latestScreenShotsOrdered = screenshots.OrderByDescending(x => x.LastLogDateTime).ToList();
+            foreach(var item in latestScreenShotsOrdered)
+            {
+                Products.Player.PlayerDisplayScreenshot playerDisplayScreenshot = new();
+                playerDisplayScreenshot.Screenshot = item.ShotPath + item.ShotName;
+                playerDisplayScreenshot.LastLogDateTime = item.LastLogDateTime;
+                playerDisplayScreenshot.IwatchShotPath = item.IwatchShotPath;
+                playerDisplayScreenshot.IwatchShotName = item.IwatchShotName;
+                playerDisplayScreenshot.IwatchThumbnailShotName = item.IwatchThumbnailShotName;
+
+                //include mapping display
+                var dis = displays.Where(x => x.Key == item.PlayerId).FirstOrDefault().Value;
+                playerDisplayScreenshot.Display = _mapper.Map<List<Products.Display.Display>>(dis);
+
+                //include mapping time since updated
+                TimeSpan timeSince = DateTime.Now.ToUniversalTime() - item.LastLogDateTime.ToUniversalTime();
+                playerDisplayScreenshot.TimeSinceUpdated = string.Format("{0}:{1}:{2}", timeSince.Hours + (24 * timeSince.Days), timeSince.Minutes, timeSince.Seconds);
+
+                //include mapping for the player name
+                if(includePlayerNames)
+                {
+                    var playerNameList = new List<string>();
+                    foreach(var d in dis)
+                    {
+                        string playerName = string.Empty;
+                        playerName = await _context.Players.Where(p => p.Id == d.PlayerId).Select(p => p.Name).FirstOrDefaultAsync();
+
+                        if (!string.IsNullOrWhiteSpace(playerName))
+                            playerNameList.Add(playerName);
+                    }
+                    playerDisplayScreenshot.PlayerName = playerNameList;
+                }
+
+                var playerInfo = playerInformation.Where(x => x.Key == item.PlayerId).FirstOrDefault().Value;
+                playerDisplayScreenshot.Status = playerInfo.status;
+                playerDisplayScreenshot.Date = DateTime.Parse(playerInfo.card);
+                playerDisplayScreenshot.PlayerDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now.ToUniversalTime(), playerInfo.timezone);
+                playerDisplayScreenshot.PlayerName = [item.PlayerName];
+
+                playerDisplayScreenshots.Add(playerDisplayScreenshot);
+            }
+
+            return playerDisplayScreenshots.OrderByDescending(x => x.LastLogDateTime).Take(maximum);
+        }
+#endif
         
 
     }

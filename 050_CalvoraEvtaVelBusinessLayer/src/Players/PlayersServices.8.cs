@@ -114,7 +114,10 @@ SELECT v.* from @list l INNER JOIN PlayerDisplayScreenshots v ON v.Id = l.Id
 						{
 							Id = p.Id,
 							Description = p.Description,
-							SiteName = p.Site.Name
+							SiteName = p.Site.Name,
+#if OTHER_VARIANT // another variant of this line, built on a member (StatusTresholdInSeconds) this tree lacks; not compiled
+							StatusTresholdInSeconds = p.StatusTresholdInSeconds
+#endif
 						})
 						.ToDictionaryAsync(p => p.Id, p => p).ConfigureAwait(false);
 					foreach (var r in result)
@@ -123,6 +126,9 @@ SELECT v.* from @list l INNER JOIN PlayerDisplayScreenshots v ON v.Id = l.Id
 						{
 							r.PlayerDescription = ss.Description;
 							r.SiteName = ss.SiteName;
+#if OTHER_VARIANT // another variant of this line, built on a member (StatusTresholdInSeconds) this tree lacks; not compiled
+							r.StatusTresholdInSeconds = ss.StatusTresholdInSeconds;
+#endif
 						}
 					}
 				}

@@ -13,6 +13,11 @@ using TransportClip = Calvora.EvtaVel.Playlist.Clips.TransportClip;
 using ExternalDataClip = Calvora.DAL.Entities.ExternalDataClip;
 using Clips = Calvora.EvtaVel.Playlist.Clips;
 using Dal = Calvora.DAL.Entities;
+#if OTHER_VARIANT // imports of the other variant's maps below; no file in this tree defines these namespaces
+using Calvora.EvtaVel.ExpectedOutput;
+using Calvora.EvtaVel.Playlist.Layers;
+using Calvora.EvtaVel.Playlists;
+#endif
 
 namespace Calvora.EvtaVel.BusinessLayer.Playlists
 {
@@ -23,8 +28,20 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             // IncludeAllDerived makes the member rules here apply to every map whose destination
             // derives from Clip, including the subclass maps below.
             CreateMap<PlaylistElement, Clip>()
+#if OTHER_VARIANT // another variant of these members of the map, built on members this tree lacks; not compiled
+                .ForMember(d => d.Channel, opts => opts.MapFrom(src => src.ElementChannel))
+                .ForMember(d => d.AutoFavoriteChannel, opts => opts.MapFrom(src => src.AutomaticFavouriteSrvId))
+                .ForMember(d => d.CasparClipSettings, opts => opts.MapFrom(src => src.LinkCasparClipSettings))
+                .ForMember(d => d.HTMLClipSettings, opts => opts.MapFrom(src => src.LinkHtmlclipSettings))
+                .ForMember(d => d.LoopingClipSettings, opts => opts.MapFrom(src => src.LinkLoopingClip))
+                .ForMember(d => d.DataNotAvailableHandlingSettings, opts => opts.MapFrom(src => src.DataNotAvailableSettings))
+#endif
                 .ForMember(d => d.ClipSchedules, opts => opts.MapFrom(src => src.LinkClipRecurrenceOptions.Select(r => r.RecurrenceOption)))
                 .ForMember(d => d.ClipSubType, opts => opts.MapFrom(src => (PlaylistClipSubType)(src.SubType ?? 0)))
+#if OTHER_VARIANT // another variant of these members of the map, built on members this tree lacks; not compiled
+                .ForMember(d => d.DurationChangePieces, opts => opts.MapFrom(src => src.DurationChangePieceDescriptor.DurationChangePieces))
+                .ForMember(d => d.DataSourceTemplateDataTypes, opts => opts.MapFrom(src => src.LinkTemplateDatasourceLinks.Select(r => r.DataSource.DataType)))
+#endif
                 .ForMember(d => d.TransitionDuration, opts => opts.MapFrom(src =>
                                                 src.LanguageTransitionLength.HasValue ?
                                                 src.LanguageTransitionLength :
@@ -33,9 +50,19 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                                                 src.LanguageTransitionType.HasValue ?
                                                 (TransitionType)src.LanguageTransitionType :
                                                 default(TransitionType)))
+#if OTHER_VARIANT // another variant of these members of the map, built on members this tree lacks; not compiled
+                .ForMember(d => d.FrameNumberDeviation, opts => opts.AllowNull())
+                .ForMember(d => d.FrameNumberAdjustmentTime, opts => opts.AllowNull())
+                .ForMember(d => d.PauseAfterEnd, opts => opts.AllowNull())
+#endif
                 .ForMember(d => d.LanguageTransitionType, opts => opts.MapFrom(src => (TransitionType)(src.LanguageTransitionType ?? 0)))
                 .ForMember(d => d.Order, opts => opts.MapFrom(src => src.Position))
+#if OTHER_VARIANT // another variant of the end of this map, built on members this tree lacks; not compiled
+                .IncludeAllDerived()
+                .ForMember(d => d.ShowOutputChannel, opts => opts.Ignore());
+#else
                 .IncludeAllDerived();
+#endif
 
             // PlayLength is stored as null only for a variable clip of length 0. For example, 0
             // and variable gives null, 0 and fixed gives 0, and 25 and variable gives 25.
@@ -47,6 +74,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.LanguageTransitionType, opts => opts.MapFrom(src => (byte)src.LanguageTransitionType))
                 .ForMember(d => d.Position, opts => opts.MapFrom(src => src.Order))
                 .IncludeAllDerived();
+
+#if OTHER_VARIANT // another variant of this map, built on types this tree lacks; not compiled
+            CreateMap<TransportClipStopKey, TransportClipStopFilter>();
+#endif
 
             #region PlaylistElement to CLip Subclasses
 
@@ -84,12 +115,37 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                                         src.DataNotAvailableFileId : null))
                 .ReverseMap();
 
+#if OTHER_VARIANT // another variant of these maps, built on types this tree lacks; not compiled
+            CreateMap<PlaylistElement, LinkClip>()
+                .ForMember(d => d.BackupFileRef, opts => opts.MapFrom(src => src.BackUpUri))
+                .IncludeAllDerived();
+            CreateMap<PlaylistElement, LinkClip>()
+                .ReverseMap();
+
+            CreateMap<PlaylistElement, CGLayer>()
+                .ReverseMap();
+
+            CreateMap<PlaylistElement, ExpectedOutputClip>()
+                .IncludeAllDerived();
+            CreateMap<PlaylistElement, ExpectedOutputClip>()
+                .ReverseMap();
+
+            CreateMap<PlaylistElement, LiveClip>()
+                .ForMember(d => d.LiveSource, opts => opts.MapFrom(src => src.Uri))
+                .ReverseMap();
+#endif
+
             // Stop keys are flattened from the nested TransportClip's filters.
             CreateMap<PlaylistElement, TransportClip>().IncludeMembers(src => src.TransportClip)
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.TransportClip.TemplateId))
                 .ForMember(d => d.StopsFilters, opts => opts.MapFrom(src => src.TransportClip.TransportClipStopFilters.Select(r => r.StopKey).ToList()))
                 .ReverseMap()
                 .ForMember(d => d.TransportClip, opts => opts.MapFrom(src => src));
+
+#if OTHER_VARIANT // another variant of this map, built on types this tree lacks; not compiled
+            CreateMap<PlaylistElement, DatasourceClip>()
+                .ReverseMap();
+#endif
 
             // Saving fills the kind's row from the clip, and reading takes the clip's settings from it.
             CreateMap<Clips.MediaClip, PlaylistElement>().ForMember(d => d.FileClip, opts => opts.MapFrom(src => src));
@@ -137,6 +193,145 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             #endregion
 
             #region Link to CLip Subclasses
+
+#if OTHER_VARIANT // another variant of these maps, built on types this tree lacks; not compiled
+            // AfterMap runs after the member mappings. ReverseMap does not carry it over to the
+            // reverse direction.
+            CreateMap<LinkCasparClipSetting, CasparClipSettings>()
+                .AfterMap((src, dest) => dest.CopySelectedPropertiesTo(src, r => r.CaspArdId))
+                .ReverseMap();
+
+            CreateMap<LinkHtmlclipSetting, NoUrlLoadedHtmlClipSettings>()
+                .ForMember(d => d.DataNotAvailableHandlingSettings,
+                    opts => opts.MapFrom(src => src.LinkBackupSetting))
+                .AfterMap((src, dest) => dest.CopySelectedPropertiesTo(src, r => r.HtmlClipSettingsId))
+                .ReverseMap();
+
+            CreateMap<LinkHtmlclipSetting, HtmlClipSettings>()
+                .ForMember(d => d.Uri, opts => opts.MapFrom(src => src.Url))
+                .ForMember(d => d.DataNotAvailableHandlingSettings,
+                    opts => opts.MapFrom(src => src.LinkBackupSetting))
+                .AfterMap((src, dest) => dest.CopySelectedPropertiesTo(src, r => r.HtmlClipSettingsId))
+                .ReverseMap();
+
+            // There is no ReverseMap here, and the credentials id is left to be set elsewhere.
+            CreateMap<LinkHtmlclipSetting, NGroup42HtmlClipSettings>()
+                .ForMember(d => d.Ng42CredentialsId, opts => opts.Ignore())
+                .AfterMap((src, dest) => dest.CopySelectedPropertiesTo(src, r => r.HtmlClipSettingsId))
+                .ForMember(d => d.DataNotAvailableHandlingSettings,
+                    opts => opts.MapFrom(src => src.LinkBackupSetting));
+
+            CreateMap<LinkLoopingClipSetting, LoopingClipSettings>()
+                .AfterMap((src, dest) => dest.CopySelectedPropertiesTo(src, r => r.LoopingClipSettingsId))
+                .ReverseMap();
+
+            CreateMap<NGroup42CredentialSetting, NGroup42CredentialSettings>()
+                .AfterMap((src, dest) => dest.CopySelectedPropertiesTo(src, r => r.Ng42CredentialsId))
+                .IncludeAllDerived();
+
+            CreateMap<NGroup42CredentialSetting, NGroup42CredentialSettings>()
+                .ReverseMap();
+
+            // A missing HandleDataNa reads as ShowExpectedOutput. The
+            // DataNotAvailableHandlingSettings map below copies it with no default.
+            CreateMap<LinkBackupSetting, ExternalDataSettings>()
+                .ForMember(d => d.HandleDataNotAvailableScenario, 
+                    opts => opts.MapFrom(src => src.HandleDataNa.HasValue ? (DataNotAvailableHandlingOption)src.HandleDataNa : DataNotAvailableHandlingOption.ShowExpectedOutput))
+                .ForMember(d => d.DataNotAvailableHandlingSettings, 
+                    opts => opts.MapFrom(src => src.LinkBackupSettingValues))
+                .AfterMap((src, dest) => dest.CopySelectedPropertiesTo(src, r => r.BackupSettingsId))
+                .ReverseMap();
+
+            CreateMap<LinkBackupSettingValue, DataNotAvailableHandlingSetting>()
+                .IncludeAllDerived()
+                .AfterMap((src, dest) => dest.CopySelectedPropertiesTo(src, r => r.BackupSettingsValueId))
+                .ReverseMap();
+
+            // Each stored value is a string whose meaning depends on its Setting key. Any key not
+            // listed below throws ArgumentOutOfRangeException, so a new key has to be added here
+            // before rows holding it can be loaded.
+            CreateMap<LinkBackupSettingValue, ExpectedOutputHandlingSetting>()
+                .AfterMap((src, dest) =>
+                {
+                    switch (src.Setting)
+                    {
+                        case ExpectedOutputHandlingSetting.PostponeExpectedOutputUntilDateTimeKey:
+                            // DateTimeOffset.Parse uses the current culture and throws
+                            // FormatException on an unreadable value, so one bad row fails the
+                            // whole mapping.
+                            dest.PostponeExpectedOutputUntilDateTime = DateTimeOffset.Parse(src.Value);
+                            break;
+                        case ExpectedOutputHandlingSetting.DontShowExpectedOutputRepeatKey:
+                            // int.Parse throws on non-numeric text. The enum cast does not check
+                            // that the number is a defined member.
+                            dest.DontShowExpectedOutputRepeat = (DontShowExpectedOutputRepeatValues)int.Parse(src.Value);
+                            break;
+                        case ExpectedOutputHandlingSetting.UseIconKey:
+                            dest.UseIcon = (DataNotAvailableHandlingIcon)int.Parse(src.Value);
+                            break;
+                        case ExpectedOutputHandlingSetting.ExpectedOutputSlideAsPreviousClipKey:
+                            // Unlike the numeric keys, an unreadable boolean becomes null instead
+                            // of throwing.
+                            dest.ExpectedOutputSlideAsPreviousClip = bool.TryParse(src.Value, out bool parsed) ? parsed : null;
+                            break;
+                        default:
+                            throw new ArgumentOutOfRangeException(nameof(src.Setting), src.Value);
+                    }
+                });
+
+            // Only UsePlayingBackupClipKey and the until-date key throw on bad text. The other
+            // keys fall back to null when TryParse fails.
+            CreateMap<LinkBackupSettingValue, UseBackupHandlingSetting>()
+                .AfterMap((src, dest) =>
+                {
+                    switch (src.Setting)
+                    {
+                        case UseBackupHandlingSetting.UseExternalDataExtendsUntilDateTimeKey:
+                            dest.ExtendUntilDateTime = DateTimeOffset.Parse(src.Value);
+                            break;
+                        case UseBackupHandlingSetting.UseExternalDataExtendsDurationKeepHoldFrameOnWhenDurationExceededKey:
+                            dest.KeepHoldFrameOnWhenDurationExceeded = bool.TryParse(src.Value, out bool bolVal) ? bolVal : null;
+                            break;
+                        case UseBackupHandlingSetting.UseExternalDataExtendsDurationKey:
+                            dest.Duration = decimal.TryParse(src.Value, out decimal valDec) ? valDec : null;
+                            break;
+                        case UseBackupHandlingSetting.UseExternalDataExtends:
+                            dest.ExtendExternalData = int.TryParse(src.Value, out int val) ? (ExtendExternalData)val : null;
+                            break;
+                        case UseBackupHandlingSetting.UsePlayingBackupClipKey:
+                            int vala = int.Parse(src.Value);
+                            // The stored flag uses 1 for true and 2 for false. Zero or any other
+                            // number throws.
+                            switch (vala)
+                            {
+                                case 1:
+                                    dest.UsePlayingBackupClip = true;
+                                    break;
+                                case 2:
+                                    dest.UsePlayingBackupClip = false;
+                                    break;
+                                default:
+                                    throw new ArgumentOutOfRangeException(nameof(vala), UseBackupHandlingSetting.UsePlayingBackupClipKey);
+                            }
+                            break;
+                        default:
+                            throw new ArgumentOutOfRangeException(nameof(src.Setting), src.Value);
+                    }
+                });
+
+            CreateMap<LinkBackupSetting, DataNotAvailableHandlingSettings>()
+                .ForMember(d => d.HandleDataNotAvailableScenario, opts => opts.MapFrom(src => src.HandleDataNa))
+                .ForMember(d => d.DataNotAvailableHandlingSettings, opts => opts.MapFrom(src => src.LinkBackupSettingValues))
+                .AfterMap((src, dest) => dest.CopySelectedPropertiesTo(src, r => r.BackupSettingsId))
+                .ReverseMap();
+
+            CreateMap<ExternalDataClip, DataNotAvailableHandlingSettings>()
+                .ForMember(d => d.HandleDataNotAvailableScenario, opts => opts.MapFrom(src => src.HandleDataNa))
+                .AfterMap((src, dest) =>
+                {
+                    dest.HandleDataNotAvailableScenario = src.HandleDataNa;
+                });
+#endif
 
             // A missing HandleDataNa reads as ShowExpectedOutput.
             CreateMap<ExternalDataClip, ExternalDataSettings>()

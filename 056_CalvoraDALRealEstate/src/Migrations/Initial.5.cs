@@ -5,6 +5,10 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Calvora.DAL.RealEstate.Migrations
 {
+#if OTHER_VARIANT // repeats the attributes on this class in Initial.3.cs; one copy is built
+    [DbContext(typeof(SyneRioDataContext))]
+    [Migration("20190315132535_Initial")]
+#endif
     public partial class Initial : Migration
     {
         /// <summary>
@@ -161,6 +165,14 @@ namespace Calvora.DAL.RealEstate.Migrations
 
         private static void DropListingSideTables(MigrationBuilder migrationBuilder)
         {
+#if OTHER_VARIANT // a repeat of this drop in Initial.cs's Down; one copy is built
+            // This table is dropped first because it holds the foreign key to
+            // caracteristiques_dictionnaire_provider, which is dropped last. Reversing that order
+            // fails on the constraint. Down leaves inscriptions in place.
+            migrationBuilder.DropTable(
+                name: "caracteristiques_inscription");
+
+#endif
             migrationBuilder.DropTable(
                 name: "composition_inscriptions");
 
@@ -175,6 +187,14 @@ namespace Calvora.DAL.RealEstate.Migrations
 
             migrationBuilder.DropTable(
                 name: "province_ville_v2");
+#if OTHER_VARIANT // repeats of these drops in Initial.cs's Down; one copy is built
+
+            migrationBuilder.DropTable(
+                name: "valeurs_fixes");
+
+            migrationBuilder.DropTable(
+                name: "caracteristiques_dictionnaire_provider");
+#endif
         }
     }
 }

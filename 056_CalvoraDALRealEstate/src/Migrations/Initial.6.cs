@@ -4,6 +4,10 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Calvora.DAL.RealEstate.Migrations
 {
+#if OTHER_VARIANT // repeats the attributes on this class in Initial.3.cs; one copy is built
+    [DbContext(typeof(SyneRioDataContext))]
+    [Migration("20190315132535_Initial")]
+#endif
     public partial class Initial : Migration
     {
         public Initial()
@@ -41,5 +45,13 @@ namespace Calvora.DAL.RealEstate.Migrations
                         onDelete: ReferentialAction.Cascade);
                 });
         }
+
+#if OTHER_VARIANT // a repeat of this drop in Initial.cs's Down; one copy is built
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // Removes the table, its keys and constraints, and every stored media row.
+            migrationBuilder.DropTable(name: "ListingMedia");
+        }
+#endif
     }
 }

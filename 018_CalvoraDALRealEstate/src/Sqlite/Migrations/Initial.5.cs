@@ -10,6 +10,10 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Calvora.DAL.RealEstate.Sqlite.Migrations
 {
     /// <inheritdoc />
+#if OTHER_VARIANT // repeats the attributes on this class in Initial.2.cs; one copy is built
+    [DbContext(typeof(SyneRioDataContextSqlite))]
+    [Migration("20250925234930_Initial")]
+#endif
     public partial class Initial : Migration
     {
         /// <inheritdoc />
@@ -53,5 +57,16 @@ namespace Calvora.DAL.RealEstate.Sqlite.Migrations
                         onDelete: ReferentialAction.Cascade);
                 });
         }
+
+#if OTHER_VARIANT // a repeat of this drop in Initial.cs's Down; one copy is built
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // Dropping the table discards every photo row, and running Up again does not bring
+            // them back.
+            migrationBuilder.DropTable(
+                name: "photos");
+        }
+#endif
     }
 }

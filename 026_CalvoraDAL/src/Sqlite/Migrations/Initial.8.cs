@@ -128,5 +128,25 @@ namespace Calvora.DAL.Sqlite.Migrations
                         onDelete: ReferentialAction.Cascade);
                 });
         }
+
+#if OTHER_VARIANT // a repeat of these drops in Initial.cs's Down; one copy is built
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // None of these tables references another, so they can be dropped in any order.
+            // Dropping them leaves the linked rows themselves in place.
+            migrationBuilder.DropTable(
+                name: "LinkImmoClipDataFilters");
+
+            migrationBuilder.DropTable(
+                name: "DirectoryTenantRooms");
+
+            migrationBuilder.DropTable(
+                name: "PlayerDisplayModelColorThemes");
+
+            migrationBuilder.DropTable(
+                name: "PlayerDisplayModelsFontFamilies");
+        }
+#endif
     }
 }

@@ -122,6 +122,48 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Transport
                 }
 
                 // Schedule data is used when live data is unsupported, or when the live fetch
+#if OTHER_VARIANT // another variant of this block, built on types this tree lacks; not compiled
+                // returned null or no events. Live data that has events is kept as is.
+                if (SupportsScheduleData && (!SupportsLiveData || data == null || data.Events.IsEmpty()))
+                {
+                    // When the clip ignores schedule updates or does not auto-schedule, the
+                    // schedule is fetched on every call and replaces any live data. DataType is
+                    // not set to Schedule on this path.
+                    switch (clip.IgnoreScheduleUpdate || !clip.AutoSchedule)
+                    {
+                        case true:
+                            logger.Log(LogLevel.Debug, "Schedule update is ignored for clip {clip}", clip);
+                            data = await GetScheduleData(clip, serviceProvider).ConfigureAwait(false);
+                            break;
+                        case false:
+                            logger.Log(LogLevel.Debug, "Updating schedule for clip {clip}", clip);
+                            
+                            // Refetch only when there is no data, no schedule, or the schedule is
+                            // at least a minute old. For example, a schedule updated at 10:00:30
+                            // is refetched from 10:01:30.
+                            if (data == null || !data.HasSchedule || (DateTimeOffset.Now - data.LastUpdatedSchedule).TotalMinutes >= 1)
+                            {
+                                logger.Log(LogLevel.Information, "Clip {clip} has to update it's schedule", clip);
+                                
+                                var scheduleData = await GetScheduleData(clip, serviceProvider).ConfigureAwait(false);
+                                scheduleData.DataType = DataGatheringType.Schedule;
+
+                                if(data != null)
+                                {
+                                    // Live times from the earlier result are copied into the fresh
+                                    // schedule, so falling back to the schedule does not drop
+                                    // them.
+                                    scheduleData.CopyLiveTimesFrom(data, clip);
+                                }
+
+                                data = scheduleData;
+                                
+                            }
+
+                            break;
+                    }
+                }
+#else
                 // returned null. Live data is kept as is.
                 if (SupportsScheduleData && (!SupportsLiveData || data == null))
                 {
@@ -129,9 +171,35 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Transport
                     data = await GetScheduleData(clip, serviceProvider).ConfigureAwait(false);
                     data.DataGatheringType = DataGatheringType.Schedule;
                 }
+#endif
 
                 // The method never returns null. With no live or schedule data it returns an empty
                 // DataType built from the clip.
+#if OTHER_VARIANT // another variant of this block, built on types this tree lacks; not compiled
+                data = data ?? new DataType(clip);
+                data.Clip = clip;
+                data.ProviderId = clip.ProviderId;
+                
+                await AddServicesOutagesToDataAsync(data, clip).ConfigureAwait(false);
+
+                data.Filter = clip.Filter;
+
+                data.CustomFilter = clip.CustomFilter;
+
+                data.Normalize(clip);
+
+                data.SortField = clip.GetSortField();
+
+                data.SortAscending= clip.IsSortAscending();
+                
+                data.GroupBy = clip.GroupBy;
+
+                data.Mode = clip.Mode;
+
+                data.LongMessageScaleTime = clip.LongMessageScaleTime;
+
+                OnDataGatheringTypeChange(data.DataType, clip);
+#else
                 data = data ?? (DataType)Activator.CreateInstance(typeof(DataType), clip);
 
                 await AddServicesOutagesToDataAsync(data, clip).ConfigureAwait(false);
@@ -141,6 +209,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Transport
                 SortData(data, clip);
 
                 OnDataGatheringTypeChange(data.DataGatheringType, clip);
+#endif
 
                 // The previous type is keyed by clip id in a static dictionary. It is shared by
                 // all instances with the same DataType. A clip seen for the first time has no
