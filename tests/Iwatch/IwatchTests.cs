@@ -61,6 +61,9 @@ namespace Program.Tests.Iwatch
 
         private static IWatchCore NewCore(string url, string dataFolder)
         {
+            // The scheduler of the test before shuts down in the background (standby first); wait until it is gone.
+            for (int i = 0; i < 100 && new StdSchedulerFactory().GetScheduler("QuartzScheduler").Result?.InStandbyMode == true; i++)
+                Thread.Sleep(50);
             var core = new IWatchCore(Path.Combine(dataFolder, "iWatchPlugins"), dataFolder, NullLogger.Instance) { ServerAccessUrl = url };
             core.SetPlayerId(PlayerId);
             core.CreateServerAccess(new FixedTokenProvider());
