@@ -1,7 +1,9 @@
 // Stand-in for DotNetBrowser's frames and JavaScript objects (namespaces DotNetBrowser.Frames and
 // DotNetBrowser.Js): a frame keeps the URL, status and HTML of its last load; no script runs, so
 // ExecuteJavaScript answers the type's default, except "window", the frame's own global object,
-// whose properties (injected handlers) are kept by name.
+// whose properties (injected handlers) are kept by name, and a promise, which settles at once: a
+// media capabilities query as a software decoder that plays the format (the player's own format
+// and size rules run before it), any other script with undefined.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -41,6 +43,18 @@ namespace DotNetBrowser.Frames
             if (javaScript.Trim() == "window" && window is T global)
             {
                 return Task.FromResult(global);
+            }
+
+            if (typeof(T) == typeof(IJsPromise))
+            {
+                JsObject info = null;
+                if (javaScript.StartsWith("navigator.mediaCapabilities."))
+                {
+                    info = new JsObject();
+                    info.Properties["supported"] = info.Properties["smooth"] = true;
+                    info.Properties["powerEfficient"] = false;
+                }
+                return Task.FromResult((T)(object)new JsPromise(info));
             }
 
             return Task.FromResult(default(T));
@@ -92,5 +106,10 @@ namespace DotNetBrowser.Js
     internal class JsObject : IJsObject
     {
         public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
+    }
+
+    internal class JsPromise(object result) : JsObject, IJsPromise
+    {
+        public void Then(Action<object> onFulfilled, Action<object> onRejected) => onFulfilled(result);
     }
 }
