@@ -160,7 +160,8 @@ namespace CentralServer
                 clientId = Uri.UnescapeDataString(pair[0]);
                 secret = pair.Length > 1 ? Uri.UnescapeDataString(pair[1]) : "";
             }
-            if (clientId != TokenIssuer.ClientId || (issuer.ClientSecret != "" && secret != issuer.ClientSecret))
+            // The player pairs as itself, or through its pairing page as the web player.
+            if ((clientId != TokenIssuer.ClientId && clientId != Calvora.Identity.Clients.EvtaVelWeb) || (issuer.ClientSecret != "" && secret != issuer.ClientSecret))
                 return Error("invalid_client");
 
             string uid = form["uid"];
@@ -169,6 +170,7 @@ namespace CentralServer
             switch ((string)form["grant_type"])
             {
                 case Calvora.Identity.GrantTypes.Player:
+                case Calvora.Identity.GrantTypes.EvtaVelWeb:
                     var result = await playersServices.ValidateAndUseActivationPinAsync(form["code"]).ConfigureAwait(false);
                     if (!result.IsValid)
                         return Error("invalid_grant", result.Reason);
