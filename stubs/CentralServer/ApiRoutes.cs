@@ -37,6 +37,7 @@ using Calvora.EvtaVel.Template;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using MessagesServices = Calvora.EvtaVel.BusinessLayer.Data.Messages.MessagesServices;
 using UrgentMessageServices = Calvora.EvtaVel.BusinessLayer.Data.Messages.UrgentMessageServices;
@@ -93,7 +94,29 @@ namespace CentralServer
             }
             catch (AuthorizationException)
             {
-                return Results.StatusCode(StatusCodes.Status403Forbidden);
+                return Results.StatusCode(await MissingAsync(context, next).ConfigureAwait(false) ? StatusCodes.Status410Gone : StatusCodes.Status403Forbidden);
+            }
+        }
+
+        /// <summary>
+        /// An entity that no longer exists fails the access check before it is looked up: read
+        /// again as the server itself, a GET that finds nothing means it was deleted.
+        /// </summary>
+        private static async Task<bool> MissingAsync(EndpointFilterInvocationContext context, EndpointFilterDelegate next)
+        {
+            if (!HttpMethods.IsGet(context.HttpContext.Request.Method))
+                return false;
+            using var scope = context.HttpContext.RequestServices.CreateScope();
+            for (var i = 0; i < context.Arguments.Count; i++)
+                if (context.Arguments[i] is BaseServices)
+                    context.Arguments[i] = scope.ServiceProvider.GetRequiredService(context.Arguments[i].GetType());
+            try
+            {
+                return await next(context).ConfigureAwait(false) is IStatusCodeHttpResult { StatusCode: StatusCodes.Status404NotFound };
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 
