@@ -142,9 +142,11 @@ namespace Program.Tests.CentralServer
         public async Task Iwatch_daily_log_is_stored_unzipped_and_another_players_is_refused()
         {
             var date = new DateOnly(2026, 5, 4);
-            Assert.True(await Iwatch(server.Login.PlayerId).SendLogFileAsync(new MemoryStream("started\n"u8.ToArray()), "sys", date));
-            Assert.Equal("started\n", File.ReadAllText(Path.Combine(server.Root, "store", "files", "LogFiles", "players", server.Login.PlayerId.ToString(), "sys", "20260504.txt")));
-            Assert.False(await Iwatch(999999).SendLogFileAsync(new MemoryStream("x"u8.ToArray()), "sys", date));
+            Assert.True(await Iwatch(server.Login.PlayerId).SendLogFileAsync(new MemoryStream("started\n"u8.ToArray()), "IWatch", date));
+            var logs = new ServerFileStorePlayerRawLogsProvider(server.App.Services.GetRequiredService<Calvora.ServerFileStore.IFileStoreManager>());
+            var log = await logs.GetRawLogsReferencesForPlayer(server.Login.PlayerId, date, date.AddDays(1)).SingleAsync();
+            Assert.Equal("started\n", await new StreamReader(await logs.GetRawLogContent(log.Path)).ReadToEndAsync());
+            Assert.False(await Iwatch(999999).SendLogFileAsync(new MemoryStream("x"u8.ToArray()), "IWatch", date));
         }
 
         [Fact]

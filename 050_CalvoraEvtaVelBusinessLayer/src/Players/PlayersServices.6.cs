@@ -362,12 +362,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
       Operations checkType;
       switch (type)
       {
-        // A log file is inserted into the player, whatever its type; any other type throws before
+        // A log file is inserted into the player, whatever its type; an unknown type throws before
         // the access check.
         case "dbg" or "error" or "sys":
           checkType = Authorizations.Operations.InsertInto;
           break;
         case "traffic":
+          checkType = Authorizations.Operations.InsertInto;
+          break;
+        // The daily logs the iwatch sends, under the types the raw-log reader lists.
+        case var logType when Array.IndexOf(ServerFileStorePlayerRawLogsProvider.LOG_FILE_TYPES, logType) >= 0:
           checkType = Authorizations.Operations.InsertInto;
           break;
         default:

@@ -28,7 +28,7 @@ public class ServerFileStorePlayerRawLogsProvider : IPlayerRawLogsProvider {
     public const string LOG_FILE_TYPE_HTTP = "Http";
     public const string LOG_FILE_TYPE_DCMS = "Dcms";
 
-    private static readonly string[] LOG_FILE_TYPES = new[] {
+    internal static readonly string[] LOG_FILE_TYPES = new[] {
         LOG_FILE_TYPE_ICLIENT,
         LOG_FILE_TYPE_IPLAYER,
         LOG_FILE_TYPE_IWATCH,
