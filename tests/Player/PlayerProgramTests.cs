@@ -124,5 +124,35 @@ namespace Program.Tests.Player
             Assert.Equal(0, process.ExitCode);
             Assert.DoesNotContain("Loading extensions", player.Log().Substring(before));
         }
+
+        [Fact]
+        public void Published_player_keeps_its_libraries_in_libs_and_logs_in_from_there()
+        {
+            // As dist/dist.proj publishes it into out/: the libraries go to libs/, which the updater replaces whole.
+            var folder = player.Folder + "-published";
+            var project = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "028_CalvoraEvtaVelIclient", "iclient.csproj");
+            using (var publish = Process.Start("dotnet", new[] { "publish", project, "-c", "Release", "--no-build", "-o", folder }))
+            {
+                publish.WaitForExit();
+                Assert.Equal(0, publish.ExitCode);
+            }
+            try
+            {
+                Assert.True(File.Exists(Path.Combine(folder, "libs", "Calvora.EvtaVel.Iclient.Common.dll")));
+                Assert.Empty(Directory.GetFiles(folder, "Calvora.*.dll"));
+                File.Copy(Path.Combine(player.Folder, "iclient.dll.config"), Path.Combine(folder, "iclient.dll.config"), true);
+                File.Copy(Path.Combine(player.Folder, "data", "player.json"), Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "data")).FullName, "player.json"));
+                var info = new ProcessStartInfo("xvfb-run") { WorkingDirectory = folder };
+                foreach (var arg in new[] { "-a", Path.Combine(folder, "iclient"), "/login" }) info.ArgumentList.Add(arg);
+                using var process = Process.Start(info);
+
+                Assert.True(process.WaitForExit(120000));
+                Assert.Equal(0, process.ExitCode);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
