@@ -1153,8 +1153,9 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
             if (request is HardwareMonitoringEvent e)
             {
                 var details = e.PlayerHealth;
-                // MemAvailable in kB, unconverted, or 0 when it cannot be read.
+                // MemAvailable and MemTotal in kB, unconverted, or 0 when they cannot be read.
                 details.FreeRam = GetValueFromProcMeminfo("MemAvailable");
+                details.TotalRam = GetValueFromProcMeminfo("MemTotal");
 
                 details.CPUTemperature = GetCpuTemperatureFromProc();
                 try

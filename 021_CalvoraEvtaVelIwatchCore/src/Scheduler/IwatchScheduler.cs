@@ -234,8 +234,9 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
             {
                 var pattern = new RecurrencePattern(recurrence);
 
-                // -1 is Quartz's "repeat indefinitely"; a positive COUNT becomes the repeat count.
-                var maxRepeatCount = pattern.Count > 0 ? pattern.Count.Value : -1;
+                // -1 is Quartz's "repeat indefinitely"; COUNT counts every run and Quartz's repeat
+                // count the runs after the first, so COUNT=2 repeats once.
+                var maxRepeatCount = pattern.Count > 0 ? pattern.Count.Value - 1 : -1;
                 switch (pattern.Frequency)
                 {
                     case FrequencyType.Secondly:
