@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Reflection;
+using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Calvora.Common.Logging;
 using Calvora.Identity;
@@ -21,6 +22,7 @@ using Calvora.EvtaVel.Iwatch.Events;
 using Calvora.EvtaVel.Iwatch.ServerAccess;
 using Calvora.EvtaVel.Iwatch.Utils;
 using Calvora.EvtaVel.Products.Player;
+using Calvora.EvtaVel.Products.Player.Alerts;
 using Calvora.Logger;
 using Microsoft.Extensions.Logging;
 using H.Formatters;
@@ -82,6 +84,12 @@ namespace Calvora.EvtaVel.Iwatch.Core
 
         private PlayerStatusManager playerStatusManager;
 
+        private IScreenshotService screenshotService = new X11ScreenshotService();
+
+        private IwatchPlayerConfig playerConfig = new IwatchPlayerConfig();
+
+        private ReadOnlyCollection<DisplayDefinition> activeDisplays = new List<DisplayDefinition>().AsReadOnly();
+
         private string _GetCommandsEventKey;
 
         private HttpClient HttpClient;
@@ -119,6 +127,7 @@ namespace Calvora.EvtaVel.Iwatch.Core
 
             _EventDispatcher.Subscribe(UpdateProcess, IWatchCommand.EventType, "ForceUpdate");
             _EventDispatcher.Subscribe(SendKeyPress, DisplaySoftwareEvent.EventType, DisplaySoftwareEvent.SubTypesList.KeyPress.ToString());
+            _EventDispatcher.Subscribe(SendScreenshots, ScreenshotEvent.TypeName, ScreenshotEvent.SendToServerEvent);
             _IwatchScheduler = new IwatchScheduler(_EventDispatcher, logger);
             await _IwatchScheduler.Run().ConfigureAwait(false);
 
@@ -126,7 +135,7 @@ namespace Calvora.EvtaVel.Iwatch.Core
 
             // This dispatches a ConfigurationUpdateEvent, but RegisterGetCommands returns early
             // while ready is false, so the polling timer is registered explicitly further down.
-            var config = await _GetConfiguration().ConfigureAwait(false);
+            var config = playerConfig = await _GetConfiguration().ConfigureAwait(false);
 
             // This throws InvalidOperationException when no thresholds are available, which aborts
             // startup. CreateServerAccess must run before RunAsync, because ServerAccess and
@@ -341,6 +350,7 @@ namespace Calvora.EvtaVel.Iwatch.Core
                 // The timer is always unregistered here, so turning CommandsTimer off in a new
                 // configuration stops polling.
                 UnregisterGetCommands();
+                playerConfig = configurationUpdateEvent.Configuration;
                 if (configurationUpdateEvent.Configuration.CommandsTimer)
                 {
                     RegisterGetCommands(configurationUpdateEvent.Configuration);
@@ -506,8 +516,8 @@ namespace Calvora.EvtaVel.Iwatch.Core
                 if (displays != null)
                 {
                     playerStatusManager.SetDisplays(displays);
-                    _EventDispatcher.DispatchEvent(new DisplaysUpdateEvent(
-                        displays.Where((DisplayDefinition d) => d.Active).ToList().AsReadOnly()));
+                    activeDisplays = displays.Where((DisplayDefinition d) => d.Active).ToList().AsReadOnly();
+                    _EventDispatcher.DispatchEvent(new DisplaysUpdateEvent(activeDisplays));
                 }
             }
             catch (OfflineException e)
@@ -684,6 +694,36 @@ namespace Calvora.EvtaVel.Iwatch.Core
                 {
                     logger.LogWarning("ForceUpdate: " + ex.Message);
                     (e as IWatchCommand).AddResult(1);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Captures each active display's region of the screen, scaled by ScreenshotsScale unless
+        /// full resolution is asked for, sends it with its SHA-256 hash and gives the hash to the
+        /// status manager's frozen-display check. A failed display is logged and the next one
+        /// still goes.
+        /// </summary>
+        private async Task SendScreenshots(IWatchEvent e)
+        {
+            var format = new ImageFormatDetails
+            {
+                ImageFormat = ImageFormat.JPG, Quality = 80,
+                ResizePercent = (e as ScreenshotEvent)?.RequestFullResolutionScreenshot == true ? 100 : playerConfig.ScreenshotsScale
+            };
+            foreach (var display in activeDisplays)
+            {
+                try
+                {
+                    using var image = await screenshotService.Capture(format, new System.Drawing.Rectangle(display.Location, display.Size)).ConfigureAwait(false);
+                    var hash = SHA256.HashData(image);
+                    image.Position = 0;
+                    await ServerAccess.SendScreenShotAsync(image, "jpg", display.Id, hash, e.EventSource == IWatchEventSource.OnDemand).ConfigureAwait(false);
+                    playerStatusManager.AddScreenshotInfo(new ScreenshotInfo { DisplayId = display.Id, CaptureDate = DateTimeOffset.Now, Hash = hash });
+                }
+                catch (Exception ex)
+                {
+                    logger.LogWarning(ex, $"Screenshot of display {display.Id} failed");
                 }
             }
         }

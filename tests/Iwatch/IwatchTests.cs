@@ -141,6 +141,42 @@ namespace Program.Tests.Iwatch
         }
 
         [Fact]
+        public async Task GetPlayerInfo_command_posts_a_screenshot_of_each_display_region_of_the_X_screen()
+        {
+            // A virtual X screen holding both displays side by side, as the player runs under xvfb-run.
+            using var xvfb = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 320x90x24") { RedirectStandardOutput = true });
+            var previousDisplay = Environment.GetEnvironmentVariable("DISPLAY");
+            Environment.SetEnvironmentVariable("DISPLAY", ":" + xvfb.StandardOutput.ReadLine());
+            var data = NewDataFolder();
+            var command = new PlayerCommand { Id = 8, CommandType = "GetPlayerInfo", StartDate = DateTime.UtcNow.AddSeconds(-5), UseUtcTime = true, LastUpdate = DateTimeOffset.Now };
+            using var server = NewServer(command);
+            server.Routes[$"/api/players/{PlayerId}/displays"] = JsonConvert.SerializeObject(new[]
+            {
+                new Calvora.EvtaVel.Display.DisplayDefinition { Id = 1, PlayerId = PlayerId, ResolutionWidth = 160, ResolutionHeight = 90 },
+                new Calvora.EvtaVel.Display.DisplayDefinition { Id = 2, PlayerId = PlayerId, PositionX = 160, ResolutionWidth = 160, ResolutionHeight = 90 },
+            });
+            var core = NewCore(server.Url, data);
+            try
+            {
+                await core.RunAsync();
+
+                Assert.True(await IwatchTestServer.WaitFor(() => server.Seen().Any(r => r.PathAndQuery.StartsWith("/api/playercommands/8/result"))));
+                var shots = server.Seen().Where(r => r.Method == "POST" && r.PathAndQuery.StartsWith($"/api/players/{PlayerId}/screenshots")).ToList();
+                Assert.Equal(new[] { "displayId=1", "displayId=2" }, shots.Select(r => r.PathAndQuery.Split('?', '&').First(p => p.StartsWith("displayId="))));
+                Assert.All(shots, r => Assert.Contains("extension=jpg", r.PathAndQuery));
+                Assert.All(shots, r => Assert.Contains("hash=", r.PathAndQuery));
+                // The JPEG that ffmpeg encodes carries its encoder's comment.
+                Assert.All(shots, r => Assert.Contains("Lavc", r.Body));
+            }
+            finally
+            {
+                await core.Dispose();
+                Environment.SetEnvironmentVariable("DISPLAY", previousDisplay);
+                xvfb.Kill();
+            }
+        }
+
+        [Fact]
         public async Task Pipe_message_from_player_is_handled_and_answered_with_its_id()
         {
             var data = NewDataFolder();
@@ -196,6 +232,21 @@ namespace Program.Tests.Iwatch
             Assert.Equal(2, sent.Count);
             Assert.Empty(sent[1]["ActiveAlerts"]);
             Assert.Equal(AlertCode.CpuLoad, Assert.Single(sent[1]["ResolvedAlerts"])["Key"].ToObject<AlertCode>());
+        }
+
+        [Fact]
+        public async Task Secondly_rrule_runs_as_many_times_as_its_count()
+        {
+            var dispatcher = new EventsDispatcher(NullLogger.Instance);
+            var runs = 0;
+            dispatcher.Subscribe(e => { Interlocked.Increment(ref runs); return Task.CompletedTask; }, "Count", "Runs");
+            using var scheduler = new IwatchScheduler(dispatcher, NullLogger.Instance);
+            await scheduler.Run();
+
+            scheduler.Register(DateTime.Now, "FREQ=SECONDLY;INTERVAL=1;COUNT=2", "Count", "Runs", false);
+
+            await Task.Delay(3500);
+            Assert.Equal(2, runs);
         }
 
         [Fact]

@@ -16,7 +16,9 @@ using Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring;
 using Calvora.EvtaVel.Iwatch.Plugins.LogFilesSender;
 using Calvora.EvtaVel.Iwatch.Plugins.MonitorState;
 using Calvora.EvtaVel.Iwatch.Utils;
+using Calvora.EvtaVel.Alerts;
 using Calvora.EvtaVel.Products.Player;
+using Calvora.EvtaVel.Products.Player.Alerts;
 using Microsoft.Extensions.Logging.Abstractions;
 using Program.Tests.Iwatch;
 using Xunit;
@@ -43,10 +45,10 @@ namespace Program.Tests.IwatchPlugins
             finally { Directory.SetCurrentDirectory(previous); }
         }
 
-        private T Start<T>(T plugin, IServerAccess access = null) where T : IWatchPlugin
+        private T Start<T>(T plugin, IServerAccess access = null, PlayerStatusManager manager = null) where T : IWatchPlugin
         {
             var serverAccess = access ?? server;
-            plugin.Initialize(dispatcher, scheduler, serverAccess, new IwatchPlayerConfig(), new HttpClient(), new PlayerStatusManager(serverAccess, NullLogger.Instance), NullLogger.Instance);
+            plugin.Initialize(dispatcher, scheduler, serverAccess, new IwatchPlayerConfig(), new HttpClient(), manager ?? new PlayerStatusManager(serverAccess, NullLogger.Instance), NullLogger.Instance);
             plugin.Run();
             return plugin;
         }
@@ -156,6 +158,25 @@ namespace Program.Tests.IwatchPlugins
                 var specs = server.Seen().OfType<PlayerAdvanceDetails>().Single();
                 Assert.True(specs.TotalRam > 0);
                 Assert.False(string.IsNullOrEmpty(specs.ProcessorBrand));
+            });
+        }
+
+        [Fact]
+        public async Task HardwareMonitoring_health_gives_the_memory_alert_the_total_from_meminfo()
+        {
+            await InFolder(async dir =>
+            {
+                using var manager = new PlayerStatusManager(server, NullLogger.Instance);
+                manager.SetAlertThresholds(new List<ThresholdsConfigurationThreshold> { new ThresholdsConfigurationThreshold { AlertCode = AlertCode.FreeMemory, MinValue = 0, MaxValue = 0 } });
+                Start(new HardwareMonitoring(), manager: manager);
+
+                await dispatcher.DispatchEventAsync(new HardwareMonitoringEvent(HardwareMonitoringEvent.SubTypesList.Request));
+                await manager.ValidatePlayerHealthsAsync();
+
+                var alert = server.Seen().OfType<AlertPayload>().Single().ActiveAlerts.OfType<FreeMemoryPlayerAlert>().Single();
+                var memTotal = long.Parse(File.ReadLines("/proc/meminfo").First(l => l.StartsWith("MemTotal:")).Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]);
+                Assert.Equal(memTotal * 1024, alert.TotalMemory);
+                Assert.InRange(alert.FreeMemory.Value, 1, alert.TotalMemory);
             });
         }
 

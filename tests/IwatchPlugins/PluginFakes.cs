@@ -42,7 +42,7 @@ namespace Program.Tests.IwatchPlugins
         public Task SendCommandResultAsync(IwatchCommandResult result, IWatchCommand command) => Task.CompletedTask;
         public Task SendLogFilesAsync(Stream stream) => Task.CompletedTask;
         public Task<bool> SendLogFileAsync(Stream stream, string type, DateOnly date) => Task.FromResult(true);
-        public Task SendAlertsAsync(AlertPayload alerts) => Task.CompletedTask;
+        public Task SendAlertsAsync(AlertPayload alerts) => Keep(alerts);
         public void Dispose() { }
     }
 
