@@ -63,6 +63,15 @@ namespace CentralServer
             return Results.Ok();
         }
 
+        /// <summary>
+        /// A save the service reports as failed is a server error, with the service's message.
+        /// </summary>
+        private static async Task<IResult> Done(Task<SaveResult> task)
+        {
+            var result = await task.ConfigureAwait(false);
+            return result?.Result == SaveResultTypes.Failed ? Results.Problem(result.Exception?.Message ?? "The save failed") : Results.Ok();
+        }
+
         private static async Task<IResult> Content(Task<StreamWithType> task)
         {
             var content = await task.ConfigureAwait(false);
@@ -124,7 +133,7 @@ namespace CentralServer
                 {
                     using var content = new MemoryStream();
                     await file.CopyToAsync(content).ConfigureAwait(false);
-                    await s.SavePlayerDisplayScreenshotAsync(new Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot
+                    var saved = await Done(s.SavePlayerDisplayScreenshotAsync(new Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot
                     {
                         PlayerId = id,
                         PlayerDisplayId = displayId,
@@ -133,7 +142,8 @@ namespace CentralServer
                         Hash = hash == null ? null : Convert.FromBase64String(hash),
                         OnDemand = onDemand ?? false,
                         Content = content.ToArray(),
-                    }).ConfigureAwait(false);
+                    }));
+                    if (saved is not Microsoft.AspNetCore.Http.HttpResults.Ok) return saved;
                 }
                 return Results.Ok();
             });
@@ -157,8 +167,17 @@ namespace CentralServer
                 using var stream = file.OpenReadStream();
                 return await Done(s.SaveLogFilesAsync(id, stream));
             });
-            api.MapPost("players/{id:long}/logfiles/{type}/{date}", (long id, string type, DateOnly date, HttpRequest request, PlayersServices s) =>
-                Done(s.SaveLogFileAsync(id, type, date, request.Body, request.Headers.ContentEncoding.FirstOrDefault())));
+            api.MapPost("players/{id:long}/logfiles/{type}/{date}", async (long id, string type, string date, HttpRequest request, PlayersServices s, ISessionProvider server) =>
+            {
+                // The iwatch writes the day as yyyyMMdd.
+                if (!DateOnly.TryParseExact(date, "yyyyMMdd", out var day)) return Results.BadRequest();
+                // A player may read itself but not insert into itself: the server checks the first
+                // and saves the file as itself, as it does for its jobs.
+                await s.CheckAccessToPlayer(id, Operations.Read);
+                using var session = server.StartSession();
+                var services = (PlayersServices)session.GetService(typeof(PlayersServices));
+                return await Done(services.SaveLogFileAsync(id, type, day, request.Body, request.Headers.ContentEncoding.FirstOrDefault()));
+            });
             api.MapPost("players/{id:long}/alerts", async (long id, HttpRequest request, PlayersServices s) => await Done(s.SavePlayerAlertsAsync(await Body<AlertPayload>(request))));
         }
 

@@ -1,5 +1,6 @@
 // Stands in for the central server's SignalR hub at {ApiUrl}/iclienthub: players join with their
 // bearer token; saved entities reach them as UpdateEntityV2 and info requests as PlayerInfoRequest.
+// The back office's signals to its users are only logged.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -58,5 +59,30 @@ namespace CentralServer
 
         public Task SendPlayerInfoRequest(long playerId, bool requestFullResolutionScreenshot = false) =>
             hub.Clients.Group(ClientHub.PlayerGroup(playerId)).SendAsync("PlayerInfoRequest", requestFullResolutionScreenshot);
+    }
+
+    /// <summary>
+    /// The back office's signals to its signed-in users (new alerts, logout): the stand-in has no
+    /// back office, so it only logs them.
+    /// </summary>
+    public class UserSignalLog(ILogger<UserSignalLog> logger) : IUserSignalNotifierService
+    {
+        public Task SendSignalAsync(long topLevelGroup, object payload)
+        {
+            logger.LogInformation("Signal to the users of account group {Group}: {Payload}", topLevelGroup, Newtonsoft.Json.JsonConvert.SerializeObject(payload));
+            return Task.CompletedTask;
+        }
+
+        public Task SendSignalToSuperAdminsAsync(object payload)
+        {
+            logger.LogInformation("Signal to the super administrators: {Payload}", Newtonsoft.Json.JsonConvert.SerializeObject(payload));
+            return Task.CompletedTask;
+        }
+
+        public Task SendSignalToUserToLogout(Calvora.DAL.Entities.Iuser user)
+        {
+            logger.LogInformation("Logout signal to user {User}", user.Id);
+            return Task.CompletedTask;
+        }
     }
 }

@@ -72,6 +72,7 @@ namespace CentralServer
             services.AddSingleton(new ServerFolders(dataFolder, storeFolder));
             services.AddSingleton(new TokenIssuer(Path.Combine(storeFolder, "refreshtokens.json"), config["ClientSecret"] ?? "", int.Parse(config["TokenLifetimeSeconds"] ?? "3600")));
             services.AddSingleton<IUpdateSignalNotifierService, HubSignalNotifier>();
+            services.AddSingleton<IUserSignalNotifierService, UserSignalLog>();
             services.AddScoped<RequestIdentity>();
             AddBusinessLayer(services, storeFolder);
             AddRealEstate(services, storeFolder, config);
@@ -89,6 +90,18 @@ namespace CentralServer
         }
 
         /// <summary>
+        /// Stands in for the server database's function dbo.GetPlayersBreadcrumbs: each player's path,
+        /// its account groups from the top down and then its name (as the alert names it).
+        /// </summary>
+        private const string PlayersBreadcrumbsView = @"CREATE VIEW IF NOT EXISTS GetPlayersBreadcrumbs AS
+            WITH RECURSIVE Path (Id, GroupId, Name) AS (
+                SELECT p.Id, g.ParentGroup, g.Name || ' > ' || COALESCE(p.Description, p.ReferenceNumber, p.Id)
+                FROM products AS p JOIN Sites AS s ON s.Id = p.SiteId JOIN GroupAccounts AS g ON g.Id = s.GroupAccountId
+                UNION ALL
+                SELECT Path.Id, g.ParentGroup, g.Name || ' > ' || Path.Name FROM Path JOIN GroupAccounts AS g ON g.Id = Path.GroupId)
+            SELECT Id, Name FROM Path WHERE GroupId IS NULL";
+
+        /// <summary>
         /// Migrates the database as the player does, seeds it on first start and schedules the
         /// server-side jobs.
         /// </summary>
@@ -98,6 +111,7 @@ namespace CentralServer
             {
                 var context = scope.ServiceProvider.GetRequiredService<IxraNix>();
                 await context.Database.MigrateAsync().ConfigureAwait(false);
+                await context.Database.ExecuteSqlRawAsync(PlayersBreadcrumbsView).ConfigureAwait(false);
                 await scope.ServiceProvider.GetRequiredService<SyneRioDataContext>().Database.MigrateAsync().ConfigureAwait(false);
                 await Seed.RunAsync(scope.ServiceProvider, app.Services.GetRequiredService<ServerFolders>()).ConfigureAwait(false);
             }

@@ -6,6 +6,10 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Calvora.Api.Client;
+using Calvora.EvtaVel.BusinessLayer.Alerts;
+using Calvora.EvtaVel.BusinessLayer.Players;
+using Calvora.EvtaVel.Iwatch.Core;
+using Calvora.EvtaVel.Products.Player.Alerts;
 using Calvora.EvtaVel.Login.LoginProviders;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.Identity;
@@ -13,6 +17,7 @@ using CentralServer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -91,9 +96,70 @@ namespace Program.Tests.CentralServer
             Assert.Equal("Lobby player", player.Description);
             var displays = await new DisplaysClient(server.Url, server.Api).GetPlayerDisplaysAsync(server.Login.PlayerId);
             Assert.Equal(new[] { "Left screen", "Right screen" }, displays.Select(d => d.Name).OrderBy(n => n));
-            await players.PostPlayerHealthAsync(server.Login.PlayerId, new PlayerHealth { PlayerId = server.Login.PlayerId });
+            var snapshot = new DateTimeOffset(2026, 5, 4, 10, 30, 0, TimeSpan.FromHours(2));
+            await players.PostPlayerHealthAsync(server.Login.PlayerId, new PlayerHealth
+            {
+                PlayerId = server.Login.PlayerId, SnapshotTime = snapshot, DisplaySoftwareVersion = "3.2.1", OsVersion = "Debian 13", CPUTemperature = 51.5,
+                DisplaySoftwareUptime = TimeSpan.FromMinutes(90), DrivesInfo = new() { new() { Name = "/", TotalSize = 64L << 30, AvailableFreeSpace = 10L << 30 } },
+            });
+            using (var scope = server.App.Services.CreateScope())
+            {
+                var row = scope.ServiceProvider.GetRequiredService<Calvora.DAL.Entities.IxraNix>().Playerhealth.Single(h => h.PlayerId == server.Login.PlayerId && h.SoftwareVersion != null);
+                Assert.Equal((snapshot.UtcDateTime, "Debian 13", 51.5m, 90m), (row.SnapshotDate, row.WindowsVersion, row.TemperatureCpu, row.IclientUptime));
+                Assert.Equal((65536, 10240, null), (row.Hdd1Size, row.Hdd1FreeSpace, row.Hdd2Size));
+            }
             var missing = await Assert.ThrowsAsync<CalvoraApiException>(() => players.GetPlayerAsync(999999));
             Assert.Contains(missing.StatusCode, new[] { 403, 404 });
+        }
+
+        private ApiServerAccess Iwatch(long playerId) => new ApiServerAccess(server.Api, server.Url, NullLogger.Instance, null, server.Login) { PlayerId = playerId };
+
+        [Fact]
+        public async Task Iwatch_specs_are_stored_and_read_back()
+        {
+            await Iwatch(server.Login.PlayerId).SendPlayerSpecsAsync(new PlayerAdvanceDetails { ComputerName = "kiosk-1", OperatingSystem = "Linux", Hdd1Size = 65536 });
+            using var scope = server.App.Services.CreateScope();
+            var specs = await scope.ServiceProvider.GetRequiredService<PlayersServices>().GetAdvanceDetailsAsync(server.Login.PlayerId);
+            Assert.Equal(("kiosk-1", "Linux", 65536), (specs.ComputerName, specs.OperatingSystem, specs.Hdd1Size));
+        }
+
+        [Fact]
+        public async Task Iwatch_screenshot_is_stored_with_its_row()
+        {
+            var png = new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
+            await Iwatch(server.Login.PlayerId).SendScreenShotAsync(new MemoryStream(png), "png", hash: new byte[] { 7, 7 });
+            using var scope = server.App.Services.CreateScope();
+            var players = scope.ServiceProvider.GetRequiredService<PlayersServices>();
+            var row = Assert.Single(await players.GetPlayerDisplayScreenshotsAsync(server.Login.PlayerId));
+            Assert.Equal("png", row.FileExtension);
+            Assert.Equal(new byte[] { 7, 7 }, row.Hash);
+            var stored = new MemoryStream();
+            await (await players.GetPlayerDisplayScreenshotContentAsync(row.Id)).Stream.CopyToAsync(stored);
+            Assert.Equal(png, stored.ToArray());
+        }
+
+        [Fact]
+        public async Task Iwatch_daily_log_is_stored_unzipped_and_another_players_is_refused()
+        {
+            var date = new DateOnly(2026, 5, 4);
+            Assert.True(await Iwatch(server.Login.PlayerId).SendLogFileAsync(new MemoryStream("started\n"u8.ToArray()), "sys", date));
+            Assert.Equal("started\n", File.ReadAllText(Path.Combine(server.Root, "store", "files", "LogFiles", "players", server.Login.PlayerId.ToString(), "sys", "20260504.txt")));
+            Assert.False(await Iwatch(999999).SendLogFileAsync(new MemoryStream("x"u8.ToArray()), "sys", date));
+        }
+
+        [Fact]
+        public async Task Alerts_job_names_the_players_alerts_with_its_group_path()
+        {
+            var payload = new AlertPayload();
+            payload.ActiveAlerts.Add(new CpuLoadPlayerAlert { UniqueIdentifier = "cpu", Value = 97 });
+            payload.ActiveAlerts.Add(new CpuTempPlayerAlert { UniqueIdentifier = "temp", Value = 90 });
+            await Iwatch(server.Login.PlayerId).SendAlertsAsync(payload);
+            var alerts = server.App.Services.GetRequiredService<AlertsManager>();
+            using (var scope = server.App.Services.CreateScope())
+                await alerts.RefreshCacheAsync(scope.ServiceProvider.GetRequiredService<Calvora.DAL.Entities.IxraNix>(), scope.ServiceProvider.GetRequiredService<AutoMapper.IMapper>());
+            var named = alerts.GetActiveAlertsForPlayer(server.Login.PlayerId);
+            Assert.Equal(2, named.Count);
+            Assert.All(named, a => Assert.Equal("Stand-in account > Lobby player", a.AlertResourceNameWithPath));
         }
 
         [Fact]

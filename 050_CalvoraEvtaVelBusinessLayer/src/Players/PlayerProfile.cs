@@ -97,7 +97,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 .ForMember(opts => opts.WirelessConnectionType, opts => opts.MapFrom(src => src.WirelessConnectionType != null ? (WirelessConnectionType?)src.WirelessConnectionType : null))
                 .ForMember(opts => opts.WirelessConnectionStatus, opts => opts.MapFrom(src => src.WirelessConnectionStatus != null ? (WirelessConnectionStatus?)src.WirelessConnectionStatus : null))
                 .ForMember(opts => opts.DisplaySensorStatus, opts => opts.MapFrom(src => (DisplaySensorStatusResponse?)src.DisplaySensorStatus))
-                .ForMember(opts => opts.Uptime, opts => opts.MapFrom(src => TimeSpan.FromMinutes((double)(src.UpTime ?? 0))));
+                .ForMember(opts => opts.Uptime, opts => opts.MapFrom(src => TimeSpan.FromMinutes((double)(src.UpTime ?? 0))))
+                .ForMember(opts => opts.SnapshotTime, opts => opts.MapFrom(src => new DateTimeOffset(DateTime.SpecifyKind(src.SnapshotDate, DateTimeKind.Utc))))
+                .ForMember(opts => opts.DisplaySoftwareVersion, opts => opts.MapFrom(src => src.SoftwareVersion))
+                .ForMember(opts => opts.OsVersion, opts => opts.MapFrom(src => src.WindowsVersion))
+                .ForMember(opts => opts.CPUTemperature, opts => opts.MapFrom(src => (double?)src.TemperatureCpu))
+                .ForMember(opts => opts.DisplaySoftwareUptime, opts => opts.MapFrom(src => TimeSpan.FromMinutes((double)(src.IclientUptime ?? 0))));
 
             // The same conversions back: TimeDifference is stored in milliseconds, UpTime in minutes.
             CreateMap<PlayerHealth, Playerhealth>()
@@ -106,7 +111,43 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 .ForMember(opts => opts.WirelessConnectionType, opts => opts.MapFrom(src => (byte?)src.WirelessConnectionType))
                 .ForMember(opts => opts.WirelessConnectionStatus, opts => opts.MapFrom(src => (byte?)src.WirelessConnectionStatus))
                 .ForMember(opts => opts.DisplaySensorStatus, opts => opts.MapFrom(src => (byte?)src.DisplaySensorStatus))
-                .ForMember(opts => opts.UpTime, opts => opts.MapFrom(src => (decimal)src.Uptime.TotalMinutes));
+                .ForMember(opts => opts.UpTime, opts => opts.MapFrom(src => (decimal)src.Uptime.TotalMinutes))
+                .ForMember(opts => opts.SnapshotDate, opts => opts.MapFrom(src => src.SnapshotTime.UtcDateTime))
+                .ForMember(opts => opts.CaptureDate, opts => opts.MapFrom(src => src.SnapshotTime))
+                .ForMember(opts => opts.SoftwareVersion, opts => opts.MapFrom(src => src.DisplaySoftwareVersion))
+                .ForMember(opts => opts.WindowsVersion, opts => opts.MapFrom(src => src.OsVersion))
+                .ForMember(opts => opts.TemperatureCpu, opts => opts.MapFrom(src => (decimal?)src.CPUTemperature))
+                .ForMember(opts => opts.IclientUptime, opts => opts.MapFrom(src => (decimal)src.DisplaySoftwareUptime.TotalMinutes))
+                .ForMember(opts => opts.Hdd1FreeSpace, opts => opts.MapFrom((src, _) => DriveMegabytes(src, 0, d => d.AvailableFreeSpace)))
+                .ForMember(opts => opts.Hdd1Size, opts => opts.MapFrom((src, _) => DriveMegabytes(src, 0, d => d.TotalSize)))
+                .ForMember(opts => opts.Hdd1HealthUsed, opts => opts.MapFrom((src, _) => src.DrivesInfo?.Count > 0 ? src.DrivesInfo[0].DriveHealthUsed : null))
+                .ForMember(opts => opts.Hdd2FreeSpace, opts => opts.MapFrom((src, _) => DriveMegabytes(src, 1, d => d.AvailableFreeSpace)))
+                .ForMember(opts => opts.Hdd2Size, opts => opts.MapFrom((src, _) => DriveMegabytes(src, 1, d => d.TotalSize)))
+                .ForMember(opts => opts.Hdd2HealthUsed, opts => opts.MapFrom((src, _) => src.DrivesInfo?.Count > 1 ? src.DrivesInfo[1].DriveHealthUsed : null));
+
+            // The details share the player's Id; the player itself is not mapped.
+            CreateMap<Calvora.DAL.Entities.PlayerAdvanceDetails, Calvora.EvtaVel.Products.Player.PlayerAdvanceDetails>()
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntityWithDates, Calvora.DAL.INorleTroEntityWithDates>()
+                .ForMember(dest => dest.Player, opts => opts.Ignore());
+
+            // A screenshot row only names its player and display; the PNG itself is in the file store.
+            CreateMap<Calvora.DAL.Entities.PlayerDisplayScreenshot, Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot>()
+                .ForMember(dest => dest.Player, opts => opts.Ignore())
+                .ForMember(dest => dest.PlayerDisplay, opts => opts.Ignore())
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .ForMember(dest => dest.Player, opts => opts.Ignore())
+                .ForMember(dest => dest.PlayerDisplay, opts => opts.Ignore());
+        }
+
+        /// <summary>
+        /// The player reports its first two drives in bytes; the row keeps them in MB.
+        /// </summary>
+        private static int? DriveMegabytes(PlayerHealth health, int index, Func<Calvora.EvtaVel.Products.Player.DriveInfo, long> size)
+        {
+            return health.DrivesInfo?.Count > index ? (int)(size(health.DrivesInfo[index]) / (1024 * 1024)) : null;
         }
     }
 }
