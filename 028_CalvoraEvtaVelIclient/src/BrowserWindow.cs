@@ -271,7 +271,9 @@ public partial class BrowserWindow : Window, IScreenInstance
             Topmost = topmost;
         }
 
-        if (Position != position)
+        // Before the window is shown, Position reads (0,0) wherever the window system put it
+        // (X11 creates it at (10,10)), so the position is always given then.
+        if (Position != position || !IsVisible)
         {
             Position = position;
         }

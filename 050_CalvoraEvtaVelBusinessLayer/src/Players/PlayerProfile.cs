@@ -48,7 +48,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 .ForMember(opts => opts.ComConfig,
                            opts => opts.MapFrom(src => src.ConfigurationType != null ? (EDisplayModel)src.ConfigurationType : EDisplayModel.None))
                 .ForMember(opts => opts.DisplayMode, opts => opts.MapFrom(src => (DisplayMode)src.DisplayMode))
-                .ForMember(opts => opts.FocusMode, opts => opts.MapFrom(src => (FocusMode)src.FocusMode));
+                .ForMember(opts => opts.FocusMode, opts => opts.MapFrom(src => (FocusMode)src.FocusMode))
+                .ForMember(opts => opts.PositionX, opts => opts.MapFrom(src => src.X))
+                .ForMember(opts => opts.PositionY, opts => opts.MapFrom(src => src.Y));
 
             // Each "as" cast yields null unless the configuration is of that type, so usually only
             // one of the three config members gets a value. A ScenarioId of 0 means no scenario.
@@ -61,6 +63,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                            opts => opts.MapFrom(src => src.DisplayMonitoringConfiguration as Calvora.EvtaVel.Display.Watchdog.DisplayConfigWatchdog))
                 .ForMember(opts => opts.DisplayMode, opts => opts.MapFrom(src => (byte)src.DisplayMode))
                 .ForMember(opts => opts.FocusMode, opts => opts.MapFrom(src => (byte)src.FocusMode))
+                .ForMember(opts => opts.X, opts => opts.MapFrom(src => src.PositionX))
+                .ForMember(opts => opts.Y, opts => opts.MapFrom(src => src.PositionY))
                 .ForMember(opts => opts.ScenarioId, opts => opts.MapFrom(src => src.ScenarioId > 0L ? src.ScenarioId : (long?)null))
                 .ForMember(opts => opts.PlayerDisplayTemplates, opts => opts.MapFrom(src => src.TemplateLinks));
 
