@@ -148,7 +148,8 @@ namespace Program.Tests.Iwatch
             var previousDisplay = Environment.GetEnvironmentVariable("DISPLAY");
             Environment.SetEnvironmentVariable("DISPLAY", ":" + xvfb.StandardOutput.ReadLine());
             var data = NewDataFolder();
-            var command = new PlayerCommand { Id = 8, CommandType = "GetPlayerInfo", StartDate = DateTime.UtcNow.AddSeconds(-5), UseUtcTime = true, LastUpdate = DateTimeOffset.Now };
+            // Starts once the displays have come, which RunAsync fetches last.
+            var command = new PlayerCommand { Id = 8, CommandType = "GetPlayerInfo", StartDate = DateTime.UtcNow.AddSeconds(3), UseUtcTime = true, LastUpdate = DateTimeOffset.Now };
             using var server = NewServer(command);
             server.Routes[$"/api/players/{PlayerId}/displays"] = JsonConvert.SerializeObject(new[]
             {
