@@ -22,8 +22,8 @@ using Newtonsoft.Json;
 namespace CentralServer
 {
     /// <summary>
-    /// Signs access tokens with an RSA key made at start and keeps the refresh tokens it hands out
-    /// (player and machine id) in a file, so pairings survive a restart.
+    /// Signs access tokens with an RSA key kept in signingkey.pem beside the refresh tokens it hands
+    /// out (player and machine id), so tokens and pairings survive a restart.
     /// </summary>
     public class TokenIssuer
     {
@@ -39,7 +39,11 @@ namespace CentralServer
             this.refreshTokensFile = refreshTokensFile;
             ClientSecret = clientSecret;
             LifetimeSeconds = lifetimeSeconds;
-            Key = new RsaSecurityKey(RSA.Create(2048)) { KeyId = Guid.NewGuid().ToString("N") };
+            var rsa = RSA.Create(2048);
+            var keyFile = Path.Combine(Path.GetDirectoryName(refreshTokensFile), "signingkey.pem");
+            if (File.Exists(keyFile)) rsa.ImportFromPem(File.ReadAllText(keyFile));
+            else File.WriteAllText(keyFile, rsa.ExportRSAPrivateKeyPem());
+            Key = new RsaSecurityKey(rsa) { KeyId = Convert.ToHexString(SHA256.HashData(rsa.ExportRSAPublicKey()), 0, 16) };
             refreshTokens = new ConcurrentDictionary<string, RefreshGrant>(File.Exists(refreshTokensFile)
                 ? JsonConvert.DeserializeObject<Dictionary<string, RefreshGrant>>(File.ReadAllText(refreshTokensFile)) : new());
         }

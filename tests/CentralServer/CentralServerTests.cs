@@ -145,6 +145,19 @@ namespace Program.Tests.CentralServer
         }
 
         [Fact]
+        public async Task Token_issued_before_a_restart_is_still_accepted()
+        {
+            // A second start on the same store is the stand-in after a restart.
+            await using var restarted = CentralServerHost.Build(new[] { "--Port=0", "--DataFolder=" + Path.Combine(server.Root, "data"), "--StoreFolder=" + Path.Combine(server.Root, "store") });
+            await CentralServerHost.InitAsync(restarted);
+            await restarted.StartAsync();
+            using var http = new HttpClient();
+            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", await server.Login.GetAccessTokenAsync());
+            Assert.Equal(HttpStatusCode.OK, (await http.GetAsync(restarted.Urls.First() + "/api/players/" + server.Login.PlayerId)).StatusCode);
+            await restarted.StopAsync();
+        }
+
+        [Fact]
         public async Task Real_estate_routes_answer_through_the_real_estate_business_layer()
         {
             await Program.Tests.RealEstate.RealEstateServicesTests.SeedFirmGroupAsync("Data Source=" + Path.Combine(server.Root, "store", "realestate.db"));
