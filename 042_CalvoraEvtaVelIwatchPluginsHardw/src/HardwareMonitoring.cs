@@ -197,6 +197,9 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
                 _EventsDispatcher.Subscribe(PlayerHealthProcessingLinux, HardwareMonitoringEvent.TypeName, HardwareMonitoringEvent.SubTypesList.Processing.ToString());
                 _EventsDispatcher.Subscribe(OpenDisplay, IWatchCommand.EventType, "OpenDisplay");
                 _EventsDispatcher.Subscribe(CloseDisplay, IWatchCommand.EventType, "CloseDisplay");
+                // MonitorState's on/off schedule switches the displays the same way.
+                _EventsDispatcher.Subscribe(OpenDisplay, "MonitorStateEvent", "Open");
+                _EventsDispatcher.Subscribe(CloseDisplay, "MonitorStateEvent", "Close");
                 _EventsDispatcher.Subscribe(RestartComputerHandlerLinux, IWatchCommand.EventType, "RestartComputer");
                 _EventsDispatcher.Subscribe(AdjustVolumeLinux, IWatchCommand.EventType, "AdjustVolume");
                 _EventsDispatcher.Subscribe(LaunchShellLinux, IWatchCommand.EventType, "LaunchShell");
@@ -1758,6 +1761,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
         private async Task OpenDisplay(IWatchEvent e)
         {
             // Supported only where the tool probe found wlr-randr.
+            await ValidateDisplayTools();
             if (!wlrrandrAvailable)
             {
                 throw new NotImplementedException("Turning off displays is currently only supported on Wayland");
@@ -1795,6 +1799,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
 
         private async Task CloseDisplay(IWatchEvent e)
         {
+            await ValidateDisplayTools();
             if (!wlrrandrAvailable)
             {
                 throw new NotImplementedException("Turning off displays is currently only supported on Wayland");

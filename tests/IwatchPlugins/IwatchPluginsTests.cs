@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text;
 using System.Threading.Tasks;
 using Calvora.Common.Hardware.Display;
 using Calvora.EvtaVel.Data.Schedule;
@@ -93,6 +95,56 @@ namespace Program.Tests.IwatchPlugins
                 lock (states) Assert.Equal(new[] { "Open" }, states);
                 Assert.False(File.Exists(Path.Combine(dir, "monitor_off")));
                 Assert.False(File.Exists(Path.Combine(dir, "monitor_forced_off")));
+            });
+        }
+
+        [Fact]
+        public async Task Scheduled_close_and_open_switch_the_outputs_of_a_headless_sway_through_HardwareMonitoring()
+        {
+            await InFolder(async dir =>
+            {
+                // sway refuses to run as root, so root starts it as nobody in a runtime folder of nobody's.
+                var run = Directory.CreateDirectory(Path.Combine(dir, "run")).FullName;
+                File.SetUnixFileMode(run, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+                var root = Environment.UserName == "root";
+                if (root) Process.Start("chown", new[] { "65534:65534", run }).WaitForExit();
+                var info = new ProcessStartInfo(root ? "setpriv" : "sway") { RedirectStandardError = true };
+                foreach (var arg in ((root ? "--reuid=65534 --regid=65534 --clear-groups sway " : "") + "-d -c /dev/null").Split(' '))
+                    info.ArgumentList.Add(arg);
+                info.Environment["XDG_RUNTIME_DIR"] = run;
+                info.Environment["WLR_BACKENDS"] = "headless";
+                info.Environment["WLR_RENDERER"] = "pixman";
+                info.Environment["WLR_LIBINPUT_NO_DEVICES"] = "1";
+                var log = new StringBuilder();
+                bool Logged(string line) { lock (log) return log.ToString().Contains(line); }
+                using var sway = Process.Start(info);
+                sway.ErrorDataReceived += (_, e) => { lock (log) log.AppendLine(e.Data); };
+                sway.BeginErrorReadLine();
+                var runtimeDir = Environment.GetEnvironmentVariable("XDG_RUNTIME_DIR");
+                try
+                {
+                    Assert.True(await IwatchTestServer.WaitFor(() => Logged("Turning on output HEADLESS-1") && Directory.GetFiles(run, "wayland-?").Any()), log.ToString());
+                    Environment.SetEnvironmentVariable("XDG_RUNTIME_DIR", run);
+                    Environment.SetEnvironmentVariable("WAYLAND_DISPLAY", Path.GetFileName(Directory.GetFiles(run, "wayland-?")[0]));
+                    Start(new HardwareMonitoring());
+                    server.Schedule = OnBetween(DateTime.Now.AddHours(-3), DateTime.Now.AddHours(-2));
+                    Start(new MonitorState());
+                    var minute = new IWatchEvent(typeof(MonitorState).FullName, "DisplayOnOffApplierEvent");
+
+                    // The compositor gets wlr-randr's request to turn the output off, then on.
+                    Assert.True(await IwatchTestServer.WaitFor(() => { dispatcher.DispatchEventAsync(minute).Wait(); return Logged("Turning off output HEADLESS-1"); }), log.ToString());
+                    lock (log) log.Clear();
+                    server.Schedule = OnBetween(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1));
+                    await dispatcher.DispatchEventAsync(new IWatchCommand { SubType = "ForceUpdate" });
+                    await dispatcher.DispatchEventAsync(minute);
+                    Assert.True(await IwatchTestServer.WaitFor(() => Logged("Turning on output HEADLESS-1")), log.ToString());
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("WAYLAND_DISPLAY", null);
+                    Environment.SetEnvironmentVariable("XDG_RUNTIME_DIR", runtimeDir);
+                    sway.Kill();
+                }
             });
         }
 
