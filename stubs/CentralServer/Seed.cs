@@ -57,6 +57,8 @@ namespace CentralServer
             [nameof(DisplayTemplateLink)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveDisplayTemplateLinkAsync(e.ToObject<DisplayTemplateLink>()),
             [nameof(DisplayTemplateLinkPlaylist)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveDisplayTemplateLinkPlaylistAsync(e.ToObject<DisplayTemplateLinkPlaylist>()),
             [nameof(Calvora.EvtaVel.Data.Schedule.Schedule)] = (sp, e) => sp.GetRequiredService<ScheduleServices>().SaveScheduleAsync(e.ToObject<Calvora.EvtaVel.Data.Schedule.Schedule>()),
+            // Its row is keyed by the player, so a new one is marked Added.
+            [nameof(Calvora.EvtaVel.Data.Schedule.PlayerDisplayOnOffSchedule)] = (sp, e) => { var s = e.ToObject<Calvora.EvtaVel.Data.Schedule.PlayerDisplayOnOffSchedule>(); s.EntityState = Calvora.Common.EntityState.Added; return sp.GetRequiredService<ScheduleServices>().SaveScheduleAsync(s); },
             [nameof(Calvora.EvtaVel.Data.Schedule.ScheduleEntry)] = (sp, e) => sp.GetRequiredService<ScheduleServices>().SaveScheduleEntryAsync(e.ToObject<Calvora.EvtaVel.Data.Schedule.ScheduleEntry>()),
             [nameof(MessageCollection)] = (sp, e) => sp.GetRequiredService<MessagesServices>().SaveCollectionAsync(e.ToObject<MessageCollection>()),
             [nameof(MessageItem)] = (sp, e) => sp.GetRequiredService<MessagesServices>().SaveMessageAsync(e.ToObject<MessageItem>()),
