@@ -93,7 +93,49 @@ namespace Program.Tests.CentralServer
             Assert.Equal(new[] { "Left screen", "Right screen" }, displays.Select(d => d.Name).OrderBy(n => n));
             await players.PostPlayerHealthAsync(server.Login.PlayerId, new PlayerHealth { PlayerId = server.Login.PlayerId });
             var missing = await Assert.ThrowsAsync<CalvoraApiException>(() => players.GetPlayerAsync(999999));
-            Assert.Contains(missing.StatusCode, new[] { 403, 404 });
+            Assert.Equal(410, missing.StatusCode);
+        }
+
+        [Fact]
+        public async Task Pairing_page_client_and_grant_pair_with_the_pin_and_the_player_refreshes_under_its_own_client()
+        {
+            using (var scope = server.App.Services.CreateScope())
+            {
+                var context = scope.ServiceProvider.GetRequiredService<Calvora.DAL.Entities.IxraNix>();
+                context.Add(new Calvora.DAL.Entities.PlayerActivationPin { Pin = "135790", PlayerId = server.Login.PlayerId, CreationDate = DateTimeOffset.Now });
+                await context.SaveChangesAsync();
+            }
+            using var http = new HttpClient();
+            // What the pairing page posts with the globals the login window gives it.
+            Task<HttpResponseMessage> Pair(string pin) => http.PostAsync(server.Url + "/connect/token", new FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string>
+            {
+                ["grant_type"] = GrantTypes.EvtaVelWeb, ["client_id"] = Clients.EvtaVelWeb, ["code"] = pin,
+            }));
+            Assert.Equal(HttpStatusCode.BadRequest, (await Pair("000000")).StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, (await Pair("")).StatusCode);
+            var tokens = JObject.Parse(await (await Pair("135790")).EnsureSuccessStatusCode().Content.ReadAsStringAsync());
+            // LoginPage hands the page's refresh token to the player's own login provider.
+            var player = new PlayerIdentityProviderWithValidation(http, null, server.Url + "/connect/token", Clients.Iclient, "", 300);
+            Assert.True(await player.SetRefreshToken((string)tokens["refresh_token"]));
+            Assert.Equal(server.Login.PlayerId, player.PlayerId);
+        }
+
+        [Fact]
+        public async Task Clip_removed_on_the_server_reads_as_deleted()
+        {
+            var displaysClient = new DisplaysClient(server.Url, server.Api);
+            var link = (await displaysClient.GetPlayerDisplayLinksAsync((await displaysClient.GetPlayerDisplaysAsync(server.Login.PlayerId)).First().Id)).Single();
+            var playlistId = (await displaysClient.GetPlayerDisplayTemplatePlaylistsAsync(link.Id, false)).Single().PlaylistId;
+            using (var scope = server.App.Services.CreateScope())
+            {
+                var playlists = scope.ServiceProvider.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Playlists.PlaylistServices>();
+                var saved = await playlists.SaveClipAsync(new Calvora.EvtaVel.Playlist.Clips.WebPageClip { PlaylistId = playlistId, Url = "http://127.0.0.1/", PlayLength = 5 });
+                var clips = new PlaylistsClient(server.Url, server.Api);
+                var id = Convert.ToInt64(saved.Identifier);
+                Assert.Equal(id, (await clips.GetClipAsync(id)).Id);
+                await playlists.DeleteClipAsync(id);
+                Assert.Equal(410, (await Assert.ThrowsAsync<CalvoraApiException>(() => clips.GetClipAsync(id))).StatusCode);
+            }
         }
 
         [Fact]
