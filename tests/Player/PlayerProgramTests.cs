@@ -5,7 +5,10 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Calvora.Api.Client;
+using Calvora.Common;
 using Calvora.EvtaVel.Login.LoginProviders;
+using Calvora.EvtaVel.Playlist;
 using Microsoft.AspNetCore.Builder;
 using Program.Tests.CentralServer;
 using Xunit;
@@ -98,8 +101,10 @@ namespace Program.Tests.Player
                 player.Down = false;
                 Assert.True(await WaitFor(() => player.Log().Contains("Display monitor started"), 120), player.Log());
 
-                // The seeded displays are 960x540 side by side: each window takes its display's size.
+                // The seeded displays are 960x540 side by side: each window takes its display's size
+                // and stands at its position.
                 Assert.Equal(2, Regex.Matches(player.Log(), "Setting ClientSize, was: .* to: 960:540").Count);
+                Assert.Equal(new[] { "+0+0", "+960+0" }, WindowPlaces(process));
                 using var client = new HttpClient { BaseAddress = new Uri(localServer) };
                 Assert.Contains("/definition/2", await client.GetStringAsync("/index/2"));
                 Assert.StartsWith("var _localAdapter_playerDefinition = ", await client.GetStringAsync("/definition/1"));
@@ -109,6 +114,42 @@ namespace Program.Tests.Player
             finally
             {
                 // The player first: xvfb-run then reaps it and closes its X server.
+                Process.Start("pkill", new[] { "-KILL", "-P", process.Id.ToString(), "-x", "iclient" }).WaitForExit();
+                process.WaitForExit();
+            }
+        }
+
+        /// <summary>
+        /// Where the X server of the player's xvfb-run shows its 960x540 windows (xwininfo, from
+        /// Debian's x11-utils).
+        /// </summary>
+        private static string[] WindowPlaces(Process xvfbRun)
+        {
+            using var pgrep = Process.Start(new ProcessStartInfo("pgrep", new[] { "-P", xvfbRun.Id.ToString(), "-x", "iclient" }) { RedirectStandardOutput = true });
+            var info = new ProcessStartInfo("xwininfo", new[] { "-root", "-tree" }) { RedirectStandardOutput = true };
+            foreach (var variable in File.ReadAllText($"/proc/{pgrep.StandardOutput.ReadToEnd().Trim()}/environ").Split('\0').Where(v => v.StartsWith("DISPLAY=") || v.StartsWith("XAUTHORITY=")))
+                info.Environment[variable.Split('=')[0]] = variable.Substring(variable.IndexOf('=') + 1);
+            using var xwininfo = Process.Start(info);
+            return Regex.Matches(xwininfo.StandardOutput.ReadToEnd(), @"960x540(\+\d+\+\d+)").Select(m => m.Groups[1].Value).Order(StringComparer.Ordinal).ToArray();
+        }
+
+        [Fact]
+        public async Task Playlist_change_reaches_the_open_displays()
+        {
+            var before = Directory.Exists(Path.Combine(player.Folder, "logs")) ? player.Log().Length : 0;
+            using var process = player.Start();
+            try
+            {
+                Assert.True(await WaitFor(() => Directory.Exists(Path.Combine(player.Folder, "logs")) && player.Log().Substring(before).Contains("Done checking for content updates"), 120), player.Log());
+                // The seeded playlist, as the README signals it.
+                await new SignalsClient(player.Url, player.Api).SignalUpdate2Async(new EntityUpdate { Name = typeof(PlaylistDefinition).FullName, Identifier = 1 });
+                // The update for the displays asks their browser which videos it plays, then goes
+                // to them as playerUpdate.
+                Assert.True(await WaitFor(() => player.Log().Substring(before).Contains("MediaCapabilities DecodingInfo request"), 120), player.Log());
+                Assert.DoesNotContain("Erreur de notification", player.Log().Substring(before));
+            }
+            finally
+            {
                 Process.Start("pkill", new[] { "-KILL", "-P", process.Id.ToString(), "-x", "iclient" }).WaitForExit();
                 process.WaitForExit();
             }
