@@ -153,6 +153,7 @@ namespace CentralServer
             services.AddScoped(_ => NewContext());
             services.AddSingleton<IFileStoreManager>(fileStoreManager);
             services.AddSingleton<IAuthorizationService>(new SimpleAuthorizationService(null));
+            services.AddSingleton<System.Resources.ResourceManager>(Calvora.EvtaVel.BusinessLayer.Resources.Resource.ResourceManager);
             services.AddSingleton<IMapper>(sp => new MapperConfiguration(cfg => cfg.AddMaps(businessLayer, typeof(RealEstateServices).Assembly)).CreateMapper());
             services.AddScoped<IRepositoryProvider>(sp => new RepositoryProvider(sp));
             // The update entries are written in a unit of work of their own, apart from the save that
@@ -167,7 +168,7 @@ namespace CentralServer
             services.AddSingleton<Calvora.EvtaVel.BusinessLayer.Fonts.IFontFileInfoProvider, Calvora.EvtaVel.BusinessLayer.Fonts.FontFileInfoProvider>();
             services.AddSingleton<ExternalDataUpdateTracker>();
             services.AddTransient<EntitiesCrawler>();
-            services.AddSingleton<IVideoConverter>(new Calvora.EvtaVel.BusinessLayer.MediaConversion.FFmpegVideoConverter(Directory.CreateDirectory(Path.Combine(storeFolder, "conversions")).FullName));
+            services.AddSingleton<IVideoConverter>(sp => new GroupVideoConverter(Path.Combine(storeFolder, "conversions"), sp.GetRequiredService<IFileStoreManager>(), sp.GetRequiredService<ISessionProvider>()));
             services.AddSingleton<IImageConverter, Calvora.EvtaVel.BusinessLayer.MediaConversion.LibVipsImageConverter>();
             services.AddSingleton<IVideoThumbnailProvider, Calvora.EvtaVel.BusinessLayer.FFmpeg.FFmpegWrapper>();
             services.AddScoped<Calvora.EvtaVel.BusinessLayer.MediaConversion.FileGroupsServices>();

@@ -1,9 +1,12 @@
 // Stand-in for DotNetBrowser's frames and JavaScript objects (namespaces DotNetBrowser.Frames and
 // DotNetBrowser.Js): a frame keeps the URL, status and HTML of its last load; no script runs, so
 // ExecuteJavaScript answers the type's default, except "window", the frame's own global object,
-// whose properties (injected handlers) are kept by name.
+// whose properties (injected handlers) are kept by name, and the media capabilities query.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DotNetBrowser.Js;
 
@@ -43,7 +46,29 @@ namespace DotNetBrowser.Frames
                 return Task.FromResult(global);
             }
 
+            const string decodingInfo = "navigator.mediaCapabilities.decodingInfo(";
+            if (javaScript.StartsWith(decodingInfo) && new JsPromise(DecodingInfo(javaScript[decodingInfo.Length..^1])) is T promise)
+            {
+                return Task.FromResult(promise);
+            }
+
             return Task.FromResult(default(T));
+        }
+
+        /// <summary>
+        /// The media capabilities answer of a build without platform decoders: a video type that names
+        /// an H.264, VP8, VP9 or AV1 codec plays, HEVC and a type without codecs do not.
+        /// </summary>
+        private static JsObject DecodingInfo(string configuration)
+        {
+            var contentType = JsonDocument.Parse(configuration).RootElement.GetProperty("video").GetProperty("contentType").GetString();
+            var codecs = Regex.Match(contentType, "codecs=\"?([^\";]+)").Groups[1].Value;
+            var supported = codecs.Length > 0 && codecs.Split(',').All(c => Regex.IsMatch(c.Trim(), "^(avc1|vp8|vp9|vp09|av01)", RegexOptions.IgnoreCase));
+            var answer = new JsObject();
+            answer.Properties["supported"] = supported;
+            answer.Properties["smooth"] = supported;
+            answer.Properties["powerEfficient"] = false;
+            return answer;
         }
 
         /// <summary>No page is rendered, so no editor command is available.</summary>
@@ -92,5 +117,11 @@ namespace DotNetBrowser.Js
     internal class JsObject : IJsObject
     {
         public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
+    }
+
+    /// <summary>A promise already settled with its value.</summary>
+    internal class JsPromise(object value) : JsObject, IJsPromise
+    {
+        public void Then(Action<object> onFulfilled, Action<object> onRejected) => onFulfilled(value);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -6,6 +7,10 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Calvora.Api.Client;
+using Calvora.Common;
+using Calvora.EvtaVel.BusinessLayer.FFmpeg;
+using Calvora.EvtaVel.BusinessLayer.Files;
+using Calvora.EvtaVel.BusinessLayer.MediaConversion;
 using Calvora.EvtaVel.Login.LoginProviders;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.Identity;
@@ -123,6 +128,38 @@ namespace Program.Tests.CentralServer
             var bytes = new MemoryStream();
             await content.Stream.CopyToAsync(bytes);
             Assert.True(bytes.Length > 0);
+        }
+
+        [Fact]
+        public async Task Uploaded_videos_are_converted_each_into_their_own_versions_and_become_available()
+        {
+            using var scope = server.App.Services.CreateScope();
+            var filesServices = scope.ServiceProvider.GetRequiredService<FilesServices>();
+            var seeded = (await filesServices.GetFilesAsync()).Single(f => f.FileType == Calvora.EvtaVel.Files.FileType.Video);
+            var path = Path.Combine(server.Root, "second.mp4");
+            Process.Start("ffmpeg", new[] { "-loglevel", "error", "-f", "lavfi", "-i", "testsrc=duration=1:size=160x120:rate=10", "-pix_fmt", "yuv420p", path }).WaitForExit();
+            var second = await filesServices.SaveFileAsync("second.mp4", File.OpenRead(path), seeded.DataGroupId);
+
+            // The seeded clip is 320x180: each group's HD version is made from its own source.
+            foreach (var (file, width) in new[] { (seeded, 320), (second, 160) })
+            {
+                var group = await filesServices.GetFileGroup(file.FileGroupId);
+                Assert.Equal(Calvora.EvtaVel.Files.FileStatus.Available, group.Status);
+                var content = await filesServices.GetFileGroupVersionContent(group.Id, FFmpegVideoConverter.HD_VERSION_NAME);
+                Assert.Equal(width, (await FFmpegWrapper.GetInfo(content.Stream)).FirstVideoStream.width);
+            }
+        }
+
+        [Fact]
+        public async Task Unsupported_upload_is_refused_with_the_business_layer_message()
+        {
+            using var scope = server.App.Services.CreateScope();
+            var results = new SaveResults<Calvora.EvtaVel.Files.File>();
+
+            var file = await scope.ServiceProvider.GetRequiredService<FilesServices>().SaveFileAsync("notes.txt", new MemoryStream(new byte[] { 1 }), 1, results: results);
+
+            Assert.Null(file);
+            Assert.Equal(Calvora.EvtaVel.BusinessLayer.Resources.Resource.ResourceManager.GetString("_MessageError_UnsupportedFileFormat"), results.Errors.Single().Message);
         }
 
         [Fact]

@@ -115,6 +115,26 @@ namespace Program.Tests.Player
         }
 
         [Fact]
+        public async Task Font_linked_to_the_template_and_the_converted_video_are_downloaded()
+        {
+            var font = File.ReadAllBytes(Path.Combine(player.Root, "data", "media", "font.ttf"));
+            var fonts = Path.Combine(player.Folder, "files", "fonts");
+            var files = Path.Combine(player.Folder, "files", "filegroups");
+            using var process = player.Start();
+            try
+            {
+                // The player keeps the H.264 version of the seeded video, the one its browser plays.
+                Assert.True(await WaitFor(() => Directory.Exists(fonts) && Directory.GetFiles(fonts).Any(f => File.ReadAllBytes(f).SequenceEqual(font))
+                    && Directory.Exists(files) && Directory.GetFiles(files, "ff_hd_low.mp4", SearchOption.AllDirectories).Any(), 120), player.Log());
+            }
+            finally
+            {
+                Process.Start("pkill", new[] { "-KILL", "-P", process.Id.ToString(), "-x", "iclient" }).WaitForExit();
+                process.WaitForExit();
+            }
+        }
+
+        [Fact]
         public void Login_mode_exits_0_with_the_stored_token_and_starts_nothing_else()
         {
             var before = Directory.Exists(Path.Combine(player.Folder, "logs")) ? player.Log().Length : 0;

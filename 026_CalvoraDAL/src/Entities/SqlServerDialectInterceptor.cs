@@ -5,7 +5,7 @@ using Microsoft.EntityFrameworkCore.Diagnostics;
 namespace Calvora.DAL.Entities;
 
 /// <summary>
-/// The business layer's raw queries are written for SQL Server (dbo. schema, TOP(n), CONVERT, OPENJSON); on the
+/// The business layer's raw queries are written for SQL Server (dbo. schema, TOP(n), CONVERT, ISNULL, OPENJSON); on the
 /// local Sqlite database each command is put into Sqlite's forms just before it runs.
 /// </summary>
 public class SqlServerDialectInterceptor : DbCommandInterceptor
@@ -14,6 +14,7 @@ public class SqlServerDialectInterceptor : DbCommandInterceptor
     {
         sql = Regex.Replace(sql, @"\[?dbo\]?\.", "", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bOPENJSON\(([^()]*)\)(\s*WITH\s*\(\s*\[Value\]\s*\w+\s*'\$'\s*\))?", "(SELECT value FROM json_each($1))", RegexOptions.IgnoreCase);
+        sql = Regex.Replace(sql, @"\bISNULL\(", "IFNULL(", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bCONVERT\(\s*(\w+)\s*,\s*([^()]+?)\)", "CAST($2 AS $1)", RegexOptions.IgnoreCase);
         var top = Regex.Match(sql, @"\bSELECT\s+TOP\s*\(?\s*([\w@]+)\s*\)?", RegexOptions.IgnoreCase);
         return top.Success ? sql.Remove(top.Index, top.Length).Insert(top.Index, "SELECT ").TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[1].Value : sql;

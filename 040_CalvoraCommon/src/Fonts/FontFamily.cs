@@ -23,7 +23,7 @@ namespace Calvora.Common.Fonts
         /// <summary>
         /// Starts as an empty list, so it is non-null unless set to null.
         /// </summary>
-        [RelatedEntityList(RelationType.Child, "Id", false)]
+        [RelatedEntityList(RelationType.Component, "Id", false)]
         public List<FontFamilyMember> Members { get; set; } = new List<FontFamilyMember>();
     }
 
