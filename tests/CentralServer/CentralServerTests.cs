@@ -141,9 +141,9 @@ namespace Program.Tests.CentralServer
             var second = await filesServices.SaveFileAsync("second.mp4", File.OpenRead(path), seeded.DataGroupId);
 
             // The seeded clip is 320x180: each group's HD version is made from its own source.
-            foreach (var (file, width) in new[] { (seeded, 320), (second, 160) })
+            foreach (var (id, width) in new[] { (seeded.Id, 320), (second.Id, 160) })
             {
-                var group = await filesServices.GetFileGroup(file.FileGroupId);
+                var group = (await filesServices.GetFile(id, true)).FileGroup;
                 Assert.Equal(Calvora.EvtaVel.Files.FileStatus.Available, group.Status);
                 var content = await filesServices.GetFileGroupVersionContent(group.Id, FFmpegVideoConverter.HD_VERSION_NAME);
                 Assert.Equal(width, (await FFmpegWrapper.GetInfo(content.Stream)).FirstVideoStream.width);
