@@ -120,11 +120,14 @@ namespace Program.Tests.Player
             var font = File.ReadAllBytes(Path.Combine(player.Root, "data", "media", "font.ttf"));
             var fonts = Path.Combine(player.Folder, "files", "fonts");
             var files = Path.Combine(player.Folder, "files", "filegroups");
+            var logs = Path.Combine(player.Folder, "logs");
+            var before = Directory.Exists(logs) ? player.Log().Length : 0;
             using var process = player.Start();
             try
             {
                 // The player keeps the H.264 version of the seeded video, the one its browser plays.
-                Assert.True(await WaitFor(() => Directory.Exists(fonts) && Directory.GetFiles(fonts).Any(f => File.ReadAllBytes(f).SequenceEqual(font))
+                Assert.True(await WaitFor(() => Directory.Exists(logs) && player.Log().Substring(before).Contains("Display monitor started")
+                    && Directory.Exists(fonts) && Directory.GetFiles(fonts).Any(f => File.ReadAllBytes(f).SequenceEqual(font))
                     && Directory.Exists(files) && Directory.GetFiles(files, "ff_hd_low.mp4", SearchOption.AllDirectories).Any(), 120), player.Log());
             }
             finally
