@@ -2,10 +2,13 @@
 // DotNetBrowser.Js): a frame keeps the URL, status and HTML of its last load; no script runs, so
 // ExecuteJavaScript answers the type's default, except "window", the frame's own global object,
 // whose properties (injected handlers) are kept by name, and a promise, which settles at once: a
-// media capabilities query as a software decoder that plays the format (the player's own format
-// and size rules run before it), any other script with undefined.
+// media capabilities query with the answer of a build without platform decoders, any other script
+// with undefined.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DotNetBrowser.Js;
 
@@ -47,17 +50,28 @@ namespace DotNetBrowser.Frames
 
             if (typeof(T) == typeof(IJsPromise))
             {
-                JsObject info = null;
-                if (javaScript.StartsWith("navigator.mediaCapabilities."))
-                {
-                    info = new JsObject();
-                    info.Properties["supported"] = info.Properties["smooth"] = true;
-                    info.Properties["powerEfficient"] = false;
-                }
-                return Task.FromResult((T)(object)new JsPromise(info));
+                const string decodingInfo = "navigator.mediaCapabilities.decodingInfo(";
+                var value = javaScript.StartsWith(decodingInfo) ? DecodingInfo(javaScript[decodingInfo.Length..^1]) : null;
+                return Task.FromResult((T)(object)new JsPromise(value));
             }
 
             return Task.FromResult(default(T));
+        }
+
+        /// <summary>
+        /// The media capabilities answer of a build without platform decoders: a video type that names
+        /// an H.264, VP8, VP9 or AV1 codec plays, HEVC and a type without codecs do not.
+        /// </summary>
+        private static JsObject DecodingInfo(string configuration)
+        {
+            var contentType = JsonDocument.Parse(configuration).RootElement.GetProperty("video").GetProperty("contentType").GetString();
+            var codecs = Regex.Match(contentType, "codecs=\"?([^\";]+)").Groups[1].Value;
+            var supported = codecs.Length > 0 && codecs.Split(',').All(c => Regex.IsMatch(c.Trim(), "^(avc1|vp8|vp9|vp09|av01)", RegexOptions.IgnoreCase));
+            var answer = new JsObject();
+            answer.Properties["supported"] = supported;
+            answer.Properties["smooth"] = supported;
+            answer.Properties["powerEfficient"] = false;
+            return answer;
         }
 
         /// <summary>No page is rendered, so no editor command is available.</summary>
@@ -108,8 +122,9 @@ namespace DotNetBrowser.Js
         public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
     }
 
-    internal class JsPromise(object result) : JsObject, IJsPromise
+    /// <summary>A promise already settled with its value.</summary>
+    internal class JsPromise(object value) : JsObject, IJsPromise
     {
-        public void Then(Action<object> onFulfilled, Action<object> onRejected) => onFulfilled(result);
+        public void Then(Action<object> onFulfilled, Action<object> onRejected) => onFulfilled(value);
     }
 }
