@@ -209,6 +209,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             Row<Clips.ScheduleClip, Dal.ScheduleClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
                 .ForMember(d => d.LocationId, opts => opts.MapFrom(src => src.LocationId > 0 ? src.LocationId : (long?)null))
+                .ForMember(d => d.ScheduleId, opts => opts.MapFrom(src => src.ScheduleId > 0 ? src.ScheduleId : (long?)null))
                 .ForMember(d => d.ScheduleLengthType, opts => opts.MapFrom(src => (byte)src.ScheduleLengthType))
                 .ForMember(d => d.ScheduleClipResourceFilters, opts => opts.Ignore())
                 .ForMember(d => d.Schedule, opts => opts.Ignore())
