@@ -60,6 +60,12 @@ namespace CentralServer
             [nameof(Calvora.EvtaVel.Data.Schedule.ScheduleEntry)] = (sp, e) => sp.GetRequiredService<ScheduleServices>().SaveScheduleEntryAsync(e.ToObject<Calvora.EvtaVel.Data.Schedule.ScheduleEntry>()),
             [nameof(MessageCollection)] = (sp, e) => sp.GetRequiredService<MessagesServices>().SaveCollectionAsync(e.ToObject<MessageCollection>()),
             [nameof(MessageItem)] = (sp, e) => sp.GetRequiredService<MessagesServices>().SaveMessageAsync(e.ToObject<MessageItem>()),
+            [nameof(Calvora.EvtaVel.Data.DataProviderConfiguration)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.DataProvidersServices>().SaveDataProviderConfigurationAsync(e.ToObject<Calvora.EvtaVel.Data.DataProviderConfiguration>()),
+            [nameof(WeatherClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<WeatherClip>()),
+            [nameof(ExternalDataClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<ExternalDataClip>()),
+            [nameof(ScheduleClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<ScheduleClip>()),
+            [nameof(MessageClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<MessageClip>()),
+            [nameof(UrgentMessageConfig)] = (sp, e) => sp.GetRequiredService<UrgentMessageServices>().SaveUrgentMessageAsync(e.ToObject<UrgentMessageConfig>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)

@@ -79,9 +79,28 @@ namespace CentralServer
         /// </summary>
         public static void Map(WebApplication app)
         {
-            app.MapGet("/weather/Current", (ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "weather"), "current.json"));
-            app.MapGet("/weather/Forecast", (ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "weather"), "forecast.json"));
+            app.MapGet("/weather/Current", (decimal lat, decimal lon, ServerFolders folders) => Weather(folders, lat, lon, "current.json"));
+            app.MapGet("/weather/Forecast", (decimal lat, decimal lon, ServerFolders folders) => Weather(folders, lat, lon, "forecast.json"));
             app.MapGet("/feeds/{**path}", (string path, ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "feeds"), path));
+        }
+
+        /// <summary>
+        /// The readings of data/weather/{lat}_{lon}/ (invariant numbers, e.g. 45.5_-73.6), else of data/weather/,
+        /// for the place asked: taken now, the forecast's days moved so that the first one is today.
+        /// </summary>
+        private static IResult Weather(ServerFolders folders, decimal lat, decimal lon, string name)
+        {
+            var place = Path.Combine(folders.Data, "weather", FormattableString.Invariant($"{lat:0.######}_{lon:0.######}"));
+            var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Directory.Exists(place) ? place : Path.Combine(folders.Data, "weather"), name)));
+            json["Location"]["Lat"] = lat;
+            json["Location"]["Lon"] = lon;
+            if (json["CurrentWeather"] is Newtonsoft.Json.Linq.JObject current)
+                current["LastUpdate"] = DateTimeOffset.UtcNow.ToString("O");
+            var days = json["Days"] as Newtonsoft.Json.Linq.JArray;
+            var shift = days?.Count > 0 ? DateTime.UtcNow.Date - DateTime.Parse((string)days[0]["Date"]) : TimeSpan.Zero;
+            foreach (var day in days ?? new Newtonsoft.Json.Linq.JArray())
+                day["Date"] = DateTime.Parse((string)day["Date"]).Add(shift).ToString("yyyy-MM-dd");
+            return Results.Content(json.ToString(), "application/json");
         }
     }
 }
