@@ -231,10 +231,19 @@ namespace CentralServer
                     return Results.StatusCode(StatusCodes.Status206PartialContent);
                 }
             });
-            // Clip data and Facebook pages are gathered by the central server's own providers,
-            // which this stand-in does not have: no proxy data.
+            // Clip data is gathered by the central server's own providers, which this stand-in does
+            // not have: no proxy data.
             api.MapGet("proxy/clips/{uniqueIdentifier}", () => Results.StatusCode(StatusCodes.Status206PartialContent));
-            api.MapGet("proxy/facebook/{dataProviderId:long}", () => Results.StatusCode(StatusCodes.Status206PartialContent));
+            // The provider's page (its PageId value) with its posts, from data/feeds/facebook/<PageId>.json; 206 when there is none.
+            api.MapGet("proxy/facebook/{dataProviderId:long}", async (long dataProviderId, DataProvidersServices s, ServerFolders folders) =>
+            {
+                var pageId = (await s.GetDataProviderConfigurationByIdAsync(dataProviderId).ConfigureAwait(false))?.ConfigurationValues?.FirstOrDefault(v => v.Key == "PageId")?.Value;
+                var file = new FileInfo(Path.Combine(folders.Data, "feeds", "facebook", Path.GetFileName(pageId ?? "") + ".json"));
+                if (string.IsNullOrEmpty(pageId) || !file.Exists)
+                    return Results.StatusCode(StatusCodes.Status206PartialContent);
+                var page = JsonConvert.DeserializeObject<Calvora.EvtaVel.Data.Facebook.FacebookPage>(await File.ReadAllTextAsync(file.FullName).ConfigureAwait(false));
+                return Results.Text(JsonConvert.SerializeObject(new Calvora.EvtaVel.Data.Facebook.FacebookWithModificationDate { Page = page, LastModificationDate = file.LastWriteTimeUtc }), "application/json");
+            });
         }
 
         private static void MapPlaylistsAndTemplates(RouteGroupBuilder api)

@@ -8,12 +8,14 @@ using System.Threading.Tasks;
 using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.Common.Fonts;
+using Calvora.DAL.RealEstate.Entities;
 using IxraNix = Calvora.DAL.Entities.IxraNix;
 using Calvora.EvtaVel.BusinessLayer.Common;
 using Calvora.EvtaVel.BusinessLayer.Data.Messages;
 using Calvora.EvtaVel.BusinessLayer.Files;
 using Calvora.EvtaVel.BusinessLayer.Fonts;
 using Calvora.EvtaVel.BusinessLayer.Players;
+using Calvora.EvtaVel.BusinessLayer.RealEstate;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
 using Calvora.EvtaVel.BusinessLayer.Schedule;
 using Calvora.EvtaVel.BusinessLayer.Templates;
@@ -34,8 +36,8 @@ namespace CentralServer
     /// <summary>
     /// seed.json is a list of steps run in order. A step saves one entity ("Save": the model's type
     /// name, "Entity": its fields), uploads a file ("Upload": a path under the data folder,
-    /// "DataGroupId") or a font ("Font": a path), or gives a player its pairing PIN ("Pin",
-    /// "PlayerId"). "As" names the saved id, and any "@name" value in a later step is replaced by it.
+    /// "DataGroupId") or a font ("Font": a path), loads real-estate board rows ("RealEstate": a
+    /// path, "GroupId", "PlayerId"), or gives a player its pairing PIN ("Pin", "PlayerId"). "As" names the saved id, and any "@name" value in a later step is replaced by it.
     /// </summary>
     public static class Seed
     {
@@ -60,6 +62,11 @@ namespace CentralServer
             [nameof(Calvora.EvtaVel.Data.Schedule.ScheduleEntry)] = (sp, e) => sp.GetRequiredService<ScheduleServices>().SaveScheduleEntryAsync(e.ToObject<Calvora.EvtaVel.Data.Schedule.ScheduleEntry>()),
             [nameof(MessageCollection)] = (sp, e) => sp.GetRequiredService<MessagesServices>().SaveCollectionAsync(e.ToObject<MessageCollection>()),
             [nameof(MessageItem)] = (sp, e) => sp.GetRequiredService<MessagesServices>().SaveMessageAsync(e.ToObject<MessageItem>()),
+            [nameof(Calvora.EvtaVel.Data.DataProviderConfiguration)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.DataProvidersServices>().SaveDataProviderConfigurationAsync(e.ToObject<Calvora.EvtaVel.Data.DataProviderConfiguration>()),
+            [nameof(TransportClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<TransportClip>()),
+            [nameof(ScheduleClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<ScheduleClip>()),
+            [nameof(RealEstateClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<RealEstateClip>()),
+            [nameof(Calvora.EvtaVel.Components.RealEstateComponent)] = (sp, e) => sp.GetRequiredService<RealEstateServices>().SaveRealEstateComponentAsync(e.ToObject<Calvora.EvtaVel.Components.RealEstateComponent>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)
@@ -100,6 +107,18 @@ namespace CentralServer
                     }
                     await using var stream = File.OpenRead(path);
                     id = (await services.GetRequiredService<FontsServices>().SaveFontFileContentAsync(stream, Path.GetFileName(path)).ConfigureAwait(false)).fontFile.Id;
+                }
+                else if (step["RealEstate"] != null)
+                {
+                    // The real-estate board's rows (a file: table name to rows) go into the real-estate
+                    // store, and the group "GroupId" is linked to the player "PlayerId".
+                    var realEstate = services.GetRequiredService<SyneRioDataContext>();
+                    foreach (var table in JObject.Parse(await File.ReadAllTextAsync(Path.Combine(folders.Data, (string)step["RealEstate"])).ConfigureAwait(false)).Properties())
+                        foreach (var row in (JArray)table.Value)
+                            realEstate.Add(row.ToObject(realEstate.GetType().GetProperty(table.Name).PropertyType.GetGenericArguments()[0]));
+                    await realEstate.SaveChangesAsync().ConfigureAwait(false);
+                    id = (long)step["GroupId"];
+                    await services.GetRequiredService<RealEstateServices>().AssociatePlayerWithGroupAsync((long)step["PlayerId"], id).ConfigureAwait(false);
                 }
                 else
                 {

@@ -81,7 +81,9 @@ namespace CentralServer
         {
             app.MapGet("/weather/Current", (ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "weather"), "current.json"));
             app.MapGet("/weather/Forecast", (ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "weather"), "forecast.json"));
-            app.MapGet("/feeds/{**path}", (string path, ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "feeds"), path));
+            // A feed's token or query endpoint may be posted to; a folder answers with its index.json.
+            app.MapMethods("/feeds/{**path}", new[] { "GET", "POST" }, (string path, ServerFolders folders) =>
+                UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "feeds"), Directory.Exists(Path.Combine(folders.Data, "feeds", path)) ? Path.Combine(path, "index.json") : path));
         }
     }
 }

@@ -90,7 +90,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<PlaylistElement, Clips.WeatherClip>();
             CreateMap<PlaylistElement, Clips.DirectoryClip>();
             CreateMap<PlaylistElement, Clips.ScheduleClip>().IncludeMembers(src => src.ScheduleClip)
-                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.ScheduleClip.TemplateId));
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.ScheduleClip.TemplateId))
+                .AfterMap((src, d) => d.ScheduleClipResourceFilters.ForEach(f => f.ScheduleClipId = d.Id));
             CreateMap<PlaylistElement, Clips.WebPageClip>().IncludeMembers(src => src.WebPageClip);
             CreateMap<PlaylistElement, Clips.PlaylistClip>();
             CreateMap<PlaylistElement, Clips.StaticClip>();
@@ -171,12 +172,20 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
                 .ForMember(d => d.LocationId, opts => opts.MapFrom(src => src.LocationId > 0 ? src.LocationId : (long?)null))
                 .ForMember(d => d.ScheduleLengthType, opts => opts.MapFrom(src => (byte)src.ScheduleLengthType))
-                .ForMember(d => d.ScheduleClipResourceFilters, opts => opts.Ignore())
+                .ForMember(d => d.ScheduleClipResourceFilters, opts => opts.MapFrom(src => src.ScheduleClipResourceFilters))
                 .ForMember(d => d.Schedule, opts => opts.Ignore())
                 .ForMember(d => d.DirectoryLocation, opts => opts.Ignore())
                 .ForMember(d => d.Template, opts => opts.Ignore())
                 .ReverseMap()
                 .ForMember(d => d.ScheduleLengthType, opts => opts.MapFrom(src => (Calvora.EvtaVel.Data.Schedule.ScheduleLengthType)src.ScheduleLengthType));
+            CreateMap<Clips.ScheduleClipResourceFilter, Dal.ScheduleClipResourceFilter>()
+                .ForMember(d => d.DirectoryEntryId, opts => opts.MapFrom(src => src.DirectoryEntryId > 0 ? src.DirectoryEntryId : (long?)null))
+                .ForMember(d => d.ScheduleClipId, opts => opts.Ignore())
+                .ForMember(d => d.DirectoryEntry, opts => opts.Ignore())
+                .ForMember(d => d.ScheduleClip, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.DirectoryEntry, opts => opts.Ignore())
+                .ForMember(d => d.ScheduleClip, opts => opts.Ignore());
             Row<Clips.WebPageClip, Dal.WebPageClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
                 .ForMember(d => d.MainAddressValidation, opts => opts.MapFrom(src => src.MainAdressValidation))
@@ -186,7 +195,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             Row<TransportClip, Dal.TransportClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
                 .ForMember(d => d.RealtimeConfiguration, opts => opts.MapFrom(src => (byte)src.RealtimeConfiguration))
+                .ForMember(d => d.TransportClipStopFilters, opts => opts.Ignore())
                 .ForMember(d => d.Template, opts => opts.Ignore())
+                .AfterMap((src, d) => d.TransportClipStopFilters = src.StopsFilters.Select(k => new Dal.TransportClipStopFilter { StopKey = k }).ToList())
                 .ReverseMap()
                 .ForMember(d => d.RealtimeConfiguration, opts => opts.MapFrom(src => (RealtimeConfiguration)src.RealtimeConfiguration));
 
