@@ -84,7 +84,7 @@ public class DataProvider : NorleTroEntity, INorleTroEntityWithDates
 
             foreach (var db in c.DataProviderConfigurations.Where(db => !DataProviderConfigurations.Any(l => l.Id == db.Id)))
             {
-                db.EntityState = EntityState.Added;
+                db.EntityState = EntityState.Deleted;
                 changes.Add(db);
                 toModifConfig.Add(db);
             }
@@ -94,13 +94,13 @@ public class DataProvider : NorleTroEntity, INorleTroEntityWithDates
                 // A link to collection 7 on both sides counts as the same record.
                 foreach (var db in c.TransportMessageCollectionDataProviders.Where(db => !TransportMessageCollectionDataProviders.Any(l => l.TransportMessageCollectionId == db.TransportMessageCollectionId)))
                 {
-                    db.EntityState = EntityState.Added;
+                    db.EntityState = EntityState.Deleted;
                     changes.Add(db);
                     toModifMessageCollection.Add(db);
                 }
                 foreach (var db in c.TransportMessageDisplayGroupCollectionDataProviders.Where(db => !TransportMessageDisplayGroupCollectionDataProviders.Any(l => l.TransportMessageDisplayGroupCollectionId == db.TransportMessageDisplayGroupCollectionId)))
                 {
-                    db.EntityState = EntityState.Added;
+                    db.EntityState = EntityState.Deleted;
                     changes.Add(db);
                     toModifDisplayGroupCollection.Add(db);
                 }
@@ -118,12 +118,12 @@ public class DataProvider : NorleTroEntity, INorleTroEntityWithDates
             {
                 if (c.DataProviderConfigurations.Any(db => db.Id == configuration.Id) == false)
                 {
-                    configuration.EntityState = EntityState.Deleted;
+                    configuration.EntityState = EntityState.Added;
                     changes.Add(configuration);
                 }
-                else if (toModifConfig.Contains(configuration) == false && configuration.EntityState != EntityState.Added)
+                else if (toModifConfig.Contains(configuration) == false && configuration.EntityState != EntityState.Deleted)
                 {
-                    // A configuration found in the stored copy and not new is forced to Modified,
+                    // A configuration found in the stored copy and not deleted is forced to Modified,
                     // so every column is written.
                     context.Entry(configuration).State = SysEntityState.Modified;
                 }
@@ -135,10 +135,10 @@ public class DataProvider : NorleTroEntity, INorleTroEntityWithDates
                 {
                     if (c.TransportMessageCollectionDataProviders.Any(db => db.TransportMessageCollectionId == configuration.TransportMessageCollectionId) == false)
                     {
-                        configuration.EntityState = EntityState.Deleted;
+                        configuration.EntityState = EntityState.Added;
                         changes.Add(configuration);
                     }
-                    else if (toModifMessageCollection.Contains(configuration) == false && configuration.EntityState != EntityState.Added)
+                    else if (toModifMessageCollection.Contains(configuration) == false && configuration.EntityState != EntityState.Deleted)
                     {
                         // Matching link rows are detached instead of modified. Nothing is written
                         // for them, and only unmatched ones enter changes.
@@ -149,10 +149,10 @@ public class DataProvider : NorleTroEntity, INorleTroEntityWithDates
                 {
                     if (c.TransportMessageDisplayGroupCollectionDataProviders.Any(db => db.TransportMessageDisplayGroupCollectionId == configuration.TransportMessageDisplayGroupCollectionId) == false)
                     {
-                        configuration.EntityState = EntityState.Deleted;
+                        configuration.EntityState = EntityState.Added;
                         changes.Add(configuration);
                     }
-                    else if (toModifDisplayGroupCollection.Contains(configuration) == false && configuration.EntityState != EntityState.Added)
+                    else if (toModifDisplayGroupCollection.Contains(configuration) == false && configuration.EntityState != EntityState.Deleted)
                     {
                         context.Entry(configuration).State = SysEntityState.Detached;
                     }
@@ -161,21 +161,21 @@ public class DataProvider : NorleTroEntity, INorleTroEntityWithDates
         }
         else
         {
-            EntityState = EntityState.Deleted;
+            EntityState = EntityState.Added;
             changes.Add(this);
             foreach (var configuration in DataProviderConfigurations)
             {
-                configuration.EntityState = EntityState.Deleted;
+                configuration.EntityState = EntityState.Added;
                 changes.Add(configuration);
             }
             foreach (var configuration in TransportMessageCollectionDataProviders)
             {
-                configuration.EntityState = EntityState.Deleted;
+                configuration.EntityState = EntityState.Added;
                 changes.Add(configuration);
             }
             foreach (var configuration in TransportMessageDisplayGroupCollectionDataProviders)
             {
-                configuration.EntityState = EntityState.Deleted;
+                configuration.EntityState = EntityState.Added;
                 changes.Add(configuration);
             }
         }

@@ -12,6 +12,7 @@ using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Data.Weather;
 using Calvora.EvtaVel.Playlist.Clips;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -40,6 +41,24 @@ namespace Program.Tests.BusinessLayer
         {
             ExternalDataSettings = new List<ExternalDataSettings> { new ExternalDataSettings { Url = url, DataType = type, Delimiter = ";", HasHeaders = true, ModelDsName = "feed" } }
         };
+
+        [Fact]
+        public async Task Provider_is_stored_with_its_values_then_saved_again_with_one_value_replaced()
+        {
+            await fixture.SeedAsync(new Calvora.DAL.Entities.GroupAccount { Id = 3, Name = "Account" }, new Calvora.DAL.Entities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Providers", GroupType = "OTHER" });
+            DataProviderConfiguration Provider(params (long Id, string Key)[] values) => new DataProviderConfiguration { Id = 21, DataGroupId = 4, Name = "Feeds", Guid = Guid.NewGuid(), EntityState = Calvora.Common.EntityState.Added,
+                ConfigurationValues = values.Select(v => new DataProviderConfigurationValue { Id = v.Id, DataProviderId = 21, Key = v.Key, Value = "x", EntityState = Calvora.Common.EntityState.Added }).ToList() };
+            foreach (var provider in new[] { Provider((31, "A"), (32, "B")), Provider((32, "B"), (33, "C")) })
+            {
+                using var save = fixture.Container.CreateScope();
+                var result = await save.ServiceProvider.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.DataProvidersServices>().SaveDataProviderConfigurationAsync(provider);
+                Assert.True(result.Result != Calvora.Common.SaveResultTypes.Failed, result.Exception?.ToString());
+            }
+
+            using var scope = fixture.Container.CreateScope();
+            var stored = await scope.ServiceProvider.GetRequiredService<Calvora.DAL.Entities.IxraNix>().DataProviderConfigurations.OrderBy(v => v.Id).Select(v => v.Key).ToListAsync();
+            Assert.Equal(new[] { "B", "C" }, stored);
+        }
 
         [Fact]
         public async Task Weather_clip_gets_current_conditions_and_the_days_left_in_the_forecast()
