@@ -86,9 +86,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<PlaylistElement, Clips.MediaClip>().IncludeMembers(src => src.FileClip);
             CreateMap<PlaylistElement, Clips.MessageClip>().IncludeMembers(src => src.MessageClip)
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.MessageClip.TemplateId));
-            CreateMap<PlaylistElement, Clips.ExternalDataClip>();
-            CreateMap<PlaylistElement, Clips.WeatherClip>();
-            CreateMap<PlaylistElement, Clips.DirectoryClip>();
+            CreateMap<PlaylistElement, Clips.ExternalDataClip>()
+                .ForMember(d => d.ExternalDataSettings, opts => opts.MapFrom(src => src.ExternalDataClips));
+            CreateMap<PlaylistElement, Clips.WeatherClip>().IncludeMembers(src => src.WeatherClip)
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.WeatherClip.TemplateId));
+            CreateMap<PlaylistElement, Clips.DirectoryClip>().IncludeMembers(src => src.DirectoryClip)
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.DirectoryClip.TemplateId));
             CreateMap<PlaylistElement, Clips.ScheduleClip>().IncludeMembers(src => src.ScheduleClip)
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.ScheduleClip.TemplateId))
                 .AfterMap((src, d) => d.ScheduleClipResourceFilters.ForEach(f => f.ScheduleClipId = d.Id));
@@ -103,7 +106,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<PlaylistElement, Clips.OutlookCalendarClip>();
             CreateMap<PlaylistElement, Clips.Office365Clip>();
 
-            CreateMap<PlaylistElement, ParkingClip>()
+            CreateMap<PlaylistElement, ParkingClip>().IncludeMembers(src => src.ParkingClip)
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.ParkingClip.TemplateId))
                 .IncludeAllDerived();
             // Non-positive refresh rates are stored as null. A backup file id is kept only when
             // the option is UseBackup and the id is above 0, so a stale id under another option is
@@ -114,7 +118,32 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.DataNotAvailableFileId, opts => opts
                     .MapFrom(src => (src.DataNotAvailableOption == DataNotAvailableHandlingOption.UseBackup) && src.DataNotAvailableFileId > 0 ?
                                         src.DataNotAvailableFileId : null))
-                .ReverseMap();
+                .ForMember(d => d.Id, opts => opts.Ignore())
+                .ForMember(d => d.EntityState, opts => opts.Ignore())
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.ParkingClipStatusFilters, opts => opts.MapFrom(src => src.ParkingStatusFilters))
+                .ForMember(d => d.DataNotAvailableOption, opts => opts.MapFrom(src => (byte)src.DataNotAvailableOption))
+                .ForMember(d => d.ParkingId, opts => opts.MapFrom(src => src.ParkingClipParkings.Where(p => p.ParkingId > 0).Select(p => (long?)p.ParkingId).FirstOrDefault()))
+                .ForMember(d => d.DataNotAvailableFile, opts => opts.Ignore())
+                .ForMember(d => d.Parking, opts => opts.Ignore())
+                .ForMember(d => d.Template, opts => opts.Ignore())
+                .ForMember(d => d.PlaylistElement, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.ParkingStatusFilters, opts => opts.MapFrom(src => src.ParkingClipStatusFilters))
+                .ForMember(d => d.DataNotAvailableOption, opts => opts.MapFrom(src => (DataNotAvailableHandlingOption)src.DataNotAvailableOption))
+                .ForMember(d => d.DataNotAvailableFile, opts => opts.Ignore());
+            CreateMap<Clips.ParkingClipStatusFilter, Dal.ParkingClipStatusFilter>()
+                .ForMember(d => d.Status, opts => opts.MapFrom(src => (byte)src.Status))
+                .ForMember(d => d.ParkingClip, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.Status, opts => opts.MapFrom(src => (Calvora.EvtaVel.Data.Parkings.ParkingStatus)src.Status));
+            CreateMap<Clips.ParkingClipParking, Dal.ParkingClipParking>()
+                .ForMember(d => d.ParkingId, opts => opts.MapFrom(src => src.ParkingId > 0 ? src.ParkingId : (long?)null))
+                .ForMember(d => d.ParkingClip, opts => opts.Ignore())
+                .ForMember(d => d.Parking, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.ParkingId, opts => opts.MapFrom(src => src.ParkingId ?? 0))
+                .ForMember(d => d.Parking, opts => opts.Ignore());
 
 #if OTHER_VARIANT // another variant of these maps, built on types this tree lacks; not compiled
             CreateMap<PlaylistElement, LinkClip>()
@@ -153,6 +182,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<Clips.MessageClip, PlaylistElement>().ForMember(d => d.MessageClip, opts => opts.MapFrom(src => src));
             CreateMap<Clips.ScheduleClip, PlaylistElement>().ForMember(d => d.ScheduleClip, opts => opts.MapFrom(src => src));
             CreateMap<Clips.WebPageClip, PlaylistElement>().ForMember(d => d.WebPageClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.WeatherClip, PlaylistElement>().ForMember(d => d.WeatherClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.DirectoryClip, PlaylistElement>().ForMember(d => d.DirectoryClip, opts => opts.MapFrom(src => src));
+            CreateMap<ParkingClip, PlaylistElement>().ForMember(d => d.ParkingClip, opts => opts.MapFrom(src => src));
+            // An external data clip keeps one row per data source, each tied to the clip and its template.
+            CreateMap<Clips.ExternalDataClip, PlaylistElement>().ForMember(d => d.ExternalDataClips, opts => opts.MapFrom(src => src.ExternalDataSettings))
+                .AfterMap((src, d) =>
+                {
+                    foreach (var row in d.ExternalDataClips)
+                        (row.PlaylistElementId, row.TemplateId) = (src.Id, src.TemplateId ?? 0);
+                });
             Row<Clips.MediaClip, FileClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
                 .ReverseMap()
@@ -186,6 +225,44 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ReverseMap()
                 .ForMember(d => d.DirectoryEntry, opts => opts.Ignore())
                 .ForMember(d => d.ScheduleClip, opts => opts.Ignore());
+            Row<Clips.WeatherClip, Dal.WeatherClip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.Template, opts => opts.Ignore())
+                .ReverseMap();
+            Row<Clips.DirectoryClip, Dal.DirectoryClip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.DirectoryClipCategoryFilters, opts => opts.MapFrom(src => src.DirectoryCategoryFilters))
+                .ForMember(d => d.Directory, opts => opts.Ignore())
+                .ForMember(d => d.Template, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.DirectoryCategoryFilters, opts => opts.MapFrom(src => src.DirectoryClipCategoryFilters))
+                .ForMember(d => d.Directory, opts => opts.Ignore());
+            CreateMap<Clips.DirectoryCategoryFilter, Dal.DirectoryClipCategoryFilter>(MemberList.None)
+                .ForMember(d => d.DirectoryEntryId, opts => opts.MapFrom(src => src.DirectoryCategoryId))
+                .ForMember(d => d.DirectoryClipId, opts => opts.MapFrom(src => src.DirectoryClipId))
+                .ReverseMap()
+                .ForMember(d => d.DirectoryCategoryId, opts => opts.MapFrom(src => src.DirectoryEntryId))
+                .ForMember(d => d.DirectoryCategory, opts => opts.Ignore())
+                .ForMember(d => d.DirectoryClip, opts => opts.Ignore());
+            CreateMap<ExternalDataSettings, ExternalDataClip>(MemberList.None)
+                .ForMember(d => d.Id, opts => opts.Ignore())
+                .ForMember(d => d.EntityState, opts => opts.Ignore())
+                .ForMember(d => d.Type, opts => opts.MapFrom(src => (byte)src.DataType))
+                .ForMember(d => d.HasHeaders, opts => opts.MapFrom(src => (byte)(src.HasHeaders ? 1 : 0)))
+                .ForMember(d => d.HandleDataNa, opts => opts.MapFrom(src => (byte)src.NAOption))
+                .ForMember(d => d.EmptyListHandling, opts => opts.MapFrom(src => (byte)src.EmptyListHandling))
+                .ForMember(d => d.LinkedFile, opts => opts.Ignore())
+                .ForMember(d => d.DataNafile, opts => opts.Ignore())
+                .ForMember(d => d.Template, opts => opts.Ignore())
+                .ForMember(d => d.PlaylistElement, opts => opts.Ignore());
+            CreateMap<Dal.ExternalDataClipParkingSettings, Calvora.EvtaVel.Data.ExternalDataClipParkingSettings>()
+                .ForMember(d => d.ExternalDataSettings, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.ExternalDataClip, opts => opts.Ignore());
+            CreateMap<Dal.ExternalDataClipParkingSettingsStatusFilter, Calvora.EvtaVel.Data.ExternalDataClipParkingSettingsStatusFilter>()
+                .ForMember(d => d.ExternalDataClipParkingSettings, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.ExternalDataClipParkingSettings, opts => opts.Ignore());
             Row<Clips.WebPageClip, Dal.WebPageClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
                 .ForMember(d => d.MainAddressValidation, opts => opts.MapFrom(src => src.MainAdressValidation))
@@ -347,6 +424,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             // A missing HandleDataNa reads as ShowExpectedOutput.
             CreateMap<ExternalDataClip, ExternalDataSettings>()
                 .IncludeAllDerived()
+                .ForMember(d => d.ExternalDataClipId, opts => opts.MapFrom(src => src.PlaylistElementId))
+                .ForMember(d => d.DataType, opts => opts.MapFrom(src => (ExternalDataTypes)src.Type))
+                .ForMember(d => d.HasHeaders, opts => opts.MapFrom(src => src.HasHeaders == 1))
+                .ForMember(d => d.EmptyListHandling, opts => opts.MapFrom(src => (DataEmptyListHandlingOption)src.EmptyListHandling))
+                .ForMember(d => d.ExternalDataClip, opts => opts.Ignore())
+                .ForMember(d => d.ExternalDataComponent, opts => opts.Ignore())
+                .ForMember(d => d.LinkedFile, opts => opts.Ignore())
+                .ForMember(d => d.DataNafile, opts => opts.Ignore())
                 .ForMember(d => d.NAOption, opts => opts.MapFrom(src => src.HandleDataNa != null ?
                                                                                             (DataNotAvailableHandlingOption)src.HandleDataNa :
                                                                                             DataNotAvailableHandlingOption.ShowExpectedOutput));
