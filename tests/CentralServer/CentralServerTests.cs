@@ -109,7 +109,7 @@ namespace Program.Tests.CentralServer
         public async Task Display_link_leads_to_the_playlist_clips_and_the_converted_files()
         {
             var displaysClient = new DisplaysClient(server.Url, server.Api);
-            var display = (await displaysClient.GetPlayerDisplaysAsync(server.Login.PlayerId)).First();
+            var display = (await displaysClient.GetPlayerDisplaysAsync(server.Login.PlayerId)).First(d => d.Name == "Right screen");
             var link = (await displaysClient.GetPlayerDisplayLinksAsync(display.Id)).Single();
             var zone = (await displaysClient.GetPlayerDisplayTemplatePlaylistsAsync(link.Id, true)).Single();
             var clips = await new PlaylistsClient(server.Url, server.Api).GetPlaylistClipsAsync(zone.PlaylistId);
@@ -147,12 +147,37 @@ namespace Program.Tests.CentralServer
         [Fact]
         public async Task Real_estate_routes_answer_through_the_real_estate_business_layer()
         {
-            await Program.Tests.RealEstate.RealEstateServicesTests.SeedFirmGroupAsync("Data Source=" + Path.Combine(server.Root, "store", "realestate.db"));
             var realEstate = new Calvora.Api.Client.RealEstate.RealEstateClient(server.Url, server.Api);
             Assert.Equal("Maison Realty", (await realEstate.GetFirmAsync("B_F1")).Name);
             Assert.Equal("B_F1", (await realEstate.GetGroupFirmsAsync(10)).Single().Code);
             var missing = await Assert.ThrowsAsync<CalvoraApiException>(() => new Calvora.Api.Client.RealEstate.MembersClient(server.Url, server.Api).GetMemberAsync("none"));
             Assert.Equal(404, missing.StatusCode);
+        }
+
+        [Fact]
+        public async Task Facebook_proxy_answers_the_provider_page_posts_from_the_feed_file_and_206_without_one()
+        {
+            async Task<long> Provider(string pageId)
+            {
+                using var scope = server.App.Services.CreateScope();
+                var saved = await scope.ServiceProvider.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.DataProvidersServices>().SaveDataProviderConfigurationAsync(new Calvora.EvtaVel.Data.DataProviderConfiguration
+                {
+                    Name = "Page " + pageId, DataGroupId = 1, Guid = new Guid("14e1d118-e104-4772-b09c-e6079a844967"),
+                    ConfigurationValues = { new Calvora.EvtaVel.Data.DataProviderConfigurationValue { Key = "PageId", Value = pageId } },
+                });
+                return Convert.ToInt64(saved.Identifier);
+            }
+            var log = new Program.Tests.Extensions.ExtensionsLog();
+            var facebook = new Calvora.EvtaVel.Iclient.Core.FacebookApiDataProvider(log, cachingStore: Program.Tests.Extensions.GtfsTests.NewCache(log), proxyClient: new ProxyClient(server.Url, server.Api));
+
+            var clip = new Calvora.EvtaVel.Playlist.Clips.FacebookClip { DataProviderId = await Provider("standin.page") };
+            facebook.SetConfiguration(await new DataProvidersClient(server.Url, server.Api).GetDataProviderAsync(clip.DataProviderId.Value));
+
+            var data = await facebook.GetDataForClipAsync(clip, null);
+
+            Assert.Equal(new[] { "The lobby opens at 8 on weekdays.", "New coffee corner on the ground floor." }, data.Page.Single().feed.Select(p => p.message));
+            using var none = await new ProxyClient(server.Url, server.Api).GetFacebookPageAsync(await Provider("no.such.page"));
+            Assert.Equal(206, none.StatusCode);
         }
     }
 
