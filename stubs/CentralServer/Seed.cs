@@ -65,8 +65,6 @@ namespace CentralServer
             [nameof(Calvora.EvtaVel.Data.DataProviderConfiguration)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.DataProvidersServices>().SaveDataProviderConfigurationAsync(e.ToObject<Calvora.EvtaVel.Data.DataProviderConfiguration>()),
             [nameof(TransportClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<TransportClip>()),
             [nameof(ScheduleClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<ScheduleClip>()),
-            [nameof(RealEstateClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<RealEstateClip>()),
-            [nameof(Calvora.EvtaVel.Components.RealEstateComponent)] = (sp, e) => sp.GetRequiredService<RealEstateServices>().SaveRealEstateComponentAsync(e.ToObject<Calvora.EvtaVel.Components.RealEstateComponent>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)

@@ -150,6 +150,7 @@ namespace Program.Tests.CentralServer
             var realEstate = new Calvora.Api.Client.RealEstate.RealEstateClient(server.Url, server.Api);
             Assert.Equal("Maison Realty", (await realEstate.GetFirmAsync("B_F1")).Name);
             Assert.Equal("B_F1", (await realEstate.GetGroupFirmsAsync(10)).Single().Code);
+            Assert.Equal(10, (await realEstate.GetGroupForPlayerAsync(server.Login.PlayerId)).Id);
             var missing = await Assert.ThrowsAsync<CalvoraApiException>(() => new Calvora.Api.Client.RealEstate.MembersClient(server.Url, server.Api).GetMemberAsync("none"));
             Assert.Equal(404, missing.StatusCode);
         }
