@@ -109,7 +109,7 @@ namespace Program.Tests.CentralServer
         public async Task Display_link_leads_to_the_playlist_clips_and_the_converted_files()
         {
             var displaysClient = new DisplaysClient(server.Url, server.Api);
-            var display = (await displaysClient.GetPlayerDisplaysAsync(server.Login.PlayerId)).First(d => d.Name == "Right screen");
+            var display = (await displaysClient.GetPlayerDisplaysAsync(server.Login.PlayerId)).First(d => d.Name == "Left screen");
             var link = (await displaysClient.GetPlayerDisplayLinksAsync(display.Id)).Single();
             var zone = (await displaysClient.GetPlayerDisplayTemplatePlaylistsAsync(link.Id, true)).Single();
             var clips = await new PlaylistsClient(server.Url, server.Api).GetPlaylistClipsAsync(zone.PlaylistId);
