@@ -81,7 +81,9 @@ namespace CentralServer
         {
             app.MapGet("/weather/Current", (decimal lat, decimal lon, ServerFolders folders) => Weather(folders, lat, lon, "current.json"));
             app.MapGet("/weather/Forecast", (decimal lat, decimal lon, ServerFolders folders) => Weather(folders, lat, lon, "forecast.json"));
-            app.MapGet("/feeds/{**path}", (string path, ServerFolders folders) => UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "feeds"), path));
+            // A feed's token or query endpoint may be posted to; a folder answers with its index.json.
+            app.MapMethods("/feeds/{**path}", new[] { "GET", "POST" }, (string path, ServerFolders folders) =>
+                UpdateEndpoints.ServeFile(Path.Combine(folders.Data, "feeds"), Directory.Exists(Path.Combine(folders.Data, "feeds", path)) ? Path.Combine(path, "index.json") : path));
         }
 
         /// <summary>
