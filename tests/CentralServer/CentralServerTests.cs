@@ -369,7 +369,7 @@ namespace Program.Tests.CentralServer
             Assert.Equal(HttpStatusCode.PartialContent, response.StatusCode);
             Assert.Equal(400, (await response.Content.ReadAsByteArrayAsync()).Length);
 
-            Assert.Equal("Montreal", (string)JObject.Parse(await http.GetStringAsync(url + "/weather/Current"))["Location"]["Name"]);
+            Assert.Equal("Montreal", (string)JObject.Parse(await http.GetStringAsync(url + "/weather/Current?lat=45.5&lon=-73.6"))["Location"]["Name"]);
             Assert.Equal(HttpStatusCode.Unauthorized, (await http.GetAsync(url + "/api/players/1")).StatusCode);
             var unknown = new PlayerIdentityProviderWithValidation(http, null, url + "/connect/token", "Calvora.Iclient", "", 300);
             Assert.False(await unknown.SetRefreshToken("unknown"));
