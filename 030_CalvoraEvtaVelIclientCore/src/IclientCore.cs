@@ -390,7 +390,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             services.AddSingleton<IMapper>(mapper);
 
 
-            services.AddTransient<PlayerInfo>();
+            services.AddSingleton<PlayerInfo>();
             services.AddScoped<ICachingStore, CachingStore>();
             services.AddTransient<ExternalDataProvider>();
             services.AddTransient<WeatherDataProvider>();

@@ -46,6 +46,8 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
             // Repositories that depend on IRepositoryProvider receive this provider.
             serviceCollection.AddSingleton<IRepositoryProvider>(this);
             serviceCollection.AddSingleton<IMapper>(IclientCore.mapper);
+            serviceCollection.AddSingleton(baseScope.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Players.PlayerInfo>());
+            serviceCollection.AddTransient(_ => baseScope.GetRequiredService<EntitiesCrawler>());
 
             // Extension registrations follow the defaults, so a single-service resolve returns the
             // extension's type for a service registered by both. A per-tenant type is scoped, as in
