@@ -199,7 +199,6 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             Row<Clips.MessageClip, Dal.MessageClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
                 .ForMember(d => d.MessageClipItems, opts => opts.MapFrom(src => src.MessagesToShow))
-                .ForMember(d => d.MessageCollection, opts => opts.Ignore())
                 .ForMember(d => d.Template, opts => opts.Ignore())
                 .ReverseMap()
                 .ForMember(d => d.MessageClipItems, opts => opts.Ignore());
@@ -213,7 +212,6 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.ScheduleId, opts => opts.MapFrom(src => src.ScheduleId > 0 ? src.ScheduleId : (long?)null))
                 .ForMember(d => d.ScheduleLengthType, opts => opts.MapFrom(src => (byte)src.ScheduleLengthType))
                 .ForMember(d => d.ScheduleClipResourceFilters, opts => opts.MapFrom(src => src.ScheduleClipResourceFilters))
-                .ForMember(d => d.Schedule, opts => opts.Ignore())
                 .ForMember(d => d.DirectoryLocation, opts => opts.Ignore())
                 .ForMember(d => d.Template, opts => opts.Ignore())
                 .ReverseMap()

@@ -69,7 +69,7 @@ namespace Calvora.EvtaVel.Data.Schedule
         /// </summary>
         public string Timezone { get; set; }
 
-        [RelatedEntityList(RelationType.Child, nameof(ScheduleEntry.ScheduleId))]
+        [RelatedEntityList(RelationType.Component, nameof(Id))]
         public List<ScheduleEntry> Entries { get; set; } = new List<ScheduleEntry>();
 
         public DateTime GetTimeInTimezone(DateTime utcTime) => GetTimeInTimezone(utcTime, Timezone);
@@ -117,11 +117,15 @@ namespace Calvora.EvtaVel.Data.Schedule
         }
 
         /// <summary>
-        /// Keeps the entries that overlap start to end, ordered by start.
+        /// Keeps the entries that overlap start to end, ordered by start. A recurring entry gives
+        /// one copy per occurrence in that period, at the occurrence's times.
         /// </summary>
         public static IEnumerable<ScheduleEntry> FilterEntries(IEnumerable<ScheduleEntry> entries, DateTime start, DateTime end, string timezone)
         {
-            return entries.Where(e => e != null && e.Start < end && e.End > start).OrderBy(e => e.Start).ToList();
+            return entries.Where(e => e != null).SelectMany(e => string.IsNullOrEmpty(e.RecurrenceRule) ? new[] { e } :
+                    ScheduleEntryToCalendarEvent(e, timezone).GetOccurrences(new CalDateTime(start - (e.End - e.Start), timezone))
+                        .TakeWhile(o => o.Period.StartTime.Value < end).Select(o => e.AtOccurrence(o.Period.StartTime.Value, o.Period.EffectiveEndTime.Value)))
+                .Where(e => e.Start < end && e.End > start).OrderBy(e => e.Start).ToList();
         }
 
         /// <summary>

@@ -62,6 +62,16 @@ namespace Calvora.EvtaVel.Data.Schedule
 
         [RelatedEntityList(RelationType.Child, nameof(ScheduleEntriesOccurrencesStatus.ScheduleEntryId))]
         public List<ScheduleEntriesOccurrencesStatus> Status { get; set; } = new List<ScheduleEntriesOccurrencesStatus>();
+
+        /// <summary>
+        /// A copy of this entry as one of its occurrences: the given times and no recurrence.
+        /// </summary>
+        public ScheduleEntry AtOccurrence(DateTime start, DateTime end)
+        {
+            var occurrence = (ScheduleEntry)MemberwiseClone();
+            (occurrence.Start, occurrence.End, occurrence.RecurrenceRule, occurrence.RecurrenceException) = (start, end, null, null);
+            return occurrence;
+        }
     }
 
     public enum ScheduleOccurrenceStatusType
