@@ -71,6 +71,12 @@ namespace CentralServer
             [nameof(MessageClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<MessageClip>()),
             [nameof(UrgentMessageConfig)] = (sp, e) => sp.GetRequiredService<UrgentMessageServices>().SaveUrgentMessageAsync(e.ToObject<UrgentMessageConfig>()),
             [nameof(TransportClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<TransportClip>()),
+            [nameof(Calvora.EvtaVel.Data.Parkings.Parking)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.Parkings.ParkingsServices>().SaveParkingAsync(e.ToObject<Calvora.EvtaVel.Data.Parkings.Parking>()),
+            [nameof(Calvora.EvtaVel.Data.Parkings.ParkingEntry)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.Parkings.ParkingsServices>().SaveParkingEntryAsync(e.ToObject<Calvora.EvtaVel.Data.Parkings.ParkingEntry>()),
+            [nameof(ParkingClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<ParkingClip>()),
+            [nameof(Calvora.EvtaVel.Data.Directory.Directory)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Directory.DirectoryServices>().SaveDirectoryAsync(e.ToObject<Calvora.EvtaVel.Data.Directory.Directory>()),
+            [nameof(Calvora.EvtaVel.Data.Directory.DirectoryEntry)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Directory.DirectoryServices>().SaveDirectoryEntryAsync(e.ToObject<Calvora.EvtaVel.Data.Directory.DirectoryEntry>()),
+            [nameof(DirectoryClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<DirectoryClip>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)

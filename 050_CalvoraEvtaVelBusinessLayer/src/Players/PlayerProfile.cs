@@ -66,7 +66,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 .ForMember(opts => opts.X, opts => opts.MapFrom(src => src.PositionX))
                 .ForMember(opts => opts.Y, opts => opts.MapFrom(src => src.PositionY))
                 .ForMember(opts => opts.ScenarioId, opts => opts.MapFrom(src => src.ScenarioId > 0L ? src.ScenarioId : (long?)null))
-                .ForMember(opts => opts.PlayerDisplayTemplates, opts => opts.MapFrom(src => src.TemplateLinks));
+                .ForMember(opts => opts.PlayerDisplayTemplates, opts => opts.MapFrom(src => src.TemplateLinks))
+                .ForMember(opts => opts.PlayerUrgentMessageConfigs, opts => opts.MapFrom(src => src.UrgentMessage));
 
             // Schedules are taken from the linked recurrence-option rows.
             CreateMap<PlayerDisplayTemplate, DisplayTemplateLink>()

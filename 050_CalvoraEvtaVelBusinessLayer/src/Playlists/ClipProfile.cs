@@ -108,6 +108,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
 
             CreateMap<PlaylistElement, ParkingClip>().IncludeMembers(src => src.ParkingClip)
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.ParkingClip.TemplateId))
+                .AfterMap((src, d) => { d.ParkingClipParkings.ForEach(p => p.ParkingClipId = d.Id); d.ParkingStatusFilters.ForEach(f => f.ParkingClipId = d.Id); })
                 .IncludeAllDerived();
             // Non-positive refresh rates are stored as null. A backup file id is kept only when
             // the option is UseBackup and the id is above 0, so a stale id under another option is
@@ -134,13 +135,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.DataNotAvailableFile, opts => opts.Ignore());
             CreateMap<Clips.ParkingClipStatusFilter, Dal.ParkingClipStatusFilter>()
                 .ForMember(d => d.Status, opts => opts.MapFrom(src => (byte)src.Status))
+                .ForMember(d => d.ParkingClipId, opts => opts.Ignore())
                 .ForMember(d => d.ParkingClip, opts => opts.Ignore())
                 .ReverseMap()
                 .ForMember(d => d.Status, opts => opts.MapFrom(src => (Calvora.EvtaVel.Data.Parkings.ParkingStatus)src.Status));
             CreateMap<Clips.ParkingClipParking, Dal.ParkingClipParking>()
                 .ForMember(d => d.ParkingId, opts => opts.MapFrom(src => src.ParkingId > 0 ? src.ParkingId : (long?)null))
+                .ForMember(d => d.ParkingClipId, opts => opts.Ignore())
                 .ForMember(d => d.ParkingClip, opts => opts.Ignore())
-                .ForMember(d => d.Parking, opts => opts.Ignore())
                 .ReverseMap()
                 .ForMember(d => d.ParkingId, opts => opts.MapFrom(src => src.ParkingId ?? 0))
                 .ForMember(d => d.Parking, opts => opts.Ignore());
