@@ -78,6 +78,44 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
             CreateMap<DirectoryEntry, Calvora.EvtaVel.Data.Directory.DirectoryLocation>()
                 .ForMember(dest => dest.OrientationAngle,
                     opt => opt.MapFrom(src => src.DirectoryLocation.OrientationAngle ?? 0.0m));
+            // A directory's entries are read through ParseEntry, which asks for the map of the entry's type;
+            // saving maps them back with the directory. The group is stored under the database's own name.
+            CreateMap<Calvora.DAL.Entities.Directory, Calvora.EvtaVel.Data.Directory.Directory>()
+                .ForMember(dest => dest.AccountGroupId, opt => opt.MapFrom(src => src.GroupAccountId))
+                .ForMember(dest => dest.Entries, opt => opt.Ignore())
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntityWithDates, Calvora.DAL.INorleTroEntityWithDates>()
+                .ForMember(dest => dest.GroupAccountId, opt => opt.MapFrom(src => src.AccountGroupId > 0 ? src.AccountGroupId : null))
+                .ForMember(dest => dest.GroupAccount, opt => opt.Ignore())
+                .ForMember(dest => dest.DirectoryEntries, opt => opt.MapFrom(src => src.Entries));
+            // The entry's type is stored as a byte; each entry type has its own map with these rules.
+            CreateMap<DirectoryEntry, Calvora.EvtaVel.Data.Directory.DirectoryEntry>()
+                .ForMember(dest => dest.Type, opt => opt.MapFrom(src => (Calvora.EvtaVel.Data.Directory.DirectoryElementType)src.Type))
+                .ForMember(dest => dest.StartDate, opt => opt.MapFrom(src => src.StartDate ?? System.DateTime.MinValue))
+                .ForMember(dest => dest.Directory, opt => opt.Ignore())
+                .IncludeAllDerived()
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .IncludeBase<Calvora.Common.IBaseEntityWithDates, Calvora.DAL.INorleTroEntityWithDates>()
+                .ForMember(dest => dest.Type, opt => opt.MapFrom(src => (byte)src.Type))
+                .ForMember(dest => dest.Directory, opt => opt.Ignore())
+                .IncludeAllDerived();
+            foreach (var type in new[] { typeof(Calvora.EvtaVel.Data.Directory.DirectoryBuilding), typeof(Calvora.EvtaVel.Data.Directory.DirectoryCategory), typeof(Calvora.EvtaVel.Data.Directory.DirectoryDock),
+                         typeof(Calvora.EvtaVel.Data.Directory.DirectoryMap), typeof(Calvora.EvtaVel.Data.Directory.DirectoryOffer), typeof(Calvora.EvtaVel.Data.Directory.DirectoryPartner),
+                         typeof(Calvora.EvtaVel.Data.Directory.DirectoryRoom), typeof(Calvora.EvtaVel.Data.Directory.DirectoryStatus), typeof(Calvora.EvtaVel.Data.Directory.DirectoryTenant) })
+            {
+                CreateMap(typeof(DirectoryEntry), type);
+                CreateMap(type, typeof(DirectoryEntry));
+            }
+            CreateMap<Calvora.EvtaVel.Data.Directory.DirectoryLocation, DirectoryEntry>();
+            CreateMap<DirectoryEntryCategory, Calvora.EvtaVel.Data.Directory.DirectoryEntryCategory>()
+                .ForMember(dest => dest.DirectoryEntry, opt => opt.Ignore())
+                .ForMember(dest => dest.DirectoryCategory, opt => opt.Ignore())
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .ForMember(dest => dest.DirectoryEntry, opt => opt.Ignore())
+                .ForMember(dest => dest.DirectoryCategory, opt => opt.Ignore());
 #if OTHER_VARIANT // another variant of these maps, built on types this tree lacks; not compiled
             // Uses the same room-id flattening as PathPoint: a null join collection yields null.
             CreateMap<DirectoryFloorPoint, RoutePointDto>()

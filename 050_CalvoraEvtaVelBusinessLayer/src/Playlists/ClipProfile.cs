@@ -235,7 +235,6 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             Row<Clips.DirectoryClip, Dal.DirectoryClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
                 .ForMember(d => d.DirectoryClipCategoryFilters, opts => opts.MapFrom(src => src.DirectoryCategoryFilters))
-                .ForMember(d => d.Directory, opts => opts.Ignore())
                 .ForMember(d => d.Template, opts => opts.Ignore())
                 .ReverseMap()
                 .ForMember(d => d.DirectoryCategoryFilters, opts => opts.MapFrom(src => src.DirectoryClipCategoryFilters))

@@ -11,6 +11,7 @@ using System;
 using System.Linq;
 using Calvora.EvtaVel.Data.Directory;
 using Microsoft.Extensions.Logging;
+using Microsoft.EntityFrameworkCore;
 
 namespace Calvora.EvtaVel.BusinessLayer.Repositories
 {
@@ -31,6 +32,18 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             updateNotifierService,
             logger)
         {
+        }
+
+        /// <summary>
+        /// The directory comes with its entries that are not deleted, each read as its own entry type.
+        /// </summary>
+        public override async Task<Calvora.Common.IBaseEntity> GetAsync(object identifier, System.Threading.CancellationToken cancellationToken = default)
+        {
+            var directory = await base.GetAsync(identifier, cancellationToken).ConfigureAwait(false) as Calvora.EvtaVel.Data.Directory.Directory;
+            if (directory != null)
+                directory.Entries = (await DirectoryEntryRepository.GetQuery(_context).Where(e => e.DirectoryId == directory.Id).ToListAsync(cancellationToken).ConfigureAwait(false))
+                    .Select(e => DirectoryEntryRepository.ParseEntry(e, _mapper)).Where(e => e != null).ToList();
+            return directory;
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ public class DirectoryClip : Clip
     /// Category ids are appended in list order even when UseCategoryFilter is false. Reordering the
     /// filters therefore changes the identifier.
     /// </summary>
-    protected override string UniqueIdentifier => $"Directory_{DirectoryId}_0_0_1_1_False_{UseCategoryFilter}_{string.Join("_", DirectoryCategoryFilters.Select(f => f.DirectoryCategoryId))}";
+    protected override string UniqueIdentifier => $"Directory_{DirectoryId}_0_0_0_1_False_{UseCategoryFilter}_{string.Join("_", DirectoryCategoryFilters.Select(f => f.DirectoryCategoryId))}";
 
     public override DateTimeOffset? LastDataUpdate
     {
