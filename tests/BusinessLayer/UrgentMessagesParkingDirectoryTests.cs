@@ -4,8 +4,10 @@ using System.Threading.Tasks;
 using Calvora.Common;
 using Calvora.EvtaVel.BusinessLayer.Data.Messages;
 using Calvora.EvtaVel.BusinessLayer.Data.Parkings;
+using Calvora.EvtaVel.BusinessLayer.Directory;
 using Calvora.EvtaVel.BusinessLayer.Players;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
+using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Messages;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Playlist;
@@ -66,6 +68,29 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal(clip.Id, read.ParkingClipParkings.Single().ParkingClipId);
             var data = await ActivatorUtilities.CreateInstance<DefaultParkingDataProvider>(sp).GetDataForClipAsync(read, sp);
             Assert.Equal(("North", 120, 30, 25m), (data.Name, data.TotalPlaces, data.AvailablePlaces, data.PercentageAvailable));
+        }
+
+        [Fact]
+        public async Task Directory_clip_stores_its_directory_and_its_data_lists_the_directory_entries()
+        {
+            await fixture.SeedAsync(new DalEntities.Template { Id = 5, Name = "Directory", Guid = Guid.NewGuid() });
+            using var scope = fixture.Container.CreateScope();
+            var sp = scope.ServiceProvider;
+            var playlists = sp.GetRequiredService<PlaylistServices>();
+            var playlist = new PlaylistDefinition { Name = "Lobby", EntityState = EntityState.Added };
+            await Saved(playlists.SavePlaylistAsync(playlist));
+            // The clip carries the directory and its entries as the player fetched them, marked Added.
+            var directory = new Calvora.EvtaVel.Data.Directory.Directory { Id = 4, Name = "Building", EntityState = EntityState.Added,
+                Entries = new() { new DirectoryTenant { Id = 6, DirectoryId = 4, NameEn = "Acme Dental", NameFr = "Dentiste Acme", EntityState = EntityState.Added } } };
+            var clip = new DirectoryClip { PlaylistId = playlist.Id, TemplateId = 5, DirectoryId = 4, Directory = directory };
+            await Saved(playlists.SaveClipAsync(clip));
+
+            var read = (DirectoryClip)await playlists.GetClipAsync(clip.Id);
+            read.Directory = await sp.GetRequiredService<DirectoryServices>().GetDirectoryAsync(4);
+            var data = (DirectoryData)await read.GetDataAsync(null);
+            Assert.Equal("Acme Dental", data.Tenants.Single().Entry.NameEn);
+            // The player keeps a clip's data only under the key the clip names.
+            Assert.Equal(data.UniqueIdentifier, read.DataUniqueIdentifiers.Values.Single());
         }
     }
 }
