@@ -67,12 +67,13 @@ namespace Calvora.DAL.Entities
                 List<LinkImmoClipDataFilter> preservedLinkImmoClipDataFilters = new List<LinkImmoClipDataFilter>();
 
                 // Links are compared by ObjectType, FilterCondition and FilterValue, never by Id.
-                // FilterValue uses ordinal, case-sensitive string equality.
+                // FilterValue uses ordinal, case-sensitive string equality. Stored links with no
+                // incoming match are deleted with their filter.
                 foreach (var addedLinkFilter in ce.LinkImmoClipDataFilters.Where(db => !LinkImmoClipDataFilters.Any(l => (l.ImmoDataFilter.ObjectType == db.ImmoDataFilter.ObjectType && l.ImmoDataFilter.FilterCondition == db.ImmoDataFilter.FilterCondition && l.ImmoDataFilter.FilterValue == db.ImmoDataFilter.FilterValue))))
                 {
-                    addedLinkFilter.EntityState = EntityState.Added;
+                    addedLinkFilter.EntityState = EntityState.Deleted;
                     changes.Add(addedLinkFilter);
-                    addedLinkFilter.ImmoDataFilter.EntityState = EntityState.Added;
+                    addedLinkFilter.ImmoDataFilter.EntityState = EntityState.Deleted;
                     changes.Add(addedLinkFilter.ImmoDataFilter);
                     preservedLinkImmoClipDataFilters.Add(addedLinkFilter);
                 }
@@ -89,9 +90,10 @@ namespace Calvora.DAL.Entities
                 {
                     if (!ce.LinkImmoClipDataFilters.Any(db => (db.ImmoDataFilter.ObjectType == filter.ImmoDataFilter.ObjectType && db.ImmoDataFilter.FilterCondition == filter.ImmoDataFilter.FilterCondition && db.ImmoDataFilter.FilterValue == filter.ImmoDataFilter.FilterValue)))
                     {
-                        filter.EntityState = EntityState.Deleted;
+                        // An incoming link without a stored match is added with a new filter row.
+                        filter.EntityState = EntityState.Added;
                         changes.Add(filter);
-                        filter.ImmoDataFilter.EntityState = EntityState.Deleted;
+                        filter.ImmoDataFilter.EntityState = EntityState.Added;
                         changes.Add(filter.ImmoDataFilter);
                     }
                     else
@@ -109,14 +111,14 @@ namespace Calvora.DAL.Entities
             else
             {
                 // There is no stored clip for this playlist element, so the clip and every link
-                // and filter it holds are queued as Deleted.
-                EntityState = EntityState.Deleted;
+                // and filter it holds are queued as Added.
+                EntityState = EntityState.Added;
                 changes.Add(this);
                 foreach (var f in LinkImmoClipDataFilters)
                 {
-                    f.EntityState = EntityState.Deleted;
+                    f.EntityState = EntityState.Added;
                     changes.Add(f);
-                    f.ImmoDataFilter.EntityState = EntityState.Deleted;
+                    f.ImmoDataFilter.EntityState = EntityState.Added;
                     changes.Add(f.ImmoDataFilter);
                 }
             }

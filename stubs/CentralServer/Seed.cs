@@ -71,6 +71,8 @@ namespace CentralServer
             [nameof(MessageClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<MessageClip>()),
             [nameof(UrgentMessageConfig)] = (sp, e) => sp.GetRequiredService<UrgentMessageServices>().SaveUrgentMessageAsync(e.ToObject<UrgentMessageConfig>()),
             [nameof(TransportClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<TransportClip>()),
+            [nameof(RealEstateClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<RealEstateClip>()),
+            [nameof(Calvora.EvtaVel.Components.RealEstateComponent)] = (sp, e) => sp.GetRequiredService<RealEstateServices>().SaveRealEstateComponentAsync(e.ToObject<Calvora.EvtaVel.Components.RealEstateComponent>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)

@@ -68,9 +68,8 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Clips
                             ImmoDataFilterId = sf.Id
                         };
                         // A link that already has a stored id is Changed. A filter with no stored
-                        // link is New only when the clip itself is Changed, and Deleted in every
-                        // other clip state.
-                        link.EntityState = link.Id > 0 ? EntityState.Modified : (src.EntityState == EntityState.Modified ? EntityState.Added : EntityState.Deleted);
+                        // link is New, unless the clip itself is Deleted.
+                        link.EntityState = link.Id > 0 ? EntityState.Modified : (src.EntityState == EntityState.Deleted ? EntityState.Deleted : EntityState.Added);
                         // The filter entity always takes the link's state, overwriting any state
                         // it had when it was reused from a match.
                         link.ImmoDataFilter.EntityState = link.EntityState;
