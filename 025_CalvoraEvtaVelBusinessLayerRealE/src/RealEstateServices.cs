@@ -196,11 +196,11 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
 
             DateTime? lastUpdate = null;
 
-            if (updatedOnly)
+            // A group without a provider (the player's copy, whose map stores none) has no
+            // provider update time. Then, as with updatedOnly false, lastUpdate stays null and no
+            // date filter applies below.
+            if (updatedOnly && dbGroupes.ProviderId != null)
             {
-                // ProviderId.Value throws InvalidOperationException for a group without a
-                // provider, but only when updatedOnly is true. With updatedOnly false, lastUpdate
-                // stays null and no date filter applies below.
                 lastUpdate = await _cacheProvider.GetProviderLastUpdateTimeAsync(dbGroupes.ProviderId.Value);
             }
 

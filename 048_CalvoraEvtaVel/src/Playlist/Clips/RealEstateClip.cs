@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using Calvora.EvtaVel.Components;
 using Calvora.EvtaVel.Data;
@@ -30,6 +31,12 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public override bool UseData => true;
 
         /// <summary>
+        /// The data's identifier: its sub type, provider and filters, the filters sorted so the same set in any
+        /// order gives the same identifier.
+        /// </summary>
+        protected override string UniqueIdentifier => $"RealEstate_{ClipSubType}_{DataProviderId}_{UseTemplateFilters}_{string.Join("_", Filters.Select(f => f.ToString()).OrderBy(s => s))}";
+
+        /// <summary>
         /// When set, the filters of Component are used for the agents instead of Filters.
         /// </summary>
         public bool UseTemplateFilters { get; set; }
@@ -45,6 +52,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
         /// <summary>
         /// The group's members, offices and listings the transactions are matched against.
         /// </summary>
+        [RelatedEntity(RelationType.Requirement, true)]
         [IgnoreDataMember]
         public RealEstateGroupData Data { get; set; }
     }
