@@ -13,7 +13,15 @@ using Calvora.Common;
 using Calvora.Common.DataHandler;
 using Calvora.Common.Extensions;
 using Calvora.DAL.RealEstate.Entities;
+using Calvora.EvtaVel.BusinessLayer.Caching;
+using Calvora.EvtaVel.BusinessLayer.Players;
+using Calvora.EvtaVel.BusinessLayer.RealEstate;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Listings;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Members;
+using Calvora.EvtaVel.BusinessLayer.RealEstate.Transactions;
 using Calvora.EvtaVel.Data.RealEstate;
+using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Iclient.Common;
 using Calvora.EvtaVel.Iclient.Extensions.RealEstate;
 using Calvora.EvtaVel.Products.Player;
@@ -169,6 +177,108 @@ namespace Program.Tests.RealEstate
                 SqliteConnection.ClearAllPools();
                 Directory.Delete(dir, true);
             }
+        }
+
+        [Fact]
+        public async Task Player_session_group_data_of_a_group_without_provider_holds_its_listings()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "realestate-" + Guid.NewGuid().ToString("N") + ".db");
+            var connectionString = "Data Source=" + path;
+            try
+            {
+                await RealEstateServicesTests.SeedFirmGroupAsync(connectionString);
+                using var context = new SyneRioDataContextSqlite(connectionString);
+                // The player's copy of the group: its map stores no provider.
+                (await context.Groupes.SingleAsync()).ProviderId = null;
+                await context.SaveChangesAsync();
+                var mapper = RealEstateServicesTests.CreateMapper();
+                var settings = new RealEstateSettings { BaseFilesPath = "http://127.0.0.1/files/" };
+                var cache = new CacheProvider(context);
+                var services = new RealEstateServices(context, null, null, new MembersServices(context, cache, mapper, settings),
+                    new ListingsServices(context, cache, mapper, settings), mapper, cache, settings);
+                await services.AssociatePlayerWithGroupAsync(5, 10);
+                var repository = new Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories.RealEstateGroupDataRepository(context, null, mapper, services,
+                    new PlayerInfo { PlayerId = 5 }, entitiesCrawler: new EntitiesCrawler());
+
+                var data = (RealEstateGroupData)await repository.GetFromSessionAsync();
+
+                Assert.Equal(("L1", "M1"), (data.Listings.Single().NoInscription, data.Members.Single().Code));
+            }
+            finally
+            {
+                SqliteConnection.ClearAllPools();
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public async Task Transactions_clip_gets_its_office_transactions_with_the_group_members_under_its_data_identifier()
+        {
+            var dir = Directory.CreateTempSubdirectory("lonewolf-clip-").FullName;
+            var connectionString = "Data Source=" + Path.Combine(dir, "realestate.db");
+            File.WriteAllText(Path.Combine(dir, "transactions.json"), $$"""
+            [ { "Id": "T1", "Number": "1001", "StatusCode": "N", "SellPrice": 450000, "CreatedTimestamp": "{{DateTimeOffset.Now.AddDays(-1):o}}",
+                "Tiers": [ { "Id": "1", "AgentCommissions": [ { "Id": "c1", "OfficeId": "O1", "EndCode": "L", "EndCount": 1, "Agent": { "Id": "M1", "FirstName": "Anne", "LastName": "Tremblay" } } ] } ] } ]
+            """);
+            try
+            {
+                await RealEstateServicesTests.SeedFirmGroupAsync(connectionString);
+                var services = new ServiceCollection();
+                services.AddSingleton(new LonewolfSettings { ApiUrl = Path.Combine(dir, "transactions.json") });
+                services.AddScoped<SyneRioDataContext>(_ => new SyneRioDataContextSqlite(connectionString));
+                services.AddScoped<LonewolfTransactionsProvider>();
+                services.AddScoped<ITransactionsProviderFactory, TransactionsProviderFactory>();
+                using var provider = services.BuildServiceProvider();
+                using var scope = provider.CreateScope();
+                var fileStoreManager = new FileStoreManager();
+                fileStoreManager.AddContainer(new FileSystemContainer(CachingStore.CACHING_STORE_NAME, Path.Combine(dir, "cache"), fileStoreManager));
+                var dataProvider = new LonewolfDataProvider(scope.ServiceProvider.GetRequiredService<ITransactionsProviderFactory>(), new CachingStore(fileStoreManager), null);
+                var clip = new RealEstateClip(PlaylistClipSubType.RealEstateTransactionCount)
+                {
+                    DataProviderId = 8,
+                    Data = new RealEstateGroupData { GroupId = 10, Offices = { new Office { Code = "B_F1_O1" } }, Members = { new Member { Code = "M1", FirstName = "Anne", LastName = "Tremblay" } } },
+                    Filters = { ImmoDataFilter.CreateImmoDataFilter(ImmoFilterObjectType.TRANSACTIONS_STATUS_OPEN, ImmoFilterCondition.IN, "true") }
+                };
+
+                var data = Assert.IsType<RealEstateTransactionsDatasourceData>((await dataProvider.GetDatasForClipAsync(clip, scope.ServiceProvider)).Single());
+
+                Assert.Equal(("1001", "Anne Tremblay"), (data.Data.Transactions.Single().TransactionNumber, data.Data.Transactions.Single().ListingAgent));
+                Assert.Equal("RealEstate_RealEstateTransactionCount_8_False_ImmoDataFilter_TRANSACTIONS_STATUS_OPEN_IN_true", data.UniqueIdentifier);
+            }
+            finally
+            {
+                SqliteConnection.ClearAllPools();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void Real_estate_component_of_a_display_link_is_stored_with_the_link_and_read_back_with_its_template_component()
+        {
+            var mapper = RealEstateServicesTests.CreateMapper();
+            var link = new Calvora.EvtaVel.Display.DisplayTemplateLink { Id = 2 };
+            link.Components.Add(new Calvora.EvtaVel.Components.RealEstateComponent { Id = 1, TemplateLinkId = 2, TemplateComponentId = 3, ShowAddress = true });
+
+            var stored = mapper.Map<Calvora.DAL.Entities.PlayerDisplayTemplate>(link).RealEstateComponents.Single();
+            stored.Component = new Calvora.DAL.Entities.TemplateComponent { Id = 3, Name = "Listings" };
+            var read = mapper.Map<Calvora.EvtaVel.Components.RealEstateComponent>(stored);
+
+            Assert.Equal((3L, true), (stored.ComponentId, stored.ShowAddress));
+            Assert.Equal("Listings", read.TemplateComponent.Name);
+        }
+
+        [Fact]
+        public void Listing_asking_price_goes_to_the_player_store_and_back_so_the_on_sale_filter_keeps_it()
+        {
+            var mapper = RealEstateServicesTests.CreateMapper();
+            var stored = mapper.Map<Inscriptions>(new Listing("L1") { BuyingPrice = 450000 });
+            var read = mapper.Map<Listing>(stored);
+
+            var onSale = RealEstateDatasourceData.FilterListingList(new[] { read },
+                new[] { ImmoDataFilter.CreateImmoDataFilter(ImmoFilterObjectType.PROPERTY_ONSALE, ImmoFilterCondition.IN, "true") });
+
+            Assert.Equal(450000, stored.PrixDemande);
+            Assert.Equal("L1", onSale.Single().NoInscription);
         }
 
         private class LazyProvider(Func<IServiceProvider> get) : IServiceProvider

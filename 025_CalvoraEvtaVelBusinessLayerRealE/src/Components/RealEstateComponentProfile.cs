@@ -20,6 +20,7 @@ public class RealEstateComponentProfile : Profile
         CreateMap<RealEstateComponent, EvtaVel.Components.RealEstateComponent>()
             .ForMember(dest => dest.TemplateLinkId, opts => opts.MapFrom(src => src.DisplayTemplateId))
             .ForMember(dest => dest.TemplateComponentId, opts => opts.MapFrom(src => src.ComponentId))
+            .ForMember(dest => dest.TemplateComponent, opts => opts.MapFrom(src => src.Component))
             .ForMember(dest => dest.Filters, opts => opts.MapFrom(src => src.LinkRealEstateComponentImmoDataFilters))
             .AfterMap((src, dest, context) =>
             {

@@ -73,7 +73,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                .ForMember(opts => opts.Schedules, src => src.MapFrom(src => src.LinkDisplayModelRecurrenceOptions.Select(r => r.RecurrenceOption)))
                .ForMember(opts => opts.TransitionType, src => src.MapFrom(src => (Calvora.EvtaVel.Playlist.Transitions.TransitionType)(src.TransitionType ?? 0)));
 
-            // Components are sorted into six lists by ComponentType. A component whose type is
+            // Components are sorted into seven lists by ComponentType. A component whose type is
             // not listed here lands in none of them.
             CreateMap<DisplayTemplateLink, PlayerDisplayTemplate>()
                .ForMember(opts => opts.ExternalDataComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.ExternalData)))
@@ -82,6 +82,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                .ForMember(opts => opts.MotionDetectionComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.MotionDetection)))
                .ForMember(opts => opts.TextToSpeechComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.TextToSpeech)))
                .ForMember(opts => opts.TransportComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.Transport)))
+               .ForMember(opts => opts.RealEstateComponents, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.RealEstate)))
                .ForMember(opts => opts.TransitionType, src => src.MapFrom(src => (byte?)src.TransitionType))
                .ForMember(opts => opts.DisplayPlaylistsZones, src => src.MapFrom(src => src.Playlists));
 

@@ -93,8 +93,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
         /// <summary>
         /// Loads the layout and all its widget collections in one query. Transport stop and route
-        /// filters and real estate filters with their ImmoDataFilter are included so the mapper
-        /// sees them.
+        /// filters and real estate filters with their ImmoDataFilter, and the real estate
+        /// component's template component, are included so the mapper sees them.
         /// </summary>
         protected override async Task<IEnumerable<NorleTroEntity>> _GetDatabaseEntitiesAsync(object identifier)
         {
@@ -107,6 +107,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                 .Include(dt => dt.TransportComponentConfigs).ThenInclude(tc => tc.TransportComponentStopsFilters)
                 .Include(dt => dt.TransportComponentConfigs).ThenInclude(tc => tc.TransportComponentRouteFilters)
                 .Include(dt => dt.RealEstateComponents).ThenInclude(rc => rc.LinkRealEstateComponentImmoDataFilters).ThenInclude(l => l.ImmoDataFilter)
+                .Include(dt => dt.RealEstateComponents).ThenInclude(rc => rc.Component)
                 .Where(l => l.Id == (long)identifier).FirstOrDefaultAsync().ConfigureAwait(false);
             List<NorleTroEntity> norleTroEntities = new List<NorleTroEntity>();
             // An unknown layout id yields an empty list. The AddRange order below sets the order
