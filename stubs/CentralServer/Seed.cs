@@ -77,6 +77,8 @@ namespace CentralServer
             [nameof(Calvora.EvtaVel.Data.Directory.Directory)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Directory.DirectoryServices>().SaveDirectoryAsync(e.ToObject<Calvora.EvtaVel.Data.Directory.Directory>()),
             [nameof(Calvora.EvtaVel.Data.Directory.DirectoryEntry)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Directory.DirectoryServices>().SaveDirectoryEntryAsync(e.ToObject<Calvora.EvtaVel.Data.Directory.DirectoryEntry>()),
             [nameof(DirectoryClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<DirectoryClip>()),
+            [nameof(RealEstateClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<RealEstateClip>()),
+            [nameof(Calvora.EvtaVel.Components.RealEstateComponent)] = (sp, e) => sp.GetRequiredService<RealEstateServices>().SaveRealEstateComponentAsync(e.ToObject<Calvora.EvtaVel.Components.RealEstateComponent>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)
