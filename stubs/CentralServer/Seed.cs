@@ -71,6 +71,8 @@ namespace CentralServer
             [nameof(MessageClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<MessageClip>()),
             [nameof(UrgentMessageConfig)] = (sp, e) => sp.GetRequiredService<UrgentMessageServices>().SaveUrgentMessageAsync(e.ToObject<UrgentMessageConfig>()),
             [nameof(TransportClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<TransportClip>()),
+            [nameof(TemplateDataSource)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceAsync(e.ToObject<TemplateDataSource>()),
+            [nameof(TemplateDataSourceLink)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceLinkAsync(e.ToObject<TemplateDataSourceLink>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)

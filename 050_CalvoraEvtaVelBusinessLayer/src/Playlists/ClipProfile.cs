@@ -87,7 +87,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<PlaylistElement, Clips.MessageClip>().IncludeMembers(src => src.MessageClip)
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.MessageClip.TemplateId));
             CreateMap<PlaylistElement, Clips.ExternalDataClip>()
-                .ForMember(d => d.ExternalDataSettings, opts => opts.MapFrom(src => src.ExternalDataClips));
+                .ForMember(d => d.ExternalDataSettings, opts => opts.MapFrom(src => src.ExternalDataClips))
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.ExternalDataClips.Select(e => (long?)e.TemplateId).FirstOrDefault()));
             CreateMap<PlaylistElement, Clips.WeatherClip>().IncludeMembers(src => src.WeatherClip)
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.WeatherClip.TemplateId));
             CreateMap<PlaylistElement, Clips.DirectoryClip>().IncludeMembers(src => src.DirectoryClip)
@@ -185,12 +186,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<Clips.WeatherClip, PlaylistElement>().ForMember(d => d.WeatherClip, opts => opts.MapFrom(src => src));
             CreateMap<Clips.DirectoryClip, PlaylistElement>().ForMember(d => d.DirectoryClip, opts => opts.MapFrom(src => src));
             CreateMap<ParkingClip, PlaylistElement>().ForMember(d => d.ParkingClip, opts => opts.MapFrom(src => src));
-            // An external data clip keeps one row per data source, each tied to the clip and its template.
+            // An external data clip keeps one row per data source, each tied to the clip and its template
+            // (the template itself too, when the clip holds it, so that a copy of the clip stores it).
             CreateMap<Clips.ExternalDataClip, PlaylistElement>().ForMember(d => d.ExternalDataClips, opts => opts.MapFrom(src => src.ExternalDataSettings))
                 .AfterMap((src, d) =>
                 {
                     foreach (var row in d.ExternalDataClips)
-                        (row.PlaylistElementId, row.TemplateId) = (src.Id, src.TemplateId ?? 0);
+                        (row.PlaylistElementId, row.TemplateId, row.Template) = (src.Id, src.TemplateId ?? 0, d.Template);
                 });
             Row<Clips.MediaClip, FileClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
