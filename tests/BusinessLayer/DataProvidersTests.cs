@@ -7,11 +7,17 @@ using System.Threading.Tasks;
 using Calvora.EvtaVel.BusinessLayer.Data.External;
 using Calvora.EvtaVel.BusinessLayer.Data.Schedule;
 using Calvora.EvtaVel.BusinessLayer.Data.Weather;
+using Calvora.EvtaVel.BusinessLayer.Playlists;
+using Calvora.EvtaVel.BusinessLayer.Scheduler;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Data.Weather;
+using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Playlist.Clips;
+using Calvora.EvtaVel.Template;
+using Calvora.ServerFileStore;
+using ClosedXML.Excel;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -21,7 +27,7 @@ namespace Program.Tests.BusinessLayer
     /// <summary>Each clip's data fetched as the definition provider fetches it: BaseDataProvider.GetDataForClip in a session.</summary>
     public class DataProvidersTests : IDisposable
     {
-        private readonly BusinessLayerFixture fixture = new BusinessLayerFixture();
+        private readonly BusinessLayerFixture fixture = new BusinessLayerFixture(s => s.AddSingleton<IExcelFileParser, Calvora.Common.DataHandler.Excel.ExcelFileParser>());
 
         public void Dispose() => fixture.Dispose();
 
@@ -97,6 +103,89 @@ namespace Program.Tests.BusinessLayer
 
             Assert.Equal(new[] { "First", "Second" }, data.XmlDocument.SelectNodes("/news/item").Cast<System.Xml.XmlNode>().Select(n => n.InnerText));
             Assert.Equal(DataSourceStatus.Available, data.Status);
+        }
+
+        [Fact]
+        public async Task Xml_with_xslt_external_data_keeps_an_rss_feed_and_drops_another_document()
+        {
+            var rss = Serve("/news.xml", "application/xml", "<rss version=\"2.0\"><channel><item><title>Lobby opens</title></item></channel></rss>");
+            var other = Serve("/other.xml", "application/xml", "<news><item>First</item></news>");
+
+            var data = await GetDataAsync<XmlDatasourceData>(ExternalClip(rss, ExternalDataTypes.XLST), typeof(ExternalDataProvider));
+
+            Assert.Equal("Lobby opens", data.XmlDocument.SelectSingleNode("/rss/channel/item/title").InnerText);
+            Assert.Null(await GetDataAsync<XmlDatasourceData>(ExternalClip(other, ExternalDataTypes.XLST), typeof(ExternalDataProvider)));
+        }
+
+        [Fact]
+        public async Task Excel_external_data_reads_the_range_of_the_clip_template_data_source()
+        {
+            // The program registers the code pages the column name cleaning needs at start.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            var workbook = new System.IO.MemoryStream();
+            using (var book = new XLWorkbook())
+            {
+                var sheet = book.AddWorksheet("Prices");
+                sheet.Cell("A1").Value = "Item";
+                sheet.Cell("B1").Value = "Price";
+                sheet.Cell("A2").Value = "Coffee";
+                sheet.Cell("B2").Value = 2.5;
+                sheet.Cell("D9").Value = "outside the range";
+                book.SaveAs(workbook);
+            }
+            fixture.Served["/prices.xlsx"] = ("application/octet-stream", workbook.ToArray());
+            var clip = ExternalClip(fixture.ServerUrl + "/prices.xlsx", ExternalDataTypes.Excel);
+            clip.Template = new TemplateDefinition { DataSources = { new TemplateDataSourceLink { ModelDsName = "feed",
+                DataSource = new TemplateExcelDataSource { Id = 8, ExcelRangeSheet = "Prices", ExcelRangePoint1 = "A1", ExcelRangePoint2 = "B3" } } } };
+
+            var data = await GetDataAsync<ExcelDatasourceData>(clip, typeof(ExternalDataProvider));
+
+            var table = Assert.Single(data.ExcelSet.Tables.Cast<DataTable>());
+            Assert.Equal(("Prices", "Coffee|2.5"), (table.TableName, string.Join(";", table.Rows.Cast<DataRow>().Select(r => r[0] + "|" + r[1]))));
+            Assert.EndsWith("_8", data.UniqueIdentifier);
+        }
+
+        [Fact]
+        public async Task External_data_clip_saved_with_its_own_template_stores_it_and_is_read_back_with_it()
+        {
+            await fixture.SeedAsync(new Calvora.DAL.Entities.GroupAccount { Id = 3, Name = "Account" }, new Calvora.DAL.Entities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Media", GroupType = "OTHER" });
+            using var scope = fixture.Container.CreateScope();
+            var playlists = scope.ServiceProvider.GetRequiredService<PlaylistServices>();
+            var playlist = new PlaylistDefinition { Name = "Lobby", DataGroupId = 4 };
+            await playlists.SavePlaylistAsync(playlist);
+            // As the player's first save holds it: the clip's template, fetched with it, not stored yet.
+            var template = new TemplateDefinition { Id = 5, Name = "Data", Width = 1920, Height = 1080, DataGroupId = 4, Definition = "<Model/>", EntityState = Calvora.Common.EntityState.Added };
+            var clip = ExternalClip("http://127.0.0.1/rates.json", ExternalDataTypes.Json);
+            (clip.PlaylistId, clip.ClipTitle, clip.PlayLength, clip.TemplateId, clip.Template) = (playlist.Id, "Rates", 10, 5, template);
+
+            var saved = await playlists.SaveClipAsync(clip);
+
+            Assert.True(saved.Result != Calvora.Common.SaveResultTypes.Failed, saved.Exception?.ToString());
+            Assert.Equal(5, Assert.Single(await playlists.GetClipsForPlaylistAsync(playlist.Id)).TemplateId);
+        }
+
+        [Fact]
+        public async Task Json_external_data_of_a_tracked_clip_is_loaded_once_its_update_job_has_fetched_it()
+        {
+            // The player's wiring: the update tracker (its scheduler left out: the test runs the job's work) and the feeds' container.
+            using var player = new BusinessLayerFixture(s => s.AddSingleton(sp => new ExternalDataUpdateTracker(sp.GetRequiredService<Calvora.Common.ISessionProvider>())));
+            var files = (FileStoreManager)player.Container.GetRequiredService<IFileStoreManager>();
+            files.AddContainer(new Calvora.ServerFileStore.FileSystem.FileSystemContainer("ExternalData", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(player.Dir, "external")).FullName, files));
+            player.Served["/rates.json"] = ("application/json", Encoding.UTF8.GetBytes("{\"rates\":[{\"room\":\"Single\",\"price\":90}]}"));
+            await player.SeedAsync(new Calvora.DAL.Entities.GroupAccount { Id = 3, Name = "Account" }, new Calvora.DAL.Entities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Media", GroupType = "OTHER" },
+                new Calvora.DAL.Entities.Template { Id = 5, Name = "Data", Width = 1920, Height = 1080, DataGroupId = 4, Definition = "<Model/>" }, new Calvora.DAL.Entities.Playlist { Id = 6, Name = "Lobby", DataGroupId = 4 });
+            using var scope = player.Container.CreateScope();
+            var playlists = scope.ServiceProvider.GetRequiredService<PlaylistServices>();
+            var clip = ExternalClip(player.ServerUrl + "/rates.json", ExternalDataTypes.Json);
+            (clip.PlaylistId, clip.ClipTitle, clip.PlayLength, clip.TemplateId) = (6, "Rates", 10, 5);
+            await playlists.SaveClipAsync(clip);
+            var provider = scope.ServiceProvider.GetRequiredService<ExternalDataProvider>();
+
+            Assert.Equal(DataSourceStatus.LoadError, Assert.Single(await provider.GetDatasForClipAsync(clip, scope.ServiceProvider)).Status);
+            await provider.UpdateAsync(clip.ExternalDataSettings[0]);
+
+            var data = Assert.IsType<JsonDatasourceData>(Assert.Single(await provider.GetDatasForClipAsync(clip, scope.ServiceProvider)));
+            Assert.Equal((DataSourceStatus.Available, 90), (data.Status, (int)Newtonsoft.Json.Linq.JObject.Parse(data.JsonString)["rates"][0]["price"]));
         }
 
         [Fact]
