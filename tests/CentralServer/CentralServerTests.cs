@@ -228,8 +228,8 @@ namespace Program.Tests.CentralServer
             var link = (await displaysClient.GetPlayerDisplayLinksAsync(display.Id)).Single();
             var zone = (await displaysClient.GetPlayerDisplayTemplatePlaylistsAsync(link.Id, true)).Single();
             var clips = await new PlaylistsClient(server.Url, server.Api).GetPlaylistClipsAsync(zone.PlaylistId);
-            Assert.Equal(3, clips.Count);
-            Assert.Equal(new[] { 1, 2, 3 }, clips.Select(c => c.Order));
+            // The seed's data clips follow.
+            Assert.Equal(new[] { 1, 2, 3 }, clips.Select(c => c.Order).Take(3));
             var image = clips.OfType<Calvora.EvtaVel.Playlist.Clips.MediaClip>().First();
             var files = new FilesClient(server.Url, server.Api);
             Assert.Equal(Calvora.EvtaVel.Files.FileType.Image, (await files.GetFileInfoAsync(image.FileId)).FileType);
