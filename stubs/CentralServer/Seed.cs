@@ -79,6 +79,8 @@ namespace CentralServer
             [nameof(DirectoryClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<DirectoryClip>()),
             [nameof(RealEstateClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<RealEstateClip>()),
             [nameof(Calvora.EvtaVel.Components.RealEstateComponent)] = (sp, e) => sp.GetRequiredService<RealEstateServices>().SaveRealEstateComponentAsync(e.ToObject<Calvora.EvtaVel.Components.RealEstateComponent>()),
+            [nameof(TemplateDataSource)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceAsync(e.ToObject<TemplateDataSource>()),
+            [nameof(TemplateDataSourceLink)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceLinkAsync(e.ToObject<TemplateDataSourceLink>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)
