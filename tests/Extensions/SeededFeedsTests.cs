@@ -65,7 +65,8 @@ namespace Program.Tests.Extensions
             var playlists = new PlaylistsClient(server.Url, server.Api);
             var playlist = (await playlists.GetPlaylistsInGroupAsync(1)).Single(p => p.Name == "Plug-ins playlist");
             var data = new System.Collections.Generic.Dictionary<string, IDatasourceData>();
-            foreach (var clip in await playlists.GetPlaylistClipsAsync(playlist.Id))
+            // The transport and schedule plug-ins' clips; the real-estate clip has its own test.
+            foreach (var clip in (await playlists.GetPlaylistClipsAsync(playlist.Id)).Where(c => c is TransportClip or ScheduleClip))
             {
                 var provider = await new DataProvidersClient(server.Url, server.Api).GetDataProviderAsync(clip.DataProviderId.Value);
                 // The seed's feeds are on the stand-in's default port; this one listens elsewhere.

@@ -35,6 +35,10 @@ namespace Program.Tests.Player
                 copy.WaitForExit();
                 Assert.Equal(0, copy.ExitCode);
             }
+            // The real-estate plug-in from the Extensions folder, as the built player has it (the seed's right screen uses it).
+            Directory.CreateDirectory(Path.Combine(Folder, "Extensions"));
+            foreach (var file in Directory.GetFiles(Folder, "*.dll").Where(f => Regex.IsMatch(Path.GetFileName(f), @"RealEstate|LoneWolf|EntityFrameworkCore\.SqlServer|Cryptography\.Pkcs|^Calvora\.EvtaVel\.Iclient\.Extensions\.dll$")))
+                File.Copy(file, Path.Combine(Folder, "Extensions", Path.GetFileName(file)));
             var config = Path.Combine(Folder, "iclient.dll.config");
             var text = File.ReadAllText(config).Replace("http://127.0.0.1:5080", Url);
             File.Delete(config);
