@@ -59,9 +59,10 @@ namespace Calvora.EvtaVel.Iplayer
         }
         /// <summary>
         /// Every public method enters and exits this for the display id. GetDisplayFromCacheAsync
-        /// depends on it, because it fills entry members outside Lock.
+        /// depends on it, because it fills entry members outside Lock. One display at a time: the
+        /// provider is the player's single instance, and every display shares its services' database context.
         /// </summary>
-        protected readonly RoundRobinLock displaysLock = new RoundRobinLock(10, null);
+        protected readonly RoundRobinLock displaysLock = new RoundRobinLock(1, null);
         /// <summary>
         /// Guards only the dictionary itself: lookup, add and the invalidation sweep. It does not
         /// guard the loading of entry members.
