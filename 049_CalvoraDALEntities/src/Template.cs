@@ -232,8 +232,7 @@ public class Template : NorleTroEntity, INorleTroEntityWithDates
                 {
                     if (!template.TemplateInputFields.Any(i => i.Id == templateInputField.Id))
                     {
-                        templateInputField.EntityState = EntityState.Added;
-                        changes.Add(templateInputField);
+                        await templateInputField.BeforeTrackAsync(context, changes).ConfigureAwait(false);
                     } else if (!saveTif.Contains(templateInputField))
                     {
                         // New items reach the context through changes, but kept ones are set
@@ -329,11 +328,9 @@ public class Template : NorleTroEntity, INorleTroEntityWithDates
             EntityState = EntityState.Added;
             changes.Add(this);
            
+            // Each field queues itself and its select values as Added.
             foreach (var db in TemplateInputFields)
-            {
-                db.EntityState = EntityState.Added;
-                changes.Add(db);
-            }
+                await db.BeforeTrackAsync(context, changes).ConfigureAwait(false);
             
             foreach (var db in TemplatesFontFamilies)
             {

@@ -52,7 +52,7 @@ namespace Calvora.DAL.Entities
 
                 foreach (var messageTarget in toInsert)
                 {
-                    messageTarget.EntityState = Common.EntityState.Added;
+                    messageTarget.EntityState = Common.EntityState.Deleted;
                     changes.Add(messageTarget);
                     newItems.Add(messageTarget);
                 }
@@ -67,7 +67,7 @@ namespace Calvora.DAL.Entities
                     var exist = exists.TransportMessageDisplayGroupTargets.Any(db => db.Type == messageTarget.Type && db.Value == messageTarget.Value);
                     if (!exist)
                     {
-                        messageTarget.EntityState = Common.EntityState.Deleted;
+                        messageTarget.EntityState = Common.EntityState.Added;
                         changes.Add(messageTarget);
                     }
                     else
@@ -83,11 +83,11 @@ namespace Calvora.DAL.Entities
             }
             else
             {
-                EntityState = Common.EntityState.Deleted;
+                EntityState = Common.EntityState.Added;
                 changes.Add(this);
                 foreach (var messageTarget in TransportMessageDisplayGroupTargets)
                 {
-                    messageTarget.EntityState = Common.EntityState.Deleted;
+                    messageTarget.EntityState = Common.EntityState.Added;
                     changes.Add(messageTarget);
                 }
             }

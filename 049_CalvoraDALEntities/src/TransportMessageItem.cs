@@ -69,17 +69,17 @@ public class TransportMessageItem : NorleTroEntity, INorleTroEntityWithDates
             // instead.
             foreach (var dbContent in foundEntity.TransportMessageItemContents.Where(db => !TransportMessageItemContents.Any(l => l.Id == db.Id)))
             {
-                dbContent.EntityState = Calvora.Common.EntityState.Added; changes.Add(dbContent); addedItems.Add(dbContent);
+                dbContent.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(dbContent); addedItems.Add(dbContent);
             }
             // A target whose Value was edited no longer matches, so it counts as both stored-only
             // and incoming-only.
             foreach (var dbTarget in foundEntity.TransportMessageItemTargets.Where(db => !TransportMessageItemTargets.Any(l => l.Type == db.Type && l.Value == db.Value)))
             {
-                dbTarget.EntityState = Calvora.Common.EntityState.Added; changes.Add(dbTarget); createdTargets.Add(dbTarget);
+                dbTarget.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(dbTarget); createdTargets.Add(dbTarget);
             }
             foreach (var dbDate in foundEntity.TransportMessageItemDates.Where(db => !TransportMessageItemDates.Any(l => l.Id == db.Id)))
             {
-                dbDate.EntityState = Calvora.Common.EntityState.Added; changes.Add(dbDate); addedDates.Add(dbDate);
+                dbDate.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(dbDate); addedDates.Add(dbDate);
             }
             // Stored-only children are already in changes before the item itself is added.
             EntityState = Calvora.Common.EntityState.Modified; changes.Add(this);
@@ -89,7 +89,7 @@ public class TransportMessageItem : NorleTroEntity, INorleTroEntityWithDates
             {
                 if (!foundEntity.TransportMessageItemContents.Any(db => db.Id == messageContent.Id))
                 {
-                    messageContent.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(messageContent);
+                    messageContent.EntityState = Calvora.Common.EntityState.Added; changes.Add(messageContent);
                 }
                 else if (!addedItems.Contains(messageContent))
                 {
@@ -102,7 +102,7 @@ public class TransportMessageItem : NorleTroEntity, INorleTroEntityWithDates
             {
                 if (!foundEntity.TransportMessageItemTargets.Any(db => db.Type == messageTarget.Type && db.Value == messageTarget.Value))
                 {
-                    messageTarget.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(messageTarget);
+                    messageTarget.EntityState = Calvora.Common.EntityState.Added; changes.Add(messageTarget);
                 }
                 else if (!createdTargets.Contains(messageTarget))
                 {
@@ -115,7 +115,7 @@ public class TransportMessageItem : NorleTroEntity, INorleTroEntityWithDates
             {
                 if (!foundEntity.TransportMessageItemDates.Any(db => db.Id == messageDates.Id))
                 {
-                    messageDates.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(messageDates);
+                    messageDates.EntityState = Calvora.Common.EntityState.Added; changes.Add(messageDates);
                 }
                 else if (!addedDates.Contains(messageDates))
                 {
@@ -125,11 +125,11 @@ public class TransportMessageItem : NorleTroEntity, INorleTroEntityWithDates
         }
         else
         {
-            // With no stored row for this Id, the item and every child are flagged Deleted.
-            EntityState = Calvora.Common.EntityState.Deleted; changes.Add(this);
-            foreach (var messageContent in TransportMessageItemContents) { messageContent.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(messageContent); }
-            foreach (var messageItemTarget in TransportMessageItemTargets) { messageItemTarget.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(messageItemTarget); }
-            foreach (var messageDates in TransportMessageItemDates) { messageDates.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(messageDates); }
+            // With no stored row for this Id, the item and every child are flagged Added.
+            EntityState = Calvora.Common.EntityState.Added; changes.Add(this);
+            foreach (var messageContent in TransportMessageItemContents) { messageContent.EntityState = Calvora.Common.EntityState.Added; changes.Add(messageContent); }
+            foreach (var messageItemTarget in TransportMessageItemTargets) { messageItemTarget.EntityState = Calvora.Common.EntityState.Added; changes.Add(messageItemTarget); }
+            foreach (var messageDates in TransportMessageItemDates) { messageDates.EntityState = Calvora.Common.EntityState.Added; changes.Add(messageDates); }
         }
     }
 }

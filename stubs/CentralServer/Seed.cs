@@ -81,6 +81,11 @@ namespace CentralServer
             [nameof(Calvora.EvtaVel.Components.RealEstateComponent)] = (sp, e) => sp.GetRequiredService<RealEstateServices>().SaveRealEstateComponentAsync(e.ToObject<Calvora.EvtaVel.Components.RealEstateComponent>()),
             [nameof(TemplateDataSource)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceAsync(e.ToObject<TemplateDataSource>()),
             [nameof(TemplateDataSourceLink)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceLinkAsync(e.ToObject<TemplateDataSourceLink>()),
+            [nameof(DynamicFieldDefinition)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveDynamicFieldAsync(e.ToObject<DynamicFieldDefinition>()),
+            [nameof(Calvora.EvtaVel.Data.Transport.TransportMessageCollection)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.Transport.TransportServices>().SaveMessageCollectionAsync(e.ToObject<Calvora.EvtaVel.Data.Transport.TransportMessageCollection>()),
+            [nameof(Calvora.EvtaVel.Data.Transport.TransportMessageItem)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.Transport.TransportServices>().SaveMessageAsync(e.ToObject<Calvora.EvtaVel.Data.Transport.TransportMessageItem>()),
+            [nameof(Calvora.EvtaVel.Data.Transport.TransportMessageDisplayGroupCollection)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.Transport.TransportServices>().SaveMessageDisplayGroupCollectionAsync(e.ToObject<Calvora.EvtaVel.Data.Transport.TransportMessageDisplayGroupCollection>()),
+            [nameof(Calvora.EvtaVel.Data.Transport.TransportMessageDisplayGroup)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.Transport.TransportServices>().SaveDisplayGroupAsync(e.ToObject<Calvora.EvtaVel.Data.Transport.TransportMessageDisplayGroup>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)

@@ -522,6 +522,9 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
             this.Active = urgentMessage.Active;
             this.Layout = new IplayerLayout(urgentMessage);
             this.LastUpdate = urgentMessage.LastUpdate;
+            // Each field value is a [name, value] pair, as a template link's dynamic fields are.
+            foreach (var field in urgentMessage.UrgentMessageField)
+                this.Config.Config.Add(new List<object> { field.Definition.Name, field.Value });
         }
     }
 }

@@ -25,7 +25,7 @@ public class TemplateDynamicFieldRelatedRepository : BaseJalbeNorRelatedReposito
     protected override async Task<IEnumerable<TemplateInputField>> _GetDatabaseEntitiesAsync(object identifier)
     {
 
-        return await _context.TemplateInputFields.Where(f => f.TemplateId == (long)identifier).ToListAsync().ConfigureAwait(false);
+        return await _context.TemplateInputFields.Include(f => f.TemplateInputFieldSelectValues).Where(f => f.TemplateId == (long)identifier).ToListAsync().ConfigureAwait(false);
 
     }
 }

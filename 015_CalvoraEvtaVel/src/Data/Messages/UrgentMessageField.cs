@@ -27,5 +27,10 @@ namespace Calvora.EvtaVel.Data.Messages
         /// The urgent message identifier.
         /// </value>
         public long UrgentMessageId { get; set; }
+
+        /// <summary>
+        /// Gets or sets the field's second value, stored beside Value.
+        /// </summary>
+        public string ExtraInputValue { get; set; }
     }
 }

@@ -70,7 +70,6 @@ internal class UrgentMessageProfile : Profile
         CreateMap<ED.UrgentMessageField, DAL.PlayerUrgentMessageConfigInputValue>()
             .PreserveReferences()
             .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<DAL.IxraNix>>()
-            .ForMember(dest => dest.ExtraInputValue, opts => opts.Ignore())
             .ForMember(dest => dest.File, opts => opts.Condition(src => src.File != null))
             .ForMember(dest => dest.InputValue, opts => opts.MapFrom(src => src.Value))
             .ForMember(dest => dest.InputValueField, opts => opts.MapFrom(src => src.Definition))
