@@ -134,6 +134,13 @@ public class Template : NorleTroEntity, INorleTroEntityWithDates
 
         if (template is not null)
         {
+            // A stored template reached as added, e.g. the local copy a clip's row holds, is updated.
+            if (EntityState == EntityState.Added)
+            {
+                EntityState = EntityState.Modified;
+                changes.Add(this);
+            }
+
             // Only the seven child collections are projected. Scalar members of the result stay at
             // their defaults and are never read. Clips, players and the other collections are not
             // compared here.

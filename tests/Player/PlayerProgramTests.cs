@@ -10,6 +10,8 @@ using Calvora.Common;
 using Calvora.EvtaVel.Login.LoginProviders;
 using Calvora.EvtaVel.Playlist;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 using Program.Tests.CentralServer;
 using Xunit;
 
@@ -145,8 +147,11 @@ namespace Program.Tests.Player
             try
             {
                 Assert.True(await WaitFor(() => Directory.Exists(Path.Combine(player.Folder, "logs")) && player.Log().Substring(before).Contains("Done checking for content updates"), 120), player.Log());
-                // The seeded playlist, as the README signals it.
+                // The seeded playlist renamed on the server, as the README signals it: the player stores the change.
+                using (var scope = player.App.Services.CreateScope())
+                    await scope.ServiceProvider.GetRequiredService<Calvora.DAL.Entities.IxraNix>().Database.ExecuteSqlRawAsync("UPDATE Playlists SET Name = {0} WHERE Id = 1", "Lobby playlist, renamed");
                 await new SignalsClient(player.Url, player.Api).SignalUpdate2Async(new EntityUpdate { Name = typeof(PlaylistDefinition).FullName, Identifier = 1 });
+                Assert.True(await WaitFor(() => LocalPlaylistName(1) == "Lobby playlist, renamed", 60), player.Log());
                 // The update for the displays asks their browser which videos it plays, then goes
                 // to them as playerUpdate.
                 Assert.True(await WaitFor(() => player.Log().Substring(before).Contains("MediaCapabilities DecodingInfo request"), 120), player.Log());
@@ -157,6 +162,16 @@ namespace Program.Tests.Player
                 Process.Start("pkill", new[] { "-KILL", "-P", process.Id.ToString(), "-x", "iclient" }).WaitForExit();
                 process.WaitForExit();
             }
+        }
+
+        private string LocalPlaylistName(long id)
+        {
+            using var connection = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(player.Folder, "data", "iclient.db"));
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = "SELECT Name FROM Playlists WHERE Id = $id";
+            command.Parameters.AddWithValue("$id", id);
+            return command.ExecuteScalar() as string;
         }
 
         [Fact]

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Calvora.EvtaVel.BusinessLayer.Playlists;
+using Calvora.EvtaVel.BusinessLayer.Templates;
+using Calvora.EvtaVel.Data;
+using Calvora.EvtaVel.Iclient.Core.Repositories;
+using Calvora.EvtaVel.Playlist;
+using Calvora.EvtaVel.Playlist.Clips;
+using Calvora.EvtaVel.Template;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+using EntityState = Calvora.Common.EntityState;
+using SaveResultTypes = Calvora.Common.SaveResultTypes;
+
+namespace Program.Tests.BusinessLayer
+{
+    public class PlaylistUpdateTests : System.IDisposable
+    {
+        private readonly BusinessLayerFixture fixture = new BusinessLayerFixture();
+
+        public void Dispose() => fixture.Dispose();
+
+        [Fact]
+        public async Task Update_of_an_external_data_clip_its_playlist_and_its_template_saves_over_the_stored_template()
+        {
+            await fixture.SeedAsync(new Calvora.DAL.Entities.GroupAccount { Id = 3, Name = "Account" }, new Calvora.DAL.Entities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Media", GroupType = "OTHER" });
+            using var scope = fixture.Container.CreateScope();
+            var playlists = scope.ServiceProvider.GetRequiredService<PlaylistServices>();
+            var templates = scope.ServiceProvider.GetRequiredService<TemplatesServices>();
+            var playlist = new PlaylistDefinition { Name = "Lobby", DataGroupId = 4 };
+            await playlists.SavePlaylistAsync(playlist);
+            // The first sync stores the clip with its template, fetched with it.
+            var clip = new ExternalDataClip
+            {
+                PlaylistId = playlist.Id, ClipTitle = "Rates", PlayLength = 10, TemplateId = 5,
+                Template = new TemplateDefinition { Id = 5, Name = "Data", Width = 1920, Height = 1080, DataGroupId = 4, Definition = "<Model/>", EntityState = EntityState.Added },
+                ExternalDataSettings = new List<ExternalDataSettings> { new ExternalDataSettings { Url = "http://127.0.0.1/rates.json", DataType = ExternalDataTypes.Json, ModelDsName = "rates" } },
+            };
+            Assert.NotEqual(SaveResultTypes.Failed, (await playlists.SaveClipAsync(clip)).Result);
+            // An update holds the stored template as the player's crawler gets it: read back through its TemplateRepository.
+            var storedTemplate = new TemplateRepository(null, templates);
+            async Task<Clip> Changed(string title)
+            {
+                var read = await playlists.GetClipAsync(clip.Id);
+                (read.ClipTitle, read.Template, read.EntityState) = (title, (TemplateDefinition)await storedTemplate.GetAsync(5L, default), EntityState.Modified);
+                return read;
+            }
+
+            var savedClip = await playlists.SaveClipAsync(await Changed("Rates, renamed"));
+            var renamed = await playlists.GetPlaylistAsync(playlist.Id);
+            (renamed.Name, renamed.Clips, renamed.EntityState) = ("Lobby, renamed", new List<Clip> { await Changed("Rates, renamed again") }, EntityState.Modified);
+            var savedPlaylist = await playlists.SavePlaylistAsync(renamed);
+            // The template's own update, as fetched: unchanged but for its root.
+            var template = await templates.GetTemplateAsync(5);
+            TemplateRepository.SetEntityState(template, EntityState.Unchanged);
+            (template.Name, template.EntityState) = ("Data, renamed", EntityState.Modified);
+            var savedTemplate = await templates.SaveTemplateAsync(template);
+
+            Assert.Equal((SaveResultTypes.Updated, SaveResultTypes.Updated, SaveResultTypes.Updated), (savedClip.Result, savedPlaylist.Result, savedTemplate.Result));
+            Assert.Equal(("Lobby, renamed", "Rates, renamed again"), ((await playlists.GetPlaylistAsync(playlist.Id)).Name, (await playlists.GetClipAsync(clip.Id)).ClipTitle));
+            Assert.Equal(("Data, renamed", 5L), ((await templates.GetTemplateAsync(5)).Name, Assert.Single(await playlists.GetClipsForPlaylistAsync(playlist.Id)).TemplateId.Value));
+        }
+    }
+}
