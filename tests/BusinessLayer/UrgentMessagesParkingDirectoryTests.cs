@@ -26,7 +26,7 @@ namespace Program.Tests.BusinessLayer
 
         public void Dispose() => fixture.Dispose();
 
-        private static async Task Saved(Task<SaveResult> save)
+        internal static async Task Saved(Task<SaveResult> save)
         {
             var result = await save;
             Assert.True(result.Result != SaveResultTypes.Failed, result.Exception?.ToString());

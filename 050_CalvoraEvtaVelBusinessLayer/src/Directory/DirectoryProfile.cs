@@ -75,7 +75,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         : null))
                 .ReverseMap();
             // A missing orientation angle on the linked location becomes 0.
-            CreateMap<DirectoryEntry, Calvora.EvtaVel.Data.Directory.DirectoryLocation>()
+            CreateMap<DirectoryEntry, Calvora.EvtaVel.Data.Directory.DirectoryLocation>().IncludeMembers(src => src.DirectoryLocation)
+                .ForMember(dest => dest.MapPointId, opt => opt.MapFrom(src => src.DirectoryLocation.FloorPointId))
                 .ForMember(dest => dest.OrientationAngle,
                     opt => opt.MapFrom(src => src.DirectoryLocation.OrientationAngle ?? 0.0m));
             // A directory's entries are read through ParseEntry, which asks for the map of the entry's type;
@@ -101,14 +102,37 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                 .ForMember(dest => dest.Type, opt => opt.MapFrom(src => (byte)src.Type))
                 .ForMember(dest => dest.Directory, opt => opt.Ignore())
                 .IncludeAllDerived();
-            foreach (var type in new[] { typeof(Calvora.EvtaVel.Data.Directory.DirectoryBuilding), typeof(Calvora.EvtaVel.Data.Directory.DirectoryCategory), typeof(Calvora.EvtaVel.Data.Directory.DirectoryDock),
-                         typeof(Calvora.EvtaVel.Data.Directory.DirectoryMap), typeof(Calvora.EvtaVel.Data.Directory.DirectoryOffer), typeof(Calvora.EvtaVel.Data.Directory.DirectoryPartner),
-                         typeof(Calvora.EvtaVel.Data.Directory.DirectoryRoom), typeof(Calvora.EvtaVel.Data.Directory.DirectoryStatus), typeof(Calvora.EvtaVel.Data.Directory.DirectoryTenant) })
+            foreach (var type in new[] { typeof(Calvora.EvtaVel.Data.Directory.DirectoryMap), typeof(Calvora.EvtaVel.Data.Directory.DirectoryStatus) })
             {
                 CreateMap(typeof(DirectoryEntry), type);
                 CreateMap(type, typeof(DirectoryEntry));
             }
-            CreateMap<Calvora.EvtaVel.Data.Directory.DirectoryLocation, DirectoryEntry>();
+            // The other kinds each keep their members in a row of their own table, which shares the entry's id.
+            Kind<Calvora.EvtaVel.Data.Directory.DirectoryBuilding, DirectoryBuilding>(e => e.DirectoryBuilding).ReverseMap();
+            Kind<Calvora.EvtaVel.Data.Directory.DirectoryCategory, DirectoryCategory>(e => e.DirectoryCategory).ReverseMap();
+            Kind<Calvora.EvtaVel.Data.Directory.DirectoryDock, DirectoryDock>(e => e.DirectoryDock)
+                .ForMember(d => d.DirectoryStatusId, opt => opt.MapFrom(src => src.StatusId))
+                .ReverseMap()
+                .ForMember(d => d.StatusId, opt => opt.MapFrom(src => src.DirectoryStatusId));
+            Kind<Calvora.EvtaVel.Data.Directory.DirectoryOffer, DirectoryOffer>(e => e.DirectoryOffer)
+                .ForMember(d => d.DirectoryPartnerId, opt => opt.MapFrom(src => src.PartnerId))
+                .ForMember(d => d.ImageFile, opt => opt.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.PartnerId, opt => opt.MapFrom(src => src.DirectoryPartnerId));
+            Kind<Calvora.EvtaVel.Data.Directory.DirectoryPartner, DirectoryPartner>(e => e.DirectoryPartner).ReverseMap();
+            Kind<Calvora.EvtaVel.Data.Directory.DirectoryRoom, DirectoryRoom>(e => e.DirectoryRoom)
+                .ForMember(d => d.DirectoryBuildingId, opt => opt.MapFrom(src => src.BuildingId))
+                .ReverseMap()
+                .ForMember(d => d.BuildingId, opt => opt.MapFrom(src => src.DirectoryBuildingId));
+            Kind<Calvora.EvtaVel.Data.Directory.DirectoryTenant, DirectoryTenant>(e => e.DirectoryTenant)
+                .ForMember(d => d.DirectoryTenantRooms, opt => opt.MapFrom(src => src.Rooms))
+                .ReverseMap()
+                .ForMember(d => d.Rooms, opt => opt.MapFrom(src => src.DirectoryTenantRooms));
+            CreateMap<DirectoryTenantRoom, Calvora.EvtaVel.Data.Directory.DirectoryTenantRoom>().ReverseMap();
+            Kind<Calvora.EvtaVel.Data.Directory.DirectoryLocation, DirectoryLocation>(e => e.DirectoryLocation, read: false)
+                .ForMember(d => d.FloorPointId, opt => opt.MapFrom(src => src.MapPointId))
+                .ForMember(d => d.Type, opt => opt.Ignore())
+                .ReverseMap();
             CreateMap<DirectoryEntryCategory, Calvora.EvtaVel.Data.Directory.DirectoryEntryCategory>()
                 .ForMember(dest => dest.DirectoryEntry, opt => opt.Ignore())
                 .ForMember(dest => dest.DirectoryCategory, opt => opt.Ignore())
@@ -137,6 +161,17 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                 .ForMember(dest => dest.file, opt => opt.MapFrom(src => src.DirectoryFile))
                 .ForMember(dest => dest.metaData, opt => opt.MapFrom(src => JsonSerializer.Deserialize<DirectoryFileMetaData>(src.MetaData, (JsonSerializerOptions)null)));
 #endif
+        }
+
+        // A kind's own row: reading takes the kind's members from it, and saving fills it from the kind
+        // (its id and state are the entry's). Returns the map of the kind to its row.
+        private IMappingExpression<TKind, TRow> Kind<TKind, TRow>(System.Linq.Expressions.Expression<System.Func<DirectoryEntry, object>> row, bool read = true)
+            where TKind : Calvora.EvtaVel.Data.Directory.DirectoryEntry
+        {
+            if (read)
+                CreateMap<DirectoryEntry, TKind>().IncludeMembers(row);
+            CreateMap<TKind, DirectoryEntry>().ForMember(row, opt => opt.MapFrom(src => src));
+            return CreateMap<TKind, TRow>(MemberList.None);
         }
     }
 }

@@ -92,7 +92,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<PlaylistElement, Clips.WeatherClip>().IncludeMembers(src => src.WeatherClip)
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.WeatherClip.TemplateId));
             CreateMap<PlaylistElement, Clips.DirectoryClip>().IncludeMembers(src => src.DirectoryClip)
-                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.DirectoryClip.TemplateId));
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.DirectoryClip.TemplateId))
+                .AfterMap((src, d) => d.DirectoryCategoryFilters.ForEach(f => f.DirectoryClipId = d.Id));
             CreateMap<PlaylistElement, Clips.ScheduleClip>().IncludeMembers(src => src.ScheduleClip)
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.ScheduleClip.TemplateId))
                 .AfterMap((src, d) => d.ScheduleClipResourceFilters.ForEach(f => f.ScheduleClipId = d.Id));
@@ -242,6 +243,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<Clips.DirectoryCategoryFilter, Dal.DirectoryClipCategoryFilter>(MemberList.None)
                 .ForMember(d => d.DirectoryEntryId, opts => opts.MapFrom(src => src.DirectoryCategoryId))
                 .ForMember(d => d.DirectoryClipId, opts => opts.MapFrom(src => src.DirectoryClipId))
+                // Tracked as new: their key names the clip's row, whose id its BeforeTrackAsync sets, and which
+                // there keeps, adds or deletes each filter.
+                .ForMember(d => d.EntityState, opts => opts.MapFrom(src => Calvora.Common.EntityState.Added))
                 .ReverseMap()
                 .ForMember(d => d.DirectoryCategoryId, opts => opts.MapFrom(src => src.DirectoryEntryId))
                 .ForMember(d => d.DirectoryCategory, opts => opts.Ignore())
