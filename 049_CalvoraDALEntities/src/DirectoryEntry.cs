@@ -72,6 +72,11 @@ namespace Calvora.DAL.Entities {
                     entryfont.EntityState = EntityState.Added;
                     changes.Add(entryfont);
                 }
+                // So is the row of the entry's kind, which shares its id.
+                foreach (var row in new NorleTroEntity[] { DirectoryBuilding, DirectoryCategory, DirectoryDock, DirectoryLocation, DirectoryOffer, DirectoryPartner, DirectoryRoom, DirectoryTenant }.Where(r => r != null)) {
+                    row.EntityState = EntityState.Added;
+                    changes.Add(row);
+                }
             } else {
                 // Update or delete
                 var listCategoryCreated = new List<DirectoryEntryCategory>();

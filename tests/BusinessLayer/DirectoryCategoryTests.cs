@@ -52,14 +52,14 @@ namespace Program.Tests.BusinessLayer
             var playlists = sp.GetRequiredService<PlaylistServices>();
             var playlist = new PlaylistDefinition { Name = "Lobby", EntityState = EntityState.Added };
             await Saved(playlists.SavePlaylistAsync(playlist));
-            // The clip carries the directory, its category and tenants as the player fetched them, marked Added.
+            // As the player fetches it: the directory's entries come within it, and the clip's filters are marked Unchanged.
             var directory = new Calvora.EvtaVel.Data.Directory.Directory { Id = 4, Name = "Building", EntityState = EntityState.Added, Entries = new() {
-                new DirectoryCategory { Id = 7, DirectoryId = 4, NameEn = "Health", NameFr = "Santé", EntityState = EntityState.Added },
-                new DirectoryTenant { Id = 6, DirectoryId = 4, NameEn = "Acme Dental", NameFr = "Dentiste Acme", EntityState = EntityState.Added,
-                    Categories = new() { new DirectoryEntryCategory { Id = 1, DirectoryEntryId = 6, DirectoryCategoryId = 7, EntityState = EntityState.Added } } },
-                new DirectoryTenant { Id = 8, DirectoryId = 4, NameEn = "Bolt Hardware", NameFr = "Quincaillerie Bolt", EntityState = EntityState.Added } } };
+                new DirectoryCategory { Id = 7, DirectoryId = 4, NameEn = "Health", NameFr = "Santé" },
+                new DirectoryTenant { Id = 6, DirectoryId = 4, NameEn = "Acme Dental", NameFr = "Dentiste Acme",
+                    Categories = new() { new DirectoryEntryCategory { Id = 1, DirectoryEntryId = 6, DirectoryCategoryId = 7 } } },
+                new DirectoryTenant { Id = 8, DirectoryId = 4, NameEn = "Bolt Hardware", NameFr = "Quincaillerie Bolt" } } };
             var clip = new DirectoryClip { Id = 9, PlaylistId = playlist.Id, TemplateId = 5, DirectoryId = 4, Directory = directory, UseCategoryFilter = true, EntityState = EntityState.Added,
-                DirectoryCategoryFilters = new() { new DirectoryCategoryFilter { DirectoryClipId = 9, DirectoryCategoryId = 7, EntityState = EntityState.Added } } };
+                DirectoryCategoryFilters = new() { new DirectoryCategoryFilter { DirectoryClipId = 9, DirectoryCategoryId = 7, EntityState = EntityState.Unchanged } } };
             await Saved(playlists.SaveClipAsync(clip));
 
             var read = (DirectoryClip)await playlists.GetClipAsync(9);
