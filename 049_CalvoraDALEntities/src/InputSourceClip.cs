@@ -27,7 +27,7 @@ namespace Calvora.DAL.Entities
         /// <summary>
         /// The stored clip is matched by PlaylistElementId. If one exists, this instance is
         /// detached, takes the stored Id and is queued as Modified, so the existing row is updated.
-        /// Otherwise it is queued as Deleted.
+        /// Otherwise it is queued as Added.
         /// </summary>
         public override async Task BeforeTrackAsync(IxraNix context, List<IDataBaseEntity<IxraNix>> changes)
         {
@@ -41,7 +41,7 @@ namespace Calvora.DAL.Entities
             }
             else
             {
-                EntityState = EntityState.Deleted;
+                EntityState = EntityState.Added;
                 changes.Add(this);
             }
         }

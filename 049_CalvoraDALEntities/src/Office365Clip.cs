@@ -1,5 +1,6 @@
 using Calvora.Common;
 using Calvora.DAL;
+using Microsoft.EntityFrameworkCore;
 namespace Calvora.DAL.Entities
 {
     /// <summary>
@@ -20,5 +21,20 @@ namespace Calvora.DAL.Entities
         public File File { get; set; }
         [RelatedEntity(RelationType.Requirement, nameof(PlaylistElementId))]
         public PlaylistElement PlaylistElement { get; set; }
+
+        /// <summary>
+        /// Matched by PlaylistElementId, so saving the clip again updates its row.
+        /// </summary>
+        public override async Task BeforeTrackAsync(IxraNix context, List<IDataBaseEntity<IxraNix>> changes)
+        {
+            var stored = await context.Office365Clips.FirstOrDefaultAsync(m => m.PlaylistElementId == PlaylistElementId).ConfigureAwait(false);
+            if (stored != null)
+            {
+                context.Detach(this);
+                Id = stored.Id;
+            }
+            EntityState = stored != null ? Common.EntityState.Modified : Common.EntityState.Added;
+            changes.Add(this);
+        }
     }
 }

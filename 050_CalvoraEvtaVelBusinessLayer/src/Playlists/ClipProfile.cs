@@ -97,15 +97,18 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.ScheduleClip.TemplateId))
                 .AfterMap((src, d) => d.ScheduleClipResourceFilters.ForEach(f => f.ScheduleClipId = d.Id));
             CreateMap<PlaylistElement, Clips.WebPageClip>().IncludeMembers(src => src.WebPageClip);
-            CreateMap<PlaylistElement, Clips.PlaylistClip>();
+            CreateMap<PlaylistElement, Clips.PlaylistClip>().IncludeMembers(src => src.PlaylistSourceClip);
             CreateMap<PlaylistElement, Clips.StaticClip>();
-            CreateMap<PlaylistElement, Clips.GoogleClip>();
-            CreateMap<PlaylistElement, Clips.InputSourceClip>();
-            CreateMap<PlaylistElement, Clips.LiveStreamClip>();
-            CreateMap<PlaylistElement, Clips.FacebookClip>();
-            CreateMap<PlaylistElement, Clips.ReferenceClip>();
-            CreateMap<PlaylistElement, Clips.OutlookCalendarClip>();
-            CreateMap<PlaylistElement, Clips.Office365Clip>();
+            CreateMap<PlaylistElement, Clips.GoogleClip>().IncludeMembers(src => src.GoogleClip);
+            CreateMap<PlaylistElement, Clips.InputSourceClip>().IncludeMembers(src => src.InputSourceClip);
+            CreateMap<PlaylistElement, Clips.LiveStreamClip>().IncludeMembers(src => src.LiveStreamClip);
+            CreateMap<PlaylistElement, Clips.FacebookClip>().IncludeMembers(src => src.FacebookClip)
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.FacebookClip.TemplateId));
+            CreateMap<PlaylistElement, Clips.ReferenceClip>().IncludeMembers(src => src.ReferenceClip);
+            CreateMap<PlaylistElement, Clips.OutlookCalendarClip>().IncludeMembers(src => src.OutlookCalendarClip)
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.OutlookCalendarClip.TemplateId))
+                .AfterMap((src, d) => d.OutlookCalendarClipResourceFilters.ForEach(f => f.OutlookCalendarClipId = d.Id));
+            CreateMap<PlaylistElement, Clips.Office365Clip>().IncludeMembers(src => src.Office365Clip);
 
             CreateMap<PlaylistElement, ParkingClip>().IncludeMembers(src => src.ParkingClip)
                 .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.ParkingClip.TemplateId))
@@ -188,6 +191,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<Clips.WeatherClip, PlaylistElement>().ForMember(d => d.WeatherClip, opts => opts.MapFrom(src => src));
             CreateMap<Clips.DirectoryClip, PlaylistElement>().ForMember(d => d.DirectoryClip, opts => opts.MapFrom(src => src));
             CreateMap<ParkingClip, PlaylistElement>().ForMember(d => d.ParkingClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.PlaylistClip, PlaylistElement>().ForMember(d => d.PlaylistSourceClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.GoogleClip, PlaylistElement>().ForMember(d => d.GoogleClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.InputSourceClip, PlaylistElement>().ForMember(d => d.InputSourceClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.LiveStreamClip, PlaylistElement>().ForMember(d => d.LiveStreamClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.FacebookClip, PlaylistElement>().ForMember(d => d.FacebookClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.ReferenceClip, PlaylistElement>().ForMember(d => d.ReferenceClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.OutlookCalendarClip, PlaylistElement>().ForMember(d => d.OutlookCalendarClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.Office365Clip, PlaylistElement>().ForMember(d => d.Office365Clip, opts => opts.MapFrom(src => src));
             // An external data clip keeps one row per data source, each tied to the clip and its template
             // (the template itself too, when the clip holds it, so that a copy of the clip stores it).
             CreateMap<Clips.ExternalDataClip, PlaylistElement>().ForMember(d => d.ExternalDataClips, opts => opts.MapFrom(src => src.ExternalDataSettings))
@@ -271,6 +282,64 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.MainValidationInterval, opts => opts.MapFrom(src => src.ValidationInterval))
                 .ForMember(d => d.MainValidationTimeout, opts => opts.MapFrom(src => src.ValidationTimeout))
                 .ReverseMap();
+            // A row's template and file are stored already: only their ids are mapped. The nested
+            // playlist a player fetched with its clip is stored with it, as a zone's playlist is.
+            Row<Clips.PlaylistClip, PlaylistSourceClip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.TargetPlaylist, opts => opts.MapFrom(src => src.PlaylistClipPlaylistId))
+                .ForMember(d => d.TargetPlaylistNavigation, opts => opts.MapFrom(src => src.PlaylistClipPlaylist))
+                .ReverseMap()
+                .ForMember(d => d.PlaylistClipPlaylist, opts => opts.Ignore());
+            Row<Clips.GoogleClip, Dal.GoogleClip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ReverseMap();
+            Row<Clips.InputSourceClip, Dal.InputSourceClip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.InputType, opts => opts.MapFrom(src => (byte)src.InputType))
+                .ReverseMap()
+                .ForMember(d => d.InputType, opts => opts.MapFrom(src => (InputSourceType)src.InputType));
+            Row<Clips.LiveStreamClip, Dal.LiveStreamClip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.LiveStreamType, opts => opts.MapFrom(src => (byte)src.LiveStreamType))
+                .ReverseMap()
+                .ForMember(d => d.LiveStreamType, opts => opts.MapFrom(src => (LiveStreamType)src.LiveStreamType));
+            Row<Clips.FacebookClip, Dal.FacebookClip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.TemplateId ?? 0))
+                .ForMember(d => d.PeriodToDisplay, opts => opts.MapFrom(src => (byte)src.PeriodToDisplay))
+                .ForMember(d => d.ContentToDisplay, opts => opts.MapFrom(src => (byte)src.ContentToDisplay))
+                .ForMember(d => d.Template, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.PeriodToDisplay, opts => opts.MapFrom(src => (Calvora.EvtaVel.Data.Facebook.PeriodToDisplay)src.PeriodToDisplay))
+                .ForMember(d => d.ContentToDisplay, opts => opts.MapFrom(src => (Calvora.EvtaVel.Data.Facebook.RecommendationFilter)src.ContentToDisplay));
+            Row<Clips.ReferenceClip, Dal.ReferenceClip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.TargetPlaylistElementId, opts => opts.MapFrom(src => src.TargetClipId > 0 ? src.TargetClipId : (long?)null))
+                .ForMember(d => d.TargetPlaylistElement, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.TargetClipId, opts => opts.MapFrom(src => src.TargetPlaylistElementId ?? 0))
+                .ForMember(d => d.TargetClip, opts => opts.Ignore());
+            Row<Clips.OutlookCalendarClip, Dal.OutlookCalendarClip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.TemplateId, opts => opts.MapFrom(src => src.TemplateId ?? 0))
+                .ForMember(d => d.ScheduleLengthType, opts => opts.MapFrom(src => (byte)src.ScheduleLengthType))
+                .ForMember(d => d.Template, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.ScheduleLengthType, opts => opts.MapFrom(src => (Calvora.EvtaVel.Data.Schedule.ScheduleLengthType)src.ScheduleLengthType));
+            // A clip's filters are stored anew with each save of it.
+            CreateMap<Clips.OutlookCalendarClipResourceFilter, Dal.OutlookCalendarClipResourceFilter>()
+                .ForMember(d => d.Id, opts => opts.Ignore())
+                .ForMember(d => d.OutlookCalendarClipId, opts => opts.Ignore())
+                .ForMember(d => d.OutlookCalendarClip, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.OutlookCalendarClip, opts => opts.Ignore());
+            Row<Clips.Office365Clip, Dal.Office365Clip>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.FileType, opts => opts.MapFrom(src => (int)src.FileType))
+                .ForMember(d => d.File, opts => opts.Ignore())
+                .ReverseMap()
+                .ForMember(d => d.FileType, opts => opts.MapFrom(src => (Calvora.EvtaVel.Files.FileType)src.FileType))
+                .ForMember(d => d.File, opts => opts.Ignore());
             Row<TransportClip, Dal.TransportClip>()
                 .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.Id))
                 .ForMember(d => d.RealtimeConfiguration, opts => opts.MapFrom(src => (byte)src.RealtimeConfiguration))

@@ -112,7 +112,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                 .Include(p => p.InputSourceClip)
                 .Include(p => p.LiveStreamClip)
                 .Include(p => p.FacebookClip)
-                .Include(p => p.ReferenceClip);
+                .Include(p => p.ReferenceClip)
+                .Include(p => p.OutlookCalendarClip).ThenInclude(o => o.OutlookCalendarClipResourceFilters)
+                .Include(p => p.Office365Clip);
         }
 
         /// <summary>

@@ -49,15 +49,15 @@ public class FacebookClip : Clip, IEntityWithRefreshRate
     
     /// <summary>
     /// The result is cached after the first call, so a later Template change is not seen until
-    /// SetAttributesToLoad replaces it. With no template an empty list is returned and nothing is
-    /// cached.
+    /// SetAttributesToLoad replaces it. With no template, or one without content source, an empty
+    /// list is returned and nothing is cached.
     /// </summary>
     public List<string> GetAttributesToLoad()
     {
         if (attributesToLoadCache != null)
             return attributesToLoadCache;
         
-        if (Template == null)
+        if (Template?.ContentSource == null)
             return [];
 
         attributesToLoadCache = GetAttributesToLoad(Template.ContentSource);
