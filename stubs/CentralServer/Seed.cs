@@ -86,6 +86,14 @@ namespace CentralServer
             [nameof(Calvora.EvtaVel.Data.Transport.TransportMessageItem)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.Transport.TransportServices>().SaveMessageAsync(e.ToObject<Calvora.EvtaVel.Data.Transport.TransportMessageItem>()),
             [nameof(Calvora.EvtaVel.Data.Transport.TransportMessageDisplayGroupCollection)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.Transport.TransportServices>().SaveMessageDisplayGroupCollectionAsync(e.ToObject<Calvora.EvtaVel.Data.Transport.TransportMessageDisplayGroupCollection>()),
             [nameof(Calvora.EvtaVel.Data.Transport.TransportMessageDisplayGroup)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Data.Transport.TransportServices>().SaveDisplayGroupAsync(e.ToObject<Calvora.EvtaVel.Data.Transport.TransportMessageDisplayGroup>()),
+            [nameof(GoogleClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<GoogleClip>()),
+            [nameof(LiveStreamClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<LiveStreamClip>()),
+            [nameof(InputSourceClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<InputSourceClip>()),
+            [nameof(Office365Clip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<Office365Clip>()),
+            [nameof(OutlookCalendarClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<OutlookCalendarClip>()),
+            [nameof(ReferenceClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<ReferenceClip>()),
+            [nameof(PlaylistClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<PlaylistClip>()),
+            [nameof(FacebookClip)] = (sp, e) => sp.GetRequiredService<PlaylistServices>().SaveClipAsync(e.ToObject<FacebookClip>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)
