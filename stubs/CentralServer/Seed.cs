@@ -81,6 +81,12 @@ namespace CentralServer
             [nameof(Calvora.EvtaVel.Components.RealEstateComponent)] = (sp, e) => sp.GetRequiredService<RealEstateServices>().SaveRealEstateComponentAsync(e.ToObject<Calvora.EvtaVel.Components.RealEstateComponent>()),
             [nameof(TemplateDataSource)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceAsync(e.ToObject<TemplateDataSource>()),
             [nameof(TemplateDataSourceLink)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceLinkAsync(e.ToObject<TemplateDataSourceLink>()),
+            [nameof(Calvora.EvtaVel.Components.WebFrameComponent)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveWebComponentAsync(e.ToObject<Calvora.EvtaVel.Components.WebFrameComponent>()),
+            [nameof(Calvora.EvtaVel.Data.Directory.DirectoryComponent)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveDirectoryComponentAsync(e.ToObject<Calvora.EvtaVel.Data.Directory.DirectoryComponent>()),
+            [nameof(Calvora.EvtaVel.Components.ExternalDataComponent)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveExternalDataComponentAsync(e.ToObject<Calvora.EvtaVel.Components.ExternalDataComponent>()),
+            [nameof(Calvora.EvtaVel.Transport.TransportComponent)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveTransportComponentAsync(e.ToObject<Calvora.EvtaVel.Transport.TransportComponent>()),
+            [nameof(Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveTextToSpeechComponentAsync(e.ToObject<Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent>()),
+            [nameof(Calvora.EvtaVel.MotionDetection.MotionDetectionComponent)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveMotionDetectionComponentAsync(e.ToObject<Calvora.EvtaVel.MotionDetection.MotionDetectionComponent>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)

@@ -14,6 +14,8 @@ namespace Calvora.EvtaVel.Data.Directory
     [ComponentType(TemplateComponentTypes.Directory)]
     public class DirectoryComponent : TemplateComponentConfiguration
     {
+        public static bool ValidateType(string compType) => System.Enum.TryParse(compType, out TemplateComponentTypes type) && type == TemplateComponentTypes.Directory;
+
         public DirectoryComponent()
         {
             ComponentType = TemplateComponentTypes.Directory;

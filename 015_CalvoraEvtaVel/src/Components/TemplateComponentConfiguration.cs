@@ -14,8 +14,10 @@ namespace Calvora.EvtaVel.Components
 {
     /// <summary>
     /// The configuration of one template component on a display template link. Serialized
-    /// configurations carry a "discriminator" property naming the concrete subtype.
+    /// configurations carry a "discriminator" property naming the concrete subtype. Each subtype
+    /// has its own table and ids, so the entities crawler keys them by their runtime type.
     /// </summary>
+    [Calvora.Common.Independent]
     [JsonConverter(typeof(JsonInheritanceConverter), "discriminator")]
     [KnownType(nameof(GetAllComponentTypes))]
     public class TemplateComponentConfiguration : BaseEntity, IBaseEntityWithDates

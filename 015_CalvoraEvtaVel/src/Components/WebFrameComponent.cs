@@ -11,6 +11,8 @@ namespace Calvora.EvtaVel.Components
     [ComponentType(TemplateComponentTypes.WebComponent)]
     public class WebFrameComponent : TemplateComponentConfiguration, IWebComponentSharedConfigurations
     {
+        public static bool ValidateType(string compType) => System.Enum.TryParse(compType, out TemplateComponentTypes type) && type == TemplateComponentTypes.WebComponent;
+
         public WebFrameComponent()
         {
             ComponentType = TemplateComponentTypes.WebComponent;

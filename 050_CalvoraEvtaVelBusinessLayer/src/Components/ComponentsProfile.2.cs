@@ -33,7 +33,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
 	/// AutoMapper profile that converts content components between their database entities and
 	/// their business types.
 	/// </summary>
-	public class ComponentsProfile : Profile
+	public partial class ComponentsProfile : Profile
 	{
 		public ComponentsProfile()
 		{

@@ -19,9 +19,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
     /// AutoMapper profile pairing each display component's config entity with its business object.
     /// Each pair has one map for each direction. PreserveReferences reuses one destination object
     /// per source object within a single mapping call. TemplateLink and DisplayTemplate are always
-    /// ignored, so only the template id is carried.
+    /// ignored, so only the template id is carried. Toward the store the template component is
+    /// ignored too: its row is the template's, so only its id is carried.
     /// </summary>
-    public class ComponentsProfile : Profile
+    public partial class ComponentsProfile : Profile
     {
         public ComponentsProfile()
         {
@@ -61,7 +62,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
-                .ForMember(dest => dest.Component, opts => opts.MapFrom(src => src.TemplateComponent))
+                .ForMember(dest => dest.Component, opts => opts.Ignore())
                 .ForMember(dest => dest.Type, opts => opts.MapFrom(src => (byte)src.ExternalDataSettings.DataType))
                 .ForMember(dest => dest.RefreshRate, opts => opts.MapFrom(src => src.ExternalDataSettings.RefreshRate))
                 .ForMember(dest => dest.RequestTimeout, opts => opts.MapFrom(src => src.ExternalDataSettings.RequestTimeout))
@@ -146,7 +147,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
-                .ForMember(dest => dest.Component, opts => opts.MapFrom(src => src.TemplateComponent))
+                .ForMember(dest => dest.Component, opts => opts.Ignore())
                 .ForMember(dest => dest.AllowedAddresses, opts => opts.Ignore())
                 .ForMember(dest => dest.AllowedDomainHosts, opts => opts.Ignore())
                 .ForMember(dest => dest.AllAdressesAllowed, opts => opts.Ignore())
@@ -187,7 +188,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
-                .ForMember(dest => dest.Component, opts => opts.MapFrom(src => src.TemplateComponent))
+                .ForMember(dest => dest.Component, opts => opts.Ignore())
                 .ForMember(dest => dest.ScheduleLengthType, opts => opts.MapFrom(src => (byte?)src.ScheduleLengthType))
                 .ForMember(dest => dest.DirectoryBuildingId, opts => opts.MapFrom(src => src.DirectoryBuildingId))
                 .ForMember(dest => dest.DirectoryLocationId, opts => opts.MapFrom(src => src.DirectoryLocationId))
@@ -217,13 +218,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
-                .ForMember(dest => dest.Component, opts => opts.MapFrom(src => src.TemplateComponent))
+                .ForMember(dest => dest.Component, opts => opts.Ignore())
                 .ForMember(dest => dest.DeviceType, opts => opts.MapFrom(src => (byte)src.DeviceType))
                 .ForMember(dest => dest.Sensitivity, opts => opts.MapFrom(src => (byte)src.Sensitivity));
             #endregion
             #region TextToSpeech componet config
-            // LexiconFile is ignored, so only LexiconFileId is carried. Voices is filled from the
-            // stored JSON text.
+            // LexiconFile is ignored, so only LexiconFileId is carried. Voices is read from the
+            // stored JSON text with the options it was written with; none reads as an empty list.
             CreateMap<DAL.Entities.TextToSpeechComponentConfig, Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent>()
                 .PreserveReferences()
                 .ForMember(dest => dest.TemplateLink, opts => opts.Ignore())
@@ -234,7 +235,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                 .ForMember(dest => dest.LexiconFileId, opts => opts.MapFrom(src => src.LexiconFileId))
                 .ForMember(dest => dest.LexiconFile, opts => opts.Ignore())
                 .ForMember(dest => dest.TemplateComponent, opts => opts.MapFrom(src => src.Component))
-                .ForMember(dest => dest.Voices, opts => opts.MapFrom(src => src.VoicesJson))
+                .ForMember(dest => dest.Voices, opts => opts.MapFrom(src => string.IsNullOrEmpty(src.VoicesJson) ? new List<VoiceProfile>() : JsonSerializer.Deserialize<List<VoiceProfile>>(src.VoicesJson, (JsonSerializerOptions)null)))
                 .ForMember(dest => dest.ComponentType, opts => opts.Ignore());
             #endregion
             #region TextToSpeech Config
@@ -245,7 +246,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
-                .ForMember(dest => dest.Component, opts => opts.MapFrom(src => src.TemplateComponent))
+                .ForMember(dest => dest.Component, opts => opts.Ignore())
                 .ForMember(dest => dest.LanguageCode, opts => opts.MapFrom(src => src.Language))
                 .ForMember(dest => dest.LexiconFileId, opts => opts.MapFrom(src => src.LexiconFileId > 0 ? (long?)src.LexiconFileId : null))
                 .ForMember(dest => dest.VoicesJson, opts => opts.MapFrom(src => src.Voices != null && src.Voices.Count > 0
@@ -265,7 +266,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                 .ForMember(dest => dest.CloseDisplayWhenNoTrips, opts => opts.MapFrom(src => src.CloseDisplayWhenNoTrips))
                 .ForMember(dest => dest.BeforeNextTrips, opts => opts.MapFrom(src => src.BeforeNextTrips))
                 .ForMember(dest => dest.AfterLastTrips, opts => opts.MapFrom(src => src.AfterLastTrips))
-                .ForMember(dest => dest.StopsFilters, opts => opts.MapFrom(src => src.TransportComponentStopsFilters))
+                .ForMember(dest => dest.StopsFilters, opts => opts.MapFrom(src => src.TransportComponentStopsFilters.Select(r => r.Stopkey).ToList()))
                 .ForMember(dest => dest.RoutesFilters, opts => opts.MapFrom(src => src.TransportComponentRouteFilters))
                 .ForMember(dest => dest.EndAllowedClosingTime, opts => opts.MapFrom(src => src.EndAllowedClosingTime))
                 .ForMember(dest => dest.StartAllowedClosingTime, opts => opts.MapFrom(src => src.StartAllowedClosingTime))
@@ -282,7 +283,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                 .ForMember(dest => dest.DisplayTemplate, opts => opts.Ignore())
                 .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
                 .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
-                .ForMember(dest => dest.Component, opts => opts.MapFrom(src => src.TemplateComponent))
+                .ForMember(dest => dest.Component, opts => opts.Ignore())
                 .ForMember(dest => dest.CloseDisplayWhenNoTrips, opts => opts.MapFrom(src => src.CloseDisplayWhenNoTrips))
                 .ForMember(dest => dest.BeforeNextTrips, opts => opts.MapFrom(src => src.BeforeNextTrips))
                 .ForMember(dest => dest.AfterLastTrips, opts => opts.MapFrom(src => src.AfterLastTrips))

@@ -93,19 +93,20 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
         /// <summary>
         /// Loads the layout and all its widget collections in one query. Transport stop and route
-        /// filters and real estate filters with their ImmoDataFilter, and the real estate
-        /// component's template component, are included so the mapper sees them.
+        /// filters and real estate filters with their ImmoDataFilter, and each component's
+        /// template component, are included so the mapper sees them.
         /// </summary>
         protected override async Task<IEnumerable<NorleTroEntity>> _GetDatabaseEntitiesAsync(object identifier)
         {
             PlayerDisplayTemplate displayTemplate = await _context.PlayerDisplayTemplates
-                .Include(dt => dt.ExternalDataComponentConfigs)
-                .Include(dt => dt.WebComponentConfigs)
-                .Include(dt => dt.DirectoryComponentConfigs)
-                .Include(dt => dt.MotionDetectionComponentConfigs)
-                .Include(dt => dt.TextToSpeechComponentConfigs)
+                .Include(dt => dt.ExternalDataComponentConfigs).ThenInclude(c => c.Component)
+                .Include(dt => dt.WebComponentConfigs).ThenInclude(c => c.Component)
+                .Include(dt => dt.DirectoryComponentConfigs).ThenInclude(c => c.Component)
+                .Include(dt => dt.MotionDetectionComponentConfigs).ThenInclude(c => c.Component)
+                .Include(dt => dt.TextToSpeechComponentConfigs).ThenInclude(c => c.Component)
                 .Include(dt => dt.TransportComponentConfigs).ThenInclude(tc => tc.TransportComponentStopsFilters)
                 .Include(dt => dt.TransportComponentConfigs).ThenInclude(tc => tc.TransportComponentRouteFilters)
+                .Include(dt => dt.TransportComponentConfigs).ThenInclude(tc => tc.Component)
                 .Include(dt => dt.RealEstateComponents).ThenInclude(rc => rc.LinkRealEstateComponentImmoDataFilters).ThenInclude(l => l.ImmoDataFilter)
                 .Include(dt => dt.RealEstateComponents).ThenInclude(rc => rc.Component)
                 .Where(l => l.Id == (long)identifier).FirstOrDefaultAsync().ConfigureAwait(false);

@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Calvora.Common;
+using Calvora.Common.DataHandler;
+using Calvora.EvtaVel.BusinessLayer;
+using Calvora.EvtaVel.BusinessLayer.Players;
+using Calvora.EvtaVel.Components;
+using Calvora.EvtaVel.Data;
+using Calvora.EvtaVel.Display;
+using Calvora.EvtaVel.Iplayer.ModelDefinition;
+using Calvora.EvtaVel.MotionDetection;
+using Calvora.EvtaVel.Products.Player;
+using Calvora.EvtaVel.Template;
+using Calvora.EvtaVel.TextToSpeech;
+using Calvora.EvtaVel.Transport;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+using DalEntities = Calvora.DAL.Entities;
+using DirectoryComponent = Calvora.EvtaVel.Data.Directory.DirectoryComponent;
+using EntityState = Calvora.Common.EntityState;
+
+namespace Program.Tests.BusinessLayer
+{
+    public class TemplateComponentsTests : IDisposable
+    {
+        private readonly BusinessLayerFixture fixture = new BusinessLayerFixture();
+
+        public void Dispose() => fixture.Dispose();
+
+        [Fact]
+        public async Task Components_of_a_display_link_are_stored_with_the_player_and_read_back_with_their_settings_and_data()
+        {
+            // The template and its components are stored with the template before the link's components.
+            await fixture.SeedAsync(new DalEntities.GroupAccount { Id = 3, Name = "Account" }, new DalEntities.Site { Id = 2, GroupAccountId = 3, Name = "Site" },
+                new DalEntities.Template { Id = 5, Name = "Full screen", Guid = Guid.NewGuid(), Definition = "<Model></Model>" },
+                new DalEntities.Directory { Id = 4, Name = "Building", GroupAccountId = 3 });
+            await fixture.SeedAsync(Enumerable.Range(11, 6).Select(i => (object)new DalEntities.TemplateComponent { Id = i, Name = "Zone" + i, TemplateId = 5 }).ToArray());
+            fixture.Served["/rates.json"] = ("application/json", "{\"Rate\": 1.35}"u8.ToArray());
+            using var scope = fixture.Container.CreateScope();
+            var sp = scope.ServiceProvider;
+            TemplateComponent Zone(long id, TemplateComponentTypes type) => new TemplateComponent { Id = id, Name = "Zone" + id, TemplateId = 5, ComponentType = type };
+            // As /api/displaylinks/1/components answers (one table a kind, so each has id 1, with its template
+            // component), handed on as the player's first load saves them: Added.
+            var link = new DisplayTemplateLink { Id = 1, DisplayId = 1, TemplateId = 5, EntityState = EntityState.Added, Components = {
+                new WebFrameComponent { Id = 1, TemplateComponentId = 11, TemplateComponent = Zone(11, TemplateComponentTypes.WebComponent), Url = "http://127.0.0.1/page" },
+                new DirectoryComponent { Id = 1, TemplateComponentId = 12, TemplateComponent = Zone(12, TemplateComponentTypes.Directory), DirectoryId = 4 },
+                new ExternalDataComponent { Id = 1, TemplateComponentId = 13, TemplateComponent = Zone(13, TemplateComponentTypes.ExternalData),
+                    ExternalDataSettings = new ExternalDataSettings { DataType = ExternalDataTypes.Json, RefreshRate = 60, Url = fixture.ServerUrl + "/rates.json" } },
+                new TransportComponent { Id = 1, TemplateComponentId = 14, TemplateComponent = Zone(14, TemplateComponentTypes.Transport),
+                    StopsFilters = { "S1" }, RoutesFilters = { new TransportComponentRouteFilter { Id = 1, TransportComponentId = 1, RouteId = "R1" } } },
+                new TextToSpeechComponent { Id = 1, TemplateComponentId = 15, TemplateComponent = Zone(15, TemplateComponentTypes.TextToSpeech),
+                    Voices = { new VoiceProfile { LanguageCode = "fr-CA", Voice = "fr-CA-SylvieNeural" } } },
+                new MotionDetectionComponent { Id = 1, TemplateComponentId = 16, TemplateComponent = Zone(16, TemplateComponentTypes.MotionDetection), Address = "127.0.0.1:5661" } } };
+            link.Components.ForEach(c => { c.TemplateLinkId = 1; c.EntityState = EntityState.Added; });
+            var player = new PlayerDefinition { Id = 1, SiteId = 2, Description = "Player", DisplayDevices = { new DisplayDefinition { Id = 1, PlayerId = 1, Name = "Left",
+                EntityState = EntityState.Added, TemplateLinks = { link } } } };
+            var saved = await sp.GetRequiredService<PlayersServices>().SavePlayerAsync(player);
+            Assert.True(saved.Result != SaveResultTypes.Failed, saved.Exception?.ToString());
+
+            // Read back as the player's crawler loads a stored link: the kinds share an id, each is kept.
+            var read = new DisplayTemplateLink { Id = 1 };
+            await new EntitiesCrawler { AllowFetch = false, IgnoreMissingRepositories = true }.LoadRelatedEntitiesAsync(read, sp.GetRequiredService<IRepositoryProvider>());
+            var stored = read.Components.ToDictionary(c => c.TemplateComponent.Name);
+            Assert.Equal("http://127.0.0.1/page", ((WebFrameComponent)stored["Zone11"]).Url);
+            Assert.Equal(4, ((DirectoryComponent)stored["Zone12"]).DirectoryId);
+            Assert.Equal(fixture.ServerUrl + "/rates.json", ((ExternalDataComponent)stored["Zone13"]).ExternalDataSettings.Url);
+            Assert.Equal(("S1", "R1"), (((TransportComponent)stored["Zone14"]).StopsFilters.Single(), ((TransportComponent)stored["Zone14"]).RoutesFilters.Single().RouteId));
+            Assert.Equal("fr-CA-SylvieNeural", ((TextToSpeechComponent)stored["Zone15"]).Voices.Single().Voice);
+            Assert.Equal("127.0.0.1:5661", ((MotionDetectionComponent)stored["Zone16"]).Address);
+
+            // The display's data names the external data component by its template component.
+            var data = await ActivatorUtilities.CreateInstance<DefinitionProvider>(sp, new PlayerInfo()).GetPlayerDataAsync(1, false, new IplayerFilePath());
+            Assert.Equal(fixture.ServerUrl + "/rates.json", data.DataWrapper.Single(d => d.DataSourceKey == "Zone13").URL);
+        }
+    }
+}
