@@ -66,8 +66,8 @@ namespace Calvora.EvtaVel.Iplayer
                 foreach (var component in link.Components.Where(c => c.UseData))
                 {
                     // A component shared by several links is fetched once, with the first link
-                    // that contains it.
-                    if (components.Any(c => c.Key.Id == component.Id))
+                    // that contains it. Each kind has its own ids, so the kind is compared too.
+                    if (components.Any(c => c.Key.Id == component.Id && c.Key.GetType() == component.GetType()))
                         continue;
 
                     components.Add(new KeyValuePair<TemplateComponentConfiguration, DisplayTemplateLink>(component, link));

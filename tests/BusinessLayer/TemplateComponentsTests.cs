@@ -69,9 +69,13 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal("fr-CA-SylvieNeural", ((TextToSpeechComponent)stored["Zone15"]).Voices.Single().Voice);
             Assert.Equal("127.0.0.1:5661", ((MotionDetectionComponent)stored["Zone16"]).Address);
 
-            // The display's data names the external data component by its template component.
+            // The display's data holds each data component under its template component's name, with its settings.
             var data = await ActivatorUtilities.CreateInstance<DefinitionProvider>(sp, new PlayerInfo()).GetPlayerDataAsync(1, false, new IplayerFilePath());
+            var keys = data.DataWrapper.ToDictionary(d => d.DataSourceKey, d => d.UniqueIdentifier);
             Assert.Equal(fixture.ServerUrl + "/rates.json", data.DataWrapper.Single(d => d.DataSourceKey == "Zone13").URL);
+            Assert.Contains("_S1_False_0_0_0:R1:_", keys["Zone14"]);
+            Assert.EndsWith("fr-CA_fr-CA-SylvieNeural__1.00_1.00", keys["Zone15"]);
+            Assert.Equal("ExternalDevice_MotionDetectionData_MotionSensorPhidget_127.0.0.1:5661_", keys["Zone16"]);
         }
     }
 }
