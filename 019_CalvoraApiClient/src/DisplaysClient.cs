@@ -21,6 +21,7 @@ namespace Calvora.Api.Client
         Task<List<TemplateComponentConfiguration>> GetPlayerDisplayTemplateComponentsAsync(long id, CancellationToken cancellationToken = default);
         Task<List<DisplayTemplateDynamicField>> GetPlayerDisplayTemplateDynamicFieldsAsync(long id, CancellationToken cancellationToken = default);
         Task<DisplayTemplateDynamicField> GetPlayerDisplayTemplateDynamicFieldAsync(long id, CancellationToken cancellationToken = default);
+        Task<DisplayScenario> GetDisplayScenarioAsync(long id, CancellationToken cancellationToken = default);
         Task<List<DisplayTemplateLinkPlaylist>> GetPlayerDisplayTemplatePlaylistsAsync(long id, bool? includePlaylists = null, CancellationToken cancellationToken = default);
         Task<DirectoryComponent> GetDirectoryComponentConfigurationAsync(long id, CancellationToken cancellationToken = default);
         Task<ExternalDataComponent> GetExternalDataComponentConfigurationAsync(long id, CancellationToken cancellationToken = default);
@@ -43,6 +44,7 @@ namespace Calvora.Api.Client
         public Task<List<TemplateComponentConfiguration>> GetPlayerDisplayTemplateComponentsAsync(long id, CancellationToken cancellationToken = default) => Get<List<TemplateComponentConfiguration>>($"api/displaylinks/{id}/components", cancellationToken);
         public Task<List<DisplayTemplateDynamicField>> GetPlayerDisplayTemplateDynamicFieldsAsync(long id, CancellationToken cancellationToken = default) => Get<List<DisplayTemplateDynamicField>>($"api/displaylinks/{id}/dynamicfields", cancellationToken);
         public Task<DisplayTemplateDynamicField> GetPlayerDisplayTemplateDynamicFieldAsync(long id, CancellationToken cancellationToken = default) => Get<DisplayTemplateDynamicField>($"api/displaydynamicfields/{id}", cancellationToken);
+        public Task<DisplayScenario> GetDisplayScenarioAsync(long id, CancellationToken cancellationToken = default) => Get<DisplayScenario>($"api/scenarios/{id}", cancellationToken);
         public Task<List<DisplayTemplateLinkPlaylist>> GetPlayerDisplayTemplatePlaylistsAsync(long id, bool? includePlaylists = null, CancellationToken cancellationToken = default) => Get<List<DisplayTemplateLinkPlaylist>>($"api/displaylinks/{id}/playlists?includePlaylists={includePlaylists}", cancellationToken);
         public Task<DirectoryComponent> GetDirectoryComponentConfigurationAsync(long id, CancellationToken cancellationToken = default) => Get<DirectoryComponent>($"api/components/directory/{id}", cancellationToken);
         public Task<ExternalDataComponent> GetExternalDataComponentConfigurationAsync(long id, CancellationToken cancellationToken = default) => Get<ExternalDataComponent>($"api/components/externaldata/{id}", cancellationToken);

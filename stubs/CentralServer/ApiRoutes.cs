@@ -215,6 +215,7 @@ namespace CentralServer
             api.MapGet("displaylinks/{id:long}/dynamicfields", (long id, PlayersServices s) => Json(s.GetDynamicFieldsForTemplateLink(id)));
             api.MapGet("displaylinks/{id:long}/playlists", (long id, bool? includePlaylists, PlayersServices s) => Json(s.GetPlaylistsForLinkAsync(id, includePlaylists ?? true)));
             api.MapGet("displaydynamicfields/{id:long}", (long id, PlayersServices s) => Json(s.GetDynamicField(id)));
+            api.MapGet("scenarios/{id:long}", (long id, Calvora.EvtaVel.BusinessLayer.Scenario.ScenarioServices s) => Json(s.GetScenarioAsync(id)));
             api.MapGet("components/directory/{id:long}", (long id, PlayersServices s) => Json(s.GetDirectoryComponentConfigurationAsync(id)));
             api.MapGet("components/externaldata/{id:long}", (long id, PlayersServices s) => Json(s.GetExternalDataComponentConfigurationAsync(id)));
             api.MapGet("components/motiondetection/{id:long}", (long id, PlayersServices s) => Json(s.GetMotionDetectionComponentConfigurationAsync(id)));

@@ -81,6 +81,19 @@ namespace CentralServer
             [nameof(Calvora.EvtaVel.Components.RealEstateComponent)] = (sp, e) => sp.GetRequiredService<RealEstateServices>().SaveRealEstateComponentAsync(e.ToObject<Calvora.EvtaVel.Components.RealEstateComponent>()),
             [nameof(TemplateDataSource)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceAsync(e.ToObject<TemplateDataSource>()),
             [nameof(TemplateDataSourceLink)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveTemplateDataSourceLinkAsync(e.ToObject<TemplateDataSourceLink>()),
+            [nameof(DynamicFieldDefinition)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveDynamicFieldAsync(e.ToObject<DynamicFieldDefinition>()),
+            [nameof(ColorTheme)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveColorThemeAsync(e.ToObject<ColorTheme>()),
+            [nameof(ColorThemeEntry)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveColorThemeEntryAsync(e.ToObject<ColorThemeEntry>()),
+            // A link's theme is saved with its link.
+            [nameof(DisplayTemplateLinkColorTheme)] = async (sp, e) =>
+            {
+                var players = sp.GetRequiredService<PlayersServices>();
+                var theme = e.ToObject<DisplayTemplateLinkColorTheme>();
+                var link = await players.GetDisplayTemplateLinkAsync(theme.DisplayTemplateLinkId).ConfigureAwait(false);
+                link.ColorThemes.Add(theme);
+                return await players.SaveDisplayTemplateLinkAsync(link).ConfigureAwait(false);
+            },
+            [nameof(DisplayScenario)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Scenario.ScenarioServices>().SaveScenarioAsync(e.ToObject<DisplayScenario>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)

@@ -72,6 +72,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             // Schedules are taken from the linked recurrence-option rows.
             CreateMap<PlayerDisplayTemplate, DisplayTemplateLink>()
                .ForMember(opts => opts.Schedules, src => src.MapFrom(src => src.LinkDisplayModelRecurrenceOptions.Select(r => r.RecurrenceOption)))
+               .ForMember(opts => opts.ValidityDates, src => src.MapFrom(src => src.PlayerDisplayTemplateDates))
+               .ForMember(opts => opts.DynamicFieldList, src => src.MapFrom(src => src.PlayerDisplayModelDynamicInputValues))
+               .ForMember(opts => opts.ColorThemes, src => src.MapFrom(src => src.PlayerDisplayTemplateColorThemes))
                .ForMember(opts => opts.TransitionType, src => src.MapFrom(src => (Calvora.EvtaVel.Playlist.Transitions.TransitionType)(src.TransitionType ?? 0)));
 
             // Components are sorted into seven lists by ComponentType. A component whose type is
@@ -85,7 +88,54 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                .ForMember(opts => opts.TransportComponentConfigs, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.Transport)))
                .ForMember(opts => opts.RealEstateComponents, src => src.MapFrom(src => src.Components.Where(c => c.ComponentType == TemplateComponentTypes.RealEstate)))
                .ForMember(opts => opts.TransitionType, src => src.MapFrom(src => (byte?)src.TransitionType))
-               .ForMember(opts => opts.DisplayPlaylistsZones, src => src.MapFrom(src => src.Playlists));
+               .ForMember(opts => opts.DisplayPlaylistsZones, src => src.MapFrom(src => src.Playlists))
+               .ForMember(opts => opts.LinkDisplayModelRecurrenceOptions, src => src.MapFrom(src => src.Schedules))
+               .ForMember(opts => opts.PlayerDisplayTemplateDates, src => src.MapFrom(src => src.ValidityDates))
+               .ForMember(opts => opts.PlayerDisplayModelDynamicInputValues, src => src.MapFrom(src => src.DynamicFieldList))
+               .ForMember(opts => opts.PlayerDisplayTemplateColorThemes, src => src.MapFrom(src => src.ColorThemes))
+               .AfterMap((src, dest) =>
+               {
+                   foreach (var link in dest.LinkDisplayModelRecurrenceOptions)
+                       link.PlayerDisplayTemplateId = src.Id;
+               });
+
+            // A link's schedule is stored as its own row, linked to the link, new with a new schedule.
+            CreateMap<Calvora.EvtaVel.Playlist.RecurrenceSettings, LinkDisplayModelRecurrenceOption>(MemberList.None)
+               .ForMember(opts => opts.RecurrenceOptionId, opts => opts.MapFrom(src => src.Id))
+               .ForMember(opts => opts.RecurrenceOption, opts => opts.MapFrom(src => src))
+               .ForMember(opts => opts.EntityState, opts => opts.MapFrom(src => src.Id > 0 ? src.EntityState : Calvora.Common.EntityState.Added));
+
+            CreateMap<PlayerDisplayTemplateDates, DisplayDates>()
+               .ForMember(opts => opts.DisplayTemplateLinkId, opts => opts.MapFrom(src => src.PlayerDisplayTemplateId))
+               .ForMember(opts => opts.DisplayTemplateLink, opts => opts.Ignore())
+               .ReverseMap()
+               .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+               .ForMember(opts => opts.PlayerDisplayTemplateId, opts => opts.MapFrom(src => src.DisplayTemplateLinkId))
+               .ForMember(opts => opts.PlayerDisplayTemplate, opts => opts.Ignore());
+
+            CreateMap<PlayerDisplayTemplateDynamicInputValue, DisplayTemplateDynamicField>()
+               .ForMember(opts => opts.DisplayTemplateLinkId, opts => opts.MapFrom(src => src.PlayerDisplayTemplateId))
+               .ForMember(opts => opts.Value, opts => opts.MapFrom(src => src.InputValue))
+               .ForMember(opts => opts.DefinitionId, opts => opts.MapFrom(src => src.InputFieldId))
+               .ForMember(opts => opts.Definition, opts => opts.Ignore())
+               .ForMember(opts => opts.DisplayTemplateLink, opts => opts.Ignore())
+               .ReverseMap()
+               .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+               // The row finds out itself whether it is new (its BeforeTrackAsync), so a value is always tracked,
+               // also one the player fetched with its link, which comes marked detached.
+               .ForMember(opts => opts.EntityState, opts => opts.MapFrom(src => src.EntityState == Calvora.Common.EntityState.Deleted ? src.EntityState : Calvora.Common.EntityState.Modified))
+               .ForMember(opts => opts.File, opts => opts.Condition(src => src.File != null))
+               .ForMember(opts => opts.InputField, opts => opts.Ignore())
+               .ForMember(opts => opts.PlayerDisplayTemplate, opts => opts.Ignore());
+
+            // The theme itself goes with its link, so a player stores the theme it fetched with the link.
+            CreateMap<PlayerDisplayTemplateColorTheme, DisplayTemplateLinkColorTheme>()
+               .ForMember(opts => opts.DisplayTemplateLinkId, opts => opts.MapFrom(src => src.PlayerDisplayTemplateId))
+               .ForMember(opts => opts.DisplayTemplateLink, opts => opts.Ignore())
+               .ReverseMap()
+               .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+               .ForMember(opts => opts.PlayerDisplayTemplateId, opts => opts.MapFrom(src => src.DisplayTemplateLinkId))
+               .ForMember(opts => opts.PlayerDisplayTemplate, opts => opts.Ignore());
 
             // A zone stores its display link under DisplayId.
             CreateMap<DisplayPlaylistZone, DisplayTemplateLinkPlaylist>()

@@ -9,8 +9,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
     {
         public ScenarioProfile()
         {
-            // DataGroup is left unmapped in both directions, and Displays corresponds to
-            // PlayerDisplay. PreserveReferences reuses the mapped object for a repeated source, so
+            // DataGroup is read unmapped and stored when the scenario carries it, and Displays
+            // corresponds to PlayerDisplay. PreserveReferences reuses the mapped object for a repeated source, so
             // cyclic graphs don't recurse endlessly.
             CreateMap<DAL.Entities.DisplayScenario, Calvora.EvtaVel.Display.DisplayScenario>()
                 .PreserveReferences()
@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 .PreserveReferences()
                 .IncludeBase<Calvora.Common.IBaseEntity, DAL.IDataBaseEntity<DAL.Entities.IxraNix>>()
                 .IncludeBase<Calvora.Common.IBaseEntityWithDates, DAL.INorleTroEntityWithDates>()
-                .ForMember(dest => dest.DataGroup, opts => opts.Ignore())
+                .ForMember(dest => dest.DataGroup, opts => opts.MapFrom(src => src.DataGroup))
                 .ForMember(dest => dest.Name, opts => opts.MapFrom(src => src.Name))
                 .ForMember(dest => dest.Template, opts => opts.MapFrom(src => src.Template))
                 .ForMember(dest => dest.TemplateId, opts => opts.MapFrom(src => src.TemplateId))

@@ -37,6 +37,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.DataNotAvailableHandlingSettings, opts => opts.MapFrom(src => src.DataNotAvailableSettings))
 #endif
                 .ForMember(d => d.ClipSchedules, opts => opts.MapFrom(src => src.LinkClipRecurrenceOptions.Select(r => r.RecurrenceOption)))
+                .ForMember(d => d.ClipDynamicFieldList, opts => opts.MapFrom(src => src.ClipDynamicInputValues))
+                .ForMember(d => d.Languages, opts => opts.MapFrom(src => src.PlaylistElementLanguages))
+                .ForMember(d => d.ValidityDates, opts => opts.MapFrom(src => src.PlaylistElementDates))
                 .ForMember(d => d.ClipSubType, opts => opts.MapFrom(src => (PlaylistClipSubType)(src.SubType ?? 0)))
 #if OTHER_VARIANT // another variant of these members of the map, built on members this tree lacks; not compiled
                 .ForMember(d => d.DurationChangePieces, opts => opts.MapFrom(src => src.DurationChangePieceDescriptor.DurationChangePieces))
@@ -73,7 +76,83 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.TransitionType, opts => opts.MapFrom(src => (byte)src.TransitionType))
                 .ForMember(d => d.LanguageTransitionType, opts => opts.MapFrom(src => (byte)src.LanguageTransitionType))
                 .ForMember(d => d.Position, opts => opts.MapFrom(src => src.Order))
+                .ForMember(d => d.LinkClipRecurrenceOptions, opts => opts.MapFrom(src => src.ClipSchedules))
+                .ForMember(d => d.ClipDynamicInputValues, opts => opts.MapFrom(src => src.ClipDynamicFieldList))
+                .ForMember(d => d.PlaylistElementLanguages, opts => opts.MapFrom(src => src.Languages))
+                .ForMember(d => d.PlaylistElementDates, opts => opts.MapFrom(src => src.ValidityDates))
+                .AfterMap((src, d) =>
+                {
+                    foreach (var link in d.LinkClipRecurrenceOptions)
+                        link.PlaylistElementId = src.Id;
+                })
                 .IncludeAllDerived();
+
+            // A schedule's times of day are stored as ticks and its interval in seconds; the days are 0 or 1.
+            CreateMap<RecurrenceOptions, RecurrenceSettings>()
+                .ForMember(d => d.ScheduleType, opts => opts.MapFrom(src => (RecurrenceType)src.RecurrenceType))
+                .ForMember(d => d.PlayEvery, opts => opts.MapFrom(src => TimeSpan.FromSeconds(src.PlayEveryXSeconds)))
+                .ForMember(d => d.StartTime, opts => opts.MapFrom(src => TimeSpan.FromTicks(src.StartTime)))
+                .ForMember(d => d.EndTime, opts => opts.MapFrom(src => TimeSpan.FromTicks(src.EndTime)))
+                .ForMember(d => d.MonthlyOption, opts => opts.MapFrom(src => (MonthlyRecurrenceOption)src.MonthlyOption))
+                .ForMember(d => d.MonthlyWeekDayDetail, opts => opts.MapFrom(src => (RecurrenceDetailsList)src.MonthlyWeekDayDetail))
+                .ForMember(d => d.MonthlyWeekDayDay, opts => opts.MapFrom(src => (RecurrenceDaysList)src.MonthlyWeekDayDay))
+                .ForMember(d => d.YearlyOption, opts => opts.MapFrom(src => (YearlyRecurrenceOption)src.YearlyOption))
+                .ForMember(d => d.YearlyWeekDayDetail, opts => opts.MapFrom(src => (RecurrenceDetailsList)src.YearlyWeekDayDetail))
+                .ForMember(d => d.YearlyMonth, opts => opts.MapFrom(src => (RecurrenceMonthsList)src.YearlyMonth))
+                .ForMember(d => d.YearlyWeekDayDay, opts => opts.MapFrom(src => (RecurrenceDaysList)src.YearlyWeekDayDay))
+                .ForMember(d => d.YearlyWeekDayMonth, opts => opts.MapFrom(src => (RecurrenceMonthsList)src.YearlyWeekDayMonth))
+                .ForMember(d => d.ClipId, opts => opts.Ignore())
+                .ForMember(d => d.Clip, opts => opts.Ignore())
+                .ForMember(d => d.DisplayTemplateLinkId, opts => opts.Ignore())
+                .ForMember(d => d.DisplayTemplateLink, opts => opts.Ignore())
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .ForMember(d => d.RecurrenceType, opts => opts.MapFrom(src => (byte)src.ScheduleType))
+                .ForMember(d => d.PlayEveryXSeconds, opts => opts.MapFrom(src => (int)src.PlayEvery.TotalSeconds))
+                .ForMember(d => d.StartTime, opts => opts.MapFrom(src => src.StartTime.Ticks))
+                .ForMember(d => d.EndTime, opts => opts.MapFrom(src => src.EndTime.Ticks))
+                .ForMember(d => d.MonthlyOption, opts => opts.MapFrom(src => (byte)src.MonthlyOption))
+                .ForMember(d => d.MonthlyWeekDayDetail, opts => opts.MapFrom(src => (byte)src.MonthlyWeekDayDetail))
+                .ForMember(d => d.MonthlyWeekDayDay, opts => opts.MapFrom(src => (int)src.MonthlyWeekDayDay))
+                .ForMember(d => d.YearlyOption, opts => opts.MapFrom(src => (byte)src.YearlyOption))
+                .ForMember(d => d.YearlyWeekDayDetail, opts => opts.MapFrom(src => (byte)src.YearlyWeekDayDetail))
+                .ForMember(d => d.YearlyMonth, opts => opts.MapFrom(src => (int)src.YearlyMonth))
+                .ForMember(d => d.YearlyWeekDayDay, opts => opts.MapFrom(src => (byte)src.YearlyWeekDayDay))
+                .ForMember(d => d.YearlyWeekDayMonth, opts => opts.MapFrom(src => (int)src.YearlyWeekDayMonth))
+                .ForMember(d => d.LinkClipRecurrenceOptions, opts => opts.Ignore())
+                .ForMember(d => d.LinkDisplayModelRecurrenceOptions, opts => opts.Ignore());
+            // A clip's schedule is stored as its own row, linked to the clip. The link to a new schedule is new
+            // too, though its identifier (clip and schedule) is never empty.
+            CreateMap<RecurrenceSettings, LinkClipRecurrenceOption>(MemberList.None)
+                .ForMember(d => d.RecurrenceOptionId, opts => opts.MapFrom(src => src.Id))
+                .ForMember(d => d.RecurrenceOption, opts => opts.MapFrom(src => src))
+                .ForMember(d => d.EntityState, opts => opts.MapFrom(src => src.Id > 0 ? src.EntityState : Calvora.Common.EntityState.Added));
+            CreateMap<ClipDynamicInputValue, ClipDynamicField>()
+                .ForMember(d => d.ClipId, opts => opts.MapFrom(src => src.PlaylistElementId))
+                .ForMember(d => d.Value, opts => opts.MapFrom(src => src.InputValue))
+                .ForMember(d => d.DefinitionId, opts => opts.MapFrom(src => src.InputFieldId))
+                .ForMember(d => d.Definition, opts => opts.Ignore())
+                .ForMember(d => d.Clip, opts => opts.Ignore())
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .ForMember(d => d.File, opts => opts.Condition(src => src.File != null))
+                .ForMember(d => d.InputField, opts => opts.Ignore())
+                .ForMember(d => d.PlaylistElement, opts => opts.Ignore());
+            CreateMap<PlaylistElementLanguage, ClipLanguage>()
+                .ForMember(d => d.ClipId, opts => opts.MapFrom(src => src.PlaylistElementId))
+                .ForMember(d => d.Clip, opts => opts.Ignore())
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.ClipId))
+                .ForMember(d => d.Order, opts => opts.MapFrom(src => (short)src.Order))
+                .ForMember(d => d.PlaylistElement, opts => opts.Ignore());
+            CreateMap<PlaylistElementDates, ClipDates>()
+                .ForMember(d => d.ClipId, opts => opts.MapFrom(src => src.PlaylistElementId))
+                .ForMember(d => d.Clip, opts => opts.Ignore())
+                .ReverseMap()
+                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                .ForMember(d => d.PlaylistElementId, opts => opts.MapFrom(src => src.ClipId))
+                .ForMember(d => d.PlaylistElement, opts => opts.Ignore());
 
 #if OTHER_VARIANT // another variant of this map, built on types this tree lacks; not compiled
             CreateMap<TransportClipStopKey, TransportClipStopFilter>();

@@ -57,7 +57,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                     .ThenInclude(l => l.RecurrenceOption)
                 .Include(p => p.PlayerDisplayModelDynamicInputValues)
                 .Include(p => p.PlayerDisplayTemplatesFontFamilies)
-                .Include(p => p.PlayerDisplayTemplateDates);
+                .Include(p => p.PlayerDisplayTemplateDates)
+                .Include(p => p.PlayerDisplayTemplateColorThemes);
         }
 
         /// <summary>
