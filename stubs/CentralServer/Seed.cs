@@ -100,6 +100,18 @@ namespace CentralServer
             [nameof(Calvora.EvtaVel.Transport.TransportComponent)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveTransportComponentAsync(e.ToObject<Calvora.EvtaVel.Transport.TransportComponent>()),
             [nameof(Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveTextToSpeechComponentAsync(e.ToObject<Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent>()),
             [nameof(Calvora.EvtaVel.MotionDetection.MotionDetectionComponent)] = (sp, e) => sp.GetRequiredService<PlayersServices>().SaveMotionDetectionComponentAsync(e.ToObject<Calvora.EvtaVel.MotionDetection.MotionDetectionComponent>()),
+            [nameof(ColorTheme)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveColorThemeAsync(e.ToObject<ColorTheme>()),
+            [nameof(ColorThemeEntry)] = (sp, e) => sp.GetRequiredService<TemplatesServices>().SaveColorThemeEntryAsync(e.ToObject<ColorThemeEntry>()),
+            // A link's theme is saved with its link.
+            [nameof(DisplayTemplateLinkColorTheme)] = async (sp, e) =>
+            {
+                var players = sp.GetRequiredService<PlayersServices>();
+                var theme = e.ToObject<DisplayTemplateLinkColorTheme>();
+                var link = await players.GetDisplayTemplateLinkAsync(theme.DisplayTemplateLinkId).ConfigureAwait(false);
+                link.ColorThemes.Add(theme);
+                return await players.SaveDisplayTemplateLinkAsync(link).ConfigureAwait(false);
+            },
+            [nameof(DisplayScenario)] = (sp, e) => sp.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Scenario.ScenarioServices>().SaveScenarioAsync(e.ToObject<DisplayScenario>()),
         };
 
         public static async Task RunAsync(IServiceProvider services, ServerFolders folders)
