@@ -61,5 +61,27 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal(("Lobby, renamed", "Rates, renamed again"), ((await playlists.GetPlaylistAsync(playlist.Id)).Name, (await playlists.GetClipAsync(clip.Id)).ClipTitle));
             Assert.Equal(("Data, renamed", 5L), ((await templates.GetTemplateAsync(5)).Name, Assert.Single(await playlists.GetClipsForPlaylistAsync(playlist.Id)).TemplateId.Value));
         }
+
+        [Fact]
+        public async Task Update_of_a_playlist_holding_a_schedule_clip_with_a_resource_filter_saves()
+        {
+            await fixture.SeedAsync(new Calvora.DAL.Entities.Template { Id = 5, Name = "Data", Guid = System.Guid.NewGuid() });
+            using var scope = fixture.Container.CreateScope();
+            var playlists = scope.ServiceProvider.GetRequiredService<PlaylistServices>();
+            var playlist = new PlaylistDefinition { Name = "Plug-ins", EntityState = EntityState.Added };
+            await playlists.SavePlaylistAsync(playlist);
+            var clip = new ScheduleClip { PlaylistId = playlist.Id, TemplateId = 5, ScheduleClipResourceFilters = { new ScheduleClipResourceFilter { ExternalId = "5" } } };
+            Assert.NotEqual(SaveResultTypes.Failed, (await playlists.SaveClipAsync(clip)).Result);
+            // Each update of the playlist carries its clips as stored, the second one the clips the first saved.
+            foreach (var name in new[] { "Plug-ins, renamed", "Plug-ins, renamed again" })
+            {
+                var renamed = await playlists.GetPlaylistAsync(playlist.Id);
+                (renamed.Name, renamed.Clips, renamed.EntityState) = (name, (await playlists.GetClipsForPlaylistAsync(playlist.Id)).ToList(), EntityState.Modified);
+                Assert.Equal(SaveResultTypes.Updated, (await playlists.SavePlaylistAsync(renamed)).Result);
+            }
+
+            Assert.Equal("Plug-ins, renamed again", (await playlists.GetPlaylistAsync(playlist.Id)).Name);
+            Assert.Equal("5", Assert.Single(((ScheduleClip)Assert.Single(await playlists.GetClipsForPlaylistAsync(playlist.Id))).ScheduleClipResourceFilters).ExternalId);
+        }
     }
 }

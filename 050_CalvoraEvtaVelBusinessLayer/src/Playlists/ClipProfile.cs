@@ -220,7 +220,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.Template, opts => opts.Ignore())
                 .ReverseMap()
                 .ForMember(d => d.ScheduleLengthType, opts => opts.MapFrom(src => (Calvora.EvtaVel.Data.Schedule.ScheduleLengthType)src.ScheduleLengthType));
+            // Without its Id: a stored filter is matched by its pair in ScheduleClip.BeforeTrackAsync, not updated under the new row.
             CreateMap<Clips.ScheduleClipResourceFilter, Dal.ScheduleClipResourceFilter>()
+                .ForMember(d => d.Id, opts => opts.Ignore())
                 .ForMember(d => d.DirectoryEntryId, opts => opts.MapFrom(src => src.DirectoryEntryId > 0 ? src.DirectoryEntryId : (long?)null))
                 .ForMember(d => d.ScheduleClipId, opts => opts.Ignore())
                 .ForMember(d => d.DirectoryEntry, opts => opts.Ignore())
