@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
 using Calvora.EvtaVel.BusinessLayer.Templates;
 using Calvora.EvtaVel.Data;
+using Calvora.EvtaVel.Data.RealEstate;
 using Calvora.EvtaVel.Iclient.Core.Repositories;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Playlist.Clips;
@@ -82,6 +83,28 @@ namespace Program.Tests.BusinessLayer
 
             Assert.Equal("Plug-ins, renamed again", (await playlists.GetPlaylistAsync(playlist.Id)).Name);
             Assert.Equal("5", Assert.Single(((ScheduleClip)Assert.Single(await playlists.GetClipsForPlaylistAsync(playlist.Id))).ScheduleClipResourceFilters).ExternalId);
+        }
+
+        [Fact]
+        public async Task Update_of_a_playlist_holding_a_real_estate_clip_with_filters_saves()
+        {
+            using var realEstate = new BusinessLayerFixture(s => s.AddSingleton(Program.Tests.RealEstate.RealEstateServicesTests.CreateMapper()));
+            await realEstate.SeedAsync(new Calvora.DAL.Entities.Template { Id = 5, Name = "Data", Guid = System.Guid.NewGuid() });
+            using var scope = realEstate.Container.CreateScope();
+            var playlists = scope.ServiceProvider.GetRequiredService<PlaylistServices>();
+            var playlist = new PlaylistDefinition { Name = "Plug-ins", EntityState = EntityState.Added };
+            await playlists.SavePlaylistAsync(playlist);
+            var clip = new RealEstateClip(PlaylistClipSubType.RealEstateTransactionCount) { PlaylistId = playlist.Id, TemplateId = 5, Filters = { ImmoDataFilter.CreateImmoDataFilter(ImmoFilterObjectType.TRANSACTIONS_STATUS_OPEN, ImmoFilterCondition.IN, "true") } };
+            Assert.NotEqual(SaveResultTypes.Failed, (await playlists.SaveClipAsync(clip)).Result);
+            // The update carries the clip as the player's crawler gets it, matched with the stored one, its filter with the stored filter's id.
+            var renamed = await playlists.GetPlaylistAsync(playlist.Id);
+            var read = await playlists.GetClipAsync(clip.Id);
+            read.EntityState = EntityState.Unchanged;
+            (renamed.Name, renamed.Clips, renamed.EntityState) = ("Plug-ins, renamed", new List<Clip> { read }, EntityState.Modified);
+            Assert.Equal(SaveResultTypes.Updated, (await playlists.SavePlaylistAsync(renamed)).Result);
+
+            Assert.Equal("Plug-ins, renamed", (await playlists.GetPlaylistAsync(playlist.Id)).Name);
+            Assert.Equal("true", Assert.Single(((RealEstateClip)Assert.Single(await playlists.GetClipsForPlaylistAsync(playlist.Id))).Filters).FilterValue);
         }
     }
 }

@@ -33,10 +33,11 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Clips
                 });
 
             // The ImmoClip shares the element's id. The flag is stored as 1 or 0, and the enums
-            // are stored as bytes.
+            // are stored as bytes. An unchanged clip's ImmoClip is saved as Modified, so its
+            // BeforeTrackAsync sorts the links built below from the stored ones.
             CreateMap<RealEstateClip, PlaylistElement>()
                 .ForPath(dest => dest.ImmoClip.Id, opts => opts.MapFrom(src => src.Id))
-                .ForPath(dest => dest.ImmoClip.EntityState, opts => opts.MapFrom(src => src.EntityState))
+                .ForPath(dest => dest.ImmoClip.EntityState, opts => opts.MapFrom(src => src.EntityState == EntityState.Unchanged ? EntityState.Modified : src.EntityState))
                 .ForPath(dest => dest.ImmoClip.TemplateId, opts => opts.MapFrom(src => src.TemplateId))
                 .ForPath(dest => dest.ImmoClip.Template, opts => opts.MapFrom(src => src.Template))
                 .ForPath(dest => dest.ImmoClip.PlaylistElementId, opts => opts.MapFrom(src => src.Id))

@@ -137,13 +137,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                .ForMember(opts => opts.PlayerDisplayTemplateId, opts => opts.MapFrom(src => src.DisplayTemplateLinkId))
                .ForMember(opts => opts.PlayerDisplayTemplate, opts => opts.Ignore());
 
-            // A zone stores its display link under DisplayId.
+            // A zone stores its display link under DisplayId, and only the id of its template component.
             CreateMap<DisplayPlaylistZone, DisplayTemplateLinkPlaylist>()
                .ForMember(opts => opts.DisplayLinkId, opts => opts.MapFrom(src => src.DisplayId))
                .ForMember(opts => opts.DisplayLink, opts => opts.MapFrom(src => src.Display))
                .ReverseMap()
                .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
-               .IncludeBase<Calvora.Common.IBaseEntityWithDates, Calvora.DAL.INorleTroEntityWithDates>();
+               .IncludeBase<Calvora.Common.IBaseEntityWithDates, Calvora.DAL.INorleTroEntityWithDates>()
+               .ForMember(opts => opts.TemplateComponent, opts => opts.Ignore());
 
             // TimeDifference is in milliseconds, so 250 becomes a TimeDifference of 0.25 seconds, and
             // null stays null. A missing FreeRamNum becomes 0. UpTime is in minutes.
