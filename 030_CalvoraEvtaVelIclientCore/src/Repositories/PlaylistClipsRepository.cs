@@ -14,8 +14,7 @@ using System.Threading.Tasks;
 namespace Calvora.EvtaVel.Iclient.Core.Repositories;
 
 /// <summary>
-/// Clips of one playlist. Their entity state records where they came from: NotModified when fetched
-/// from the remote service, New when read from local services.
+/// Clips of one playlist, fetched from the remote service or read from local services, marked NotModified.
 /// </summary>
 public class PlaylistClipsRepository : BaseRepositoryRelated<PlaylistDefinition, List<Clip>, Clip>
 {
@@ -50,8 +49,9 @@ public class PlaylistClipsRepository : BaseRepositoryRelated<PlaylistDefinition,
 
 		foreach (var clip in clips)
 		{
-			// Locally loaded clips are marked New, the opposite of the fetch path above.
-			ClipRepository.SetEntityState(clip, EntityState.Added);
+			// Locally loaded clips are marked NotModified with their rows, as ClipRepository does, so the save of
+			// their playlist keeps the stored rows (rows marked New were inserted again under their ids).
+			ClipRepository.SetEntityState(clip, EntityState.Unchanged);
 		}
 
 		return clips;
