@@ -34,6 +34,9 @@ public class RealEstateComponentProfile : Profile
             .ForMember(dest => dest.DisplayTemplateId, opts => opts.MapFrom(src => src.TemplateLinkId))
             .ForMember(dest => dest.ComponentId, opts => opts.MapFrom(src => src.TemplateComponentId))
             .ForMember(dest => dest.Component, opts => opts.MapFrom(src => src.TemplateComponent))
+            // An unchanged component is saved as Modified, so its BeforeTrackAsync sorts the links
+            // built below from the stored ones.
+            .ForMember(dest => dest.EntityState, opts => opts.MapFrom(src => src.EntityState == EntityState.Unchanged ? EntityState.Modified : src.EntityState))
             .ForPath(
                 dest => dest.LinkRealEstateComponentImmoDataFilters,
                 opts => opts.Ignore())
