@@ -643,7 +643,7 @@ namespace Calvora.Common.DataHandler
 
                         if (cachedResult != null)
                         {
-                            ReplaceElementInList(list, e, cachedResult.Entity, userFullType);
+                            ReplaceElementInList(list, e, cachedResult.Entity, typeOfList);
                         }
                         else
                         {

@@ -29,6 +29,15 @@ namespace Program.Tests.DataHandler
         public CrawlOffice Office { get; set; }
     }
 
+    [Independent]
+    public class CrawlVisitor : CrawlAgent { }
+
+    public class CrawlBranch : BaseEntity
+    {
+        [RelatedEntityList(RelationType.Component, "Id")]
+        public List<CrawlAgent> Agents { get; set; } = new List<CrawlAgent>();
+    }
+
     /// <summary>Hands out a fresh object on every read, as a database-backed repository would.</summary>
     public class CrawlRepository<T> : BaseRepository<T> where T : BaseEntity
     {
@@ -105,6 +114,20 @@ namespace Program.Tests.DataHandler
             var office = new CrawlOffice { Id = 3 };
             crawler.AddToCache(office, false);
             Assert.Same(office, agent.Office);
+        }
+
+        [Fact]
+        public async Task LoadRelatedEntities_ListElementOfIndependentType_IsSwappedForTheCachedInstance()
+        {
+            // As a link's update hands on its components while the crawl already holds them.
+            var crawler = new EntitiesCrawler { IgnoreMissingRepositories = true, MaxGlobalRetries = 0 };
+            var cached = new CrawlVisitor { Id = 5 };
+            crawler.AddToCache(cached, false);
+            var branch = new CrawlBranch { Id = 1, Agents = { new CrawlVisitor { Id = 5 } } };
+
+            await crawler.LoadRelatedEntitiesAsync(branch, new CrawlRepositoryProvider());
+
+            Assert.Same(cached, branch.Agents.Single());
         }
     }
 }
