@@ -73,6 +73,7 @@ namespace Program.Tests.BusinessLayer
             var data = await ActivatorUtilities.CreateInstance<DefinitionProvider>(sp, new PlayerInfo()).GetPlayerDataAsync(1, false, new IplayerFilePath());
             var keys = data.DataWrapper.ToDictionary(d => d.DataSourceKey, d => d.UniqueIdentifier);
             Assert.Equal(fixture.ServerUrl + "/rates.json", data.DataWrapper.Single(d => d.DataSourceKey == "Zone13").URL);
+            Assert.Equal("Directory_4_0_0_0_1_False_False_", keys["Zone12"]);
             Assert.Contains("_S1_False_0_0_0:R1:_", keys["Zone14"]);
             Assert.EndsWith("fr-CA_fr-CA-SylvieNeural__1.00_1.00", keys["Zone15"]);
             Assert.Equal("ExternalDevice_MotionDetectionData_MotionSensorPhidget_127.0.0.1:5661_", keys["Zone16"]);

@@ -48,6 +48,12 @@ namespace Calvora.EvtaVel.Data.Directory
 
         public override bool UseData => true;
 
+        /// <summary>
+        /// The same fields, in the same order, as the DirectoryData that GetDataAsync builds, so the
+        /// component's key finds its data.
+        /// </summary>
+        public override string UniqueIdentifier => $"Directory_{DirectoryId ?? 0}_{DirectoryLocation?.Id ?? 0}_{(Schedule as DirectorySchedule)?.Id ?? 0}_{(int)(ScheduleLengthType ?? Data.Schedule.ScheduleLengthType.CURRENT_DAY)}_{ScheduleCustomNumberDays ?? 1}_{FilterBasedOnSchedule ?? false}_False_";
+
         public override Task<IDatasourceData> GetDataAsync(IFilenameProvider filenameProvider)
         {
             return Task.FromResult<IDatasourceData>(
