@@ -26,7 +26,7 @@ namespace Calvora.EvtaVel.Display
         public TemplateDefinition Template { get; set; }
 
         [IgnoreDataMember]
-        [RelatedEntity(RelationType.Requirement, nameof(DisplayId))]
+        [RelatedEntity(RelationType.Child, nameof(DisplayId))]
         public DisplayDefinition Display { get; set; }
 
         [IgnoreDataMember]
