@@ -287,6 +287,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                 .ForMember(dest => dest.CloseDisplayWhenNoTrips, opts => opts.MapFrom(src => src.CloseDisplayWhenNoTrips))
                 .ForMember(dest => dest.BeforeNextTrips, opts => opts.MapFrom(src => src.BeforeNextTrips))
                 .ForMember(dest => dest.AfterLastTrips, opts => opts.MapFrom(src => src.AfterLastTrips))
+                // An unchanged component is saved as Modified, so its BeforeTrackAsync sorts the
+                // filters built below from the stored ones.
+                .ForMember(dest => dest.EntityState, opts => opts.MapFrom(src => src.EntityState == Calvora.Common.EntityState.Unchanged ? Calvora.Common.EntityState.Modified : src.EntityState))
                 .ForMember(dest => dest.TransportComponentStopsFilters, opts => opts.Ignore())
                 .ForMember(dest => dest.TransportComponentRouteFilters, opts => opts.MapFrom(src => src.RoutesFilters))
                 .ForMember(dest => dest.EndAllowedClosingTime, opts => opts.MapFrom(src => src.EndAllowedClosingTime))
@@ -304,10 +307,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Components
                     {
                         var stopsFilter = dest.TransportComponentStopsFilters.FirstOrDefault(f => f.Stopkey == sf);
                         // State rule. A stop key matched to a stored filter (for example, Id 12)
-                        // becomes Modified with Id 12. A new key on a component whose state is
+                        // becomes Modified with Id 12. A new key on a component saved as
                         // Modified becomes Detached with Id 0. Any other new key becomes Added
                         // with Id 0.
-                        return new DAL.Entities.TransportComponentStopFilter() { Id = stopsFilter?.Id ?? 0, TransportComponentId = src.Id, Stopkey = sf, EntityState = stopsFilter?.Id > 0 ? Calvora.Common.EntityState.Modified : src.EntityState == Calvora.Common.EntityState.Modified ? Calvora.Common.EntityState.Detached : Calvora.Common.EntityState.Added };
+                        return new DAL.Entities.TransportComponentStopFilter() { Id = stopsFilter?.Id ?? 0, TransportComponentId = src.Id, Stopkey = sf, EntityState = stopsFilter?.Id > 0 ? Calvora.Common.EntityState.Modified : dest.EntityState == Calvora.Common.EntityState.Modified ? Calvora.Common.EntityState.Detached : Calvora.Common.EntityState.Added };
                     })
                         .ToList());
                     // Runs after the member maps, so this collection already holds the route
