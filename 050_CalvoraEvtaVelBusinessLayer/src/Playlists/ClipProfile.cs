@@ -275,9 +275,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
             CreateMap<Clips.GoogleClip, PlaylistElement>().ForMember(d => d.GoogleClip, opts => opts.MapFrom(src => src));
             CreateMap<Clips.InputSourceClip, PlaylistElement>().ForMember(d => d.InputSourceClip, opts => opts.MapFrom(src => src));
             CreateMap<Clips.LiveStreamClip, PlaylistElement>().ForMember(d => d.LiveStreamClip, opts => opts.MapFrom(src => src));
-            CreateMap<Clips.FacebookClip, PlaylistElement>().ForMember(d => d.FacebookClip, opts => opts.MapFrom(src => src));
+            // A Facebook or Outlook calendar clip's row holds the clip's template too, as an external data clip's rows do.
+            CreateMap<Clips.FacebookClip, PlaylistElement>().ForMember(d => d.FacebookClip, opts => opts.MapFrom(src => src))
+                .AfterMap((src, d) => d.FacebookClip.Template = d.Template);
             CreateMap<Clips.ReferenceClip, PlaylistElement>().ForMember(d => d.ReferenceClip, opts => opts.MapFrom(src => src));
-            CreateMap<Clips.OutlookCalendarClip, PlaylistElement>().ForMember(d => d.OutlookCalendarClip, opts => opts.MapFrom(src => src));
+            CreateMap<Clips.OutlookCalendarClip, PlaylistElement>().ForMember(d => d.OutlookCalendarClip, opts => opts.MapFrom(src => src))
+                .AfterMap((src, d) => d.OutlookCalendarClip.Template = d.Template);
             CreateMap<Clips.Office365Clip, PlaylistElement>().ForMember(d => d.Office365Clip, opts => opts.MapFrom(src => src));
             // An external data clip keeps one row per data source, each tied to the clip and its template
             // (the template itself too, when the clip holds it, so that a copy of the clip stores it).
