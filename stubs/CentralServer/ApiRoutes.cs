@@ -278,13 +278,16 @@ namespace CentralServer
             // not have: no proxy data.
             api.MapGet("proxy/clips/{uniqueIdentifier}", () => Results.StatusCode(StatusCodes.Status206PartialContent));
             // The provider's page (its PageId value) with its posts, from data/feeds/facebook/<PageId>.json; 206 when there is none.
-            api.MapGet("proxy/facebook/{dataProviderId:long}", async (long dataProviderId, DataProvidersServices s, ServerFolders folders) =>
+            // The clip's amountOfPostsToLoad keeps that many of the page's first posts; the file's fixed dates are not filtered.
+            api.MapGet("proxy/facebook/{dataProviderId:long}", async (long dataProviderId, int? amountOfPostsToLoad, DataProvidersServices s, ServerFolders folders) =>
             {
                 var pageId = (await s.GetDataProviderConfigurationByIdAsync(dataProviderId).ConfigureAwait(false))?.ConfigurationValues?.FirstOrDefault(v => v.Key == "PageId")?.Value;
                 var file = new FileInfo(Path.Combine(folders.Data, "feeds", "facebook", Path.GetFileName(pageId ?? "") + ".json"));
                 if (string.IsNullOrEmpty(pageId) || !file.Exists)
                     return Results.StatusCode(StatusCodes.Status206PartialContent);
                 var page = JsonConvert.DeserializeObject<Calvora.EvtaVel.Data.Facebook.FacebookPage>(await File.ReadAllTextAsync(file.FullName).ConfigureAwait(false));
+                if (amountOfPostsToLoad > 0 && page.feed != null)
+                    page.feed = page.feed.Take(amountOfPostsToLoad.Value).ToList();
                 return Results.Text(JsonConvert.SerializeObject(new Calvora.EvtaVel.Data.Facebook.FacebookWithModificationDate { Page = page, LastModificationDate = file.LastWriteTimeUtc }), "application/json");
             });
         }

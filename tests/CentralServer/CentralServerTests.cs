@@ -331,7 +331,7 @@ namespace Program.Tests.CentralServer
             var log = new Program.Tests.Extensions.ExtensionsLog();
             var facebook = new Calvora.EvtaVel.Iclient.Core.FacebookApiDataProvider(log, cachingStore: Program.Tests.Extensions.GtfsTests.NewCache(log), proxyClient: new ProxyClient(server.Url, server.Api));
 
-            var clip = new Calvora.EvtaVel.Playlist.Clips.FacebookClip { DataProviderId = await Provider("standin.page") };
+            var clip = new Calvora.EvtaVel.Playlist.Clips.FacebookClip { DataProviderId = await Provider("standin.page"), AmountOfPostsToLoad = 2 };
             facebook.SetConfiguration(await new DataProvidersClient(server.Url, server.Api).GetDataProviderAsync(clip.DataProviderId.Value));
 
             var data = await facebook.GetDataForClipAsync(clip, null);
