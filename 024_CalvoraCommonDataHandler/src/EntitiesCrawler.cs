@@ -689,9 +689,12 @@ namespace Calvora.Common.DataHandler
                     foreach (var currentProp in props)
                     {
                         var attr = currentProp.GetCustomAttribute<RelatedEntity>();
-                        // Child relations are preferred as the parent link and Single is the
-                        // fallback. When several properties match, the last one wins.
-                        if (attr.RelationType == RelationType.Child)
+                        // Child relations, and Parent relations to the type looked for (a
+                        // clip's playlist), are preferred as the parent link and Single is the
+                        // fallback. When several properties match, the last one wins: the base
+                        // class's come last, so a playlist clip's own playlist wins over the
+                        // playlist it shows.
+                        if (attr.RelationType == RelationType.Child || (attr.RelationType == RelationType.Parent && typeof(ClosestType).IsAssignableFrom(currentProp.PropertyType)))
                         {
                             property = currentProp;
                             relatedAttribute = attr;

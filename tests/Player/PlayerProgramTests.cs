@@ -164,6 +164,43 @@ namespace Program.Tests.Player
             }
         }
 
+        [Fact]
+        public async Task Clip_change_reaches_the_open_display_through_its_playlist_clip_and_its_reference()
+        {
+            // With Debug set, the display window writes each playerUpdate script it runs into data/<ticks>.txt.
+            var config = Path.Combine(player.Folder, "iclient.dll.config");
+            var settings = File.ReadAllText(config);
+            File.WriteAllText(config, settings.Replace("\"Debug\" value=\"false\"", "\"Debug\" value=\"true\""));
+            var before = Directory.Exists(Path.Combine(player.Folder, "logs")) ? player.Log().Length : 0;
+            using var process = player.Start();
+            try
+            {
+                Assert.True(await WaitFor(() => Directory.Exists(Path.Combine(player.Folder, "logs")) && player.Log().Substring(before).Contains("Done checking for content updates"), 120), player.Log());
+                // The Paris clip is shown inside the "Nested playlist" by a playlist clip of the left screen's playlist, the
+                // Montreal clip also by the reference clip "Weather again", which is sent as its target.
+                foreach (var (title, reference) in new[] { ("Weather in Paris", (string)null), ("Weather", "Weather again") })
+                {
+                    var renamed = title + ", renamed";
+                    using (var scope = player.App.Services.CreateScope())
+                    {
+                        var context = scope.ServiceProvider.GetRequiredService<Calvora.DAL.Entities.IxraNix>();
+                        var id = context.PlaylistElements.Single(e => e.ClipTitle == title).Id;
+                        var sent = reference == null ? "" : $"\"OriginalId\":\"{context.PlaylistElements.Single(e => e.ClipTitle == reference).Id}\"";
+                        await context.Database.ExecuteSqlRawAsync("UPDATE PlaylistElements SET ClipTitle = {0} WHERE Id = {1}", renamed, id);
+                        await new SignalsClient(player.Url, player.Api).SignalUpdate2Async(new EntityUpdate { Name = typeof(Calvora.EvtaVel.Playlist.Clips.Clip).FullName, Identifier = id });
+                        Assert.True(await WaitFor(() => Directory.GetFiles(Path.Combine(player.Folder, "data"), "*.txt").Select(File.ReadAllText)
+                            .Any(script => script.Contains("playerUpdate") && script.Contains(renamed) && script.Contains(sent)), 60), player.Log());
+                    }
+                }
+            }
+            finally
+            {
+                Process.Start("pkill", new[] { "-KILL", "-P", process.Id.ToString(), "-x", "iclient" }).WaitForExit();
+                process.WaitForExit();
+                File.WriteAllText(config, settings);
+            }
+        }
+
         private string LocalPlaylistName(long id)
         {
             using var connection = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(player.Folder, "data", "iclient.db"));
