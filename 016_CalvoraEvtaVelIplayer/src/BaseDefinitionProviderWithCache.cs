@@ -64,7 +64,7 @@ namespace Calvora.EvtaVel.Iplayer
         /// </summary>
         protected readonly RoundRobinLock displaysLock = new RoundRobinLock(1, null);
         /// <summary>
-        /// Guards only the dictionary itself: lookup, add and the invalidation sweep. It does not
+        /// Guards only the dictionary itself: lookup, add and the invalidation's copy of it. It does not
         /// guard the loading of entry members.
         /// </summary>
         private readonly object Lock = new object();
@@ -72,13 +72,21 @@ namespace Calvora.EvtaVel.Iplayer
 
         /// <summary>
         /// Entries and their PlayerData are kept. Nulling the rest makes the next access for each
-        /// display reload everything and rebuild its IplayerDefinition.
+        /// display reload everything and rebuild its IplayerDefinition. Each display's entry is
+        /// nulled under displaysLock, after a build that began before the update's save has stored
+        /// what it read.
         /// </summary>
-        public override Task InvalidateCacheAsync()
+        public override async Task InvalidateCacheAsync()
         {
+            List<KeyValuePair<long, IplayerDefinitionAndData>> entries;
             lock (Lock)
             {
-                foreach (var cache in DisplayCache.Values)
+                entries = new List<KeyValuePair<long, IplayerDefinitionAndData>>(DisplayCache);
+            }
+            foreach (var (displayId, cache) in entries)
+            {
+                await displaysLock.EnterLockAsync(displayId).ConfigureAwait(false);
+                try
                 {
                     cache.DisplayDefinition = null;
                     cache.IplayerDefinition = null;
@@ -88,8 +96,11 @@ namespace Calvora.EvtaVel.Iplayer
                     cache.LastUpdateTicks = null;
                     cache.AccountGroup = null;
                 }
+                finally
+                {
+                    await displaysLock.ExitLockAsync(displayId).ConfigureAwait(false);
+                }
             }
-            return Task.CompletedTask;
         }
         /// <summary>
         /// Callers must hold displaysLock for displayId. Every null member is reloaded. When

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Calvora.Common;
+using Calvora.Common.DataHandler;
 using Calvora.EvtaVel.BusinessLayer;
 using Calvora.EvtaVel.BusinessLayer.Files;
 using Calvora.EvtaVel.BusinessLayer.Identities;
@@ -46,13 +47,13 @@ namespace Program.Tests.BusinessLayer
             Assert.True(result.Result != SaveResultTypes.Failed, result.Exception?.ToString());
         }
 
-        [Fact]
-        public async Task Display_definition_is_built_from_the_local_database_with_its_clips()
+        /// <summary>
+        /// Display "Left" of player 1, its template's zone playing playlist "Lobby" of a video and a web page.
+        /// </summary>
+        private async Task<(DisplayDefinition, PlaylistDefinition)> SeedDisplayAsync(IServiceProvider sp)
         {
             await SeedPlayerAsync();
             await fixture.SeedAsync(new DalEntities.File { Id = 7, DataGroupId = 4, Filename = "video.mp4", SourceFilename = "video.mp4", FileType = (int)FileType.Video });
-            using var scope = fixture.Container.CreateScope();
-            var sp = scope.ServiceProvider;
             var players = sp.GetRequiredService<PlayersServices>();
             var templates = sp.GetRequiredService<TemplatesServices>();
             var playlists = sp.GetRequiredService<PlaylistServices>();
@@ -69,6 +70,15 @@ namespace Program.Tests.BusinessLayer
             var link = new DisplayTemplateLink { DisplayId = display.Id, TemplateId = template.Id };
             await Saved(players.SaveDisplayTemplateLinkAsync(link));
             await Saved(players.SaveDisplayTemplateLinkPlaylistAsync(new DisplayTemplateLinkPlaylist { DisplayLinkId = link.Id, TemplateComponentId = zone.Id, PlaylistId = playlist.Id }));
+            return (display, playlist);
+        }
+
+        [Fact]
+        public async Task Display_definition_is_built_from_the_local_database_with_its_clips()
+        {
+            using var scope = fixture.Container.CreateScope();
+            var sp = scope.ServiceProvider;
+            var (display, _) = await SeedDisplayAsync(sp);
 
             var provider = ActivatorUtilities.CreateInstance<DefinitionProvider>(sp, new PlayerInfo());
             var definition = await provider.GetPlayerDefinitionAsync(display.Id, new IplayerFilePath());
@@ -78,6 +88,46 @@ namespace Program.Tests.BusinessLayer
             Assert.Contains("http://127.0.0.1/menu", json.ToString());
             Assert.Contains("video.mp4", json.ToString());
             Assert.NotNull(await provider.GetPlayerDataAsync(display.Id, false, new IplayerFilePath()));
+        }
+
+        /// <summary>
+        /// The player's definition provider, whose read of a display, once done, waits until the test lets it go.
+        /// </summary>
+        public sealed class HeldDefinitionProvider(IRepositoryProvider repositories, IFilenameProvider filenames, PlayerInfo playerInfo, IServiceProvider services, PlayersServices players, PlayerCommandsServices commands)
+            : DefinitionProvider(repositories, filenames, playerInfo, services, players, commands)
+        {
+            public readonly TaskCompletionSource Read = new(), Release = new();
+
+            protected override async Task<DisplayDefinition> GetDisplayAsync(long displayId)
+            {
+                var display = await base.GetDisplayAsync(displayId);
+                Read.TrySetResult();
+                await Release.Task;
+                return display;
+            }
+        }
+
+        [Fact]
+        public async Task Definition_built_while_an_update_is_saved_shows_the_update_once_it_is_saved()
+        {
+            using var scope = fixture.Container.CreateScope();
+            var sp = scope.ServiceProvider;
+            var (display, playlist) = await SeedDisplayAsync(sp);
+            var provider = ActivatorUtilities.CreateInstance<HeldDefinitionProvider>(sp, new PlayerInfo());
+
+            // A page asks for the definition; while it is built from what was read, the playlist's update is saved and
+            // its notification clears the cache.
+            var building = provider.GetPlayerDefinitionAsync(display.Id, new IplayerFilePath());
+            await provider.Read.Task;
+            (playlist.Name, playlist.EntityState) = ("Lobby, renamed", EntityState.Modified);
+            await Saved(sp.GetRequiredService<PlaylistServices>().SavePlaylistAsync(playlist));
+            var invalidation = provider.InvalidateCacheAsync();
+            provider.Release.SetResult();
+            await Task.WhenAll(building, invalidation);
+
+            var json = new StringWriter();
+            (await provider.GetPlayerDefinitionAsync(display.Id, new IplayerFilePath())).SerializeToJsonStream(json);
+            Assert.Contains("\"Lobby, renamed\"", json.ToString());
         }
 
         [Fact]
