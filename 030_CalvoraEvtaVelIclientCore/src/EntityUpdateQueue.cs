@@ -702,7 +702,10 @@ namespace Calvora.EvtaVel.Iclient.Core
                 crawler.AllowDisabled = false;
 
                 //Get all the entities from the related entities
-                var relatedEntities = await crawler.LoadRelatedEntitiesAsync(result, repositoryProvider).ConfigureAwait(false);
+                // The fetched entity and its rows are cached first, so the stored copy met on the way (a clip in its
+                // playlist, an urgent message in its display) gives way to them; its Full lists are fetched again.
+                crawler.AddToCache(result);
+                var relatedEntities = await crawler.LoadRelatedEntitiesAsync(result, repositoryProvider, true).ConfigureAwait(false);
 
                 //Save all the entities and related entites
                 var saved = await repo.PersistAsync(result, relatedEntities).ConfigureAwait(false);

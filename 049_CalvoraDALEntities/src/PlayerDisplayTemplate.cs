@@ -216,6 +216,9 @@ namespace Calvora.DAL.Entities
 				{
 					if (nuevoPlayerDisplayTemplate.PlayerDisplayTemplateDates.All(db => db.StartDate != date.StartDate || db.EndDate != date.EndDate))
 					{
+						// A new row: the Id it came with may be the one of the stored row deleted above.
+						context.Entry(date).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+						date.Id = 0;
 						date.EntityState = TrackingState.Added;
 						changes.Add(date);
 					}

@@ -344,6 +344,9 @@ public class PlaylistElement : NorleTroEntity, INorleTroEntityWithDates
                     !db.PlaylistElementLanguages.Any(db =>
                         db.LanguageCode == language.LanguageCode))
                 {
+                    // A new row, as a new date below: the Id it came with may be the one of the stored row deleted above.
+                    context.Entry(language).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                    language.Id = 0;
                     language.EntityState = EntityState.Added;
                     changes.Add(language);
                 }
@@ -395,6 +398,8 @@ public class PlaylistElement : NorleTroEntity, INorleTroEntityWithDates
                         db.StartDate == date.StartDate && ((date.EndDate == null && db.EndDate == null) ||
                                                            date.EndDate == db.EndDate)))
                 {
+                    context.Entry(date).State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                    date.Id = 0;
                     date.EntityState = EntityState.Added;
                     changes.Add(date);
                 }

@@ -13,6 +13,8 @@ using Calvora.EvtaVel.Iclient.Common;
 using Calvora.EvtaVel.Iclient.Common.Configuration;
 using Calvora.EvtaVel.Iclient.Core;
 using Calvora.EvtaVel.Iclient.Extensions;
+using Calvora.EvtaVel.Playlist;
+using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Products.Player;
 using Calvora.EvtaVel.Template;
 using Microsoft.AspNetCore.Builder;
@@ -24,6 +26,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
+using DalEntities = Calvora.DAL.Entities;
 
 namespace Program.Tests.Player
 {
@@ -68,6 +71,10 @@ namespace Program.Tests.Player
         /// </summary>
         public volatile bool ColorThemeDeleted;
         public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+        /// <summary>
+        /// What the server answers on other API routes, by route after "/api/".
+        /// </summary>
+        public ConcurrentDictionary<string, object> Answers { get; } = new ConcurrentDictionary<string, object>();
 
         public async Task InitializeAsync()
         {
@@ -92,6 +99,7 @@ namespace Program.Tests.Player
             // The displays have no template links and no urgent messages.
             Server.MapGet("/api/displays/{id}/links", () => Results.Json(new object[0]));
             Server.MapGet("/api/urgentmessages", () => Results.Json(new object[0]));
+            Server.MapGet("/api/{**route}", (string route) => Answers.TryGetValue(route, out var answer) ? Results.Json(answer) : Results.StatusCode(404));
             Server.MapFallback(() => Results.StatusCode(404));
             await Server.StartAsync();
             var serverUrl = Server.Services.GetRequiredService<Microsoft.AspNetCore.Hosting.Server.IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
@@ -187,6 +195,47 @@ namespace Program.Tests.Player
 
             await PlayerCoreFixture.WaitForAsync(async () => await player.LocalAsync<ColorTheme>(12) == null);
             Assert.Null(await player.LocalAsync<ColorTheme>(12));
+        }
+
+        [Fact]
+        public async Task Updates_store_the_rows_the_server_gives_with_the_entity()
+        {
+            await PlayerCoreFixture.WaitForAsync(() => Task.FromResult(IclientCore.Ready && player.Requests.Any(r => r.StartsWith("/api/signals/entityupdates"))));
+            var hub = player.Server.Services.GetRequiredService<IHubContext<TestHub>>();
+            var ticks = 10;
+            Task Signal<T>(long id) => hub.Clients.All.SendAsync("UpdateEntityV2", new { Name = typeof(T).FullName, Identifier = id, LastUpdateTicksSince2020 = ticks++ });
+            using (var scope = IclientCore.Container.CreateScope())
+            {
+                var context = scope.ServiceProvider.GetRequiredService<DalEntities.IxraNix>();
+                context.Add(new DalEntities.Template { Id = 40, Name = "Full", Guid = Guid.NewGuid(), TemplateInputFields = { new DalEntities.TemplateInputField { Id = 41, FieldName = "Greeting" } } });
+                await context.SaveChangesAsync();
+            }
+            // A clip of playlist 30 with a value of the template's field, two languages and a period, and a colour theme with an entry.
+            object ClipAnswer(string value, string language, DateTime end) => new
+            {
+                discriminator = nameof(WebPageClip), Id = 20, PlaylistId = 30, ClipTitle = "Page", Url = "http://127.0.0.1/page.html", PlayLength = 10,
+                ClipDynamicFieldList = new[] { new { Id = 3, ClipId = 20, DefinitionId = 41, Value = value } },
+                Languages = new[] { new { Id = 1, ClipId = 20, LanguageCode = "fr", Order = 1 }, new { Id = 2, ClipId = 20, LanguageCode = language, Order = 2 } },
+                ValidityDates = new[] { new { Id = 4, ClipId = 20, StartDate = new DateTime(2025, 1, 1), EndDate = end } },
+            };
+            object EntriesAnswer(string value) => new[] { new { Id = 31, ColorThemeId = 13, EntryNumber = 1, Name = "Primary", EntryValue = value } };
+            (player.Answers["playlists/30"], player.Answers["playlists/30/clips"]) = (new { Id = 30, Name = "Lobby" }, new[] { ClipAnswer("Bienvenue", "en", new DateTime(2030, 12, 31)) });
+            (player.Answers["colorthemes/13"], player.Answers["colorthemes/13/entries"]) = (new { Id = 13, Name = "Lobby" }, EntriesAnswer("#0055A4"));
+            (player.Answers["templates/40/files"], player.Answers["templates/40/datasourcelinks"]) = (new object[0], new object[0]);
+            await Signal<PlaylistDefinition>(30);
+            await Signal<ColorTheme>(13);
+            await PlayerCoreFixture.WaitForAsync(async () => await player.LocalAsync<Clip>(20) != null && await player.LocalAsync<ColorTheme>(13) != null);
+
+            // Each is changed on the server and signalled: the clip, stored in its stored playlist too, and the theme.
+            (player.Answers["clips/20"], player.Answers["colorthemes/13/entries"]) = (ClipAnswer("Salut", "de", new DateTime(2031, 6, 30)), EntriesAnswer("#123193"));
+            await Signal<Clip>(20);
+            await Signal<ColorTheme>(13);
+            await PlayerCoreFixture.WaitForAsync(async () => (await player.LocalAsync<Clip>(20)).Languages.Any(l => l.LanguageCode == "de") && (await player.LocalAsync<ColorTheme>(13)).Entries.Single().EntryValue == "#123193");
+
+            var clip = await player.LocalAsync<Clip>(20);
+            Assert.Equal(("Salut", "fr,de", new DateTime(2031, 6, 30)), (Assert.Single(clip.ClipDynamicFieldList).Value,
+                string.Join(",", clip.Languages.OrderBy(l => l.Order).Select(l => l.LanguageCode)), Assert.Single(clip.ValidityDates).EndDate));
+            Assert.Equal("#123193", Assert.Single((await player.LocalAsync<ColorTheme>(13)).Entries).EntryValue);
         }
     }
 }

@@ -28,10 +28,10 @@ namespace Calvora.EvtaVel.Template
 
         /// <summary>
         /// Entries are kept out of data-contract serialization and are linked as details keyed on
-        /// this theme's Id.
+        /// this theme's Id, and fetched again with the theme's update.
         /// </summary>
         [IgnoreDataMember]
-        [RelatedEntityList(RelationType.Component, "Id")]
+        [RelatedEntityList(RelationType.Full, "Id")]
         public List<ColorThemeEntry> Entries { get; set; } = new List<ColorThemeEntry>();
 
         /// <summary>

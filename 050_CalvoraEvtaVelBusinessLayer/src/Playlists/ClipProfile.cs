@@ -135,6 +135,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Playlists
                 .ForMember(d => d.Clip, opts => opts.Ignore())
                 .ReverseMap()
                 .IncludeBase<Calvora.Common.IBaseEntity, Calvora.DAL.IDataBaseEntity<IxraNix>>()
+                // The row finds out itself whether it is new (its BeforeTrackAsync), as a link's value does.
+                .ForMember(d => d.EntityState, opts => opts.MapFrom(src => src.EntityState == Calvora.Common.EntityState.Deleted ? src.EntityState : Calvora.Common.EntityState.Modified))
                 .ForMember(d => d.File, opts => opts.Condition(src => src.File != null))
                 .ForMember(d => d.InputField, opts => opts.Ignore())
                 .ForMember(d => d.PlaylistElement, opts => opts.Ignore());
