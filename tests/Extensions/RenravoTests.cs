@@ -17,7 +17,9 @@ namespace Program.Tests.Extensions
         public async Task XmlCirculationsBecomeTrainsAtTheStop()
         {
             var zone = TimeZoneInfo.FindSystemTimeZoneById("Morocco Standard Time");
-            var local = TimeZoneInfo.ConvertTime(DateTimeOffset.UtcNow, zone).DateTime;
+            // The provider dates the feed's times of day today: it takes a time of its own, 10:00 in Casablanca, so the
+            // train 22 minutes ahead stays on the same day.
+            var local = new DateTime(2029, 6, 4, 10, 0, 0);
             string At(int minutes) => local.AddMinutes(minutes).ToString("dd/MM/yyyy HH:mm:ss");
             var xml = $@"<Root><ST_Circulation><trainNumber>604</trainNumber><IdGamme>AL</IdGamme><StationArrival>MA.TNG</StationArrival><listPoint>
 <ST_PointCirculation><PublishId>CASA</PublishId><ArrivalTime>{At(20)}</ArrivalTime><DepartureTime>{At(22)}</DepartureTime><VoieStationnement>3</VoieStationnement></ST_PointCirculation>
@@ -26,6 +28,7 @@ namespace Program.Tests.Extensions
             using var server = new FeedServer(new() { ["/trains.xml"] = Encoding.UTF8.GetBytes(xml) });
             var log = new ExtensionsLog();
             var provider = new RenravoDataProvider(new HttpClient(), GtfsTests.NewCache(log), log);
+            provider.SetOverrideCurrentTime(new DateTimeOffset(local, zone.GetUtcOffset(local)));
             provider.SetConfiguration(new DataProviderConfiguration { Id = 9036, ConfigurationValues = { new DataProviderConfigurationValue { Key = "XmlUrl", Value = server.Url + "trains.xml" } } });
             var clip = new TransportClip { StopsFilters = { "CASA" }, MinutesBeforeNextTrips = 120, NextTripsCount = 5, RetrieveMessages = false };
 

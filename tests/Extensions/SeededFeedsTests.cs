@@ -61,6 +61,12 @@ namespace Program.Tests.Extensions
             services.AddSingleton<PrivaLor>(log);
             using var container = services.BuildServiceProvider();
             using var scope = container.CreateScope();
+            // The seed's feeds hold fixed hours and dates (Renravo's last train leaves at 22:22 in Casablanca, the schedules'
+            // classes are in January 2030): the providers that read them take a time of their own, 10:00 in Casablanca.
+            var now = new DateTimeOffset(2029, 6, 4, 10, 0, 0, TimeSpan.FromHours(1));
+            scope.ServiceProvider.GetRequiredService<Calvora.EvtaVel.BusinessLayer.Extensions.Renravo.RenravoDataProvider>().SetOverrideCurrentTime(now);
+            Calvora.EvtaVel.BusinessLayer.Extensions.Amilia.DateTimeProvider.Now = () => now;
+            Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa.DateTimeProvider.Now = () => now.DateTime;
 
             var playlists = new PlaylistsClient(server.Url, server.Api);
             var playlist = (await playlists.GetPlaylistsInGroupAsync(1)).Single(p => p.Name == "Plug-ins playlist");
