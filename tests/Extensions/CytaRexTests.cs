@@ -111,7 +111,11 @@ namespace Program.Tests.Extensions
             provider.SetConfiguration(configuration);
             var clip = new TransportClip { StopsFilters = { "5:AB123" }, GroupBy = 1, MinutesBeforeNextTrips = 60, NextTripsCount = 5, RetrieveMessages = false };
 
-            var data = (CytaRexTransportData)await provider.GetDataForClipAsync(clip, null);
+            // The import's dates are fixed: the provider's check of them takes a time of its own, given back after.
+            Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsDateTimeProvider.Now = () => new DateTime(2029, 6, 4, 10, 0, 0);
+            CytaRexTransportData data;
+            try { data = (CytaRexTransportData)await provider.GetDataForClipAsync(clip, null); }
+            finally { Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsDateTimeProvider.Now = () => DateTime.Now; }
 
             var route = Assert.Single(data.Routes);
             Assert.Equal("#FF0000", route.RouteColor);
