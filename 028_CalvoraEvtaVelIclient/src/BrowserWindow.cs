@@ -350,7 +350,7 @@ public partial class BrowserWindow : Window, IScreenInstance
 
             // Only the first transport datasource change is considered. ShouldDisplay changes only
             // when that component asks to close without trips.
-            var transportChange = update.DatasourceChanges.FirstOrDefault(d => d.UniqueIdentifier.StartsWith("ExternalService_TransportComponentData"));
+            var transportChange = update.DatasourceChanges.FirstOrDefault(d => d.UniqueIdentifier != null && d.UniqueIdentifier.StartsWith("ExternalService_TransportComponentData"));
             if (transportChange?.Data is TransportComponentData transportData && transportData.Component.CloseDisplayWhenNoTrips)
             {
                 ShouldDisplay = transportData.HasActiveTrips;

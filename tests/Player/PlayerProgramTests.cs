@@ -147,14 +147,14 @@ namespace Program.Tests.Player
             try
             {
                 Assert.True(await WaitFor(() => Directory.Exists(Path.Combine(player.Folder, "logs")) && player.Log().Substring(before).Contains("Done checking for content updates"), 120), player.Log());
-                // The seeded playlist renamed on the server, as the README signals it: the player stores the change.
-                using (var scope = player.App.Services.CreateScope())
-                    await scope.ServiceProvider.GetRequiredService<Calvora.DAL.Entities.IxraNix>().Database.ExecuteSqlRawAsync("UPDATE Playlists SET Name = {0} WHERE Id = 1", "Lobby playlist, renamed");
-                await new SignalsClient(player.Url, player.Api).SignalUpdate2Async(new EntityUpdate { Name = typeof(PlaylistDefinition).FullName, Identifier = 1 });
-                Assert.True(await WaitFor(() => LocalPlaylistName(1) == "Lobby playlist, renamed", 60), player.Log());
+                await RenameLobbyPlaylistAsync("Lobby playlist, renamed");
                 // The update for the displays asks their browser which videos it plays, then goes
                 // to them as playerUpdate.
                 Assert.True(await WaitFor(() => player.Log().Substring(before).Contains("MediaCapabilities DecodingInfo request"), 120), player.Log());
+                // The queue stores the next change only once the displays have been sent the last
+                // one. The seed's feeds (127.0.0.1:5080) are out of reach here, so the ICS clip's
+                // data source goes to the displays without an identifier.
+                await RenameLobbyPlaylistAsync("Lobby playlist");
                 Assert.DoesNotContain("Erreur de notification", player.Log().Substring(before));
             }
             finally
@@ -199,6 +199,17 @@ namespace Program.Tests.Player
                 process.WaitForExit();
                 File.WriteAllText(config, settings);
             }
+        }
+
+        /// <summary>
+        /// The seeded playlist renamed on the server, as the README signals it: the player stores the change.
+        /// </summary>
+        private async Task RenameLobbyPlaylistAsync(string name)
+        {
+            using (var scope = player.App.Services.CreateScope())
+                await scope.ServiceProvider.GetRequiredService<Calvora.DAL.Entities.IxraNix>().Database.ExecuteSqlRawAsync("UPDATE Playlists SET Name = {0} WHERE Id = 1", name);
+            await new SignalsClient(player.Url, player.Api).SignalUpdate2Async(new EntityUpdate { Name = typeof(PlaylistDefinition).FullName, Identifier = 1 });
+            Assert.True(await WaitFor(() => LocalPlaylistName(1) == name, 60), player.Log());
         }
 
         private string LocalPlaylistName(long id)
