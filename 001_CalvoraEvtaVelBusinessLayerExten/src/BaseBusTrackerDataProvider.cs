@@ -77,7 +77,7 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
 
             // Cache the fresh data for future fallback (only when caching is enabled)
             if (cachingEnabled)
-                _busTrackerApiCache.AddOrUpdate(lookupKey, (apiData, apiData.FirstOrDefault().TimeStamp), (key, existing) => (apiData, apiData.FirstOrDefault().TimeStamp));
+                _busTrackerApiCache.AddOrUpdate(lookupKey, (apiData, apiData.Count > 0 ? apiData[0].TimeStamp : DateTimeOffset.UtcNow), (key, existing) => (apiData, apiData.Count > 0 ? apiData[0].TimeStamp : DateTimeOffset.UtcNow));
         }
         catch (Exception ex)
         {
@@ -137,19 +137,20 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
 
         var useGroups = ((TransportClipGroupByFlags)transportClip.GroupBy).HasFlag(TransportClipGroupByFlags.GroupByRoute) || ((TransportClipGroupByFlags)transportClip.GroupBy).HasFlag(TransportClipGroupByFlags.GroupByHeadsign);
 
-        // Each destination group is cut to NextTripsCount before filtering, so trips skipped below
-        // still use up slots.
+        // Each destination group keeps at most NextTripsCount trips that pass the filters below.
         foreach (var routeGroup in apiData.GroupBy(t => t.Destination))
         {
             RouteDataType gtfsRoute = default;
+            var addedTrips = 0;
 
             // In group mode one route, built from the group's first prediction, collects every
             // trip of the group.
             if (useGroups)
                 gtfsRoute = GetGtfsRoute(routeGroup.First());
 
-            foreach (var trip in routeGroup.Take(transportClip.NextTripsCount))
+            foreach (var trip in routeGroup)
             {
+                if (addedTrips >= transportClip.NextTripsCount) break;
                 // With route filters and no grouping, IncludeRoute also sets gtfsRoute, which the
                 // trip creation and the Trips.Add below depend on.
                 if (!IncludeRoute(trip)) continue;
@@ -234,6 +235,7 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
 
                 gtfsRoute.Trips.Add(gtfsTrip);
                 data.Trips.Add(gtfsTrip);
+                addedTrips++;
 
                 // Outside group mode each trip gets its own new route object, so every such route
                 // holds one trip.
@@ -367,6 +369,7 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
         if (cached is null)
         {
             var directionsCache = new ConcurrentDictionary<string, List<string>>();
+            var directionsFailed = false;
             // At most 10 direction requests to the tracker run at once.
             await Parallel.ForEachAsync(
                 routeIds,
@@ -381,16 +384,18 @@ public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType
                     catch (Exception ex)
                     {
                         logger?.Log(Microsoft.Extensions.Logging.LogLevel.Warning, ex, "Unable to retrieve directions for route {RouteId}", routeId);
-                        // A failed route is stored with no directions and keeps them for the whole
-                        // 6-hour TTL.
+                        // A failed route gets no directions for this call, and the result is not
+                        // written to the shared cache.
                         directionsCache[routeId] = [];
+                        directionsFailed = true;
                     }
                 }).ConfigureAwait(false);
 
             directionsByRoute = directionsCache.ToDictionary(kvp => kvp.Key, kvp => kvp.Value)!;
 
             // Write-through so other replicas don't repeat the fan-out.
-            await cachingStore.PutAsync(
+            if (!directionsFailed)
+                await cachingStore.PutAsync(
                 BUSTRACKER_DIRECTIONS_CACHE_KEY,
                 directionsByRoute,
                 new CachingOptions(CachingDestination.MemoryAndDisk, DateTimeOffset.Now, BusTrackerDirectionsCacheTtl)).ConfigureAwait(false);

@@ -14,7 +14,7 @@ namespace Program.Tests.Extensions
 {
     public class BusTrackerTests
     {
-        private static RecordingServer Server()
+        private static RecordingServer Server(bool noPredictions = false)
         {
             var day = DateTime.UtcNow.Date;
             var zip = new MemoryStream();
@@ -35,7 +35,7 @@ namespace Program.Tests.Extensions
                 ["/Imports/GetImportsForDataProviders"] = $"[{{\"Id\":1,\"DataProviderId\":7,\"DataFrom\":\"{day.AddDays(-2):s}\",\"DataTo\":\"{day.AddDays(30):s}\"}}]",
                 ["/Schedule/GetGtfsForStops"] = zip.ToArray(),
                 ["/Schedule/GetRoutesForDataProviders"] = "[{\"RouteId\":\"7:10\",\"LongName\":\"Downtown\"}]",
-                ["/bustime/getpredictions"] = $"{{\"bustime-response\":{{\"prd\":[{{\"stpid\":\"S1\",\"stpnm\":\"Central\",\"rt\":\"10\",\"rtdd\":\"10\",\"rtdir\":\"Northbound\",\"des\":\"Harbour\",\"prdtm\":{at},\"tmstmp\":{at},\"origtatripno\":\"T9\",\"prdctdn\":\"5\",\"dly\":true,\"psgld\":\"FULL\"}}]}}}}",
+                ["/bustime/getpredictions"] = noPredictions ? "{\"bustime-response\":{\"prd\":[]}}" : $"{{\"bustime-response\":{{\"prd\":[{{\"stpid\":\"S1\",\"stpnm\":\"Central\",\"rt\":\"10\",\"rtdd\":\"10\",\"rtdir\":\"Northbound\",\"des\":\"Harbour\",\"prdtm\":{at},\"tmstmp\":{at},\"origtatripno\":\"T9\",\"prdctdn\":\"5\",\"dly\":true,\"psgld\":\"FULL\"}}]}}}}",
                 ["/bustime/getdirections"] = "{\"bustime-response\":{\"directions\":[{\"id\":\"Northbound\",\"name\":\"Northbound\"},{\"id\":\"Southbound\",\"name\":\"Southbound\"}]}}",
                 ["/alerts/alerts.aspx"] = "{\"CTAAlerts\":{\"ErrorCode\":\"0\",\"Alert\":[{\"AlertId\":\"A1\",\"Headline\":\"Detour\",\"ShortDescription\":\"Route 10 detoured\",\"MajorAlert\":\"1\",\"ImpactedService\":{\"Service\":{\"ServiceType\":\"B\",\"ServiceId\":\"10\"}}}]}}",
             });
@@ -77,6 +77,20 @@ namespace Program.Tests.Extensions
             Assert.Equal(("A1", true, "Detour"), (message.AlertId, message.MajorAlert, message.Content.Single().Title));
             Assert.Contains(server.Requests, r => r.StartsWith("GET /bustime/getpredictions"));
             Assert.Empty(log.Errors);
+        }
+
+        [Fact]
+        public async Task CachedStopWithNoBusDueShowsNoTrips()
+        {
+            using var server = Server(noPredictions: true);
+            var log = new ExtensionsLog();
+            var provider = Provider(server, (http, l) => new CtaBusTrackerDataProvider(http, GtfsTests.NewCache(l), l), log);
+            provider.Configuration.ConfigurationValues.Add(new DataProviderConfigurationValue { Key = CtaBusTrackerDataProvider.PERSIST_BUSTRACKER_RESPONSE_FOR_X_SECONDS, Value = "60" });
+            var clip = new TransportClip { StopsFilters = { "7:S1" }, MinutesBeforeNextTrips = 60, NextTripsCount = 5, RetrieveMessages = false };
+
+            var data = (CtaTransportData)await provider.GetDataForClipAsync(clip, null);
+
+            Assert.Empty(data.Routes);
         }
 
         [Fact]
