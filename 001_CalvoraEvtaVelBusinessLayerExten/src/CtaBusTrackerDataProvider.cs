@@ -126,7 +126,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker
                     // Types "B" and "R" add route entries and "T" adds stop entries; other service
                     // types are ignored. ServiceId is used as both the identifier and the short
                     // name or code.
-                    foreach (var service in alert.ImpactedService.Service)
+                    foreach (var service in alert.ImpactedService?.Service ?? new())
                     {
                         if(service.ServiceType == "B")
                         {
@@ -162,7 +162,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker
                     }
                     // Only type "B" services flag routes; "R" services appear in the message but
                     // never set HasAlert.
-                    routesWithAlerts.AddRange(alert.ImpactedService.Service.Where(e => e.ServiceType == "B").Select(e=>e.ServiceId).Distinct());
+                    routesWithAlerts.AddRange((alert.ImpactedService?.Service ?? new()).Where(e => e.ServiceType == "B").Select(e=>e.ServiceId).Distinct());
                     data.Messages.Add(message);
                 }
                 //Mark routes as having alerts
