@@ -26,7 +26,7 @@ namespace Calvora.EvtaVel.Iwatch
             {
                 // The threshold is evaluated over the whole history, but the reported figures come
                 // only from the last report.
-                FreeHardDiskPlayerAlert alert = this.ValidateAlertFromPlayerHealthWithNumericThreshold<FreeHardDiskPlayerAlert>(playerHealths, threshold, h => h.DrivesInfo[index].AvailableFreeSpace, alerts, false);
+                FreeHardDiskPlayerAlert alert = this.ValidateAlertFromPlayerHealthWithNumericThreshold<FreeHardDiskPlayerAlert>(playerHealths.Where(h => h.DrivesInfo?.Count > index), threshold, h => h.DrivesInfo[index].AvailableFreeSpace, alerts, false);
                 if (alert != null)
                 {
                     alert.Value = last.DrivesInfo[index].AvailableFreeSpace;

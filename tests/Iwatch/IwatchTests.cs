@@ -239,6 +239,23 @@ namespace Program.Tests.Iwatch
         }
 
         [Fact]
+        public async Task Status_manager_checks_a_second_drive_that_older_reports_lack()
+        {
+            using var server = new IwatchTestServer();
+            var access = new ApiServerAccess(new HttpClient(), server.Url, NullLogger.Instance, null, new FixedTokenProvider()) { PlayerId = PlayerId };
+            using var manager = new PlayerStatusManager(access, NullLogger.Instance);
+            manager.SetAlertThresholds(new List<ThresholdsConfigurationThreshold> { new ThresholdsConfigurationThreshold { AlertCode = AlertCode.FreeHardDisk, MinValue = 1000 } });
+            var low = new Calvora.EvtaVel.Products.Player.DriveInfo { AvailableFreeSpace = 10, TotalSize = 100 };
+
+            manager.AddPlayerHealth(new PlayerHealth { PlayerId = PlayerId, SnapshotTime = DateTimeOffset.Now.AddMinutes(-2), DrivesInfo = new() { low } }, true);
+            manager.AddPlayerHealth(new PlayerHealth { PlayerId = PlayerId, SnapshotTime = DateTimeOffset.Now.AddMinutes(-1), DrivesInfo = new() { low, low } }, true);
+            await manager.ValidatePlayerHealthsAsync();
+
+            var sent = Assert.Single(server.Seen().Where(r => r.Method == "POST" && r.PathAndQuery == $"/api/players/{PlayerId}/alerts").Select(r => JObject.Parse(r.Body)));
+            Assert.Equal(new[] { "Hdd1", "Hdd2" }, sent["ActiveAlerts"].Select(a => a["UniqueIdentifier"].Value<string>()));
+        }
+
+        [Fact]
         public async Task Secondly_rrule_runs_as_many_times_as_its_count()
         {
             var dispatcher = new EventsDispatcher(NullLogger.Instance);
