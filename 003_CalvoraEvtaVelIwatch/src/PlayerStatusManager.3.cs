@@ -31,7 +31,7 @@ public partial class PlayerStatusManager : IDisposable
         if (alert != null)
         {
             // Adiciona as notificações no alerta
-            alert.Notifications = last.Notifications.Select(w => $"{w.App}: {w.Text}").ToList();
+            alert.Notifications = last.Notifications.Where(n => n.Expiration == null || n.Expiration > DateTimeOffset.Now).Select(w => $"{w.App}: {w.Text}").ToList();
         }
     }
 
@@ -113,7 +113,7 @@ public partial class PlayerStatusManager : IDisposable
     /// <summary>
     /// Finds the earliest point of a run of failures for one subject by checking the subject's full
     /// log history, not only the current window. Each log sets a lower bound of its own date minus
-    /// the duration and counts every log after that bound. When the count reaches a limit, the
+    /// the duration and counts the logs from that bound up to its own date. When the count reaches a limit, the
     /// earliest of those logs can become the start date.
     /// </summary>
     private DateTimeOffset GetStartOfLogBaseAlert<KeyType>(ThresholdsConfigurationThreshold threshold, TimeSpan? thresholdDuration, IGrouping<KeyType, (Log Log, DateTimeOffset CachedDate)> group, Dictionary<KeyType, IGrouping<KeyType, (Log Log, DateTimeOffset CachedDate)>> allLogs) where KeyType : notnull
@@ -131,10 +131,10 @@ public partial class PlayerStatusManager : IDisposable
         {
             var current = list.ElementAt(i);
             var subLimit = (current.Log.SourceDate - thresholdDuration);
-            // This has no upper bound, so the count includes every later log. For example, with a
+            // The count includes only logs up to the current one. For example, with a
             // 10-minute duration and a limit of 3, logs at 10:00, 10:05, 10:08 and 10:30 checked
-            // from 10:08 give a bound of 9:58 and a count of 4, so the start becomes 10:00.
-            var locaLogs = list.Where(l => l.Log.SourceDate > subLimit).ToList();
+            // from 10:08 give a bound of 9:58 and a count of 3, so the start becomes 10:00.
+            var locaLogs = list.Where(l => l.Log.SourceDate > subLimit && l.Log.SourceDate <= current.Log.SourceDate).ToList();
 
             if (ValidateThresholdByCount(locaLogs.Count, threshold) && startDate > locaLogs.First().Log.SourceDate)
             {
@@ -152,7 +152,7 @@ public partial class PlayerStatusManager : IDisposable
         {
             var current = allLogs.ElementAt(i);
             var subLimit = (current.Log.SourceDate - thresholdDuration);
-            var locaLogs = allLogs.Where(l => l.Log.SourceDate > subLimit).ToList();
+            var locaLogs = allLogs.Where(l => l.Log.SourceDate > subLimit && l.Log.SourceDate <= current.Log.SourceDate).ToList();
 
             if (ValidateThresholdByCount(locaLogs.Count, threshold) && startDate > locaLogs.First().Log.SourceDate)
             {
