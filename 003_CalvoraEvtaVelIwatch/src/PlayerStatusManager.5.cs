@@ -77,9 +77,9 @@ namespace Calvora.EvtaVel.Iwatch
 
             var limit = DateTimeOffset.Now - intervalDuration;
 
-            // These are the in-window failures grouped by SubjectDetail; this dictionary is what
-            // GetStartOfLogBaseAlert receives.
-            var downloadSucceessDates = values.Where(l => l.Item1.SourceDate > limit).OrderBy(l => l.Item1.SourceDate)
+            // These are all failures regardless of age, grouped by SubjectDetail; this dictionary
+            // is what GetStartOfLogBaseAlert receives.
+            var downloadSucceessDates = values.OrderBy(l => l.Item1.SourceDate)
                 .GroupBy(l => l.Item1.SubjectDetail).ToDictionary(l => l.Key, l => l);
 
             var filteredAndGrouped = values.Where(l => l.Item1.SourceDate > limit).OrderBy(l => l.Item1.SourceDate)
