@@ -100,13 +100,17 @@ public class FileStoreManager : IFileStoreManager
 		}
 
 		// Returns one entry per registered instance with this name, in the order they were added.
-		// When a path follows the first segment, the sub-container lookup result is added instead
-		// of the instance itself.
+		// When a path follows the first segment, the sub-container lookup result, when found, is
+		// added instead of the instance itself.
 		foreach (var container in Containers.Where(c => c.Name == name))
 		{
 			if (restOfName != null)
 			{
-				result.Add(await container.GetSubContainerAsync(restOfName).ConfigureAwait(false));
+				var subContainer = await container.GetSubContainerAsync(restOfName).ConfigureAwait(false);
+				if (subContainer != null)
+				{
+					result.Add(subContainer);
+				}
 			}
 			else
 			{
