@@ -130,6 +130,7 @@ namespace Calvora.ServerFileStore.FileSystem
 
             string encodeFileName = filePath;
             DateTime creationDate = DateTimeOffset.Now.UtcDateTime;
+            string plainFileToRemove = null;
             // With encoding on, a copy stored under the plain name is removed so only the hashed
             // copy remains. Its creation date is carried over.
             if (FileNameEncode)
@@ -137,7 +138,7 @@ namespace Calvora.ServerFileStore.FileSystem
                 if (await _FileExistsAsync(filePath, false).ConfigureAwait(false))
                 {
                     creationDate = File.GetCreationTimeUtc(GetAbsolutePath(filePath));
-                    File.Delete(GetAbsolutePath(filePath));
+                    plainFileToRemove = GetAbsolutePath(filePath);
                 }
                 encodeFileName = EncodeFileName(filePath);
             }
@@ -176,6 +177,10 @@ namespace Calvora.ServerFileStore.FileSystem
                 File.Delete(path);
             }
             File.Move(tempPath, path);
+            if (plainFileToRemove != null)
+            {
+                File.Delete(plainFileToRemove);
+            }
 
             return new FileSystemFile(filePath, this, encodeFileName);
         }
