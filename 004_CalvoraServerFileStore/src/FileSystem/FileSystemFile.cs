@@ -140,22 +140,26 @@ public class FileSystemFile : IFileStoreFile
         if (Deleted)
         {
             File.Delete(this.FilePath);
+            if (File.Exists(this.FileVersionPath)) File.Delete(this.FileVersionPath);
             // An emptied folder is removed only when the name has a folder part.
             if (!string.IsNullOrEmpty(Path.GetDirectoryName(this.FileName))
                 && !Directory.EnumerateFiles(Path.GetDirectoryName(this.FilePath)).Any())
             {
                 Directory.Delete(Path.GetDirectoryName(this.FilePath));
             }
+            return Task.CompletedTask;
         }
         else if (!string.IsNullOrEmpty(this.NewFileName))
         {
             File.Move(this.FilePath, this.GetNewFilePath());
+            var oldVersionPath = this.FileVersionPath;
             // Moving the new names into the original fields makes FilePath point at the renamed
             // file.
             this.OriginalFileName = this.NewFileName;
             this.OriginalEncodeFileName = this.NewEncodeFileName;
             this.NewFileName = null;
             this.NewEncodeFileName = null;
+            if (File.Exists(oldVersionPath)) File.Move(oldVersionPath, this.FileVersionPath, true);
         }
 
         if (this.NewCreationDate.HasValue)
