@@ -100,19 +100,20 @@ namespace Calvora.EvtaVel.Iwatcher
                         return;
                     
                     
-                    Process = new Process()
+                    var process = new Process()
                     {
                         StartInfo = new ProcessStartInfo(processName, processParameters)
                     };
+                    Process = process;
                     
                     // A Reset during setup cancels the token and prevents the launch.
                     if (token.IsCancellationRequested)
                         return;
                     
-                    Process.Start();
-                    Process.WaitForExit();
+                    process.Start();
+                    process.WaitForExit();
                 } while (!token.IsCancellationRequested);
-            }, CancellationToken.Token);
+            }, token);
         }
 
         static bool IsActuallyRunning()
