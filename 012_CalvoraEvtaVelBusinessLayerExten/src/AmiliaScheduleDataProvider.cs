@@ -205,7 +205,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
                 foreach (var location in amiliaData.Items)
                 {
                     // When the response repeats a location Id, only the first one becomes a room.
-                    if (list.Any(l => l.Id == location.Id))
+                    if (list.Any(l => l.ExternalId == location.Id.ToString()))
                     {
                         continue;
                     }
