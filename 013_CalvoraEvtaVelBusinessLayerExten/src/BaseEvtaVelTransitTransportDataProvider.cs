@@ -234,9 +234,9 @@ public abstract class BaseEvtaVelTransitTransportDataProvider<TransportDataType,
                 for (int latestAddedManagerIndex = beginningOfCompany; latestAddedManagerIndex < beginningOfCompany + companiesCount; latestAddedManagerIndex++)
                 {
                     var companyLatestManager = managers[latestAddedManagerIndex];
-                    var newRange = new List<(DateTime, DateTime)>();
                     foreach (var validityRange in companyLatestManager.ValidityRanges)
                     {
+                        var newRange = new List<(DateTime, DateTime)>();
                         foreach (var currentValidity in currentValidityRange)
                         {
                             var start = currentValidity.Item1;
@@ -261,8 +261,8 @@ public abstract class BaseEvtaVelTransitTransportDataProvider<TransportDataType,
                                     newRange.Add((validityRange.Item2.AddDays(1), end));
                             }
                         }
+                        currentValidityRange = newRange;
                     }
-                    currentValidityRange = newRange;
                 }
                 currentValidityRange = MergeRanges(currentValidityRange);
                 // Skip only when an overlap really occurred and nothing is left, not when the
@@ -326,10 +326,10 @@ public abstract class BaseEvtaVelTransitTransportDataProvider<TransportDataType,
             // entry.
             if (current.Item2 >= next.Item1.AddDays(-1))
             {
-                current = (current.Item1, new List<DateTime>() { current.Item2, next.Item2 }.Min());
+                current = (current.Item1, new List<DateTime>() { current.Item2, next.Item2 }.Max());
                 if (current.Item1 != next.Item1)
                 {
-                    current = (new List<DateTime> { current.Item1, next.Item1 }.Max(), current.Item2);
+                    current = (new List<DateTime> { current.Item1, next.Item1 }.Min(), current.Item2);
                 }
             }
             else
