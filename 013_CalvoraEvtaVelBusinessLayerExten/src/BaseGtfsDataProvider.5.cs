@@ -80,7 +80,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                             // Period bounds are Unix seconds, so 1700000000 is 2023-11-14 22:13:20
                             // UTC.
                             var start = DateTimeOffset.FromUnixTimeSeconds((long)period.Start);
-                            var end = DateTimeOffset.FromUnixTimeSeconds((long)period.End);
+                            var end = period.End == 0 ? DateTimeOffset.MaxValue : DateTimeOffset.FromUnixTimeSeconds((long)period.End);
 
                             // Start is inclusive and end exclusive, so start 1000 and end 2000
                             // match 1000 but not 2000. The first matching period's start becomes
@@ -108,7 +108,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                         if ((string.IsNullOrEmpty(selector.AgencyId) || gtfsManagers.Any(g => string.Equals(g.AgencyId, selector.AgencyId, StringComparison.OrdinalIgnoreCase))) &&
                            (string.IsNullOrEmpty(selector.StopId) || transportClip.StopsFilters.Contains(selector.StopId)) &&
                            (string.IsNullOrEmpty(selector.RouteId) || routeDictionary.ContainsKey(selector.RouteId)) &&
-                           (!selector.ShouldSerializeRouteType() || routeDictionary[selector.RouteId].RouteType == selector.RouteType) &&
+                           (!selector.ShouldSerializeRouteType() || (string.IsNullOrEmpty(selector.RouteId) ? routeDictionary.Values.Any(r => r.RouteType == selector.RouteType) : routeDictionary[selector.RouteId].RouteType == selector.RouteType)) &&
                            (selector.Trip?.TripId == null || tripIds.Contains(selector.Trip.TripId)))
                         {
                             apply = true;
