@@ -86,6 +86,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
 
                     //if we are in a timezone thats after utc, end of the day is later than the current time. but we want all trips of the day, so just add 1 day
                     toDateTime = new DateTimeOffset(TimeZoneInfo.ConvertTimeToUtc(currentTime.Date.AddDays(1), TimeZone), TimeSpan.Zero);
+                    toDateTimeBuffer = toDateTime.AddMinutes(nextStopTimeBuffer);
                     ignoreTimes = true;
                 }
 
@@ -188,14 +189,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
 
                             // This must run before tripItem is built, because it sets
                             // trip.LastTripOfSchedule, which tripItem copies. It is true when no
-                            // fetched trip has a higher StopSequence, or when the
-                            // earliest-departing one arrives at least nextStopTimeBuffer minutes
+                            // fetched trip of the same route at this stop departs later, or when
+                            // the earliest-departing one arrives at least nextStopTimeBuffer minutes
                             // later. With a 30-minute buffer, a next arrival 45 minutes later
                             // gives true.
                             if (nextStopTimeBuffer > 0)
                             {
                                 //check if there is more trips today after this trip
-                                var lastTripOfSchedule = trips.Where(x => x.StopSequence > trip.StopSequence).OrderBy(x => x.DepartureTime).FirstOrDefault();
+                                var lastTripOfSchedule = trips.Where(x => x.StopTime.StopId == trip.StopTime.StopId && x.Trip.RouteId == trip.Trip.RouteId && x.DepartureTime > trip.DepartureTime).OrderBy(x => x.DepartureTime).FirstOrDefault();
 
                                 trip.LastTripOfSchedule = lastTripOfSchedule == null || (lastTripOfSchedule.ArrivalTime - trip.ArrivalTime).TotalSeconds >= nextStopTimeBuffer * 60;
                             }
