@@ -93,7 +93,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                 // A limit of zero or less disables the size check.
                 if(GtfsFileSizeLimit > 0 && zipStream.Stream.Length > GtfsFileSizeLimit)
                 {
-                    throw new InvalidOperationException($"GTFS zip file is over the limit: {zipStream.Stream.Length}/GTFSFileSizeLimit");
+                    throw new InvalidOperationException($"GTFS zip file is over the limit: {zipStream.Stream.Length}/{GtfsFileSizeLimit}");
                 }
 
                 // The stale entry is dropped before parsing, so a failed parse leaves no outdated
@@ -141,7 +141,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
                 {
                     // Only full datasets are merged; the age check is absolute, so timestamps too
                     // far in the future are also dropped.
-                    if (Math.Abs(timeProvider.GetUtcNow().Subtract(DateTimeOffset.FromUnixTimeSeconds((long)message.Header.Timestamp)).TotalMinutes) < maxDiffSeconds
+                    if (Math.Abs(timeProvider.GetUtcNow().Subtract(DateTimeOffset.FromUnixTimeSeconds((long)message.Header.Timestamp)).TotalSeconds) < maxDiffSeconds
                         && message.Header.incrementality == FeedHeader.Incrementality.FullDataset)
                     {
                         //Add if data is fresh enough
