@@ -60,8 +60,8 @@ public class GtfsTripsEntry
     }
 
     /// <summary>
-    /// Rewrites stop times in place as offsets. Later arrivals are measured from the first arrival
-    /// and later departures from the first departure. The first stop gets zero arrival and its
+    /// Rewrites stop times in place as offsets. Later arrivals and later departures are both
+    /// measured from the first arrival. The first stop gets zero arrival and its
     /// dwell as departure, so 08:00/08:02 becomes 00:00/00:02. Does nothing when the first stop
     /// lacks either time.
     /// </summary>
@@ -75,7 +75,6 @@ public class GtfsTripsEntry
         if (stopTimes.Count >= 2)
         {
             TimeSpan lastArrival = (TimeSpan)stopTimes[0].BaseArrivalTime!;
-            TimeSpan lastDeparture = (TimeSpan)stopTimes[0].BaseDepartureTime!;
 
             for (int i = 1; i < stopTimes.Count; i++)
             {
@@ -88,7 +87,7 @@ public class GtfsTripsEntry
 
                 if (stopTime.BaseDepartureTime != null)
                 {
-                    stopTime.BaseDepartureTime = ((TimeSpan)stopTime.BaseDepartureTime).Subtract(lastDeparture);
+                    stopTime.BaseDepartureTime = ((TimeSpan)stopTime.BaseDepartureTime).Subtract(lastArrival);
                 }
             }
         }
@@ -120,6 +119,7 @@ public class GtfsTripsEntry
             NoteFr = NoteFr,
             LastTripOfSchedule = LastTripOfSchedule,
             TripUpdates = TripUpdates.ToList(),
+            Vehicles = Vehicles.ToList(),
         };
 
         if (tripProperties == null)
@@ -172,19 +172,20 @@ public class GtfsTripsEntry
             {
                 DateTime start = day.Date.Add(frequency.StartTime);
                 DateTime end = day.Date.Add(frequency.EndTime);
-                // The update and vehicle are matched by a start time equal to the window start, so
-                // every run in the window shares them.
-                TripUpdate? tripUpdate = GetTripUpdateForDay(day)
-                    .Where(t => GtfsTimeConverter.ConvertFromString(t.Trip.StartTime) == frequency.StartTime)
-                    .FirstOrDefault();
-                VehiclePosition? vehicle = GetVehicleForDay(day)
-                    .Where(t => GtfsTimeConverter.ConvertFromString(t.Trip.StartTime) == frequency.StartTime)
-                    .FirstOrDefault();
+                // Each run's update and vehicle are matched by a start time equal to that run's
+                // start.
                 // The loop runs at least once, so a window whose end is not after its start still
                 // yields one run. HeadwaySecs must be set and above zero. 06:00–07:00 every 600 s
                 // gives runs from 06:00 through 06:50.
                 do
                 {
+                    TimeSpan runStart = start - day.Date;
+                    TripUpdate? tripUpdate = GetTripUpdateForDay(day)
+                        .Where(t => GtfsTimeConverter.ConvertFromString(t.Trip.StartTime) == runStart)
+                        .FirstOrDefault();
+                    VehiclePosition? vehicle = GetVehicleForDay(day)
+                        .Where(t => GtfsTimeConverter.ConvertFromString(t.Trip.StartTime) == runStart)
+                        .FirstOrDefault();
                     CalculateTimesForFrequency(ref list, start, tripUpdate, stopId, frequency, vehicle);
                     start = start.AddSeconds((int)frequency.HeadwaySecs!);
                 } while (start < end);
@@ -289,7 +290,7 @@ public class GtfsTripsEntry
                 if (stopTimeArrivalTime > stopTimeDepartureTime)
                 {
                     TimeSpan difference = stopTimeArrivalTime.Subtract(stopTimeDepartureTime);
-                    departureDelay = (int)difference.TotalSeconds;
+                    departureDelay += (int)difference.TotalSeconds;
                     stopTimeDepartureTime = start.Add((TimeSpan)stopTime.BaseDepartureTime!).Add(TimeSpan.FromSeconds(departureDelay));
                 }
 
