@@ -248,16 +248,15 @@ public class GtfsManager
 
     private bool ValidateTripRow(ShouldSkipRecordArgs args)
     {
-        // Valide qu'au moins 2 colonnes sont présentes : route_id (index 0) et service_id (index 1)
+        // Valide qu'au moins 2 colonnes sont présentes : route_id et service_id
         if (args.Row.Parser.Count < 2) return true;
 
         // Row peut contenir le header, on l'ignore
-        if (args.Row[0] == "route_id") return false;
+        if (args.Row.HeaderRecord == null) return false;
         // Returning true skips the row. Only trips whose service is active in the loaded range and
-        // whose route exists are kept. Column positions are fixed: route_id at index 0, service_id
-        // at index 1.
-        return !calendarEntries.ContainsKey(args.Row[1]) ||
-               !routesEntries.ContainsKey(args.Row[0]);
+        // whose route exists are kept. Columns are found by their header names.
+        return !calendarEntries.ContainsKey(args.Row.GetField("service_id")) ||
+               !routesEntries.ContainsKey(args.Row.GetField("route_id"));
     }
 
     private bool ValidateStopTimeRow(ShouldSkipRecordArgs args)
@@ -330,7 +329,7 @@ public class GtfsManager
             // 09:00 both serve stop X; only the 09:00 trip's stop time at X is marked.
             foreach (var t in g.OrderByDescending(t => t.StopTimes.First(s => s.BaseArrivalTime.HasValue).BaseArrivalTime!.Value))
             {
-                foreach (var s in t.StopTimes.OrderByDescending(s => s.BaseArrivalTime!.Value))
+                foreach (var s in t.StopTimes.OrderByDescending(s => s.BaseArrivalTime))
                 {
                     if (!stops.Contains(s.StopId))
                     {
@@ -1002,7 +1001,8 @@ public class GtfsManager
                         }
                     }
 
-                    return matchingTrip;
+                    if (matchingTrip != null)
+                        return matchingTrip;
                 }
                 catch (Exception e)
                 {
