@@ -55,8 +55,7 @@ namespace Calvora.EvtaVel.Data
                 }
 
                 dictionary = new ConcurrentDictionary<string, DateTimeOffset>();
-                _DataProvidersLastKnownLastUpdateByUrl.TryAdd(Configuration.Id, dictionary);
-                return dictionary;
+                return _DataProvidersLastKnownLastUpdateByUrl.GetOrAdd(Configuration.Id, dictionary);
             }
         }
 
