@@ -14,6 +14,8 @@ namespace Calvora.EvtaVel.Data
 
         static bool _ListChecked = false;
 
+        static readonly object _DataProcessorTypesLock = new object();
+
         public abstract string ProcessString(string data);
 
         /// <summary>
@@ -27,7 +29,7 @@ namespace Calvora.EvtaVel.Data
                 return _DataProcessorTypes;
             }
 
-            lock (_DataProcessorTypes)
+            lock (_DataProcessorTypesLock)
             {
                 // Checked again inside the lock so only one thread performs the scan.
                 if (!_ListChecked)
