@@ -101,9 +101,9 @@ namespace Calvora.EvtaVel.Data
                     if (!playlistClipType.HasValue)
                         continue;
 
-                    // Every DataProviderInterfaceAttribute on a qualifying clip type contributes
-                    // its sub-type, whichever interface it names.
-                    foreach (var attribute in clipType.GetCustomAttributes(typeof(DataProviderInterfaceAttribute), false))
+                    // Only the DataProviderInterfaceAttribute entries on a qualifying clip type
+                    // that name this interface contribute their sub-type.
+                    foreach (var attribute in clipType.GetCustomAttributes(typeof(DataProviderInterfaceAttribute), false).Where(a => (a as DataProviderInterfaceAttribute)!.InterfaceType == clipInterface))
                     {
                         var dataProviderInterfaceAttribute = (attribute as DataProviderInterfaceAttribute)!;
                         // Pairs of the same clip type and sub-type are added only once, even if
