@@ -33,14 +33,15 @@ namespace Calvora.EvtaVel.Data.Directory
         {
             if (_DirectoryElementsTypes == null)
             {
-                _DirectoryElementsTypes = new List<Type>();
+                var types = new List<Type>();
                 foreach (var t in AppDomain.CurrentDomain
                                            .GetAssemblies()
                                            .Where(a => a.FullName.IndexOf("Calvora") != -1)
                                            .SelectMany(a => a.DefinedTypes))
                 {
-                    if (typeof(DirectoryEntry).IsAssignableFrom(t)) _DirectoryElementsTypes.Add(t);
+                    if (typeof(DirectoryEntry).IsAssignableFrom(t)) types.Add(t);
                 }
+                _DirectoryElementsTypes = types;
             }
             return _DirectoryElementsTypes;
         }
