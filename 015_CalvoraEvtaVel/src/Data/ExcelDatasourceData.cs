@@ -1,5 +1,6 @@
 using Calvora.EvtaVel.Data.External;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -24,7 +25,9 @@ namespace Calvora.EvtaVel.Data
 
         public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
         {
-            DataSet excelSet = JsonConvert.DeserializeObject<DataSet>((existingValue as string)!)!;
+            JObject json = JObject.Load(reader);
+            json.Remove("LastUpdate");
+            DataSet excelSet = json.ToObject<DataSet>(serializer)!;
             return new ExcelDatasourceData { ExcelSet = excelSet };
         }
 
@@ -48,7 +51,7 @@ namespace Calvora.EvtaVel.Data
         }
 
         /// <summary>
-        /// Only LastUpdate has an order: it sorts last. All other keys compare as equal.
+        /// LastUpdate sorts last. All other keys compare ordinally.
         /// </summary>
         private class Comparer : IComparer<string>
         {
@@ -58,7 +61,7 @@ namespace Calvora.EvtaVel.Data
                     return 1;
                 if (y == "LastUpdate")
                     return -1;
-                return 0;
+                return string.CompareOrdinal(x, y);
             }
         }
     }
