@@ -20,7 +20,7 @@ namespace Calvora.EvtaVel.Data
         /// </summary>
         public override bool ValidateUri(Uri uri)
         {
-            return (Path.HasExtension(uri.AbsoluteUri) && Extensions.Contains(Path.GetExtension(uri.AbsolutePath).ToLowerInvariant()));
+            return (Path.HasExtension(uri.AbsolutePath) && Extensions.Contains(Path.GetExtension(uri.AbsolutePath).ToLowerInvariant()));
         }
         #endregion
     }
