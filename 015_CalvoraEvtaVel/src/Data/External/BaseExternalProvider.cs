@@ -62,13 +62,18 @@ namespace Calvora.EvtaVel.Data.External
 
         /// <summary>
         /// Builds the cache file name from the scheme, the host, a 64-character uppercase hex
-        /// SHA-256 of the path and query, the raw request headers and an extension. A fragment does
+        /// SHA-256 of the path and query, the request headers with characters invalid in file names
+        /// replaced by underscores, and an extension. A fragment does
         /// not affect it.
         /// </summary>
         private static string _GetUniqueFileName(Uri uri, string requestHeaders = null, ExternalDataTypes? externalDataType = null)
         {
             var PathHashSb = new StringBuilder();
-            var uriPathHash = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(uri.PathAndQuery));
+            byte[] uriPathHash;
+            using (var sha256 = SHA256.Create())
+            {
+                uriPathHash = sha256.ComputeHash(Encoding.UTF8.GetBytes(uri.PathAndQuery));
+            }
             foreach (var b in uriPathHash)
             {
                 PathHashSb.Append(b.ToString("X2"));
@@ -104,7 +109,13 @@ namespace Calvora.EvtaVel.Data.External
                 }
             }
 
-            return $"{uri.Scheme}_{uri.Host}_{uriPathHashString}_{requestHeaders ?? string.Empty}_{extension}";
+            var headersPart = requestHeaders ?? string.Empty;
+            foreach (var c in Path.GetInvalidFileNameChars())
+            {
+                headersPart = headersPart.Replace(c, '_');
+            }
+
+            return $"{uri.Scheme}_{uri.Host}_{uriPathHashString}_{headersPart}_{extension}";
         }
     }
 }
