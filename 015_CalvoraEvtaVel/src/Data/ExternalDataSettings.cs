@@ -82,7 +82,7 @@ public class ExternalDataSettings : BaseEntity
 	/// </summary>
 	public string GetUniqueIdentifier(TemplateDataSourceLink templateDataSourceLink = null) 
 	{
-		var id = $"{DataType}_{LinkedFileId}_{NAOption}_{DataNafile}_{RequestHeaders}_{Url}__{(CustomI1 == null ? "" : CustomI1.ToString())}_{CustomS1}_{CustomS2}_{EmptyListHandling}_{RelatedUriMatcher}_{RelatedUriMatcherParameter}_{DataProcessor}_{DataProcessorParameter}";
+		var id = $"{DataType}_{LinkedFileId}_{NAOption}_{DataNafileId}_{RequestHeaders}_{Url}__{(CustomI1 == null ? "" : CustomI1.ToString())}_{CustomS1}_{CustomS2}_{EmptyListHandling}_{RelatedUriMatcher}_{RelatedUriMatcherParameter}_{DataProcessor}_{DataProcessorParameter}";
 		// Excel sources append their Id, so identical settings bound to different Excel sources
 		// get different keys.
 		if (templateDataSourceLink?.DataSource is TemplateExcelDataSource) 
