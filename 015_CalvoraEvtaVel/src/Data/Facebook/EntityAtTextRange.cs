@@ -13,6 +13,7 @@ namespace Calvora.EvtaVel.Data.Facebook
         /// The @ escape makes the JSON key "object".
         /// </summary>
         public Profile @object { get; set; }
+        [JsonProperty]
         uint offset { get; set; }
         public ObjectType type { get; set; }
     }
