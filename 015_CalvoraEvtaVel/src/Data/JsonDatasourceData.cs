@@ -1,5 +1,6 @@
 using Calvora.EvtaVel.Data.External;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Calvora.EvtaVel.Data;
 
@@ -42,7 +43,11 @@ public class JsonStringToJsonSerializer : JsonConverter
 
 	public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 	{
-		return existingValue as string;
+		if (reader.TokenType == JsonToken.Null)
+			return null;
+		var data = existingValue as JsonDatasourceData ?? new JsonDatasourceData();
+		data.JsonString = JToken.Load(reader).ToString(Formatting.None);
+		return data;
 	}
 
 	/// <summary>
