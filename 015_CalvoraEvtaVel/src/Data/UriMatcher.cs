@@ -13,6 +13,7 @@ namespace Calvora.EvtaVel.Data
         #region Members
         private static List<Type> _UriMatcherTypes = new List<Type>();
         private static bool _ListChecked = false;
+        private static readonly object _UriMatcherTypesLock = new object();
         #endregion
 
         #region Properties
@@ -32,7 +33,7 @@ namespace Calvora.EvtaVel.Data
         {
             if (!_ListChecked)
             {
-                lock (_UriMatcherTypes)
+                lock (_UriMatcherTypesLock)
                 {
                     if (!_ListChecked)
                     {
