@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.Data
         {
             if (obj == null)
                 return 0;
-            return obj.GetHashCode();
+            return obj.GetType().GetHashCode();
         }
         #endregion
     }
