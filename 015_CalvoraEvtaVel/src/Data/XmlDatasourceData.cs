@@ -53,7 +53,8 @@ public class XmlToJsonSerializer : JsonConverter
 
 	public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 	{
-		XmlDocument doc = JsonConvert.DeserializeXmlNode(existingValue as string, null);
+		var token = Newtonsoft.Json.Linq.JToken.ReadFrom(reader);
+		XmlDocument doc = JsonConvert.DeserializeXmlNode(token.ToString(Newtonsoft.Json.Formatting.None), null);
         return new XmlDatasourceData() { XmlDocument = doc };
     }
 
