@@ -32,14 +32,15 @@ public abstract class DisplayConfigBase : BaseEntity, IBaseEntityWithDates
     {
         if (_DisplayTypes == null)
         {
-            _DisplayTypes = new List<Type>();
+            List<Type> types = new List<Type>();
             foreach (TypeInfo t in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.FullName.IndexOf("Calvora") != -1).SelectMany(a => a.DefinedTypes))
             {
                 if (typeof(DisplayConfigBase).IsAssignableFrom(t))
                 {
-                    _DisplayTypes.Add(t);
+                    types.Add(t);
                 }
             }
+            _DisplayTypes = types;
         }
 
         return _DisplayTypes;
