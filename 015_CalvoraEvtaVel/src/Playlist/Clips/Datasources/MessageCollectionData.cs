@@ -77,7 +77,7 @@ namespace Calvora.EvtaVel.Playlist.Clips.Datasources
         /// Ids are sorted, so messages 9 and 3 give "3,9". Edits that keep the same ids do not
         /// change this value.
         /// </summary>
-        public override string DataIdentifier => String.Join(",", this.MessageList?._Message.OrderBy(m => m.Id).Select(m => m.Id));
+        public override string DataIdentifier => String.Join(",", this.MessageList?._Message.OrderBy(m => m.Id).Select(m => m.Id) ?? Enumerable.Empty<long>());
     }
 
     public class MessageListItem
