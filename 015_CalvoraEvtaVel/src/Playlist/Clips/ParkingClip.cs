@@ -28,9 +28,9 @@ namespace Calvora.EvtaVel.Playlist.Clips
         public ParkingClip() : base(PlaylistClipType.Parking) { }
 
 		/// <summary>
-		/// Id of the first link row; 0 when no parkings are linked.
+		/// Parking id of the first link row; 0 when no parkings are linked.
 		/// </summary>
-		public long ParkingId => ParkingClipParkings.FirstOrDefault()?.Id ?? 0;
+		public long ParkingId => ParkingClipParkings.FirstOrDefault()?.ParkingId ?? 0;
 
 		[StringLength(255)]
         public string ExternalParkingId { get; set; }
