@@ -62,6 +62,10 @@ namespace Calvora.EvtaVel.Products.Player
         /// </summary>
         public long GetRamUsageInPercent()
         {
+            if (TotalRam == 0)
+            {
+                return 0;
+            }
             return (long)Math.Round((TotalRam - FreeRam) / TotalRam * 100);
         }
 
@@ -177,12 +181,12 @@ namespace Calvora.EvtaVel.Products.Player
                 case EvtaVel.Products.Player.WirelessConnectionType.Cell3G_UTRAN_HSDPA:
                 case EvtaVel.Products.Player.WirelessConnectionType.Cell3G_UTRAN_HSUPA:
                 case EvtaVel.Products.Player.WirelessConnectionType.Cell3G_UTRAN_HSDPA_HSUPA:
-                    // Math.Min on the enum's integer values picks the worse rating, as long as
-                    // WirelessSignalQuality keeps worse values numerically lower.
-                    return (WirelessSignalQuality)Math.Min((int)GetSignalQuality3GRscp(), (int)GetSignalQuality3GEcno());
+                    // Min picks the worse rating, as long as WirelessSignalQuality keeps worse
+                    // values numerically lower. Ratings of missing readings (Unknown) are skipped.
+                    return new[] { GetSignalQuality3GRscp(), GetSignalQuality3GEcno() }.Where(q => q != WirelessSignalQuality.Unknown).DefaultIfEmpty().Min();
                 case EvtaVel.Products.Player.WirelessConnectionType.Cell4G_EUTRAN:
                     // Example: ratings of Great, Good and Poor give Poor.
-                    return (WirelessSignalQuality)Math.Min(Math.Min((int)GetSignalQuality4GRsrp(), (int)GetSignalQuality4GRsrq()), (int)GetSignalQuality4GSnr());
+                    return new[] { GetSignalQuality4GRsrp(), GetSignalQuality4GRsrq(), GetSignalQuality4GSnr() }.Where(q => q != WirelessSignalQuality.Unknown).DefaultIfEmpty().Min();
                 case EvtaVel.Products.Player.WirelessConnectionType.WiFi:
                 case EvtaVel.Products.Player.WirelessConnectionType.WiFi2:
                 case EvtaVel.Products.Player.WirelessConnectionType.WiFi3:
@@ -270,7 +274,11 @@ namespace Calvora.EvtaVel.Products.Player
             var moderate = -94;
             var poor = -104;
 
-            if (WirelessRsrpOrRscp < poor)
+            if (WirelessRsrpOrRscp == null)
+            {
+                return WirelessSignalQuality.Unknown;
+            }
+            else if (WirelessRsrpOrRscp < poor)
             {
                 return WirelessSignalQuality.Poor;
             }
@@ -297,7 +305,11 @@ namespace Calvora.EvtaVel.Products.Player
             var moderate = -6;
             var poor = -14;
 
-            if (WirelessRsrqOrEcNo < poor)
+            if (WirelessRsrqOrEcNo == null)
+            {
+                return WirelessSignalQuality.Unknown;
+            }
+            else if (WirelessRsrqOrEcNo < poor)
             {
                 return WirelessSignalQuality.Poor;
             }
@@ -325,7 +337,11 @@ namespace Calvora.EvtaVel.Products.Player
             var moderate = -108;
             var poor = -118;
 
-            if (WirelessRsrpOrRscp < poor)
+            if (WirelessRsrpOrRscp == null)
+            {
+                return WirelessSignalQuality.Unknown;
+            }
+            else if (WirelessRsrpOrRscp < poor)
             {
                 return WirelessSignalQuality.Poor;
             }
@@ -349,7 +365,11 @@ namespace Calvora.EvtaVel.Products.Player
             var moderate = -14;
             var poor = -17;
 
-            if (WirelessRsrqOrEcNo < poor)
+            if (WirelessRsrqOrEcNo == null)
+            {
+                return WirelessSignalQuality.Unknown;
+            }
+            else if (WirelessRsrqOrEcNo < poor)
             {
                 return WirelessSignalQuality.Poor;
             }
@@ -377,7 +397,11 @@ namespace Calvora.EvtaVel.Products.Player
             var moderate = 5;
             var poor = 1;
 
-            if (WirelessSnr < poor)
+            if (WirelessSnr == null)
+            {
+                return WirelessSignalQuality.Unknown;
+            }
+            else if (WirelessSnr < poor)
             {
                 return WirelessSignalQuality.Poor;
             }
@@ -405,7 +429,11 @@ namespace Calvora.EvtaVel.Products.Player
             var moderate = -80;
             var good = -65;
 
-            if (WirelessRsrpOrRscp < poor)
+            if (WirelessRsrpOrRscp == null)
+            {
+                return WirelessSignalQuality.Unknown;
+            }
+            else if (WirelessRsrpOrRscp < poor)
             {
                 return WirelessSignalQuality.Poor;
             }
@@ -429,7 +457,11 @@ namespace Calvora.EvtaVel.Products.Player
             var moderate = -7;
             var good = 6;
 
-            if (WirelessRsrqOrEcNo < poor)
+            if (WirelessRsrqOrEcNo == null)
+            {
+                return WirelessSignalQuality.Unknown;
+            }
+            else if (WirelessRsrqOrEcNo < poor)
             {
                 return WirelessSignalQuality.Poor;
             }
@@ -453,7 +485,11 @@ namespace Calvora.EvtaVel.Products.Player
             var moderate = 15;
             var good = 30;
 
-            if (WirelessSnr < poor)
+            if (WirelessSnr == null)
+            {
+                return WirelessSignalQuality.Unknown;
+            }
+            else if (WirelessSnr < poor)
             {
                 return WirelessSignalQuality.Poor;
             }
