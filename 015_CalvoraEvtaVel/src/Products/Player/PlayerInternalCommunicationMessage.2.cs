@@ -45,14 +45,15 @@ namespace Calvora.EvtaVel.Products.Player
         {
             if (types == null)
             {
-                types = new List<Type>();
+                var list = new List<Type>();
                 foreach (var type in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.FullName.IndexOf("Calvora") != -1).SelectMany(s => s.DefinedTypes))
                 {
                     if (typeof(PlayerInternalCommunicationMessage).IsAssignableFrom(type))
                     {
-                        types.Add(type);
+                        list.Add(type);
                     }
                 }
+                Volatile.Write(ref types, list);
             }
             return types;
         }
