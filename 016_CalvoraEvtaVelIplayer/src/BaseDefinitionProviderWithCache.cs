@@ -248,9 +248,17 @@ namespace Calvora.EvtaVel.Iplayer
             try
             {
                 var cache = await GetDisplayFromCacheAsync(displayId).ConfigureAwait(false);
-                cache.PlayerData.BeginTransaction();
-                await UpdatePlayerDataAsync(cache.DisplayDefinition, cache.PlayerData, filePath, false).ConfigureAwait(false);
-                return cache.PlayerData.EndTransaction();
+                try
+                {
+                    cache.PlayerData.BeginTransaction();
+                    await UpdatePlayerDataAsync(cache.DisplayDefinition, cache.PlayerData, filePath, false).ConfigureAwait(false);
+                    return cache.PlayerData.EndTransaction();
+                }
+                catch (Exception)
+                {
+                    cache.PlayerData.EndTransaction();
+                    throw;
+                }
             }
             finally
             {
