@@ -87,9 +87,9 @@ namespace Calvora.EvtaVel.Iplayer
         {
             lock (DataWrapper)
             {
-                // Only entries that already hold data can match here. Entries with null Data, such
-                // as live sources, are never returned.
-                return DataWrapper.FirstOrDefault(d => d.DataSourceKey == key && d.Data != null && d.Data.UniqueIdentifier == uniqueIdentifier);
+                // Entries that hold data match on the data's identifier; entries with null Data
+                // match on their stored identifier. Live sources are never returned.
+                return DataWrapper.FirstOrDefault(d => d.DataSourceKey == key && d.Type != DatasourceProviderType.Live && (d.Data != null ? d.Data.UniqueIdentifier : d.UniqueIdentifier) == uniqueIdentifier);
             }
         }
 
@@ -403,11 +403,14 @@ namespace Calvora.EvtaVel.Iplayer
         {
             // Only DataWrapper is copied into a fresh instance. DataProviders is therefore written
             // as an empty list, and TrackingChanges is written as false.
-            var newPlayerData = new PlayerData();
-            newPlayerData.DataWrapper = DataWrapper.ToList();
+            lock (DataWrapper)
+            {
+                var newPlayerData = new PlayerData();
+                newPlayerData.DataWrapper = DataWrapper.ToList();
 
-            var ser = new JsonSerializer();
-            ser.Serialize(textWriter, newPlayerData);
+                var ser = new JsonSerializer();
+                ser.Serialize(textWriter, newPlayerData);
+            }
         }
 
         public void RemoveEmpty(List<Clip> specialClips, List<TemplateComponentConfiguration> specialComponents, List<UrgentMessageConfig> urgentMessage)
