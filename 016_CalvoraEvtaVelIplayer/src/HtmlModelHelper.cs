@@ -27,7 +27,7 @@ namespace Calvora.EvtaVel.Iplayer
                         // The path replaces "styles/Kendo/" verbatim, so it needs its own trailing
                         // slash. For example, "lib/k/" gives href="lib/k/kendo.common.min.css".
                         modelHtml = modelHtml.Insert(index, link.Replace(@"styles/Kendo/", KendoCssFilePath));
-                        index = modelHtml.IndexOf(link, index, StringComparison.InvariantCultureIgnoreCase);
+                        index = modelHtml.IndexOf(link, index + link.Replace(@"styles/Kendo/", KendoCssFilePath).Length, StringComparison.InvariantCultureIgnoreCase);
                     }
 
                 }
@@ -45,7 +45,7 @@ namespace Calvora.EvtaVel.Iplayer
                     {
                         modelHtml = modelHtml.Remove(index, link.Length);
                         modelHtml = modelHtml.Insert(index, link.Replace(@"js/Kendo/", kendoScriptFilePath));
-                        index = modelHtml.IndexOf(link, index, StringComparison.InvariantCultureIgnoreCase);
+                        index = modelHtml.IndexOf(link, index + link.Replace(@"js/Kendo/", kendoScriptFilePath).Length, StringComparison.InvariantCultureIgnoreCase);
                     }
                 }
             }
