@@ -453,7 +453,7 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
             {
                 pageComponents = pageXmlDico[key] as List<object>;
             }
-            foreach (Dictionary<string, object> pageCompDic in pageComponents)
+            foreach (Dictionary<string, object> pageCompDic in pageComponents.ToList())
             {
                 foreach (Components.TemplateComponentConfiguration templateComp in templateLink.Components)
                 {
