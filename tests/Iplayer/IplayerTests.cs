@@ -83,5 +83,17 @@ namespace Program.Tests.Iplayer
             var canvas = (Dictionary<string, object>)objects.Single(o => (string)((Dictionary<string, object>)o)["Type"] == "canvas");
             Assert.Equal("DrawRect", canvas["DrawType"]);
         }
+
+        [Fact]
+        public void Component_with_a_load_condition_and_a_show_condition_converts_with_both()
+        {
+            var xml = "<?xml version=\"1.0\"?><objects><canvas><id>box</id><graphics><drawRect /></graphics>"
+                + "<conditions><type>loadCondition</type></conditions><conditions><type>showCondition</type></conditions></canvas></objects>";
+            var data = new DataInfo();
+
+            var canvas = (Dictionary<string, object>)XmlToJsonDefinitionConverter.Converter(XmlToJsonDefinitionConverter.InitialConvert(xml), ref data).Single();
+
+            Assert.Equal(2, ((List<object>)((List<object>)canvas["Condition"])[0]).Count);
+        }
     }
 }

@@ -1075,7 +1075,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
                                 indexOfAttributeString = tempFont.IndexOf('"', tempFont.IndexOf("style", 0));
                                 indexOfLast = tempFont.IndexOf('"', indexOfAttributeString + 1);
 
-                                newSpan += tempFont.Substring(indexOfAttributeString + 1, indexOfLast - indexOfAttributeString) + " ";
+                                newSpan += tempFont.Substring(indexOfAttributeString + 1, indexOfLast - indexOfAttributeString - 1) + " ";
                                 tempFont = tempFont.Remove(tempFont.IndexOf("style", 0), indexOfLast - tempFont.IndexOf("style", 0) + 1);
                             }
 
@@ -1641,7 +1641,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
             {
                 dateFormat = new DateFormat();
 #pragma warning disable CS8602 // Dereference of a possibly null reference.
-                string tempDateFormat = xmlDictionnary.ContainsKey("DateFormat").ToString();
+                string tempDateFormat = xmlDictionnary["DateFormat"].ToString();
 #pragma warning restore CS8602 // Dereference of a possibly null reference.
                 if (tempDateFormat.Contains(":"))
                 {
@@ -1653,7 +1653,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
             {
                 numberFormat = new NumberFormat();
 #pragma warning disable CS8602 // Dereference of a possibly null reference.
-                string tempDateFormat = xmlDictionnary.ContainsKey("DateFormat").ToString();
+                string tempDateFormat = xmlDictionnary["CurrencyFormat"].ToString();
 #pragma warning restore CS8602 // Dereference of a possibly null reference.
                 if (tempDateFormat.Contains(":"))
                 {
@@ -1666,7 +1666,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
             {
                 numberFormat = new NumberFormat();
 #pragma warning disable CS8602 // Dereference of a possibly null reference.
-                string tempDateFormat = xmlDictionnary.ContainsKey("DateFormat").ToString();
+                string tempDateFormat = xmlDictionnary["NumberFormat"].ToString();
 #pragma warning restore CS8602 // Dereference of a possibly null reference.
                 if (tempDateFormat.Contains(":"))
                 {
@@ -1679,7 +1679,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
             {
                 textFormatting = new TextFormatting();
 #pragma warning disable CS8602 // Dereference of a possibly null reference.
-                string tempDateFormat = xmlDictionnary.ContainsKey("DateFormat").ToString();
+                string tempDateFormat = xmlDictionnary["TextFormat"].ToString();
 #pragma warning restore CS8602 // Dereference of a possibly null reference.
                 if (tempDateFormat.Contains(":"))
                 {
@@ -1865,7 +1865,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
                     string tempDataSource = "";
                     for (int splitIndex = 0; splitIndex < (qtyColon - 1); splitIndex++)
                     {
-                        tempDataSource += (xmlDictionnary["Source"] as string).Split(':')[splitIndex];
+                        tempDataSource += (splitIndex > 0 ? ":" : "") + (xmlDictionnary["Source"] as string).Split(':')[splitIndex];
                     }
                     if (result.ContainsKey("DataSource"))
                     {
@@ -2109,9 +2109,9 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
             if (tempObject.GetType().Equals(typeof(List<object>)))
             {
                 int index = 0;
-                // Each kind keeps its own counter, which is the position of its next and-group
-                // under its own result keys. loadCondition entries fill Condition, childLoad
-                // entries fill ChildConditions, and entries of other types also fill Condition.
+                // index is the position of the next and-group under Condition, shared by
+                // loadCondition entries and entries of other types. indexLoad does the same for
+                // childLoad entries under ChildConditions. indexOther counts other-type entries.
                 int indexLoad = 0;
                 int indexOther = 0;
 
@@ -2136,7 +2136,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
                             InnerConditionTransform(ref result, conditionKey, changeKey, tempValue, index);
                             // Only the first entry of a kind adds the [key, true] pair to Change,
                             // so the pair appears once however many entries there are.
-                            if (index == 0)
+                            if (index == indexOther)
                             {
                                 (((result[changeKey] as List<object>)[0] as List<object>)).Add(new List<object> { globalLoadKey, true });
                             }
@@ -2166,7 +2166,8 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
                         default:
                             conditionKey = "Condition";
                             changeKey = "Change";
-                            InnerConditionTransform(ref result, conditionKey, changeKey, tempValue, indexOther);
+                            InnerConditionTransform(ref result, conditionKey, changeKey, tempValue, index);
+                            index++;
                             indexOther++;
                             break;
                     }
