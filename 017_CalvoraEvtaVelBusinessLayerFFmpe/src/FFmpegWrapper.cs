@@ -44,6 +44,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
         private static string FFmpegPath => _localBinDirectory == null ? BIN_NAME : Path.Combine(_localBinDirectory ?? "", $"{BIN_NAME}{(RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? ".exe" : "")}");
         private static string FFprobePath => _localBinDirectory == null ? BIN_FFPROBE_NAME : Path.Combine(_localBinDirectory ?? "", $"{BIN_FFPROBE_NAME}{(RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? ".exe" : "")}");
         private static Task? downloadTask;
+        private static readonly object downloadLock = new object();
 
         public static async Task DownloadBinaryAsync(HttpClient httpClient)
         {
@@ -55,6 +56,9 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
 
         private static async Task DownloadWindowsBinaryAsync(HttpClient httpClient)
         {
+            Task task;
+            lock (downloadLock)
+            {
             if (downloadTask == null)
             {
                 downloadTask = Task.Run(async () =>
@@ -109,13 +113,15 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
                     }
                 });
             }
+            task = downloadTask;
+            }
             try
             {
-                await downloadTask.ConfigureAwait(false);
+                await task.ConfigureAwait(false);
             }
             finally
             {
-                downloadTask = null;
+                Interlocked.CompareExchange(ref downloadTask, null, task);
             }
         }
 
@@ -123,7 +129,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
         {
             if (downloadTask != null)
             {
-                await downloadTask.ConfigureAwait(false);
+                await (downloadTask ?? Task.CompletedTask).ConfigureAwait(false);
             }
             var stream = new MemoryStream();
             try
@@ -159,7 +165,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
         {
             if (downloadTask != null)
             {
-                await downloadTask.ConfigureAwait(false);
+                await (downloadTask ?? Task.CompletedTask).ConfigureAwait(false);
             }
             var result = await Cli.Wrap(FFprobePath)
                     .WithArguments(a =>
@@ -176,7 +182,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
         {
             if (downloadTask != null)
             {
-                await downloadTask.ConfigureAwait(false);
+                await (downloadTask ?? Task.CompletedTask).ConfigureAwait(false);
             }
 
             string? format = null;
@@ -220,7 +226,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
         {
             if (downloadTask != null)
             {
-                await downloadTask.ConfigureAwait(false);
+                await (downloadTask ?? Task.CompletedTask).ConfigureAwait(false);
             }
 
             await Cli.Wrap(FFmpegPath)
@@ -330,7 +336,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
         {
             if (downloadTask != null)
             {
-                await downloadTask.ConfigureAwait(false);
+                await (downloadTask ?? Task.CompletedTask).ConfigureAwait(false);
             }
 
             var result = await Cli.Wrap(FFmpegPath)
