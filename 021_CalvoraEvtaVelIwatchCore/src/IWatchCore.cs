@@ -476,6 +476,10 @@ namespace Calvora.EvtaVel.Iwatch.Core
                     continue;
                 }
 
+                bool reschedule = watchCommand == null
+                                  || watchCommand.StartDate != command.StartDate
+                                  || watchCommand.Recurrence != command.Recurrence;
+
                 if (watchCommand != null)
                 {
                     // Fields are updated in place, so the instance held in CommandsList and handed
@@ -493,9 +497,7 @@ namespace Calvora.EvtaVel.Iwatch.Core
                     CommandsList.Add(command);
                 }
 
-                if ((watchCommand != null
-                     && (watchCommand.StartDate != command.StartDate || watchCommand.Recurrence != command.Recurrence))
-                    || watchCommand == null)
+                if (reschedule)
                 {
                     _IwatchScheduler.Register(watchCommand ?? command);
                 }
