@@ -41,14 +41,21 @@ internal class IwatchPluginsManager : IIwatchPluginsManager
             try
             {
 
-                // Only public, non-abstract types are taken; any exception silently skips the rest
-                // of that assembly.
+                // Only public, non-abstract types are taken; a type that fails to load is logged and
+                // skipped, and an exception while listing types silently skips that assembly.
                 var types = assembly.ExportedTypes
                     .Where(t => typeof(IWatchPlugin).IsAssignableFrom(t) && !t.IsAbstract);
 
                 foreach (Type type in types)
                 {
-                    LoadPlugin(type, type.AssemblyQualifiedName);
+                    try
+                    {
+                        LoadPlugin(type, type.AssemblyQualifiedName);
+                    }
+                    catch (Exception ex)
+                    {
+                        logger.LogError(ex, "Failed to load plugin {Type}", type.AssemblyQualifiedName);
+                    }
                 }
             }
             catch (Exception)
@@ -110,7 +117,7 @@ internal class IwatchPluginsManager : IIwatchPluginsManager
     {
         logger.LogDebug("{Name} loaded from {Source}", type.Name, source);
         // Needs a public parameterless constructor; a throw here abandons the remaining types of
-        // the same assembly.
+        // an assembly loaded from the plugins folder.
         IWatchPlugin.RegisterPlugin(Activator.CreateInstance(type) as IWatchPlugin);
     }
 
