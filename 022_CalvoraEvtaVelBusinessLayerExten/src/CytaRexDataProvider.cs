@@ -245,7 +245,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
             return StoStopRegex.IsMatch(stop) || stop.StartsWith(STO_PREFIX);
         }
 
-        private static readonly Regex OctStopRegex = new Regex(@"^[a-zA-z]{2}\d{3}$");
+        private static readonly Regex OctStopRegex = new Regex(@"^[a-zA-Z]{2}\d{3}$");
         private bool IsOctStop(string stop)
         {
             return OctStopRegex.IsMatch(stop);
@@ -450,7 +450,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
                         var requestMessage = new HttpRequestMessage(HttpMethod.Get, url) { Version = new Version(2, 0) };
                         // Expiry of this token surfaces as TaskCanceledException, which the catch
                         // below turns into the request pause.
-                        System.Threading.CancellationTokenSource timeOut = new System.Threading.CancellationTokenSource();
+                        using System.Threading.CancellationTokenSource timeOut = new System.Threading.CancellationTokenSource();
                         timeOut.CancelAfter(TimeSpan.FromSeconds(this.ApiTimeout));
                         response = await this.httpClient.SendAsync(requestMessage, timeOut.Token).ConfigureAwait(false);
 
@@ -781,6 +781,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
                         catch (Exception e)
                         {
                             this.logger.Log(LogLevel.Error, e, "Failed to load scheduled data");
+                            return await this.cachingStore.GetObjectAsync<HastusManager>(this.HASTUS_TRIPS_KEY).ConfigureAwait(false);
                         }
                     }
                     // Held in memory for 15 minutes; after that the next call finds nothing cached
