@@ -245,15 +245,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
 
                         // HttpClient may still fall back to a lower version under its default
                         // version policy.
-                        var request = new HttpRequestMessage(HttpMethod.Get, requestUri)
+                        using (var request = new HttpRequestMessage(HttpMethod.Get, requestUri)
                         {
                             Version = new Version(2, 0)
-                        };
+                        })
+                        using (var cancellationTokenSource = new CancellationTokenSource())
+                        {
+                            cancellationTokenSource.CancelAfter(TimeSpan.FromSeconds(ApiTimeout));
 
-                        var cancellationTokenSource = new CancellationTokenSource();
-                        cancellationTokenSource.CancelAfter(TimeSpan.FromSeconds(ApiTimeout));
-
-                        response = await httpClient.SendAsync(request, cancellationTokenSource.Token).ConfigureAwait(false);
+                            response = await httpClient.SendAsync(request, cancellationTokenSource.Token).ConfigureAwait(false);
+                        }
                         // This is cleared as soon as any response arrives, before the status
                         // check, so an error status still ends the back-off.
                         lastApiTimeout = null;
