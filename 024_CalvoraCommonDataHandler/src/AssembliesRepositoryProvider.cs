@@ -40,7 +40,7 @@ namespace Calvora.Common.DataHandler
             if (repository == null && type.GetInterfaces().Length > 0)
             {
                 repository = Resolve(type.GetInterfaces().First(i =>
-                    i.GetGenericTypeDefinition() == typeof(IRepository<>)));
+                    i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IRepository<>)));
             }
 
             if (repository != null)
