@@ -626,6 +626,9 @@ namespace Calvora.Common.DataHandler
                         OnProgress?.Invoke(this, new OnProgressEventArgs());
                     }
 
+                    if (list == null)
+                        return deletedList;
+
                     // The loop works on a snapshot because replacing elements changes the list.
                     // Each element is swapped for the cached instance with the same key, so the
                     // graph shares one object per type and identifier.

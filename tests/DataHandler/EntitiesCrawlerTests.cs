@@ -129,5 +129,15 @@ namespace Program.Tests.DataHandler
 
             Assert.Same(cached, branch.Agents.Single());
         }
+
+        [Fact]
+        public async Task LoadRelatedEntities_NullListOfBlockedType_IsSkipped()
+        {
+            var branch = new CrawlBranch { Id = 1, Agents = null };
+
+            await new EntitiesCrawler { MaxGlobalRetries = 0 }.LoadRelatedEntitiesAsync(branch, new CrawlRepositoryProvider(), blockedTypes: new List<Type> { typeof(CrawlAgent) });
+
+            Assert.Null(branch.Agents);
+        }
     }
 }
