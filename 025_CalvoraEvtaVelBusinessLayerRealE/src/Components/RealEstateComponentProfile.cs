@@ -68,9 +68,9 @@ public class RealEstateComponentProfile : Profile
                             ImmoDataFilterId = sf.Id,
                             EntityState = lin?.Id > 0
                                 ? EntityState.Unchanged
-                                : src.EntityState == EntityState.Unchanged
-                                    ? EntityState.Added
-                                    : EntityState.Deleted,
+                                : src.EntityState == EntityState.Deleted
+                                    ? EntityState.Deleted
+                                    : EntityState.Added,
                         };
                         // The filter entity takes the link's state, so a reused filter is saved as
                         // unchanged along with its link.
