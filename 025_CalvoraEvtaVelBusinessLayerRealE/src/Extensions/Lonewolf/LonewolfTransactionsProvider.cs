@@ -124,7 +124,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
             string filter = "$filter=CreatedTimestamp ge datetimeoffset'{0}' and Tiers/any(x:x/AgentCommissions/any(y:y/OfficeId eq '{1}'))";
             var getARequest = transactionsResource.GetTransactions(
                 string.Format(filter, request.LastTimeStamp
-                        .ToString(CultureInfo
+                        .ToString("o", CultureInfo
                             .InvariantCulture),
                     lwOfficeCode.Replace("'", "''")));
             ICollection<LwTransaction> transactionDatas;
@@ -229,6 +229,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
                             if (!hasListing)
                             {
                                 data.YTDTotals.ListingUnits++;
+                                hasListing = true;
                             }
 
                             // Volume adds the sell price times this commission's EndCount. A
@@ -236,11 +237,12 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
                             data.YTDTotals.ListingVolume += dataTransaction.SellPrice.Value * agentCommission.EndCount.Value;
                         }
 
-                        if (agentCommission.EndCode.ToLower() == "s" && !hasSale)
+                        if (agentCommission.EndCode.ToLower() == "s")
                         {
                             if (!hasSale)
                             {
                                 data.YTDTotals.SalesUnits++;
+                                hasSale = true;
                             }
 
                             data.YTDTotals.SalesVolume += dataTransaction.SellPrice.Value * agentCommission.EndCount.Value;
