@@ -152,7 +152,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Listings
                 .Concat(listings.Select(l => l.Agent4Code))
                 .Where(m => m != null)
                 .Distinct().ToList();
-            var validAgents = await context.Membres.Where(m => agents.Contains(m.Code) && m.Actif == 1 && (lastUpdate == null || m.DateUpdate >= lastUpdate)).ToListAsync();
+            var validAgents = await context.Membres.Where(m => agents.Contains(m.Code) && m.Actif == 1).ToListAsync();
 
             foreach (var listing in listings)
             {
