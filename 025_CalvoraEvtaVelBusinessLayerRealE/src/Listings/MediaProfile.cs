@@ -20,10 +20,14 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Listings
                 .ForMember(dest => dest.Sequence, opts => opts.MapFrom(src => src.Seq))
                 .ForMember(dest => dest.URL, opts => opts.MapFrom(src => src.Url));
 
-            // Both stamps use local time at mapping, so mapping onto a loaded entity also resets
-            // DateCreate. The navigation is ignored; only NoInscription links the listing.
+            // Both stamps use local time at mapping; DateCreate is only set when still unset, so a
+            // loaded entity keeps it. The navigation is ignored; only NoInscription links the listing.
             CreateMap<Calvora.RealEstate.Listings.ListingMedia, Calvora.DAL.RealEstate.Entities.ListingMedia>()
-                .ForMember(dest => dest.DateCreate, opts => opts.MapFrom(src => DateTime.Now))
+                .ForMember(dest => dest.DateCreate, opts =>
+                {
+                    opts.Condition((src, dest) => dest.DateCreate == default(DateTime));
+                    opts.MapFrom(src => DateTime.Now);
+                })
                 .ForMember(dest => dest.DateUpdate, opts => opts.MapFrom(src => DateTime.Now))
                 .ForMember(dest => dest.Id, opts => opts.MapFrom(src => src.Id))
                 .ForMember(dest => dest.MediaType, opts => opts.MapFrom(src => (byte)src.MediaType))
