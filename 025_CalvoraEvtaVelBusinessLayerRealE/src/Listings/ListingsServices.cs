@@ -174,9 +174,8 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Listings
         }
 
         /// <summary>
-        /// Offices are also filtered by their own DateUpdate, so with lastUpdate set, listings
-        /// under offices unchanged since then are not returned, even if the listings themselves
-        /// changed. Expired listings are always excluded here.
+        /// With lastUpdate set, only offices whose own DateUpdate is on or after it, or that hold a
+        /// listing updated since then, are visited. Expired listings are always excluded here.
         /// </summary>
         internal async Task<List<Listing>> _GetInscriptionByFirmAsync(string firmId, DateTime? lastUpdate = null, bool activeOnly = true)
         {
@@ -186,7 +185,8 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Listings
 
             if (lastUpdate != null)
             {
-                query = query.Where(i => i.DateUpdate >= lastUpdate);
+                query = query.Where(i => i.DateUpdate >= lastUpdate
+                    || _context.Inscriptions.Any(l => l.BureauInscripteur1 == i.Code && l.DateUpdate >= lastUpdate));
             }
 
             var offices = await query.Select(b => b.Code).ToListAsync();

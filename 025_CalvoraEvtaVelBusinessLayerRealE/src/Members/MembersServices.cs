@@ -222,9 +222,10 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Members
 
             if (lastUpdate.HasValue)
             {
-                // Only offices whose own DateUpdate is on or after lastUpdate are visited. Members
-                // of unchanged offices are left out even if the members themselves changed.
-                officesQuery = officesQuery.Where(b => b.DateUpdate >= lastUpdate);
+                // Only offices whose own DateUpdate is on or after lastUpdate, or that hold a member
+                // returned for lastUpdate, are visited.
+                officesQuery = officesQuery.Where(b => b.DateUpdate >= lastUpdate
+                    || _context.Membres.Any(m => m.BurCode == b.Code && (m.DateUpdate >= lastUpdate || m.AlwaysShow == 1)));
             }
 
             var officeIds = await officesQuery
