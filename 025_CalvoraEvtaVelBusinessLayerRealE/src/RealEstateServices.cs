@@ -163,13 +163,24 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
 
         public async Task<RealEstateGroupData> GetGroupDataByGroupesId(long groupId, bool updatedOnly = true, bool activeOnly = true, bool isPreview = false)
         {
-            // The flags are written into the injected settings object, not a copy, so once a
-            // preview call sets them they stay set for every later call that reads the same
-            // instance. Preview only changes anything when settings were supplied.
+            // The flags are written into the injected settings object, not a copy, and are put
+            // back to their previous values once the preview call completes. Preview only changes
+            // anything when settings were supplied.
             if (realEstateSettings != null & isPreview)
             {
+                var previousIncludeLatest = realEstateSettings.IncludeLatestListingsWithAgents;
+                var previousUseUrl = realEstateSettings.UseUrlAsPicturePath;
                 realEstateSettings.IncludeLatestListingsWithAgents = true;
                 realEstateSettings.UseUrlAsPicturePath = true;
+                try
+                {
+                    return await _GetGroupDataByGroupesId(groupId, updatedOnly, activeOnly);
+                }
+                finally
+                {
+                    realEstateSettings.IncludeLatestListingsWithAgents = previousIncludeLatest;
+                    realEstateSettings.UseUrlAsPicturePath = previousUseUrl;
+                }
             }
 
             return await _GetGroupDataByGroupesId(groupId, updatedOnly, activeOnly);
@@ -416,12 +427,12 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
 
         internal async Task<RealEstateGroupData> _GetFirmDataAsync(string firmId, DateTime? lastUpdate = null, bool activeOnly = true)
         {
-            // Listings are fetched with no date filter and with true in the slot the group path
-            // fills with activeOnly, regardless of the arguments. Firms and Offices are not set.
+            // Listings are fetched with the same date and active filters as members. Firms and
+            // Offices are not set.
             RealEstateGroupData firmData = new RealEstateGroupData
             {
                 Members = await _memberServices._GetMemberByFirmAsync(firmId, lastUpdate, activeOnly),
-                Listings = await _listingsServices._GetInscriptionByFirmAsync(firmId, null, true),
+                Listings = await _listingsServices._GetInscriptionByFirmAsync(firmId, lastUpdate, activeOnly),
             };
 
             return firmData;
@@ -476,7 +487,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
             RealEstateGroupData officeData = new RealEstateGroupData
             {
                 Members = await _memberServices._GetMemberByOfficeAsync(officeId, lastUpdate, activeOnly),
-                Listings = await _listingsServices._GetInscriptionByOfficeAsync(officeId, lastUpdate, false, true),
+                Listings = await _listingsServices._GetInscriptionByOfficeAsync(officeId, lastUpdate, false, activeOnly),
             };
 
             return officeData;
