@@ -57,7 +57,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
         _playerInfo = playerInfo;
         _realEstateServices = realEstateServices;
         _entitiesCrawler = entitiesCrawler;
-        _Logger = logger;
+        _Logger = logger ?? NullLogger.Instance;
     }
 
     #endregion Constructor
@@ -383,7 +383,7 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
             // These are the characteristic ids currently on the listing. Stored links outside this
             // set are carried in the listing's graph with EntityState.Deleted.
             var oldCaracteristics = listing.Caracteristics.Select(lc => lc.Id).ToList();
-            var deletedCaracteristics = await _context.CaracteristiquesInscription.Where(c =>
+            var deletedCaracteristics = await _context.CaracteristiquesInscription.AsNoTracking().Where(c =>
                  c.NoInscription == listing.NoInscription && !oldCaracteristics.Contains(c.CaracteristiqueId)).ToListAsync();
             foreach (var deletedCaracteristic in deletedCaracteristics)
             {
