@@ -250,7 +250,9 @@ public partial class BrowserWindow : Window, IScreenInstance
                 break;
             case DisplayMode.Borderless:
                 topmost = false;
-                size = new Size(Display.ResolutionWidth, Display.ResolutionHeight);
+                size = new Size(
+                    (double)Display.ResolutionWidth / RenderScaling,
+                    (double)Display.ResolutionHeight / RenderScaling);
                 break;
         }
 
@@ -486,11 +488,11 @@ public partial class BrowserWindow : Window, IScreenInstance
                 }
             });
             subscriptions.Clear();
-            // Errors here are ignored, for example null clients after a failed connect, so the
-            // browser is still disposed.
-            pageClient.Dispose();
+            // Errors here are ignored, so the browser is still disposed. Clients left null by a
+            // failed connect are skipped.
+            pageClient?.Dispose();
             pageClient = null;
-            browserClient.Dispose();
+            browserClient?.Dispose();
             browserClient = null;
         }
         catch (Exception)
