@@ -104,9 +104,10 @@ namespace Calvora.EvtaVel.Iclient.DisplayForm
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-
+				isCommandLineAdded = false;
+				_logger?.LogWarning(ex, "Failed to read chromium command line file");
 			}
 
 			if (!isCommandLineAdded && RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
@@ -208,6 +209,7 @@ namespace Calvora.EvtaVel.Iclient.DisplayForm
 
 		public async Task DisposeAsync()
 		{
+			disposed = true;
 			try
 			{
 				focusTimer.Stop();
@@ -285,7 +287,7 @@ namespace Calvora.EvtaVel.Iclient.DisplayForm
 
 			try
 			{
-				if (blacklistedFormats.Any())
+				if (blacklistedFormats.Any() && configuration?.Video != null)
 				{
 					var match = contentTypeRegex.Match(configuration.Video.ContentType);
 					string codecsInfo = match.Groups[2].Value;
