@@ -26,6 +26,11 @@ namespace Calvora.EvtaVel.Iclient.DisplayForm
 			job.Write(Encoding.UTF8.GetBytes(value.ToString()));
 		}
 
+		public override void Write(char[] buffer, int index, int count)
+		{
+			job.Write(Encoding.UTF8.GetBytes(buffer, index, count));
+		}
+
 		public override void Write(string? value)
 		{
 			job.Write(Encoding.UTF8.GetBytes(value));
