@@ -161,6 +161,10 @@ namespace Calvora.EvtaVel.Iclient
             try
             {
               var definition = await Program.Start();
+              if (definition == null)
+              {
+                throw new InvalidOperationException("Login failed");
+              }
               await _IclientCore.StartScreensAsync(definition);
               break;
             }
@@ -423,8 +427,8 @@ namespace Calvora.EvtaVel.Iclient
     }
 
     /// <summary>
-    /// Does nothing unless a core exists. Disposal of the login page and core is bounded to 30 s
-    /// before the web server is disposed and the app loop ends.
+    /// Without a core, only the app loop is ended. Otherwise disposal of the login page and core is
+    /// bounded to 30 s before the web server is disposed and the app loop ends.
     /// </summary>
     private static async Task OnApplicationExit(int exitCode)
     {
@@ -467,6 +471,11 @@ namespace Calvora.EvtaVel.Iclient
         ExitCode = exitCode;
 
         await webApplication.DisposeAsync();
+        AppLifeTimeManager.appCancellationToken.Cancel();
+      }
+      else
+      {
+        ExitCode = exitCode;
         AppLifeTimeManager.appCancellationToken.Cancel();
       }
     }
@@ -540,6 +549,7 @@ namespace Calvora.EvtaVel.Iclient
       }
 
       await _IclientCore.DisposeAsync(true);
+      _IclientCore = null;
       return null;
     }
 
@@ -569,7 +579,7 @@ namespace Calvora.EvtaVel.Iclient
       }
       catch (Exception ex)
       {
-        _Logger.LogError(ex.Message, ("Failed to validate pin"));
+        _Logger.LogError(ex, "Failed to validate pin");
         if (loginPage != null)
         {
           await loginPage.DisposeAsync();
