@@ -11,6 +11,7 @@ namespace Calvora.Logger
         private readonly LoggableHttpClientHandlerWithToken handler;
         private readonly HttpRequestMessage request;
         private readonly DateTimeOffset requestStart;
+        private bool logged;
 
         public LoggableHttpResponseMessage(HttpRequestMessage request, HttpResponseMessage httpResponseMessage, DateTimeOffset requestStart, LoggableHttpClientHandlerWithToken handler)
         {
@@ -38,7 +39,11 @@ namespace Calvora.Logger
         {
             // The end time is taken here, when the caller disposes the response, not when the
             // headers arrived.
-            handler?.Log(request, this, requestStart);
+            if (!logged)
+            {
+                logged = true;
+                handler?.Log(request, this, requestStart);
+            }
             base.Dispose(disposing);
         }
     }
