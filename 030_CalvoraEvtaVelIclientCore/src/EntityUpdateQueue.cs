@@ -160,13 +160,13 @@ namespace Calvora.EvtaVel.Iclient.Core
                     if (!LastUpdateTime.HasValue)
                     {
                         await ReadLastConnectionTimeFromDiskAsync().ConfigureAwait(false);
-                        _logger.Log(LogLevel.Information, "Got last signal connection from disk");
+                        _logger?.Log(LogLevel.Information, "Got last signal connection from disk");
                     }
                     break;
                 }
                 catch (Exception e)
                 {
-                    _logger.Log(LogLevel.Error, e, "Failed to read last signal connection from disk");
+                    _logger?.Log(LogLevel.Error, e, "Failed to read last signal connection from disk");
                     await Task.Delay(3 * 1000 * 10).ConfigureAwait(false);
                 }
             }
@@ -211,7 +211,7 @@ namespace Calvora.EvtaVel.Iclient.Core
         {
             // Only one check runs at a time. The outer finally clears the field, so a later call,
             // even after a failure, can start a new one.
-            if (checkForUpdateTask != null) return;
+            if (checkForUpdateTask != null && !checkForUpdateTask.IsCompleted) return;
             checkForUpdateTask = Task.Run(() => { return CheckForUpdateAsync(); });
         }
 
@@ -239,7 +239,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                             var signalLRClient = scope.ServiceProvider.GetRequiredService<ISignalsClient>();
                             var start = DateTimeOffset.Now;
 
-                            _logger.Log(LogLevel.Information, "Checking for content updates");
+                            _logger?.Log(LogLevel.Information, "Checking for content updates");
 
                             var result = await signalLRClient.GetEntityUpdatesListAsync(IclientCore.PlayerId, LastUpdateTime.Value.UtcTicks).ConfigureAwait(false);
 
@@ -248,16 +248,16 @@ namespace Calvora.EvtaVel.Iclient.Core
                             // the finally that releases UpdateLock, and currentTry is not reset.
                             if (start < lastConnectionToSignal)
                             {
-                                _logger.Log(LogLevel.Information, "Retrying check for content updates because the signal was reconnected");
+                                _logger?.Log(LogLevel.Information, "Retrying check for content updates because the signal was reconnected");
                                 continue;
                             }
 
                             if (cancellationTokenSource.IsCancellationRequested)
                             {
-                                _logger.Log(LogLevel.Information, "Cancelling check for content updates");
+                                _logger?.Log(LogLevel.Information, "Cancelling check for content updates");
                                 break;
                             }
-                            _logger.Log(LogLevel.Information, "Done checking for content updates");
+                            _logger?.Log(LogLevel.Information, "Done checking for content updates");
                             // ProcessUpdateQueueAsync compares this time against
                             // lastConnectionToSignal before it will process the queue.
                             lastCheckForUpdate = result.VerificationTime;
@@ -293,7 +293,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                         // client to exit with code 100.
                         if (((e as CalvoraApiException)?.StatusCode ?? -1) == 422)
                         {
-                            _logger.Log(LogLevel.Information, "Server has requested the local database to be cleaned");
+                            _logger?.Log(LogLevel.Information, "Server has requested the local database to be cleaned");
                             await IclientCore.RequestExit(100);
                             break;
                         }
@@ -502,7 +502,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                         }
                         catch (Exception ex)
                         {
-                            _logger.Log(LogLevel.Warning, ex, "Failed to parse numeric identifier for {EntityName}", entityName);
+                            _logger?.Log(LogLevel.Warning, ex, "Failed to parse numeric identifier for {EntityName}", entityName);
                         }
                     }
                     try
@@ -578,6 +578,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                                     foreach (var related in update.Related)
                                     {
                                         repo = repositoryProvider.GetRepository(related.EntityType);
+                                        if (repo == null) continue;
                                         local = await repo.GetAsync(related.Identifier).ConfigureAwait(false);
                                         identifier = related.Identifier;
                                         if (local != null)
@@ -799,6 +800,10 @@ namespace Calvora.EvtaVel.Iclient.Core
                     if (!string.IsNullOrEmpty(_JobKey))
                     {
                         _Scheduler.UnRegister(_JobKey);
+                    }
+                    if (_connectionManger != null)
+                    {
+                        _connectionManger.ConnectionStateChanged -= ConnectionStateChanged;
                     }
                     cancellationTokenSource?.Cancel();
                     cancellationTokenSource?.Dispose();
