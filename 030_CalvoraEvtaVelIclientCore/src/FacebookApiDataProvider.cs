@@ -63,7 +63,7 @@ public class FacebookApiDataProvider : FacebookDataProvider
             // sending a request.
             if (clip.DataProviderId == null) throw new InvalidOperationException("Missing dataprovider id");
 
-            var response = await proxyClient.GetFacebookPageAsync(clip.DataProviderId.Value, clip.AmountOfPostsToLoad, (int)clip.PeriodToDisplay,
+            using var response = await proxyClient.GetFacebookPageAsync(clip.DataProviderId.Value, clip.AmountOfPostsToLoad, (int)clip.PeriodToDisplay,
                 clip.NumberOfDays, attributesToLoad).ConfigureAwait(false);
 
             // An HTTP 206 response is treated as having no data. Null is returned without reading
