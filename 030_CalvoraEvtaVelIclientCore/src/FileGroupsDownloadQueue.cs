@@ -77,7 +77,7 @@ public class FileGroupsDownloadQueue : BaseDownloadQueue<long, FileGroup>
 
             if (version == null)
             {
-                logger.Log(LogLevel.Warning, $"No valid version for file group {fileGroup.Id}");
+                logger?.Log(LogLevel.Warning, $"No valid version for file group {fileGroup.Id}");
                 return;
             }
 
@@ -86,7 +86,7 @@ public class FileGroupsDownloadQueue : BaseDownloadQueue<long, FileGroup>
             var fileStoreReference = await filesServices.GetFileGroupVersionReferenceAsync(fileGroup.Guid, version.Name, 0).ConfigureAwait(false);
             if (fileStoreReference == null)
             {
-                logger.Log(LogLevel.Debug, "Downloading file group {FileGroup} - {VersionName}", fileGroup.Id, version.Name);
+                logger?.Log(LogLevel.Debug, "Downloading file group {FileGroup} - {VersionName}", fileGroup.Id, version.Name);
                 try
                 {
                     // Without a mapping, referenceId stays 0. Any value that is not positive is
