@@ -31,7 +31,7 @@ public class FilesDownloadQueue : BaseDownloadQueue<long, File>
             // LastUpdate. An equal date counts as current.
             if (fileStoreReference == null || fileStoreReference.ModificationDate < file.LastUpdate)
             {
-                logger.Log(LogLevel.Debug, "Downloading file {File}", file.RealFileName);
+                logger?.Log(LogLevel.Debug, "Downloading file {File}", file.RealFileName);
                 try
                 {
                     using var fileContent = await filesClient.GetFileContentAsync(file.Id, cancellationToken).ConfigureAwait(false);
