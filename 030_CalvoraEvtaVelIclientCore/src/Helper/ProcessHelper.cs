@@ -10,10 +10,10 @@ public static class ProcessHelper
     /// </summary>
     public static void Reset()
     {
-        StartProcess = (exePath, arguments) => Process.Start(exePath, arguments) != null;
+        StartProcess = (exePath, arguments) => { using var process = Process.Start(exePath, arguments); return process != null; };
     }
     /// <summary>
     /// True only when Process.Start returns a process.
     /// </summary>
-    public static Func<string, string, bool> StartProcess = (exePath, arguments) => Process.Start(exePath, arguments) != null;
+    public static Func<string, string, bool> StartProcess = (exePath, arguments) => { using var process = Process.Start(exePath, arguments); return process != null; };
 }
