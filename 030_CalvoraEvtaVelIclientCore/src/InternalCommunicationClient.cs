@@ -50,7 +50,14 @@ namespace Calvora.EvtaVel.Iclient.Core
                 // to be sent.
                 _ = Task.Run(async () =>
                 {
-                    await screenStarter.SendKeyAsync(key, keyPressMessage.SendKeyDown, keyPressMessage.SendKeyPress, keyPressMessage.SendKeyUp);
+                    try
+                    {
+                        await screenStarter.SendKeyAsync(key, keyPressMessage.SendKeyDown, keyPressMessage.SendKeyPress, keyPressMessage.SendKeyUp);
+                    }
+                    catch (Exception ex)
+                    {
+                        logger.LogError(ex, "Failed to send key press for key: {Key}", key);
+                    }
                 });
             }
         }
