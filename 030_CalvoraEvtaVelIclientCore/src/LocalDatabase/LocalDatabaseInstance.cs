@@ -58,6 +58,10 @@ namespace Calvora.EvtaVel.Iclient.Core.LocalDatabase
                 await context.Database.EnsureDeletedAsync().ConfigureAwait(false);
                 await context.Database.MigrateAsync().ConfigureAwait(false);
             }
+            finally
+            {
+                context.Dispose();
+            }
             _logger?.LogInformation("Database migration completed");
 
         }
