@@ -59,8 +59,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         /// </summary>
         public override async Task<IBaseEntity> FetchAsync(object identifier, System.Threading.CancellationToken cancellationToken)
         {
-            if (_memoryCache.TryGetValue(identifier, out var cachedEntity) && cachedEntity.Entity != null && cachedEntity.TriedFetch)
-                return _memoryCache[identifier].Entity;
+            CachedEntity cachedEntity;
+            lock (_memoryCache)
+                _memoryCache.TryGetValue(identifier, out cachedEntity);
+            if (cachedEntity != null && cachedEntity.Entity != null && cachedEntity.TriedFetch)
+                return cachedEntity.Entity;
             // Already fetched, entity is null
             if (cachedEntity != null && cachedEntity.TriedFetch)
                 return null;
@@ -97,8 +100,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         public override async Task<IBaseEntity> GetAsync(object identifier, System.Threading.CancellationToken cancellationToken)
         {
             // Try getting from cache
-            if (_memoryCache.TryGetValue(identifier, out var cachedEntity) && cachedEntity.Entity != null)
-                return _memoryCache[identifier].Entity;
+            CachedEntity cachedEntity;
+            lock (_memoryCache)
+                _memoryCache.TryGetValue(identifier, out cachedEntity);
+            if (cachedEntity != null && cachedEntity.Entity != null)
+                return cachedEntity.Entity;
             // Already tried, entity is null
             if (cachedEntity != null && cachedEntity.TriedGet)
                 return null;

@@ -69,9 +69,12 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
         {
             // Fetch only trusts an entry the remote path has produced; an entity that came from
             // Get alone does not satisfy it.
-            if (_memoryCache.TryGetValue(identifier, out var cacheEntity) && cacheEntity.Entity is not null && cacheEntity.TriedFetch)
+            CachedEntity? cacheEntity;
+            lock (_memoryCache)
+                _memoryCache.TryGetValue(identifier, out cacheEntity);
+            if (cacheEntity is not null && cacheEntity.Entity is not null && cacheEntity.TriedFetch)
             {
-                return _memoryCache[identifier].Entity;
+                return cacheEntity.Entity;
             }
             else if (cacheEntity is not null && cacheEntity.TriedFetch)
             {
@@ -113,9 +116,12 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
         public override async Task<IBaseEntity?> GetAsync(object identifier, CancellationToken cancellationToken)
         {
             // Get accepts a cached entity from either path, unlike Fetch.
-            if (_memoryCache.TryGetValue(identifier, out var cacheEntity) && cacheEntity.Entity is not null)
+            CachedEntity? cacheEntity;
+            lock (_memoryCache)
+                _memoryCache.TryGetValue(identifier, out cacheEntity);
+            if (cacheEntity is not null && cacheEntity.Entity is not null)
             {
-                return _memoryCache[identifier].Entity;
+                return cacheEntity.Entity;
             }
             else if (cacheEntity is not null && cacheEntity.TriedGet)
             {
