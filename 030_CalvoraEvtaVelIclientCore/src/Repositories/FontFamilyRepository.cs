@@ -36,7 +36,8 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         {
             var fontFamily = await _fontsClient.GetFontFamilyAsync(Convert.ToInt64(identifier), cancellationToken: cancellationToken).ConfigureAwait(false);
             // Clear the account group so the local copy does not carry the server's ownership.
-            fontFamily.AccountGroupId = 0;
+            if (fontFamily != null)
+                fontFamily.AccountGroupId = 0;
             return fontFamily;
         }
 
