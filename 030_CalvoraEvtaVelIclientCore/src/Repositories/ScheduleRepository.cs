@@ -39,7 +39,8 @@ public class ScheduleRepository : BaseIClientRepository<Schedule>
 		var schedule = await _directoriesClient.GetScheduleAsync(Convert.ToInt64(identifier), cancellationToken).ConfigureAwait(false);
 		// The remote schedule's AccountGroupId is reset to 0 so the server-side account group link
 		// is not kept in local data.
-		schedule.AccountGroupId = 0;
+		if (schedule != null)
+			schedule.AccountGroupId = 0;
 		return schedule;
 	}
 	#endregion
