@@ -79,7 +79,14 @@ namespace Calvora.EvtaVel.Iclient.Core.Update
             if (timer == null)
                 timer = timeProvider.CreateTimer(async state =>
                 {
-                    await ValidateUpgradeSchedule().ConfigureAwait(false);
+                    try
+                    {
+                        await ValidateUpgradeSchedule().ConfigureAwait(false);
+                    }
+                    catch (Exception ex)
+                    {
+                        logger?.Log(LogLevel.Error, $"Upgrade schedule validation failed: {ex}");
+                    }
                 }, null, TimeSpan.FromMinutes(1), Timeout.InfiniteTimeSpan);
             else
                 timer.Change(TimeSpan.FromMinutes(1), Timeout.InfiniteTimeSpan);
@@ -145,9 +152,9 @@ namespace Calvora.EvtaVel.Iclient.Core.Update
                         await communicationClient.SendAsync(new IsInMaintenancePeriodInternalCommunicationMessage()).ConfigureAwait(false);
                         maintenanceSignalSent = true;
                     }
-                    else
-                        maintenanceSignalSent = false;
                 }
+                else
+                    maintenanceSignalSent = false;
                 // Do not check schedule if a version update is still scheduled
                 if (versionUpdater.IsScheduled)
                     return;
@@ -182,8 +189,9 @@ namespace Calvora.EvtaVel.Iclient.Core.Update
             }
             finally
             {
-                // Re-armed even after an early return or an exception, so checks keep running.
-                StartTimer();
+                // Re-armed even after an early return or an exception, so checks keep running until disposed.
+                if (!disposedValue)
+                    StartTimer();
                 semaphore.Release();
             }
         }
