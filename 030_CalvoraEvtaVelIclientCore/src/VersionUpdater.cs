@@ -120,9 +120,10 @@ namespace Calvora.EvtaVel.Iclient.Core
 
             started = true;
             // Check if we have a running version that has been updated
-            if (!File.Exists(LAST_KNOWN_VERSION) || File.ReadAllText(LAST_KNOWN_VERSION) != currentVersion)
+            string lastKnownVersionFile = Path.Combine(iClientDirectory, LAST_KNOWN_VERSION);
+            if (!File.Exists(lastKnownVersionFile) || File.ReadAllText(lastKnownVersionFile) != currentVersion)
             {
-                File.WriteAllText(LAST_KNOWN_VERSION, currentVersion);
+                File.WriteAllText(lastKnownVersionFile, currentVersion);
             }
             // After a successful update the stored schedule is also removed, so the next check
             // picks a new random time.
@@ -243,6 +244,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             catch (Exception e)
             {
                 logger?.Log(LogLevel.Error, e, "Failed to upgrade version");
+                CancellUpgrade();
                 // Removing the stored time lets the next scheduling pick a new random time instead
                 // of reusing one that already failed.
                 if (File.Exists(updaterScheduleFile))
@@ -266,6 +268,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 {
                     // Force update now
                     logger?.Log(LogLevel.Information, "Forcing version update");
+                    upgradeInProgress = true;
                     _ = Task.Run(DoUpgradeAsync);
                     return;
                 }
@@ -307,6 +310,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                     // check at once without a timer.
                     if (timeToWait <= 0)
                     {
+                        upgradeInProgress = true;
                         _ = Task.Run(DoUpgradeAsync);
                     }
                     else
@@ -323,6 +327,14 @@ namespace Calvora.EvtaVel.Iclient.Core
             {
                 timerToUpdate = timeProvider.CreateTimer(async (state) =>
                 {
+                    lock (this)
+                    {
+                        if (upgradeInProgress)
+                        {
+                            return;
+                        }
+                        upgradeInProgress = true;
+                    }
                     await DoUpgradeAsync();
                 }, null, TimeSpan.FromMilliseconds(timeToWait), Timeout.InfiniteTimeSpan);
             }
@@ -484,6 +496,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 if (info == null)
                 {
                     logger?.Log(LogLevel.Information, "Upgrade cancelled because there are no package for the running system type");
+                    CancellUpgrade();
                     return null;
                 }
                 // The trailing "/" is trimmed so the join has exactly one separator. For example,
@@ -493,6 +506,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             else if (IsLinux)
             {
                 logger?.Log(LogLevel.Information, "Upgrade cancelled because there are no package for the running system type");
+                CancellUpgrade();
                 return null;
             }
             else

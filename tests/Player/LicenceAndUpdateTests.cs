@@ -109,5 +109,31 @@ namespace Program.Tests.Player
             Assert.StartsWith(Path.Combine(dir, "temp", "pkg_"), packageDirectory);
             Assert.Equal(package, File.ReadAllBytes(Path.Combine(packageDirectory, "iclient.zip")));
         }
+
+        [Fact]
+        public async Task Failed_update_is_tried_again_when_forced_again()
+        {
+            var dir = Directory.CreateTempSubdirectory("player-update").FullName;
+            Directory.CreateDirectory(Path.Combine(dir, "data"));
+            var force = Path.Combine(dir, "data", "update_force");
+            File.WriteAllText(force, "");
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            // The first try fails at once: there is no updater yet.
+            using var updaterClient = new VersionUpdater(new HttpClient(), $"http://127.0.0.1:{port}/manifest", TimeProvider.System, dir, "1.0.0");
+            var retried = new TaskCompletionSource();
+            updaterClient.OnValidateManifestRetry += (sender, e) => retried.TrySetResult();
+            await updaterClient.StartAsync(new TestPriviZa(), null);
+            await Task.Delay(1000);
+
+            // With the updater in place, a new force file starts a second try, which asks for the manifest.
+            File.WriteAllText(Path.Combine(dir, updaterClient.UpdaterExeFilename), "");
+            File.Delete(force);
+            File.WriteAllText(force, "");
+            Assert.Same(retried.Task, await Task.WhenAny(retried.Task, Task.Delay(10000)));
+        }
     }
 }
