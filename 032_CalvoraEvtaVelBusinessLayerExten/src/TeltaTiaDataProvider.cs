@@ -295,10 +295,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
 
         protected override async Task<TeltaTiaTransportData> GetLiveData(TransportClip transportClip, IServiceProvider serviceProvider)
         {
-            // StopId must be unique among the filtered stops, or ToDictionary throws.
+            // Grouping before ToDictionary tolerates repeated StopIds, and the first one wins.
             var arrets = (await GetApiArretsAsync().ConfigureAwait(false))
                 .Where(s => transportClip.StopsFilters.Contains(s.StopId))
-                .ToDictionary(s => s.StopId, s => s);
+                .GroupBy(s => s.StopId)
+                .ToDictionary(g => g.Key, g => g.First());
 
             // One 25 second budget covers the token fetch, the send and reading the body.
             // ResponseHeadersRead lets the body stream into the deserializer under the same token.
@@ -332,7 +333,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
 
             // A non-empty status message means the result carries only messages and status, with
             // no routes.
-            if (!string.IsNullOrEmpty(passageResponse.Status.Message))
+            if (!string.IsNullOrEmpty(passageResponse.Status?.Message))
             {
                 return data; // Stop here; nothing to process
             }
