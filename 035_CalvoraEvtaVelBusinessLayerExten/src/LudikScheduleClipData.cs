@@ -40,8 +40,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa
                     end = date.AddDays(1);
                     break;
                 case ScheduleLengthType.CURRENT_MONTH:
-                    date = new DateTime(start.Year, start.Month, 1);
-                    end = date.AddMonths(1);
+                    start = new DateTime(start.Year, start.Month, 1);
+                    end = start.AddMonths(1);
                     break;
                 case ScheduleLengthType.CURRENT_WEEK_SUNDAY:
                     // Rest of week goes back to Sunday, not to Monday as Week does.
@@ -102,7 +102,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa
                                 : false,
                             Title = ludikEvent.Reservation?.EventName,
                             Description = ludikEvent.Reservation?.AdditionalInformation,
-                            ResourceId = id,
+                            ResourceId = calendar.FacilityId,
                             Resource = room,
                             Remark = ludikEvent.Reservation?.Remark,
                             Status = new List<ScheduleEntriesOccurrencesStatus> { new() { Status = ludikEvent.FacilityEventStatus == FacilityEventStatus.InPlanification

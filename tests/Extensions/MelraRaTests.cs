@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa;
+using Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa.Api;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Schedule;
 using Calvora.EvtaVel.Playlist.Clips;
@@ -53,6 +54,20 @@ namespace Program.Tests.Extensions
             Assert.Contains("GET /api/Reservations/Facilities/EventCalendar bearer tok", server.Requests);
             Assert.Equal(1, server.Requests.Count(r => r.StartsWith("POST /token")));
             Assert.Empty(log.Errors);
+        }
+
+        [Fact]
+        public void Month_schedule_keeps_the_month_s_earlier_events_under_their_room()
+        {
+            DateTimeProvider.Now = () => new DateTime(2024, 3, 15, 8, 0, 0);
+            var swim = new FacilityEvent { Id = "7", StartDateTime = new DateTime(2024, 3, 2, 10, 0, 0), EndDateTime = new DateTime(2024, 3, 2, 11, 0, 0),
+                FacilityEventStatus = FacilityEventStatus.Confirmed, Reservation = new FacilityEventReservation { EventName = "Swim" } };
+            var calendar = new FacilityEventCalendar { FacilityId = 42, FacilityEvents = new List<FacilityEvent> { swim } };
+
+            var data = new LudikScheduleClipData(new ScheduleClip { ScheduleLengthType = ScheduleLengthType.CURRENT_MONTH }, new[] { calendar }, DateTimeOffset.Now, new List<FacilityEventStatus>());
+
+            var entry = (DirectoryScheduleEntry)Assert.Single(data.Scheduling.Entries);
+            Assert.Equal((7L, 42L), (entry.Id, entry.ResourceId.Value));
         }
     }
 }
