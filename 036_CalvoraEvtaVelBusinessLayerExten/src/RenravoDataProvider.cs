@@ -89,7 +89,7 @@ public class RenravoDataProvider : BaseGtfsDataProvider<RenravoTransportData, Re
 
         var toAdd = new RenravoTransportData(transportClip);
 
-        var xmlStream = await httpClient.GetStreamAsync(this.XmlUrl).ConfigureAwait(false);
+        using var xmlStream = await httpClient.GetStreamAsync(this.XmlUrl).ConfigureAwait(false);
 
         var completeDoc = new XmlDocument();
         // With no resolver, DTDs and external entities named in the feed are not fetched.
@@ -202,7 +202,7 @@ public class RenravoDataProvider : BaseGtfsDataProvider<RenravoTransportData, Re
             return null;
         }
 
-        var xmlStream = await httpClient.GetStreamAsync(this.XmlUrl).ConfigureAwait(false);
+        using var xmlStream = await httpClient.GetStreamAsync(this.XmlUrl).ConfigureAwait(false);
 
         var completeDoc = new XmlDocument();
         completeDoc.XmlResolver = null;
