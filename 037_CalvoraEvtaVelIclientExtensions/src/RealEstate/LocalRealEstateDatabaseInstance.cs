@@ -50,7 +50,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate
         {
             _logger?.LogInformation("Migrating real estate database");
 
-            var context = GetContext();
+            using var context = GetContext();
 
             try
             {
