@@ -150,7 +150,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
                 }
                 // Stamping the stored file with the source date lets the next run's comparison
                 // skip it.
-                if (file != null)
+                if (result && file != null)
                     file.SetModificationDate(modificationDate);
             } catch (Exception ex) {
                 // Failures are logged and reported as false, never thrown.
