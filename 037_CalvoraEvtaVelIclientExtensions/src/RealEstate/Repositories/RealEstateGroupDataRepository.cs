@@ -35,14 +35,14 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate.Repositories {
             // links. Later calls return the same object until Dispose clears it. With no group, or
             // no stored data, it returns null.
             if (SessionData == null && RealEstateExtension.GroupId > 0) {
-                SessionData = await _realEstateServices.GetGroupDataByGroupesId(Convert.ToInt32(RealEstateExtension.GroupId), false, true, false);
-                if (SessionData == null) {
+                var loaded = await _realEstateServices.GetGroupDataByGroupesId(Convert.ToInt32(RealEstateExtension.GroupId), false, true, false);
+                if (loaded == null) {
                     return null;
                 }
                 // Links are LocalServerBaseUrl plus "/localfiles/sia/" for listing photos or
                 // "/localfiles/members/" for member photos, followed by the stored path. These
                 // match the folders RealEstateFilesManager writes to.
-                var data = SessionData;
+                var data = loaded;
                 foreach (var listing in data.Listings) {
                     if (!string.IsNullOrEmpty(listing.PicturePath)) {
                         listing.FullPicturePath = IclientGlobalConfiguration.LocalServerBaseUrl + "/localfiles/sia/" + listing.PicturePath;
@@ -74,6 +74,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate.Repositories {
                         inscription.FullPicturePath = inscription.FullPicturePath = IclientGlobalConfiguration.LocalServerBaseUrl + "/localfiles/sia/" + inscription.PicturePath;
                     }
                 }
+                SessionData = data;
 
 
 
