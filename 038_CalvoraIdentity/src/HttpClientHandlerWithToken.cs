@@ -63,7 +63,7 @@ namespace Calvora.Identity
 
         public void SetTokenProviderForHost(string host, ITokenProvider tokenProvider, string referer = null)
         {
-            if (!Uri.TryCreate(host, UriKind.RelativeOrAbsolute, out Uri hostUri))
+            if (!Uri.TryCreate(host, UriKind.Absolute, out Uri hostUri))
             {
                 throw new InvalidOperationException("Could not parse url");
             }
