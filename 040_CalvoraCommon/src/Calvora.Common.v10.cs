@@ -299,14 +299,15 @@ namespace Calvora.Common
             // each build a list. The last one assigned is the one kept.
             if (_UsersTypes == null)
             {
-                _UsersTypes = new List<Type>();
+                List<Type> types = new List<Type>();
                 foreach (Type type in ReflectionUtils.GetTypes())
                 {
                     if (typeof(EvvavioUser).IsAssignableFrom(type))
                     {
-                        _UsersTypes.Add(type);
+                        types.Add(type);
                     }
                 }
+                _UsersTypes = types;
             }
             return _UsersTypes;
         }

@@ -34,11 +34,12 @@ namespace Calvora.EvtaVel.Iplayer.Update
         {
             if (_UpdatesTypes is null)
             {
-                _UpdatesTypes = new List<Type>();
+                var updatesTypes = new List<Type>();
                 foreach (var type in AppDomain.CurrentDomain.GetAssemblies()
                     .Where(a => a.FullName.IndexOf("Calvora") != -1).SelectMany(a => a.DefinedTypes))
                     if (typeof(BaseIplayerEntityUpdate).IsAssignableFrom(type))
-                        _UpdatesTypes.Add(type);
+                        updatesTypes.Add(type);
+                _UpdatesTypes = updatesTypes;
             }
             return _UpdatesTypes;
         }

@@ -36,16 +36,17 @@ namespace Calvora.EvtaVel.Playlist.Clips
             // never scanned.
             if(_ClipsTypes == null)
             {
-                _ClipsTypes = new List<Type>();
+                var clipsTypes = new List<Type>();
                 // Only assemblies whose full name contains "Calvora" are searched, compared
                 // case-sensitively. Clip itself and abstract subclasses also match.
                 foreach (Type type in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.FullName.IndexOf("Calvora") != -1).SelectMany(a => a.DefinedTypes))
                 {
                     if (typeof(Clip).IsAssignableFrom(type))
                     { 
-                        _ClipsTypes.Add(type);
+                        clipsTypes.Add(type);
                     }
                 }
+                _ClipsTypes = clipsTypes;
             }
             return _ClipsTypes;
         }
