@@ -52,7 +52,7 @@ namespace Calvora.Common.Logging
                     var shouldWait = true;
                     // While paused or while all slots are taken, logs keep piling up in _logs and
                     // the loop only sleeps.
-                    if (!isPaused && sendLimit > 0)
+                    if (!isPaused && TryTakeSlot())
                     {
                         var logs = new List<Log>();
                         {
@@ -68,13 +68,16 @@ namespace Calvora.Common.Logging
                                 // Wait only when the queue is drained; otherwise the next batch is
                                 // taken at once.
                                 shouldWait = !_logs.TryPeek(out _);
-                                Interlocked.Decrement(ref sendLimit);
                                 // Sent on its own task so a slow SendLogs does not hold up
                                 // batching.
                                 tasks.Add(Task.Run(async () =>
                                 {
                                     await _SendLogs(logs).ConfigureAwait(false);
                                 }));
+                            }
+                            else
+                            {
+                                Interlocked.Increment(ref sendLimit);
                             }
                         }
                     }
@@ -159,6 +162,19 @@ namespace Calvora.Common.Logging
         /// <summary> Send the log to the place it needs. </summary>
         /// <param name="log">The complete log containing the log code, start date, details, the session...</param>
         protected void LogCode(Log log) => _logs.Enqueue(log);
+
+        private static bool TryTakeSlot()
+        {
+            int current;
+            while ((current = Volatile.Read(ref sendLimit)) > 0)
+            {
+                if (Interlocked.CompareExchange(ref sendLimit, current - 1, current) == current)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
 
         private async Task _SendLogs(IEnumerable<Log> logs)
         {
