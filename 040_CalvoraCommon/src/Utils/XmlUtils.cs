@@ -119,7 +119,7 @@ namespace Calvora.Common.Utils
         {
             foreach (var prop in obj.GetType().GetProperties())
             {
-                if (!(prop.PropertyType == obj.GetType()) && prop.CanWrite) //Avoid Self Reference Loop
+                if (!(prop.PropertyType == obj.GetType()) && prop.CanWrite && prop.GetIndexParameters().Length == 0) //Avoid Self Reference Loop
                 {
                     if (Attribute.IsDefined(prop, typeof(RelatedEntity)))
                     {
