@@ -25,7 +25,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.LogFilesSender
         {
             if (e is IWatchCommand command)
             {
-                string tempFile = Path.Combine(Path.GetTempPath(), Path.GetTempFileName() + ".zip");
+                string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".zip");
                 try
                 {
                     using var zipFile = new FileStream(tempFile, FileMode.Create);
@@ -69,7 +69,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.LogFilesSender
                         {
                             try
                             {
-                                if (!file.StartsWith('_'))
+                                if (!Path.GetFileName(file).StartsWith('_'))
                                 {
                                     // Log entries are named relative to "logs", so "logs/a/b.txt"
                                     // becomes "a/b.txt". Data entries keep their path, such as
