@@ -1292,7 +1292,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
                 SnapshotTime = DateTimeOffset.Now,
                 NetFrameworkVersion = Environment.Version.ToString(),
                 OsVersion = Environment.OSVersion.Version.ToString(),
-                Uptime = TimeSpan.FromMilliseconds(Environment.TickCount),
+                Uptime = TimeSpan.FromMilliseconds(Environment.TickCount64),
                 TimeDifference = _ServerAccess.TimeDifference
             };
             try
