@@ -105,9 +105,9 @@ public class LedNetSensorWrapper
                 state.SolarPanelStatus = jsonDeserialized.data.components.solarPanel.status;
                 state.ChargingStatus = jsonDeserialized.data.components.battery.chargingStatus;
             }
-            catch (WebException wex)
+            catch (HttpRequestException wex)
             {
-                if (wex.Status == WebExceptionStatus.ConnectFailure)
+                if (wex.InnerException is System.Net.Sockets.SocketException)
                 {
                     state.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.CONNECTION_FAILED;
                 }

@@ -72,9 +72,9 @@ public class RoomAlertSensorWrapper
                    ProcessSensor(sensor, ref vals, ref isFahrenheit);
                 }
             }
-            catch (WebException wex)
+            catch (HttpRequestException wex)
             {
-                if (wex.Status == WebExceptionStatus.ConnectFailure)
+                if (wex.InnerException is System.Net.Sockets.SocketException)
                 {
                     vals.OperationStatus = Calvora.EvtaVel.Display.DisplaySensorStatusResponse.CONNECTION_FAILED;
                 }
