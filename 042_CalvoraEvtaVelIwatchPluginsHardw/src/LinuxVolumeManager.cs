@@ -222,7 +222,7 @@ public class LinuxVolumeManager
                     startInfo.ArgumentList.Add(arg);
                 }
             }
-            Process process = new Process
+            using Process process = new Process
             {
                 StartInfo = startInfo
             };
