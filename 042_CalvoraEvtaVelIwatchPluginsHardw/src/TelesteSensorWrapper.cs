@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -299,8 +300,8 @@ public class TelesteSensorWrapper : IDisposable
                     foreach (var sensor in sensorsNode.AsObject())
                     {
                         if (sensor.Value.AsObject().TryGetPropertyValue("Humidity", out var humidityNode) &&
-                            humidityNode.AsObject().TryGetPropertyValue("percent", out var percentNode) &&
-                            decimal.TryParse(percentNode.ToString(), CultureInfo.InvariantCulture, out var percent))
+                            humidityNode != null &&
+                            decimal.TryParse(humidityNode.ToString(), CultureInfo.InvariantCulture, out var percent))
                         {
                             switch (sensor.Key)
                             {
@@ -345,8 +346,7 @@ public class TelesteSensorWrapper : IDisposable
             {
                 foreach (var sensor in sensorsNode.AsObject())
                 {
-                    if (sensor.Value.AsObject().TryGetPropertyValue("brightness", out var brightnessNode) &&
-                        brightnessNode.AsObject().TryGetPropertyValue("Lux", out var luxNode))
+                    if (sensor.Value.AsObject().TryGetPropertyValue("Lux", out var luxNode))
                     {
                         // GetValue<int> throws on a string or fractional Lux. Nothing catches it
                         // here, so the status becomes Error.
@@ -408,13 +408,27 @@ public class TelesteSensorWrapper : IDisposable
             if (item.Value.GetValueKind() == System.Text.Json.JsonValueKind.String && item.Value.GetValue<string>() == "Not supported")
                 continue;
 
-            if (item.Value.GetValueKind() == System.Text.Json.JsonValueKind.Object &&
-                item.Value.AsObject().TryGetPropertyValue("Brightness", out var brightnessNode) &&
-                brightnessNode.AsObject().TryGetPropertyValue("Level", out var levelNode) &&
-                int.TryParse(levelNode.ToString(), CultureInfo.InvariantCulture, out var brightness))
+            if (item.Value.GetValueKind() != System.Text.Json.JsonValueKind.Object)
+                continue;
+
+            foreach (var side in item.Value.AsObject())
             {
-                values.Brightness = brightness;
-                return;
+                if (side.Value?.GetValueKind() != System.Text.Json.JsonValueKind.Object ||
+                    !side.Value.AsObject().TryGetPropertyValue("sensors", out var sensorsNode) ||
+                    sensorsNode?.GetValueKind() != System.Text.Json.JsonValueKind.Object)
+                    continue;
+
+                foreach (var sensor in sensorsNode.AsObject())
+                {
+                    if (sensor.Value?.GetValueKind() == System.Text.Json.JsonValueKind.Object &&
+                        sensor.Value.AsObject().TryGetPropertyValue("Brightness", out var brightnessNode) &&
+                        brightnessNode.AsObject().TryGetPropertyValue("Level", out var levelNode) &&
+                        int.TryParse(levelNode.ToString(), CultureInfo.InvariantCulture, out var brightness))
+                    {
+                        values.Brightness = brightness;
+                        return;
+                    }
+                }
             }
         }
     }
@@ -734,18 +748,25 @@ public class TelesteSensorWrapper : IDisposable
 
     private async Task ReceiveMessagesAsync(WebsocketClientInfo websocketClientInfo, CancellationToken cancellationToken)
     {
-        // The buffer holds at most 1024 bytes per receive. Each ReceiveAsync result is decoded and
-        // parsed as one complete JSON text on its own; EndOfMessage is not consulted.
+        // The buffer holds at most 1024 bytes per receive. Receives are joined until EndOfMessage
+        // and the whole message is decoded and parsed as one JSON text.
         var buffer = new byte[1024];
         while (websocketClientInfo.Client!.State == WebSocketState.Open)
         {
+            using var messageStream = new MemoryStream();
             var result = await websocketClientInfo.Client.ReceiveAsync(new ArraySegment<byte>(buffer), cancellationToken);
+            messageStream.Write(buffer, 0, result.Count);
+            while (!result.EndOfMessage && result.MessageType != WebSocketMessageType.Close)
+            {
+                result = await websocketClientInfo.Client.ReceiveAsync(new ArraySegment<byte>(buffer), cancellationToken);
+                messageStream.Write(buffer, 0, result.Count);
+            }
             string? receivedMessage = null;
             try
             {
                 if (result.MessageType == WebSocketMessageType.Text)
                 {
-                    receivedMessage = Encoding.UTF8.GetString(buffer, 0, result.Count);
+                    receivedMessage = Encoding.UTF8.GetString(messageStream.ToArray());
                     var message = System.Text.Json.Nodes.JsonNode.Parse(receivedMessage);
                     // LastHeartbeatLog starts at DateTime.MinValue, so the first heartbeat logs
                     // "received" and the second already logs a count of 1. After that a count is
@@ -790,10 +811,10 @@ public class TelesteSensorWrapper : IDisposable
                             {
                                 isHandledDigitalInputs = true;
                                 // Handlers run synchronously on the receive loop's thread-pool
-                                // thread. An exception from a handler or from reading State ends
+                                // thread. An exception from a handler ends
                                 // this message; later inputs in it are not raised and a warning is
                                 // logged.
-                                OnDigitalInputChanged?.Invoke(this, new DigitalInputChangedEventArgs { InputNumber = inputNumber, State = state.GetValue<string>() });
+                                OnDigitalInputChanged?.Invoke(this, new DigitalInputChangedEventArgs { InputNumber = inputNumber, State = state?.ToString() });
                             }
                         }
                     }
@@ -865,7 +886,7 @@ public class TelesteSensorWrapper : IDisposable
                                 isHandledDigitalInputs = true;
                                 // Same rule as the array form: handlers run on the receive loop,
                                 // and an exception stops the rest of this message.
-                                OnDigitalInputChanged?.Invoke(this, new DigitalInputChangedEventArgs { InputNumber = inputNumber, State = state.GetValue<string>() });
+                                OnDigitalInputChanged?.Invoke(this, new DigitalInputChangedEventArgs { InputNumber = inputNumber, State = state?.ToString() });
                             }
                         }
                     }
