@@ -55,14 +55,15 @@ namespace Calvora.EvtaVel.Alerts
 			// bases are excluded, UnknownAlert is included.
 			if (types == null)
 			{
-				types = new List<Type>();
+				var newTypes = new List<Type>();
 				foreach (var type in ReflectionUtils.GetTypes().Where(t => !t.Name.EndsWith("VM")))
 				{
 					if (typeof(BaseAlert).IsAssignableFrom(type) && !type.IsAbstract)
 					{
-						types.Add(type);
+						newTypes.Add(type);
 					}
 				}
+				types = newTypes;
 			}
 
 			return types;
@@ -76,7 +77,7 @@ namespace Calvora.EvtaVel.Alerts
 		{
 			if (typesPerAlertCode == null)
 			{
-				typesPerAlertCode = new Dictionary<AlertCode, Type>();
+				var newTypesPerAlertCode = new Dictionary<AlertCode, Type>();
 				foreach (var type in GetAllTypes())
 				{
 					// Every concrete subtype needs a public parameterless constructor. If two
@@ -84,8 +85,9 @@ namespace Calvora.EvtaVel.Alerts
 					// registers under code 0, which has no named member.
 					var instance = Activator.CreateInstance(type) as BaseAlert;
 					var alertCode = instance.AlertCode;
-					typesPerAlertCode[alertCode] = type;
+					newTypesPerAlertCode[alertCode] = type;
 				}
+				typesPerAlertCode = newTypesPerAlertCode;
 			}
 
 			return typesPerAlertCode;
@@ -172,7 +174,7 @@ namespace Calvora.EvtaVel.Alerts
 			}
 
 			// Malformed JSON makes Parse throw before any property is set.
-			var jDoc = JsonDocument.Parse(details);
+			using var jDoc = JsonDocument.Parse(details);
 
 			foreach (var prop in specificProperties)
 			{
