@@ -72,6 +72,9 @@ namespace Calvora.EvtaVel.Utils
                     case DynamicFieldType.Image:
                         return "image";
 
+                    case DynamicFieldType.Video:
+                        return "video";
+
                     case DynamicFieldType.Number:
                         return "number";
 
