@@ -29,6 +29,7 @@ using Calvora.RealEstate.Firms;
 using Calvora.RealEstate.Listings;
 using Calvora.RealEstate.Members;
 using Calvora.RealEstate.Offices;
+using Calvora.RealEstate.Transactions;
 using Calvora.ServerFileStore;
 using Calvora.ServerFileStore.FileSystem;
 using Microsoft.Data.Sqlite;
@@ -279,6 +280,18 @@ namespace Program.Tests.RealEstate
 
             Assert.Equal(450000, stored.PrixDemande);
             Assert.Equal("L1", onSale.Single().NoInscription);
+        }
+
+        [Fact]
+        public void Top_offices_clip_shows_each_office_under_its_agent_with_the_most_listings()
+        {
+            Transaction Listed(string agent) => new Transaction { SellPrice = 100000, CreatedTimestamp = DateTimeOffset.Now, Tiers = new List<Tier> { new Tier { MemberCommissions = new List<MemberCommission> {
+                new MemberCommission { AgentId = agent, EndCode = "L", EndCount = 1, Member = new Member { FirstName = agent } } } } } };
+            var clip = new RealEstateClip { Data = new RealEstateGroupData { Members = { new Member { Code = "M1", OfficeId = "O1" }, new Member { Code = "M2", OfficeId = "O1" } } } };
+
+            var office = Assert.Single(new RealEstateTopOfficesDatasourceData(clip, new[] { Listed("M1"), Listed("M2"), Listed("M2") }).Data.TopAgents);
+
+            Assert.Equal(("M2", 3), (office.AgentId, office.ListingUnits));
         }
 
         private class LazyProvider(Func<IServiceProvider> get) : IServiceProvider

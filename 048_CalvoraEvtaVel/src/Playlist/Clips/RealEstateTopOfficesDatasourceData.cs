@@ -45,7 +45,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
                     item.ListingUnits += topData.ListingUnits;
                     item.ListingVolumeNum += topData.ListingVolumeNum;
                     
-                    var agentTotal = TopAgentListGetCompareValueByType(topData, topAgentData.TopType);
+                    var agentTotal = TopAgentListGetCompareValueByType(topAgentData.TopAgents.First(a => a.AgentId == item.AgentId), topAgentData.TopType);
                     var update = false;
                     switch (topAgentData.TopType)
                     {
