@@ -201,7 +201,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
                         MemberTotalSales monthTotal = null;
                         if (onlyCurrentMonth)
                         {
-                            monthTotal = totalSalesEntry.Value.FirstOrDefault(m => m.Month == currentMonth);
+                            monthTotal = totalSalesEntry.Value.FirstOrDefault(m => m.Year == currentYear && m.Month == currentMonth);
                         }
                         else
                         {
