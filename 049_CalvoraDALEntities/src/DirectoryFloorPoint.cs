@@ -50,6 +50,7 @@ public class DirectoryFloorPoint : NorleTroEntity
         // Only links where this point is FloorPointId1 are loaded. Links held as FloorPointId2 are
         // never compared or marked here.
         var databaseFloorPoint = await context.DirectoryFloorPoints
+            .AsNoTracking()
             .Include(p => p.FloorPointLinksFloorPointId1Navigation)
             .FirstOrDefaultAsync(p => p.Id == Id).ConfigureAwait(false);
 
