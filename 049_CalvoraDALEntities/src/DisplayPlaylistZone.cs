@@ -44,8 +44,8 @@ namespace Calvora.DAL.Entities
                 {
                     if ((!alreadyTracked.Contains(e.Id)))
                     {
-                        // This entity is added only when a stored row has its Id. If nothing is
-                        // stored, or that row is already marked Deleted, it is not added here.
+                        // This entity is added here when a stored row has its Id. If that row is
+                        // already marked Deleted, it is not added here.
                         if (e.Id == this.Id)
                         {
                             EntityState = EntityState.Modified;
@@ -59,6 +59,11 @@ namespace Calvora.DAL.Entities
 						}
                     }
                 }
+            }
+            if (!exists.Any(m => m.Id == this.Id))
+            {
+                EntityState = EntityState.Added;
+                changes.Add(this);
             }
         }
     }
