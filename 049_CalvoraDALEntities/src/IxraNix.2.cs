@@ -100,7 +100,16 @@ namespace Calvora.DAL.Entities
                     if (_baseEntity.EntityState != Calvora.Common.EntityState.Unknown)
                         _neweState = NorleTroEntity.CommonStateToEntityFrameworkState(_baseEntity.EntityState);
 
-                e.Entry.State = _neweState;
+                var _exclusive = exclusiveEntityStateChange;
+                exclusiveEntityStateChange = null;
+                try
+                {
+                    e.Entry.State = _neweState;
+                }
+                finally
+                {
+                    exclusiveEntityStateChange = _exclusive;
+                }
             }
 
 
