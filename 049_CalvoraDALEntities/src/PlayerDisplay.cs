@@ -170,7 +170,7 @@ public partial class PlayerDisplay : NorleTroEntity
                     link.EntityState = EntityState.Added;
                     changes.Add(link);
                 }
-                else if (!processed.Contains(link))
+                else if (!processed.Contains(b))
                 {
                     // EF Core rejects a key change on a tracked entity, so the incoming copy is
                     // detached before it takes the stored Id.
