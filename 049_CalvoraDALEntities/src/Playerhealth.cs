@@ -75,6 +75,7 @@ public class Playerhealth : NorleTroEntity
 	public string? DisplayMonitor3DisplayInfo { get; set; }
 	[StringLength(100)]
 	public string? DisplayMonitor4DisplayInfo { get; set; }
+	[StringLength(100)]
 	public string? DisplayMonitor1ViewportInfo { get; set; }
 	[StringLength(100)]
 	public string? DisplayMonitor2ViewportInfo { get; set; }
