@@ -256,7 +256,7 @@ public class Template : NorleTroEntity, INorleTroEntityWithDates
                     {
                         templateFont.EntityState = EntityState.Added;
                         changes.Add(templateFont);
-                    } else if (!saveTff.Contains(templateFont))
+                    } else if (!saveTff.Contains(templateFont) && templateFont.EntityState != EntityState.Deleted)
                     {
                         // Kept font family, file and color theme links are detached instead of
                         // modified, so nothing is written for them. Kept language, datasource link
