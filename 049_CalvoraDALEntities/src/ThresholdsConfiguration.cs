@@ -46,7 +46,7 @@ namespace Calvora.DAL.Entities
             if (thresholdsConfigurationDB != null)
             {
                 var addedRecords = new List<ThresholdsConfigurationThreshold>();
-                foreach (var db in thresholdsConfigurationDB.ThresholdsConfigurationThresholds.Where(db => !ThresholdsConfigurationThresholds.Any(l => l.ThresholdsConfigurationId == db.ThresholdsConfigurationId)))
+                foreach (var db in thresholdsConfigurationDB.ThresholdsConfigurationThresholds.Where(db => !ThresholdsConfigurationThresholds.Any(l => l.Id == db.Id)))
                 {                    
                     db.EntityState = Common.EntityState.Deleted;
                     changes.Add(db);
@@ -58,9 +58,9 @@ namespace Calvora.DAL.Entities
                 changes.Add(this);
                 foreach (var threshold in ThresholdsConfigurationThresholds.ToList())
                 {
-                    if (!thresholdsConfigurationDB.ThresholdsConfigurationThresholds.Any(db => db.ThresholdsConfigurationId == threshold.ThresholdsConfigurationId))
+                    if (!thresholdsConfigurationDB.ThresholdsConfigurationThresholds.Any(db => db.Id == threshold.Id))
                     {
-                        threshold.EntityState = Common.EntityState.Modified;
+                        threshold.EntityState = Common.EntityState.Added;
                         changes.Add(threshold);
                     }
                     else if (!addedRecords.Contains(threshold))
@@ -75,11 +75,11 @@ namespace Calvora.DAL.Entities
             {
                 // For a new configuration, it and every threshold it holds are queued for insert,
                 // the configuration first.
-                EntityState = Common.EntityState.Modified;
+                EntityState = Common.EntityState.Added;
                 changes.Add(this);
                 foreach (var bloc in ThresholdsConfigurationThresholds)
                 {
-                    bloc.EntityState = Common.EntityState.Modified;
+                    bloc.EntityState = Common.EntityState.Added;
                     changes.Add(bloc);
                 }
             }            

@@ -19,6 +19,9 @@ using Quartz.Impl;
 using Xunit;
 using File = System.IO.File;
 using Schedule = Calvora.EvtaVel.Data.Schedule.Schedule;
+using Thresholds = Calvora.EvtaVel.Alerts.ThresholdsConfiguration;
+using Threshold = Calvora.EvtaVel.Alerts.ThresholdsConfigurationThreshold;
+using AlertCode = Calvora.EvtaVel.Alerts.AlertCode;
 
 namespace Program.Tests.BusinessLayer
 {
@@ -50,6 +53,28 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal("Opening hours", ((Schedule)await repository.GetAsync(opening.Id)).Name);
             Assert.Equal(DeleteResultTypes.Deleted, (await repository.DeleteAsync(upgrades)).Result);
             Assert.Null(await repository.GetAsync(upgrades.Id));
+        }
+
+        [Fact]
+        public async Task Thresholds_configuration_is_created_then_saved_with_one_threshold_removed_and_one_added()
+        {
+            await fixture.SeedAsync(new GroupAccount { Id = 3, Name = "Account" });
+            async Task<T> InScope<T>(Func<IRepository<IBaseEntity>, Task<T>> call)
+            {
+                using var scope = fixture.Container.CreateScope();
+                return await call(scope.ServiceProvider.GetRequiredService<IRepositoryProvider>().GetRepository(typeof(Thresholds)));
+            }
+            var created = await InScope(r => r.PersistAsync(new Thresholds { Name = "Memory", AccountGroupId = 3, Tresholds = { new Threshold { AlertCode = AlertCode.FreeMemory }, new Threshold { AlertCode = AlertCode.FreeHardDisk } } }, null));
+            Assert.Equal(SaveResultTypes.Created, created.Result);
+
+            var stored = (Thresholds)await InScope(r => r.GetAsync(created.Identifier));
+            stored.Tresholds.RemoveAll(t => t.AlertCode == AlertCode.FreeHardDisk);
+            stored.Tresholds.Add(new Threshold { AlertCode = AlertCode.DisplayFrozen });
+            Assert.Equal(SaveResultTypes.Updated, (await InScope(r => r.PersistAsync(stored, null))).Result);
+
+            using var check = fixture.Container.CreateScope();
+            var codes = check.ServiceProvider.GetRequiredService<IxraNix>().Set<ThresholdsConfigurationThreshold>().Select(t => t.AlertCode).OrderBy(c => c).ToList();
+            Assert.Equal(new[] { (int)AlertCode.FreeMemory, (int)AlertCode.DisplayFrozen }, codes);
         }
 
         [Fact]
