@@ -229,7 +229,12 @@ public class AlertsManager
 
                         if (item.AlertResourceType == AlertResourceType.Player)
                         {
-                            (item as PlayerAlert).Player = playersById[(item as PlayerAlert).PlayerId];
+                            if (!playersById.TryGetValue((item as PlayerAlert).PlayerId, out PlayerDefinition player))
+                            {
+                                continue;
+                            }
+
+                            (item as PlayerAlert).Player = player;
 
                             // The alert stays in the cache because it was added above. Skipping
                             // here leaves it out of group signalling and leaves its acknowledging
