@@ -15,7 +15,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Authorizations
             // succeeded or failed the context.
             if (!context.HasFailed && !context.HasSucceeded)
             {
-                requirement.Identity.DefaultHandleRequirementAsync(context, requirement);
+                return requirement.Identity.DefaultHandleRequirementAsync(context, requirement);
             }
             
             return Task.CompletedTask;
