@@ -187,6 +187,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             while (groupId != null)
             {
                 dbGroup = await _context.GroupAccounts.Where(g => g.Id == groupId && g.Deleted == false).FirstOrDefaultAsync().ConfigureAwait(false);
+                if (dbGroup == null)
+                {
+                    break;
+                }
                 result.Insert(0, _mapper.Map<AccountGroup>(dbGroup));
                 groupId = dbGroup.ParentGroup;
             }
@@ -626,9 +630,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             {
                 await CheckAccessToEntityAsync(new AccountGroup { Id = groupId }, Operations.Read).ConfigureAwait(false);
             }
-            foreach (var (objectId, objectType) in list.Select(l => (l.ObjectId, l.ObjectType)).Distinct())
+
+            var listIds = list.Select(l => l.Id).Distinct().ToList();
+            var dbObjects = await _context.GroupObjectSpecialPermissions.Where(l => listIds.Contains(l.Id)).ToListAsync().ConfigureAwait(false);
+
+            foreach (var (objectId, objectType) in dbObjects.Select(d => (d.ObjectId, d.ObjectType)).Distinct())
             {
-                await ValidateAccessToSharingObjectAsync(objectType, objectId).ConfigureAwait(false);
+                await ValidateAccessToSharingObjectAsync((ObjectPermissionsObjectType)objectType, objectId).ConfigureAwait(false);
             }
 
             var repo = _repositoryProvider.GetRepository(typeof(AccountGroupObjectSpecialPermission));
