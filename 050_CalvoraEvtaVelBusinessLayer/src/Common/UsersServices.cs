@@ -111,8 +111,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
                 await _context.SaveChangesAsync().ConfigureAwait(false);
                 return true;
             }
-            catch(Exception)
+            catch(Exception e)
             {
+                if (_logger != null)
+                    _logger.LogError(e, "Failed to save terms and conditions acceptance");
                 return false;
             }
         }
@@ -253,7 +255,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
         {
             await CheckAccessToEntityAsync(new AccountGroup() { Id = groupId },Authorizations.Operations.Update).ConfigureAwait(false);
             var linkGroup = await _context.LinkIUserGroupAccounts.Where(l => l.GroupAccountId == groupId && l.IuserId == userId).FirstOrDefaultAsync().ConfigureAwait(false);
-            _context.Remove(linkGroup);
+            if (linkGroup != null)
+                _context.Remove(linkGroup);
             await _context.SaveChangesAsync().ConfigureAwait(false);
         }
 
@@ -299,7 +302,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             await CheckAccessToEntityAsync(new EvvavioUser() { Id = userId }, Authorizations.Operations.Update).ConfigureAwait(false);
             try
             {
-                var dblink = await _context.LinkIUserLoginProviders.Where(l => l.Id == linkUserId && l.Deleted == false).FirstOrDefaultAsync().ConfigureAwait(false);
+                var dblink = await _context.LinkIUserLoginProviders.Where(l => l.Id == linkUserId && l.IUserId == userId && l.Deleted == false).FirstOrDefaultAsync().ConfigureAwait(false);
                 if (dblink != null)
                 {
                     dblink.EntityState = Calvora.Common.EntityState.Deleted;
