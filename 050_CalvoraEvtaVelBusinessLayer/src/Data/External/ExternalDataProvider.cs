@@ -45,7 +45,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
     public class ExternalDataProvider : BaseDataProvider, IExternalClipDataProvider, IExternalDataComponentDataProvider
     {
         protected readonly ICachingStore cachingStore;
-        private static Regex InvalidXmlNodeNameRegex = new Regex(@"[^A-z\._0-9]");
+        private static Regex InvalidXmlNodeNameRegex = new Regex(@"[^A-Za-z\._0-9]");
 
         private ExternalDataUpdateTracker updateTracker;
         private IExcelFileParser excelFileParser;
@@ -208,6 +208,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
                         settings.RequestHeaders,
                         settings.DataType,
                         linkedTimeoutCancellationTokenSource.Token).ConfigureAwait(false);
+                linkedTimeoutCancellationTokenSource.Dispose();
+                timeoutCancellationTokenSource.Dispose();
 
                 externalHandler.ReCheckRelatedFile = false;
                 if (externalFileInfo != null)
@@ -301,15 +303,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
 
                 if (file != null)
                 {
-                    Stream filePart = await file.GetStreamAsync().ConfigureAwait(false);
-
-                    await cachingStore.PutAsync(
-                        key,
-                        filePart,
-                        new CachingOptions(
-                            destination,
-                            file.ModificationDate,
-                            await file.GetVersionAsync().ConfigureAwait(false))).ConfigureAwait(false);
+                    using (Stream filePart = await file.GetStreamAsync().ConfigureAwait(false))
+                    {
+                        await cachingStore.PutAsync(
+                            key,
+                            filePart,
+                            new CachingOptions(
+                                destination,
+                                file.ModificationDate,
+                                await file.GetVersionAsync().ConfigureAwait(false))).ConfigureAwait(false);
+                    }
                 }
             }
             else if (updateTracker != null)
@@ -616,7 +619,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
                                 }
 
                                 DataRow row = dt.NewRow();
-                                for (int i = 0; i < csvReader.Context.Parser.Count; i++)
+                                for (int i = 0; i < Math.Min(csvReader.Context.Parser.Count, dt.Columns.Count); i++)
                                 {
                                     row[i] = csvReader.GetField(i);
                                 }
