@@ -27,10 +27,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Data
         {
             // HEAD fetches only headers, and either returned value is null when the server omits
             // it.
-            var response = await HttpClient.SendAsync(new HttpRequestMessage(HttpMethod.Head, Uri) { Version = new Version(2, 0) }).ConfigureAwait(false);
-            response.Headers.TryGetValues("ETag", out var eTag);
+            using (var request = new HttpRequestMessage(HttpMethod.Head, Uri) { Version = new Version(2, 0) })
+            using (var response = await HttpClient.SendAsync(request).ConfigureAwait(false))
+            {
+                response.Headers.TryGetValues("ETag", out var eTag);
 
-            return (response.Content.Headers.LastModified, eTag?.FirstOrDefault());
+                return (response.Content.Headers.LastModified, eTag?.FirstOrDefault());
+            }
         }
 
         public override async Task<Stream> GetStreamAsync(DateTimeOffset? lastUpdate = null, string version = null)
@@ -71,8 +74,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Data
                         // "X-Key:abc|X-Site:7" adds two headers.
                         foreach (var item in RequestHeaders.Split('|'))
                         {
-                            string[] pairString = item.Split(':');
-                            request.Headers.Add(pairString[0], pairString[1]);
+                            string[] pairString = item.Split(new[] { ':' }, 2);
+                            if (pairString.Length == 2)
+                            {
+                                request.Headers.Add(pairString[0], pairString[1]);
+                            }
                         }
                     }
                     // ResponseContentRead buffers the whole body before returning, so the client
