@@ -95,7 +95,7 @@ public abstract class
                     }
                 }
 
-                if (!parking.Parking.ExpectedRefreshRate.HasValue)
+                if (parking.Parking == null || !parking.Parking.ExpectedRefreshRate.HasValue)
                 {
                     continue;
                 }
