@@ -268,7 +268,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Parkings
             if (result.Result != SaveResultTypes.Skipped && creatingParking)
             {
                 DAL.Entities.ParkingEntry entry = await _context.ParkingEntries.FindAsync(result.Identifier).ConfigureAwait(false);
-                await GenerateParkingKeyForParkingAsync(entry.ParkingId).ConfigureAwait(false);
+                if (entry != null)
+                    await GenerateParkingKeyForParkingAsync(entry.ParkingId).ConfigureAwait(false);
             }
 
             return result;
