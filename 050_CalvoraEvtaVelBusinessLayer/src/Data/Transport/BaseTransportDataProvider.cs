@@ -176,7 +176,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Transport
                 // The method never returns null. With no live or schedule data it returns an empty
                 // DataType built from the clip.
 #if OTHER_VARIANT // another variant of this block, built on types this tree lacks; not compiled
-                data = data ?? new DataType(clip);
+                data = data ?? (DataType)Activator.CreateInstance(typeof(DataType), clip);
                 data.Clip = clip;
                 data.ProviderId = clip.ProviderId;
                 
@@ -197,8 +197,6 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Transport
                 data.Mode = clip.Mode;
 
                 data.LongMessageScaleTime = clip.LongMessageScaleTime;
-
-                OnDataGatheringTypeChange(data.DataType, clip);
 #else
                 data = data ?? (DataType)Activator.CreateInstance(typeof(DataType), clip);
 
@@ -207,8 +205,6 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Transport
                 // Filtering, grouping and display options stay on the clip, which the player
                 // reads; the provider only orders the data.
                 SortData(data, clip);
-
-                OnDataGatheringTypeChange(data.DataGatheringType, clip);
 #endif
 
                 // The previous type is keyed by clip id in a static dictionary. It is shared by
