@@ -44,6 +44,27 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Deleting_a_room_linked_to_two_points_of_a_map_unlinks_it_and_keeps_the_points()
+        {
+            await fixture.SeedAsync(new DalEntities.Directory { Id = 4, Name = "Building" });
+            await fixture.SeedAsync(new DalEntities.DirectoryEntry { Id = 10, Type = (byte)DirectoryElementType.Map, DirectoryId = 4, NameEn = "Floor 1", NameFr = "Étage 1" },
+                new DalEntities.DirectoryEntry { Id = 11, Type = (byte)DirectoryElementType.Room, DirectoryId = 4, NameEn = "Room 101", NameFr = "Salle 101" });
+            await fixture.SeedAsync(new DalEntities.DirectoryFloor { Id = 10 }, new DalEntities.DirectoryRoom { Id = 11 },
+                new DalEntities.DirectoryFloorPoint { Id = 1, DirectoryFloorId = 10 }, new DalEntities.DirectoryFloorPoint { Id = 2, DirectoryFloorId = 10 });
+            await fixture.SeedAsync(new DalEntities.DirectoryRoomFloorPoint { Id = 1, DirectoryRoomId = 11, DirectoryFloorPointsId = 1 },
+                new DalEntities.DirectoryRoomFloorPoint { Id = 2, DirectoryRoomId = 11, DirectoryFloorPointsId = 2 });
+            using var scope = fixture.Container.CreateScope();
+
+            var result = await scope.ServiceProvider.GetRequiredService<DirectoryServices>().DeleteDirectoryEntryAsync(11);
+
+            Assert.Equal(Calvora.Common.DeleteResultTypes.Deleted, result.Result);
+            using var check = fixture.Container.CreateScope();
+            var context = check.ServiceProvider.GetRequiredService<DalEntities.IxraNix>();
+            Assert.False(await context.DirectoryRoomFloorPoints.AnyAsync());
+            Assert.Equal(2, await context.DirectoryFloorPoints.CountAsync());
+        }
+
+        [Fact]
         public async Task Directory_clip_filtered_by_a_category_stores_its_filter_and_its_data_lists_only_the_tenants_in_it()
         {
             await fixture.SeedAsync(new DalEntities.Template { Id = 5, Name = "Directory", Guid = Guid.NewGuid() });

@@ -384,9 +384,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                         // Floor points linked to this room. Their DirectoryFloorId names the maps
                         // that have to be reloaded and saved.
                         var roomIds = await _context.DirectoryRoomFloorPoints.Include(d => d.DirectoryFloorPoint).Where(c => c.DirectoryRoomId == entryId).Select(c => c.DirectoryFloorPoint).ToListAsync().ConfigureAwait(false);
-                        // One id is kept per floor point, so a map with several of this room's
-                        // points is loaded and persisted once for each of them.
-                        var floorIds = roomIds.Select(p => p.DirectoryFloorId).ToList();
+                        // One id is kept per map, so a map with several of this room's points is
+                        // loaded and persisted once.
+                        var floorIds = roomIds.Select(p => p.DirectoryFloorId).Distinct().ToList();
 
                         var categoryRepo = _repositoryProvider.GetRepository(typeof(DirectoryEntry));
                         var DirectoryMapPointsRepo = _repositoryProvider.GetRepositoryRelated(typeof(DirectoryMap), typeof(List<PathPoint>));
@@ -408,7 +408,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Directory
                                 // RoomsLink may be null, and the null-conditional call skips such
                                 // points.
                                 point.RoomsLink?.RemoveAll(c => c.DirectoryRoomId == entryId);
-                                _context.Remove(roomIds.Where(p => p.DirectoryFloorId == id));
+                                _context.RemoveRange(_context.DirectoryRoomFloorPoints.Where(c => c.DirectoryRoomId == entryId && c.DirectoryFloorPoint.DirectoryFloorId == id));
                             }
 
                             _ = await categoryRepo.PersistAsync(map).ConfigureAwait(false);
