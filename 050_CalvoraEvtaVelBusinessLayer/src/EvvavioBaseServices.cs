@@ -515,6 +515,8 @@ namespace Calvora.EvtaVel.BusinessLayer
                             }
 
                         }
+                        if (dataProvider == null)
+                            continue;
                         // Add new entries that have been found in the spider for the "AllEntities"
                         var dataProviderRelatedEntities = EntitiesCrawler.GetAllRelatedEntities(dataProvider).Select(e => (e.Key.GetIdentifier(), e.Key, e.Value)).ToList();
                         // The provider is added with no referencing entities. Related entities are
