@@ -444,6 +444,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
 
                                                     await subFileStream.CopyToAsync(tempFile).ConfigureAwait(false);
 
+                                                    if (tempFilename != null)
+                                                    {
+                                                        tempFile.Dispose();
+                                                        tempFile = File.Open(tempFilename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                                                    }
+
                                                     tempFile.Position = 0;
                                                 }
 
@@ -1009,7 +1015,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
 
             if (formats.Contains("mp4"))
             {
-                if (mediaInfo.FirstVideoStream.codec_name.ToLower() == "h264")
+                if (mediaInfo.FirstVideoStream?.codec_name.ToLower() == "h264")
                 {
                     convertFile = true;
                     file.FileType = FileType.Video;
@@ -1057,7 +1063,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 try
                 {
                     var pattern = System.Text.RegularExpressions.Regex.Match(mediaInfo.FirstVideoStream.pix_fmt.ToLower(), @"p(\d{0,2})");
-                    file.BitDepth = byte.Parse(pattern.Groups[1]?.Value ?? "8");
+                    file.BitDepth = byte.Parse(string.IsNullOrEmpty(pattern.Groups[1].Value) ? "8" : pattern.Groups[1].Value);
                 }
                 catch (Exception)
                 {
