@@ -8,7 +8,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Fonts
             {
                 if (FullName == null)
                     return null;
-                if (Style == null)
+                if (string.IsNullOrEmpty(Style))
                     return FullName;
                 // Removes every occurrence of Style, e.g. "Roboto Bold" with "Bold" gives
                 // "Roboto".
