@@ -46,7 +46,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Fonts
         // Any parse or match failure is swallowed, returning the ids found so far.
         try
         {
-          string pattern = @"font-family\s*:\s*(.*?);";
+          string pattern = @"font-family\s*:\s*(.*?)(?:;|$)";
           Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
 
           HtmlParser htmlParser = new HtmlParser();
