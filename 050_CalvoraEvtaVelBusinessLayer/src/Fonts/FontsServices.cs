@@ -245,7 +245,7 @@ public class FontsServices:EvvavioBaseServices
         memStream.Position = 0;
 
         string contentType = null;
-        _fileStoreManager.TryGetContentType(hashString, out contentType);
+        _fileStoreManager.TryGetContentType(Path.GetExtension(filename ?? hashString), out contentType);
 
         //now let's look for a server to store it.
         //we will try to use the first one
@@ -935,6 +935,10 @@ public class FontsServices:EvvavioBaseServices
             {
                 errors.Add(new Tuple<string, Exception>("urgentMessage " + urgentMessage.Id.ToString(), ex));
             }
+        }
+        if (errors.Count > 0)
+        {
+            throw new AggregateException("Font link migration failed for some items", errors.Select(e => new InvalidOperationException(e.Item1, e.Item2)));
         }
     }
 }
