@@ -240,6 +240,11 @@ public class ApplicationIdentity : BaseIdentity
                     ParentGroup = d.ParentGroup
                 })
                 .FirstOrDefaultAsync().ConfigureAwait(false);
+            if (requirement.Operation != Operations.Read && dbDataGroup?.GroupAccountId == null && dbDataGroup?.ParentGroup == null)
+            {
+                context.Fail();
+                return;
+            }
             if (dbDataGroup?.GroupAccountId != null)
             {
                 if (requirement.Operation == Operations.Read)
@@ -270,7 +275,7 @@ public class ApplicationIdentity : BaseIdentity
             }
         }
 
-        if (requirement.Operation != Operations.Read)
+        if (requirement.Operation != Operations.Read && resource.Id <= 0)
         {
             if (resource.GroupAccountId == null && resource.ParentGroup == null)
             {
