@@ -698,7 +698,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
                     Calvora.DAL.Entities.Playlist playlist = await context.Playlists.Where(p => p.Id == permissionObjectId).FirstOrDefaultAsync().ConfigureAwait(false);
                     if (playlist != null)
                     {
-                        await AddPlaylistToGraph(playlist, context, root, groupPermission, userPermission).ConfigureAwait(false);
+                        graph = await AddPlaylistToGraph(playlist, context, root, groupPermission, userPermission).ConfigureAwait(false);
                     }
 
                     break;
