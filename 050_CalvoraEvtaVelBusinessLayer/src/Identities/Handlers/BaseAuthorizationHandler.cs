@@ -56,7 +56,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
                 return false;
             }
 
-            var saveCache = true;
+            var saveCache = !IsDefaultIdentifier(Entity.GetIdentifier());
             var key = (Entity.GetType().FullName + ":" + Operation.ToString(), Entity.GetIdentifier());
             bool isValid;
             if (!await ValidateInput().ConfigureAwait(false))
@@ -64,7 +64,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
                 isValid = false;
                 saveCache = false;
             }
-            else if (Requirement.Cache.ContainsKey(key))
+            else if (saveCache && Requirement.Cache.ContainsKey(key))
             {
                 isValid = Requirement.Cache[key];
             }
@@ -110,7 +110,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
             }
             else if (typeof(IdentifierType) == typeof(Guid))
             {
-                return true;
+                return identifier == null || (Guid)identifier == Guid.Empty;
             }
             return false;
         }
