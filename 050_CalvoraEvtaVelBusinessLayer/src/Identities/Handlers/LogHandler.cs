@@ -68,7 +68,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
         {
             var type = await LogsServices.GetEntityClassName(log.SubjectEntityTypeId, DbContext).ConfigureAwait(false);
             var entity_type = Calvora.Common.ReflectionUtils.GetTypeFromString(type, true);
-            if (entity_type == null || entity_type.IsAssignableFrom(typeof(IBaseEntity)))
+            if (entity_type == null || !typeof(IBaseEntity).IsAssignableFrom(entity_type))
             {
                 throw new InvalidOperationException("Could not find type matching " + type);
             }
