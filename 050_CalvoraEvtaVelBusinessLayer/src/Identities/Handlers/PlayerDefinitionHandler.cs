@@ -64,6 +64,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
 
             if (!canEditPlayerActivationDate)
             {              
+                if (existingPlayer == null)
+                    return false;
                 Entity.FirstPlayerActiveDateTime = existingPlayer.FirstPlayerActiveDateTime;
             }
             return await base.ValidateUpdateAsync().ConfigureAwait(false);
