@@ -28,7 +28,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
         /// <inheritdoc/>
         protected override async Task<ParentDefinition> GetDataBaseParentDefinition()
         {
-            PlayerSignalConnection? displayScreenshot = await DbContext.Playerhealth.Where(d => d.Id == Entity.Id).Select(d => new PlayerSignalConnection
+            PlayerSignalConnection? displayScreenshot = await DbContext.SignalConnections.Where(d => d.Id == Entity.Id).Select(d => new PlayerSignalConnection
             {
                 Id = d.Id,
                 PlayerId = d.PlayerId!.Value,
