@@ -202,7 +202,7 @@ public class ApplicationIdentity : BaseIdentity
         }
         if (resource.Id > 0)
         {
-            long dataGroupId = await requirement.Context.Playlists.Where(p => p.Id == resource.Id).Select(p => p.DataGroupId.Value).FirstOrDefaultAsync().ConfigureAwait(false);
+            long dataGroupId = await requirement.Context.Playlists.Where(p => p.Id == resource.Id).Select(p => p.DataGroupId ?? 0).FirstOrDefaultAsync().ConfigureAwait(false);
             if (requirement.Operation == Operations.Read)
             {
                 await HandleRequirementAsync(context, new JalbeNorAuthorizationRequirement(requirement, Operations.Read), new DataGroup() { Id = dataGroupId }).ConfigureAwait(false);

@@ -29,8 +29,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
         protected override async Task<ParentDefinition> GetDataBaseParentDefinition()
         {
             // The owner is the data group stored for this playlist. DataGroupId is nullable in the
-            // database and is unwrapped in the projection.
-            PlaylistDefinition? playerUsageHistory = await DbContext.Playlists.Where(d => d.Id == Entity.Id).Select(d => new PlaylistDefinition()
+            // database; rows without one have no owner, and the value is unwrapped in the projection.
+            PlaylistDefinition? playerUsageHistory = await DbContext.Playlists.Where(d => d.Id == Entity.Id && d.DataGroupId != null).Select(d => new PlaylistDefinition()
             {
                 Id = d.Id,
                 DataGroupId = d.DataGroupId!.Value
