@@ -43,13 +43,13 @@ internal sealed class TransportMessageCollectionHandler : BaseAuthorizationHandl
 		ParentDefinition parent;
 
 		// Any positive data group id makes the data group the parent; zero or less falls back to
-		// the account group. ParentIdentifier holds the account group id in both branches.
+		// the account group. ParentIdentifier holds the id of the chosen parent.
 		// Example: DataGroupId 7 gives a DataGroup parent with id 7.
 		if (messageCollection.DataGroupId > 0)
 		{
 			parent = new ParentDefinition
 			{
-				ParentIdentifier = messageCollection.AccountGroupId,
+				ParentIdentifier = messageCollection.DataGroupId,
 				ParentType = typeof(DataGroup),
 				Parent = new DataGroup { Id = messageCollection.DataGroupId }
 			};
