@@ -20,10 +20,10 @@ internal sealed class TransportMessageDisplayGroupCollectionHandler : BaseAuthor
 
 	protected override async Task<ParentDefinition?> GetDataBaseParentDefinition()
 	{
-		// The stored data group id becomes the parent; when no row has this id, null is returned
-		// rather than a parent.
+		// The stored data group id becomes the parent; when no row has this id, or the row has no
+		// data group, null is returned rather than a parent.
 		TransportMessageDisplayGroupCollection? d = await DbContext.TransportMessageDisplayGroupCollections
-			.Where(d => d.Id == Entity.Id)
+			.Where(d => d.Id == Entity.Id && d.DataGroupId != null)
 			.Select(d => new TransportMessageDisplayGroupCollection { Id = d.Id, DataGroupId = d.DataGroupId!.Value })
 			.FirstOrDefaultAsync()
 			.ConfigureAwait(false);
