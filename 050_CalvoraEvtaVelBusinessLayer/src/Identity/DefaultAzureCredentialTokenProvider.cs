@@ -15,7 +15,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identity
 
         public DefaultAzureCredentialTokenProvider(HttpClient httpClient, int refreshBuffer, string? scope = null
         , ILogger logger = null)
-            : base(httpClient:httpClient, refreshBuffer:refreshBuffer,logger: null)
+            : base(httpClient:httpClient, refreshBuffer:refreshBuffer,logger: logger)
         {
             this.scope = scope;
                }
