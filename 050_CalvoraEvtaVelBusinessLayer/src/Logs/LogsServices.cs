@@ -47,7 +47,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Logs
             await typeCreationLock.EnterSlaveLockAsync().ConfigureAwait(false);
             try
             {
-                if (EntityTypes!.TryGetValue(className, out var val))
+                var types = EntityTypes ?? await context.EntityTypes.ToDictionaryAsync(e => e.ClassName, e => e.Id).ConfigureAwait(false);
+                if (types.TryGetValue(className, out var val))
                     return val;
                 return null;
             }
@@ -78,9 +79,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Logs
 
         public async Task<IEnumerable<Calvora.Common.Logging.Log>> SearchLogs(LogsQuery logsQuery)
         {
-            // A subject type missing from the registry makes Value throw instead of returning an
-            // empty result.
-            var subjectTypeId = (await GetEntityTypeId(logsQuery.SubjectType.FullName!, _context).ConfigureAwait(false))!.Value;
+            // A subject type missing from the registry gives an empty result.
+            var subjectTypeIdOrNull = await GetEntityTypeId(logsQuery.SubjectType.FullName!, _context).ConfigureAwait(false);
+            if (!subjectTypeIdOrNull.HasValue)
+                return new List<Calvora.Common.Logging.Log>();
+            var subjectTypeId = subjectTypeIdOrNull.Value;
 
             var queryables = await _context.Logs.Where(l => l.LogCode == (long)logsQuery.LogCode && l.SubjectEntityTypeId == subjectTypeId && l.SubjectEntityId == logsQuery.SubjectId && l.SubjectDetail == logsQuery.SubjectDetails).ToListAsync().ConfigureAwait(false);
             List<Calvora.Common.Logging.Log> commonLogs = new List<Calvora.Common.Logging.Log>();
@@ -98,7 +101,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Logs
             try
             {
                 // Linear search by value; with no match the default pair's key, null, is returned.
-                return EntityTypes!.FirstOrDefault(e => e.Value == id).Key;
+                var types = EntityTypes ?? await context.EntityTypes.ToDictionaryAsync(e => e.ClassName, e => e.Id).ConfigureAwait(false);
+                return types.FirstOrDefault(e => e.Value == id).Key;
             }
             finally
             {
@@ -325,6 +329,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Logs
             {
                 // Checked again under the master lock because another caller may have added this
                 // class name after the slave-locked lookup returned null.
+                EntityTypes ??= await _context.EntityTypes.ToDictionaryAsync(e => e.ClassName, e => e.Id).ConfigureAwait(false);
                 if (!EntityTypes!.ContainsKey(className))
                 {
                     // The new id is the highest stored id plus one: ids 1 to 7 give 8, and an
