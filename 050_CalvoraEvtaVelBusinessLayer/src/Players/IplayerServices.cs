@@ -134,6 +134,9 @@ public  class IplayerServices(Calvora.DAL.Entities.IxraNix context, Microsoft.As
 		// zoneName must match a template component name of the link, otherwise playlistLink is
 		// null.
 		DisplayTemplateLinkPlaylist playlistLink = templateLink.Playlists.FirstOrDefault(p => p.TemplateComponent.Name == zoneName);
+		if (playlistLink == null) {
+			return null;
+		}
 
 		// Size and color themes come from the zone, then the playlist path below fills in ids and
 		// language.
