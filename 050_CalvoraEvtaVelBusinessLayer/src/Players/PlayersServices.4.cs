@@ -281,7 +281,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
       // Both the identifier and its type are passed to authorization with the Read requirement.
       if (!(await _authorizationService.AuthorizeAsync(this.Identity.User, new PlayerActivationLink { Identifier = identifier, IdentifierType = type }, GetJalbeNorAuthorizationRequirement(Operations.Read)).ConfigureAwait(false)).Succeeded)
       {
-        throw new AuthorizationException("PlayerActivationLink", "", Operations.Update);
+        throw new AuthorizationException("PlayerActivationLink", "", Operations.Read);
       }
 
       return await GetPlayerIdByLinkAsync(identifier, type).ConfigureAwait(false);
