@@ -150,7 +150,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 playerDisplayScreenshot.Status = playerInfo.status;
                 playerDisplayScreenshot.Date = DateTime.Parse(playerInfo.card);
                 playerDisplayScreenshot.PlayerDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now.ToUniversalTime(), playerInfo.timezone);
-                playerDisplayScreenshot.PlayerName = [item.PlayerName];
+                if (!includePlayerNames)
+                    playerDisplayScreenshot.PlayerName = [item.PlayerName];
 
                 playerDisplayScreenshots.Add(playerDisplayScreenshot);
             }
