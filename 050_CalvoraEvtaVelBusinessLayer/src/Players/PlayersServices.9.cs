@@ -65,7 +65,7 @@ using File = System.IO.File;
 
 namespace Calvora.EvtaVel.BusinessLayer.Players
 {
-    public class PlayersServices : EvvavioBaseServices
+    public partial class PlayersServices : EvvavioBaseServices
     {
         public async Task<IEnumerable<Calvora.EvtaVel.Products.Player.PlayerHealth>> GetLatestHealthForPlayersIds(List<long> playerIds,
             bool includePlayerNames)
@@ -201,6 +201,7 @@ SELECT v.* from @list l INNER JOIN playerhealth v ON v.Id = l.Id
             // are no initialized containers, the exception below has no inner exception.
             foreach (var container in dataContainers.Where(s => s.Status == FileStoreContainerStatus.Initialized))
             {
+                var uploaded = false;
                 try
                 {
                     // Rewind before every attempt, because a failed upload may have read part of
@@ -210,6 +211,7 @@ SELECT v.* from @list l INNER JOIN playerhealth v ON v.Id = l.Id
                         .UploadStreamAsync(zipFileStream, filename, "application/zip", null, null, null)
                         .ConfigureAwait(false);
 
+                    uploaded = true;
                     dataBase.StorageInstanceId = fileInfo.StorageInstanceId;
 
                     await _context.SaveChangesAsync().ConfigureAwait(false);
@@ -220,7 +222,7 @@ SELECT v.* from @list l INNER JOIN playerhealth v ON v.Id = l.Id
                         Result = Calvora.Common.SaveResultTypes.Created
                     };
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!uploaded)
                 {
                     // The last failure becomes the inner exception if every container fails.
                     lastEx = ex;
