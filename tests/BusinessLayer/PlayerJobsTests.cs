@@ -147,6 +147,20 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Updates_since_a_date_include_deletions_and_those_stamped_up_to_an_hour_before_it()
+        {
+            await SeedPlayerAsync();
+            var since = new DateTimeOffset(2030, 1, 7, 12, 0, 0, TimeSpan.Zero);
+            DalEntities.EntityUpdate Update(string id, DateTimeOffset at, EntityState operation) => new() { Name = typeof(PlaylistDefinition).FullName, Identifier = id,
+                LastUpdate = at, Operation = (byte)operation, PlayerEntityUpdates = { new DalEntities.PlayerEntityUpdate { PlayerId = 1, LastUpdate = at } } };
+            await fixture.SeedAsync(Update("5", since.AddMinutes(-10), EntityState.Modified), Update("6", since.AddMinutes(1), EntityState.Deleted), Update("7", since.AddHours(-2), EntityState.Modified));
+            using var scope = fixture.Container.CreateScope();
+
+            var updates = await scope.ServiceProvider.GetRequiredService<PlayersServices>().GetLastEntityUpdatesForPlayerAsync(1, since);
+            Assert.Equal(new[] { "5", "6" }, updates.Select(u => u.Identifier.ToString()).OrderBy(i => i));
+        }
+
+        [Fact]
         public async Task Uploaded_image_and_video_are_stored_with_their_converted_versions()
         {
             await SeedPlayerAsync();

@@ -135,18 +135,18 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
                 var sinceWithBuffer = since.Value.AddHours(-1);
 
-                // Only updates with LastUpdate strictly after since are kept, so an update stamped
-                // exactly at since is not returned again.
-                query = query.Where(u => u.LastUpdate > sinceWithBuffer && u.LastUpdate > since);
+                // Updates with LastUpdate up to one hour before since are kept as well, so an update
+                // stamped late by processing delay is still returned.
+                query = query.Where(u => u.LastUpdate > sinceWithBuffer);
             }
 
             var updates = await query
                 .ToListAsync()
                 .ConfigureAwait(false);
 
-            // Delete events are kept on the first full load (no since) but dropped from
+            // Delete events are dropped from the first full load (no since) but kept on
             // incremental loads.
-            if (since != null)
+            if (since == null)
             {
                 //Remove the delete events, as they no longer make sense to the client...
                 updates = updates.Where(u => u.Operation != (byte)Calvora.Common.EntityState.Deleted).ToList();
@@ -295,6 +295,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
         /// <returns>A group if it exists</returns>
         public async Task<AccountGroup> GetPlayerAccountGroupAsync(long playerId)
         {
+            PlayerDefinition player = new PlayerDefinition() { Id = playerId };
+            await this.CheckAccessToEntityAsync(player, Operations.Read).ConfigureAwait(false);
+
             return await HierarchyUtils.GetAccountGroupForPlayerAsync(_context, _mapper, playerId).ConfigureAwait(false);
         }
 
