@@ -54,6 +54,10 @@ public class ServerFileStorePlayerHttpLogsProvider : IPlayerHttpLogsProvider
 
             while (csvReader.Read())
             {
+                if (csvReader.Parser.Count < 8)
+                {
+                    continue;
+                }
                 var startField = csvReader.GetField(0);
                 var endField = csvReader.GetField(1);
                 var durationField=csvReader.GetField(2);
