@@ -63,6 +63,7 @@ namespace Calvora.EvtaVel.BusinessLayer.ProofOfPlay
                         && timestamp < to
                         && Enum.TryParse(csvReader.GetField(1), out EntityTypeCode sourceEntityType)
                         && csvReader.TryGetField(2, out long sourceId)
+                        && csvReader.TryGetField<Guid?>(3, out var sessionGuid)
                         && Enum.TryParse(csvReader.GetField(4), out AnalyticsLogCode logCode))
                     {
                         yield return new ProofOfPlayEvent
@@ -70,7 +71,7 @@ namespace Calvora.EvtaVel.BusinessLayer.ProofOfPlay
                             Timestamp = timestamp,
                             SourceEntityType = sourceEntityType,
                             SourceId = sourceId,
-                            SessionGuid = csvReader.GetField<Guid?>(3),
+                            SessionGuid = sessionGuid,
                             LogCode = logCode,
                             Subject = csvReader.GetField(5),
                             Value = csvReader.GetField(6)
