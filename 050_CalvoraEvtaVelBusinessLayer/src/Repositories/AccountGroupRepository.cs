@@ -46,6 +46,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                 var childQuery = _context.GroupAccounts.AsTracking()
                     .Include(g => g.Sites)
                     .ThenInclude(s => s.Players).ThenInclude(p => p.DisplayDevices)
+                    .Include(g => g.Iusers).ThenInclude(u => u.LinkIUserLoginProviders)
                     .Where(g => g.ParentGroup == group.Id);
                 var childs = await childQuery.ToListAsync().ConfigureAwait(false);
 
@@ -76,7 +77,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                     }
                 }
 
-                var iusers = dbEntity.Iusers;
+                var iusers = group.Iusers;
 
                 foreach (var iuser in iusers)
                 {
