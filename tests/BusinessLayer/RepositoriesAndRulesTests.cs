@@ -78,6 +78,20 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Repository_save_after_a_failed_one_stores_only_the_new_entity()
+        {
+            await fixture.SeedAsync(new GroupAccount { Id = 3, Name = "Account" }, new Site { Id = 2, GroupAccountId = 3, Name = "Site" }, new Calvora.DAL.Entities.Player { Id = 1, SiteId = 2, Description = "Player" });
+            using var scope = fixture.Container.CreateScope();
+            var repository = scope.ServiceProvider.GetRequiredService<IRepositoryProvider>().GetRepository(typeof(Schedule));
+            var orphan = new Calvora.EvtaVel.Data.Schedule.PlayerDisplayOnOffSchedule { AccountGroupId = 99, PlayerId = 1, Name = "Orphan", Timezone = "UTC", EntityState = EntityState.Added };
+            var opening = new Calvora.EvtaVel.Data.Schedule.PlayerDisplayOnOffSchedule { AccountGroupId = 3, PlayerId = 1, Name = "Opening", Timezone = "UTC", EntityState = EntityState.Added };
+
+            Assert.Equal(SaveResultTypes.Failed, (await repository.PersistAsync(orphan, null)).Result);
+            Assert.Equal(SaveResultTypes.Created, (await repository.PersistAsync(opening, null)).Result);
+            Assert.Equal("Opening", ((Schedule)await repository.GetAsync(opening.Id)).Name);
+        }
+
+        [Fact]
         public async Task Player_identity_may_read_its_own_definition_and_not_another_players()
         {
             using var scope = fixture.Container.CreateScope();

@@ -84,7 +84,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             try
             {
                 _logger?.LogDebug($"Saving {typeof(commonType).Name} with identifier {resource.GetIdentifier()} to database");
-                return await _PersistAsync<commonType>((commonType)resource, resourcesToDelete, true).ConfigureAwait(false);
+                return await _PersistAsync<commonType>((commonType)resource, resourcesToDelete, saveChanges).ConfigureAwait(false);
             }
             catch (Exception e)
             {
@@ -168,7 +168,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             // batchedDbEntities[i], so both must always be added together.
             batchedEntities.Add(entity);
             batchedDbEntities.Add(dbEntity);
-            if (isBatching == false)
+            if (isBatching == false && saveChanges == true)
             {
                 await EndBatch().ConfigureAwait(false);
             }
@@ -211,7 +211,20 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             }
             // Save before copying values back, because generated identifiers and database-set
             // dates exist only after the save.
-            await cdl.SaveChangesAsync().ConfigureAwait(false);
+            try
+            {
+                await cdl.SaveChangesAsync().ConfigureAwait(false);
+            }
+            catch
+            {
+                this.batchedDbEntities.Clear();
+                this.batchedEntities.Clear();
+                foreach (var item in cdl.ChangeTracker.Entries().Where(e => e.Entity is IBaseEntity).ToList())
+                {
+                    item.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                }
+                throw;
+            }
 
             try
             {
