@@ -49,11 +49,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 		{
 			var toReturn = new List<TypeWithIdentifier>();
 
-			// The identifier is matched against ColorThemes.Id, and that same value is reported as
-			// the parent. Nothing is added unless a theme with that id exists.
-			var dataGroupQuery = _context.ColorThemes
+			// The identifier is matched against ColorThemeEntries.Id, and the owning theme id is
+			// reported as the parent. Nothing is added unless an entry with that id exists.
+			var dataGroupQuery = _context.ColorThemeEntries
 				.Where(p => p.Id == (long)identifier)
-				.Select(p => p.Id);
+				.Select(p => p.ColorThemeId);
 
 			await _GetParentsTypeWithIdentifierAsync<long, ColorTheme>(
 					dataGroupQuery,
