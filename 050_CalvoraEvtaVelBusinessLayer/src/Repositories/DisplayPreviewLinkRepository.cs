@@ -50,13 +50,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             // empty when no link matches.
             var parentType = typeof(DisplayDefinition);
             IQueryable<TypeWithIdentifier> query;
-            // Here a string is matched on LinkId only when it is exactly five characters long; any
+            // Here a non-empty string of up to five characters is matched on LinkId; any
             // other identifier goes to the id branch and must be a boxed long.
             if (identifier is string && (identifier as string).Length > 5)
                 query = this._context.PlayerDisplayPreviewLinks
                            .Where(c => c.Guid == (string)identifier)
                            .Select(p => new TypeWithIdentifier() { EntityType = parentType, Identifier = p.DisplayId });
-            else if (identifier is string && (identifier as string).Length == 5)
+            else if (identifier is string && !string.IsNullOrEmpty(identifier as string))
                 query = this._context.PlayerDisplayPreviewLinks
                            .Where(c => c.LinkId == (string)identifier)
                            .Select(p => new TypeWithIdentifier() { EntityType = parentType, Identifier = p.DisplayId });
