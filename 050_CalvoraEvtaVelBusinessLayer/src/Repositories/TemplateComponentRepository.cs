@@ -23,15 +23,15 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         }
 
         /// <summary>
-        /// Treats the identifier as a template id, which must be a boxed long. It reports the ids
-        /// of the components whose TemplateId matches, typed as TemplateDefinition, and returns an
+        /// Treats the identifier as a component id, which must be a boxed long. It reports the
+        /// TemplateId of the matching component, typed as TemplateDefinition, and returns an
         /// empty list when none match.
         /// </summary>
         public override async Task<IList<TypeWithIdentifier>> GetParentsTypeWithIdentifierAsync(Object identifier)
         {
             List<TypeWithIdentifier> results = new List<TypeWithIdentifier>();
 
-            var data = _context.TemplateComponents.Where(p => p.TemplateId == (long)identifier).Select(p => p.Id);
+            var data = _context.TemplateComponents.Where(p => p.Id == (long)identifier).Select(p => p.TemplateId);
 
             await _GetParentsTypeWithIdentifierAsync<long, Template.TemplateDefinition>(data, results, true).ConfigureAwait(false);
 
