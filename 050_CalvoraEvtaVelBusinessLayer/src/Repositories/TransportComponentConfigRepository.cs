@@ -36,10 +36,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 			//check if identifier is valid type and that value is valid
 			if ((identifier is Int32 && (Int32)identifier > 0) ||
 				(identifier is Int64 && (Int64)identifier > 0) ||
-				(identifier is String && !string.IsNullOrEmpty((String)identifier)))
+				(identifier is String && !string.IsNullOrEmpty((String)identifier) && long.TryParse((String)identifier, out _)))
 			{
-				// A string passes the check whenever it is non-empty, so a non-numeric value
-				// throws FormatException here.
+				// A string passes the check only when it parses as a number, so the
+				// conversion below does not throw for it.
 				long id = Convert.ToInt64(identifier);
 
 				//Get the object
