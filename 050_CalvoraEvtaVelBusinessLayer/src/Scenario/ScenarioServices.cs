@@ -97,6 +97,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Scenario
             var scenario = await GetScenarioAsync(scenarioId, true)
                 .ConfigureAwait(false);
 
+            if (scenario == null)
+            {
+                return null;
+            }
+
             scenario.Id = 0;
             scenario.EntityState = Calvora.Common.EntityState.Added;
             scenario.Name = scenario.Name + " copy";
