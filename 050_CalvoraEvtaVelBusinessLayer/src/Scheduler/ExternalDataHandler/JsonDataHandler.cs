@@ -79,9 +79,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                             // The URI test runs on the value after processing.
                             if (uriMatchers.Any() && Uri.TryCreate(value as string, UriKind.Absolute, out Uri uri))
                             {
-                                found = ValidateUri(uri);
-                                if (found)
+                                if (ValidateUri(uri))
                                 {
+                                    found = true;
                                     // Fetched into the related_files folder, with the parent's
                                     // status as the starting status.
                                     ExternalFileInfo relatedFileInfo = await DownloadFileAsync(uri, false, externalFileInfo.DataSourceStatus, subFolder: FOLDER_RELATED_FILES).ConfigureAwait(false);
