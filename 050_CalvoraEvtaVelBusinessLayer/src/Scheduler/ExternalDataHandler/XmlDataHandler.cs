@@ -69,8 +69,19 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                 foreach(var dataProcessor in dataProcessors)
                 {
                     // Setting InnerText replaces all children of the element, including child
-                    // elements, with a single text node.
-                    xmlNode.InnerText = dataProcessor.ProcessString(xmlNode.InnerText);
+                    // elements, with a single text node, so elements with child elements have
+                    // only their own text nodes rewritten.
+                    if (xmlNode.SelectSingleNode("*") == null)
+                    {
+                        xmlNode.InnerText = dataProcessor.ProcessString(xmlNode.InnerText);
+                    }
+                    else
+                    {
+                        foreach (XmlNode textNode in xmlNode.SelectNodes("text()"))
+                        {
+                            textNode.Value = dataProcessor.ProcessString(textNode.Value);
+                        }
+                    }
                 }
 
                 // The URI test runs on the text after processing.
