@@ -21,7 +21,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
         IScheduler _Scheduler;
         ISessionProvider sessionProvider;
 
-        public List<ExternalUpdateInfo> UpdateInfos => _UpdateInfos;
+        // A copy taken under the lock, so callers enumerate it while feeds are added or removed.
+        public List<ExternalUpdateInfo> UpdateInfos { get { lock (_lock) { return _UpdateInfos.ToList(); } } }
         private List<ExternalUpdateInfo> _UpdateInfos = new List<ExternalUpdateInfo>();
         private object _lock = new object();
         protected ConcurrentDictionary<long, ClipUpdateInfo> ClipUpdateInfos = new ConcurrentDictionary<long, ClipUpdateInfo>();
@@ -72,11 +73,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
                     return;
                 }
 
-                // Jobs are rebuilt only when one of the three scheduling values changed. An
-                // unchanged clip keeps its running jobs.
+                // Jobs are rebuilt when one of the three scheduling values changed or, after a
+                // deactivation, none is left. An unchanged clip keeps its running jobs.
                 if (((clip.RefreshRate != existingUpdateInfo.RefreshRate)
                         || ((clip as IEntityWithExpectedRefreshRate)?.ExpectedRefreshRate != existingUpdateInfo.ExpectedRefreshRate)
-                        || (clip.RefreshOnDateChange != existingUpdateInfo.RefreshOnDateChange)))
+                        || (clip.RefreshOnDateChange != existingUpdateInfo.RefreshOnDateChange)
+                        || (existingUpdateInfo.JobKeys.Count == 0)))
                 {
                     existingUpdateInfo.RefreshRate = clip.RefreshRate;
                     existingUpdateInfo.ExpectedRefreshRate = (clip as IEntityWithExpectedRefreshRate)?.ExpectedRefreshRate;
