@@ -224,7 +224,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
                 if (entities.Any() == false)
                 {
                     count++;
-                    context.Remove(dbLink);
+                    context.Remove(allTemplates.First(t => t.Id.Equals(dbLink.Identifier)));
                 }
             }
             logger.Log(LogLevel.Information, "Deleting {0} orphaned display templates", count);
