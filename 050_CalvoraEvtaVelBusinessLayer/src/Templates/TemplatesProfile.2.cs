@@ -16,8 +16,7 @@ public partial class TemplatesProfile : Profile
 	/// </summary>
 	public TemplatesProfile()
 	{
-		CreateMap<Template, TemplateDefinition>()
-		.ReverseMap();
+		CreateMap<TemplateDefinition, Template>();
 
 		// Stored codes are cast to nullable enums so that a missing code stays null instead of
 		// becoming the zero member. The reverse map casts SourceType and ExternalDataType back to
