@@ -124,7 +124,7 @@ public class MicrosoftCognitiveServicesTextToSpeechDataProvider : BaseTextToSpee
             request.Version = new Version(2, 0);
             request.Headers.Add("Ocp-Apim-Subscription-Key", key);
 
-            HttpResponseMessage response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead).ConfigureAwait(false);
+            using HttpResponseMessage response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead).ConfigureAwait(false);
             // A non-success status throws HttpRequestException before any deserialization.
             response.EnsureSuccessStatusCode();
 
