@@ -387,6 +387,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
         public static async Task<string> GetEmailBody(HttpClient httpClient, string emailBodyContentURL)
         {
             using var response = await httpClient.GetAsync(emailBodyContentURL).ConfigureAwait(false);
+            response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
         }
 
