@@ -114,6 +114,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
             // The token is cleared on the returned page. Because this object is also the cached
             // instance, it is cleared there too.
             page.access_token = null;
+            page.DataIdentifier = null;
 
             string prefixe = "/albums";
             bool isValid = false;
@@ -646,7 +647,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
                     {
                         // Starts at midnight on the first day of the current month.
                         start = new DateTime(today.Year, today.Month, 1);
-                        end = start.AddMonths(1).AddDays(-1);
+                        end = start.AddMonths(1);
                         break;
                     }
                 case PeriodToDisplay.LastXDays:
