@@ -57,16 +57,16 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
             // parameter by FromSql.
             var result = await context.DataGroupParentAccountGroups
                 .FromSql($@"
-                WITH DataGroupHierarchy (Id, ParentGroup, GroupAccountId, DirectParent)
+                WITH DataGroupHierarchy (Id, ParentGroup, GroupAccountId, DirectParent, Depth)
                 AS
                 (
                 -- Anchor member definition
-	                SELECT e.Id, e.ParentGroup, e.GroupAccountId, CAST(1 as bit) as DirectParent
+	                SELECT e.Id, e.ParentGroup, e.GroupAccountId, CAST(1 as bit) as DirectParent, CAST(0 as int) as Depth
 	                FROM datagroups AS e
 	                WHERE e.Id = {dataGroupId}
 	                UNION ALL
                 -- Recursive member definition
-	                SELECT e.Id, e.ParentGroup, e.GroupAccountId, CAST(0 as bit) as DirectParent
+	                SELECT e.Id, e.ParentGroup, e.GroupAccountId, CAST(0 as bit) as DirectParent, d.Depth + 1
 	                FROM dbo.datagroups AS e
 	                INNER JOIN DataGroupHierarchy AS d
 		                ON e.Id = d.ParentGroup
@@ -74,7 +74,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
 	
                 SELECT TOP(1) GroupAccountId as Value, DirectParent
                 FROM DataGroupHierarchy 
-                Where GroupAccountId IS NOT NULL").ToListAsync().ConfigureAwait(false);
+                Where GroupAccountId IS NOT NULL
+                ORDER BY Depth").ToListAsync().ConfigureAwait(false);
             // No rows means the id does not exist or no group in its chain has an account group.
             if (result.Any())
             {
@@ -431,7 +432,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
             var accountGroupAndDescendants = new List<long> { accountGroupId };
             if (accessGraph != null)
             {
-                accountGroupAndDescendants.AddRange(accessGraph.FlatHierarchy.Select(g => (long)g.ObjectId));
+                accountGroupAndDescendants.AddRange(accessGraph.FlatHierarchy.Where(g => g.NodeType == typeof(AccountGroup)).Select(g => (long)g.ObjectId));
             }
 
             return await context.Roles.Where(r => accountGroupAndDescendants.Contains(r.GroupAccountId) && r.LinkRoleGroups.Any(o => objectIds.Contains(o.Value))).ToListAsync().ConfigureAwait(false);
@@ -541,8 +542,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
                 hierarchyNodes.Insert(0, currentGraphNode);
             }
 
-            currentGraphNode = currentGraphNode.Parent!;
-            hierarchyNodes.Insert(0, currentGraphNode);
+            if (currentGraphNode.Parent != null)
+            {
+                currentGraphNode = currentGraphNode.Parent;
+                hierarchyNodes.Insert(0, currentGraphNode);
+            }
 
             return string.Join(delimiter, hierarchyNodes.Select(g => g.Name));
         }
