@@ -78,8 +78,8 @@ public class BitmovinVideoConverter : IVideoConverter
 				int maxWidth = portrait ? maxResolutionShort : maxResolution, maxHeight = portrait ? maxResolution : maxResolutionShort;
 				Size  newValues   = VideoResizeUtils.FitInSize(dimensions, maxWidth, maxHeight);
 
-				// Only this version can carry more than 8 bits. yuv420p10 needs a 10-bit source
-				// and an account max of at least 10.
+				// Only this version can carry more than 8 bits. yuv420p10 needs a deeper source
+				// and an account max of at least 10, yuv420p12 needs 12 bits in both.
 				fileGroupVersions.Add(new FileGroupVersion
 				{
 					FileType = FileType.Video,
@@ -89,7 +89,7 @@ public class BitmovinVideoConverter : IVideoConverter
 					MimeType = "video/mp4",
 					Name = UHD_VERSION_NAME,
 					PixelFormat = bitDepth <= 8 || videoBitDepthMax < 10 ? "yuv420p" :
-						bitDepth == 10 && videoBitDepthMax < 12 ? "yuv420p10" : "yuv420p12",
+						bitDepth < 12 || videoBitDepthMax < 12 ? "yuv420p10" : "yuv420p12",
 					Width = newValues.Width,
 					AudioChannels = audioChannels,
 					AudioBitrate = audioBitrate,
