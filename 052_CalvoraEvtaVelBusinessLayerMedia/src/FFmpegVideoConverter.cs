@@ -77,8 +77,8 @@ public class FFmpegVideoConverter : IVideoConverter
                 var uhdMaxWidth = isPortrait ? maxResolutionH : maxResolution;
                 var uhdMaxHeight = isPortrait ? maxResolution : maxResolutionH;
                 var uhdSize = VideoResizeUtils.FitInSize(dimensions, uhdMaxWidth, uhdMaxHeight);
-                // 8-bit sources, or accounts limited below 10 bits, get yuv420p. Exactly 10-bit
-                // with a limit below 12 gets yuv420p10.
+                // 8-bit sources, or accounts limited below 10 bits, get yuv420p. Sources up to
+                // 10-bit, or accounts limited below 12 bits, get yuv420p10.
                 versions.Add(new FileGroupVersion
                 {
                     FileType = FileType.Video,
@@ -87,7 +87,7 @@ public class FFmpegVideoConverter : IVideoConverter
                     Height = uhdSize.Height,
                     MimeType = "video/mp4",
                     Name = UHD_VERSION_NAME,
-                    PixelFormat = bitDepth <= 8 || maximumVideoBitDepth < 10 ? "yuv420p" : bitDepth == 10 && maximumVideoBitDepth < 12 ? "yuv420p10" : "yuv420p12",
+                    PixelFormat = bitDepth <= 8 || maximumVideoBitDepth < 10 ? "yuv420p" : bitDepth <= 10 || maximumVideoBitDepth < 12 ? "yuv420p10" : "yuv420p12",
                     Width = uhdSize.Width,
                     AudioChannels = audioChannels,
                     AudioBitrate = audioBitRate,

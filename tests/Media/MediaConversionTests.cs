@@ -65,6 +65,15 @@ namespace Program.Tests.Media
         }
 
         [Fact]
+        public void FFmpeg_converter_keeps_a_12_bit_uhd_source_within_the_default_10_bit_limit()
+        {
+            var versions = new FFmpegVideoConverter(dir).PrepareVersions(new FileGroup(), new Size(3840, 2160), 25, 12, TimeSpan.FromSeconds(1),
+                2, 48000, new Calvora.Common.AccountGroup { MaximumVideoResolution = 3840 });
+
+            Assert.Equal("yuv420p10", versions.Single(v => v.Name == FFmpegVideoConverter.UHD_VERSION_NAME).PixelFormat);
+        }
+
+        [Fact]
         public async Task FFmpeg_failure_is_reported_with_its_error_output()
         {
             var outputs = new System.Collections.Generic.Dictionary<string, FileGroupVersion>
