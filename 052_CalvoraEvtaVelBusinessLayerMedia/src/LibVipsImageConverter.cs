@@ -54,9 +54,13 @@ public class LibVipsImageConverter : IImageConverter
                             // After this, the variable holds the resized image, so the finally
                             // block disposes that image and never img itself, which later groups
                             // still need.
-                            colorConvertedImage ??= img;
+                            var toResize = colorConvertedImage ?? img;
                             colorConvertedImage =
-                                colorConvertedImage.Resize((double)sameWidthGroup.Key.Width!.Value / sourceVersion.Width!.Value);
+                                toResize.Resize((double)sameWidthGroup.Key.Width!.Value / sourceVersion.Width!.Value);
+                            if (!ReferenceEquals(toResize, img))
+                            {
+                                toResize.Dispose();
+                            }
                         }
 
                         try
@@ -217,10 +221,10 @@ public class LibVipsImageConverter : IImageConverter
             {
                 double factor = 1;
 
-                // The width limit is used for landscape images or when there is no height limit.
+                // The width limit is used when it is the tighter limit or when there is no height limit.
                 // For example, 4000x3000 with maxWidth 1000 gives a factor of 0.25, which produces
                 // 1000x750.
-                if (maxHeight == 0 || (maxWidth != 0 && image.Width > image.Height))
+                if (maxHeight == 0 || (maxWidth != 0 && (double)maxWidth / image.Width < (double)maxHeight / image.Height))
                 {
                     factor = (double)maxWidth / image.Width;
                 }

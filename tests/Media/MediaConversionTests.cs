@@ -154,5 +154,16 @@ namespace Program.Tests.Media
             using var written = NetVips.Image.NewFromStream(output);
             Assert.Equal((400, 300), (written.Width, written.Height));
         }
+
+        [Fact]
+        public async Task LibVips_converter_fits_a_landscape_image_under_a_tighter_height_limit()
+        {
+            var image = MakeWithFFmpeg("image.png", "-f", "lavfi", "-i", "testsrc=size=800x600", "-frames:v", "1");
+            using var input = File.OpenRead(image);
+
+            var size = await new LibVipsImageConverter().ConvertFileAsync(input, new MemoryStream(), "png", 1000, 300, 100);
+
+            Assert.Equal((400, 300), size);
+        }
     }
 }
