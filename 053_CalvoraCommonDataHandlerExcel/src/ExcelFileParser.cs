@@ -49,9 +49,9 @@ namespace Calvora.Common.DataHandler.Excel {
           }
         }
 
-        // The column count is the number of used cells in the range's first row, and columns are
+        // The column count runs up to the last used cell in the range's first row, and columns are
         // then read by position from 1 to that count.
-        int cols = range.Row(1).CellsUsed()?.Count() ?? 0;
+        int cols = range.Row(1).LastCellUsed() is IXLCell lastHeader ? lastHeader.Address.ColumnNumber - range.RangeAddress.FirstAddress.ColumnNumber + 1 : 0;
 
         for (int i = 1; i <= cols; i++)
         {
@@ -275,27 +275,33 @@ namespace Calvora.Common.DataHandler.Excel {
 
           // Empty names become col_ plus the 1-based position. Numeric names get a col_ prefix,
           // and a repeat falls back to the position, so headers 12,12 become col_12,col_2.
+          string newName;
           if (string.IsNullOrEmpty(cleanName))
           {
-            originalColumn.ColumnName = "col_" + index.ToString();
+            newName = "col_" + index.ToString();
           }
           else if (Calvora.Common.Utils.StringUtils.IsNumeric(cleanName))
           {
             var cntNumeric = "col_" + cleanName;
             if (colNamesList.Contains(cntNumeric))
             {
-              originalColumn.ColumnName = "col_" + index.ToString();
+              newName = "col_" + index.ToString();
             }
             else
             {
               colNamesList.Add(cntNumeric);
-              originalColumn.ColumnName = cntNumeric;
+              newName = cntNumeric;
             }
           }
           else
           {
-            originalColumn.ColumnName = cleanName;
+            newName = cleanName;
           }
+          while (originalDataTable.Columns.Cast<DataColumn>().Any(c => c != originalColumn && string.Equals(c.ColumnName, newName, StringComparison.Ordinal)))
+          {
+            newName = newName + "_" + index.ToString();
+          }
+          originalColumn.ColumnName = newName;
           safeDataTable.Columns.Add(new DataColumn(originalColumn.ColumnName));
         }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Calvora.Common.DataHandler.Excel;
 using Calvora.EvtaVel.Template;
@@ -46,6 +48,34 @@ namespace Program.Tests.Excel
             Assert.Equal(new object[] { "Tea", "1.5" }, prices.Rows[0].ItemArray);
             Assert.Equal(new object[] { "Cake", "2" }, prices.Rows[1].ItemArray);
             Assert.Equal(new object[] { "Ann", "2020-01-02T00:00:00" }, people.Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void Blank_header_keeps_the_columns_right_of_it_and_headers_alike_once_cleaned_parse()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            var stream = new MemoryStream();
+            using (var workbook = new XLWorkbook())
+            {
+                var sheet = workbook.AddWorksheet("Data");
+                sheet.Cell("B1").Value = "Item";
+                sheet.Cell("D1").Value = "Prix";
+                sheet.Cell("E1").Value = "Pr\u00edx";
+                sheet.Cell("F1").Value = "item";
+                sheet.Cell("B2").Value = "Tea";
+                sheet.Cell("C2").Value = "hot";
+                sheet.Cell("D2").Value = 2;
+                sheet.Cell("E2").Value = 3;
+                sheet.Cell("F2").Value = "cup";
+                workbook.SaveAs(stream);
+            }
+            stream.Position = 0;
+
+            var table = new ExcelFileParser().GetExcelDataTableForDataSource(new TemplateExcelDataSource { ExcelRangeSheet = "Data", ExcelRangePoint1 = "B1", ExcelRangePoint2 = "F2" }, stream).Tables[0];
+
+            // The blank header is named by the table; names that only differ in case stay as they are.
+            Assert.Equal(new[] { "Item", "Column1", "Prix", "Prix_4", "item" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new object[] { "Tea", "hot", "2", "3", "cup" }, table.Rows[0].ItemArray);
         }
     }
 }
