@@ -17,10 +17,10 @@ namespace Calvora.DAL.RealEstate.Entities
         public DateTime? DateCreate { get; set; }
 
         /// <summary>
-        /// New instances start at -1 rather than null. An unset mapping holds -1 until it is
-        /// assigned, and only an explicit null clears it.
+        /// New instances start at null. An unset mapping holds null until it is
+        /// assigned, and an explicit null clears it.
         /// </summary>
-        public long? CaracteristiqueGlobaleId { get; set; } = -1;
+        public long? CaracteristiqueGlobaleId { get; set; } = null;
 
         public ICollection<CaracteristiquesInscription> CaracteristiquesInscriptionNavigation { get; set; }
         public CaracteristiquesGlobales? CaracteristiqueGlobaleNavigation { get; set; }
