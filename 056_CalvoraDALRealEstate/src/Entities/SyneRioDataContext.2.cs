@@ -1543,7 +1543,7 @@ public partial class SyneRioDataContext : DbContext
                 .IsUnicode(false);
             entity.Property(e => e.RegionCode)
                 .HasColumnName("REGION_CODE")
-                .HasMaxLength(20)
+                .HasMaxLength(30)
                 .IsUnicode(false);
 
             // Deleting a region keeps its municipalities and sets their REGION_CODE to null. This
