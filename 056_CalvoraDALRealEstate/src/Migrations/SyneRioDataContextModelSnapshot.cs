@@ -2141,7 +2141,7 @@ namespace Calvora.DAL.RealEstate.Migrations
                     // this column instead of removing the municipality.
                     b.Property<string>("RegionCode")
                         .HasColumnName("REGION_CODE")
-                        .HasMaxLength(20)
+                        .HasMaxLength(30)
                         .IsUnicode(false);
 
                     // The code is the primary key that listings reference through MUN_CODE,

@@ -2516,7 +2516,7 @@ namespace Calvora.DAL.RealEstate.Sqlite.Migrations
                         .HasAnnotation("SqlServer:ValueGenerationStrategy", SqlServerValueGenerationStrategy.IdentityColumn);
 
                     b.Property<string>("RegionCode")
-                        .HasMaxLength(20)
+                        .HasMaxLength(30)
                         .IsUnicode(false)
                         .HasColumnType("TEXT")
                         .HasColumnName("REGION_CODE");
