@@ -4,7 +4,7 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Calvora.DAL.RealEstate.Sqlite.Migrations;
 
 /// <inheritdoc />
-#if OTHER_VARIANT // repeats the attributes on this class in Initial.2.cs; one copy is built
+#if OTHER_VARIANT // repeats the attributes on this class in Initial.Attributes.cs; one copy is built
 [DbContext(typeof(Calvora.DAL.RealEstate.Entities.SyneRioDataContextSqlite))]
 [Migration("20250925234930_Initial")]
 #endif
