@@ -4,7 +4,7 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Calvora.DAL.RealEstate.Migrations
 {
-#if OTHER_VARIANT // repeats the attributes on this class in Initial.3.cs; one copy is built
+#if OTHER_VARIANT // repeats the attributes on this class in Initial.Attributes.cs; one copy is built
     [DbContext(typeof(SyneRioDataContext))]
     [Migration("20190315132535_Initial")]
 #endif
