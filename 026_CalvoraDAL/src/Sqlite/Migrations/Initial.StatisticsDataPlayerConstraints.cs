@@ -5,7 +5,7 @@ namespace Calvora.DAL.Sqlite.Migrations
     /// <inheritdoc />
     public partial class Initial : Microsoft.EntityFrameworkCore.Migrations.Migration
     {
-        private sealed partial class ih
+        private sealed partial class TableConstraints
         {
             /// <summary>
             /// Adds the key and the foreign keys to the player table while it is being created.

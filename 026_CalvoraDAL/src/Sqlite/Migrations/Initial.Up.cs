@@ -34,7 +34,7 @@ namespace Calvora.DAL.Sqlite.Migrations
                     BiBandwidthOutboundKb = table.Column<long>(type: "INTEGER", nullable: false),
                     BiBandwidthTotalKb = table.Column<long>(type: "INTEGER", nullable: false)
                 },
-                constraints: new ih().ConfigurePlayerDataConstraints);
+                constraints: new TableConstraints().ConfigurePlayerDataConstraints);
 
             migrationBuilder.CreateTable(
                 name: "TransportMessageCollectionDisplayGroupCollections",
