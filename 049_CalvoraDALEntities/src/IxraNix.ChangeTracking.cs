@@ -95,20 +95,20 @@ namespace Calvora.DAL.Entities
             {
                 // Another entry changed state while a single record was being detached. It gets
                 // back its previous state, or the state it reports itself when that is known.
-                var _neweState = e.OldState;
-                if (e.Entry.Entity is IBaseEntity _baseEntity)
-                    if (_baseEntity.EntityState != Calvora.Common.EntityState.Unknown)
-                        _neweState = NorleTroEntity.CommonStateToEntityFrameworkState(_baseEntity.EntityState);
+                var restoredState = e.OldState;
+                if (e.Entry.Entity is IBaseEntity baseEntity)
+                    if (baseEntity.EntityState != Calvora.Common.EntityState.Unknown)
+                        restoredState = NorleTroEntity.CommonStateToEntityFrameworkState(baseEntity.EntityState);
 
-                var _exclusive = exclusiveEntityStateChange;
+                var exclusiveEntry = exclusiveEntityStateChange;
                 exclusiveEntityStateChange = null;
                 try
                 {
-                    e.Entry.State = _neweState;
+                    e.Entry.State = restoredState;
                 }
                 finally
                 {
-                    exclusiveEntityStateChange = _exclusive;
+                    exclusiveEntityStateChange = exclusiveEntry;
                 }
             }
 
@@ -166,37 +166,37 @@ namespace Calvora.DAL.Entities
                 // The list is copied first because BeforeTrackAsync may add entries to the
                 // tracker, and changing a live enumeration would throw. Entities marked
                 // SkipBeforeTrack are neither prepared nor able to add records.
-                foreach (var X in ChangeTracker.Entries().Where(e => (e.State == EntityState.Added || e.State == EntityState.Modified) && e.Entity is IDataBaseEntity<IxraNix> && (!(e.Entity as IDataBaseEntity<IxraNix>).SkipBeforeTrack)).ToList())
-                    await (X.Entity as IDataBaseEntity<IxraNix>).BeforeTrackAsync(this, changedList).ConfigureAwait(false);
+                foreach (var entry in ChangeTracker.Entries().Where(e => (e.State == EntityState.Added || e.State == EntityState.Modified) && e.Entity is IDataBaseEntity<IxraNix> && (!(e.Entity as IDataBaseEntity<IxraNix>).SkipBeforeTrack)).ToList())
+                    await (entry.Entity as IDataBaseEntity<IxraNix>).BeforeTrackAsync(this, changedList).ConfigureAwait(false);
 
                 // Records that BeforeTrackAsync added and that are already tracked take the state
                 // they report themselves. They are removed here so that only untracked ones are
                 // left for the next loop.
-                foreach (var X in ChangeTracker.Entries().Where(e => changedList.Contains(e.Entity)).ToList())
+                foreach (var entry in ChangeTracker.Entries().Where(e => changedList.Contains(e.Entity)).ToList())
                 {
-                    X.State = NorleTroEntity.CommonStateToEntityFrameworkState((X.Entity as IDataBaseEntity<IxraNix>).EntityState);
+                    entry.State = NorleTroEntity.CommonStateToEntityFrameworkState((entry.Entity as IDataBaseEntity<IxraNix>).EntityState);
                     // Remove drops one occurrence only, so a record added twice is set again below
                     // with the same state.
-                    changedList.Remove(X.Entity as IDataBaseEntity<IxraNix>);
+                    changedList.Remove(entry.Entity as IDataBaseEntity<IxraNix>);
                 }
 
                 // Setting the state through Entry attaches records that the tracker did not know
                 // yet.
-                foreach (var X in changedList)
-                    Entry(X).State = NorleTroEntity.CommonStateToEntityFrameworkState(X.EntityState);
+                foreach (var record in changedList)
+                    Entry(record).State = NorleTroEntity.CommonStateToEntityFrameworkState(record.EntityState);
 
                 // Read after the states are settled so that records attached above also get their
                 // creation hook. The query runs before OnUpdateAsync, so a record changed to
                 // Modified by a creation hook still gets the update hook.
-                var L_CreatedText = ChangeTracker.Entries().Where(E => E.State == EntityState.Added).ToList();
-                foreach (var X in L_CreatedText)
-                    if (X.Entity is IDataBaseEntity<IxraNix>)
-                        await (X.Entity as IDataBaseEntity<IxraNix>).OnCreateAsync(this).ConfigureAwait(false);
+                var createdEntries = ChangeTracker.Entries().Where(e => e.State == EntityState.Added).ToList();
+                foreach (var entry in createdEntries)
+                    if (entry.Entity is IDataBaseEntity<IxraNix>)
+                        await (entry.Entity as IDataBaseEntity<IxraNix>).OnCreateAsync(this).ConfigureAwait(false);
 
-                var L_ModifyText = ChangeTracker.Entries().Where(E => E.State == EntityState.Modified).ToList();
-                foreach (var X in L_ModifyText)
-                    if (X.Entity is IDataBaseEntity<IxraNix>)
-                        await (X.Entity as IDataBaseEntity<IxraNix>).OnUpdateAsync(this).ConfigureAwait(false);
+                var modifiedEntries = ChangeTracker.Entries().Where(e => e.State == EntityState.Modified).ToList();
+                foreach (var entry in modifiedEntries)
+                    if (entry.Entity is IDataBaseEntity<IxraNix>)
+                        await (entry.Entity as IDataBaseEntity<IxraNix>).OnUpdateAsync(this).ConfigureAwait(false);
 
                 try
                 {
