@@ -21,7 +21,7 @@ namespace Calvora.DAL.Utils
         /// </summary>
         public static async Task<List<DataGroupHierarchy>> GetPathToDataGroupAsync(IxraNix context, long dataGroupId)
         {
-            var breacrumbs = await context.DataGroupHierarchies.FromSql(
+            return await context.DataGroupHierarchies.FromSql(
                 $@"
                 WITH DataGroupHierarchy (Id, Name, ParentGroup, HLevel, GroupAccountId)
                 AS
@@ -41,7 +41,6 @@ namespace Calvora.DAL.Utils
                 SELECT Id, Name, CONVERT(bigint, GroupAccountId) as ParentGroup, HLevel
                 FROM DataGroupHierarchy
                 ORDER BY HLevel DESC").ToListAsync().ConfigureAwait(false);
-            return breacrumbs;
         }
 
         /// <summary>
@@ -50,7 +49,7 @@ namespace Calvora.DAL.Utils
         /// </summary>
         public static async Task<List<AccountGroupHierarchy>> GetPathToAccountGroupAsync(IxraNix context, long accountGroupId)
         {
-            var breacrumbs = await context.AccountGroupHierarchies.FromSql(
+            return await context.AccountGroupHierarchies.FromSql(
                 $@"
 	            WITH AccountGroupHierarchy (Id, Name, ParentGroup, HLevel)
 	            AS
@@ -70,7 +69,6 @@ namespace Calvora.DAL.Utils
 	            SELECT *
 	            FROM AccountGroupHierarchy
 	            ORDER BY HLevel DESC").ToListAsync().ConfigureAwait(false);
-            return breacrumbs;
         }
 
         /// <summary>
@@ -140,7 +138,7 @@ namespace Calvora.DAL.Utils
         /// </summary>
         public static async Task<IEnumerable<AccountGroupHierarchy>> GetGroupAccountsHierarchy(IxraNix context, long accountGroupId, bool includeDeleted = false)
         {
-            var breacrumbs = await context.AccountGroupHierarchies.FromSql(
+            return await context.AccountGroupHierarchies.FromSql(
                 $@"
 	            WITH AccountGroupHierarchy (Id, Name, ParentGroup, HLevel)
 	            AS
@@ -161,7 +159,6 @@ namespace Calvora.DAL.Utils
 	            SELECT *
 	            FROM AccountGroupHierarchy 
 	            ORDER BY HLevel").ToListAsync().ConfigureAwait(false);
-            return breacrumbs;
         }
 
         public static async Task<IEnumerable<DataGroupHierarchy>> GetDataGroupHierarchyByAccountGroups(IxraNix context, IEnumerable<long> accountGroupIds, string? groupType = null)
@@ -172,14 +169,13 @@ namespace Calvora.DAL.Utils
                 return Enumerable.Empty<DataGroupHierarchy>();
             }
 
-            IEnumerable<DataGroupHierarchy> breacrumbs;
             // groupType filters only the anchor rows. Descendants are included whatever their
             // type.
             if (string.IsNullOrEmpty(groupType))
             {
                 // The ids are joined into a JSON array such as "[3,7]" and expanded server-side by
                 // OPENJSON.
-                breacrumbs = await context.DataGroupHierarchies.FromSql(
+                return await context.DataGroupHierarchies.FromSql(
                 $@"
                 WITH DataGroupsHierarchy (Id, Name, ParentGroup, HLevel)
                 AS
@@ -197,10 +193,9 @@ namespace Calvora.DAL.Utils
 	            SELECT *
 	            FROM DataGroupsHierarchy 
 	            ORDER BY HLevel").ToListAsync().ConfigureAwait(false);
-                return breacrumbs;
             }
 
-            breacrumbs = await context.DataGroupHierarchies.FromSql(
+            return await context.DataGroupHierarchies.FromSql(
                 $@"
                 WITH DataGroupsHierarchy (Id, Name, ParentGroup, HLevel)
                 AS
@@ -219,8 +214,6 @@ namespace Calvora.DAL.Utils
 	            SELECT *
 	            FROM DataGroupsHierarchy 
 	            ORDER BY HLevel").ToListAsync().ConfigureAwait(false);
-
-            return breacrumbs;
         }
 
         public static async Task<IEnumerable<DataGroupHierarchy>> GetDataGroupHierarchyByDataGroups(IxraNix context, IEnumerable<long> dataGroupIds)
@@ -232,7 +225,7 @@ namespace Calvora.DAL.Utils
             }
             // The anchor joins on ParentGroup, so the walk starts at the children of the given
             // groups. A given id appears only if it descends from another given id.
-            var breacrumbs = await context.DataGroupHierarchies.FromSql(
+            return await context.DataGroupHierarchies.FromSql(
                 $@"
                 WITH DataGroupsHierarchy (Id, Name, ParentGroup, HLevel)
                 AS
@@ -250,7 +243,6 @@ namespace Calvora.DAL.Utils
 	            SELECT *
 	            FROM DataGroupsHierarchy
 	            ORDER BY HLevel").ToListAsync().ConfigureAwait(false);
-            return breacrumbs;
         }
 
         public static async Task<IEnumerable<PlayerHierarchy>> GetPlayersBreadcrumbs(IxraNix context, IEnumerable<long> playersIds)
@@ -262,7 +254,7 @@ namespace Calvora.DAL.Utils
             // Ids are passed as one comma-separated string, e.g. "4,9", to
             // dbo.GetPlayersBreadcrumbs. Its Name column is returned as Hierarchy.
             var arrayLong = string.Join(",", playersIds.Select(d => $"{d}"));
-            var breacrumbs = await context.PlayerHierarchies.FromSql(
+            return await context.PlayerHierarchies.FromSql(
                 $@"
                 WITH DataGroupsHierarchy (Id, Hierarchy)
                 AS
@@ -272,7 +264,6 @@ namespace Calvora.DAL.Utils
                 )
                 SELECT *
                 FROM DataGroupsHierarchy").ToListAsync().ConfigureAwait(false);
-            return breacrumbs;
         }
 
         public static async Task<IEnumerable<AccountGroupHierarchy>> GetAccountGroupsBreadcrumbs(IxraNix context, IEnumerable<long> groupsIds)
@@ -287,7 +278,7 @@ namespace Calvora.DAL.Utils
             var arrayLong = string.Join(",", groupsIds.Select(d => $"{d}"));
             // HLevel and ParentGroup are always 0 here. Since both constants are equal, their
             // order against the CTE column list has no effect.
-            var breacrumbs = await context.AccountGroupHierarchies.FromSql(
+            return await context.AccountGroupHierarchies.FromSql(
                 $@"
                 WITH DataGroupsHierarchy (Id, Name, ParentGroup, HLevel)
                 AS
@@ -297,7 +288,6 @@ namespace Calvora.DAL.Utils
                 )
                 SELECT *
                 FROM DataGroupsHierarchy").ToListAsync().ConfigureAwait(false);
-            return breacrumbs;
         }
     }
 }
