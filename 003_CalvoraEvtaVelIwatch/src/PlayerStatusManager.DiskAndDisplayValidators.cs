@@ -113,44 +113,44 @@ namespace Calvora.EvtaVel.Iwatch
                         // Readings are scaled to whole numbers before comparison and divided back
                         // when reported. Math.Floor rounds down, so negative readings move away
                         // from zero.
-                        mathFunc = h => h.InternalTemperature.HasValue ? (long?)Math.Floor(h.InternalTemperature.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.InternalTemperature.HasValue ? (long?)Math.Floor(h.InternalTemperature.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.ExternalTemperature:
-                        mathFunc = h => h.ExternalTemperature.HasValue ? (long?)Math.Floor(h.ExternalTemperature.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.ExternalTemperature.HasValue ? (long?)Math.Floor(h.ExternalTemperature.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.Humidity:
-                        mathFunc = h => h.Humidity.HasValue ? (long?)Math.Floor(h.Humidity.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.Humidity.HasValue ? (long?)Math.Floor(h.Humidity.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.DewPoint:
-                        mathFunc = h => h.Dewpoint.HasValue ? (long?)Math.Floor(h.Dewpoint.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.Dewpoint.HasValue ? (long?)Math.Floor(h.Dewpoint.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.CpuTemperature:
-                        mathFunc = h => h.CpuTemperature.HasValue ? (long?)Math.Floor(h.CpuTemperature.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.CpuTemperature.HasValue ? (long?)Math.Floor(h.CpuTemperature.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.BatteryTemperature:
-                        mathFunc = h => h.BatteryTemperature.HasValue ? (long?)Math.Floor(h.BatteryTemperature.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.BatteryTemperature.HasValue ? (long?)Math.Floor(h.BatteryTemperature.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.BatteryChargeLevel:
                         // Charge level is scaled by 10000, so a charge of 0.87654 becomes 8765.
                         mathFunc = h => h.BatteryChargeLevel.HasValue ? (long?)Math.Floor(h.BatteryChargeLevel.Value * 100_00) : null;
                         break;
                     case DisplaySensorsAlertSubCode.ChargerTemperature:
-                        mathFunc = h => h.ChargerTemperature.HasValue ? (long?)Math.Floor(h.ChargerTemperature.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.ChargerTemperature.HasValue ? (long?)Math.Floor(h.ChargerTemperature.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.BatteryMinVoltage:
-                        mathFunc = h => h.BatteryMinVoltage.HasValue ? (long?)Math.Floor(h.BatteryMinVoltage.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.BatteryMinVoltage.HasValue ? (long?)Math.Floor(h.BatteryMinVoltage.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.BatteryMaxVoltage:
-                        mathFunc = h => h.BatteryMaxVoltage.HasValue ? (long?)Math.Floor(h.BatteryMaxVoltage.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.BatteryMaxVoltage.HasValue ? (long?)Math.Floor(h.BatteryMaxVoltage.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.BatteryVoltage:
-                        mathFunc = h => h.BatteryVoltage.HasValue ? (long?)Math.Floor(h.BatteryVoltage.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.BatteryVoltage.HasValue ? (long?)Math.Floor(h.BatteryVoltage.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.LoadPower:
-                        mathFunc = h => h.LoadPower.HasValue ? (long?)Math.Floor(h.LoadPower.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.LoadPower.HasValue ? (long?)Math.Floor(h.LoadPower.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.SolarPanelPower:
-                        mathFunc = h => h.SolarPanelPower.HasValue ? (long?)Math.Floor(h.SolarPanelPower.Value * MAX_LOG_CODES) : null;
+                        mathFunc = h => h.SolarPanelPower.HasValue ? (long?)Math.Floor(h.SolarPanelPower.Value * 100) : null;
                         break;
                     case DisplaySensorsAlertSubCode.IsWet:
                         // Both bounds are pinned to 0. A true reading maps to 1 and false maps to
@@ -187,9 +187,9 @@ namespace Calvora.EvtaVel.Iwatch
                 thresholdValues.Add(new ThresholdValue()
                 {
                     SubCode = (int)subCode,
-                    Value = mathFunc(values.Last()).Value / (decimal)MAX_LOG_CODES,
-                    Threshold = thresholdValue / (decimal)MAX_LOG_CODES,
-                    CriticalThreshold = criticalThresholdValue / (decimal)MAX_LOG_CODES
+                    Value = mathFunc(values.Last()).Value / 100m,
+                    Threshold = thresholdValue / 100m,
+                    CriticalThreshold = criticalThresholdValue / 100m
                 });
 
                 // The start is now minus the out-of-range duration, falling back to the critical
@@ -260,7 +260,7 @@ namespace Calvora.EvtaVel.Iwatch
             ThresholdsConfigurationThreshold threshold = this.thresholds[AlertCode.AppNotVisible];
             // For display 7 this is "EvtaVel Display (7)". The closing parenthesis stops display
             // 71's window from matching.
-            string windowName = $"{"EvtaVel Display"} ({display.Id})";
+            string windowName = $"EvtaVel Display ({display.Id})";
 
             // The app counts as not visible when its window is minimised or is overlapped by any
             // window in the same report. Windows with a null title never match. StartsWith with a
