@@ -145,14 +145,14 @@ namespace Calvora.EvtaVel.Iwatch
         {
             var threshold = thresholds[AlertCode.RenderProcessCrash];
             var duration = threshold.Duration ?? threshold.CriticalDuration;
-            if (!logs.TryGetValue(LogCode.RenderProcessHasExited, out var webClipLogs) || !duration.HasValue)
+            if (!logs.TryGetValue(LogCode.RenderProcessHasExited, out var renderProcessCrashLogs) || !duration.HasValue)
             {
                 return;
             }
 
             var now = DateTimeOffset.Now;
             DateTimeOffset? limit = duration is null ? null : now - duration.GetValueOrDefault();
-            var orderedLogs = webClipLogs.OrderBy(l => l.log.SourceDate).ToList();
+            var orderedLogs = renderProcessCrashLogs.OrderBy(l => l.log.SourceDate).ToList();
             var logsInRange = orderedLogs.Where(l => l.log.SourceDate > limit).ToList();
 
             if (ValidateThresholdByCount(logsInRange.Count, threshold))

@@ -79,7 +79,7 @@ namespace Calvora.EvtaVel.Iwatch
 
             // These are all failures regardless of age, grouped by SubjectDetail; this dictionary
             // is what GetStartOfLogBaseAlert receives.
-            var downloadSucceessDates = values.OrderBy(l => l.Item1.SourceDate)
+            var allFailuresByUrl = values.OrderBy(l => l.Item1.SourceDate)
                 .GroupBy(l => l.Item1.SubjectDetail).ToDictionary(l => l.Key, l => l);
 
             var filteredAndGrouped = values.Where(l => l.Item1.SourceDate > limit).OrderBy(l => l.Item1.SourceDate)
@@ -94,7 +94,7 @@ namespace Calvora.EvtaVel.Iwatch
                 if (ValidateThresholdByCount(count, threshold))
                 {
                     DateTimeOffset startDate = this.GetStartOfLogBaseAlert(threshold,
-                        intervalDuration, g, downloadSucceessDates);
+                        intervalDuration, g, allFailuresByUrl);
 
                     DateTimeOffset now = DateTimeOffset.Now;
                     TimeSpan duration = now.Subtract(startDate);

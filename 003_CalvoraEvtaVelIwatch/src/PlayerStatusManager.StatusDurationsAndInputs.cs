@@ -49,9 +49,9 @@ namespace Calvora.EvtaVel.Iwatch
             return DateTimeOffset.Now - status.Last().SnapshotTime;
         }
 
-        private (TimeSpan?, int) GetDurationOfStatus(IEnumerable<ScreenshotInfo> playerHealths, Func<ScreenshotInfo, bool> predicate)
+        private (TimeSpan?, int) GetDurationOfStatus(IEnumerable<ScreenshotInfo> screenshots, Func<ScreenshotInfo, bool> predicate)
         {
-            var status = playerHealths
+            var status = screenshots
                 .Reverse()
                 .TakeWhile(predicate)
                 .ToList();
@@ -67,9 +67,9 @@ namespace Calvora.EvtaVel.Iwatch
 
 
 
-        private TimeSpan? GetDurationOfStatus(IEnumerable<DisplayMonitoringValues> playerHealths, Func<DisplayMonitoringValues, long?> predicate, ThresholdsConfigurationThreshold threshold, out long? failedThreshold)
+        private TimeSpan? GetDurationOfStatus(IEnumerable<DisplayMonitoringValues> monitoringValues, Func<DisplayMonitoringValues, long?> predicate, ThresholdsConfigurationThreshold threshold, out long? failedThreshold)
         {
-            var status = playerHealths
+            var status = monitoringValues
                 .Reverse()
                 .TakeWhile(h => predicate(h) != null ? predicate(h) < threshold.MinValue || predicate(h) > threshold.MaxValue : false)
                 .ToList();
@@ -80,7 +80,7 @@ namespace Calvora.EvtaVel.Iwatch
                 return null;
             }
 
-            var measureValue = predicate(playerHealths.Last());
+            var measureValue = predicate(monitoringValues.Last());
 
             failedThreshold = measureValue > threshold.MaxValue ? threshold.MaxValue : threshold.MinValue;
 
@@ -89,9 +89,9 @@ namespace Calvora.EvtaVel.Iwatch
         /// <summary>
         /// Same as the overload above, but tested against the critical limits instead.
         /// </summary>
-        private TimeSpan? GetCriticalDurationOfStatus(IEnumerable<DisplayMonitoringValues> playerHealths, Func<DisplayMonitoringValues, long?> predicate, ThresholdsConfigurationThreshold threshold, out long? failedThreshold)
+        private TimeSpan? GetCriticalDurationOfStatus(IEnumerable<DisplayMonitoringValues> monitoringValues, Func<DisplayMonitoringValues, long?> predicate, ThresholdsConfigurationThreshold threshold, out long? failedThreshold)
         {
-            var status = playerHealths
+            var status = monitoringValues
                 .Reverse()
                 .TakeWhile(h => predicate(h) != null ? predicate(h) < threshold.CriticalMinValue || predicate(h) > threshold.CriticalMaxValue : false)
                 .ToList();
@@ -102,7 +102,7 @@ namespace Calvora.EvtaVel.Iwatch
                 return null;
             }
 
-            var measureValue = predicate(playerHealths.Last());
+            var measureValue = predicate(monitoringValues.Last());
 
             failedThreshold = measureValue > threshold.CriticalMaxValue ? threshold.CriticalMaxValue : threshold.CriticalMinValue;
 
