@@ -99,13 +99,13 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.LogFilesSender
                     // reads nothing.
                     zipFile.Seek(0, SeekOrigin.Begin);
                     await _ServerAccess.SendLogFilesAsync(zipFile).ConfigureAwait(false);
-                    (e as IWatchCommand).AddResult(0);
+                    command.AddResult(0);
                 }
 #pragma warning disable CA1031 // Do not catch general exception types
                 catch (Exception ex)
 #pragma warning restore CA1031 // Do not catch general exception types
                 {
-                    (e as IWatchCommand).AddResult(1);
+                    command.AddResult(1);
                     logger.LogWarning(ex, "Failed to send logs to server");
                 }
                 finally
