@@ -38,7 +38,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
         /// Last display monitoring reading per display id, for every display model.
         /// DisplayMonitoringRequest uses it to hold back unchanged values and repeated failures.
         /// </summary>
-        private Dictionary<long, DisplayMonitoringValues> currentWatchdogValues = [];
+        private Dictionary<long, DisplayMonitoringValues> lastMonitoringValuesByDisplay = [];
         private ReadOnlyCollection<DisplayDefinition>? displays;
         private EvvavioDailyFileLogger<PlayerHealth>? healthLogger;
         public static EvvavioDailyFileLogger<DisplayMonitoringValues>? DisplayMonitoringValuesLogger;
@@ -1089,7 +1089,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
         {
             // Returns the first valid product-name string descriptor of the EDID, or "Unknown
             // Monitor" when there is none.
-            return new EDID(HexStringToBytes(edidAsHex)).Descriptors.FirstOrDefault(d => d.IsValid && d is EDIDParser.Descriptors.StringDescriptor btd && btd.Type == EDIDParser.Enums.StringDescriptorType.ProductName) is EDIDParser.Descriptors.StringDescriptor dnd ? dnd?.Value ?? "Unknown Monitor" : "Unknown Monitor";
+            return new EDID(HexStringToBytes(edidAsHex)).Descriptors.FirstOrDefault(d => d.IsValid && d is EDIDParser.Descriptors.StringDescriptor stringDescriptor && stringDescriptor.Type == EDIDParser.Enums.StringDescriptorType.ProductName) is EDIDParser.Descriptors.StringDescriptor productNameDescriptor ? productNameDescriptor?.Value ?? "Unknown Monitor" : "Unknown Monitor";
         }
 
         /// <summary>
@@ -1097,9 +1097,9 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
         /// </summary>
         internal static byte[] HexStringToBytes(string hex)
         {
-            var startIndex0 = hex.Length;
-            var byteArray = new byte[startIndex0 / 2];
-            for (var startIndex = 0; startIndex < startIndex0; startIndex += 2)
+            var hexLength = hex.Length;
+            var byteArray = new byte[hexLength / 2];
+            for (var startIndex = 0; startIndex < hexLength; startIndex += 2)
                 byteArray[startIndex / 2] = Convert.ToByte(hex.Substring(startIndex, 2), 16);
             return byteArray;
         }
@@ -1554,7 +1554,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
                 {
                     values.OnDemand = true;
                 }
-                if (currentWatchdogValues.TryGetValue(values.DisplayId, out var info))
+                if (lastMonitoringValuesByDisplay.TryGetValue(values.DisplayId, out var info))
                 {
                     current = info;
                 }
@@ -1589,13 +1589,13 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
                 }
                 // The stored value for the display is replaced on every run, whether or not it was
                 // sent.
-                if (currentWatchdogValues.ContainsKey(values.DisplayId))
+                if (lastMonitoringValuesByDisplay.ContainsKey(values.DisplayId))
                 {
-                    currentWatchdogValues[values.DisplayId] = values;
+                    lastMonitoringValuesByDisplay[values.DisplayId] = values;
                 }
                 else
                 {
-                    currentWatchdogValues.Add(values.DisplayId, values);
+                    lastMonitoringValuesByDisplay.Add(values.DisplayId, values);
                 }
             }
 

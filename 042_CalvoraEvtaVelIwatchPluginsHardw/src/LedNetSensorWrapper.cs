@@ -49,9 +49,9 @@ public class LedNetSensorWrapper
         state.Type = Calvora.Common.Hardware.Display.EDisplayModel.LedNet;
         
         // TrimEnd keeps a configured trailing '/' from producing a double slash before "cgi-bin".
-        string temp = $"{ControllerIP.TrimEnd('/')}/cgi-bin/exe?MAINID=6&SUBID=20&Operate=1&ID=<CONTROLLER_PASSWORD_HASH>";
+        string uri = $"{ControllerIP.TrimEnd('/')}/cgi-bin/exe?MAINID=6&SUBID=20&Operate=1&ID=<CONTROLLER_PASSWORD_HASH>";
 
-        var request = new HttpRequestMessage(HttpMethod.Get, temp);
+        var request = new HttpRequestMessage(HttpMethod.Get, uri);
         try
         {
             request.Headers.Accept.Add(MediaTypeWithQualityHeaderValue.Parse("application/json"));

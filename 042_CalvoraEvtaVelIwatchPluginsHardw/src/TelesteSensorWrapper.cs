@@ -509,10 +509,10 @@ public class TelesteSensorWrapper : IDisposable
 
     private async Task<int> GetUptimeInMinutes()
     {
-        var operatingHours = await this.SendRequest<TelesteUnitWithValueResponse>("uptime", HttpMethod.Get)
+        var uptime = await this.SendRequest<TelesteUnitWithValueResponse>("uptime", HttpMethod.Get)
             .ConfigureAwait(false);
 
-        return operatingHours.Value;
+        return uptime.Value;
     }
 
     private async Task<Dictionary<string, bool>> GetDigitalInputs()
