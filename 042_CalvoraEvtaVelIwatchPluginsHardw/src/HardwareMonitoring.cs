@@ -1340,7 +1340,7 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
                     }
                     if (monitoringInfo.BatteryChargeLevel.HasValue)
                     {
-                        playerHealth.BatteryChargeLevel = (int)Math.Round((decimal)monitoringInfo.BatteryChargeLevel.Value);
+                        playerHealth.BatteryChargeLevel = (int)Math.Round(monitoringInfo.BatteryChargeLevel.Value);
                     }
                 }
             }
@@ -1645,11 +1645,11 @@ namespace Calvora.EvtaVel.Iwatch.Plugins.HardwareMonitoring
             if (int.TryParse(cmd.Parameters, out var volume))
             {
                 await linuxVolumeManager!.SetVolume(volume);
-                ((IWatchCommand)e).AddResult(0);
+                cmd.AddResult(0);
             }
             else
             {
-                ((IWatchCommand)e).AddResult(1);
+                cmd.AddResult(1);
             }
         }
 

@@ -102,8 +102,7 @@ public class TelesteSensorWrapper : IDisposable
     {
         if (currentApiVersion == ApiVersion.Unknown)
         {
-            var versions = await GetVersions().ConfigureAwait(false);
-            currentApiVersion = versions;
+            currentApiVersion = await GetVersions().ConfigureAwait(false);
         }
     }
 
