@@ -173,7 +173,7 @@ public class TelesteSensorWrapper : IDisposable
                         // Clearing the flag after a success means the next fallback is logged
                         // again, while repeated fallbacks in a row log only once.
                         loggedFullDiagnosticsDataUnsupportedWarning = false;
-                        // EM-3878: Full diagnostics data is not supported on older iVMS,
+                        // Full diagnostics data is not supported on older iVMS,
                         // we need to fall back to individual sensor calls to get the data.
 
                         if (decimal.TryParse(data["Sensors"]?["Temperature_sensor_1"]?["temperature"]?["Celcius"].ToString() ?? "", CultureInfo.InvariantCulture, out var internalTemperature))
