@@ -282,7 +282,7 @@ public partial class PlayerStatusManager : IDisposable
   /// </summary>
   private AlertType? ValidateAlertFromPlayerHealthWithNumericThreshold<AlertType>(IEnumerable<PlayerHealth> playerHealths, ThresholdsConfigurationThreshold threshold, Func<PlayerHealth, long?> predicate, List<PlayerAlert> alerts, bool ignoreNullValues = false) where AlertType : PlayerAlert, new()
   {
-    var codeDuration = GetDurationOfStatus(playerHealths, predicate, threshold, out var threshhold, ignoreNullValues);
+    var codeDuration = GetDurationOfStatus(playerHealths, predicate, threshold, out var thresholdValue, ignoreNullValues);
     var codeCriticalDuration = GetCriticalDurationOfStatus(playerHealths, predicate, threshold, out var criticalThreshold, ignoreNullValues);
     // Raise when a critical duration exists, or when the normal duration has reached
     // threshold.Duration. A null Duration means any duration is enough.
@@ -294,7 +294,7 @@ public partial class PlayerStatusManager : IDisposable
       var alert = new AlertType
       {
         LocalStartDate = date,
-        Threshold = threshhold,
+        Threshold = thresholdValue,
         CriticalStartDate = codeDuration > threshold.CriticalDuration
                ? date.Add(threshold.CriticalDuration!.Value)
                : codeCriticalDuration is not null ? DateTimeOffset.Now.Subtract(codeCriticalDuration.Value) : null,
