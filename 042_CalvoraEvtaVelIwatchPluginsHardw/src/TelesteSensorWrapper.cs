@@ -49,7 +49,7 @@ public class TelesteSensorWrapper : IDisposable
     {
     }
 
-    public Uri BaseUrl { get; } = new Uri("http://127.0.0.1:50010/");
+    public Uri BaseUrl { get; } = new Uri(DEFAULT_BASE_URL);
 
     internal TelesteSensorWrapper(HttpClient httpClient, ITelesteWebSocketClientFactory webSocketClientFactory, string baseUrl = null, ILogger logger = null)
     {
