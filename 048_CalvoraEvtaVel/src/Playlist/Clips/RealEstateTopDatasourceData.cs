@@ -27,12 +27,12 @@ namespace Calvora.EvtaVel.Playlist.Clips
             var periodTypeFilter = clip.Filters.FirstOrDefault(f=>f.ObjectType == ImmoFilterObjectType.TOP_AGENTS_PERIOD_TYPE);
             // A period filter value of 2 selects year to date. Any other value, or no filter,
             // gives the current month.
-            var isTypeYTD = periodTypeFilter != null && (Convert.ToInt16(periodTypeFilter.FilterValue) == 2);
+            var isTypeYTD = periodTypeFilter != null && (Convert.ToInt16(periodTypeFilter.FilterValue) == (int)CalculationsPeriodType.YTD);
 
             var typeFilter = clip.Filters.FirstOrDefault(f=>f.ObjectType == ImmoFilterObjectType.TOP_AGENTS_LIST_TYPE);
             // Without a list-type filter the enum value 1 is used. Filter values must be numeric
             // or Convert throws.
-            var type = typeFilter == null ? (TopAgentListType) 1 : (TopAgentListType) Convert.ToInt16(typeFilter.FilterValue);
+            var type = typeFilter == null ? TopAgentListType.ListingUnits : (TopAgentListType) Convert.ToInt16(typeFilter.FilterValue);
 
             var numberItemsFilter = clip.Filters.FirstOrDefault(f=>f.ObjectType == ImmoFilterObjectType.TOP_AGENTS_NUMBER_ITEMS );
             var numberElements = numberItemsFilter != null ? Convert.ToInt32(numberItemsFilter.FilterValue) : DEFAULT_NUMBER_OF_ITEMS_TO_SHOW;
@@ -86,7 +86,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
                             // Volume is weighted by the share, e.g. a 400,000 sale with EndCount
                             // 0.5 adds 200,000. SellPrice and EndCount must be set for every
                             // commission, because .Value throws on null.
-                            var unitValue = t.SellPrice.Value * (decimal) mc.EndCount.Value;
+                            var unitValue = t.SellPrice.Value * mc.EndCount.Value;
 
                             if (mc.EndCode.ToLower() == "l")
                             {
