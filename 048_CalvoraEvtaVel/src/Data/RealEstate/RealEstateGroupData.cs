@@ -95,10 +95,10 @@ namespace Calvora.EvtaVel.Data.RealEstate
                 // result.
                 if (Listings == null)
                     return null;
-                CaracteristicsComparer c4tComp = new CaracteristicsComparer();
+                CaracteristicsComparer caracteristicsComparer = new CaracteristicsComparer();
                 // Duplicates are judged by CaracteristicsComparer, and first-seen order is kept.
                 // Every listing must have a non-null Caracteristics.
-                return Listings.SelectMany(l => l.Caracteristics).Distinct(c4tComp).ToList();
+                return Listings.SelectMany(l => l.Caracteristics).Distinct(caracteristicsComparer).ToList();
                
             }
             set { }
