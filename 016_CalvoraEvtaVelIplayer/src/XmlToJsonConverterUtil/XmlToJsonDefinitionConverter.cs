@@ -833,8 +833,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
             // xmlDictionnary the keys it writes to result.
             foreach (string key in xmlDictionnary.Keys)
             {
-                object dObjec = xmlDictionnary[key];
-                result.Add(key, dObjec);
+                result.Add(key, xmlDictionnary[key]);
             }
 
             return result;
