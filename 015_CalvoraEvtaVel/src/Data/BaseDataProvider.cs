@@ -66,8 +66,7 @@ namespace Calvora.EvtaVel.Data
         /// </summary>
         public static IEnumerable<ConfigurationField> GetConfigurationFields()
         {
-            var fields = new List<ConfigurationField>();
-            return fields;
+            return new List<ConfigurationField>();
         }
 
 

@@ -79,8 +79,7 @@ public class XmlToJsonSerializer : JsonConverter
         // under the root element's name.
         var xmlSer = JsonSerializer.CreateDefault(new JsonSerializerSettings() { Converters = new JsonConverter[]{ new Newtonsoft.Json.Converters.XmlNodeConverter() { OmitRootObject = true } } });
         xmlSer.Serialize(new CustomJsonWriter(new StringWriter(sb)), node);
-        string jsonText = sb.ToString();
-        writer.WriteRawValue(jsonText);
+        writer.WriteRawValue(sb.ToString());
     }
 
     /// <summary>

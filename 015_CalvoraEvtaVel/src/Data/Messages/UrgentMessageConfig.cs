@@ -174,8 +174,7 @@ namespace Calvora.EvtaVel.Data.Messages
 
             messageList._Message.Add(messageItem);
 
-            var result = new MessageCollectionData(this, messageList);
-            return result;
+            return new MessageCollectionData(this, messageList);
         }
 
         /// <summary>
