@@ -186,9 +186,9 @@ namespace Calvora.EvtaVel.Iplayer
                 {
                     // With no provider, the component supplies its own data, added without
                     // identifier or provider id.
-                    var comData = await comp.GetDataAsync(_filenameProvider).ConfigureAwait(false);
-                    if (comData != null)
-                        playerData.AddComponent(comp.TemplateComponent!.Name, comData);
+                    var componentData = await comp.GetDataAsync(_filenameProvider).ConfigureAwait(false);
+                    if (componentData != null)
+                        playerData.AddComponent(comp.TemplateComponent!.Name, componentData);
                 }
             }
             catch (Exception ex)
@@ -206,19 +206,19 @@ namespace Calvora.EvtaVel.Iplayer
             try
             {
                 Type? dataProviderType = null;
-                DataProviderConfiguration? use = null;
+                DataProviderConfiguration? defaultDataProvider = null;
                 if (clip.DataProvider == null)
                 {
                     // A default provider must list this exact ClipType and ClipSubType pair.
-                    use = BaseDataProvider.GetKnownDataProviders(false, true).FirstOrDefault(d => d.GetClipTypes().Any(dc => dc.Key == clip.ClipType && dc.Value == clip.ClipSubType));
-                    if (use != null)
+                    defaultDataProvider = BaseDataProvider.GetKnownDataProviders(false, true).FirstOrDefault(d => d.GetClipTypes().Any(dc => dc.Key == clip.ClipType && dc.Value == clip.ClipSubType));
+                    if (defaultDataProvider != null)
                     {
-                        dataProviderType = use.GetDataProviderType();
+                        dataProviderType = defaultDataProvider.GetDataProviderType();
                         // This is static and optional, invoked with no instance to fill in the
                         // default configuration before use.
                         var setDataProviderTypeConfig = dataProviderType.GetMethod("SetBaseDataProviderConfigurationValues", [typeof(DataProviderConfiguration), typeof(IServiceProvider)]);
                         if (setDataProviderTypeConfig != null)
-                            setDataProviderTypeConfig?.Invoke(null, [use, _serviceProvider]);
+                            setDataProviderTypeConfig?.Invoke(null, [defaultDataProvider, _serviceProvider]);
                     }
                 }
                 else
@@ -242,7 +242,7 @@ namespace Calvora.EvtaVel.Iplayer
                                 // Without IEntityWithRefreshRate the refresh rate is 0 and refresh
                                 // on date change is off. The request timeout is fixed at 30.
                                 playerData.Add(ds.ModelDsName, null, null, null, DataSourceStatus.NoValue, null,
-                                    (clip as IEntityWithRefreshRate)?.RefreshRate ?? 0, (clip as IEntityWithRefreshRate)?.RefreshOnDateChange ?? false, (byte)30, clip.DataProvider ?? use,
+                                    (clip as IEntityWithRefreshRate)?.RefreshRate ?? 0, (clip as IEntityWithRefreshRate)?.RefreshOnDateChange ?? false, (byte)30, clip.DataProvider ?? defaultDataProvider,
                                     attribute?.Guid, null, null, null, null, null, name, true);
                             }
                         }
@@ -267,7 +267,7 @@ namespace Calvora.EvtaVel.Iplayer
                         var dataProvider = _serviceProvider.GetService(dataProviderType) as IDataProvider;
                         if (dataProvider != null)
                         {
-                            dataProvider.SetConfiguration(clip.DataProvider ?? use);
+                            dataProvider.SetConfiguration(clip.DataProvider ?? defaultDataProvider);
                             // The override time reaches clip providers only; component providers
                             // never receive it.
                             if (overrideCurrentTime != null)

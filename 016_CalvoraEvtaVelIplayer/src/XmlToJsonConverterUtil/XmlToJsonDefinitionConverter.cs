@@ -1180,11 +1180,11 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
 
             string tempDataSourceNode = "";
             int tempIndexOfSplitWord = 0;
-            int decByTwo = 0;
+            int matchIndex = 0;
 
             bool modelConfig = false;
             // Even j is literal text and odd j is a binding. tempIndexOfSplitWord counts pieces
-            // and decByTwo counts matches, because j itself runs over both.
+            // and matchIndex counts matches, because j itself runs over both.
             for (int j = 0; j < (splittedTempWord2.Length + matchedWord2.Count); j++)
             {
                 if (j % 2 == 0)
@@ -1231,13 +1231,13 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
                                 {
                                     result.Add("DataSource", "items");
                                 }
-                                if (!splittedTempWord2[tempIndexOfSplitWord].Contains("data-function") && decByTwo < matchedWord2.Count)
+                                if (!splittedTempWord2[tempIndexOfSplitWord].Contains("data-function") && matchIndex < matchedWord2.Count)
                                 {
                                     // [1..^1] strips the brackets: "[Title]" gives
-                                    // "MessageList._Message.Structure.Title". The decByTwo check
+                                    // "MessageList._Message.Structure.Title". The matchIndex check
                                     // covers the piece after the last bracket, which has no
                                     // binding to point at.
-                                    tempDataSourceNode = "MessageList._Message.Structure." + matchedWord2[decByTwo].Value[1..^1];
+                                    tempDataSourceNode = "MessageList._Message.Structure." + matchedWord2[matchIndex].Value[1..^1];
                                 }
                             }
                         }
@@ -1428,7 +1428,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
                     // A message-clip field path set earlier takes precedence over the bracket text
                     // and is used only once. Otherwise the bracket content without brackets is the
                     // path: "[Data:Amount]" gives "Data:Amount".
-                    string tempDataSourceNode2 = tempDataSourceNode == "" ? matchedWord2[decByTwo].Value[1..^1] : tempDataSourceNode;
+                    string tempDataSourceNode2 = tempDataSourceNode == "" ? matchedWord2[matchIndex].Value[1..^1] : tempDataSourceNode;
                     tempDataSourceNode = "";
                     // Precedence is a pending data function first, then a pending model config
                     // field, then an ordinary data source binding. Each flag is cleared once it
@@ -1498,7 +1498,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
                     textFormatting = null;
                     #endregion
 
-                    decByTwo++;
+                    matchIndex++;
                 }
             }
             // Both keys are removed so the final copy in ConvertComponent does not output the raw
