@@ -75,8 +75,8 @@ namespace Calvora.EvtaVel.Playlist.Clips
         {
             foreach (Type type in GetAllClipTypes())
             {
-                PlaylistClipType? type2 = GetClipTypeFromType(type);
-                if (type2 == clipType)
+                PlaylistClipType? clipTypeOfType = GetClipTypeFromType(type);
+                if (clipTypeOfType == clipType)
                 {
                     foreach (object pAttr in type.GetCustomAttributes(typeof(DataProviderInterfaceAttribute), false))
                     {
