@@ -1138,7 +1138,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
                 tempWord = tempWord.Replace("</font>", "</span>");
             }
 
-            //#CAS-101329: On N'A PAS de [] dans les newsTicker
+            // On N'A PAS de [] dans les newsTicker
             string? dataSourceNodeType = null;
 #pragma warning disable CS8602 // Dereference of a possibly null reference.
             // The component's format key sets the format type of the literal pieces only. The
@@ -1242,7 +1242,7 @@ namespace Calvora.EvtaVel.Iplayer.XmlToJsonConverterUtil
                             }
                         }
 
-                        //#CAS-101329 : Convert the data-[type]format element added in the xml to a number/date/text format for newsTicker
+                        // Convert the data-[type]format element added in the xml to a number/date/text format for newsTicker
                         if (splittedTempWord2[tempIndexOfSplitWord].Contains("data-datetimeformat") && splittedTempWord2[tempIndexOfSplitWord].Contains("data-datetimelocale") ||
                             splittedTempWord2[tempIndexOfSplitWord].Contains("data-dateformat-format") && splittedTempWord2[tempIndexOfSplitWord].Contains("data-dateformat-locale"))
                         {
