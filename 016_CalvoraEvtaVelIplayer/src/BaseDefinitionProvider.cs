@@ -143,9 +143,9 @@ namespace Calvora.EvtaVel.Iplayer
                 {
                     // With no configured provider, the first known provider that lists this
                     // component type is used. SetConfiguration then receives null.
-                    var def = BaseDataProvider.GetKnownDataProviders(false, true).FirstOrDefault(d => d.GetComponentsTypes().Contains(comp.ComponentType));
-                    if (def != null)
-                        dataProviderType = def.GetDataProviderType();
+                    var defaultDataProvider = BaseDataProvider.GetKnownDataProviders(false, true).FirstOrDefault(d => d.GetComponentsTypes().Contains(comp.ComponentType));
+                    if (defaultDataProvider != null)
+                        dataProviderType = defaultDataProvider.GetDataProviderType();
                 }
                 else
                 {
@@ -171,8 +171,8 @@ namespace Calvora.EvtaVel.Iplayer
                         // Only external data carries a URL into the player data.
                         if (data is Data.External.ExternalData)
                         {
-                            var ed = data as Data.External.ExternalData;
-                            playerData.AddComponent(comp.TemplateComponent!.Name, ed!, comp.UniqueIdentifier!, ed!.Url, comp.DataProviderId);
+                            var externalData = data as Data.External.ExternalData;
+                            playerData.AddComponent(comp.TemplateComponent!.Name, externalData!, comp.UniqueIdentifier!, externalData!.Url, comp.DataProviderId);
                         }
                         else
                         {

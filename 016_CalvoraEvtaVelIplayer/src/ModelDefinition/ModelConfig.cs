@@ -305,28 +305,28 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
                 // Null schedule entries are skipped.
                 foreach (RecurrenceSettings s in schedules.Where(s => s != null))
                 {
-                    RecurrenceBase m;
+                    RecurrenceBase recurrence;
                     switch (s.ScheduleType)
                     {
                         case RecurrenceType.Once:
                             // Once has no extra fields, so the base type is used.
-                            m = new RecurrenceBase(RecurrenceType.Once);
+                            recurrence = new RecurrenceBase(RecurrenceType.Once);
                             break;
 
                         case RecurrenceType.Daily:
-                            m = new RecurrenceDaily(s);
+                            recurrence = new RecurrenceDaily(s);
                             break;
 
                         case RecurrenceType.Weekly:
-                            m = new RecurrenceWeekly(s);
+                            recurrence = new RecurrenceWeekly(s);
                             break;
 
                         case RecurrenceType.Monthly:
-                            m = new RecurrenceMonthly(s);
+                            recurrence = new RecurrenceMonthly(s);
                             break;
 
                         case RecurrenceType.Yearly:
-                            m = new RecurrenceYearly(s);
+                            recurrence = new RecurrenceYearly(s);
                             break;
 
                         default:
@@ -336,11 +336,11 @@ namespace Calvora.EvtaVel.Iplayer.ModelDefinition
                     }
                     // Shared fields are set after construction because the subclass constructors
                     // only copy their type-specific fields.
-                    m.StartTime = s.StartTime;
-                    m.EndTime = s.EndTime;
-                    m.PlayEvery = s.PlayEvery;
-                    m.Name = s.Name;
-                    RecurrenceSettings.Add(m);
+                    recurrence.StartTime = s.StartTime;
+                    recurrence.EndTime = s.EndTime;
+                    recurrence.PlayEvery = s.PlayEvery;
+                    recurrence.Name = s.Name;
+                    RecurrenceSettings.Add(recurrence);
                 }
             }
         }
