@@ -17,7 +17,7 @@ namespace Calvora.EvtaVel.Utils.Hierarchy
     public static class AccessHierarchyUtils
     {
         /// <summary>
-        /// Any kind without a case, NotValidType included, throws InvalidCastException instead of
+        /// Any kind without a case, NONE included, throws InvalidCastException instead of
         /// returning null.
         /// </summary>
         public static Type ObjectPermissionsObjectTypeToAccessHierarchyType(ObjectPermissionsObjectType type)
@@ -81,7 +81,7 @@ namespace Calvora.EvtaVel.Utils.Hierarchy
                 return ObjectPermissionsObjectType.ROLE;
             if (typeof(TemplateDataSource).IsAssignableFrom(type))
                 return ObjectPermissionsObjectType.DATASOURCE;
-            // Unmatched types give NotValidType, and so does a null type, since
+            // Unmatched types give NONE, and so does a null type, since
             // IsAssignableFrom(null) is false. This method never throws, unlike
             // ObjectPermissionsObjectTypeToAccessHierarchyType.
             return ObjectPermissionsObjectType.NONE;
