@@ -256,11 +256,11 @@ namespace Calvora.EvtaVel.Alerts
 		/// <summary>
 		/// A null list marks every alert as info.
 		/// </summary>
-		public bool IsInfo(IEnumerable<AlertCode> valids)
+		public bool IsInfo(IEnumerable<AlertCode> validAlertCodes)
 		{
-			if (valids == null)
+			if (validAlertCodes == null)
 				return true;
-			return !valids.Contains(AlertCode);
+			return !validAlertCodes.Contains(AlertCode);
 		}
 
 		public DateTimeOffset LocalStartDate { get; set; }
