@@ -180,7 +180,7 @@ namespace Calvora.EvtaVel.Playlist.Clips
                 // Occurrence and days become BYDAY plus BYSETPOS. Example: second with Weekday
                 // gives Monday to Friday with position 2, the second weekday of the month. Last
                 // with Day gives position -1, the month's last day.
-                pattern.ByDay.AddRange(weekDays.Select(@if => new WeekDay(@if)));
+                pattern.ByDay.AddRange(weekDays.Select(dayOfWeek => new WeekDay(dayOfWeek)));
                 pattern.BySetPosition.Add((int)occurrence);
             }
 
