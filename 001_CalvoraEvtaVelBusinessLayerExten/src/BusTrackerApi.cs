@@ -36,8 +36,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker
             using var response = await httpClient.SendAsync(httpRequest).ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
             using var stream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
-            var parsedResponse = await JsonSerializer.DeserializeAsync<ResponseType>(stream).ConfigureAwait(false);
-            return parsedResponse;
+            return await JsonSerializer.DeserializeAsync<ResponseType>(stream).ConfigureAwait(false);
         }
 
         private HttpRequestMessage GetBaseApiRequest(string function, IDictionary<string, string>? parameters = null)

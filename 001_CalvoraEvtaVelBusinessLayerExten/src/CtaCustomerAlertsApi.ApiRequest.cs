@@ -46,8 +46,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker
             using var response = await httpClient.SendAsync(httpRequest).ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
             using var stream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
-            var parsedResponse = await JsonSerializer.DeserializeAsync<ResponseType>(stream).ConfigureAwait(false);
-            return parsedResponse;
+            return await JsonSerializer.DeserializeAsync<ResponseType>(stream).ConfigureAwait(false);
         }
 
         public async Task<List<CtaCustomerAlert>> GetAlertsAsync(IEnumerable<string>? routeIds = null)
