@@ -466,8 +466,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
                             using (StreamReader sr = new StreamReader(stremResponse))
                             using (JsonTextReader reader = new JsonTextReader(sr))
                             {
-                                var ser = new JsonSerializer();
-                                routesAPIResponse = ser.Deserialize<PidApiResponse>(reader);
+                                routesAPIResponse = new JsonSerializer().Deserialize<PidApiResponse>(reader);
                             }
                         }
 

@@ -240,8 +240,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
 
                         builder.Query = queryValues.ToString();
 
-                        var buildUri = builder.Uri;
-                        requestUri = buildUri;
+                        requestUri = builder.Uri;
 
                         // HttpClient may still fall back to a lower version under its default
                         // version policy.
