@@ -508,8 +508,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
                 .GroupBy(s => s.StopId)
                 .ToDictionary(g => g.Key, g => g.First());
 
-            var gtfsData = await base.GetScheduleData(transportClip, serviceProvider).ConfigureAwait(false);
-            data = gtfsData;
+            data = await base.GetScheduleData(transportClip, serviceProvider).ConfigureAwait(false);
 
             var gtfsManager = await GetGtfsManager().ConfigureAwait(false);
 
