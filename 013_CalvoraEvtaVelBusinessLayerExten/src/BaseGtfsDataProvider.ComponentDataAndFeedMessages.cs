@@ -51,9 +51,9 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 		var gtfsData = gtfsManagers.Select(m => (manager: m, data: m.StartSession())).ToList();
 
-		var max = CurrentTime;
+		var now = CurrentTime;
 
-		var date = max.Date;
+		var date = now.Date;
 
 		GtfsTripOccurence? next, last;
 
@@ -75,11 +75,11 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 							var furthestAway = searchResult.LastOrDefault();
 							var reallyLast = furthestAway?.LastTripOfSchedule == true && assumeLastStopNoPickup ? searchResult[^1] : furthestAway;
 
-							var soonest = searchResult.FirstOrDefault(r => r.ArrivalTime > max);
+							var soonest = searchResult.FirstOrDefault(r => r.ArrivalTime > now);
 
 							if (soonest != null)
 							{
-								var nextTripInMinutes = (int)(soonest.ArrivalTime - max).TotalMinutes;
+								var nextTripInMinutes = (int)(soonest.ArrivalTime - now).TotalMinutes;
 
 								// A NextTripIn of zero or less counts as unset; otherwise the
 								// smallest value across managers wins. The int cast truncates, so
@@ -101,7 +101,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 						// Skips an earlier service day whose last trip plus AfterLastTrips is
 						// already past, so its window is not kept.
-						if (!isToday && last != null && last.DepartureTime.AddMinutes(component.AfterLastTrips) < max) //todays stuff from yesterday are over
+						if (!isToday && last != null && last.DepartureTime.AddMinutes(component.AfterLastTrips) < now) //todays stuff from yesterday are over
 						{
 							continue;
 						}
@@ -109,7 +109,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 						// A day whose first trip is still ahead does not replace the window of an
 						// earlier service day that is still running. Its end plus AfterLastTrips
 						// must already be behind the current time first.
-						if (next is { DepartureTime: var departureTime } && departureTime > max && csd.ScheduleEndTime.AddMinutes(component.AfterLastTrips) > max)
+						if (next is { DepartureTime: var departureTime } && departureTime > now && csd.ScheduleEndTime.AddMinutes(component.AfterLastTrips) > now)
 						{
 							continue;
 						}
@@ -147,12 +147,12 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 						foreach (var trip in searchResult)
 						{
-							if (trip.DepartureTime <= max && (lastTrip == null || trip.DepartureTime > lastTrip.DepartureTime))
+							if (trip.DepartureTime <= now && (lastTrip == null || trip.DepartureTime > lastTrip.DepartureTime))
 							{
 								lastTrip = trip;
 							}
 
-							if (trip.DepartureTime > max && (nextTrip == null || trip.DepartureTime < nextTrip.DepartureTime))
+							if (trip.DepartureTime > now && (nextTrip == null || trip.DepartureTime < nextTrip.DepartureTime))
 							{
 								nextTrip = trip;
 							}
@@ -162,16 +162,16 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 				if (nextTrip != null)
 				{
-					var nextTripInMinutes = (int)(nextTrip.ArrivalTime - max).TotalMinutes;
+					var nextTripInMinutes = (int)(nextTrip.ArrivalTime - now).TotalMinutes;
 
 					csd.NextTripIn = csd.NextTripIn > 0 ? Math.Min(nextTripInMinutes, csd.NextTripIn) : nextTripInMinutes;
 				}
 
 				if (lastTrip != null && nextTrip != null)
 				{
-					var soonestInMinutes = (nextTrip.DepartureTime - max).TotalMinutes;
-					var afterLastTrip = max >= lastTrip.DepartureTime.AddMinutes(component.AfterLastTrips);
-					var beforeNextTrip = max < nextTrip.DepartureTime.AddMinutes(-component.BeforeNextTrips);
+					var soonestInMinutes = (nextTrip.DepartureTime - now).TotalMinutes;
+					var afterLastTrip = now >= lastTrip.DepartureTime.AddMinutes(component.AfterLastTrips);
+					var beforeNextTrip = now < nextTrip.DepartureTime.AddMinutes(-component.BeforeNextTrips);
 					var bigEnoughThreshold = soonestInMinutes > component.Threshold;
 
 					// Inactive only when all three hold. For example, last trip at 22:00 with
