@@ -242,7 +242,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 					// A clip refreshing every 30 s reuses only entries younger than 28 s, so the
 					// entry stored on its previous tick is refetched. Rates of 2 or less give 0,
 					// so there is no reuse.
-					var refreshRate = Math.Max(0, transportClip.RefreshRate - 2);
+					var refreshRate = Math.Max(0, transportClip.RefreshRate - RefreshRateBufferSeconds);
 
 					if (!string.IsNullOrEmpty(cacheKey) && transportClip.RefreshRate > 0 &&
 						_feedMessageCache.TryGetValue(cacheKey, out var cacheEntry))
