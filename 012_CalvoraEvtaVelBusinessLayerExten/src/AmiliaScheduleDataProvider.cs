@@ -179,8 +179,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
             var list = new List<DirectoryEntry>();
             AmiliaLocationsResponse? amiliaData = null;
 
-            var amiliaLocationsEndpoint = "fr/org/" + organisationId + "/locations";
-            string url = GetUrl(amiliaLocationsEndpoint);
+            string url = GetUrl("fr/org/" + organisationId + "/locations");
             
             List<KeyValuePair<string, string>> headers = GetBaseHeaders();
 
@@ -310,8 +309,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
             // locations are merged into one list in filter order.
             foreach (var location in locations.Select(l => l.ExternalId))
             {
-                string activitiesEndpoint = string.Format(ACTIVITIES_TEMPLATE, organisationId, location);
-                string url = GetUrl(activitiesEndpoint);
+                string url = GetUrl(string.Format(ACTIVITIES_TEMPLATE, organisationId, location));
                 List<KeyValuePair<string, string>> headers = GetBaseHeaders();
 
                 await ValidateCacheValidationForUrl(url).ConfigureAwait(false);
