@@ -341,7 +341,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
             // When grouped, passages sharing line, direction and destination go into one route.
             // Otherwise every passage becomes its own route.
             var isGrouped = ((TransportClipGroupByFlags)transportClip.GroupBy).HasFlag(TransportClipGroupByFlags.GroupByRoute);
-            var trips = new Dictionary<(string, string, string), TeltaTiaRouteData>();
+            var groupedRoutes = new Dictionary<(string, string, string), TeltaTiaRouteData>();
 
             // Filters are (route, direction) pairs. A null direction matches every direction of
             // that route.
@@ -377,7 +377,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
 
                 if (isGrouped)
                 {
-                    trips.TryGetValue(tripKey, out route);
+                    groupedRoutes.TryGetValue(tripKey, out route);
                 }
 
                 if (route == null)
@@ -395,7 +395,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
 
                     if (isGrouped)
                     {
-                        trips.Add(tripKey, route);
+                        groupedRoutes.Add(tripKey, route);
                     }
 
                     data.Routes.Add(route);
