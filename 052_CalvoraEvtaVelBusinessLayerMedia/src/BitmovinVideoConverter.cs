@@ -27,15 +27,15 @@ public class BitmovinVideoConverter : IVideoConverter
 			bitDepth = 8;
 
 		// Resolve settings for this account's encoding quality.
-		int                                  audioSampleRateMax = accountGroup?.MaximumAudioSamplerate   ?? 48000;
-		byte                                 audioChannelsMax   = accountGroup?.MaximumAudioChannels     ?? 2;
-		byte                                 frameRateMax       = accountGroup?.MaximumVideoFramerate    ?? 60;
-		byte                                 videoBitDepthMax   = accountGroup?.MaximumVideoBitDepth     ?? 10;
-		byte                                 h264Crf            = accountGroup?.H264VideoCrf             ?? 25;
-		byte                                 h265Crf            = accountGroup?.H265VideoCrf             ?? 21;
-		VideoPreset                          h264Preset         = accountGroup?.H264VideoPreset          ?? VideoPreset.Standard;
-		VideoPreset                          h265Preset         = accountGroup?.H265VideoPreset          ?? VideoPreset.Standard;
-		int                                  maxResolution      = accountGroup?.MaximumVideoResolution   ?? 1920;
+		int                                  audioSampleRateMax = accountGroup?.MaximumAudioSamplerate   ?? VideoConversionDefaultOptions.MAXIMUM_AUDIO_SAMPLERATE;
+		byte                                 audioChannelsMax   = accountGroup?.MaximumAudioChannels     ?? VideoConversionDefaultOptions.MAXIMUM_AUDIO_CHANNEL;
+		byte                                 frameRateMax       = accountGroup?.MaximumVideoFramerate    ?? VideoConversionDefaultOptions.MAXIMUM_VIDEO_FRAMERATE;
+		byte                                 videoBitDepthMax   = accountGroup?.MaximumVideoBitDepth     ?? VideoConversionDefaultOptions.MAXIMUM_VIDEO_BITDEPTH;
+		byte                                 h264Crf            = accountGroup?.H264VideoCrf             ?? VideoConversionDefaultOptions.H264_VIDEO_CRF;
+		byte                                 h265Crf            = accountGroup?.H265VideoCrf             ?? VideoConversionDefaultOptions.H265_VIDEO_CRF;
+		VideoPreset                          h264Preset         = accountGroup?.H264VideoPreset          ?? VideoConversionDefaultOptions.H264_VIDEO_PRESET;
+		VideoPreset                          h265Preset         = accountGroup?.H265VideoPreset          ?? VideoConversionDefaultOptions.H265_VIDEO_PRESET;
+		int                                  maxResolution      = accountGroup?.MaximumVideoResolution   ?? VideoConversionDefaultOptions.MAXIMUM_VIDEO_RESOLUTION;
 		// Long side divided by 16:9 gives the short side of the bounding box, for example 1920 ->
 		// 1080 and 3840 -> 2160. An odd result is lowered by one because 4:2:0 chroma subsampling
 		// needs even dimensions, for example 1001 -> 563 -> 562.
@@ -297,7 +297,7 @@ public class BitmovinVideoConverter : IVideoConverter
 	{
 		// This default matches the H.264 CRF default in PrepareVersions and applies when VideoCrf
 		// is null.
-		crf ??= 25;
+		crf ??= VideoConversionDefaultOptions.H264_VIDEO_CRF;
 
 		return bitmovinApi.Encoding.Configurations.Video.H264.CreateAsync(new H264VideoConfiguration
 		{
@@ -322,7 +322,7 @@ public class BitmovinVideoConverter : IVideoConverter
 	)
 	{
 		// This default matches the H.265 CRF default in PrepareVersions.
-		crf ??= 21;
+		crf ??= VideoConversionDefaultOptions.H265_VIDEO_CRF;
 
 		// Any pixel format string other than the two 10/12-bit names falls back to 8-bit YUV420P.
 		return bitmovinApi.Encoding.Configurations.Video.H265.CreateAsync(new H265VideoConfiguration

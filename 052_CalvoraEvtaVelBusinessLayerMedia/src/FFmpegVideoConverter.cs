@@ -38,16 +38,16 @@ public class FFmpegVideoConverter : IVideoConverter
         if (bitDepth == 0) bitDepth = 8;
         // Without an account group these defaults apply. Halving the sample rate below turns 96000
         // into 48000 and 88200 into 44100.
-        var maximumAudioSampleRate = accountGroup?.MaximumAudioSamplerate ?? 48000;
-        var maximumAudioChannels = accountGroup?.MaximumAudioChannels ?? 2;
-        var maximumVideoFramerate = accountGroup?.MaximumVideoFramerate ?? 60;
-        var maximumVideoBitDepth = accountGroup?.MaximumVideoBitDepth ?? 10;
-        var h264CrfCompressionRate = accountGroup?.H264VideoCrf ?? 25;
-        var h265CrfCompressionRate = accountGroup?.H265VideoCrf ?? 21;
-        var h264Preset = accountGroup?.H264VideoPreset ?? VideoPreset.Standard;
-        var h265Preset = accountGroup?.H265VideoPreset ?? VideoPreset.Standard;
+        var maximumAudioSampleRate = accountGroup?.MaximumAudioSamplerate ?? VideoConversionDefaultOptions.MAXIMUM_AUDIO_SAMPLERATE;
+        var maximumAudioChannels = accountGroup?.MaximumAudioChannels ?? VideoConversionDefaultOptions.MAXIMUM_AUDIO_CHANNEL;
+        var maximumVideoFramerate = accountGroup?.MaximumVideoFramerate ?? VideoConversionDefaultOptions.MAXIMUM_VIDEO_FRAMERATE;
+        var maximumVideoBitDepth = accountGroup?.MaximumVideoBitDepth ?? VideoConversionDefaultOptions.MAXIMUM_VIDEO_BITDEPTH;
+        var h264CrfCompressionRate = accountGroup?.H264VideoCrf ?? VideoConversionDefaultOptions.H264_VIDEO_CRF;
+        var h265CrfCompressionRate = accountGroup?.H265VideoCrf ?? VideoConversionDefaultOptions.H265_VIDEO_CRF;
+        var h264Preset = accountGroup?.H264VideoPreset ?? VideoConversionDefaultOptions.H264_VIDEO_PRESET;
+        var h265Preset = accountGroup?.H265VideoPreset ?? VideoConversionDefaultOptions.H265_VIDEO_PRESET;
         
-        var maxResolution = (int?)accountGroup?.MaximumVideoResolution ?? 1920;
+        var maxResolution = accountGroup?.MaximumVideoResolution ?? VideoConversionDefaultOptions.MAXIMUM_VIDEO_RESOLUTION;
         // Height of a 16:9 box, made even: 1920 gives 1080, 3840 gives 2160, 2000 gives 1125 and
         // then 1124.
         var maxResolutionH = (int)Math.Round(maxResolution / 16.0 * 9);
