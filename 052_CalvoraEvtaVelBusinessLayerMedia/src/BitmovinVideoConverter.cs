@@ -214,7 +214,7 @@ public class BitmovinVideoConverter : IVideoConverter
 		}).ConfigureAwait(false);
 
 		// All version have the same audio settings.
-		int? versionAudioChannels = (int?)versions.First().AudioChannels;
+		int? versionAudioChannels = versions.First().AudioChannels;
 		Stream? aacAudioStream = null;
 		if (versionAudioChannels > 0)
 		{
@@ -397,14 +397,12 @@ public class BitmovinVideoConverter : IVideoConverter
 		// Every output written through this, MP4s and thumbnails alike, gets a public-read ACL.
 		AclEntry outputPathAcl = new AclEntry { Permission = AclPermission.PUBLIC_READ };
 
-		EncodingOutput output = new EncodingOutput
+		return new EncodingOutput
 		{
 			OutputPath = outputPath,
 			OutputId = outputId,
 			Acl = new List<AclEntry> { outputPathAcl },
 		};
-
-		return output;
 	}
 
 	private Task<Stream> CreateStream(Encoding encoding, Input input, string inputPath, CodecConfiguration configuration, StreamMode streamMode)
