@@ -342,7 +342,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
             var result = await Cli.Wrap(FFmpegPath)
                 .WithArguments(a =>
                 {
-                    var versionToSkip = 1;
+                    var endPosition = 1;
                     a.Add("-loglevel").Add("error").Add("-hide_banner").Add("-y")
                         .Add("-threads").Add("6")
                         .Add("-i");
@@ -441,7 +441,7 @@ namespace Calvora.EvtaVel.BusinessLayer.FFmpeg
                                     .Add("-pred").Add("mixed")
                                     .Add("-update").Add("1")
                                     .Add("-frames:v").Add("1");
-                                if (output.Value.PositionPercent > 0 && output.Value.PositionPercent < versionToSkip && duration != null)
+                                if (output.Value.PositionPercent > 0 && output.Value.PositionPercent < endPosition && duration != null)
                                 {
                                     a.Add("-ss").Add(Math.Round((decimal)duration.Value * output.Value.PositionPercent!.Value));
                                 }
