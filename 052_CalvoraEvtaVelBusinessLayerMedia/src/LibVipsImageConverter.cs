@@ -33,7 +33,7 @@ public class LibVipsImageConverter : IImageConverter
                     sourceVersion.HasAlpha = hasAlpha;
                     // Grouping by size means the colour transform and the resize run once per size
                     // and are shared by every format at that size.
-                    foreach (var sameWidthGroup in versions.Where(v => v.Framerate.HasValue == false)
+                    foreach (var sameSizeGroup in versions.Where(v => v.Framerate.HasValue == false)
                                  .GroupBy(v => (v.Width, v.Height)))
                     {
                         Image? colorConvertedImage = null;
@@ -48,15 +48,15 @@ public class LibVipsImageConverter : IImageConverter
                         // Scale comes from the width ratio alone, so height follows the source
                         // aspect ratio. For example, a source 4000 wide and a target 1000 wide
                         // give a factor of 0.25. Both widths must have a value.
-                        if (sameWidthGroup.Key.Width != sourceVersion.Width ||
-                            sameWidthGroup.Key.Height != sourceVersion.Height)
+                        if (sameSizeGroup.Key.Width != sourceVersion.Width ||
+                            sameSizeGroup.Key.Height != sourceVersion.Height)
                         {
                             // After this, the variable holds the resized image, so the finally
                             // block disposes that image and never img itself, which later groups
                             // still need.
                             var toResize = colorConvertedImage ?? img;
                             colorConvertedImage =
-                                toResize.Resize((double)sameWidthGroup.Key.Width!.Value / sourceVersion.Width!.Value);
+                                toResize.Resize((double)sameSizeGroup.Key.Width!.Value / sourceVersion.Width!.Value);
                             if (!ReferenceEquals(toResize, img))
                             {
                                 toResize.Dispose();
@@ -65,7 +65,7 @@ public class LibVipsImageConverter : IImageConverter
 
                         try
                         {
-                            foreach (var entry in sameWidthGroup)
+                            foreach (var entry in sameSizeGroup)
                             {
                                 entry.HasAlpha = hasAlpha;
                                 if (entry.MimeType == "image/webp")
