@@ -282,15 +282,15 @@ namespace Calvora.Common.DataHandler.Excel {
           }
           else if (Calvora.Common.Utils.StringUtils.IsNumeric(cleanName))
           {
-            var cntNumeric = "col_" + cleanName;
-            if (colNamesList.Contains(cntNumeric))
+            var numericColumnName = "col_" + cleanName;
+            if (colNamesList.Contains(numericColumnName))
             {
               newName = "col_" + index.ToString();
             }
             else
             {
-              colNamesList.Add(cntNumeric);
-              newName = cntNumeric;
+              colNamesList.Add(numericColumnName);
+              newName = numericColumnName;
             }
           }
           else
