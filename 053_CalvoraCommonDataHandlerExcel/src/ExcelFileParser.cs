@@ -137,7 +137,7 @@ namespace Calvora.Common.DataHandler.Excel {
 
       using FileStream? fileStream = File.OpenRead(filePath);
 
-      DataSet? ds = CreateDataSetFormFile(specs, fileStream);
+      DataSet? ds = CreateDataSetFromFile(specs, fileStream);
 
       if (ds != null)
       {
@@ -154,7 +154,7 @@ namespace Calvora.Common.DataHandler.Excel {
       foreach (var spec in allSpecs)
       {
         // Every spec reads from the same stream, in list order.
-        dataSets.Add(CreateDataSetFormFile(spec, stream));
+        dataSets.Add(CreateDataSetFromFile(spec, stream));
       }
 
 
@@ -228,7 +228,7 @@ namespace Calvora.Common.DataHandler.Excel {
       return outputTable;
     }
 
-    private static DataSet? CreateDataSetFormFile(ParsingSpecs specs, Stream stream)
+    private static DataSet? CreateDataSetFromFile(ParsingSpecs specs, Stream stream)
     {
       DataSet? ds = new DataSet()
       {
@@ -350,7 +350,7 @@ namespace Calvora.Common.DataHandler.Excel {
     public DataSet? GetExcelDataTableForDataSource(TemplateExcelDataSource dataSource, Stream stream)
     {
 
-      var ds = CreateDataSetFormFile(new ParsingSpecs
+      var ds = CreateDataSetFromFile(new ParsingSpecs
       {
         SheetName = dataSource.ExcelRangeSheet,
         RangeName = dataSource.ExcelRangeName,
