@@ -50,15 +50,15 @@ public class RealEstateComponentProfile : Profile
                     {
                         // Existing links are matched by filter Id. A link whose filter is absent
                         // from src.Filters is left out of the new list.
-                        var lin = dest.LinkRealEstateComponentImmoDataFilters.FirstOrDefault(
+                        var match = dest.LinkRealEstateComponentImmoDataFilters.FirstOrDefault(
                             f => f.ImmoDataFilter.Id == sf.Id);
                         // A matched link keeps its Id and filter entity; otherwise Id 0 and a new
                         // filter built from sf are used.
                         var link = new LinkRealEstateComponentImmoDataFilter()
                         {
-                            Id = lin?.Id ?? 0,
+                            Id = match?.Id ?? 0,
                             RealEstateComponentId = src.Id,
-                            ImmoDataFilter = lin?.ImmoDataFilter ?? new DAL.Entities.ImmoDataFilter()
+                            ImmoDataFilter = match?.ImmoDataFilter ?? new DAL.Entities.ImmoDataFilter()
                             {
                                 Id = sf.Id,
                                 FilterCondition = (byte)sf.FilterCondition,
@@ -66,7 +66,7 @@ public class RealEstateComponentProfile : Profile
                                 ObjectType = (byte)sf.ObjectType
                             },
                             ImmoDataFilterId = sf.Id,
-                            EntityState = lin?.Id > 0
+                            EntityState = match?.Id > 0
                                 ? EntityState.Unchanged
                                 : src.EntityState == EntityState.Deleted
                                     ? EntityState.Deleted
