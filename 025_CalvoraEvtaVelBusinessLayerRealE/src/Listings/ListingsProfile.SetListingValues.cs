@@ -37,16 +37,16 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Listings
                 }
             }
             // A code missing from the lookup leaves the French and English names unchanged.
-            if (!string.IsNullOrEmpty(listing.CategorieInscription) && categories.TryGetValue(listing.CategorieInscription, out var c))
+            if (!string.IsNullOrEmpty(listing.CategorieInscription) && categories.TryGetValue(listing.CategorieInscription, out var category))
             {
-                listing.CategorieFr = c.DescriptionFr;
-                listing.CategorieEn = c.DescriptionEn;
+                listing.CategorieFr = category.DescriptionFr;
+                listing.CategorieEn = category.DescriptionEn;
             }
 
-            if (!string.IsNullOrEmpty(listing.BuildingType) && types.TryGetValue(listing.BuildingType, out var d))
+            if (!string.IsNullOrEmpty(listing.BuildingType) && types.TryGetValue(listing.BuildingType, out var listingType))
             {
-                listing.TypeFr = d.DescriptionFr;
-                listing.TypeEn = d.DescriptionEn;
+                listing.TypeFr = listingType.DescriptionFr;
+                listing.TypeEn = listingType.DescriptionEn;
             }
             return Task.CompletedTask;
         }
