@@ -168,17 +168,17 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                     {
                         // When no link row exists this yields 0, which makes the link Added
                         // instead of Updated.
-                        var code = await _context.GroupesFirmes.AsNoTracking().Where(g => g.FirmeId == firm && g.GroupeId == groupData.GroupId).Select(g => g.Id)
+                        var linkId = await _context.GroupesFirmes.AsNoTracking().Where(g => g.FirmeId == firm && g.GroupeId == groupData.GroupId).Select(g => g.Id)
                             .FirstOrDefaultAsync();
 
-                        var dbGf = new GroupesFirmes
+                        var dbLink = new GroupesFirmes
                         {
                             FirmeId = firm,
                             GroupeId = groupData.GroupId,
                         };
-                        dbGf.Id = code;
-                        dbGf.EntityState = dbGf.Id > 0 ? EntityState.Modified : EntityState.Added;
-                        dbGroup.GroupesFirmes.Add(dbGf);
+                        dbLink.Id = linkId;
+                        dbLink.EntityState = dbLink.Id > 0 ? EntityState.Modified : EntityState.Added;
+                        dbGroup.GroupesFirmes.Add(dbLink);
                     }
                 }
                 // This query is tracked so Remove can act on the returned rows. It drops links for
@@ -195,16 +195,16 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                 {
                     if (groupData.Offices.Any(f => f.Code == office))
                     {
-                        var code = await _context.GroupesBureaux.AsNoTracking().Where(g => g.BureauId == office && g.GroupeId == groupData.GroupId).Select(g => g.Id).FirstOrDefaultAsync();
+                        var linkId = await _context.GroupesBureaux.AsNoTracking().Where(g => g.BureauId == office && g.GroupeId == groupData.GroupId).Select(g => g.Id).FirstOrDefaultAsync();
 
-                        var dbGf = new GroupesBureaux
+                        var dbLink = new GroupesBureaux
                         {
                             BureauId = office,
                             GroupeId = groupData.GroupId,
                         };
-                        dbGf.Id = code;
-                        dbGf.EntityState = dbGf.Id > 0 ? EntityState.Modified : EntityState.Added;
-                        dbGroup.GroupesBureaux.Add(dbGf);
+                        dbLink.Id = linkId;
+                        dbLink.EntityState = dbLink.Id > 0 ? EntityState.Modified : EntityState.Added;
+                        dbGroup.GroupesBureaux.Add(dbLink);
                     }
                 }
                 foreach (var gf in await _context.GroupesBureaux.Where(g => g.GroupeId == groupData.GroupId && !(groupData.Group as GroupByOffice).OfficeCodes.Contains(g.BureauId)).ToListAsync())
@@ -218,17 +218,17 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                 {
                     if (groupData.Members.Any(f => f.Code == member))
                     {
-                        var code = await _context.GroupesMembres.AsNoTracking().Where(g => g.MembreId == member && g.GroupeId == groupData.GroupId).Select(g => g.Id)
+                        var linkId = await _context.GroupesMembres.AsNoTracking().Where(g => g.MembreId == member && g.GroupeId == groupData.GroupId).Select(g => g.Id)
                             .FirstOrDefaultAsync();
 
-                        var dbGf = new GroupesMembres
+                        var dbLink = new GroupesMembres
                         {
                             MembreId = member,
                             GroupeId = groupData.GroupId,
                         };
-                        dbGf.Id = code;
-                        dbGf.EntityState = dbGf.Id > 0 ? EntityState.Modified : EntityState.Added;
-                        dbGroup.GroupesMembres.Add(dbGf);
+                        dbLink.Id = linkId;
+                        dbLink.EntityState = dbLink.Id > 0 ? EntityState.Modified : EntityState.Added;
+                        dbGroup.GroupesMembres.Add(dbLink);
                     }
                 }
                 foreach (var gf in await _context.GroupesMembres.Where(g => g.GroupeId == groupData.GroupId && !(groupData.Group as GroupByMember).MemberCodes.Contains(g.MembreId)).ToListAsync())
@@ -242,19 +242,19 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                 // the batch.
                 foreach (var idx in (groupData.Group as GroupByIdx).IdxIds)
                 {
-                    var code = await _context.GroupesIdx.AsNoTracking().Where(g => (long)g.ProviderAccountIdxId == idx && g.GroupeId == groupData.GroupId).Select(g => g.Id)
+                    var linkId = await _context.GroupesIdx.AsNoTracking().Where(g => (long)g.ProviderAccountIdxId == idx && g.GroupeId == groupData.GroupId).Select(g => g.Id)
                         .FirstOrDefaultAsync();
 
                     // Convert.ToInt32 throws OverflowException for an id outside the int range.
                     // The lookups widen the stored id to long to compare it with IdxIds.
-                    var dbGf = new GroupesIdx
+                    var dbLink = new GroupesIdx
                     {
                         ProviderAccountIdxId = Convert.ToInt32(idx),
                         GroupeId = groupData.GroupId,
                     };
-                    dbGf.Id = code;
-                    dbGf.EntityState = dbGf.Id > 0 ? EntityState.Modified : EntityState.Added;
-                    dbGroup.GroupesIdx.Add(dbGf);
+                    dbLink.Id = linkId;
+                    dbLink.EntityState = dbLink.Id > 0 ? EntityState.Modified : EntityState.Added;
+                    dbGroup.GroupesIdx.Add(dbLink);
                 }
                 foreach (var gf in await _context.GroupesIdx.Where(g => g.GroupeId == groupData.GroupId && !(groupData.Group as GroupByIdx).IdxIds.Contains((long)g.ProviderAccountIdxId)).ToListAsync())
                 {
