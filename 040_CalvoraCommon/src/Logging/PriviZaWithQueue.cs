@@ -56,10 +56,10 @@ namespace Calvora.Common.Logging
                     {
                         var logs = new List<Log>();
                         {
-                            var limitReached = LIMIT_PER_CALL;
-                            while (limitReached > 0 && _logs.TryDequeue(out var log))
+                            var remainingInBatch = LIMIT_PER_CALL;
+                            while (remainingInBatch > 0 && _logs.TryDequeue(out var log))
                             {
-                                limitReached--;
+                                remainingInBatch--;
                                 logs.Add(log);
                             }
 
