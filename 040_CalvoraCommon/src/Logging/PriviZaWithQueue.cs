@@ -14,7 +14,7 @@ namespace Calvora.Common.Logging
         /// <summary> The Microsoft logger for this logger. </summary>
         protected readonly ILogger logger;
 
-        private readonly CancellationTokenSource CancellationToken = new CancellationTokenSource();
+        private readonly CancellationTokenSource CancellationSource = new CancellationTokenSource();
         private Task RunningTask;
 
         private readonly ConcurrentQueue<Log> _logs = new ConcurrentQueue<Log>();
@@ -47,7 +47,7 @@ namespace Calvora.Common.Logging
             RunningTask = Task.Run(async () =>
             {
                 var tasks = new List<Task>();
-                while (!CancellationToken.IsCancellationRequested)
+                while (!CancellationSource.IsCancellationRequested)
                 {
                     var shouldWait = true;
                     // While paused or while all slots are taken, logs keep piling up in _logs and
@@ -208,7 +208,7 @@ namespace Calvora.Common.Logging
                 {
                     // The loop stops at its next check, up to one second later; Dispose does not
                     // wait for it or for sends in flight.
-                    CancellationToken.Cancel();
+                    CancellationSource.Cancel();
                     RunningTask = null;
                 }
 
