@@ -115,8 +115,7 @@ namespace Calvora.Common.Threading
                 return;
             }
             // Runs after the removal, so the freed place counts when choosing the next waiter.
-            var newNextPossibleElement = await GetNextPossibleElementAsync().ConfigureAwait(false);
-            nextPossibleElement = newNextPossibleElement;
+            nextPossibleElement = await GetNextPossibleElementAsync().ConfigureAwait(false);
             if (nextPossibleElement != null)
             {
                 if (Debug)
