@@ -421,15 +421,15 @@ namespace Calvora.RealEstate.Listings
         /// gets none. NaN or values outside decimal range throw OverflowException. The culture
         /// decides the symbol and separators.
         /// </summary>
-        private string FormatPrice(double priceToFormat, string p)
+        private string FormatPrice(double priceToFormat, string cultureName)
         {
-            byte[] getAsBytes = BitConverter.GetBytes(decimal.GetBits((decimal)priceToFormat)[3]);
-            if (getAsBytes[2] > 0)
+            byte[] flagsBytes = BitConverter.GetBytes(decimal.GetBits((decimal)priceToFormat)[3]);
+            if (flagsBytes[2] > 0)
             {
-                return priceToFormat.ToString("C2", System.Globalization.CultureInfo.CreateSpecificCulture(p));
+                return priceToFormat.ToString("C2", System.Globalization.CultureInfo.CreateSpecificCulture(cultureName));
             }
 
-            return priceToFormat.ToString("C0", System.Globalization.CultureInfo.CreateSpecificCulture(p));
+            return priceToFormat.ToString("C0", System.Globalization.CultureInfo.CreateSpecificCulture(cultureName));
         }
 
         public string NomFr { get; set; }
