@@ -316,14 +316,11 @@ namespace Calvora.RealEstate.Listings
         /// </summary>
         private string GetPriceLocalized(string lang)
         {
-            string price = "";
             if (RentalPrice != 0)
             {
-                price = FormatPrice(RentalPrice, lang);
-                return price;
+                return FormatPrice(RentalPrice, lang);
             }
-            price = FormatPrice(BuyingPrice, lang);
-            return price;
+            return FormatPrice(BuyingPrice, lang);
         }
 
         public string BuyingPriceFr
