@@ -5,6 +5,7 @@ using Calvora.DAL.RealEstate.Entities;
 using Calvora.RealEstate.Listings;
 using System.Threading.Tasks;
 using Calvora.RealEstate.Members;
+using Calvora.RealEstate.DataProviders;
 using Microsoft.EntityFrameworkCore;
 
 namespace Calvora.EvtaVel.BusinessLayer.RealEstate
@@ -81,7 +82,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate
             
             // Only statuses 30 and 25 count. The newest DateReelle among them is returned, or null
             // when none exist.
-            var lastUpdate = await Context.Updates.Where(u => u.ProviderId == providerId && (u.Status == 30 || u.Status == 25))
+            var lastUpdate = await Context.Updates.Where(u => u.ProviderId == providerId && (u.Status == (int)ProviderStatus.FINISHED_SUCCESFUL || u.Status == (int)ProviderStatus.FINISHED_WITH_WARNINGS))
                 .OrderByDescending(u => u.DateReelle).Select(u => u.DateReelle).FirstOrDefaultAsync();
             
             ProviderLastUpdates.Add(providerId, lastUpdate);
