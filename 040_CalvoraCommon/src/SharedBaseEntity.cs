@@ -88,7 +88,7 @@ public abstract class SharedBaseEntity : IBaseEntity
                 continue;
             }
 
-            var parentEntity = prop.GetValue((IBaseEntity)entity) as IBaseEntity;
+            var parentEntity = prop.GetValue(entity) as IBaseEntity;
             var parentIdentifier = parentEntity != null
                 ? parentEntity.GetIdentifier()
                 : props.FirstOrDefault(p => p.Name == relatedEntity.IdentifierPropertyName).GetValue(entity);
