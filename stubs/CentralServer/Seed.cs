@@ -181,7 +181,7 @@ namespace CentralServer
 
         private static void Resolve(JObject token, Dictionary<string, long> ids)
         {
-            foreach (var value in ((JContainer)token).Descendants().OfType<JValue>().Where(v => v.Type == JTokenType.String && ((string)v).StartsWith("@")).ToList())
+            foreach (var value in token.Descendants().OfType<JValue>().Where(v => v.Type == JTokenType.String && ((string)v).StartsWith("@")).ToList())
             {
                 var name = ((string)value).Substring(1);
                 value.Replace(ids.TryGetValue(name, out var id) ? id : throw new InvalidOperationException("Seed: unknown reference @" + name));
