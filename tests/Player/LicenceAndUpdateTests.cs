@@ -50,7 +50,7 @@ namespace Program.Tests.Player
             var screens = new TestScreenStarter();
             screens.Screens.Add(new TestScreen { DisplayId = 3 });
 
-            using var licence = new LicenceManager(screens, tokens, new TestPriviZa());
+            using var licence = new LicenceManager(screens, tokens, new PlayerTestLog());
 
             Assert.Equal(expected, licence.Status);
             Assert.Equal(expected, screens.Screens[0].Licence);
@@ -97,7 +97,7 @@ namespace Program.Tests.Player
             });
 
             using var updaterClient = new VersionUpdater(new HttpClient(), $"http://127.0.0.1:{port}/manifest", TimeProvider.System, dir, "1.0.0");
-            await updaterClient.StartAsync(new TestPriviZa(), null);
+            await updaterClient.StartAsync(new PlayerTestLog(), null);
 
             for (int i = 0; i < 200 && !(File.Exists(handedOver) && new FileInfo(handedOver).Length > 0); i++)
             {
@@ -126,7 +126,7 @@ namespace Program.Tests.Player
             using var updaterClient = new VersionUpdater(new HttpClient(), $"http://127.0.0.1:{port}/manifest", TimeProvider.System, dir, "1.0.0");
             var retried = new TaskCompletionSource();
             updaterClient.OnValidateManifestRetry += (sender, e) => retried.TrySetResult();
-            await updaterClient.StartAsync(new TestPriviZa(), null);
+            await updaterClient.StartAsync(new PlayerTestLog(), null);
             await Task.Delay(1000);
 
             // With the updater in place, a new force file starts a second try, which asks for the manifest.

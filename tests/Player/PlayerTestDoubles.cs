@@ -80,9 +80,9 @@ namespace Program.Tests.Player
     /// <summary>
     /// Keeps the coded logs in memory.
     /// </summary>
-    internal class TestPriviZa : PriviZaWithQueue
+    internal class PlayerTestLog : PriviZaWithQueue
     {
-        public TestPriviZa() : base(NullLogger.Instance) { }
+        public PlayerTestLog() : base(NullLogger.Instance) { }
         protected override Task SendLogs(IEnumerable<Log> logs) => Task.CompletedTask;
         protected override ApplicationSession GetDefaultSession() => null;
     }
