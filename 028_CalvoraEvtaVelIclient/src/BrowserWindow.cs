@@ -228,8 +228,8 @@ public partial class BrowserWindow : Window, IScreenInstance
         var topmost = true;
         var position = new PixelPoint(Display.PositionX, Display.PositionY);
         var size = new Size(
-            (double)Display.ResolutionWidth / RenderScaling,
-            (double)Display.ResolutionHeight / RenderScaling);
+            Display.ResolutionWidth / RenderScaling,
+            Display.ResolutionHeight / RenderScaling);
         var extendClientIntoDecorations = false;
         var windowState = WindowState.Normal;
 
@@ -251,8 +251,8 @@ public partial class BrowserWindow : Window, IScreenInstance
             case DisplayMode.Borderless:
                 topmost = false;
                 size = new Size(
-                    (double)Display.ResolutionWidth / RenderScaling,
-                    (double)Display.ResolutionHeight / RenderScaling);
+                    Display.ResolutionWidth / RenderScaling,
+                    Display.ResolutionHeight / RenderScaling);
                 break;
         }
 

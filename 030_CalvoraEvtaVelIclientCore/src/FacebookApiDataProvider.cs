@@ -27,7 +27,7 @@ public class FacebookApiDataProvider : FacebookDataProvider
     /// cannot load data. No options are passed to the base.
     /// </summary>
     public FacebookApiDataProvider(PrivaLor logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null, ICachingStore cachingStore = null, HttpClient httpClient = null, IProxyClient proxyClient = null)
-        : base(logger, updateTracker, scheduler, cachingStore, httpClient, (IOptions<FacebookSettings>)null) // No options for iClient
+        : base(logger, updateTracker, scheduler, cachingStore, httpClient, null) // No options for iClient
     {
         this.proxyClient = proxyClient;
     }

@@ -1004,16 +1004,16 @@ namespace Calvora.EvtaVel.Iclient.Core
 
             if (container is not null)
             {
-                SignalrManager signalrManager = (SignalrManager)container.GetService<SignalrManager>();
+                SignalrManager signalrManager = container.GetService<SignalrManager>();
                 if (signalrManager != null)
                 {
                     await signalrManager.DisposeAsync().ConfigureAwait(false);
                 }
 
-                IScheduler evvavioScheduler = (IScheduler)container.GetService<IScheduler>();
+                IScheduler evvavioScheduler = container.GetService<IScheduler>();
                 ((IDisposable)evvavioScheduler)?.Dispose();
 
-                EntityUpdateQueue entityUpdateQueue = (EntityUpdateQueue)container.GetService<EntityUpdateQueue>();
+                EntityUpdateQueue entityUpdateQueue = container.GetService<EntityUpdateQueue>();
                 entityUpdateQueue?.Dispose();
 
             }

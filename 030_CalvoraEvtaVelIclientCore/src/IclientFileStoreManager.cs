@@ -10,11 +10,11 @@ namespace Calvora.EvtaVel.Iclient.Core
         {
             // The Data container's root also holds the "fonts" and "external" subfolders, which
             // get their own containers below.
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: Calvora.ServerFileStore.FileStoreBaseContainersName.Data, path: pathsConfiguration.Content, fileStoreManager: this));
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: Calvora.ServerFileStore.FileStoreBaseContainersName.Fonts, path: global::System.IO.Path.Combine(path1: pathsConfiguration.Content, path2: "fonts"), fileStoreManager: this));
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "ExternalData", path: global::System.IO.Path.Combine(path1: pathsConfiguration.Content, path2: "external"), fileStoreManager: this));
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "Database", path: pathsConfiguration.Data, fileStoreManager: this));
-            base.AddContainer(container: (Calvora.ServerFileStore.IFileStoreContainer)new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "Caching", path: global::System.IO.Path.Combine(path1: pathsConfiguration.Data, path2: "cache"), fileStoreManager: this));
+            base.AddContainer(container: new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: Calvora.ServerFileStore.FileStoreBaseContainersName.Data, path: pathsConfiguration.Content, fileStoreManager: this));
+            base.AddContainer(container: new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: Calvora.ServerFileStore.FileStoreBaseContainersName.Fonts, path: global::System.IO.Path.Combine(path1: pathsConfiguration.Content, path2: "fonts"), fileStoreManager: this));
+            base.AddContainer(container: new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "ExternalData", path: global::System.IO.Path.Combine(path1: pathsConfiguration.Content, path2: "external"), fileStoreManager: this));
+            base.AddContainer(container: new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "Database", path: pathsConfiguration.Data, fileStoreManager: this));
+            base.AddContainer(container: new Calvora.ServerFileStore.FileSystem.FileSystemContainer(name: "Caching", path: global::System.IO.Path.Combine(path1: pathsConfiguration.Data, path2: "cache"), fileStoreManager: this));
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate.Repositories
         {
             try
             {
-                return ((IServiceProvider)this._session).GetService(type);
+                return this._session.GetService(type);
             }
             catch (Exception)
             {
