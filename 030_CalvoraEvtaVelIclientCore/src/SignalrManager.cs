@@ -272,8 +272,7 @@ namespace Calvora.EvtaVel.Iclient.Core
 
         private async Task<string> GetToken()
         {
-            string token = await loginProvider.GetAccessTokenAsync().ConfigureAwait(false);
-            return token;
+            return await loginProvider.GetAccessTokenAsync().ConfigureAwait(false);
         }
 
         public async Task StartAsync()

@@ -128,8 +128,7 @@ namespace Calvora.EvtaVel.Iclient.DisplayForm
 					headers.Remove(csp);
 					var cspValues = csp.Values.Select(v =>
 					{
-						var newValue = string.Join(";", v.Split(';').Select(d => d.Trim()).Where(d => !d.StartsWith("frame-ancestors")));
-						return newValue;
+						return string.Join(";", v.Split(';').Select(d => d.Trim()).Where(d => !d.StartsWith("frame-ancestors")));
 					}).ToList();
 
 					if (cspValues.Any())

@@ -48,8 +48,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         protected override async Task<IBaseEntity> _GetAsync(object identifier, CancellationToken cancellationToken)
         {
 
-            DisplayTemplateDynamicField displayTemplateDynamicField = await _playersServices.GetDynamicField(Convert.ToInt64(identifier)).ConfigureAwait(false);
-            return displayTemplateDynamicField;
+            return await _playersServices.GetDynamicField(Convert.ToInt64(identifier)).ConfigureAwait(false);
         }
 
         protected override async Task<SaveResult> _PersistAsync(IBaseEntity resource, System.Collections.Generic.IEnumerable<IBaseEntity> resourcesToDelete = null)

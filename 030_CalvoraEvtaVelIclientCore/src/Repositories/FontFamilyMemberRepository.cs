@@ -55,8 +55,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
 
         protected override async Task<IBaseEntity> _FetchAsync(object identifier, CancellationToken cancellationToken)
         {
-            var member = await _fontsClient.GetFontFamilyMemberAsync(Convert.ToInt64(identifier), cancellationToken).ConfigureAwait(false);
-            return member;
+            return await _fontsClient.GetFontFamilyMemberAsync(Convert.ToInt64(identifier), cancellationToken).ConfigureAwait(false);
         }
 
         protected override async Task<IBaseEntity> _GetAsync(object identifier, CancellationToken cancellationToken)

@@ -62,8 +62,7 @@ public class PlaylistRepository : BaseIClientRepository<PlaylistDefinition>
 	protected override async Task<SaveResult> _PersistAsync(IBaseEntity resource, IEnumerable<IBaseEntity>? resourcesToDelete = null)
 	{
 		// Resources must be a PlaylistDefinition; any other type is passed on as null.
-		var result = await _playlistsServices.SavePlaylistAsync((resource as PlaylistDefinition)!, resourcesToDelete).ConfigureAwait(false);
-		return result;
+		return await _playlistsServices.SavePlaylistAsync((resource as PlaylistDefinition)!, resourcesToDelete).ConfigureAwait(false);
 	}
 	#endregion
 }

@@ -66,8 +66,7 @@ public class ScheduleEntryRepository : BaseIClientRepository<ScheduleEntry>
 
 	protected override async Task<SaveResult> _PersistAsync(IBaseEntity resource, IEnumerable<IBaseEntity>? resourcesToDelete = null)
 	{
-		var result = await _scheduleServices.SaveScheduleEntryAsync((resource as ScheduleEntry)!, resourcesToDelete).ConfigureAwait(false);
-		return result;
+		return await _scheduleServices.SaveScheduleEntryAsync((resource as ScheduleEntry)!, resourcesToDelete).ConfigureAwait(false);
 	}
 	#endregion
 

@@ -58,8 +58,7 @@ public class ScheduleRepository : BaseIClientRepository<Schedule>
 	protected override async Task<SaveResult> _PersistAsync(IBaseEntity resource, IEnumerable<IBaseEntity>? resourcesToDelete = null)
 	{
 		// Resources must be a Schedule; any other type is passed on as null.
-		var result = await _scheduleServices.SaveScheduleAsync((resource as Schedule)!, resourcesToDelete).ConfigureAwait(false);
-		return result;
+		return await _scheduleServices.SaveScheduleAsync((resource as Schedule)!, resourcesToDelete).ConfigureAwait(false);
 	}
 	#endregion
 }

@@ -55,8 +55,7 @@ public class TemplateComponentRepository : BaseIClientRepository<TemplateCompone
 	protected override async Task<SaveResult> _PersistAsync(IBaseEntity resource, IEnumerable<IBaseEntity>? resourcesToDelete = null)
 	{
 		// Resources must be a TemplateComponent; any other type is passed on as null.
-		var result = await _templatesServices.SaveTemplateComponentAsync((resource as TemplateComponent)!, resourcesToDelete).ConfigureAwait(false);
-		return result;
+		return await _templatesServices.SaveTemplateComponentAsync((resource as TemplateComponent)!, resourcesToDelete).ConfigureAwait(false);
 	}
 	#endregion
 }

@@ -63,8 +63,7 @@ public class TemplateDataSourceRepository : BaseIClientRepository<TemplateDataSo
 	protected override async Task<SaveResult> _PersistAsync(IBaseEntity resource, IEnumerable<IBaseEntity>? resourcesToDelete = null)
 	{
 		// Resources must be a TemplateDataSource; any other type is passed on as null.
-		var result = await _templatesServices.SaveTemplateDataSourceAsync((resource as TemplateDataSource)!, resourcesToDelete).ConfigureAwait(false);
-		return result;
+		return await _templatesServices.SaveTemplateDataSourceAsync((resource as TemplateDataSource)!, resourcesToDelete).ConfigureAwait(false);
 	}
 	#endregion
 }

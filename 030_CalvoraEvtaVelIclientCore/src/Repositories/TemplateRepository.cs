@@ -69,8 +69,7 @@ public class TemplateRepository : BaseIClientRepository<TemplateDefinition>
 
 	protected override async Task<SaveResult> _PersistAsync(IBaseEntity resource, IEnumerable<IBaseEntity>? resourcesToDelete = null)
 	{
-		var result = await _templatesServices.SaveTemplateAsync((resource as TemplateDefinition)!, resourcesToDelete).ConfigureAwait(false);
-		return result;
+		return await _templatesServices.SaveTemplateAsync((resource as TemplateDefinition)!, resourcesToDelete).ConfigureAwait(false);
 	}
 	#endregion
 	/// <summary>
