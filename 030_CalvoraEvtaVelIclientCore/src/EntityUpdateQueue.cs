@@ -236,12 +236,12 @@ namespace Calvora.EvtaVel.Iclient.Core
 
                         using (var scope = IclientCore.Container.CreateScope())
                         {
-                            var signalLRClient = scope.ServiceProvider.GetRequiredService<ISignalsClient>();
+                            var signalsClient = scope.ServiceProvider.GetRequiredService<ISignalsClient>();
                             var start = DateTimeOffset.Now;
 
                             _logger?.Log(LogLevel.Information, "Checking for content updates");
 
-                            var result = await signalLRClient.GetEntityUpdatesListAsync(IclientCore.PlayerId, LastUpdateTime.Value.UtcTicks).ConfigureAwait(false);
+                            var result = await signalsClient.GetEntityUpdatesListAsync(IclientCore.PlayerId, LastUpdateTime.Value.UtcTicks).ConfigureAwait(false);
 
                             // The signal reconnected while the request was in flight, so the
                             // result is thrown away and the request repeated. continue still runs

@@ -650,7 +650,7 @@ namespace Calvora.EvtaVel.Iclient.Core
         }
         public async Task StartScreensAsync(PlayerDefinition player)
         {
-            var base64DllPath = Path.Combine(Directory.GetCurrentDirectory(), "fontconfig");
+            var fontConfigPath = Path.Combine(Directory.GetCurrentDirectory(), "fontconfig");
 
             if (!player.EnableFontSmoothing && RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
@@ -662,7 +662,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                     return;
                 }
             }
-            else if (player.EnableFontSmoothing && RuntimeInformation.IsOSPlatform(OSPlatform.Linux) && Directory.Exists(base64DllPath))
+            else if (player.EnableFontSmoothing && RuntimeInformation.IsOSPlatform(OSPlatform.Linux) && Directory.Exists(fontConfigPath))
             {
                 await FontConfigManager.EnableFontSmoothingAsync(_logger);
             }
