@@ -492,7 +492,7 @@ namespace Calvora.EvtaVel.Iclient
               httpClient,
               ConfigurationManager.AppSettings["TokenFile"],
               ConfigurationManager.AppSettings["IdentityServerUrl"],
-              "Calvora.Iclient",
+              Calvora.Identity.Clients.Iclient,
               ConfigurationManager.AppSettings["ClientSecret"],
               300,
               logger: _Logger);

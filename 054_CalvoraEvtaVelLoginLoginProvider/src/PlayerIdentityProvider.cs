@@ -146,7 +146,7 @@ namespace Calvora.EvtaVel.Login.LoginProviders
             var parameters = new Duende.IdentityModel.Client.Parameters(tokenRequestHeaders.ToDictionary(e => e.Key, e => e.Value));
             parameters.Add("code", pin);
 
-            var response = await RequestTokenAsync("evvavio_player", parameters).ConfigureAwait(false);
+            var response = await RequestTokenAsync(GrantTypes.Player, parameters).ConfigureAwait(false);
             if (response.Exception != null)
             {
                 logger?.Log(LogLevel.Error, response.Exception, "Failed to validate pin");
