@@ -9,7 +9,7 @@ namespace Calvora.EvtaVel.Iwatcher
 {
     static class Program
     {
-        static CancellationTokenSource CancellationToken;
+        static CancellationTokenSource cancellationTokenSource;
         static Process Process = null;
 
         static string processName => "iwatch" + (RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? ".exe" : "");
@@ -67,12 +67,12 @@ namespace Calvora.EvtaVel.Iwatcher
             Console.WriteLine("Resetting");
             // Cancel before killing, so the restart loop sees the token once WaitForExit returns
             // and does not relaunch the killed process.
-            CancellationToken?.Cancel();
+            cancellationTokenSource?.Cancel();
             if (Process != null && !Process.HasExited)
             {
                 Process.Kill();
             }
-            CancellationToken = null;
+            cancellationTokenSource = null;
             Process = null;
         }
 
@@ -80,8 +80,8 @@ namespace Calvora.EvtaVel.Iwatcher
         {
             // Stops any earlier loop and process first, so only one restart loop runs at a time.
             Reset();
-            CancellationToken = new CancellationTokenSource();
-            var token = CancellationToken.Token;
+            cancellationTokenSource = new CancellationTokenSource();
+            var token = cancellationTokenSource.Token;
             Task.Run(() =>
             {
                 do
