@@ -279,8 +279,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Update
             // with data source and provider changes only, and the per-clip path is skipped.
             if (webFrameComponents.Count() > 0 || clips.Count() <= 0)
             {
-                var packageCreator = new UpdatePackageCreator();
-                await UpdateScreensAsync(packageCreator, false)
+                await UpdateScreensAsync(new UpdatePackageCreator(), false)
                     .ConfigureAwait(false);
                 return;
             }
