@@ -124,7 +124,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             return new PlayerActivationPinResult(false, "ERR_INVALID_SERIAL: failed to validate serial");
         }
 
-#if OTHER_VARIANT // a repeat of ActivatePlayerAsync in PlayersServices.6.cs; one copy is built
+#if OTHER_VARIANT // a repeat of ActivatePlayerAsync in PlayersServices.CopyActivationAlertsLogs.cs; one copy is built
         private async Task<string> ActivatePlayerAsync(long playerId)
         {
             PlayerConfiguration configuration = await _context.PlayerConfiguration.FirstOrDefaultAsync(pc => pc.PlayerId == playerId).ConfigureAwait(false);

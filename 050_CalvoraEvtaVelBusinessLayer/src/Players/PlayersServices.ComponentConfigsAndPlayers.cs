@@ -158,7 +158,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
             return mappedDisplays;
         }
-#if OTHER_VARIANT // a repeat of GetPlayerAsync in PlayersServices.7.cs; one copy is built
+#if OTHER_VARIANT // a repeat of GetPlayerAsync in PlayersServices.ActivationPinAndGetPlayer.cs; one copy is built
         public async Task<PlayerDefinition> GetPlayerAsync(long playerId, bool includeDisplays = false, bool includeMaintenances = false, bool includeSpecs = false, bool includeThresholdsConfiguration = false, bool includeSite = false)
         {
             var mappedPlayer = await _repositoryProvider.GetRepository(typeof(PlayerDefinition))
