@@ -1490,7 +1490,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 _fileStoreManager.TryGetContentType(filename, out contentType);
             }
 
-            var savex = default(Exception);
+            var lastException = default(Exception);
 
             foreach (var container in containers)
             {
@@ -1504,11 +1504,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 }
                 catch (Exception ex)
                 {
-                    savex = ex;
+                    lastException = ex;
                 }
             }
 
-            throw new InvalidOperationException("Failed to save file to any storage instance", savex);
+            throw new InvalidOperationException("Failed to save file to any storage instance", lastException);
         }
 
         public async Task<IFileStoreFile> SaveFileGroupVersionContentAsync(FileGroup fileGroup, string name, Stream stream)

@@ -50,8 +50,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             // A player parent is added only when the display has a player and that player, its
             // site and the site's group account are all not deleted; otherwise no player parent
             // appears.
-            var querySiteId = this._context.PlayerDisplay.Where(c=>c.Id==(long)identifier && c.PlayerId.HasValue && c.Player.Deleted==false && c.Player.Site.Deleted==false && c.Player.Site.GroupAccount.Deleted==false).Select(p=>p.PlayerId.Value);
-            await this._GetParentsTypeWithIdentifierAsync<long, PlayerDefinition>(querySiteId, results).ConfigureAwait(false);
+            var queryPlayerId = this._context.PlayerDisplay.Where(c=>c.Id==(long)identifier && c.PlayerId.HasValue && c.Player.Deleted==false && c.Player.Site.Deleted==false && c.Player.Site.GroupAccount.Deleted==false).Select(p=>p.PlayerId.Value);
+            await this._GetParentsTypeWithIdentifierAsync<long, PlayerDefinition>(queryPlayerId, results).ConfigureAwait(false);
 
             // A display without a scenario adds no scenario parent, so the result may be empty,
             // player only, scenario only or both.

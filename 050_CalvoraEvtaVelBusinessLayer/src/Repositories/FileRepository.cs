@@ -125,8 +125,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             var urgentMessageInputValueQuery = _context.PlayerUrgentMessageConfigInputValues.Where(p => p.FileId == (long)identifier).Select(p => p.PlayerUrgentMessageConfigId);
             await this._GetParentsTypeWithIdentifierAsync<long, EvtaVel.Data.Messages.UrgentMessageConfig>(urgentMessageInputValueQuery, parents).ConfigureAwait(false);
 
-            var clipDynamicInputValuesQueryMessageInputValueQuery = _context.ClipDynamicInputValues.Where(p => p.FileId == (long)identifier).Select(p => p.PlaylistElementId);
-            await this._GetParentsTypeWithIdentifierAsync<long, Playlist.Clips.Clip>(clipDynamicInputValuesQueryMessageInputValueQuery, parents).ConfigureAwait(false);
+            var clipDynamicInputValuesQuery = _context.ClipDynamicInputValues.Where(p => p.FileId == (long)identifier).Select(p => p.PlaylistElementId);
+            await this._GetParentsTypeWithIdentifierAsync<long, Playlist.Clips.Clip>(clipDynamicInputValuesQuery, parents).ConfigureAwait(false);
 
             var linkedClipQuery = _context.ExternalDataClips.Where(p => p.LinkedFileId == (long)identifier).Select(p => p.PlaylistElementId);
             await this._GetParentsTypeWithIdentifierAsync<long, Playlist.Clips.Clip>(linkedClipQuery, parents).ConfigureAwait(false);

@@ -56,8 +56,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             var result = new List<TypeWithIdentifier>();
             // Players with no SiteId select nothing and so report no parent. That is also why
             // reading .Value is safe here. The identifier must be a boxed long.
-            var parentshotQuery = _context.Players.Where(p => p.Id == (long)identifier && p.SiteId.HasValue).Select(p=> p.SiteId.Value);
-            await this._GetParentsTypeWithIdentifierAsync<long, Site>(parentshotQuery, result, true).ConfigureAwait(false);
+            var siteIdQuery = _context.Players.Where(p => p.Id == (long)identifier && p.SiteId.HasValue).Select(p=> p.SiteId.Value);
+            await this._GetParentsTypeWithIdentifierAsync<long, Site>(siteIdQuery, result, true).ConfigureAwait(false);
             return result;
         }
 

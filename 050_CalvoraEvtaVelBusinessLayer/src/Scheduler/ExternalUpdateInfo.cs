@@ -87,7 +87,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
         public bool RefreshValues()
         {
             bool changed = false;
-            int minreshRate = 0;
+            int minRefreshRate = 0;
             // Floor for the timeout: the merged value is at least 5 even when every setting asks
             // for less.
             byte maxRequestTimeout = 5;
@@ -96,9 +96,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
             {
                 // A zero minimum is overwritten by the next setting's rate, so rates 60 and 30
                 // give 30.
-                if (minreshRate == 0 || s.RefreshRate < minreshRate)
+                if (minRefreshRate == 0 || s.RefreshRate < minRefreshRate)
                 {
-                    minreshRate = s.RefreshRate;
+                    minRefreshRate = s.RefreshRate;
                 }
 
                 if (s.RequestTimeout > maxRequestTimeout)
@@ -133,9 +133,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
 
             // With a zero current or merged rate this always reports a change. For example, an
             // empty list sets RefreshRate to 0 and the timeout to 5, and returns true.
-            if (RefreshRate == 0 || RefreshRate != minreshRate)
+            if (RefreshRate == 0 || RefreshRate != minRefreshRate)
             {
-                RefreshRate = minreshRate;
+                RefreshRate = minRefreshRate;
                 changed = true;
             }
 
