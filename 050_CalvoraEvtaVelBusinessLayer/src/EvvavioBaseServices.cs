@@ -322,8 +322,7 @@ namespace Calvora.EvtaVel.BusinessLayer
             var dbDatagroup = (await _context.Datagroups.Where(d => d.GroupAccountId == accountGroupId && d.GroupType == type.ToString() && d.Name == name).FirstOrDefaultAsync().ConfigureAwait(false));
             if (dbDatagroup != null)
             {
-                var group = _mapper.Map<DAL.Entities.DataGroup, Calvora.Common.DataGroup>(dbDatagroup);
-                return group;
+                return _mapper.Map<DAL.Entities.DataGroup, Calvora.Common.DataGroup>(dbDatagroup);
             }
             return null;
         }
@@ -336,8 +335,7 @@ namespace Calvora.EvtaVel.BusinessLayer
             var dbDatagroup = (await _context.Datagroups.FirstOrDefaultAsync(dg => dg.Id == groupId).ConfigureAwait(false));
             if (dbDatagroup != null)
             {
-                var group = _mapper.Map<DAL.Entities.DataGroup, Calvora.Common.DataGroup>(dbDatagroup);
-                return group;
+                return _mapper.Map<DAL.Entities.DataGroup, Calvora.Common.DataGroup>(dbDatagroup);
             }
             return null;
         }

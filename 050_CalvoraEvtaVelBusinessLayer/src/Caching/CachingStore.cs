@@ -62,8 +62,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                 return null;
             }
 
-            DateTimeOffset lastModificationDate = await cachingData.GetLastModificationDate().ConfigureAwait(false);
-            return lastModificationDate;
+            return await cachingData.GetLastModificationDate().ConfigureAwait(false);
         }
 
         public async Task<(DateTimeOffset? LastModificationDate, string LastVersion)> GetLastModificationDateAndVersionAsync(string key)

@@ -102,8 +102,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data
         /// </summary>
         public async Task<bool> IsDataProviderInUseAsync(long dataProviderId)
         {
-            bool isInUse = await _context.DataProviders.AnyAsync(d => d.Id == dataProviderId && d.PlaylistElements.Any()).ConfigureAwait(false);
-            return isInUse;
+            return await _context.DataProviders.AnyAsync(d => d.Id == dataProviderId && d.PlaylistElements.Any()).ConfigureAwait(false);
         }
 
 

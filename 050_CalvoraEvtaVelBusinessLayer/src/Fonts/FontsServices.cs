@@ -52,8 +52,7 @@ public class FontsServices:EvvavioBaseServices
             //only validate access if not inherited only
             await CheckAccessToAccountGroup(accountGroupId, Operations.Read).ConfigureAwait(false);
         }
-        var fonts = await _GetAllFontsForGroupRecursiveAsync(accountGroupId, includeInherited,includeMembers,inheritedOnly,includeShared).ConfigureAwait(false);
-        return fonts;
+        return await _GetAllFontsForGroupRecursiveAsync(accountGroupId, includeInherited,includeMembers,inheritedOnly,includeShared).ConfigureAwait(false);
     }
     internal  async Task<List<FontFamily>> _GetAllFontsForGroupRecursiveAsync(long accountGroupId,bool includeInherited, bool includeMembers=false,bool inheritedOnly = false,bool includeShared = true)
     {
@@ -320,8 +319,7 @@ public class FontsServices:EvvavioBaseServices
             {
                 string contentType = serverFile.ContentType;
                 _fileStoreManager.TryGetContentType(file.FileExtension, out contentType); //we want to prevent css and others being out of the tree..
-                var response = new StreamWithType { ContentType = contentType, Stream = await serverFile.GetStreamAsync().ConfigureAwait(false) };
-                return response;
+                return new StreamWithType { ContentType = contentType, Stream = await serverFile.GetStreamAsync().ConfigureAwait(false) };
             }
         }
         return null;

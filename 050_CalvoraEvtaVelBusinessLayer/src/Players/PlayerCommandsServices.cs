@@ -32,8 +32,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             // The check runs on a stub holding only the Id, so it happens before the command is
             // loaded.
             await CheckAccessToEntityAsync(new PlayerCommand { Id = id }, Operations.Read).ConfigureAwait(false);
-            var comm = await _repositoryProvider.GetRepository(typeof(PlayerCommand)).GetAsync(id).ConfigureAwait(false) as PlayerCommand;
-            return comm;
+            return await _repositoryProvider.GetRepository(typeof(PlayerCommand)).GetAsync(id).ConfigureAwait(false) as PlayerCommand;
         }
         public async Task<PlayerCommand> GetLastCommandForPlayerAsync(long playerId, bool includeLastResult = false)
         {

@@ -188,8 +188,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             {
                 Id = linkId
             }, Operations.Read, (List<IBaseEntity>)null, false).ConfigureAwait(false);
-            IEnumerable<DisplayTemplateLinkPlaylist> displayTemplateLinkPlaylists = await this._repositoryProvider.GetRepositoryRelated(typeof(DisplayTemplateLink), typeof(List<DisplayTemplateLinkPlaylist>)).GetAsync((object)linkId, new CancellationToken()) as IEnumerable<DisplayTemplateLinkPlaylist>;
-            return displayTemplateLinkPlaylists;
+            return await this._repositoryProvider.GetRepositoryRelated(typeof(DisplayTemplateLink), typeof(List<DisplayTemplateLinkPlaylist>)).GetAsync((object)linkId, new CancellationToken()) as IEnumerable<DisplayTemplateLinkPlaylist>;
         }
 
         internal async Task<List<DisplayTemplateLinkPlaylist>> _GetPlaylistsForLinkAsync(long linkId, bool includePlaylist = true)

@@ -226,8 +226,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 #endif
         public async Task<List<PlayerDefinition>> GetPlayersByAccountGroupAsync(long accountId)
         {
-            var allChildAccountGroups = await HierarchyUtils.GetAllPlayersBelowAccountGroupAsync(Identity, _context, _mapper, accountId).ConfigureAwait(false);
-            return allChildAccountGroups;
+            return await HierarchyUtils.GetAllPlayersBelowAccountGroupAsync(Identity, _context, _mapper, accountId).ConfigureAwait(false);
         }
         public async Task<List<PlayerDefinition>> GetPlayersBySiteAsync(long siteId, bool includeSpecs = false)
         {

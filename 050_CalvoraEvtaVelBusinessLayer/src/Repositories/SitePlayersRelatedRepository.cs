@@ -24,8 +24,7 @@ public class SitePlayersRelatedRepository(IxraNix context, IAuthorizationService
         var query = PlayerDefinitionRepository.GetQuery(_context, true)
                                         .Where(f => f.SiteId == (long)identifier);
 
-        var result = await query.ToListAsync().ConfigureAwait(false);
-        return result;
+        return await query.ToListAsync().ConfigureAwait(false);
     }
 
     #endregion Abstract Methods Implementation

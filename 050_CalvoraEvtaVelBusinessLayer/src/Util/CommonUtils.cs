@@ -426,8 +426,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
 
         public static async Task<Iuser> GetUserByResetPasswordToken(DAL.Entities.IxraNix DbContext, string token)
         {
-            var DALUser = await DbContext.Iusers.Where(u => u.ResetPasswordToken == token).FirstOrDefaultAsync();
-            return DALUser;
+            return await DbContext.Iusers.Where(u => u.ResetPasswordToken == token).FirstOrDefaultAsync();
         }
 
         public static async Task SaveDalUserAsync(DAL.Entities.IxraNix DbContext, Iuser user)

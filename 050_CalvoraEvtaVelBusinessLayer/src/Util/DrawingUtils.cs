@@ -11,8 +11,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
             var qrCodeData = qrGenerator.CreateQrCode(textToIncorporate, QRCoder.QRCodeGenerator.ECCLevel.Q);
             var qrCode = new QRCoder.PngByteQRCode(qrCodeData);
             // Size sets pixels per module; true adds the quiet border.
-            byte[] resultData = qrCode.GetGraphic(size, true);
-            return resultData;
+            return qrCode.GetGraphic(size, true);
         }
     }
 }

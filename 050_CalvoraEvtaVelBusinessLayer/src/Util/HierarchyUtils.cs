@@ -442,8 +442,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
         {
             // When several non-deleted groups have no parent, the lowest Id is chosen so the
             // result stays the same between calls.
-            var rootGroupAccount = await context.GroupAccounts.Where(g => g.ParentGroup == null && g.Deleted == false).OrderBy(g => g.Id).FirstOrDefaultAsync().ConfigureAwait(false);
-            return rootGroupAccount;
+            return await context.GroupAccounts.Where(g => g.ParentGroup == null && g.Deleted == false).OrderBy(g => g.Id).FirstOrDefaultAsync().ConfigureAwait(false);
         }
 
         /// <summary>

@@ -30,8 +30,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
         {
             // Access is checked against a stub holding only the id, before any data is loaded.
             await CheckAccessToEntityAsync(new DisplayDefinition { Id = displayId }, Operations.Read).ConfigureAwait(false);
-            var result = await _repositoryProvider.GetRepositoryRelated(typeof(DisplayDefinition), typeof(List<UrgentMessageConfig>)).GetAsync(displayId).ConfigureAwait(false) as IEnumerable<UrgentMessageConfig>;
-            return result;
+            return await _repositoryProvider.GetRepositoryRelated(typeof(DisplayDefinition), typeof(List<UrgentMessageConfig>)).GetAsync(displayId).ConfigureAwait(false) as IEnumerable<UrgentMessageConfig>;
         }
 
         public async Task<UrgentMessageConfig> GetUrgentMessageAsync(long urgentMessageConfigId, bool allowDeleted = false)
@@ -60,15 +59,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
         public async Task<IEnumerable<UrgentMessageField>> GetUrgentMessageFieldsAsync(long Id)
         {
             await CheckAccessToEntityAsync(new UrgentMessageConfig { Id = Id }, Operations.Read).ConfigureAwait(false);
-            var urgentMessageFields = await _repositoryProvider.GetRepositoryRelated(typeof(UrgentMessageConfig), typeof(List<UrgentMessageField>)).GetAsync(Id).ConfigureAwait(false) as IEnumerable<UrgentMessageField>;
-            return urgentMessageFields;
+            return await _repositoryProvider.GetRepositoryRelated(typeof(UrgentMessageConfig), typeof(List<UrgentMessageField>)).GetAsync(Id).ConfigureAwait(false) as IEnumerable<UrgentMessageField>;
         }
 
         public async Task<UrgentMessageField> GetUrgentMessageFieldAsync(long fieldId)
         {
             await CheckAccessToEntityAsync(new UrgentMessageField { Id = fieldId }, Operations.Read).ConfigureAwait(false);
-            var urgentMessageField = await _repositoryProvider.GetRepository(typeof(UrgentMessageField)).GetAsync(fieldId).ConfigureAwait(false) as UrgentMessageField;
-            return urgentMessageField;
+            return await _repositoryProvider.GetRepository(typeof(UrgentMessageField)).GetAsync(fieldId).ConfigureAwait(false) as UrgentMessageField;
         }
 
         public async Task<DeleteResult> DeleteUrgentMessageAsync(long urgentMessageId)
