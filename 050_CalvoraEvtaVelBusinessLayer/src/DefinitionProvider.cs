@@ -63,7 +63,7 @@ namespace Calvora.EvtaVel.BusinessLayer
 
                 // Loads the display's related entities using the crawler settings above, which
                 // allow no fetching and exclude disabled entities.
-                await entitiesCrawler.LoadRelatedEntitiesAsync((IBaseEntity)display, _repositoryProvider, false).ConfigureAwait(false);
+                await entitiesCrawler.LoadRelatedEntitiesAsync(display, _repositoryProvider, false).ConfigureAwait(false);
 
                 return display;
             }

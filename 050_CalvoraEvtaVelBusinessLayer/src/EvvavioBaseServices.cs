@@ -793,7 +793,7 @@ namespace Calvora.EvtaVel.BusinessLayer
                         // same parent as the original.
                         if (!(attribute.RelationType == RelationType.Parent || attribute.RelationType == RelationType.ParentContainer) || e != copyOptions.SourceEntity)
                         {
-                            identifierProperty.SetValue(e, (long?)null);
+                            identifierProperty.SetValue(e, null);
                         }
                     }
                     

@@ -341,10 +341,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Alerts
             AccessGraphNode currentNode = this.Identity.GetAccessGraph().SearchById(this.Identity.AccountGroupId);
             var accountGroupIds = new List<long>();
 
-            while (currentNode != null && !((AccessObjectNode)currentNode).ObjectId.Equals(-1))
+            while (currentNode != null && !currentNode.ObjectId.Equals(-1))
             {
-                accountGroupIds.Add(Convert.ToInt64(((AccessObjectNode)currentNode).ObjectId));
-                currentNode = ((AccessObjectNode)currentNode).Parent;
+                accountGroupIds.Add(Convert.ToInt64(currentNode.ObjectId));
+                currentNode = currentNode.Parent;
             }
 
             // Candidates are the configuration assigned to the player, plus default configurations

@@ -588,7 +588,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                     }
                 }
 
-                var localFilename = ((Stream)stream as FileStream)?.Name;
+                var localFilename = (stream as FileStream)?.Name;
 
                 var fileLength = stream.Length;
 
@@ -1383,7 +1383,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
             if (file.FileGroup != null)
             {
                 dataStore = await _fileStoreManager
-                        .GetContainerByName(FileStoreBaseContainersName.Data, (int)file.FileGroup.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false);
+                        .GetContainerByName(FileStoreBaseContainersName.Data, file.FileGroup.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false);
 
                 FileGroupVersion version = null;
                 if (preferOriginal)
@@ -1403,7 +1403,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
             else
             {
                 dataStore = await _fileStoreManager
-                        .GetContainerByName(FileStoreBaseContainersName.Data, (int)file.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false);
+                        .GetContainerByName(FileStoreBaseContainersName.Data, file.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false);
 
                 path = FileRepository.UseIdAsFileName ? file.SimpleFileName : file.RealFileName;
             }
@@ -1424,7 +1424,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
         internal async Task<IFileStoreFile> _GetFileGroupVersionReferenceAsync(FileGroup fileGroup, string name)
         {
             var dataStore = await _fileStoreManager
-                    .GetContainerByName(FileStoreBaseContainersName.Data, (int)fileGroup.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false);
+                    .GetContainerByName(FileStoreBaseContainersName.Data, fileGroup.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false);
 
             if (dataStore == null)
             {
@@ -1699,7 +1699,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
             }
 
             var dataStore = await _fileStoreManager
-                    .GetContainerByName(FileStoreBaseContainersName.Data, (int)file.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false);
+                    .GetContainerByName(FileStoreBaseContainersName.Data, file.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false);
 
             if (dataStore == null)
             {

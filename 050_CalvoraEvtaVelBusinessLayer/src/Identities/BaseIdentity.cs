@@ -105,9 +105,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities {
         {
             return operation switch
             {
-                Operations.Update or Operations.CreateOrUpdate or Operations.InsertInto or Operations.EditContent => ((AccessObjectNode)node).CanWrite,
-                Operations.Read => ((AccessObjectNode)node).CanRead,
-                Operations.Delete => ((AccessObjectNode)node).CanDelete,
+                Operations.Update or Operations.CreateOrUpdate or Operations.InsertInto or Operations.EditContent => node.CanWrite,
+                Operations.Read => node.CanRead,
+                Operations.Delete => node.CanDelete,
                 _ => false
             };
         }

@@ -79,7 +79,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities
             // RefreshId runs first so the base refresh and the graph key below use the final id.
             await RefreshId(context).ConfigureAwait(false);
             await base.RefreshRightsAsync(context).ConfigureAwait(false);
-            ((AccessObjectNode)this.AccessGraph).Key = Id.ToString();
+            this.AccessGraph.Key = Id.ToString();
             // Permissions are stored as id mapped to (module, key) so SetAccessGraphAsync can
             // rebuild claims from the graph alone.
             this.AccessGraph.Permissions = Permissions.ToDictionary(p => p.Id, p => new KeyValuePair<string, string>(p.Module, p.PermissionKey));
@@ -97,9 +97,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities
             this.EnableNotifications = (accessGraph as UserAccessGraph).EnableNotifications;
             // The id is restored from the graph key only when none was given; the key is the Id
             // string written in RefreshRightsAsync.
-            if (this.Id == 0 && ((AccessObjectNode)accessGraph).Key != null)
+            if (this.Id == 0 && accessGraph.Key != null)
             {
-                this.Id = long.Parse(((AccessObjectNode)accessGraph).Key);
+                this.Id = long.Parse(accessGraph.Key);
             }
             // Permissions are rebuilt from the graph only once and only if it holds any; an empty
             // dictionary leaves Permissions null.
@@ -284,7 +284,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities
             }
             // Licence flags of each node two levels below the user node are pushed down to every
             // account group in its subtree, so descendants report the same licences.
-            foreach (var group in ((AccessGraphNode)userAccessGraph).GetChildren().SelectMany(ag => ag.GetChildren()).ToList())
+            foreach (var group in userAccessGraph.GetChildren().SelectMany(ag => ag.GetChildren()).ToList())
             {
                 foreach(var child in group.FlatHierarchy.Where(child => child.NodeType == typeof(AccountGroup)).Select(ag=>ag))
                 {
@@ -303,7 +303,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities
             var licences = new List<LicenceTypes>();
             // Only top-level account groups contribute; a licence held by any of them counts for
             // the user.
-            foreach (var group in ((AccessGraphNode)userAccessGraph).FlatHierarchy.Where(g=>g.IsTopLevelAccountGroup))
+            foreach (var group in userAccessGraph.FlatHierarchy.Where(g=>g.IsTopLevelAccountGroup))
             {
                 if (group.HasFreeTrialLicence)
                 {

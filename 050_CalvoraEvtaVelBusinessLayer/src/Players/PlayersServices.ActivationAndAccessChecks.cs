@@ -38,32 +38,32 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
         public async Task<SaveResult> SaveTransportComponentAsync(TransportComponent directoryComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
-            await this.CheckAccessToEntityAsync((IBaseEntity)directoryComponent, Operations.CreateOrUpdate, (List<IBaseEntity>)null, false).ConfigureAwait(false);
-            await this.CheckAccessToEntitiesAsync((IEnumerable<IBaseEntity>)resourcesToDelete, Operations.Delete, false).ConfigureAwait(false);
-            return await this._repositoryProvider.GetRepository(typeof(TransportComponent)).PersistAsync((IBaseEntity)directoryComponent, resourcesToDelete, true).ConfigureAwait(false);
+            await this.CheckAccessToEntityAsync(directoryComponent, Operations.CreateOrUpdate, null, false).ConfigureAwait(false);
+            await this.CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete, false).ConfigureAwait(false);
+            return await this._repositoryProvider.GetRepository(typeof(TransportComponent)).PersistAsync(directoryComponent, resourcesToDelete, true).ConfigureAwait(false);
         }
 
         public async Task<SaveResult> SaveWebComponentAsync(WebFrameComponent webComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
-            await this.CheckAccessToEntityAsync((IBaseEntity)webComponent, Operations.CreateOrUpdate, (List<IBaseEntity>)null, false).ConfigureAwait(false);
-            await this.CheckAccessToEntitiesAsync((IEnumerable<IBaseEntity>)resourcesToDelete, Operations.Delete, false).ConfigureAwait(false);
-            return await this._repositoryProvider.GetRepository(typeof(WebFrameComponent)).PersistAsync((IBaseEntity)webComponent, resourcesToDelete, true).ConfigureAwait(false);
+            await this.CheckAccessToEntityAsync(webComponent, Operations.CreateOrUpdate, null, false).ConfigureAwait(false);
+            await this.CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete, false).ConfigureAwait(false);
+            return await this._repositoryProvider.GetRepository(typeof(WebFrameComponent)).PersistAsync(webComponent, resourcesToDelete, true).ConfigureAwait(false);
         }
 
         public async Task<SaveResult> SaveExternalDataComponentAsync(ExternalDataComponent externalDataComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
-            await this.CheckAccessToEntityAsync((IBaseEntity)externalDataComponent, Operations.CreateOrUpdate, (List<IBaseEntity>)null, false).ConfigureAwait(false);
-            await this.CheckAccessToEntitiesAsync((IEnumerable<IBaseEntity>)resourcesToDelete, Operations.Delete, false).ConfigureAwait(false);
-            return await this._repositoryProvider.GetRepository(typeof(ExternalDataComponent)).PersistAsync((IBaseEntity)externalDataComponent, resourcesToDelete, true).ConfigureAwait(false);
+            await this.CheckAccessToEntityAsync(externalDataComponent, Operations.CreateOrUpdate, null, false).ConfigureAwait(false);
+            await this.CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete, false).ConfigureAwait(false);
+            return await this._repositoryProvider.GetRepository(typeof(ExternalDataComponent)).PersistAsync(externalDataComponent, resourcesToDelete, true).ConfigureAwait(false);
         }
 
         internal async Task<PlayerActivationPinResult> _ValidateAndUseActivationPinAsync(string pin, string platform = null, bool qrActivation = false)
         {
-            PlayerActivationPin dbPin = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<PlayerActivationPin>((IQueryable<PlayerActivationPin>)this._context.PlayerActivationPins, (Expression<Func<PlayerActivationPin, bool>>)(p => p.Pin == pin && (p.UsedDate == new DateTimeOffset?())), new CancellationToken()).ConfigureAwait(false);
+            PlayerActivationPin dbPin = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<PlayerActivationPin>(this._context.PlayerActivationPins, (Expression<Func<PlayerActivationPin, bool>>)(p => p.Pin == pin && (p.UsedDate == new DateTimeOffset?())), new CancellationToken()).ConfigureAwait(false);
             if (dbPin != null)
             {
                 AccountGroup topLevelAg = await HierarchyUtils.GetAccountGroupForPlayerAsync(this._context, this._mapper, dbPin.PlayerId).ConfigureAwait(false);
-                long topLevelAgId = await HierarchyUtils.GetTopLevelAccountGroupAsync(this._context, new long?(((BaseEntity)topLevelAg).Id)).ConfigureAwait(false);
+                long topLevelAgId = await HierarchyUtils.GetTopLevelAccountGroupAsync(this._context, new long?(topLevelAg.Id)).ConfigureAwait(false);
                 GroupAccount topLevelAccount = await HierarchyUtils.GetGroupAccountByIdAsync(this._context, topLevelAgId, false).ConfigureAwait(false);
                 if (!topLevelAccount.Active || topLevelAccount.ExpirationDate.HasValue && topLevelAccount.ExpirationDate.Value < DateTimeOffset.UtcNow)
                     return new PlayerActivationPinResult(false, "ERR_ACCOUNT_DISABLED: The account is either disabled or expired");
@@ -184,11 +184,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
         /// <summary>Gets the playlists of a display template link </summary>
         public async Task<IEnumerable<DisplayTemplateLinkPlaylist>> GetPlaylistZonesOfDisplayTemplateLinkAsync(long linkId)
         {
-            await this.CheckAccessToEntityAsync((IBaseEntity)new DisplayTemplateLink()
+            await this.CheckAccessToEntityAsync(new DisplayTemplateLink()
             {
                 Id = linkId
-            }, Operations.Read, (List<IBaseEntity>)null, false).ConfigureAwait(false);
-            return await this._repositoryProvider.GetRepositoryRelated(typeof(DisplayTemplateLink), typeof(List<DisplayTemplateLinkPlaylist>)).GetAsync((object)linkId, new CancellationToken()) as IEnumerable<DisplayTemplateLinkPlaylist>;
+            }, Operations.Read, null, false).ConfigureAwait(false);
+            return await this._repositoryProvider.GetRepositoryRelated(typeof(DisplayTemplateLink), typeof(List<DisplayTemplateLinkPlaylist>)).GetAsync(linkId, new CancellationToken()) as IEnumerable<DisplayTemplateLinkPlaylist>;
         }
 
         internal async Task<List<DisplayTemplateLinkPlaylist>> _GetPlaylistsForLinkAsync(long linkId, bool includePlaylist = true)
@@ -198,7 +198,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                                                                                                                          where pz.DisplayId == linkId
                                                                                                                          select pz, new CancellationToken()).ConfigureAwait(false))
             {
-                DisplayTemplateLinkPlaylist playlistZone = await this._GetPlaylistZone(((DataBaseEntity<EvvavioEntities>)pz).Id, includePlaylist).ConfigureAwait(false);
+                DisplayTemplateLinkPlaylist playlistZone = await this._GetPlaylistZone(pz.Id, includePlaylist).ConfigureAwait(false);
                 playlistZones.Add(playlistZone);
             }
             return playlistZones;
@@ -208,39 +208,39 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
         {
             PlayerDisplayTemplateDynamicInputValue valueDb = await this._context.PlayerDisplayTemplateDynamicInputValues.FindAsync(new object[] { id }).ConfigureAwait(false);
             if (valueDb != null)
-                return this._mapper.Map<DisplayTemplateDynamicField>((object)valueDb);
-            return (DisplayTemplateDynamicField)null;
+                return this._mapper.Map<DisplayTemplateDynamicField>(valueDb);
+            return null;
         }
 
         internal async Task<DisplayTemplateLinkPlaylist> _GetPlaylistZone(long id, bool includePlaylist = true)
         {
-            DisplayPlaylistZone zoneDb = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<DisplayPlaylistZone>((IQueryable<DisplayPlaylistZone>)EntityFrameworkQueryableExtensions.Include<DisplayPlaylistZone, TemplateComponent>((IQueryable<DisplayPlaylistZone>)this._context.DisplayPlaylistsZones, (Expression<Func<DisplayPlaylistZone, TemplateComponent>>)(pz => pz.TemplateComponent)), (Expression<Func<DisplayPlaylistZone, bool>>)(pz => pz.Id == id), new CancellationToken()).ConfigureAwait(false);
+            DisplayPlaylistZone zoneDb = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<DisplayPlaylistZone>(EntityFrameworkQueryableExtensions.Include<DisplayPlaylistZone, TemplateComponent>((IQueryable<DisplayPlaylistZone>)this._context.DisplayPlaylistsZones, (Expression<Func<DisplayPlaylistZone, TemplateComponent>>)(pz => pz.TemplateComponent)), (Expression<Func<DisplayPlaylistZone, bool>>)(pz => pz.Id == id), new CancellationToken()).ConfigureAwait(false);
             if (zoneDb != null)
             {
-                DisplayTemplateLinkPlaylist playlistZone = this._mapper.Map<DisplayTemplateLinkPlaylist>((object)zoneDb);
+                DisplayTemplateLinkPlaylist playlistZone = this._mapper.Map<DisplayTemplateLinkPlaylist>(zoneDb);
                 if (includePlaylist)
                     playlistZone.Playlist = await this._playlistServices.GetPlaylistAsync(zoneDb.PlaylistId).ConfigureAwait(false);
                 return playlistZone;
             }
-            return (DisplayTemplateLinkPlaylist)null;
+            return null;
         }
 
         internal async Task<Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot> _GetPlayerDisplayScreenshotAsync(long id)
         {
-            Calvora.DAL.Entities.PlayerDisplayScreenshot screenshot1 = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<Calvora.DAL.Entities.PlayerDisplayScreenshot>((IQueryable<Calvora.DAL.Entities.PlayerDisplayScreenshot>)this._context.PlayerDisplayScreenshots, (Expression<Func<Calvora.DAL.Entities.PlayerDisplayScreenshot, bool>>)(s => s.Id == id), new CancellationToken()).ConfigureAwait(false);
+            Calvora.DAL.Entities.PlayerDisplayScreenshot screenshot1 = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<Calvora.DAL.Entities.PlayerDisplayScreenshot>(this._context.PlayerDisplayScreenshots, (Expression<Func<Calvora.DAL.Entities.PlayerDisplayScreenshot, bool>>)(s => s.Id == id), new CancellationToken()).ConfigureAwait(false);
             if (screenshot1 != null)
                 return this._mapper.Map<Calvora.DAL.Entities.PlayerDisplayScreenshot, Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot>(screenshot1);
-            return (Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot)null;
+            return null;
         }
 
         internal async Task<StreamWithType> _GetPlayerDisplayScreenshotContentAsync(long id)
         {
             if (this._fileStoreManager == null)
                 throw new InvalidOperationException("No filestore manager was provided");
-            Calvora.DAL.Entities.PlayerDisplayScreenshot dbScreenshot = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<Calvora.DAL.Entities.PlayerDisplayScreenshot>((IQueryable<Calvora.DAL.Entities.PlayerDisplayScreenshot>)this._context.PlayerDisplayScreenshots, (Expression<Func<Calvora.DAL.Entities.PlayerDisplayScreenshot, bool>>)(s => s.Id == id), new CancellationToken()).ConfigureAwait(false);
+            Calvora.DAL.Entities.PlayerDisplayScreenshot dbScreenshot = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<Calvora.DAL.Entities.PlayerDisplayScreenshot>(this._context.PlayerDisplayScreenshots, (Expression<Func<Calvora.DAL.Entities.PlayerDisplayScreenshot, bool>>)(s => s.Id == id), new CancellationToken()).ConfigureAwait(false);
             if (dbScreenshot != null)
             {
-                IFileStoreContainer container = await this._fileStoreManager.GetContainerByName(FileStoreBaseContainersName.Screenshots, (int)dbScreenshot.StorageInstanceId).ConfigureAwait(false);
+                IFileStoreContainer container = await this._fileStoreManager.GetContainerByName(FileStoreBaseContainersName.Screenshots, dbScreenshot.StorageInstanceId).ConfigureAwait(false);
                 if (container == null)
                     throw new InvalidOperationException("No screenshots store is configured for this instance");
                 IFileStoreFile fileStoreFile = await container.GetFileAsync(Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot.GetFileName(dbScreenshot.Guid, dbScreenshot.FileExtension), true).ConfigureAwait(false);
@@ -251,7 +251,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                         ContentType = fileStoreFile.ContentType
                     };
             }
-            return (StreamWithType)null;
+            return null;
         }
 
         internal async Task<SaveResult> _SavePlayerDisplayScreenshotAsync(Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot screenshot)
@@ -263,7 +263,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 screenshot.Guid = Guid.NewGuid();
             if (screenshot.DateTime == DateTimeOffset.MinValue)
                 screenshot.DateTime = DateTimeOffset.Now;
-            using Stream stream = screenshot.ContentStream ?? (Stream)new MemoryStream(screenshot.Content);
+            using Stream stream = screenshot.ContentStream ?? new MemoryStream(screenshot.Content);
             string contentType;
             if (screenshot.FileExtension == "jpg")
                 contentType = "image/jpeg";
@@ -271,8 +271,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 contentType = "image/" + screenshot.FileExtension;
             IEnumerable<IFileStoreContainer> containersResult = await this._fileStoreManager.GetContainerInstancesByName(FileStoreBaseContainersName.Screenshots).ConfigureAwait(false);
             byte? storageInstanceId = new byte?();
-            Exception lastException = (Exception)null;
-            foreach (IFileStoreContainer container in containersResult.Where<IFileStoreContainer>((Func<IFileStoreContainer, bool>)(s => s.Status == FileStoreContainerStatus.Available)))
+            Exception lastException = null;
+            foreach (IFileStoreContainer container in containersResult.Where<IFileStoreContainer>(s => s.Status == FileStoreContainerStatus.Available))
             {
                 try
                 {
@@ -293,7 +293,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
                 throw new InvalidOperationException("Failed to save file to any storage instance", lastException);
             IRepository<IBaseEntity> repository = this._repositoryProvider.GetRepository(typeof(Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot));
             screenshot.StorageInstanceId = storageInstanceId.Value;
-            return await repository.PersistAsync((IBaseEntity)screenshot, (IEnumerable<IBaseEntity>)null, true).ConfigureAwait(false);
+            return await repository.PersistAsync(screenshot, null, true).ConfigureAwait(false);
         }
 
         internal async Task CheckAccessToDislayTemplateLink(long linkId, Operations operation)
@@ -302,7 +302,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             {
                 Id = linkId
             };
-            if (!(await AuthorizationServiceExtensions.AuthorizeAsync(this._authorizationService, this.Identity.User, (object) link, (IAuthorizationRequirement)this.GetJalbeNorAuthorizationRequirement(operation)).ConfigureAwait(false)).Succeeded)
+            if (!(await AuthorizationServiceExtensions.AuthorizeAsync(this._authorizationService, this.Identity.User, link, this.GetJalbeNorAuthorizationRequirement(operation)).ConfigureAwait(false)).Succeeded)
                 throw new AuthorizationException("DisplayModelLink", linkId.ToString(), operation);
         }
         public async Task CheckAccessToPlayer(long playerId, Operations operation)
@@ -311,7 +311,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             {
                 Id = playerId
             };
-            if (!(await AuthorizationServiceExtensions.AuthorizeAsync(this._authorizationService, this.Identity.User, (object)player, (IAuthorizationRequirement)this.GetJalbeNorAuthorizationRequirement(operation)).ConfigureAwait(false)).Succeeded)
+            if (!(await AuthorizationServiceExtensions.AuthorizeAsync(this._authorizationService, this.Identity.User, player, this.GetJalbeNorAuthorizationRequirement(operation)).ConfigureAwait(false)).Succeeded)
                 throw new AuthorizationException("Player", playerId.ToString(), operation);
         }
 

@@ -389,7 +389,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
         {
             var site = await GetSiteByIdAsync(siteId).ConfigureAwait(false);
 
-            var graph = (Identity.GetAccessGraph() as AccessGraphNode).FlatHierarchy.Where(e => e.NodeType == typeof(AccountGroup) && e.CanRead).Where(g => Convert.ToInt64(g.ObjectId) == site.AccountGroupId).FirstOrDefault();
+            var graph = Identity.GetAccessGraph().FlatHierarchy.Where(e => e.NodeType == typeof(AccountGroup) && e.CanRead).Where(g => Convert.ToInt64(g.ObjectId) == site.AccountGroupId).FirstOrDefault();
 
             // Climbs until the node's parent sits directly under the graph root or has no parent.
             // This gives the highest readable account group above the site in the caller's access

@@ -40,7 +40,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                 // The object type is stored as a byte, so the enum is cast once to compare with
                 // that column.
                 var objectType = (byte)ObjectShareType;
-                var id = (dbEntity as IBaseEntity).GetNumericIdentifier();
+                var id = dbEntity.GetNumericIdentifier();
                 // Entities without a numeric identifier have no permission rows to clean up. A
                 // non-null id must be a boxed long for the cast below.
                 if (id != null)

@@ -132,7 +132,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
             Clip clip = null;
 
-            var dataClip = playlistElement as PlaylistElement;
+            var dataClip = playlistElement;
 
             var type = (PlaylistClipType)Convert.ToInt32(dataClip.Type);
             switch (type)

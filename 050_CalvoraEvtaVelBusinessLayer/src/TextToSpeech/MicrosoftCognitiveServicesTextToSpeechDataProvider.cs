@@ -89,7 +89,7 @@ public class MicrosoftCognitiveServicesTextToSpeechDataProvider : BaseTextToSpee
         if (component.LexiconFile != null) {
             IFileStoreManager fileStoreManager = serviceProvider.GetService<IFileStoreManager>();
 
-            fileUrl = WebUtils.CombineUrl(fileStoreManager.GetBaseUrlForInstance(FileStoreBaseContainersName.Data, (int?)component.LexiconFile.StorageInstanceId),
+            fileUrl = WebUtils.CombineUrl(fileStoreManager.GetBaseUrlForInstance(FileStoreBaseContainersName.Data, component.LexiconFile.StorageInstanceId),
                 component.LexiconFile.RealFileName);
         }
 

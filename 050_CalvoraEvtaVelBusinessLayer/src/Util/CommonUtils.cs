@@ -147,7 +147,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
                     throw new InvalidOperationException($"Repositoty not found for {typeWithIdentifier.EntityType.FullName}");
                 }
 
-                IList<TypeWithIdentifier> parents = await repository.GetParentsTypeWithIdentifierAsync((object)typeWithIdentifier.Identifier, stopAtTypes).ConfigureAwait(false);
+                IList<TypeWithIdentifier> parents = await repository.GetParentsTypeWithIdentifierAsync(typeWithIdentifier.Identifier, stopAtTypes).ConfigureAwait(false);
 
                 // A node is a result only when its type is a stop type and none of its parents
                 // share that type. For example, account group 5 nested under group 2 continues

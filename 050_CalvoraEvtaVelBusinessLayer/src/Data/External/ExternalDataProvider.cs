@@ -297,7 +297,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
                 // stored version of file
                 IFileStoreFile file = await (await fileStoreManager.GetContainerByName(
                     FileStoreBaseContainersName.Data,
-                    (int)settings.LinkedFile.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false)).GetFileAsync(
+                    settings.LinkedFile.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false)).GetFileAsync(
                     FileRepository.UseIdAsFileName ? settings.LinkedFile.SimpleFileName : settings.LinkedFile.RealFileName,
                     true);
 
@@ -432,7 +432,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
                 // path.
                 data.Status = dataSourceStatus.Value;
                 data.SetUniqueIdentifier(settings.GetUniqueIdentifier(dataSourceLink));
-                ((BaseDatasourceData)data).LastUpdate = version;
+                data.LastUpdate = version;
             }
 
             // The parking filter applies only to Available data. Counts are read only from XML or
@@ -441,7 +441,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
             {
                 int placesAvailable = 0;
                 int totalPlaces = 0;
-                byte parkingStatus = (byte)0;
+                byte parkingStatus = 0;
                 if (data is XmlDatasourceData)
                 {
                     var xmlData = data as XmlDatasourceData;

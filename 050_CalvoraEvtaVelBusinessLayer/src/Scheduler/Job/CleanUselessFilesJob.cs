@@ -340,7 +340,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
             try
             {
                 var mainFilesContainer = await ((IFileStoreManager)scope.GetService(typeof(IFileStoreManager))).GetContainerByName("Data").ConfigureAwait(false);
-                var dbContext = (IxraNix)scope.GetService<IxraNix>();
+                var dbContext = scope.GetService<IxraNix>();
 
                 // Ids are read after the record cleanup steps, so records deleted there no longer
                 // protect their stored files.

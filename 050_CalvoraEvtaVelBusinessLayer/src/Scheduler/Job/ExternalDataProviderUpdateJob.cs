@@ -32,7 +32,7 @@ public class ExternalDataProviderUpdateJob : BaseJob
             ExternalUpdateInfo = JsonConvert.DeserializeObject<ExternalUpdateInfo>(context.MergedJobDataMap.GetString(EXTERNAL_UPDATE_INFO_KEY));
             using (scope)
             {
-                var externalDataProvider = scope.GetService<ExternalDataProvider>() as ExternalDataProvider;
+                var externalDataProvider = scope.GetService<ExternalDataProvider>();
 
                 var dataSettings = ExternalUpdateInfo.TransposeInExternalDataSettings();
                 // Passing the job's token lets the scheduler cancel a long update.

@@ -16,7 +16,7 @@ public class FileStoreStatusUpdateJob : BaseJob
     }
     protected override async Task _Execute(IJobExecutionContext context, ISession scope)
     {
-        var fileStoreManager = scope.GetService<IFileStoreManager>() as IFileStoreManager;
+        var fileStoreManager = scope.GetService<IFileStoreManager>();
         // Containers sharing a CommonIdentifier are grouped. Only the first of each group is
         // updated, so each identifier gets exactly one status call.
         var allContainers = fileStoreManager.GetContainers().GroupBy(c => c.CommonIdentifier);

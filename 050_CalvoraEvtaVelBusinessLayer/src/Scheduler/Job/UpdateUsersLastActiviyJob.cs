@@ -32,7 +32,7 @@ public class UpdateUsersLastActiviyJob : BaseJob
         // An empty queue skips the database entirely.
         if (!users.Any()) return;
 
-        var dataContext = scope.GetService<IxraNix>() as IxraNix;
+        var dataContext = scope.GetService<IxraNix>();
 
         var now = DateTimeOffset.UtcNow;
         // A single bulk UPDATE runs without loading entities, and every drained user gets the same
