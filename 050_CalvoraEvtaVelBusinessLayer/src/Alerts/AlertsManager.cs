@@ -128,7 +128,7 @@ public class AlertsManager
             // Loads alerts updated within the last day, plus open alerts (status 0) of any age.
             // For example, an open alert last touched three days ago is kept, while a closed one
             // touched 25 hours ago drops out.
-            Dictionary<long, Alert> dbAlerts = await context.Alerts.Where(a => a.LastUpdate > limit || a.AlertStatus == 0).ToDictionaryAsync(a => a.Id, a => a).ConfigureAwait(false);
+            Dictionary<long, Alert> dbAlerts = await context.Alerts.Where(a => a.LastUpdate > limit || a.AlertStatus == (byte)AlertStatus.Active).ToDictionaryAsync(a => a.Id, a => a).ConfigureAwait(false);
 
             Dictionary<long, PlayerDefinition> playersById = null;
             Dictionary<long, EvvavioUser> usersTable = new();

@@ -65,7 +65,7 @@ public class FontsServices:EvvavioBaseServices
         {
             //adding other permissions that could be related with other or
             var otherFonts = await _context.GroupObjectSpecialPermissions
-                .Where(s => s.ObjectType == 7) //font objects
+                .Where(s => s.ObjectType == (int)ObjectPermissionsObjectType.FONTFAMILY) //font objects
                 .Where(s => s.CanRead == 1 && (s.GroupAccountId == accountGroupId || (listOfIds.Contains(s.GroupAccountId) && s.AllDescendants == 1))) //this group can read this object
                 .Select(f => f.ObjectId) //we get the customerFonts Id
                 .ToListAsync().ConfigureAwait(false);
@@ -699,7 +699,7 @@ public class FontsServices:EvvavioBaseServices
                 List<long> newFonts = new List<long>();
                 foreach (var item in messageItem.MessageInputValues)
                 {
-                    if (item.InputValue != null && item.InputField != null && item.InputField.FieldType == 5) //html field
+                    if (item.InputValue != null && item.InputField != null && item.InputField.FieldType == (byte)DynamicFieldType.Html) //html field
                     {
                         newFonts = newFonts.Union(await FontUtils.GetFontsFromHtmlStringAsync(item.InputValue, fontFamilies).ConfigureAwait(false)).ToList();
                     }
@@ -757,7 +757,7 @@ public class FontsServices:EvvavioBaseServices
                 List<long> newFonts = new List<long>();
                 foreach (var item in displayLink.PlayerDisplayModelDynamicInputValues)
                 {
-                    if (item.InputValue != null && item.InputField != null && item.InputField.FieldType == 5) //html field
+                    if (item.InputValue != null && item.InputField != null && item.InputField.FieldType == (byte)DynamicFieldType.Html) //html field
                     {
                         newFonts = newFonts.Union(await FontUtils.GetFontsFromHtmlStringAsync(item.InputValue, fontFamilies).ConfigureAwait(false)).ToList();
                     }
@@ -851,7 +851,7 @@ public class FontsServices:EvvavioBaseServices
                 List <long> newFonts = new List<long>();
                 foreach (var item in clip.ClipDynamicInputValues)
                 {
-                    if (item.InputValue != null && item.InputField != null && item.InputField.FieldType == 5) //html field
+                    if (item.InputValue != null && item.InputField != null && item.InputField.FieldType == (byte)DynamicFieldType.Html) //html field
                     {
                         newFonts = newFonts.Union(await FontUtils.GetFontsFromHtmlStringAsync(item.InputValue, fontFamilies).ConfigureAwait(false)).ToList();
                     }
@@ -909,7 +909,7 @@ public class FontsServices:EvvavioBaseServices
                 List<long> newFonts = new List<long>();
                 foreach (var item in urgentMessage.PlayerUrgentMessageConfigInputValues)
                 {
-                    if (item.InputValue != null && item.InputValueField != null && item.InputValueField.FieldType == 5) //html field
+                    if (item.InputValue != null && item.InputValueField != null && item.InputValueField.FieldType == (byte)DynamicFieldType.Html) //html field
                     {
                         newFonts = newFonts.Union(await FontUtils.GetFontsFromHtmlStringAsync(item.InputValue, fontFamilies).ConfigureAwait(false)).ToList();
                     }

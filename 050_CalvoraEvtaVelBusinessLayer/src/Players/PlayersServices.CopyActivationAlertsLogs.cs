@@ -295,7 +295,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
       // Stored alerts with status 1 or 2 are never matched, so an incoming alert with the same
       // code and identifier adds a new row instead.
-      var currentAlerts = await _context.Alerts.AsTracking().Where(p => p.PlayerId == playerId && p.AlertStatus != 1 && p.AlertStatus != 2).ToListAsync().ConfigureAwait(false);
+      var currentAlerts = await _context.Alerts.AsTracking().Where(p => p.PlayerId == playerId && p.AlertStatus != (byte)AlertStatus.Resolved && p.AlertStatus != (byte)AlertStatus.Expired).ToListAsync().ConfigureAwait(false);
 
       foreach (var alert in alertPayload.ActiveAlerts)
       {

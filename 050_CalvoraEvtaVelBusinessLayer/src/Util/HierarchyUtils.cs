@@ -299,7 +299,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Util
             {
                 // Get all permissioned players
                 var userId = (identity as UserIdentity).Id;
-                playerIds.AddRange(await context.UserObjectSpecialPermissions.Where(u => u.IuserId == userId && u.ObjectType == 1).Select(u => u.ObjectId).ToListAsync().ConfigureAwait(false));
+                playerIds.AddRange(await context.UserObjectSpecialPermissions.Where(u => u.IuserId == userId && u.ObjectType == (int)ObjectPermissionsObjectType.PLAYER).Select(u => u.ObjectId).ToListAsync().ConfigureAwait(false));
 
                 // Get all players directly linked to accountgroups
                 var accountGroupIds = await context.LinkIUserGroupAccounts.Where(u => u.IuserId == userId).Select(u => u.GroupAccountId).ToListAsync().ConfigureAwait(false);
