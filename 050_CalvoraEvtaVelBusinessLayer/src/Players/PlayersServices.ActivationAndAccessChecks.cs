@@ -36,11 +36,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
         }
 #endif
 
-        public async Task<SaveResult> SaveTransportComponentAsync(TransportComponent directoryComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
+        public async Task<SaveResult> SaveTransportComponentAsync(TransportComponent transportComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
         {
-            await this.CheckAccessToEntityAsync(directoryComponent, Operations.CreateOrUpdate, null, false).ConfigureAwait(false);
+            await this.CheckAccessToEntityAsync(transportComponent, Operations.CreateOrUpdate, null, false).ConfigureAwait(false);
             await this.CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete, false).ConfigureAwait(false);
-            return await this._repositoryProvider.GetRepository(typeof(TransportComponent)).PersistAsync(directoryComponent, resourcesToDelete, true).ConfigureAwait(false);
+            return await this._repositoryProvider.GetRepository(typeof(TransportComponent)).PersistAsync(transportComponent, resourcesToDelete, true).ConfigureAwait(false);
         }
 
         public async Task<SaveResult> SaveWebComponentAsync(WebFrameComponent webComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)

@@ -391,22 +391,22 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
       return await this._repositoryProvider.GetRepository(typeof(Calvora.EvtaVel.Data.Directory.DirectoryComponent)).PersistAsync(directoryComponent, resourcesToDelete).ConfigureAwait(false);
     }
 
-    public async Task<SaveResult> SaveMotionDetectionComponentAsync(MotionDetectionComponent directoryComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
+    public async Task<SaveResult> SaveMotionDetectionComponentAsync(MotionDetectionComponent motionDetectionComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
     {
-      await this.CheckAccessToEntityAsync(directoryComponent, Operations.CreateOrUpdate).ConfigureAwait(false);
+      await this.CheckAccessToEntityAsync(motionDetectionComponent, Operations.CreateOrUpdate).ConfigureAwait(false);
 
       await this.CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete).ConfigureAwait(false);
 
-      return await this._repositoryProvider.GetRepository(typeof(MotionDetectionComponent)).PersistAsync(directoryComponent, resourcesToDelete).ConfigureAwait(false);
+      return await this._repositoryProvider.GetRepository(typeof(MotionDetectionComponent)).PersistAsync(motionDetectionComponent, resourcesToDelete).ConfigureAwait(false);
     }
 
-    public async Task<SaveResult> SaveTextToSpeechComponentAsync(Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent directoryComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
+    public async Task<SaveResult> SaveTextToSpeechComponentAsync(Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent textToSpeechComponent, IEnumerable<IBaseEntity> resourcesToDelete = null)
     {
-      await this.CheckAccessToEntityAsync(directoryComponent, Operations.CreateOrUpdate).ConfigureAwait(false);
+      await this.CheckAccessToEntityAsync(textToSpeechComponent, Operations.CreateOrUpdate).ConfigureAwait(false);
 
       await this.CheckAccessToEntitiesAsync(resourcesToDelete, Operations.Delete).ConfigureAwait(false);
 
-      return await this._repositoryProvider.GetRepository(typeof(Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent)).PersistAsync(directoryComponent, resourcesToDelete).ConfigureAwait(false);
+      return await this._repositoryProvider.GetRepository(typeof(Calvora.EvtaVel.TextToSpeech.TextToSpeechComponent)).PersistAsync(textToSpeechComponent, resourcesToDelete).ConfigureAwait(false);
     }
   }
 }
