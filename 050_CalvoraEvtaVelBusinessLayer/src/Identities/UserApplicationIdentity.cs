@@ -52,14 +52,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities
             // Permissions load only while empty, so later refreshes keep the first set.
             if (this.Permissions == null || !this.Permissions.Any())
             {
-                IQueryable<WebPermission> queryable1 = context.LinkIuserWebPermissions.Where(l => l.IuserId == this.Id)
+                IQueryable<WebPermission> directPermissionsQuery = context.LinkIuserWebPermissions.Where(l => l.IuserId == this.Id)
                     .Select(l => l.WebPermission);
-                IQueryable<WebPermission> queryable2 = context.LinkIuserRoles.Where(l => l.IuserId == this.Id).SelectMany(l =>
+                IQueryable<WebPermission> rolePermissionsQuery = context.LinkIuserRoles.Where(l => l.IuserId == this.Id).SelectMany(l =>
                     l.Role.LinkRoleWebPermissions.Select(r => r.WebPermission)
                 );
                 // Direct grants and role grants are merged; Union drops a permission granted both
                 // ways.
-                List<WebPermission> rawPermissions = await queryable1.Union(queryable2).ToListAsync().ConfigureAwait(false);
+                List<WebPermission> rawPermissions = await directPermissionsQuery.Union(rolePermissionsQuery).ToListAsync().ConfigureAwait(false);
                 
                 // The AllPermissions key of the EVVAVIOAdmin module expands to every web permission.
                 if (rawPermissions.Any(p => p.PermissionKey == "AllPermissions" && p.Module == "EVVAVIOAdmin"))

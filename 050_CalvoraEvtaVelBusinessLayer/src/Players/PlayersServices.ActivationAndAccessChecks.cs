@@ -227,9 +227,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
 
         internal async Task<Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot> _GetPlayerDisplayScreenshotAsync(long id)
         {
-            Calvora.DAL.Entities.PlayerDisplayScreenshot screenshot1 = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<Calvora.DAL.Entities.PlayerDisplayScreenshot>(this._context.PlayerDisplayScreenshots, (Expression<Func<Calvora.DAL.Entities.PlayerDisplayScreenshot, bool>>)(s => s.Id == id), new CancellationToken()).ConfigureAwait(false);
-            if (screenshot1 != null)
-                return this._mapper.Map<Calvora.DAL.Entities.PlayerDisplayScreenshot, Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot>(screenshot1);
+            Calvora.DAL.Entities.PlayerDisplayScreenshot dbScreenshot = await EntityFrameworkQueryableExtensions.FirstOrDefaultAsync<Calvora.DAL.Entities.PlayerDisplayScreenshot>(this._context.PlayerDisplayScreenshots, (Expression<Func<Calvora.DAL.Entities.PlayerDisplayScreenshot, bool>>)(s => s.Id == id), new CancellationToken()).ConfigureAwait(false);
+            if (dbScreenshot != null)
+                return this._mapper.Map<Calvora.DAL.Entities.PlayerDisplayScreenshot, Calvora.EvtaVel.Products.Player.PlayerDisplayScreenshot>(dbScreenshot);
             return null;
         }
 
