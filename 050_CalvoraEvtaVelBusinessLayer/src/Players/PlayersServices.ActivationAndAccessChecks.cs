@@ -276,11 +276,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Players
             {
                 try
                 {
-                    Stream stream1 = stream;
                     stream.Position = 0L;
                     string fileName = screenshot.GetFileName();
-                    string contentType1 = contentType;
-                    IFileStoreFile fileStoreFile = await container.UploadStreamAsync(stream1, fileName, contentType1).ConfigureAwait(false);
+                    IFileStoreFile fileStoreFile = await container.UploadStreamAsync(stream, fileName, contentType).ConfigureAwait(false);
                     storageInstanceId = new byte?(fileStoreFile.StorageInstanceId);
                     break;
                 }
