@@ -50,10 +50,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
             // A null stored permission value falls back to the SharePermissions member with
             // underlying value 4; the user mapping below uses the same fallback.
             this.CreateMap<GroupObjectSpecialPermission, AccountGroupObjectSpecialPermission>()
-                .ForMember(x => x.PermissionValue, opts => opts.MapFrom(src => (SharePermissions)(src.PermissionValue ?? (byte)4)));
+                .ForMember(x => x.PermissionValue, opts => opts.MapFrom(src => (SharePermissions)(src.PermissionValue ?? (byte)SharePermissions.READ)));
 
             this.CreateMap<UserObjectSpecialPermission, EvvavioUserObjectSpecialPermission>()
-                .ForMember(x => x.PermissionValue, opts => opts.MapFrom(src => (SharePermissions)(src.PermissionValue ?? (byte)4)));
+                .ForMember(x => x.PermissionValue, opts => opts.MapFrom(src => (SharePermissions)(src.PermissionValue ?? (byte)SharePermissions.READ)));
         }
     }
 }

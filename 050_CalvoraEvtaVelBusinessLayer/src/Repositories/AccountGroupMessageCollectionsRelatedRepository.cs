@@ -31,7 +31,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         /// </summary>
         protected override async Task<IEnumerable<DAL.Entities.MessageCollection>> _GetDatabaseEntitiesAsync(object identifier)
         {
-            return await _context.MessageCollection.Where(c => c.AccountGroupId == (long) identifier && c.Generated == 0).ToListAsync().ConfigureAwait(false);
+            return await _context.MessageCollection.Where(c => c.AccountGroupId == (long) identifier && c.Generated == (byte)MessageCollectionGenerated.NotGenerated).ToListAsync().ConfigureAwait(false);
         }
     }
 }

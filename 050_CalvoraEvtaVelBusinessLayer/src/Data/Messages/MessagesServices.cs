@@ -157,7 +157,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Messages
             // Only messages whose collection has Generated equal to 0 are disabled here. The
             // entities are mapped to the business MessageItem type because the repository persists
             // that type.
-            var messages = (await context.MessageInputValues.Where(f => f.FileId == fileId && f.MessageItem.MessageCollection.Generated == 0).Select(f => f.MessageItem).ToListAsync().ConfigureAwait(false)).Select(m => mapper.Map<MessageItem>(m)).ToList();
+            var messages = (await context.MessageInputValues.Where(f => f.FileId == fileId && f.MessageItem.MessageCollection.Generated == (byte)MessageCollectionGenerated.NotGenerated).Select(f => f.MessageItem).ToListAsync().ConfigureAwait(false)).Select(m => mapper.Map<MessageItem>(m)).ToList();
 
 
             // The updates are queued between BeginBatch and EndBatch, so they are written when
