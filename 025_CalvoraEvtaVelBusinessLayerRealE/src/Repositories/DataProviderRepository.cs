@@ -28,7 +28,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories
             Type type = typeof(Calvora.EvtaVel.Data.RealEstate.Group);
             // The identifier must be a boxed long; any other boxed type, even int, throws
             // InvalidCastException on the unbox.
-            return await cdl.Groupes.Where(c => c.ProviderId == (long)identifier).Select(p => new TypeWithIdentifier(){ EntityType = type, Identifier = p.Id }).ToListAsync();
+            return await _dbContext.Groupes.Where(c => c.ProviderId == (long)identifier).Select(p => new TypeWithIdentifier(){ EntityType = type, Identifier = p.Id }).ToListAsync();
         }
     }
 }

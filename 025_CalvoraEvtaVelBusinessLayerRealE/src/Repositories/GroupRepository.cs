@@ -28,7 +28,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories
             Type type = typeof(PlayerDefinition);
             // The identifier must be a boxed long; each link row gives one entry, so duplicates
             // come through.
-            return await cdl.PlayersGroupes.Where(c => c.GroupeId == (long)identifier).Select(p => new TypeWithIdentifier(){ EntityType = type, Identifier = p.PlayerId }).ToListAsync();
+            return await _dbContext.PlayersGroupes.Where(c => c.GroupeId == (long)identifier).Select(p => new TypeWithIdentifier(){ EntityType = type, Identifier = p.PlayerId }).ToListAsync();
         }
     }
 }

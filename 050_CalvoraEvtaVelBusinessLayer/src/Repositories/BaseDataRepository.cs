@@ -27,7 +27,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
         /// </summary>
         private bool isBatching = false;
         protected ILogger _logger;
-        protected DbContextType cdl;
+        protected DbContextType _dbContext;
         protected IUpdateNotifierService _updateNotifierService;
         private IRepositoryProvider _repositoryProvider;
         protected IMapper _mapper;
@@ -49,7 +49,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             IUpdateNotifierService updateNotifierService = null, ILogger logger = null)
         {
             _logger = logger;
-            cdl = context;
+            _dbContext = context;
             _updateNotifierService = updateNotifierService;
             _repositoryProvider = repositoryProvider;
             _mapper = mapper;
@@ -146,7 +146,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             }
             // Attaches the whole object graph. Each node's tracking state is derived from its own
             // EntityState.
-            cdl.ChangeTracker.TrackGraph(dbEntity, new List<IBaseEntity>(), e => Util.CommonUtils.SetEntityState(e));
+            _dbContext.ChangeTracker.TrackGraph(dbEntity, new List<IBaseEntity>(), e => Util.CommonUtils.SetEntityState(e));
             if (resourcesToDelete != null)
             {
                 foreach (var item in resourcesToDelete)
@@ -213,13 +213,13 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             // dates exist only after the save.
             try
             {
-                await cdl.SaveChangesAsync().ConfigureAwait(false);
+                await _dbContext.SaveChangesAsync().ConfigureAwait(false);
             }
             catch
             {
                 this.batchedDbEntities.Clear();
                 this.batchedEntities.Clear();
-                foreach (var item in cdl.ChangeTracker.Entries().Where(e => e.Entity is IBaseEntity).ToList())
+                foreach (var item in _dbContext.ChangeTracker.Entries().Where(e => e.Entity is IBaseEntity).ToList())
                 {
                     item.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
                 }
@@ -319,7 +319,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
             // After saving, every tracked IBaseEntity is reset to Unchanged and detached. The next
             // lookup then reads from the database instead of reusing a tracked instance.
-            foreach (var item in cdl.ChangeTracker.Entries().Where(e => e.Entity is IBaseEntity).ToList())
+            foreach (var item in _dbContext.ChangeTracker.Entries().Where(e => e.Entity is IBaseEntity).ToList())
             {
                 var entity = (IBaseEntity)item.Entity;
                 entity.EntityState = Calvora.Common.EntityState.Unchanged;
@@ -416,7 +416,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
         protected virtual IQueryable<DbType> GetQuery()
         {
-            return cdl.Set<DbType>();
+            return _dbContext.Set<DbType>();
         }
 
         /// <summary>
@@ -437,7 +437,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
 
         public override async Task<Common.DeleteResult> DeleteAsync(IBaseEntity resource, bool saveChanges = true)
         {
-            var dbEntity = (DbType)(await cdl.FindAsync(typeof(DbType), resource.GetIdentifier()).ConfigureAwait(false));
+            var dbEntity = (DbType)(await _dbContext.FindAsync(typeof(DbType), resource.GetIdentifier()).ConfigureAwait(false));
             return await _DeleteAsync(resource, dbEntity, saveChanges).ConfigureAwait(false);
         }
 
@@ -490,7 +490,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             // Removed, which EndBatch uses to notify the parent.
             if (resource is IEntitySoftDelete)
             {
-                cdl.Attach(dbEntity);
+                _dbContext.Attach(dbEntity);
                 dbEntity.OnUpdate();
                 resource.Deleted = true;
                 dbEntity.Deleted = true;
@@ -499,7 +499,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
             {
                 resource.EntityState = Calvora.Common.EntityState.Deleted;
                 dbEntity.EntityState = Calvora.Common.EntityState.Deleted;
-                cdl.Remove(dbEntity);
+                _dbContext.Remove(dbEntity);
             }
             return Task.CompletedTask;
         }
