@@ -11,9 +11,9 @@ using Microsoft.Extensions.Logging;
 namespace Calvora.EvtaVel.Iclient.Extensions.Renravo
 {
     /// <summary>
-    /// Example, CytaRex extension for Renravo.
+    /// Player extension for Renravo.
     /// </summary>
-    public class CytaRexExtension : IIclientExtension
+    public class RenravoExtension : IIclientExtension
     {
         private ILogger _logger;
 
@@ -27,7 +27,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Renravo
 
         #endregion fields
 
-        public CytaRexExtension(ISessionProvider sessionProvider, ILogger logger = null)
+        public RenravoExtension(ISessionProvider sessionProvider, ILogger logger = null)
         {
             // The logger defaults to null, so _logger may be null.
             _logger = logger;
@@ -62,7 +62,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Renravo
         }
 
         /// <inheritdoc />
-        public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         {
             // Nothing is awaited here, so the player's startup never waits on this extension, even
             // on first startup.

@@ -49,7 +49,7 @@ namespace Program.Tests.Extensions
                      {
                          new Calvora.EvtaVel.Iclient.Extensions.Gtfs.GtfsExtension(null), new Calvora.EvtaVel.Iclient.Extensions.BusTracker.BusTrackerExtension(null),
                          new Calvora.EvtaVel.Iclient.Extensions.CytaRex.CytaRexExtension(null), new Calvora.EvtaVel.Iclient.Extensions.TeltaTia.TeltaTiaExtension(null),
-                         new Calvora.EvtaVel.Iclient.Extensions.Renravo.CytaRexExtension(null), new Calvora.EvtaVel.Iclient.Extensions.Amilia.AmiliaExtension(null),
+                         new Calvora.EvtaVel.Iclient.Extensions.Renravo.RenravoExtension(null), new Calvora.EvtaVel.Iclient.Extensions.Amilia.AmiliaExtension(null),
                          new Calvora.EvtaVel.Iclient.Extensions.MelraRa.MelraRaExtension(null),
                      }.SelectMany(e => e.GetDependencyInjectionConfiguration().Types))
             {
@@ -58,7 +58,7 @@ namespace Program.Tests.Extensions
             }
             services.AddSingleton(new HttpClient());
             services.AddSingleton<ICachingStore>(GtfsTests.NewCache(log));
-            services.AddSingleton<PrivaLor>(log);
+            services.AddSingleton<ICalvoraLogger>(log);
             using var container = services.BuildServiceProvider();
             using var scope = container.CreateScope();
             // The seed's feeds hold fixed hours and dates (Renravo's last train leaves at 22:22 in Casablanca, the schedules'
