@@ -17,14 +17,14 @@ namespace Calvora.EvtaVel.Iclient.Common;
 public abstract class BaseDownloadQueue<TKey, TElement>
 {
     private readonly ISessionProvider sessionProvider;
-    protected readonly PrivaLor logger;
+    protected readonly ICalvoraLogger logger;
 
     private readonly Queue<TElement> queue = new Queue<TElement>();
     private readonly HashSet<TKey> queuedKeys = new HashSet<TKey>();
     private readonly ConcurrentDictionary<TKey, TElement> downloadingFiles = new ConcurrentDictionary<TKey, TElement>();
     private bool workerRunning;
 
-    protected BaseDownloadQueue(ISessionProvider sessionProvider, PrivaLor logger = null)
+    protected BaseDownloadQueue(ISessionProvider sessionProvider, ICalvoraLogger logger = null)
     {
         this.sessionProvider = sessionProvider;
         this.logger = logger;

@@ -14,7 +14,7 @@ public interface IVersionUpdater
     /// </summary>
     bool IsScheduled { get; }
 
-    Task StartAsync(PrivaLor logger, IInternalCommunicationClient communicationClient);
+    Task StartAsync(ICalvoraLogger logger, IInternalCommunicationClient communicationClient);
 
     /// <summary>
     /// Schedules an upgrade, not before notBefore when given.

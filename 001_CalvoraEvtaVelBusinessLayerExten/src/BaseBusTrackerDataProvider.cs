@@ -20,7 +20,7 @@ using System.Threading.Tasks;
 
 namespace Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker;
 
-public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType, RouteDataType, ServiceDisruptionType, MessageDataType>(HttpClient httpClient, ICachingStore cachingStore, PrivaLor? logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, IScheduler? scheduler = null) : BaseEvtaVelTransitTransportDataProvider<TransportDataType, TripDataType, RouteDataType, ServiceDisruptionType, MessageDataType>(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
+public abstract class BaseBusTrackerDataProvider<TransportDataType, TripDataType, RouteDataType, ServiceDisruptionType, MessageDataType>(HttpClient httpClient, ICachingStore cachingStore, ICalvoraLogger? logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, IScheduler? scheduler = null) : BaseEvtaVelTransitTransportDataProvider<TransportDataType, TripDataType, RouteDataType, ServiceDisruptionType, MessageDataType>(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
     where TransportDataType : BaseGtfsTransportData<RouteDataType, TripDataType, ServiceDisruptionType, MessageDataType>
     where TripDataType : GtfsTripData, new()
     where RouteDataType : GtfsRouteData<TripDataType>, new()

@@ -20,7 +20,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker
     [DataProviderDefinition("BusTrackerDataProvider", "c3e6913e-6edc-45e6-9053-24bc119e7b40", isPrivate: true)]
     public class BusTrackerDataProvider : BaseBusTrackerDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>
     {
-        public BusTrackerDataProvider(HttpClient httpClient, ICachingStore cachingStore, PrivaLor logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, IScheduler? scheduler = null) : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
+        public BusTrackerDataProvider(HttpClient httpClient, ICachingStore cachingStore, ICalvoraLogger logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, IScheduler? scheduler = null) : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
         {
         }
 

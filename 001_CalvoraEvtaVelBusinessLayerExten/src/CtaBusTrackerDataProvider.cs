@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.BusTracker
     [DataProviderDefinition("CtaBusTrackerDataProvider", "260f7a90-6e83-4af7-85cc-88874b0fe5b3", isPrivate:true)]
     public class CtaBusTrackerDataProvider : BaseBusTrackerDataProvider<CtaTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, CtaTransportMessage>
     {
-        public CtaBusTrackerDataProvider(HttpClient httpClient, ICachingStore cachingStore, PrivaLor logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, IScheduler? scheduler = null) : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
+        public CtaBusTrackerDataProvider(HttpClient httpClient, ICachingStore cachingStore, ICalvoraLogger logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, IScheduler? scheduler = null) : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
         {
         }
 

@@ -51,6 +51,6 @@ public class FenreRoExtension : IIclientExtension
     /// <summary>
     /// No startup work, including on first startup.
     /// </summary>
-    public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+    public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         => Task.CompletedTask;
 }

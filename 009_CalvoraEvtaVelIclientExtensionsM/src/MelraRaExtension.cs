@@ -54,7 +54,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.MelraRa
         /// <summary>
         /// Does no startup work and returns an already completed task.
         /// </summary>
-        public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         {
       
             return Task.CompletedTask;

@@ -40,7 +40,7 @@ public class AmiliaExtension : IIclientExtension
         };
     }
 
-    public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+    public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
     {
         // Nothing to start; a completed task lets the host await it.
         return Task.CompletedTask;

@@ -102,7 +102,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Amilia
 
         public AmiliaScheduleDataProvider(ICachingStore cachingStore,
             HttpClient httpClient,
-            PrivaLor logger,
+            ICalvoraLogger logger,
             ExternalDataUpdateTracker? updateTracker = null,
             IScheduler? scheduler = null)
             : base(logger, updateTracker, scheduler)

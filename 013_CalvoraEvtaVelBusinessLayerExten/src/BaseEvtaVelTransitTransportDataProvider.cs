@@ -30,7 +30,7 @@ public abstract class BaseEvtaVelTransitTransportDataProvider<TransportDataType,
     public BaseEvtaVelTransitTransportDataProvider(
         HttpClient httpClient, 
         ICachingStore cachingStore, 
-        PrivaLor logger, 
+        ICalvoraLogger logger, 
         ExternalDataUpdateTracker externalDataUpdateTracker = null, 
         IScheduler scheduler = null)
         : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)

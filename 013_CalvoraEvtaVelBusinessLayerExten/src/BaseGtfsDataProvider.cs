@@ -160,7 +160,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
 
         protected override TimeZoneInfo TimeZone => currentTimezone;
 
-        public BaseGtfsDataProvider(HttpClient httpClient,ICachingStore cachingStore, PrivaLor logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, IScheduler? scheduler = null, System.TimeProvider? timeProvider = null) : base(cachingStore, logger, externalDataUpdateTracker, scheduler)
+        public BaseGtfsDataProvider(HttpClient httpClient,ICachingStore cachingStore, ICalvoraLogger logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, IScheduler? scheduler = null, System.TimeProvider? timeProvider = null) : base(cachingStore, logger, externalDataUpdateTracker, scheduler)
         {
             this.httpClient = httpClient;
             // Defaults to the system clock when no provider is supplied.

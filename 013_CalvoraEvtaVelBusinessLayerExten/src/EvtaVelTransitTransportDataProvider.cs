@@ -25,7 +25,7 @@ public class EvtaVelTransitTransportDataProvider
     /// The update tracker and scheduler are optional and default to null. All five arguments go
     /// straight to the base provider unchanged.
     /// </summary>
-    public EvtaVelTransitTransportDataProvider(HttpClient httpClient, ICachingStore cachingStore, PrivaLor logger,
+    public EvtaVelTransitTransportDataProvider(HttpClient httpClient, ICachingStore cachingStore, ICalvoraLogger logger,
         ExternalDataUpdateTracker externalDataUpdateTracker = null,
         Calvora.Common.Scheduler.IScheduler scheduler = null)
         : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)

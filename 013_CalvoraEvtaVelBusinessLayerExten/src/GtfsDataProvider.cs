@@ -34,7 +34,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs
         public GtfsDataProvider(
             HttpClient httpClient,
             ICachingStore cachingStore,
-            PrivaLor logger,
+            ICalvoraLogger logger,
             ExternalDataUpdateTracker externalDataUpdateTracker = null,
             IScheduler scheduler = null,
             TimeProvider timeProvider = null)

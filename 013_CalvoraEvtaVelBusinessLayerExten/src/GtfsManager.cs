@@ -82,9 +82,9 @@ public class GtfsManager
         get { return agencyEntries.Values; }
     }
 
-    private PrivaLor logger;
+    private ICalvoraLogger logger;
 
-    public GtfsManager(PrivaLor logger)
+    public GtfsManager(ICalvoraLogger logger)
     {
         this.logger = logger;
     }

@@ -46,7 +46,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.TelleLor
             };
         }
 
-        public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         {
             // No per-display work; returns an already-completed task whatever isFirstStartup is.
             return Task.CompletedTask;

@@ -80,7 +80,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
 
         protected override TimeZoneInfo TimeZone => TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
 
-        public CytaRexDataProvider(HttpClient httpClient, ICachingStore cachingStore, Calvora.Common.Logging.PrivaLor logger, ExternalDataUpdateTracker externalDataUpdateTracker = null, IScheduler scheduler = null) : base(cachingStore, logger, externalDataUpdateTracker, scheduler)
+        public CytaRexDataProvider(HttpClient httpClient, ICachingStore cachingStore, Calvora.Common.Logging.ICalvoraLogger logger, ExternalDataUpdateTracker externalDataUpdateTracker = null, IScheduler scheduler = null) : base(cachingStore, logger, externalDataUpdateTracker, scheduler)
         {
             this.httpClient = httpClient;
         }

@@ -71,7 +71,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.CytaRex
         public CytaRexEvtaVelTransitDataProvider(
             HttpClient httpClient,
             ICachingStore cachingStore,
-            PrivaLor logger,
+            ICalvoraLogger logger,
             ExternalDataUpdateTracker externalDataUpdateTracker = null,
             IScheduler scheduler = null)
             : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler) { }

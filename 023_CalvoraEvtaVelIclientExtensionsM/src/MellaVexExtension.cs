@@ -47,7 +47,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.MellaVex
             };
         }
 
-        public Task StartAsync(Calvora.EvtaVel.Products.Player.PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        public Task StartAsync(Calvora.EvtaVel.Products.Player.PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         {
             // No data initialization needed at startup
             return Task.CompletedTask;

@@ -62,7 +62,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Gtfs
         }
 
         /// <inheritdoc />
-        public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         {
             // No startup work is needed, so an already completed task is returned.
             return Task.CompletedTask;

@@ -86,7 +86,7 @@ public partial class BrowserWindow : Window, IScreenInstance
     {
     }
 
-    public BrowserWindow(DotNetBrowser.Engine.IEngine engine, DisplayDefinition display, PrivaLor priviZa, ILogger logger, ILogger analyticsLogger)
+    public BrowserWindow(DotNetBrowser.Engine.IEngine engine, DisplayDefinition display, ICalvoraLogger calvoraLogger, ILogger logger, ILogger analyticsLogger)
     {
         this.logger = logger;
         Display = display;

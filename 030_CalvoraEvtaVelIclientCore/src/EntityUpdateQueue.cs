@@ -73,7 +73,7 @@ namespace Calvora.EvtaVel.Iclient.Core
 
         private IConnectionManager _connectionManger;
 
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IFileStoreContainer _dataContainer;
         private IFileStoreManager _fileStoreManager;
 
@@ -109,7 +109,7 @@ namespace Calvora.EvtaVel.Iclient.Core
 
         #region [ Constructor ]
 
-        public EntityUpdateQueue(IFileStoreManager fileStoreManager, IScheduler scheduler, PrivaLor logger = null)
+        public EntityUpdateQueue(IFileStoreManager fileStoreManager, IScheduler scheduler, ICalvoraLogger logger = null)
         {
             _logger = logger;
             _fileStoreManager = fileStoreManager;

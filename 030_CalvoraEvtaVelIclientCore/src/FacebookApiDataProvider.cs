@@ -26,7 +26,7 @@ public class FacebookApiDataProvider : FacebookDataProvider
     /// Only the logger is required. GetDataAsync calls the proxy client, so a provider without one
     /// cannot load data. No options are passed to the base.
     /// </summary>
-    public FacebookApiDataProvider(PrivaLor logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null, ICachingStore cachingStore = null, HttpClient httpClient = null, IProxyClient proxyClient = null)
+    public FacebookApiDataProvider(ICalvoraLogger logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null, ICachingStore cachingStore = null, HttpClient httpClient = null, IProxyClient proxyClient = null)
         : base(logger, updateTracker, scheduler, cachingStore, httpClient, null) // No options for iClient
     {
         this.proxyClient = proxyClient;

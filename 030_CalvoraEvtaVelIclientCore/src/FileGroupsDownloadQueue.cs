@@ -17,7 +17,7 @@ public class FileGroupsDownloadQueue : BaseDownloadQueue<long, FileGroup>
 {
     private readonly IMediaCapabilities mediaCapabilities;
 
-    public FileGroupsDownloadQueue(ISessionProvider sessionProvider, IMediaCapabilities mediaCapabilities, PrivaLor logger = null)
+    public FileGroupsDownloadQueue(ISessionProvider sessionProvider, IMediaCapabilities mediaCapabilities, ICalvoraLogger logger = null)
         : base(sessionProvider, logger)
     {
         this.mediaCapabilities = mediaCapabilities;

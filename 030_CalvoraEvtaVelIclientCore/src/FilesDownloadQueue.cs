@@ -11,7 +11,7 @@ namespace Calvora.EvtaVel.Iclient.Core;
 
 public class FilesDownloadQueue : BaseDownloadQueue<long, File>
 {
-    public FilesDownloadQueue(ISessionProvider sessionProvider, PrivaLor logger = null)
+    public FilesDownloadQueue(ISessionProvider sessionProvider, ICalvoraLogger logger = null)
         : base(sessionProvider, logger)
     {
     }

@@ -327,7 +327,7 @@ namespace Calvora.EvtaVel.Iclient.Core
             // AddSingleton with a null instance throws ArgumentNullException, so InitAsync needs a
             // logger even though the constructor accepts none.
             services.AddSingleton<ILogger>(_logger);
-            services.AddSingleton<PrivaLor>(iclientLogger);
+            services.AddSingleton<ICalvoraLogger>(iclientLogger);
 
             services.AddSingleton<IInternalCommunicationClient>(internalCommunicationClient);
 
@@ -591,7 +591,7 @@ namespace Calvora.EvtaVel.Iclient.Core
         /// </summary>
         public async Task<PlayerDefinition> RunAsync()
         {
-            var logger = Container.GetRequiredService<PrivaLor>();
+            var logger = Container.GetRequiredService<ICalvoraLogger>();
             try
             {
                 await this._localDatabaseInstance.MigrateAsync().ConfigureAwait(false);
@@ -669,12 +669,12 @@ namespace Calvora.EvtaVel.Iclient.Core
 
             using var scope = Container.CreateScope();
 
-            var priviZa = scope.ServiceProvider.GetRequiredService<PrivaLor>();
+            var calvoraLogger = scope.ServiceProvider.GetRequiredService<ICalvoraLogger>();
 
             // Only active displays are opened, one after another.
             foreach (var display in player.DisplayDevices.Where(d => d.Active))
             {
-                await _screenStarter.Start(display, scope.ServiceProvider.GetRequiredService<IDefinitionProvider>(), _fileStoreManager, priviZa, _httpClient, player.SendProofOfPlay).OpenAsync().ConfigureAwait(false);
+                await _screenStarter.Start(display, scope.ServiceProvider.GetRequiredService<IDefinitionProvider>(), _fileStoreManager, calvoraLogger, _httpClient, player.SendProofOfPlay).OpenAsync().ConfigureAwait(false);
             }
 
             // Starts at most once per instance.
@@ -697,7 +697,7 @@ namespace Calvora.EvtaVel.Iclient.Core
 
             try
             {
-                var priviZa = scope.ServiceProvider.GetRequiredService<PrivaLor>();
+                var calvoraLogger = scope.ServiceProvider.GetRequiredService<ICalvoraLogger>();
 
                 bool isNew = false;
 
@@ -711,7 +711,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                 // it is not cached, and then it is marked as new.
                 if (player is null)
                 {
-                    priviZa?.LogCode(LogCode.Iclient_DownloadPlayerData);
+                    calvoraLogger?.LogCode(LogCode.Iclient_DownloadPlayerData);
                     var fetchResult = await repo.GetOrFetchAsync(PlayerId, false).ConfigureAwait(false);
 
                     if (fetchResult.Entity is null)
@@ -732,7 +732,7 @@ namespace Calvora.EvtaVel.Iclient.Core
 
                 _screenStarter.AllowHEVC = player.AllowHEVC;
 
-                priviZa?.LogCode(LogCode.Iclient_PlayerStart, ("ReferenceNumber", player.ReferenceNumber), ("Description", player.Description));
+                calvoraLogger?.LogCode(LogCode.Iclient_PlayerStart, ("ReferenceNumber", player.ReferenceNumber), ("Description", player.Description));
 
                 // Displays of a new player come from the server and are marked New, so the persist
                 // below writes them. Cached displays are marked Unchanged.
@@ -844,7 +844,7 @@ namespace Calvora.EvtaVel.Iclient.Core
                             }
 
 
-                            await extension.StartAsync(player, priviZa, isNew).ConfigureAwait(false);
+                            await extension.StartAsync(player, calvoraLogger, isNew).ConfigureAwait(false);
 
 
 

@@ -13,7 +13,7 @@ namespace Calvora.EvtaVel.Iclient.Core
     /// Forwards queued logs to the host process over the internal pipe instead of writing them
     /// locally.
     /// </summary>
-    class IclientLogger : PriviZaWithQueue
+    class IclientLogger : LoggerWithQueue
     {
         /// <summary>
         /// Fixed per logger instance, so all batches report the same session Guid.

@@ -17,7 +17,7 @@ namespace Calvora.EvtaVel.Iclient.Core
     public class LicenceManager : IDisposable
     {
         readonly IScreenStarter screenStarter;
-        readonly PrivaLor logger;
+        readonly ICalvoraLogger logger;
         private readonly ITokenProvider tokenProvider;
         private bool disposedValue;
 
@@ -43,7 +43,7 @@ namespace Calvora.EvtaVel.Iclient.Core
 
         private readonly System.Timers.Timer timer = new System.Timers.Timer(10000d);
 
-        public LicenceManager(IScreenStarter screenStarter, ITokenProvider tokenProvider, PrivaLor logger)
+        public LicenceManager(IScreenStarter screenStarter, ITokenProvider tokenProvider, ICalvoraLogger logger)
         {
             this.screenStarter = screenStarter;
             this.tokenProvider = tokenProvider;

@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.Iclient.Core
     {
         private readonly IclientCore iclientCore;
         private readonly LicenceManager licenceManager;
-        private readonly PrivaLor logger;
+        private readonly ICalvoraLogger logger;
         private readonly ITokenProvider loginProvider;
         private readonly IUpdateManager updateManager;
         private readonly Update.VersionUpdateManager versionUpdaterManager;
@@ -39,7 +39,7 @@ namespace Calvora.EvtaVel.Iclient.Core
         public ConnectionState ConnectionState { get; private set; }
         public event EventHandler<ConnectionStateEventArgs> ConnectionStateChanged;
 
-        public SignalrManager(IclientCore iclientCore, PrivaLor logger, ITokenProvider loginProvider, IFileStoreManager fileStoreManager, IUpdateManager updateManager, Update.VersionUpdateManager versionUpdaterManager, LicenceManager licenceManager, IInternalCommunicationClient internalCommunicationClient)
+        public SignalrManager(IclientCore iclientCore, ICalvoraLogger logger, ITokenProvider loginProvider, IFileStoreManager fileStoreManager, IUpdateManager updateManager, Update.VersionUpdateManager versionUpdaterManager, LicenceManager licenceManager, IInternalCommunicationClient internalCommunicationClient)
         {
             this.iclientCore = iclientCore;
             this.licenceManager = licenceManager;

@@ -39,7 +39,7 @@ namespace Calvora.EvtaVel.Iclient.Core
 
         private readonly HttpClient httpClient;
         private readonly string updateUrl;
-        private PrivaLor logger;
+        private ICalvoraLogger logger;
         private readonly System.TimeProvider timeProvider;
 
         private readonly string currentVersion;
@@ -109,7 +109,7 @@ namespace Calvora.EvtaVel.Iclient.Core
         /// </summary>
         public bool IsScheduled => timerToUpdate != null;
 
-        public Task StartAsync(PrivaLor logger, IInternalCommunicationClient communicationClient)
+        public Task StartAsync(ICalvoraLogger logger, IInternalCommunicationClient communicationClient)
         {
             this.logger = logger;
             // The logger is replaced on every call, even when the updater has already started.

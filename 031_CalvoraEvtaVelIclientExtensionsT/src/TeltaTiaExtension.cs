@@ -46,7 +46,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.TeltaTia
             };
         }
 
-        public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         {
             // Nothing to do at startup.
             return Task.CompletedTask;

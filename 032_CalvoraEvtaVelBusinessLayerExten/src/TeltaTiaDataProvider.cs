@@ -105,7 +105,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.TeltaTia
             serializerOptions.Converters.Add(new CustomDateTimeConverter("yyyyMMdd"));
         }
 
-        public TeltaTiaDataProvider(HttpClient httpClient, ICachingStore cachingStore, PrivaLor logger, ExternalDataUpdateTracker externalDataUpdateTracker = null, IScheduler scheduler = null, IServiceProvider serviceProvider = null)
+        public TeltaTiaDataProvider(HttpClient httpClient, ICachingStore cachingStore, ICalvoraLogger logger, ExternalDataUpdateTracker externalDataUpdateTracker = null, IScheduler scheduler = null, IServiceProvider serviceProvider = null)
             : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
         {
             this.serviceProvider = serviceProvider;

@@ -83,7 +83,7 @@ public class MelraRaScheduleDataProvider : BaseScheduleDataProvider<LudikSchedul
     /// </summary>
     protected IEnumerable<FacilityEventStatus> ludikEventStatus => Configuration.ConfigurationValues.FirstOrDefault(c => c.Key == LUDIK_EVENT_STATUS)?.Value.Split(',').Where(v => !string.IsNullOrEmpty(v)).Select(Enum.Parse<FacilityEventStatus>).ToList() ?? [FacilityEventStatus.Confirmed];
 
-    public MelraRaScheduleDataProvider(ICachingStore cachingStore, HttpClient httpClient, PrivaLor logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base(logger, updateTracker, scheduler)
+    public MelraRaScheduleDataProvider(ICachingStore cachingStore, HttpClient httpClient, ICalvoraLogger logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base(logger, updateTracker, scheduler)
     {
         this.httpClient = httpClient;
         this.cachingStore = cachingStore;

@@ -39,7 +39,7 @@ public class RenravoDataProvider : BaseGtfsDataProvider<RenravoTransportData, Re
     protected override TimeZoneInfo TimeZone => TimeZoneInfo.FindSystemTimeZoneById("Morocco Standard Time");
 
     public RenravoDataProvider(HttpClient httpClient, ICachingStore cachingStore,
-        PrivaLor logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, Calvora.Common.Scheduler.IScheduler? scheduler = null)
+        ICalvoraLogger logger, ExternalDataUpdateTracker? externalDataUpdateTracker = null, Calvora.Common.Scheduler.IScheduler? scheduler = null)
         : base(httpClient, cachingStore, logger, externalDataUpdateTracker, scheduler)
     {
     }

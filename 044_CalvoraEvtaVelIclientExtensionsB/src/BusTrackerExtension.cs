@@ -57,7 +57,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.BusTracker
             };
         }
 
-        public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         {
             // Startup has no work, and none of the arguments are used.
             return  Task.CompletedTask;

@@ -54,7 +54,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.CytaRex
             };
         }
 
-        public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         {
             // Returns an already completed task because starting needs no work.
             return Task.CompletedTask;

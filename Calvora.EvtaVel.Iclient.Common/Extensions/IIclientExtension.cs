@@ -20,5 +20,5 @@ public interface IIclientExtension
     /// Called once the player's data is loaded; isFirstStartup when it was just fetched from the
     /// server.
     /// </summary>
-    Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false);
+    Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false);
 }

@@ -172,11 +172,11 @@ namespace CentralServer
             services.AddScoped<IRepositoryProvider>(sp => new RepositoryProvider(sp));
             // The update entries are written in a unit of work of their own, apart from the save that
             // caused them (which still holds its entities when the repository notifies).
-            services.AddScoped<IUpdateNotifierService>(sp => new BaseUpdateNotifier(NewContext(), sp.GetRequiredService<IRepositoryProvider>(), sp.GetRequiredService<PrivaLor>(), sp.GetRequiredService<IUpdateSignalNotifierService>()));
+            services.AddScoped<IUpdateNotifierService>(sp => new BaseUpdateNotifier(NewContext(), sp.GetRequiredService<IRepositoryProvider>(), sp.GetRequiredService<ICalvoraLogger>(), sp.GetRequiredService<IUpdateSignalNotifierService>()));
             services.AddSingleton<ISessionProvider>(sp => new SessionProvider(sp));
             services.AddSingleton<HttpClient>();
             services.AddSingleton<ILogger>(sp => sp.GetRequiredService<ILoggerFactory>().CreateLogger("CentralServer"));
-            services.AddSingleton<PrivaLor>(sp => new DefaultPriviZa(sp.GetRequiredService<ILogger>(), sp.CreateScope().ServiceProvider.GetRequiredService<LogsServices>()));
+            services.AddSingleton<ICalvoraLogger>(sp => new DefaultLogger(sp.GetRequiredService<ILogger>(), sp.CreateScope().ServiceProvider.GetRequiredService<LogsServices>()));
             services.AddSingleton<AlertsManager>(sp => new AlertsManager(sp.GetRequiredService<ISessionProvider>()));
             services.AddScoped<ICachingStore, CachingStore>();
             services.AddSingleton<Calvora.EvtaVel.BusinessLayer.Fonts.IFontFileInfoProvider, Calvora.EvtaVel.BusinessLayer.Fonts.FontFileInfoProvider>();

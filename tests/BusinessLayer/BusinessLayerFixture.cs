@@ -128,7 +128,7 @@ namespace Program.Tests.BusinessLayer
             services.AddSingleton<IFileStoreManager>(files);
             services.AddSingleton<ISessionProvider>(this);
             services.AddSingleton(new HttpClient());
-            services.AddSingleton<PrivaLor>(Logged);
+            services.AddSingleton<ICalvoraLogger>(Logged);
             services.AddScoped<ICachingStore, CachingStore>();
             services.AddTransient<ExternalDataProvider>();
             services.AddTransient<WeatherDataProvider>();
@@ -144,7 +144,7 @@ namespace Program.Tests.BusinessLayer
             { { "quartz.serializer.type", "binary" }, { "quartz.scheduler.instanceName", Guid.NewGuid().ToString() } }).GetScheduler();
 
         /// <summary>The player's log, kept in memory.</summary>
-        public sealed class TestLog() : PriviZaWithQueue(NullLogger.Instance)
+        public sealed class TestLog() : LoggerWithQueue(NullLogger.Instance)
         {
             public readonly List<string> Errors = new();
             public override void Log(LogLevel logLevel, Exception exception, string message, params object[] parameters)

@@ -55,7 +55,7 @@ namespace Program.Tests.Extensions
     }
 
     /// <summary>A log kept in memory.</summary>
-    public sealed class ExtensionsLog : BasePriviZa
+    public sealed class ExtensionsLog : BaseLogger
     {
         public readonly List<string> Errors = new();
         public override void Log(LogLevel logLevel, Exception exception, string message, params object[] parameters)

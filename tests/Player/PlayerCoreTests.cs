@@ -48,7 +48,7 @@ namespace Program.Tests.Player
         public DependencyInjectionConfiguration GetDependencyInjectionConfiguration() =>
             new DependencyInjectionConfiguration { AssembliesToScan = new[] { GetType().Assembly }, Types = new DependencyInjectionType[0] };
 
-        public Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false)
+        public Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false)
         {
             StartedWith = player;
             return Task.CompletedTask;

@@ -44,7 +44,7 @@ namespace Program.Tests.Player
         public IEnumerable<IScreenInstance> Displays => Screens;
         public bool AllowHEVC { get; set; }
 
-        public IScreenInstance Start(DisplayDefinition display, IDefinitionProvider definitionProvider, IFileStoreManager fileStoreManager, PrivaLor priviZa, HttpClient httpClient, bool sendProofOfPlay)
+        public IScreenInstance Start(DisplayDefinition display, IDefinitionProvider definitionProvider, IFileStoreManager fileStoreManager, ICalvoraLogger calvoraLogger, HttpClient httpClient, bool sendProofOfPlay)
         {
             var screen = new TestScreen { DisplayId = display.Id };
             Screens.Add(screen);
@@ -80,7 +80,7 @@ namespace Program.Tests.Player
     /// <summary>
     /// Keeps the coded logs in memory.
     /// </summary>
-    internal class PlayerTestLog : PriviZaWithQueue
+    internal class PlayerTestLog : LoggerWithQueue
     {
         public PlayerTestLog() : base(NullLogger.Instance) { }
         protected override Task SendLogs(IEnumerable<Log> logs) => Task.CompletedTask;

@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.Data
     /// </summary>
     public abstract class BaseDataProvider : IDataProvider
     {
-        protected PrivaLor logger;
+        protected ICalvoraLogger logger;
         protected IScheduler scheduler;
         public DataProviderConfiguration Configuration { get; private set; }
         private static ConcurrentDictionary<long, ConcurrentDictionary<string, DateTimeOffset>> _DataGatheringErrorsLastSent = new ConcurrentDictionary<long, ConcurrentDictionary<string, DateTimeOffset>>();
@@ -70,7 +70,7 @@ namespace Calvora.EvtaVel.Data
         }
 
 
-        public BaseDataProvider(PrivaLor logger, IScheduler scheduler = null)
+        public BaseDataProvider(ICalvoraLogger logger, IScheduler scheduler = null)
         {
             // Static lookups without FlattenHierarchy skip inherited members, so the base method
             // does not satisfy this check.

@@ -165,7 +165,7 @@ namespace Calvora.EvtaVel.Iclient.DisplayForm
 			return _screens.FirstOrDefault(s => s.DisplayId == displayId);
 		}
 
-		public IScreenInstance Start(DisplayDefinition display, IDefinitionProvider definitionProvider, IFileStoreManager fileStoreManager, PrivaLor priviZa, HttpClient httpClient, bool sendProofOfPlay)
+		public IScreenInstance Start(DisplayDefinition display, IDefinitionProvider definitionProvider, IFileStoreManager fileStoreManager, ICalvoraLogger calvoraLogger, HttpClient httpClient, bool sendProofOfPlay)
 		{
 
 			if (disposed)
@@ -194,7 +194,7 @@ namespace Calvora.EvtaVel.Iclient.DisplayForm
 
 			Dispatcher.UIThread.Invoke(() =>
 			{
-				screen = new BrowserWindow(this.engine, display, priviZa, _logger, analyticsLogger);
+				screen = new BrowserWindow(this.engine, display, calvoraLogger, _logger, analyticsLogger);
 			});
 			this._screens.Add(screen);
 

@@ -21,7 +21,7 @@ public class RunEntityUpdateQueueJobDefinition : BaseJobDefinition<RunEntityUpda
 
 public class RunEntityUpdateQueueJob : BaseJob
 {
-    public RunEntityUpdateQueueJob(ISessionProvider sessionProvider, PrivaLor logger = null) : base(sessionProvider, logger)
+    public RunEntityUpdateQueueJob(ISessionProvider sessionProvider, ICalvoraLogger logger = null) : base(sessionProvider, logger)
     {
     }
 

@@ -16,9 +16,9 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public abstract class BaseIClientRepository<T> : BaseRepository<T> where T : IBaseEntity
     {
-        protected PrivaLor _logger;
+        protected ICalvoraLogger _logger;
 
-        public BaseIClientRepository(PrivaLor logger = null)
+        public BaseIClientRepository(ICalvoraLogger logger = null)
         {
             this._logger = logger;
         }

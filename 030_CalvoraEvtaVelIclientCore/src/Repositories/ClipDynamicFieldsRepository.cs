@@ -19,11 +19,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     public class ClipDynamicFieldsRepository : BaseRepositoryRelated<Clip, List<ClipDynamicField>, ClipDynamicField>
     {
 
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IPlaylistsClient _playlistsClient;
         private PlaylistServices _playlistsServices;
 
-        public ClipDynamicFieldsRepository(IPlaylistsClient playlistsClient, PlaylistServices playlistsServices, PrivaLor logger = null)
+        public ClipDynamicFieldsRepository(IPlaylistsClient playlistsClient, PlaylistServices playlistsServices, ICalvoraLogger logger = null)
         {
             this._logger = logger;
             this._playlistsClient = playlistsClient;

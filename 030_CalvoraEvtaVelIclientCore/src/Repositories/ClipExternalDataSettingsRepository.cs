@@ -19,11 +19,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     public class ClipExternalDataSettingsRepository : BaseRepositoryRelated<Clip, List<ExternalDataSettings>, ExternalDataSettings>
     {
 
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IPlaylistsClient _playlistsClient;
         private PlaylistServices _playlistsServices;
 
-        public ClipExternalDataSettingsRepository(IPlaylistsClient playlistsClient, PlaylistServices playlistsServices, PrivaLor logger = null)
+        public ClipExternalDataSettingsRepository(IPlaylistsClient playlistsClient, PlaylistServices playlistsServices, ICalvoraLogger logger = null)
         {
             this._logger = logger;
             this._playlistsClient = playlistsClient;

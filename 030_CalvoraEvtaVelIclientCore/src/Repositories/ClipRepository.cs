@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IPlaylistsClient _playlistsClient;
         private PlaylistServices _playlistsServices;
 
-        public ClipRepository(IPlaylistsClient playlistsClient, PlaylistServices playlistServices, PrivaLor logger = null) : base(logger)
+        public ClipRepository(IPlaylistsClient playlistsClient, PlaylistServices playlistServices, ICalvoraLogger logger = null) : base(logger)
         {
             this._playlistsClient = playlistsClient;
             this._playlistsServices = playlistServices;

@@ -18,11 +18,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     public class ColorThemeEntriesRepository : BaseRepositoryRelated<ColorTheme, List<ColorThemeEntry>, ColorThemeEntry>
     {
 
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private ITemplatesClient _templatesClient;
         private TemplatesServices _templatesServices;
 
-        public ColorThemeEntriesRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, PrivaLor logger = null)
+        public ColorThemeEntriesRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, ICalvoraLogger logger = null)
         {
             this._logger = logger;
             this._templatesClient = templatesClient;

@@ -24,7 +24,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private ITemplatesClient _templatesClient;
         private TemplatesServices _templatesServices;
 
-        public ColorThemeRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, PrivaLor logger = null) : base(logger)
+        public ColorThemeRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, ICalvoraLogger logger = null) : base(logger)
         {
             this._templatesClient = templatesClient;
             this._templatesServices = templatesServices;

@@ -20,7 +20,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IDataProvidersClient _dataProvidersClient;
         private DataProvidersServices _dataProvidersServices;
 
-        public DataProviderRepository(IDataProvidersClient dataProvidersClient, DataProvidersServices dataProvidersServices, PrivaLor logger = null) : base(logger)
+        public DataProviderRepository(IDataProvidersClient dataProvidersClient, DataProvidersServices dataProvidersServices, ICalvoraLogger logger = null) : base(logger)
         {
             this._dataProvidersClient = dataProvidersClient;
             this._dataProvidersServices = dataProvidersServices;

@@ -18,11 +18,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     public class DirectoryEntriesRepository : BaseRepositoryRelated<Data.Directory.Directory, List<DirectoryEntry>, DirectoryEntry>
     {
 
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IDirectoriesClient _directoriesClient;
         private DirectoryServices _directoryServices;
 
-        public DirectoryEntriesRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null)
+        public DirectoryEntriesRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null)
         {
             this._logger = logger;
             this._directoriesClient = directoriesClient;

@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IDirectoriesClient _directoriesClient;
         private DirectoryServices _directoryServices;
 
-        public BaseDirectoryEntryRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(logger)
+        public BaseDirectoryEntryRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(logger)
         {
             this._directoriesClient = directoriesClient;
             this._directoryServices = directoryServices;
@@ -78,7 +78,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class DirectoryEntryRepository : BaseDirectoryEntryRepository<DirectoryEntry>
     {
-        public DirectoryEntryRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(directoriesClient, directoryServices, logger)
+        public DirectoryEntryRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(directoriesClient, directoryServices, logger)
         {
 
         }
@@ -90,7 +90,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class DirectoryRoomRepository : BaseDirectoryEntryRepository<DirectoryRoom>
     {
-        public DirectoryRoomRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(directoriesClient, directoryServices, logger)
+        public DirectoryRoomRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(directoriesClient, directoryServices, logger)
         {
 
         }
@@ -98,7 +98,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
 
     public class DirectoryBuildingRepository : BaseDirectoryEntryRepository<DirectoryBuilding>
     {
-        public DirectoryBuildingRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(directoriesClient, directoryServices, logger)
+        public DirectoryBuildingRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(directoriesClient, directoryServices, logger)
         {
 
         }
@@ -106,7 +106,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
 
     public class DirectoryCategoryRepository : BaseDirectoryEntryRepository<DirectoryCategory>
     {
-        public DirectoryCategoryRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(directoriesClient, directoryServices, logger)
+        public DirectoryCategoryRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(directoriesClient, directoryServices, logger)
         {
 
         }
@@ -114,7 +114,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
 
     public class DirectoryLocationRepository : BaseDirectoryEntryRepository<DirectoryLocation>
     {
-        public DirectoryLocationRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(directoriesClient, directoryServices, logger)
+        public DirectoryLocationRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(directoriesClient, directoryServices, logger)
         {
 
         }
@@ -122,7 +122,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
 
     public class DirectoryMapRepository : BaseDirectoryEntryRepository<DirectoryMap>
     {
-        public DirectoryMapRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(directoriesClient, directoryServices, logger)
+        public DirectoryMapRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(directoriesClient, directoryServices, logger)
         {
 
         }
@@ -130,7 +130,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
 
     public class DirectoryOfferRepository : BaseDirectoryEntryRepository<DirectoryOffer>
     {
-        public DirectoryOfferRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(directoriesClient, directoryServices, logger)
+        public DirectoryOfferRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(directoriesClient, directoryServices, logger)
         {
 
         }
@@ -138,7 +138,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
 
     public class DirectoryPartnerRepository : BaseDirectoryEntryRepository<DirectoryPartner>
     {
-        public DirectoryPartnerRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(directoriesClient, directoryServices, logger)
+        public DirectoryPartnerRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(directoriesClient, directoryServices, logger)
         {
 
         }
@@ -146,7 +146,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
 
     public class DirectoryTenantRepository : BaseDirectoryEntryRepository<DirectoryTenant>
     {
-        public DirectoryTenantRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(directoriesClient, directoryServices, logger)
+        public DirectoryTenantRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(directoriesClient, directoryServices, logger)
         {
 
         }

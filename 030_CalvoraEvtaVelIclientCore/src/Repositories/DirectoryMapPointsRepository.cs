@@ -19,11 +19,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     public class DirectoryMapPointsRepository : BaseRepositoryRelated<DirectoryMap, List<PathPoint>, PathPoint>
     {
 
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IDirectoriesClient _directoriesClient;
         private DirectoryServices _directoryServices;
 
-        public DirectoryMapPointsRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null)
+        public DirectoryMapPointsRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null)
         {
             this._logger = logger;
             this._directoriesClient = directoriesClient;

@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IDirectoriesClient _directoriesClient;
         private DirectoryServices _directoryServices;
 
-        public DirectoryRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, PrivaLor logger = null) : base(logger)
+        public DirectoryRepository(IDirectoriesClient directoriesClient, DirectoryServices directoryServices, ICalvoraLogger logger = null) : base(logger)
         {
             this._directoriesClient = directoriesClient;
             this._directoryServices = directoryServices;

@@ -19,11 +19,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class DisplayDefinitionFontFamiliesRepository : BaseRepositoryRelated<DisplayDefinition, List<FontFamily>, FontFamily>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IFontsClient _fontsClient;
         private FontsServices _fontsServices;
 
-        public DisplayDefinitionFontFamiliesRepository(IFontsClient fontsClient, FontsServices fontsServices, PrivaLor logger = null)
+        public DisplayDefinitionFontFamiliesRepository(IFontsClient fontsClient, FontsServices fontsServices, ICalvoraLogger logger = null)
         {
             _logger = logger;
             _fontsClient = fontsClient;

@@ -20,11 +20,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     public class DisplayLinksRepository : BaseRepositoryRelated<DisplayDefinition, List<DisplayTemplateLink>, DisplayTemplateLink>
     {
 
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IDisplaysClient _displaysClient;
         private PlayersServices _playersServices;
 
-        public DisplayLinksRepository(IDisplaysClient displaysClient, PlayersServices playersServices, PrivaLor logger = null)
+        public DisplayLinksRepository(IDisplaysClient displaysClient, PlayersServices playersServices, ICalvoraLogger logger = null)
         {
             this._logger = logger;
             this._displaysClient = displaysClient;

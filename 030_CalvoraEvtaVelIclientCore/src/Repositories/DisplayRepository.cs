@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IDisplaysClient _displaysClient;
         private PlayersServices _playersServices;
 
-        public DisplayRepository(IDisplaysClient displaysClient, PlayersServices playersServices, PrivaLor logger = null) : base(logger)
+        public DisplayRepository(IDisplaysClient displaysClient, PlayersServices playersServices, ICalvoraLogger logger = null) : base(logger)
         {
             this._displaysClient = displaysClient;
             this._playersServices = playersServices;

@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private readonly IDisplaysClient _displaysClient;
         private readonly ScenarioServices _scenarioServices;
 
-        public DisplayScenarioRepository(IDisplaysClient displaysClient, ScenarioServices scenarioServices, PrivaLor logger = null) : base(logger)
+        public DisplayScenarioRepository(IDisplaysClient displaysClient, ScenarioServices scenarioServices, ICalvoraLogger logger = null) : base(logger)
         {
             _displaysClient = displaysClient;
             _scenarioServices = scenarioServices;

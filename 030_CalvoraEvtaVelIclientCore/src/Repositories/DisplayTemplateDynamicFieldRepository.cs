@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IDisplaysClient _displaysClient;
         private PlayersServices _playersServices;
 
-        public DisplayTemplateDynamicFieldRepository(IDisplaysClient displaysClient, PlayersServices playersServices, PrivaLor logger = null) : base(logger)
+        public DisplayTemplateDynamicFieldRepository(IDisplaysClient displaysClient, PlayersServices playersServices, ICalvoraLogger logger = null) : base(logger)
         {
             _displaysClient = displaysClient;
             _playersServices = playersServices;

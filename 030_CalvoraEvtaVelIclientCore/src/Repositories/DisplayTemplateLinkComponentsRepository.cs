@@ -24,9 +24,9 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     {
         private IDisplaysClient _displaysClient;
         private PlayersServices _playersServices;
-        private readonly PrivaLor _logger;
+        private readonly ICalvoraLogger _logger;
 
-        public DisplayTemplateLinkComponentsRepository(IDisplaysClient displaysClient, PlayersServices playersServices, PrivaLor logger = null)
+        public DisplayTemplateLinkComponentsRepository(IDisplaysClient displaysClient, PlayersServices playersServices, ICalvoraLogger logger = null)
         {
             _logger = logger;
             _displaysClient = displaysClient;

@@ -23,9 +23,9 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     {
         private IDisplaysClient _displaysClient;
         private PlayersServices _playersServices;
-        private readonly PrivaLor _logger;
+        private readonly ICalvoraLogger _logger;
 
-        public DisplayTemplateLinkPlaylistsRepository(IDisplaysClient displaysClient, PlayersServices playersServices, PrivaLor logger = null)
+        public DisplayTemplateLinkPlaylistsRepository(IDisplaysClient displaysClient, PlayersServices playersServices, ICalvoraLogger logger = null)
         {
             _logger = logger;
             _displaysClient = displaysClient;

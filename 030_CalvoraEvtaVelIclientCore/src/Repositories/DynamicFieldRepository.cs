@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private ITemplatesClient _templatesClient;
         private TemplatesServices _templatesServices;
 
-        public DynamicFieldRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, PrivaLor logger = null) : base(logger)
+        public DynamicFieldRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, ICalvoraLogger logger = null) : base(logger)
         {
             _templatesClient = templatesClient;
             _templatesServices = templatesServices;

@@ -29,7 +29,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IFilesClient _filesClient;
         private FilesServices _filesServices;
 
-        public FileGroupRepository(IFilesClient filesClient, FilesServices filesServices, FileGroupsDownloadQueue fileGroupsDownloadQueue, PrivaLor logger = null) : base(logger)
+        public FileGroupRepository(IFilesClient filesClient, FilesServices filesServices, FileGroupsDownloadQueue fileGroupsDownloadQueue, ICalvoraLogger logger = null) : base(logger)
         {
             _filesClient = filesClient;
             _filesServices = filesServices;

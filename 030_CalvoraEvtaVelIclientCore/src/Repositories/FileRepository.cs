@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IFilesClient _filesClient;
         private FilesServices _filesServices;
 
-        public FileRepository(IFilesClient filesClient, FilesServices filesServices, FilesDownloadQueue filesDownloadQueue, PrivaLor logger = null) : base(logger)
+        public FileRepository(IFilesClient filesClient, FilesServices filesServices, FilesDownloadQueue filesDownloadQueue, ICalvoraLogger logger = null) : base(logger)
         {
             _filesClient = filesClient;
             _filesServices = filesServices;

@@ -20,7 +20,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IFontsClient _fontsClient;
         private FontsServices _fontsServices;
 
-        public FontFamilyMemberRepository(IFontsClient fontsClient, FontsServices fontsServices, IFileStoreManager fileStoreManager, PrivaLor logger = null) :
+        public FontFamilyMemberRepository(IFontsClient fontsClient, FontsServices fontsServices, IFileStoreManager fileStoreManager, ICalvoraLogger logger = null) :
             base(logger)
         {
             _fontsClient = fontsClient;

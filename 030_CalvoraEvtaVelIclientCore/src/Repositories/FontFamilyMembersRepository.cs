@@ -19,11 +19,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class FontFamilyMembersRepository : BaseRepositoryRelated<FontFamily, List<FontFamilyMember>, FontFamilyMember>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IFontsClient _fontsClient;
         private FontsServices _fontsServices;
 
-        public FontFamilyMembersRepository(IFontsClient fontsClient, FontsServices fontsServices, PrivaLor logger = null)
+        public FontFamilyMembersRepository(IFontsClient fontsClient, FontsServices fontsServices, ICalvoraLogger logger = null)
         {
             _logger = logger;
             _fontsClient = fontsClient;

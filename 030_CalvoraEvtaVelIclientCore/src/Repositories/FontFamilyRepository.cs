@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IFontsClient _fontsClient;
         private FontsServices _fontsServices;
 
-        public FontFamilyRepository(IFontsClient fontsClient, FontsServices fontsServices, IFileStoreManager fileStoreManager, PrivaLor logger = null) :
+        public FontFamilyRepository(IFontsClient fontsClient, FontsServices fontsServices, IFileStoreManager fileStoreManager, ICalvoraLogger logger = null) :
             base(logger)
         {
             _fontsClient = fontsClient;

@@ -18,11 +18,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class MessageCollectionMessagesRepository : BaseRepositoryRelated<MessageCollection, List<MessageItem>, MessageItem>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IMessagesClient _messagesClient;
         private MessagesServices _messagesServices;
 
-        public MessageCollectionMessagesRepository(IMessagesClient messagesClient, MessagesServices messagesServices, PrivaLor logger = null)
+        public MessageCollectionMessagesRepository(IMessagesClient messagesClient, MessagesServices messagesServices, ICalvoraLogger logger = null)
         {
             _logger = logger;
             _messagesClient = messagesClient;

@@ -17,11 +17,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class MessageItemFieldsRepository : BaseRepositoryRelated<MessageItem, List<MessageField>, MessageField>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IMessagesClient _messagesClient;
         private MessagesServices _messagesServices;
 
-        public MessageItemFieldsRepository(IMessagesClient messagesClient, MessagesServices messagesServices, PrivaLor logger = null)
+        public MessageItemFieldsRepository(IMessagesClient messagesClient, MessagesServices messagesServices, ICalvoraLogger logger = null)
         {
             _logger = logger;
             _messagesClient = messagesClient;

@@ -20,7 +20,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IMessagesClient _messagesClient;
         private MessagesServices _messagesServices;
 
-        public MessageItemRepository(IMessagesClient messagesClient, MessagesServices messagesServices, PrivaLor logger = null) :
+        public MessageItemRepository(IMessagesClient messagesClient, MessagesServices messagesServices, ICalvoraLogger logger = null) :
             base(logger)
         {
             _messagesClient = messagesClient;

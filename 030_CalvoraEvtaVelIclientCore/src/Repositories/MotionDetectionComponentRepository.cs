@@ -22,7 +22,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IDisplaysClient _displaysClient;
         private PlayersServices _playersServices;
 
-        public MotionDetectionComponentRepository(IDisplaysClient displaysClient, PlayersServices playersServices, PrivaLor logger = null) : base(logger)
+        public MotionDetectionComponentRepository(IDisplaysClient displaysClient, PlayersServices playersServices, ICalvoraLogger logger = null) : base(logger)
         {
             _displaysClient = displaysClient;
             _playersServices = playersServices;

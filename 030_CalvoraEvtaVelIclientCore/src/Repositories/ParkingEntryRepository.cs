@@ -19,7 +19,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private readonly IParkingsClient parkingsClient;
         private readonly ParkingsServices parkingsServices;
 
-        public ParkingEntryRepository(IParkingsClient parkingsClient, ParkingsServices parkingsServices, PrivaLor logger = null) :
+        public ParkingEntryRepository(IParkingsClient parkingsClient, ParkingsServices parkingsServices, ICalvoraLogger logger = null) :
             base(logger)
         {
             this.parkingsClient = parkingsClient;

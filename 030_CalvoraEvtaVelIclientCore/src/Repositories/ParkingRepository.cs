@@ -20,7 +20,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private readonly IParkingsClient parkingsClient;
         private readonly ParkingsServices parkingsServices;
 
-        public ParkingRepository(IParkingsClient parkingsClient, ParkingsServices parkingsServices, PrivaLor logger) : base(logger)
+        public ParkingRepository(IParkingsClient parkingsClient, ParkingsServices parkingsServices, ICalvoraLogger logger) : base(logger)
         {
             this.parkingsClient = parkingsClient;
             this.parkingsServices = parkingsServices;

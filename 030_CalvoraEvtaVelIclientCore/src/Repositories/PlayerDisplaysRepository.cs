@@ -19,11 +19,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories;
 /// </summary>
 public class PlayerDisplaysRepository : BaseRepositoryRelated<PlayerDefinition, List<DisplayDefinition>, DisplayDefinition>
 {
-	private PrivaLor? _logger;
+	private ICalvoraLogger? _logger;
 	private IDisplaysClient _displaysClient;
 	private PlayersServices _playersServices;
 
-	public PlayerDisplaysRepository(IDisplaysClient displaysClient, PlayersServices playersServices, PrivaLor? logger = null)
+	public PlayerDisplaysRepository(IDisplaysClient displaysClient, PlayersServices playersServices, ICalvoraLogger? logger = null)
 	{
 		_logger = logger;
 		_displaysClient = displaysClient;

@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IPlayersClient _playersClient;
         private PlayersServices _playersServices;
 
-        public PlayerRepository(IPlayersClient playersClient, PlayersServices playersServices, PrivaLor logger = null) :
+        public PlayerRepository(IPlayersClient playersClient, PlayersServices playersServices, ICalvoraLogger logger = null) :
             base(logger)
         {
             _playersClient = playersClient;

@@ -18,11 +18,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories;
 /// </summary>
 public class PlaylistClipsRepository : BaseRepositoryRelated<PlaylistDefinition, List<Clip>, Clip>
 {
-	private PrivaLor? _logger;
+	private ICalvoraLogger? _logger;
 	private IPlaylistsClient _playlistsClient;
 	private PlaylistServices _playlistsServices;
 
-	public PlaylistClipsRepository(IPlaylistsClient playersClient, PlaylistServices playlistServices, PrivaLor? logger = null)
+	public PlaylistClipsRepository(IPlaylistsClient playersClient, PlaylistServices playlistServices, ICalvoraLogger? logger = null)
 	{
 		_logger = logger;
 		_playlistsClient = playersClient;

@@ -23,7 +23,7 @@ public class PlaylistRepository : BaseIClientRepository<PlaylistDefinition>
 	private IPlaylistsClient _playlistsClient;
 	private PlaylistServices _playlistsServices;
 
-	public PlaylistRepository(IPlaylistsClient playlistsClient, PlaylistServices playlistServices, PrivaLor? logger = null) : base(logger)
+	public PlaylistRepository(IPlaylistsClient playlistsClient, PlaylistServices playlistServices, ICalvoraLogger? logger = null) : base(logger)
 	{
 		_playlistsClient = playlistsClient;
 		_playlistsServices = playlistServices;

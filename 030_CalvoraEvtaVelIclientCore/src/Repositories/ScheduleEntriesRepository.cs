@@ -19,11 +19,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories;
 /// </summary>
 public class ScheduleEntriesRepository : BaseRepositoryRelated<Schedule, List<ScheduleEntry>, ScheduleEntry>
 {
-	private PrivaLor? _logger;
+	private ICalvoraLogger? _logger;
 	private ISchedulesClient _directoriesClient;
 	private ScheduleServices _scheduleServices;
 
-	public ScheduleEntriesRepository(ISchedulesClient directoriesClient, ScheduleServices scheduleServices, PrivaLor? logger = null)
+	public ScheduleEntriesRepository(ISchedulesClient directoriesClient, ScheduleServices scheduleServices, ICalvoraLogger? logger = null)
 	{
 		_logger = logger;
 		_directoriesClient = directoriesClient;

@@ -24,7 +24,7 @@ public class ScheduleEntryRepository : BaseIClientRepository<ScheduleEntry>
 	private ISchedulesClient _directoriesClient;
 	private ScheduleServices _scheduleServices;
 
-	public ScheduleEntryRepository(ISchedulesClient directoriesClient, ScheduleServices scheduleServices, PrivaLor? logger = null) : base(logger)
+	public ScheduleEntryRepository(ISchedulesClient directoriesClient, ScheduleServices scheduleServices, ICalvoraLogger? logger = null) : base(logger)
 	{
 		_directoriesClient = directoriesClient;
 		_scheduleServices = scheduleServices;

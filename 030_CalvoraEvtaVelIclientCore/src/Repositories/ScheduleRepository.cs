@@ -23,7 +23,7 @@ public class ScheduleRepository : BaseIClientRepository<Schedule>
 	private ISchedulesClient _directoriesClient;
 	private ScheduleServices _scheduleServices;
 
-	public ScheduleRepository(ISchedulesClient directoriesClient, ScheduleServices scheduleServices, PrivaLor? logger = null) : base(logger)
+	public ScheduleRepository(ISchedulesClient directoriesClient, ScheduleServices scheduleServices, ICalvoraLogger? logger = null) : base(logger)
 	{
 		_directoriesClient = directoriesClient;
 		_scheduleServices = scheduleServices;

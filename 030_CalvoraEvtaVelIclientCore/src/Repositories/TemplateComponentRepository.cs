@@ -25,7 +25,7 @@ public class TemplateComponentRepository : BaseIClientRepository<TemplateCompone
 	private ITemplatesClient _templatesClient;
 	private TemplatesServices _templatesServices;
 
-	public TemplateComponentRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, PrivaLor? logger = null) : base(logger)
+	public TemplateComponentRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, ICalvoraLogger? logger = null) : base(logger)
 	{
 		_templatesClient = templatesClient;
 		_templatesServices = templatesServices;

@@ -18,11 +18,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories;
 /// </summary>
 public class TemplateDataSourceLinksRepository : BaseRepositoryRelated<TemplateDefinition, List<TemplateDataSourceLink>, TemplateDataSourceLink>
 {
-	private PrivaLor? _logger;
+	private ICalvoraLogger? _logger;
 	private ITemplatesClient _templatesClient;
 	private TemplatesServices _templatesServices;
 
-	public TemplateDataSourceLinksRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, PrivaLor? logger = null)
+	public TemplateDataSourceLinksRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, ICalvoraLogger? logger = null)
 	{
 		_logger = logger;
 		_templatesClient = templatesClient;

@@ -24,7 +24,7 @@ public class TemplateDataSourceRepository : BaseIClientRepository<TemplateDataSo
 	private ITemplatesClient _templatesClient;
 	private TemplatesServices _templatesServices;
 
-	public TemplateDataSourceRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, PrivaLor? logger = null) : base(logger)
+	public TemplateDataSourceRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, ICalvoraLogger? logger = null) : base(logger)
 	{
 		_templatesClient = templatesClient;
 		_templatesServices = templatesServices;

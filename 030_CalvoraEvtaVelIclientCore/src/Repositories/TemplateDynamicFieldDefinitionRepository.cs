@@ -18,11 +18,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories;
 /// </summary>
 public class TemplateDynamicFieldDefinitionRepository : BaseRepositoryRelated<TemplateDefinition, List<DynamicFieldDefinition>, DynamicFieldDefinition>
 {
-	private PrivaLor? _logger;
+	private ICalvoraLogger? _logger;
 	private ITemplatesClient _templatesClient;
 	private TemplatesServices _templatesServices;
 
-	public TemplateDynamicFieldDefinitionRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, PrivaLor? logger = null)
+	public TemplateDynamicFieldDefinitionRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, ICalvoraLogger? logger = null)
 	{
 		_logger = logger;
 		_templatesClient = templatesClient;

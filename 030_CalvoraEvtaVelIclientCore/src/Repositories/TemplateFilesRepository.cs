@@ -18,11 +18,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories;
 /// </summary>
 public class TemplateFilesRepository : BaseRepositoryRelated<TemplateDefinition, List<TemplateDefinitionFile>, TemplateDefinitionFile>
 {
-	private PrivaLor? _logger;
+	private ICalvoraLogger? _logger;
 	private ITemplatesClient _templatesClient;
 	private TemplatesServices _templatesServices;
 
-	public TemplateFilesRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, PrivaLor? logger = null)
+	public TemplateFilesRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, ICalvoraLogger? logger = null)
 	{
 		_logger = logger;
 		_templatesClient = templatesClient;

@@ -25,7 +25,7 @@ public class TemplateRepository : BaseIClientRepository<TemplateDefinition>
 	private ITemplatesClient _templatesClient;
 	private TemplatesServices _templatesServices;
 
-	public TemplateRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, PrivaLor? logger = null) : base(logger)
+	public TemplateRepository(ITemplatesClient templatesClient, TemplatesServices templatesServices, ICalvoraLogger? logger = null) : base(logger)
 	{
 		_templatesClient = templatesClient;
 		_templatesServices = templatesServices;

@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private readonly ITransportClient transportClient;
         private readonly TransportServices transportServices;
 
-        public TransportMessagesCollectionRepository(ITransportClient transportClient, TransportServices transportServices, PrivaLor logger = null) : base(logger)
+        public TransportMessagesCollectionRepository(ITransportClient transportClient, TransportServices transportServices, ICalvoraLogger logger = null) : base(logger)
         {
             this.transportClient = transportClient;
             this.transportServices = transportServices;
@@ -76,7 +76,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private TransportServices transportServices;
 
         public TransportMessageItemRepository(ITransportClient transportClient, TransportServices transportServices,
-            PrivaLor logger = null) : base(logger)
+            ICalvoraLogger logger = null) : base(logger)
         {
             this.transportClient = transportClient;
             this.transportServices = transportServices;
@@ -130,7 +130,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private readonly ITransportClient transportClient;
         private readonly TransportServices transportServices;
 
-        public TransportMessageDisplayGroupCollectionRepository(ITransportClient transportClient, TransportServices transportServices, PrivaLor logger = null) : base(logger)
+        public TransportMessageDisplayGroupCollectionRepository(ITransportClient transportClient, TransportServices transportServices, ICalvoraLogger logger = null) : base(logger)
         {
             this.transportClient = transportClient;
             this.transportServices = transportServices;
@@ -172,7 +172,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private TransportServices transportServices;
 
         public TransportMessageDisplayGroupRepository(ITransportClient transportClient, TransportServices transportServices,
-            PrivaLor logger = null) : base(logger)
+            ICalvoraLogger logger = null) : base(logger)
         {
             this.transportClient = transportClient;
             this.transportServices = transportServices;
@@ -220,11 +220,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class TransportMessageCollectionMessagesRepository : BaseRepositoryRelated<TransportMessageCollection, List<TransportMessageItem>, TransportMessageItem>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private ITransportClient transportClient;
         private TransportServices transportServices;
 
-        public TransportMessageCollectionMessagesRepository(ITransportClient transportClient, TransportServices transportServices, PrivaLor logger = null) : base()
+        public TransportMessageCollectionMessagesRepository(ITransportClient transportClient, TransportServices transportServices, ICalvoraLogger logger = null) : base()
         {
             _logger = logger;
             this.transportClient = transportClient;
@@ -268,11 +268,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class TransportMessageDisplayGroupCollectionDisplayGroupsRepository : BaseRepositoryRelated<TransportMessageDisplayGroupCollection, List<TransportMessageDisplayGroup>, TransportMessageDisplayGroup>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private ITransportClient transportClient;
         private TransportServices transportServices;
 
-        public TransportMessageDisplayGroupCollectionDisplayGroupsRepository(ITransportClient transportClient, TransportServices transportServices, PrivaLor logger = null) : base()
+        public TransportMessageDisplayGroupCollectionDisplayGroupsRepository(ITransportClient transportClient, TransportServices transportServices, ICalvoraLogger logger = null) : base()
         {
             _logger = logger;
             this.transportClient = transportClient;
@@ -312,11 +312,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class TransportMessageDisplayGroupCollectionByDataProviderRepository : BaseRepositoryRelated<DataProviderConfiguration, List<DataProviderConfigurationTransportMessageDisplayGroupCollection>, DataProviderConfigurationTransportMessageDisplayGroupCollection>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private ITransportClient transportClient;
         private TransportServices transportServices;
 
-        public TransportMessageDisplayGroupCollectionByDataProviderRepository(ITransportClient transportClient, TransportServices transportServices, PrivaLor logger = null) : base()
+        public TransportMessageDisplayGroupCollectionByDataProviderRepository(ITransportClient transportClient, TransportServices transportServices, ICalvoraLogger logger = null) : base()
         {
             _logger = logger;
             this.transportClient = transportClient;
@@ -342,11 +342,11 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class TransportMessageCollectionsByDataProviderRepository : BaseRepositoryRelated<DataProviderConfiguration, List<DataProviderConfigurationTransportMessageCollection>, DataProviderConfigurationTransportMessageCollection>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private ITransportClient transportClient;
         private TransportServices transportServices;
         
-        public TransportMessageCollectionsByDataProviderRepository(ITransportClient transportClient, TransportServices transportServices, PrivaLor logger = null) : base()
+        public TransportMessageCollectionsByDataProviderRepository(ITransportClient transportClient, TransportServices transportServices, ICalvoraLogger logger = null) : base()
         {
             _logger = logger;
             this.transportClient = transportClient;

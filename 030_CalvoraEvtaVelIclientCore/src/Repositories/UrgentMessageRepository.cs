@@ -21,7 +21,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private UrgentMessageServices _urgentMessageServices;
 
         public UrgentMessageRepository(IUrgentMessageClient urgentMessageClient,
-            UrgentMessageServices urgentMessageServices, PrivaLor logger = null) : base(logger)
+            UrgentMessageServices urgentMessageServices, ICalvoraLogger logger = null) : base(logger)
         {
             this._urgentMessageClient = urgentMessageClient;
             this._urgentMessageServices = urgentMessageServices;
@@ -98,12 +98,12 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class UrgentMessagesRepository : BaseRepositoryRelated<DisplayDefinition, List<UrgentMessageConfig>, UrgentMessageConfig>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IUrgentMessageClient _urgentMessageClient;
         private UrgentMessageServices _urgentMessageServices;
 
         public UrgentMessagesRepository(IUrgentMessageClient urgentMessageClient,
-            UrgentMessageServices urgentMessageServices, PrivaLor logger = null) : base()
+            UrgentMessageServices urgentMessageServices, ICalvoraLogger logger = null) : base()
         {
             this._logger = logger;
             this._urgentMessageClient = urgentMessageClient;
@@ -149,12 +149,12 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
     /// </summary>
     public class UrgentMessageFieldsRepository : BaseRepositoryRelated<UrgentMessageConfig, List<UrgentMessageField>, UrgentMessageField>
     {
-        private PrivaLor _logger;
+        private ICalvoraLogger _logger;
         private IUrgentMessageClient _urgentMessageClient;
         private UrgentMessageServices _urgentMessageServices;
 
         public UrgentMessageFieldsRepository(IUrgentMessageClient urgentMessageClient,
-            UrgentMessageServices urgentMessageServices, PrivaLor logger = null) : base()
+            UrgentMessageServices urgentMessageServices, ICalvoraLogger logger = null) : base()
         {
             this._logger = logger;
             this._urgentMessageClient = urgentMessageClient;

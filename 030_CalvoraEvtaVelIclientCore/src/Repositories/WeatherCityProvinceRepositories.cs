@@ -17,7 +17,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IWeatherClient _weatherClient;
         private WeatherServices _weatherServices;
 
-        public WeatherCityRepository(IWeatherClient weatherClient, WeatherServices weatherServices, PrivaLor logger = null) : base(logger)
+        public WeatherCityRepository(IWeatherClient weatherClient, WeatherServices weatherServices, ICalvoraLogger logger = null) : base(logger)
         {
             this._weatherClient = weatherClient;
             this._weatherServices = weatherServices;
@@ -54,7 +54,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Repositories
         private IWeatherClient _weatherClient;
         private WeatherServices _weatherServices;
 
-        public WeatherProvinceRepository(IWeatherClient weatherClient, WeatherServices weatherServices, PrivaLor logger = null) : base(logger)
+        public WeatherProvinceRepository(IWeatherClient weatherClient, WeatherServices weatherServices, ICalvoraLogger logger = null) : base(logger)
         {
             this._weatherClient = weatherClient;
             this._weatherServices = weatherServices;

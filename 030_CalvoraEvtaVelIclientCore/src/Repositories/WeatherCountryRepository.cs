@@ -16,7 +16,7 @@ public class WeatherCountryRepository : BaseIClientRepository<WeatherCountry>
     private IWeatherClient             _weatherClient;
     private WeatherServices            _weatherServices;
 
-    public WeatherCountryRepository(IWeatherClient weatherClient, WeatherServices weatherServices, PrivaLor logger = null)
+    public WeatherCountryRepository(IWeatherClient weatherClient, WeatherServices weatherServices, ICalvoraLogger logger = null)
         : base(logger)
     {
         _weatherClient = weatherClient;

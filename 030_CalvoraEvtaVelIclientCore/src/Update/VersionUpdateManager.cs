@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Update
     {
         private readonly IVersionUpdater versionUpdater;
         private readonly IInternalCommunicationClient communicationClient;
-        private readonly PrivaLor logger;
+        private readonly ICalvoraLogger logger;
         private readonly TimeProvider timeProvider;
         /// <summary>
         /// Keeps schedule refreshes and validations from running at the same time.
@@ -43,7 +43,7 @@ namespace Calvora.EvtaVel.Iclient.Core.Update
         private bool started = false;
         private bool disposedValue;
 
-        public VersionUpdateManager(IVersionUpdater versionUpdater, IInternalCommunicationClient communicationClient, TimeProvider timeProvider, PrivaLor logger = null)
+        public VersionUpdateManager(IVersionUpdater versionUpdater, IInternalCommunicationClient communicationClient, TimeProvider timeProvider, ICalvoraLogger logger = null)
         {
             this.versionUpdater = versionUpdater;
             this.communicationClient = communicationClient;

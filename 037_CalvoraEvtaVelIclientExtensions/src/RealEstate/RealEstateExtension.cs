@@ -86,9 +86,9 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
         /// <summary>
         /// Migration runs first so the group lookup and any later save find the schema in place.
         /// </summary>
-        public async Task StartAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup = false) {
+        public async Task StartAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup = false) {
             await _localDatabaseInstance.MigrateAsync();
-            await DownloadInitialDataAsync(player, priviZa, isFirstStartup);
+            await DownloadInitialDataAsync(player, calvoraLogger, isFirstStartup);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
         /// downloaded and associated locally. A failed remote lookup is logged and startup
         /// continues without a group.
         /// </summary>
-        private async Task DownloadInitialDataAsync(PlayerDefinition player, PrivaLor priviZa, bool isFirstStartup) {
+        private async Task DownloadInitialDataAsync(PlayerDefinition player, ICalvoraLogger calvoraLogger, bool isFirstStartup) {
             try {
                 bool isNew = false;
                 using (var scope = SessionProvider.StartSession()) {
@@ -110,7 +110,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
                             Group = await realEstateClient.GetGroupForPlayerAsync(player.Id);
                             isNew = true;
                         } catch (Exception ex) {
-                            priviZa?.Log(LogLevel.Error, ex, "Failed to validate remote real esate group for player {PlayerId}, starting anyway", player.Id);
+                            calvoraLogger?.Log(LogLevel.Error, ex, "Failed to validate remote real esate group for player {PlayerId}, starting anyway", player.Id);
                         }
                     }
                     // Without a group, GroupId and PlayerId keep their previous values (-1 on
@@ -124,14 +124,14 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
                 // UpdateDataAsync logs its own failures and does not throw, so the association is
                 // saved even when the download fails.
                 if (Group != null && isNew) {
-                    await UpdateDataAsync(priviZa);
+                    await UpdateDataAsync(calvoraLogger);
                     using (var scope = SessionProvider.StartSession()) {
                         var realEstateServices = (RealEstateServices)scope.GetService(typeof(RealEstateServices));
                         await realEstateServices.AssociatePlayerWithGroupAsync(player.Id, Group.Id);
                     }
                 }
             } catch (CalvoraApiException ex) {
-                priviZa?.LogCode(LogCode.RealEstate_FetchGroupConfigError, ex);
+                calvoraLogger?.LogCode(LogCode.RealEstate_FetchGroupConfigError, ex);
             }
         }
 
@@ -140,10 +140,10 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
         /// loads related entities, fetches pictures and saves everything locally. Group must
         /// already be set. Any exception is logged as a save failure and not rethrown.
         /// </summary>
-        internal static async Task UpdateDataAsync(PrivaLor priviZa) {
+        internal static async Task UpdateDataAsync(ICalvoraLogger calvoraLogger) {
             try {
                 using (var scope = SessionProvider.StartSession()) {
-                    priviZa?.LogCode(LogCode.RealEstate_Start_UpdateData, typeof(Group), Group.Id, ("Name", Group.Name));
+                    calvoraLogger?.LogCode(LogCode.RealEstate_Start_UpdateData, typeof(Group), Group.Id, ("Name", Group.Name));
                     var realEstateClient = scope.GetService(typeof(IRealEstateClient)) as IRealEstateClient;
                     RealEstateGroupData data = await realEstateClient!.GetGroupDataByGroupesIdAsync(Group.Id);
 
@@ -187,13 +187,13 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
 
                     // Pictures are fetched before saving, so a member PicturePath cleared for a
                     // failed photo is what gets stored.
-                    await (scope.GetService(typeof(RealEstateFilesManager)) as RealEstateFilesManager).ValidateDataAsync(data, priviZa);
+                    await (scope.GetService(typeof(RealEstateFilesManager)) as RealEstateFilesManager).ValidateDataAsync(data, calvoraLogger);
 
                     await ((IRepository<RealEstateGroupData>)scope.GetService(typeof(IRepository<RealEstateGroupData>))).PersistAsync(data, null, true);
-                    priviZa?.LogCode(LogCode.RealEstate_End_UpdateData, typeof(Group), Group.Id, ("Name", Group.Name));
+                    calvoraLogger?.LogCode(LogCode.RealEstate_End_UpdateData, typeof(Group), Group.Id, ("Name", Group.Name));
                 }
             } catch (Exception ex) {
-                priviZa?.LogCode(LogCode.RealEstate_UpdateDataError, typeof(Group), Group.Id, ex, ("Reason", "UnknownError"));
+                calvoraLogger?.LogCode(LogCode.RealEstate_UpdateDataError, typeof(Group), Group.Id, ex, ("Reason", "UnknownError"));
             }
         }
     }

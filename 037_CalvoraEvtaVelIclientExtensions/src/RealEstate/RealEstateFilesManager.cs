@@ -49,18 +49,18 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
         /// list. Members and their listings go first, then the remaining listings with their up to
         /// four agents.
         /// </summary>
-        public async Task ValidateDataAsync(RealEstateGroupData data, PrivaLor priviZa) {
+        public async Task ValidateDataAsync(RealEstateGroupData data, ICalvoraLogger calvoraLogger) {
             List<string> memberCodes = new List<string>();
             List<string> listingCodes = new List<string>();
 
             foreach (Member member in data.Members) {
                 if (memberCodes.IndexOf(member.Code) == -1) {
                     memberCodes.Add(member.Code);
-                    await ValidateMemberAsync(member, priviZa);
+                    await ValidateMemberAsync(member, calvoraLogger);
                     foreach (Listing l in member.Inscriptions) {
                         if (listingCodes.IndexOf(l.NoInscription) == -1) {
                             listingCodes.Add(l.NoInscription);
-                            await ValidateListingAsync(l, priviZa);
+                            await ValidateListingAsync(l, calvoraLogger);
                         }
                     }
                 }
@@ -68,40 +68,40 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
             foreach (Listing listing in data.Listings) {
                 if (listingCodes.IndexOf(listing.NoInscription) == -1) {
                     listingCodes.Add(listing.NoInscription);
-                    await ValidateListingAsync(listing, priviZa);
+                    await ValidateListingAsync(listing, calvoraLogger);
                     if (listing.Agent1 != null && memberCodes.IndexOf(listing.Agent1.Code) == -1) {
                         memberCodes.Add(listing.Agent1.Code);
-                        await ValidateMemberAsync(listing.Agent1, priviZa);
+                        await ValidateMemberAsync(listing.Agent1, calvoraLogger);
                     }
                     if (listing.Agent2 != null && memberCodes.IndexOf(listing.Agent2.Code) == -1) {
                         memberCodes.Add(listing.Agent2.Code);
-                        await ValidateMemberAsync(listing.Agent2, priviZa);
+                        await ValidateMemberAsync(listing.Agent2, calvoraLogger);
                     }
                     if (listing.Agent3 != null && memberCodes.IndexOf(listing.Agent3.Code) == -1) {
                         memberCodes.Add(listing.Agent3.Code);
-                        await ValidateMemberAsync(listing.Agent3, priviZa);
+                        await ValidateMemberAsync(listing.Agent3, calvoraLogger);
                     }
                     if (listing.Agent4 != null && memberCodes.IndexOf(listing.Agent4.Code) == -1) {
                         memberCodes.Add(listing.Agent4.Code);
-                        await ValidateMemberAsync(listing.Agent4, priviZa);
+                        await ValidateMemberAsync(listing.Agent4, calvoraLogger);
                     }
                 }
             }
         }
 
-        protected async Task ValidateListingAsync(Listing listing, PrivaLor priviZa) {
+        protected async Task ValidateListingAsync(Listing listing, ICalvoraLogger calvoraLogger) {
             foreach (Picture picture in listing.Pictures) {
                 // Listing photos go under "sia/", the folder the group data repository builds
                 // local links for.
-                await ValidateImage(picture.Url, "sia/" + picture.PicturePath, picture.LastModified, priviZa);
+                await ValidateImage(picture.Url, "sia/" + picture.PicturePath, picture.LastModified, calvoraLogger);
             }
         }
-        protected async Task ValidateMemberAsync(Member member, PrivaLor priviZa) {
+        protected async Task ValidateMemberAsync(Member member, ICalvoraLogger calvoraLogger) {
             if (string.IsNullOrEmpty(member.PhotoURL))
                 return;
             // A member whose photo cannot be fetched or stored gets no picture path, so no local
             // link is built for it.
-            if (!(await ValidateImage(member.PhotoURL, "members/" + member.PicturePath, member.LastModified, priviZa)))
+            if (!(await ValidateImage(member.PhotoURL, "members/" + member.PicturePath, member.LastModified, calvoraLogger)))
                 member.PicturePath = null;
         }
 
@@ -110,17 +110,17 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
         /// invalid and makes the conversion throw ArgumentException. Retrying one hour later moves
         /// it past the gap, e.g. 02:30 becomes 03:30.
         /// </summary>
-        protected async Task<bool> ValidateImage(string url, string path, DateTime modificationDate, PrivaLor priviZa) {
+        protected async Task<bool> ValidateImage(string url, string path, DateTime modificationDate, ICalvoraLogger calvoraLogger) {
             try {
                 return await ValidateImage(url, path, new DateTimeOffset(TimeZoneInfo.ConvertTimeToUtc(modificationDate, TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time")), TimeSpan.Zero),
-                    priviZa);
+                    calvoraLogger);
             } catch (ArgumentException) {
                 return await ValidateImage(url, path, new DateTimeOffset(TimeZoneInfo.ConvertTimeToUtc(modificationDate.AddHours(1), TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time")), TimeSpan.Zero),
-                    priviZa);
+                    calvoraLogger);
             }
         }
 
-        protected async Task<bool> ValidateImage(string url, string path, DateTimeOffset modificationDate, PrivaLor priviZa) {
+        protected async Task<bool> ValidateImage(string url, string path, DateTimeOffset modificationDate, ICalvoraLogger calvoraLogger) {
             var result = false;
             if (string.IsNullOrEmpty(url))
                 return result;
@@ -154,7 +154,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate {
                     file.SetModificationDate(modificationDate);
             } catch (Exception ex) {
                 // Failures are logged and reported as false, never thrown.
-                priviZa?.LogCode(LogCode.RealEstate_FailedDownloadImage, ex, ("Url", url));
+                calvoraLogger?.LogCode(LogCode.RealEstate_FailedDownloadImage, ex, ("Url", url));
             }
             return result;
         }

@@ -12,12 +12,12 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
     /// </summary>
     public abstract class BaseRealEstateRelatedRepository<Base, RelatedList, Related>(IRealEstateClient realEstateClient,
                                                                                       RealEstateServices realEstateServices,
-                                                                                      PrivaLor? logger = null)
+                                                                                      ICalvoraLogger? logger = null)
         : BaseRepositoryRelated<Base, RelatedList, Related>
         where Related : IBaseEntity
     {
         protected IRealEstateClient _realEstateClient = realEstateClient;
         protected RealEstateServices _realEstateServices = realEstateServices;
-        protected PrivaLor? _logger = logger;
+        protected ICalvoraLogger? _logger = logger;
     }
 }

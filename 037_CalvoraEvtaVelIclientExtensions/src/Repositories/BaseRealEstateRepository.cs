@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
         protected MembersServices? _membersServices;
         protected ListingsServices? _listingsServices;
 
-        protected PrivaLor? _logger;
+        protected ICalvoraLogger? _logger;
 
         protected abstract Task<SaveResult> _PersistAsync(IBaseEntity resource, IEnumerable<IBaseEntity>? resourcesToDelete = null);
         protected abstract Task<IBaseEntity?> _FetchAsync(object identifier, CancellationToken cancellationToken);
@@ -52,7 +52,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
                                         IListingsClient? listingsClient = null,
                                         MembersServices? membersServices = null,
                                         IMembersClient? membersClient = null,
-                                        PrivaLor? logger = null)
+                                        ICalvoraLogger? logger = null)
         {
             _realEstateClient = realEstateClient;
             _listingsClient = listingsClient;

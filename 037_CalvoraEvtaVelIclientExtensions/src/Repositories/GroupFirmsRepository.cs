@@ -14,7 +14,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
     /// </summary>
     public class GroupFirmsRepository(IRealEstateClient realEstateClient,
                                        RealEstateServices realEstateServices,
-                                       PrivaLor? logger = null)
+                                       ICalvoraLogger? logger = null)
         : BaseRealEstateRelatedRepository<Group, List<Firm>, Firm>(realEstateClient, realEstateServices, logger)
     {
         public override async Task<IEnumerable<IBaseEntity>> FetchAsync(object identifier, CancellationToken cancellationToken)

@@ -13,7 +13,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
     /// </summary>
     public class GroupMembersRepository(IRealEstateClient realEstateClient,
                                         RealEstateServices realEstateServices,
-                                        PrivaLor? logger = null)
+                                        ICalvoraLogger? logger = null)
         : BaseRealEstateRelatedRepository<Group, List<Member>, Member>(realEstateClient, realEstateServices, logger)
     {
         public override async Task<IEnumerable<IBaseEntity>> FetchAsync(object identifier, CancellationToken cancellationToken)

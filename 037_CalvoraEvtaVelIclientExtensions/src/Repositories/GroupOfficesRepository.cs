@@ -13,7 +13,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
     /// </summary>
     public class GroupOfficesRepository(IRealEstateClient realEstateClient,
                                           RealEstateServices realEstateServices,
-                                          PrivaLor? logger = null)
+                                          ICalvoraLogger? logger = null)
         : BaseRealEstateRelatedRepository<Group, List<Office>, Office>(realEstateClient, realEstateServices, logger)
     {
         public override async Task<IEnumerable<IBaseEntity>> FetchAsync(object identifier, CancellationToken cancellationToken)

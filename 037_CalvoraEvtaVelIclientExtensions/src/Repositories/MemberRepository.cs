@@ -14,7 +14,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
     /// </summary>
     public class MemberRepository(MembersServices? membersServices,
                                        IMembersClient? membersClient,
-                                       PrivaLor? logger = null)
+                                       ICalvoraLogger? logger = null)
         : BaseRealEstateRepository<Member>(membersServices: membersServices, membersClient: membersClient, logger: logger)
     {
         protected override async Task<IBaseEntity?> _FetchAsync(object identifier, CancellationToken cancellationToken)

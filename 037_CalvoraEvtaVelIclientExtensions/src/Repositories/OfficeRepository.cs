@@ -12,7 +12,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
     /// </summary>
     public class OfficeRepository(RealEstateServices realEstateServices,
                                        IRealEstateClient realEstateClient,
-                                       PrivaLor? logger = null)
+                                       ICalvoraLogger? logger = null)
         : BaseRealEstateRepository<Office>(realEstateServices: realEstateServices, realEstateClient: realEstateClient, logger: logger)
     {
         protected override async Task<IBaseEntity?> _FetchAsync(object identifier, CancellationToken cancellationToken)

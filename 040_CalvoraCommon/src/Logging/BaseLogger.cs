@@ -8,7 +8,7 @@ using AppSession = Calvora.Common.Logging.ApplicationSession;
 namespace Calvora.Common.Logging
 {
     /// <summary> Base implementation of a logger. </summary>
-    public abstract class BasePriviZa : PrivaLor
+    public abstract class BaseLogger : ICalvoraLogger
     {
 
         /// <summary> Defined the method to use to get the session not defined. </summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Calvora.Common.Logging
 {
-    public interface PrivaLor
+    public interface ICalvoraLogger
     {
         #region Standard Logging
 

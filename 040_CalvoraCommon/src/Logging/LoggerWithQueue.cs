@@ -8,7 +8,7 @@ using System.Linq;
 namespace Calvora.Common.Logging
 {
     /// <summary> Logger adding the logs to a queue. </summary>
-    public abstract class PriviZaWithQueue : BasePriviZa, IDisposable
+    public abstract class LoggerWithQueue : BaseLogger, IDisposable
     {
 
         /// <summary> The Microsoft logger for this logger. </summary>
@@ -40,7 +40,7 @@ namespace Calvora.Common.Logging
 
         /// <summary> Create a logger saving the logs to a queue to be sent with a delay. </summary>
         /// <param name="logger"> The logger to use for this application. </param>
-        public PriviZaWithQueue(ILogger logger)
+        public LoggerWithQueue(ILogger logger)
         {
             this.logger = logger;
             // The sending loop starts with the object and runs until Dispose cancels it.

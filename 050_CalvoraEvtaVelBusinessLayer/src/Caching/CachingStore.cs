@@ -39,12 +39,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
         /// </summary>
         public int MaxBytesPerElementInMemory { get; } = DEFAULT_MAX_BYTES_PER_ELEMENT_IN_MEMORY;
         private readonly IFileStoreManager fileStoreManager;
-        private readonly PrivaLor logger;
+        private readonly ICalvoraLogger logger;
 
         /// <summary>
         /// The logger may be null; every log call is null-conditional.
         /// </summary>
-        public CachingStore(IFileStoreManager fileStoreManager, PrivaLor logger = null)
+        public CachingStore(IFileStoreManager fileStoreManager, ICalvoraLogger logger = null)
         {
             this.fileStoreManager = fileStoreManager;
             this.logger = logger;

@@ -38,7 +38,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
         /// <param name="key"></param>
         /// <param name="cachingDestination"></param>
         /// <returns>Attention! method may return a stream even if absent from cache</returns>
-        public static async Task<StreamWithStatus> GetFileStreamAsync(string url, ICachingStore cachingStore, HttpClient httpClient, PrivaLor logger = null, TimeSpan? checkEvery = null, TimeSpan? timeout = null, List<KeyValuePair<string, string>> headerParams = null, string key = null, CachingDestination cachingDestination = CachingDestination.Disk)
+        public static async Task<StreamWithStatus> GetFileStreamAsync(string url, ICachingStore cachingStore, HttpClient httpClient, ICalvoraLogger logger = null, TimeSpan? checkEvery = null, TimeSpan? timeout = null, List<KeyValuePair<string, string>> headerParams = null, string key = null, CachingDestination cachingDestination = CachingDestination.Disk)
         {
             //compute key
             if (key == null) key = CalculateKey(url);
@@ -81,7 +81,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
         /// <param name="key"></param>
         /// <param name="cachingDestination"></param>
         /// <returns></returns>
-        public static async Task<StreamWithStatus> GetFileStreamDailyUpdateAsync(string url, TimeSpan timeOfDay, ICachingStore cachingStore, HttpClient httpClient, PrivaLor logger = null, TimeSpan? timeout = null, List<KeyValuePair<string, string>> headerParams = null, string key = null, CachingDestination cachingDestination = CachingDestination.Disk)
+        public static async Task<StreamWithStatus> GetFileStreamDailyUpdateAsync(string url, TimeSpan timeOfDay, ICachingStore cachingStore, HttpClient httpClient, ICalvoraLogger logger = null, TimeSpan? timeout = null, List<KeyValuePair<string, string>> headerParams = null, string key = null, CachingDestination cachingDestination = CachingDestination.Disk)
         {
             //compute key
             if (key == null) key = CalculateKey(url);
@@ -153,7 +153,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
             return cachingStoreUtilsStatus?.LastValidation;
         }
 
-        private static async Task<StreamWithStatus> DownloadStreamAsync(string key, string url, ICachingStore cachingStore, HttpClient httpClient, CachingDestination cachingDestination = CachingDestination.Disk, PrivaLor logger = null, TimeSpan? timeout = null, List<KeyValuePair<string, string>> headerParams = null, CachingStoreUtilsStatus oldCacheStatus = null)
+        private static async Task<StreamWithStatus> DownloadStreamAsync(string key, string url, ICachingStore cachingStore, HttpClient httpClient, CachingDestination cachingDestination = CachingDestination.Disk, ICalvoraLogger logger = null, TimeSpan? timeout = null, List<KeyValuePair<string, string>> headerParams = null, CachingStoreUtilsStatus oldCacheStatus = null)
         {
             CachingStoreUtilsStatus cacheStatus;
             HttpResponseMessage response = null;
@@ -262,7 +262,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
 
         private static async Task<HttpResponseMessage> DownloadFileIfNewer(string url,
             HttpClient httpClient,
-            PrivaLor logger = null,
+            ICalvoraLogger logger = null,
             TimeSpan? timeout = null,
             DateTimeOffset? local = null,
             string version = null,

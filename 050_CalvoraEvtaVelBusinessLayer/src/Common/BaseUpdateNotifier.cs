@@ -21,9 +21,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Common
         protected readonly DAL.Entities.IxraNix context;
         protected readonly IRepositoryProvider repositoryProvider;
         protected readonly IUpdateSignalNotifierService updateSignalNotifierService;
-        private readonly PrivaLor logger;
+        private readonly ICalvoraLogger logger;
         public BaseUpdateNotifier(DAL.Entities.IxraNix context, IRepositoryProvider repositoryProvider,
-            PrivaLor logger = null, IUpdateSignalNotifierService updateSignalNotifierService = null)
+            ICalvoraLogger logger = null, IUpdateSignalNotifierService updateSignalNotifierService = null)
         {
             this.context = context;
             this.repositoryProvider = repositoryProvider;

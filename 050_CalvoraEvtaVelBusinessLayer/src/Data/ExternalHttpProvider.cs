@@ -13,9 +13,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Data
         private const int MAX_RETRY = 2;
 
         private HttpClient HttpClient;
-        private readonly PrivaLor logger;
+        private readonly ICalvoraLogger logger;
 
-        public ExternalHttpProvider(HttpClient httpClient, PrivaLor logger = null)
+        public ExternalHttpProvider(HttpClient httpClient, ICalvoraLogger logger = null)
         {
             HttpClient = httpClient;
             this.logger = logger;

@@ -55,7 +55,7 @@ namespace Calvora.EvtaVel.BusinessLayer.DataProviders
         /// All dependencies except the logger default to null. Of these, only updateTracker is
         /// checked before use.
         /// </summary>
-        public FacebookDataProvider(PrivaLor logger, ExternalDataUpdateTracker? updateTracker = null, IScheduler? scheduler = null, ICachingStore? cachingStore = null, HttpClient? httpClient = null, IOptions<FacebookSettings>? facebookSettings = null)
+        public FacebookDataProvider(ICalvoraLogger logger, ExternalDataUpdateTracker? updateTracker = null, IScheduler? scheduler = null, ICachingStore? cachingStore = null, HttpClient? httpClient = null, IOptions<FacebookSettings>? facebookSettings = null)
             : base(logger, scheduler)
         {
             this.logger = logger;

@@ -9,7 +9,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Display
         /// <summary>
         /// Every dependency is passed per call.
         /// </summary>
-        IScreenInstance Start(Calvora.EvtaVel.Display.DisplayDefinition display, Calvora.EvtaVel.Iplayer.IDefinitionProvider definitionProvider, Calvora.ServerFileStore.IFileStoreManager fileStoreManager, Calvora.Common.Logging.PrivaLor priviZa, HttpClient httpClient, bool sendProofOfPlay);
+        IScreenInstance Start(Calvora.EvtaVel.Display.DisplayDefinition display, Calvora.EvtaVel.Iplayer.IDefinitionProvider definitionProvider, Calvora.ServerFileStore.IFileStoreManager fileStoreManager, Calvora.Common.Logging.ICalvoraLogger calvoraLogger, HttpClient httpClient, bool sendProofOfPlay);
         IScreenInstance Get(long displayId);
         IEnumerable<IScreenInstance> Displays { get; }
         bool AllowHEVC { get; set; }

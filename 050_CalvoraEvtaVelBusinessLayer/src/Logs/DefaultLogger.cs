@@ -5,11 +5,11 @@ using Microsoft.Extensions.Logging;
 
 namespace Calvora.EvtaVel.BusinessLayer.Logs
 {
-    public class DefaultPriviZa : PriviZaWithQueue
+    public class DefaultLogger : LoggerWithQueue
     {
         private readonly LogsServices logsServices;
 
-        public DefaultPriviZa(ILogger logger, LogsServices logsServices) : base(logger)
+        public DefaultLogger(ILogger logger, LogsServices logsServices) : base(logger)
         {
             this.logsServices = logsServices;
         }

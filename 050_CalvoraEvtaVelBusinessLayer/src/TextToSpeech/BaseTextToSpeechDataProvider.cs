@@ -16,7 +16,7 @@ public abstract class BaseTextToSpeechDataProvider<DataType> : BaseDataProvider,
     public abstract Task<List<TextToSpeechVoice>> GetVoicesListAsync(IServiceProvider serviceProvider);
     public abstract List<TextToSpeechFormat> GetAvailableFormats(IServiceProvider serviceProvider);
 
-    public BaseTextToSpeechDataProvider(PrivaLor logger, IScheduler? scheduler = null) : base(logger, scheduler) {
+    public BaseTextToSpeechDataProvider(ICalvoraLogger logger, IScheduler? scheduler = null) : base(logger, scheduler) {
         this.logger = logger;
     }
 

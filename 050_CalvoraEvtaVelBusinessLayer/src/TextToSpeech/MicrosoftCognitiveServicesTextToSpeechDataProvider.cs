@@ -59,7 +59,7 @@ public class MicrosoftCognitiveServicesTextToSpeechDataProvider : BaseTextToSpee
 
     private readonly HttpClient httpClient;
 
-    public MicrosoftCognitiveServicesTextToSpeechDataProvider(PrivaLor logger, HttpClient httpClient, IScheduler? scheduler = null) : base(logger, scheduler) {
+    public MicrosoftCognitiveServicesTextToSpeechDataProvider(ICalvoraLogger logger, HttpClient httpClient, IScheduler? scheduler = null) : base(logger, scheduler) {
         this.httpClient = httpClient;
     }
 

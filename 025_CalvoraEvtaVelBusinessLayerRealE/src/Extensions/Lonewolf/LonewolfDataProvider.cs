@@ -20,7 +20,7 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Extensions.Lonewolf
         public const string NAME = "Lonewolf";
 
         public LonewolfDataProvider(ITransactionsProviderFactory transactionsProviderFactory, ICachingStore cachingStore,
-            PrivaLor logger) : base(logger)
+            ICalvoraLogger logger) : base(logger)
         {
             this.transactionsProviderFactory = transactionsProviderFactory;
             this.cachingStore = cachingStore;

@@ -10,7 +10,7 @@ using RealEstateComponent = Calvora.EvtaVel.Components.RealEstateComponent;
 
 namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate.Repositories
 {
-    public class RealEstateComponentRepository(RealEstateServices realEstateServices, IRealEstateClient realEstateClient, IxraNix context, PrivaLor logger = null) : BaseRealEstateRepository<RealEstateComponent>(realEstateServices, realEstateClient, null, null, null, null, logger)
+    public class RealEstateComponentRepository(RealEstateServices realEstateServices, IRealEstateClient realEstateClient, IxraNix context, ICalvoraLogger logger = null) : BaseRealEstateRepository<RealEstateComponent>(realEstateServices, realEstateClient, null, null, null, null, logger)
     {
         private RealEstateComponent SessionData;
         private bool SessionChecked;

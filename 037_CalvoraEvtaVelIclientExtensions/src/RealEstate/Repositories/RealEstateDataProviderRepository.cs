@@ -13,7 +13,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate.Repositories
     /// </summary>
     public class RealEstateDataProviderRepository : BaseRealEstateRepository<DataProvider>
     {
-        public RealEstateDataProviderRepository(RealEstateServices realEstateServices, IRealEstateClient realEstateClient, PrivaLor logger = null) : base(realEstateServices, realEstateClient, null, null, null, null, logger)
+        public RealEstateDataProviderRepository(RealEstateServices realEstateServices, IRealEstateClient realEstateClient, ICalvoraLogger logger = null) : base(realEstateServices, realEstateClient, null, null, null, null, logger)
         {
         }
         protected override async Task<IBaseEntity> _FetchAsync(object identifier, CancellationToken cancellationToken)

@@ -18,7 +18,7 @@ namespace Calvora.EvtaVel.Iclient.Extensions.RealEstate.Repositories {
     /// </summary>
     public class RealEstateGroupDataRepository : BaseRealEstateRepository<RealEstateGroupData>, IDisposable {
         static RealEstateGroupData SessionData;
-        public RealEstateGroupDataRepository(RealEstateServices realEstateServices, IRealEstateClient realEstateClient, PrivaLor logger = null) : base(realEstateServices, realEstateClient, null, null, null, null, logger) { }
+        public RealEstateGroupDataRepository(RealEstateServices realEstateServices, IRealEstateClient realEstateClient, ICalvoraLogger logger = null) : base(realEstateServices, realEstateClient, null, null, null, null, logger) { }
 
         protected override async Task<IBaseEntity> _FetchAsync(object identifier, System.Threading.CancellationToken cancellationToken) {
             var data = await _realEstateClient.GetGroupDataByGroupesIdAsync(Convert.ToInt32(identifier), cancellationToken);

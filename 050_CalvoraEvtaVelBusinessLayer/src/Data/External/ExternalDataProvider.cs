@@ -54,7 +54,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.External
 
         public ExternalDataProvider(
             ICachingStore cachingStore,
-            PrivaLor logger,
+            ICalvoraLogger logger,
             ISessionProvider sessionProvider,
             IFileStoreManager fileStoreManager,
             ExternalDataUpdateTracker updateTracker = null,

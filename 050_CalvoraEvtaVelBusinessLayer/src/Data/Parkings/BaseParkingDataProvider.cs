@@ -28,7 +28,7 @@ public abstract class
 {
     private readonly ExternalDataUpdateTracker updateTracker;
 
-    public BaseParkingDataProvider(PrivaLor logger, ExternalDataUpdateTracker updateTracker = null,
+    public BaseParkingDataProvider(ICalvoraLogger logger, ExternalDataUpdateTracker updateTracker = null,
         IScheduler scheduler = null) : base(logger, scheduler)
     {
         this.logger = logger;

@@ -22,7 +22,7 @@ public class DefaultParkingDataProvider : BaseParkingDataProvider<ParkingClipDat
 
     private readonly ParkingsServices parkingsServices;
 
-    public DefaultParkingDataProvider(ParkingsServices parkingsServices, PrivaLor logger,
+    public DefaultParkingDataProvider(ParkingsServices parkingsServices, ICalvoraLogger logger,
         ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base(logger, updateTracker, scheduler)
     {
         this.parkingsServices = parkingsServices;

@@ -28,7 +28,7 @@ public class DefaultScheduleDataProvider : BaseScheduleDataProvider<ScheduleClip
     /// </summary>
     public override int RefreshRate => 0;
 
-    public DefaultScheduleDataProvider(ScheduleServices scheduleServices, DirectoryServices directoryServices, PrivaLor logger,
+    public DefaultScheduleDataProvider(ScheduleServices scheduleServices, DirectoryServices directoryServices, ICalvoraLogger logger,
         ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base(logger, updateTracker, scheduler)
     {
         this.scheduleServices = scheduleServices;

@@ -56,7 +56,7 @@ public class IcsScheduleDataProvider : BaseScheduleDataProvider<IcsScheduleClipD
         };
     }
 
-    public IcsScheduleDataProvider(ICachingStore cachingStore, HttpClient httpClient, PrivaLor logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base(logger, updateTracker, scheduler)
+    public IcsScheduleDataProvider(ICachingStore cachingStore, HttpClient httpClient, ICalvoraLogger logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base(logger, updateTracker, scheduler)
     {
         this.httpClient = httpClient;
         this.cachingStore = cachingStore;

@@ -29,7 +29,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Transport
             // The runtime type is checked, so a subclass implementing the interface counts too.
             return typeof(IScheduleClipDataProviderWithBaseSchedule).IsAssignableFrom(type);
         }
-        public BaseScheduleDataProvider(PrivaLor logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base( logger, scheduler)
+        public BaseScheduleDataProvider(ICalvoraLogger logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base( logger, scheduler)
         {
             this.logger = logger;
             this.updateTracker = updateTracker;

@@ -48,7 +48,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Transport
         protected abstract Task<DataType> GetScheduleData(TransportClip transportClip, IServiceProvider serviceProvider);
         public abstract Task<TransportComponentData> GetDataForComponentAsync(TransportComponent component);
 
-        public BaseTransportDataProvider(ICachingStore cachingStore, PrivaLor logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base(logger, scheduler)
+        public BaseTransportDataProvider(ICachingStore cachingStore, ICalvoraLogger logger, ExternalDataUpdateTracker updateTracker = null, IScheduler scheduler = null) : base(logger, scheduler)
         {
             this.updateTracker = updateTracker;
             this.cachingStore = cachingStore;

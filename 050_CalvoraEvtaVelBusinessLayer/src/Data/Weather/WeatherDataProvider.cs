@@ -76,7 +76,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Data.Weather
         /// <param name="weatherSettings">The weather settings.</param>
         /// <param name="scheduler">The scheduler.</param>
         /// <param name="updateTracker">The update tracker.</param>
-        public WeatherDataProvider(ICachingStore cachingStore, PrivaLor? logger, IFilenameProvider filenameProvider, HttpClient httpClient, IOptions<WeatherSettings> weatherSettings, Calvora.Common.Scheduler.IScheduler? scheduler = null, ExternalDataUpdateTracker? updateTracker = null) : base(logger, scheduler)
+        public WeatherDataProvider(ICachingStore cachingStore, ICalvoraLogger? logger, IFilenameProvider filenameProvider, HttpClient httpClient, IOptions<WeatherSettings> weatherSettings, Calvora.Common.Scheduler.IScheduler? scheduler = null, ExternalDataUpdateTracker? updateTracker = null) : base(logger, scheduler)
         {
             this.cachingStore = cachingStore;
             this.httpClient = httpClient;

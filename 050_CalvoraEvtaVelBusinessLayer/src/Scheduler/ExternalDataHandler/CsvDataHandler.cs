@@ -32,7 +32,7 @@ internal class CsvDataHandler : ExternalDataHandler
     public CsvDataHandler(IServiceProvider scope,
         IEnumerable<UriMatcher> uriMatchers,
         IEnumerable<DataProcessor> dataProcessors,
-        PrivaLor logger = null) : base(scope, logger)
+        ICalvoraLogger logger = null) : base(scope, logger)
     {
         this.uriMatchers = uriMatchers;
         this.dataProcessors = dataProcessors;

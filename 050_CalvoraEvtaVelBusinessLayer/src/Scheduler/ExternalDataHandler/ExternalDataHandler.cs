@@ -25,7 +25,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
         public const string FOLDER_RELATED_FILES = "related_files";
 
         private IFileStoreContainer _container;
-        protected PrivaLor logger;
+        protected ICalvoraLogger logger;
         protected IServiceProvider scope;
         public abstract bool ProcessFile { get; }
         public List<string> RelatedFiles { get { return relatedFiles; } }
@@ -41,7 +41,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
         /// </summary>
         private static readonly RoundRobinLock roundRobinLock = new RoundRobinLock(10);
 
-        public ExternalDataHandler(IServiceProvider scope, PrivaLor logger = null)
+        public ExternalDataHandler(IServiceProvider scope, ICalvoraLogger logger = null)
         {
             this.scope = scope;
             this.logger = logger;
@@ -57,7 +57,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
         /// Throws instead of returning null when no provider matches the scheme, so callers always
         /// get a usable result.
         /// </summary>
-        public static UniqueFileName GetUniqueFileName(PrivaLor logger, IServiceProvider scope, Uri uri, string requestHeaders, ExternalDataTypes? externalDataType = null)
+        public static UniqueFileName GetUniqueFileName(ICalvoraLogger logger, IServiceProvider scope, Uri uri, string requestHeaders, ExternalDataTypes? externalDataType = null)
         {
             BaseExternalProvider provider = GetProvider(logger, scope, uri, requestHeaders, externalDataType);
             if (provider == null)
@@ -77,7 +77,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
         /// and returns null. Request headers and the data type are applied only to the http(s)
         /// provider.
         /// </summary>
-        public static BaseExternalProvider GetProvider(PrivaLor logger, IServiceProvider scope, Uri uri, string requestHeaders, ExternalDataTypes? externalDataType = null)
+        public static BaseExternalProvider GetProvider(ICalvoraLogger logger, IServiceProvider scope, Uri uri, string requestHeaders, ExternalDataTypes? externalDataType = null)
         {
             BaseExternalProvider provider = null;
             switch (uri.Scheme)

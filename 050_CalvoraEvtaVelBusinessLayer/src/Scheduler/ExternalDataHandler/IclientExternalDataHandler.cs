@@ -19,7 +19,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
     {
         private ExternalDataUpdateTracker updateTracker;
         private readonly List<ExternalDataSettings> externalDataSettings = new List<ExternalDataSettings>();
-        public IclientExternalDataHandler(IServiceProvider scope, ExternalDataUpdateTracker updateTracker = null, PrivaLor logger = null) : base(scope, logger)
+        public IclientExternalDataHandler(IServiceProvider scope, ExternalDataUpdateTracker updateTracker = null, ICalvoraLogger logger = null) : base(scope, logger)
         {
             this.updateTracker = updateTracker;
         }
@@ -56,7 +56,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
             return await ProcessDataAsync(externalFileInfo, inputStream, externalFileInfo.Provider, await GetContainer().ConfigureAwait(false), logger).ConfigureAwait(false);
         }
 
-        private async Task<DataHandlerReturn> ProcessDataAsync(ExternalFileInfo externalFileInfo, Stream stream, BaseExternalProvider provider, IFileStoreContainer container, PrivaLor logger = null)
+        private async Task<DataHandlerReturn> ProcessDataAsync(ExternalFileInfo externalFileInfo, Stream stream, BaseExternalProvider provider, IFileStoreContainer container, ICalvoraLogger logger = null)
         {
             DataHandlerReturn ret = new DataHandlerReturn();
             ret.OutputStream = stream;

@@ -27,7 +27,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                 return false;
             }
         }
-        public JsonDataHandler(IServiceProvider scope, IEnumerable<UriMatcher> uriMatchers, IEnumerable<DataProcessor> dataProcessors, PrivaLor logger = null) 
+        public JsonDataHandler(IServiceProvider scope, IEnumerable<UriMatcher> uriMatchers, IEnumerable<DataProcessor> dataProcessors, ICalvoraLogger logger = null) 
             : base(scope, logger)
         {
             this.uriMatchers = uriMatchers;

@@ -24,7 +24,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                 return false;
             }
         }
-        public XmlDataHandler(IServiceProvider scope, IEnumerable<UriMatcher> uriMatchers, IEnumerable<DataProcessor> dataProcessors, PrivaLor logger = null) : base(scope, logger)
+        public XmlDataHandler(IServiceProvider scope, IEnumerable<UriMatcher> uriMatchers, IEnumerable<DataProcessor> dataProcessors, ICalvoraLogger logger = null) : base(scope, logger)
         {
             this.uriMatchers = uriMatchers;
             this.dataProcessors = dataProcessors;

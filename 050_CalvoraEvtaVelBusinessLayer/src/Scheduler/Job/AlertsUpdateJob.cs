@@ -16,7 +16,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
     [DisallowConcurrentExecution]
     public class AlertsUpdateJob : BaseJob
     {
-        public AlertsUpdateJob(ISessionProvider sessionProvider, PrivaLor logger = null) : base(sessionProvider, logger)
+        public AlertsUpdateJob(ISessionProvider sessionProvider, ICalvoraLogger logger = null) : base(sessionProvider, logger)
         {
         }
 

@@ -10,9 +10,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
     public abstract class BaseJob : IJob
     {
         protected ISessionProvider sessionProvider;
-        protected PrivaLor logger;
+        protected ICalvoraLogger logger;
 
-        public BaseJob(ISessionProvider sessionProvider, PrivaLor logger = null)
+        public BaseJob(ISessionProvider sessionProvider, ICalvoraLogger logger = null)
         {
             this.sessionProvider = sessionProvider;
             this.logger = logger;

@@ -25,7 +25,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
     public class CleanUselessFilesJob : BaseJob
     {
 
-        public CleanUselessFilesJob(ISessionProvider sessionProvider, PrivaLor? logger = null) : base(sessionProvider, logger) { }
+        public CleanUselessFilesJob(ISessionProvider sessionProvider, ICalvoraLogger? logger = null) : base(sessionProvider, logger) { }
 
         public static MasterSlavesLock Lock = new MasterSlavesLock();
 
@@ -61,7 +61,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
             }
         }
 
-        private async Task CleanExpiredMessages(PrivaLor logger, ISession scope)
+        private async Task CleanExpiredMessages(ICalvoraLogger logger, ISession scope)
         {
             var context = scope.GetService<IxraNix>();
             var crawler = scope.GetService<EntitiesCrawler>();
@@ -115,7 +115,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
             logger.Log(LogLevel.Information, "Deleted {0} message collections", deletedCount);
         }
 
-        private async Task CleanExpiredClips(PrivaLor logger, ISession scope)
+        private async Task CleanExpiredClips(ICalvoraLogger logger, ISession scope)
         {
             var context = scope.GetService<IxraNix>();
             var repositoryProvider = scope.GetService<IRepositoryProvider>();
@@ -202,7 +202,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
             }
         }
 
-        private async Task CleanExpiredDisplayTemplateLinks(PrivaLor logger, ISession scope)
+        private async Task CleanExpiredDisplayTemplateLinks(ICalvoraLogger logger, ISession scope)
         {
             var limit = DateTimeOffset.UtcNow.AddDays(-7);
             var context = scope.GetService<IxraNix>();
@@ -231,7 +231,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
             await context.SaveChangesAsync().ConfigureAwait(false);
         }
 
-        private async Task CleanUnusedTemplates(PrivaLor logger, ISession scope)
+        private async Task CleanUnusedTemplates(ICalvoraLogger logger, ISession scope)
         {
             var context = scope.GetService<IxraNix>();
             var repositoryProvider = scope.GetService<IRepositoryProvider>();
@@ -259,7 +259,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
             logger.Log(LogLevel.Information, "Deleted {0} orphaned templates", count);
         }
 
-        private async Task CleanUnusedDirectories(PrivaLor logger, ISession scope)
+        private async Task CleanUnusedDirectories(ICalvoraLogger logger, ISession scope)
         {
             var context = scope.GetService<IxraNix>();
             var repositoryProvider = scope.GetService<IRepositoryProvider>();
@@ -287,7 +287,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
             logger.Log(LogLevel.Information, "Deleted {0} directories", count);
         }
 
-        private async Task CleanUselessDbFiles(PrivaLor? logger, ISession scope)
+        private async Task CleanUselessDbFiles(ICalvoraLogger? logger, ISession scope)
         {
             try
             {
@@ -312,7 +312,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
             }
         }
 
-        private async Task CleanUselessDbFileGroups(PrivaLor? logger, ISession scope)
+        private async Task CleanUselessDbFileGroups(ICalvoraLogger? logger, ISession scope)
         {
             try
             {
@@ -335,7 +335,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job
             }
         }
 
-        private async Task DeleteUnusedFiles(PrivaLor? logger, ISession scope)
+        private async Task DeleteUnusedFiles(ICalvoraLogger? logger, ISession scope)
         {
             try
             {

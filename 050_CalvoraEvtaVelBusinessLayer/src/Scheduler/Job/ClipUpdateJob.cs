@@ -23,7 +23,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job;
 public class ClipUpdateJob : BaseJob
 {
     protected long ClipId { get; set; }
-    public ClipUpdateJob(ISessionProvider sessionProvider, PrivaLor logger = null) : base(sessionProvider, logger)
+    public ClipUpdateJob(ISessionProvider sessionProvider, ICalvoraLogger logger = null) : base(sessionProvider, logger)
     {
     }
     /// <summary>

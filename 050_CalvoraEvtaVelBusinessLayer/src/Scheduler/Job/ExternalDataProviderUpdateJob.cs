@@ -16,7 +16,7 @@ public class ExternalDataProviderUpdateJob : BaseJob
 
     private ExternalUpdateInfo ExternalUpdateInfo { get; set; }
 
-    public ExternalDataProviderUpdateJob(ISessionProvider sessionProvider, PrivaLor logger = null) : base(sessionProvider, logger)
+    public ExternalDataProviderUpdateJob(ISessionProvider sessionProvider, ICalvoraLogger logger = null) : base(sessionProvider, logger)
     {
     }
 

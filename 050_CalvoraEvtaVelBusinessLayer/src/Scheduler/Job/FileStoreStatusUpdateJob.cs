@@ -11,7 +11,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.Job;
 [DisallowConcurrentExecution]
 public class FileStoreStatusUpdateJob : BaseJob
 {
-    public FileStoreStatusUpdateJob(ISessionProvider sessionProvider, PrivaLor logger = null) : base(sessionProvider, logger)
+    public FileStoreStatusUpdateJob(ISessionProvider sessionProvider, ICalvoraLogger logger = null) : base(sessionProvider, logger)
     {
     }
     protected override async Task _Execute(IJobExecutionContext context, ISession scope)

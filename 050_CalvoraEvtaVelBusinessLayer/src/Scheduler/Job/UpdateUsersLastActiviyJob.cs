@@ -20,7 +20,7 @@ public class UpdateUsersLastActiviyJob : BaseJob
     /// duplicates harmless.
     /// </summary>
     public static readonly ConcurrentQueue<long> Queue = new();
-    public UpdateUsersLastActiviyJob(ISessionProvider sessionProvider, PrivaLor logger = null) : base(sessionProvider, logger)
+    public UpdateUsersLastActiviyJob(ISessionProvider sessionProvider, ICalvoraLogger logger = null) : base(sessionProvider, logger)
     {
     }
 
