@@ -261,7 +261,7 @@ namespace Program.Tests.Player
         {
             // As dist/dist.proj publishes it into out/: the libraries go to libs/, which the updater replaces whole.
             var folder = player.Folder + "-published";
-            var project = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "028_CalvoraEvtaVelIclient", "iclient.csproj");
+            var project = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "Calvora.EvtaVel.Iclient", "iclient.csproj");
             using (var publish = Process.Start("dotnet", new[] { "publish", project, "-c", "Release", "--no-build", "-o", folder }))
             {
                 publish.WaitForExit();
