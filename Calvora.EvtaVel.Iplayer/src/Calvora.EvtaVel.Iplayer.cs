@@ -123,31 +123,31 @@ namespace Calvora.EvtaVel.Iplayer
                 // The lookup uses the identifier inside the data first and falls back to the
                 // uniqueIdentifier argument, so both must agree for a data-less call to find the
                 // same entry.
-                var exists = GetDatasourceByUniqueIdentifier(key, data?.UniqueIdentifier ?? uniqueIdentifier);
+                var existing = GetDatasourceByUniqueIdentifier(key, data?.UniqueIdentifier ?? uniqueIdentifier);
 
-                if (exists != null)
+                if (existing != null)
                 {
                     // Data is replaced when the incoming copy is newer or carries a different
                     // DataIdentifier. A null incoming data never replaces stored data; only the
                     // status can change then.
-                    if (exists.Data == null || (data != null && (exists.Data.LastUpdate < data.LastUpdate || exists.Data.DataIdentifier != data.DataIdentifier)))
+                    if (existing.Data == null || (data != null && (existing.Data.LastUpdate < data.LastUpdate || existing.Data.DataIdentifier != data.DataIdentifier)))
                     {
-                        exists.Data = data;
-                        exists.Status = status;
-                        exists.EntitiesInUse = data?.GetEntitiesInUse() ?? new Dictionary<string, ICollection<object>>();
+                        existing.Data = data;
+                        existing.Status = status;
+                        existing.EntitiesInUse = data?.GetEntitiesInUse() ?? new Dictionary<string, ICollection<object>>();
 
                         if (TrackingChanges)
                         {
-                            AddToChanges(exists);
+                            AddToChanges(existing);
                         }
                     }
-                    else if (exists.Status != status)
+                    else if (existing.Status != status)
                     {
-                        exists.Status = status;
+                        existing.Status = status;
 
                         if (TrackingChanges)
                         {
-                            AddToChanges(exists);
+                            AddToChanges(existing);
                         }
                     }
 
@@ -155,22 +155,22 @@ namespace Calvora.EvtaVel.Iplayer
                     // is recorded. URL and FileId are neither compared nor updated here; they are
                     // set only when the entry is created.
                     if (
-                        exists.RefreshRate == refreshRate &&
-                        exists.RefreshOnDateChange == refreshOnDateChange &&
-                        exists.RequestTimeout == requestTimeout &&
-                        exists.DataProviderId == dataProvider?.Id &&
-                        exists.DataProviderGuid == dataProviderGuid &&
-                        exists.DataProcessor == dataProcessor &&
-                        exists.DataProcessorParameters == dataProcessorParameters &&
-                        exists.ExternalDataType == externalDataType &&
-                        exists.RequestHeaders == requestHeaders &&
-                        exists.ExcelSheetName == excelSheetName &&
-                        exists.ExcelRangeName == excelRangeName &&
-                        exists.ExcelRangePoint1 == excelRangePoint1 &&
-                        exists.ExcelRangePoint2 == excelRangePoint2 &&
-                        exists.ExcelTransposeData == excelTransposeData &&
-                        exists.CsvDelimiter == csvDelimiter &&
-                        exists.CsvHasHeaders == csvHasHeaders
+                        existing.RefreshRate == refreshRate &&
+                        existing.RefreshOnDateChange == refreshOnDateChange &&
+                        existing.RequestTimeout == requestTimeout &&
+                        existing.DataProviderId == dataProvider?.Id &&
+                        existing.DataProviderGuid == dataProviderGuid &&
+                        existing.DataProcessor == dataProcessor &&
+                        existing.DataProcessorParameters == dataProcessorParameters &&
+                        existing.ExternalDataType == externalDataType &&
+                        existing.RequestHeaders == requestHeaders &&
+                        existing.ExcelSheetName == excelSheetName &&
+                        existing.ExcelRangeName == excelRangeName &&
+                        existing.ExcelRangePoint1 == excelRangePoint1 &&
+                        existing.ExcelRangePoint2 == excelRangePoint2 &&
+                        existing.ExcelTransposeData == excelTransposeData &&
+                        existing.CsvDelimiter == csvDelimiter &&
+                        existing.CsvHasHeaders == csvHasHeaders
                     )
                     {
                         // The provider is still checked on the early-return path, so a newer
@@ -183,28 +183,28 @@ namespace Calvora.EvtaVel.Iplayer
                         return;
                     }
 
-                    exists.RefreshRate = refreshRate;
-                    exists.RefreshOnDateChange = refreshOnDateChange;
-                    exists.RequestTimeout = requestTimeout;
-                    exists.DataProviderId = dataProvider?.Id;
-                    exists.DataProviderGuid = dataProviderGuid;
-                    exists.DataProcessor = dataProcessor;
-                    exists.DataProcessorParameters = dataProcessorParameters;
-                    exists.ExternalDataType = externalDataType;
-                    exists.RequestHeaders = requestHeaders;
+                    existing.RefreshRate = refreshRate;
+                    existing.RefreshOnDateChange = refreshOnDateChange;
+                    existing.RequestTimeout = requestTimeout;
+                    existing.DataProviderId = dataProvider?.Id;
+                    existing.DataProviderGuid = dataProviderGuid;
+                    existing.DataProcessor = dataProcessor;
+                    existing.DataProcessorParameters = dataProcessorParameters;
+                    existing.ExternalDataType = externalDataType;
+                    existing.RequestHeaders = requestHeaders;
 
-                    exists.ExcelSheetName = excelSheetName;
-                    exists.ExcelRangeName = excelRangeName;
-                    exists.ExcelRangePoint1 = excelRangePoint1;
-                    exists.ExcelRangePoint2 = excelRangePoint2;
-                    exists.ExcelTransposeData = excelTransposeData;
+                    existing.ExcelSheetName = excelSheetName;
+                    existing.ExcelRangeName = excelRangeName;
+                    existing.ExcelRangePoint1 = excelRangePoint1;
+                    existing.ExcelRangePoint2 = excelRangePoint2;
+                    existing.ExcelTransposeData = excelTransposeData;
 
-                    exists.CsvDelimiter = csvDelimiter;
-                    exists.CsvHasHeaders = csvHasHeaders;
+                    existing.CsvDelimiter = csvDelimiter;
+                    existing.CsvHasHeaders = csvHasHeaders;
 
                     if (TrackingChanges)
                     {
-                        AddToChanges(exists);
+                        AddToChanges(existing);
                     }
                 }
                 else
@@ -255,15 +255,15 @@ namespace Calvora.EvtaVel.Iplayer
 
         private void ValidateDataProvider(DataProviderConfiguration dataProvider)
         {
-            var exists = DataProviders.FirstOrDefault(d => d.Id == dataProvider.Id && d.Guid == dataProvider.Guid);
+            var existing = DataProviders.FirstOrDefault(d => d.Id == dataProvider.Id && d.Guid == dataProvider.Guid);
 
             // A provider is identified by both Id and Guid. A stored copy is replaced only by a
             // strictly newer LastUpdate; an equal timestamp keeps the existing one.
-            if (exists == null || exists.LastUpdate < dataProvider.LastUpdate)
+            if (existing == null || existing.LastUpdate < dataProvider.LastUpdate)
             {
-                if (exists != null)
+                if (existing != null)
                 {
-                    DataProviders.Remove(exists);
+                    DataProviders.Remove(existing);
                 }
 
                 DataProviders.Add(dataProvider);
@@ -281,16 +281,16 @@ namespace Calvora.EvtaVel.Iplayer
             {
                 // There is at most one live entry per key. An existing one gets the new URLs and
                 // is always recorded as changed, even if the URLs are equal.
-                var exists = GetLiveDatasourceByKey(key).FirstOrDefault();
+                var existing = GetLiveDatasourceByKey(key).FirstOrDefault();
 
-                if (exists != null)
+                if (existing != null)
                 {
-                    exists.GetUrl = dataSource.GetUrl;
-                    exists.SaveUrl = dataSource.SaveUrl;
+                    existing.GetUrl = dataSource.GetUrl;
+                    existing.SaveUrl = dataSource.SaveUrl;
 
                     if (TrackingChanges)
                     {
-                        AddToChanges(exists);
+                        AddToChanges(existing);
                     }
                 }
                 else
@@ -343,25 +343,25 @@ namespace Calvora.EvtaVel.Iplayer
             {
                 // There is one component per key. Unlike Add, a differing UniqueIdentifier also
                 // replaces the data, so a new identifier under the same key reuses the entry.
-                var exists = GetComponentDatasourceByKey(key).FirstOrDefault();
+                var existing = GetComponentDatasourceByKey(key).FirstOrDefault();
 
-                if (exists != null)
+                if (existing != null)
                 {
                     // data is dereferenced without a null check, so callers must pass non-null
                     // data.
                     if (
-                        exists.Data == null ||
-                        exists.Data.LastUpdate < data.LastUpdate ||
-                        exists.Data.UniqueIdentifier != data.UniqueIdentifier ||
-                        exists.Data.DataIdentifier != data.DataIdentifier
+                        existing.Data == null ||
+                        existing.Data.LastUpdate < data.LastUpdate ||
+                        existing.Data.UniqueIdentifier != data.UniqueIdentifier ||
+                        existing.Data.DataIdentifier != data.DataIdentifier
                     )
                     {
-                        exists.Data = data;
-                        exists.EntitiesInUse = data?.GetEntitiesInUse() ?? new Dictionary<string, ICollection<object>>();
+                        existing.Data = data;
+                        existing.EntitiesInUse = data?.GetEntitiesInUse() ?? new Dictionary<string, ICollection<object>>();
 
                         if (TrackingChanges)
                         {
-                            AddToChanges(exists);
+                            AddToChanges(existing);
                         }
                     }
                 }
