@@ -105,6 +105,20 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Template_editor_may_add_a_font_file_and_not_change_a_stored_one()
+        {
+            await fixture.SeedAsync(new FontFile { Id = 1, FileHash = "A1", FileType = "truetype" });
+            using var scope = fixture.Container.CreateScope();
+            var sp = scope.ServiceProvider;
+            var identity = new UserIdentity(1, BusinessLayerFixture.Mapper, new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(UserIdentity.ClaimType, "Templates.EditTemplate") })));
+            Task Check(long id, Operations operation) => EvvavioBaseServices.CheckAccessToEntityAsync(new Calvora.Common.Fonts.FontFile { Id = id, FileHash = "B2", FileType = "opentype" }, operation,
+                sp.GetRequiredService<IxraNix>(), sp.GetRequiredService<IAuthorizationService>(), identity, sp.GetRequiredService<IRepositoryProvider>());
+
+            await Check(0, Operations.Create);
+            await Assert.ThrowsAsync<AuthorizationException>(() => Check(1, Operations.Update));
+        }
+
+        [Fact]
         public async Task Weekly_recurrence_becomes_a_cron_trigger_on_its_days_at_the_start_time()
         {
             var quartz = await new StdSchedulerFactory().GetScheduler();

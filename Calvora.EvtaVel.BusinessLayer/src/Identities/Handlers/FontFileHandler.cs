@@ -21,9 +21,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Identities.Handlers
         {
             return Task.FromResult(true);
         }
+        // A font file has no owner: every group storing the same content shares its row, so no
+        // identity may change or delete it through this check.
         protected override Task<bool> ValidateUpdateAsync()
         {
-            return Task.FromResult(true);
+            return Task.FromResult(false);
         }
         protected override Task<ParentDefinition> GetDataBaseParentDefinition()
         {
