@@ -18,6 +18,8 @@ using Calvora.EvtaVel.Iplayer.ModelDefinition;
 using Calvora.EvtaVel.Playlist;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Products.Player;
+using Calvora.ServerFileStore;
+using Calvora.ServerFileStore.FileSystem;
 using Calvora.EvtaVel.Template;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -183,6 +185,38 @@ namespace Program.Tests.BusinessLayer
             Assert.Contains(savedVideo.FileGroup.Versions, v => v.Name == FFmpegVideoConverter.HD_VERSION_NAME);
             Assert.True(File.Exists(Path.Combine(conversions, FFmpegVideoConverter.HD_VERSION_NAME)));
             Assert.NotNull(await files.GetFileContent(savedVideo.Id));
+        }
+
+        /// <summary>A file as the web form hands it on.</summary>
+        private sealed class Upload(string fileName, byte[] body) : Calvora.EvtaVel.BusinessLayer.Common.IFormFile
+        {
+            public string ContentType => "image/svg+xml";
+            public string ContentDisposition => null;
+            public long Length => body.Length;
+            public string Name => "file";
+            public string FileName => fileName;
+            public Stream OpenReadStream() => new MemoryStream(body);
+            public void CopyTo(Stream target) => target.Write(body);
+            public Task CopyToAsync(Stream target, System.Threading.CancellationToken cancellationToken = default) => target.WriteAsync(body, cancellationToken).AsTask();
+        }
+
+        [Fact]
+        public async Task Template_icon_uploaded_as_svg_with_a_capital_extension_is_stored_sanitised()
+        {
+            await fixture.SeedAsync(new DalEntities.Template { Id = 5, Name = "Lobby", Guid = Guid.NewGuid() });
+            var store = fixture.Container.GetRequiredService<IFileStoreManager>();
+            var folder = Directory.CreateDirectory(Path.Combine(fixture.Dir, "icons")).FullName;
+            store.AddContainer(new FileSystemContainer(FileStoreBaseContainersName.TemplateIcons, folder, store));
+            using var scope = fixture.Container.CreateScope();
+            var templates = scope.ServiceProvider.GetRequiredService<TemplatesServices>();
+            // A nested svg element is one the sanitising drops.
+            var svg = "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"40\" height=\"40\"><rect width=\"40\" height=\"40\" fill=\"red\"/><svg width=\"10\" height=\"10\"/></svg>"u8.ToArray();
+
+            await templates.UploadTemplateIconAsync(5, new Upload("Logo.SVG", svg));
+
+            var stored = await new StreamReader(await templates.GetTemplateIconContentAsync("5.SVG", 1)).ReadToEndAsync();
+            Assert.Contains("<rect", stored);
+            Assert.DoesNotContain("width=\"10\"", stored);
         }
     }
 }

@@ -355,9 +355,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Templates
 		{
 			var fileName = $"{templateId}{System.IO.Path.GetExtension(remoteFile.FileName)}";
 			using var fileStream = remoteFile.OpenReadStream();
-			// Only a lowercase ".svg" extension goes through sanitising; the sanitised document is
+			// An ".svg" extension, in any case, goes through sanitising; the sanitised document is
 			// written to a memory stream and rewound before it is handed on.
-			if(System.IO.Path.GetExtension(remoteFile.FileName) == ".svg")
+			if(string.Equals(System.IO.Path.GetExtension(remoteFile.FileName), ".svg", StringComparison.OrdinalIgnoreCase))
 			{
 				using (System.IO.MemoryStream fileMemoryStream = new System.IO.MemoryStream())
 				{
