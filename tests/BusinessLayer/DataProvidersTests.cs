@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Calvora.EvtaVel.BusinessLayer.Caching;
 using Calvora.EvtaVel.BusinessLayer.Data.External;
 using Calvora.EvtaVel.BusinessLayer.Data.Schedule;
 using Calvora.EvtaVel.BusinessLayer.Data.Weather;
@@ -201,6 +202,25 @@ namespace Program.Tests.BusinessLayer
             var entries = data.Scheduling.Entries.Cast<DirectoryScheduleEntry>().ToList();
             Assert.Equal(new[] { DateTime.Today.AddHours(10), DateTime.Today.AddDays(1).AddHours(10) }, entries.Select(e => e.Start));
             Assert.All(entries, e => Assert.Equal(("Standup", "Room 2", ScheduleOccurrenceStatusType.Unavailable), (e.Title, e.Resource.NameEn, e.Status.Single().Status)));
+        }
+
+        [Fact]
+        public async Task Cached_file_read_into_memory_keeps_its_disk_copy_date_and_version()
+        {
+            using var scope = fixture.Container.CreateScope();
+            var cache = (CachingStore)scope.ServiceProvider.GetRequiredService<ICachingStore>();
+            var modified = new DateTimeOffset(2024, 3, 1, 8, 0, 0, TimeSpan.Zero);
+            foreach (var asStream in new[] { true, false })
+            {
+                var key = "feed-" + Guid.NewGuid();
+                await cache.PutAsync(key, new System.IO.MemoryStream(Encoding.UTF8.GetBytes("[\"a\",\"b\"]")), new CachingOptions(CachingDestination.Disk, modified, "\"v1\""));
+
+                if (asStream) using (var stream = await cache.GetStreamAsync(key, CachingDestination.MemoryAndDisk)) Assert.Equal("[\"a\",\"b\"]", new System.IO.StreamReader(stream).ReadToEnd());
+                else Assert.Equal(new[] { "a", "b" }, await cache.GetObjectAsync<string[]>(key, CachingDestination.MemoryAndDisk));
+
+                Assert.Equal(((DateTimeOffset?)modified, "\"v1\""), await cache.GetLastModificationDateAndVersionAsync(key));
+                Assert.True(await (await cache.GetFileStoreContainerAsync()).FileExistsAsync(Calvora.Common.Utils.IoUtils.MakeValidFileName(key, ".bin")));
+            }
         }
     }
 }

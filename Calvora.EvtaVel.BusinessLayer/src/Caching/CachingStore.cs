@@ -111,8 +111,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                     using (Stream s = await file.GetStreamAsync().ConfigureAwait(false))
                     {
                         // streamSize defaults to 0 here, so only the check made while copying can
-                        // keep an oversized file out of memory.
-                        await PutAsync(key, s, new CachingOptions(CachingDestination.Memory)).ConfigureAwait(false);
+                        // keep an oversized file out of memory. The file, its date and its version
+                        // are kept.
+                        await PutAsync(key, s, new CachingOptions(CachingDestination.MemoryAndDisk, file.ModificationDate, await file.GetVersionAsync().ConfigureAwait(false))).ConfigureAwait(false);
 
                         // Absent after the put when the file exceeded the memory limit; the data
                         // is then read from disk.
@@ -520,7 +521,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
 
                     // A null result is not stored, because PutAsync ignores null elements; the
                     // disk read below then runs again.
-                    await PutAsync(key, cacheResult, new CachingOptions(CachingDestination.Memory)).ConfigureAwait(false);
+                    await PutAsync(key, cacheResult, new CachingOptions(CachingDestination.MemoryAndDisk, file.ModificationDate, await file.GetVersionAsync().ConfigureAwait(false))).ConfigureAwait(false);
 
                     if (inMemoryCache.TryGetValue(key, out memoryCachingData))
                     {
