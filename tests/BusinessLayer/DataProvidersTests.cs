@@ -222,5 +222,23 @@ namespace Program.Tests.BusinessLayer
                 Assert.True(await (await cache.GetFileStoreContainerAsync()).FileExistsAsync(Calvora.Common.Utils.IoUtils.MakeValidFileName(key, ".bin")));
             }
         }
+
+        [Fact]
+        public async Task Download_over_the_memory_limit_cached_for_memory_goes_to_disk()
+        {
+            using var scope = fixture.Container.CreateScope();
+            var cache = (CachingStore)scope.ServiceProvider.GetRequiredService<ICachingStore>();
+            var size = cache.MaxBytesPerElementInMemory + 1L;
+            var zipped = new System.IO.MemoryStream();
+            using (var zip = new System.IO.Compression.GZipStream(zipped, System.IO.Compression.CompressionMode.Compress, true)) zip.Write(new byte[size]);
+            zipped.Position = 0;
+            var key = "feed-" + Guid.NewGuid();
+
+            // As a download's body arrives: a stream that cannot seek, of the size its header gave.
+            await cache.PutAsync(key, new System.IO.Compression.GZipStream(zipped, System.IO.Compression.CompressionMode.Decompress), new CachingOptions(CachingDestination.Memory), size);
+
+            using var stored = await cache.GetStreamAsync(key);
+            Assert.Equal(size, stored.Length);
+        }
     }
 }

@@ -197,9 +197,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                     }
                     else
                     {
-                        // Rejected on the caller's streamSize before anything is read. Logging
-                        // Length here needs a seekable stream.
-                        logger?.LogCode(LogCode.CachingStore_MaxMemorySizeError, ("Key", key), ("StreamLength", stream.Length.ToString()), ("MaxBytesPerElementInMemory", MaxBytesPerElementInMemory.ToString()));
+                        // Rejected on the caller's streamSize before anything is read, so that
+                        // size is logged.
+                        logger?.LogCode(LogCode.CachingStore_MaxMemorySizeError, ("Key", key), ("StreamLength", streamSize.ToString()), ("MaxBytesPerElementInMemory", MaxBytesPerElementInMemory.ToString()));
                         maxMemorySizeReached = true;
                     }
                 }
