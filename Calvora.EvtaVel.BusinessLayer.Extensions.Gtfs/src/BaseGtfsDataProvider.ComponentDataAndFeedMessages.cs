@@ -276,7 +276,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
 				if (!string.IsNullOrEmpty(cacheKey) && (shouldPersistData || reuseGtfsRTData))
 				{
-					_feedMessageCache.AddOrUpdate(cacheKey, (data, timeProvider.GetUtcNow(), data.Header.Timestamp), (_, cached) => cached with { timeCreated = timeProvider.GetUtcNow(), size = data.Header.Timestamp });
+					_feedMessageCache.AddOrUpdate(cacheKey, (data, timeProvider.GetUtcNow(), data.Header.Timestamp), (_, cached) => cached with { Message = data, timeCreated = timeProvider.GetUtcNow(), size = data.Header.Timestamp });
 				}
 			}
 			catch (Exception)

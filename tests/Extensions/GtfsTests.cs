@@ -176,5 +176,67 @@ namespace Program.Tests.Extensions
             Assert.Equal("T1", Assert.Single(data.Routes.SelectMany(r => r.Trips)).Id);
             Assert.Empty(log.Errors);
         }
+
+        private sealed class SetClock : TimeProvider
+        {
+            public DateTimeOffset Now;
+            public override DateTimeOffset GetUtcNow() => Now;
+        }
+
+        [Fact]
+        public async Task ReusedAlertsFeedServesTheNewestDownload()
+        {
+            var day = new DateTime(2030, 1, 15);
+            var zip = Zip(new Dictionary<string, string>
+            {
+                ["agency.txt"] = "agency_id,agency_name,agency_url,agency_timezone\nA1,Transit,http://127.0.0.1/,UTC\n",
+                ["stops.txt"] = "stop_id,stop_name,stop_lat,stop_lon\nS1,Central,45.5,-73.5\nS2,Harbour,45.6,-73.6\n",
+                ["routes.txt"] = "route_id,agency_id,route_short_name,route_long_name,route_type\nR1,A1,10,Downtown,3\n",
+                ["trips.txt"] = "route_id,service_id,trip_id,trip_headsign\nR1,WK,T1,Harbour\n",
+                ["calendar.txt"] = $"service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\nWK,1,1,1,1,1,1,1,{day.AddDays(-2):yyyyMMdd},{day.AddDays(30):yyyyMMdd}\n",
+                ["stop_times.txt"] = "trip_id,arrival_time,departure_time,stop_id,stop_sequence\nT1,10:10:00,10:10:00,S1,1\nT1,10:15:00,10:15:00,S2,2\n",
+            });
+            byte[] Alerts(string title)
+            {
+                var alert = new Alert { HeaderText = new TranslatedString { Translations = { new TranslatedString.Translation { Text = title, Language = "en" } } } };
+                alert.InformedEntities.Add(new EntitySelector { RouteId = "R1" });
+                var feed = new FeedMessage { Header = new FeedHeader { Timestamp = 1 } };
+                feed.Entities.Add(new FeedEntity { Alert = alert });
+                var pb = new MemoryStream();
+                Serializer.Serialize(pb, feed);
+                return pb.ToArray();
+            }
+            var answers = new Dictionary<string, byte[]> { ["/gtfs.zip"] = zip, ["/alerts.pb"] = Alerts("First") };
+            using var server = new FeedServer(answers);
+            var log = new ExtensionsLog();
+            var cache = NewCache(log);
+            var clock = new SetClock { Now = new DateTimeOffset(day.AddHours(10), TimeSpan.Zero) };
+            async Task<string> Fetch()
+            {
+                var provider = new GtfsDataProvider(new HttpClient(), cache, log, timeProvider: clock);
+                provider.SetConfiguration(new DataProviderConfiguration
+                {
+                    Id = 9015,
+                    ConfigurationValues =
+                    {
+                        new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.GTFS_URL, Value = server.Url + "gtfs.zip" },
+                        new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.GTFS_RT_SERVICE_ALERTS_URL, Value = server.Url + "alerts.pb" },
+                        new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.REUSE_GTFS_RT_RESPONSE, Value = "1" },
+                    }
+                });
+                provider.SetOverrideCurrentTime(clock.Now);
+                var data = (GtfsTransportData)await provider.GetDataForClipAsync(new TransportClip { StopsFilters = { "S1" }, RefreshRate = 30, NextTripsCount = 5 }, null);
+                return Assert.Single(data.Messages).Content.Single().Title;
+            }
+
+            Assert.Equal("First", await Fetch());
+            // Past the 30 s refresh the feed is fetched again; the next read within it reuses that fetch.
+            answers["/alerts.pb"] = Alerts("Second");
+            clock.Now = clock.Now.AddSeconds(60);
+            Assert.Equal("Second", await Fetch());
+            clock.Now = clock.Now.AddSeconds(10);
+            Assert.Equal("Second", await Fetch());
+            Assert.Empty(log.Errors);
+        }
     }
 }
