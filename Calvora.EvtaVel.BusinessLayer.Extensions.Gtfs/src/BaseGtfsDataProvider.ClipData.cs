@@ -264,12 +264,13 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 
         var data = Activator.CreateInstance<TransportDataType>();
         // One entry is built per timetable route matching the clip across all managers. The
-        // placeholder Trip1 marks a route with no trip yet.
+        // placeholder Trip1, marked "not-found", stands for a route with no trip yet.
         data.Routes = gtfsManagers.SelectMany(m => m.GetRoutes(validRoutes.ToArray())
                         .Select(r => new RouteDataType()
                         {
                             Trip1 = new TripDataType()
                             {
+                                Id = "not-found",
                                 ArrivalDateTime = CurrentTime.Date,
                                 ArrivalDateTimeString = "Nenalezené jízdy",
                                 DepartureDateTime = CurrentTime.Date,
