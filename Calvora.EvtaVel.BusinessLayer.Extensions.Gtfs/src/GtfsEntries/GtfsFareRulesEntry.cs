@@ -3,23 +3,23 @@ using CsvHelper.Configuration.Attributes;
 namespace Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs.GtfsEntries
 {
     /// <summary>
-    /// One fare rule row; every id here is read as an integer.
+    /// One fare rule row; every id here is read as text, like the ids it refers to.
     /// </summary>
     public class GtfsFareRulesEntry
     {
         [Name("fare_id")]
-        public int FareId { get; set; }
+        public string FareId { get; set; }
 
         [Name("route_id")]
-        public int RouteId { get; set; }
+        public string RouteId { get; set; }
 
         [Name("origin_id")]
-        public int OriginId { get; set; }
+        public string OriginId { get; set; }
 
         [Name("destination_id")]
-        public int DestinationId { get; set; }
+        public string DestinationId { get; set; }
 
         [Name("contains_id")]
-        public int ContainsId { get; set; }
+        public string ContainsId { get; set; }
     }
 }
