@@ -190,6 +190,13 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public void Base_provider_of_a_clip_type_is_its_guid_and_of_a_type_none_lists_the_empty_guid()
+        {
+            Assert.Equal(new Guid("958bdc59-0ee6-413e-9ed4-34a8a2396082"), BaseDataProvider.GetBaseDataProviderForClipType(PlaylistClipType.Weather, PlaylistClipSubType.NoSubType));
+            Assert.Equal(Guid.Empty, BaseDataProvider.GetBaseDataProviderForClipType(PlaylistClipType.Media, PlaylistClipSubType.NoSubType));
+        }
+
+        [Fact]
         public async Task Ics_schedule_expands_recurring_events_within_the_clip_days()
         {
             var start = DateTime.Today.AddHours(10).ToString("yyyyMMdd'T'HHmmss");

@@ -135,11 +135,11 @@ namespace Calvora.EvtaVel.Data
 
         /// <summary>
         /// Searches base providers only; the first one whose clip types contain this exact type and
-        /// subtype pair wins.
+        /// subtype pair wins; Guid.Empty when none lists it.
         /// </summary>
         public static Guid GetBaseDataProviderForClipType(PlaylistClipType clipType, PlaylistClipSubType clipSubType)
         {
-             return GetKnownDataProviders(false, true).FirstOrDefault(d => d.GetClipTypes().Any(c => c.Key == clipType && c.Value == clipSubType)).Guid;
+             return GetKnownDataProviders(false, true).FirstOrDefault(d => d.GetClipTypes().Any(c => c.Key == clipType && c.Value == clipSubType))?.Guid ?? Guid.Empty;
         }
 
         /// <summary>
