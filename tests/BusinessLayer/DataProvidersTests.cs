@@ -197,6 +197,24 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public void Json_external_data_is_written_as_its_object_with_its_last_update_alone_within_a_data_source_and_hidden()
+        {
+            var data = new JsonDatasourceData { JsonString = "{\"rates\":[{\"room\":\"Single\",\"price\":90}],\"at\":\"2024-05-01T10:00:00+02:00\"}", LastUpdate = new DateTimeOffset(2024, 5, 1, 8, 0, 0, TimeSpan.Zero) };
+
+            var alone = Newtonsoft.Json.JsonConvert.SerializeObject(data);
+            var source = Newtonsoft.Json.Linq.JObject.Parse(Newtonsoft.Json.JsonConvert.SerializeObject(new { Data = data, Key = "feed" }));
+
+            // The feed's own text is kept, its date string too, and the data's LastUpdate is its last member.
+            Assert.StartsWith("{\"rates\":[{\"room\":\"Single\",\"price\":90}],\"at\":\"2024-05-01T10:00:00+02:00\",\"LastUpdate\":", alone);
+            Assert.Equal(data.LastUpdate, (DateTimeOffset)Newtonsoft.Json.Linq.JObject.Parse(alone)["LastUpdate"]);
+            Assert.Equal(new[] { "Data", "Key" }, source.Properties().Select(p => p.Name));
+            Assert.Equal(data.LastUpdate, (DateTimeOffset)source["Data"]["LastUpdate"]);
+            // Data a parking filter hid has its text emptied.
+            var hidden = Newtonsoft.Json.JsonConvert.SerializeObject(new { Data = new JsonDatasourceData { JsonString = "", LastUpdate = data.LastUpdate } });
+            Assert.Equal(data.LastUpdate, (DateTimeOffset)Newtonsoft.Json.Linq.JObject.Parse(hidden)["Data"]["LastUpdate"]);
+        }
+
+        [Fact]
         public async Task Ics_schedule_expands_recurring_events_within_the_clip_days()
         {
             var start = DateTime.Today.AddHours(10).ToString("yyyyMMdd'T'HHmmss");

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 namespace Calvora.EvtaVel.Data;
 
 /// <summary>
-/// Serialization writes the stored JSON text as is instead of a wrapped object.
+/// Serialization writes the stored JSON instead of a wrapped object.
 /// </summary>
 [JsonConverter(typeof(JsonStringToJsonSerializer))]
 public class JsonDatasourceData : ExternalData
@@ -51,13 +51,15 @@ public class JsonStringToJsonSerializer : JsonConverter
 	}
 
 	/// <summary>
-	/// JsonString goes out without re-encoding, followed by a LastUpdate property.
+	/// JsonString goes out with its date strings as written. An object gets LastUpdate as its last
+	/// member unless it has its own; the empty text of hidden data goes out as an object holding
+	/// LastUpdate alone.
 	/// </summary>
 	public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 	{
-		writer.WriteRawValue((value as JsonDatasourceData).JsonString);
-		writer.WritePropertyName("LastUpdate");
-		writer.WriteValue((value as JsonDatasourceData).LastUpdate);
+		var token = JsonConvert.DeserializeObject<JToken>((value as JsonDatasourceData).JsonString, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) ?? new JObject();
+		(token as JObject)?.TryAdd("LastUpdate", (value as JsonDatasourceData).LastUpdate);
+		token.WriteTo(writer);
     }
     #endregion
 }
