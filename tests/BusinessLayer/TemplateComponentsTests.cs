@@ -81,6 +81,18 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Directory_component_with_no_directory_picked_gives_data_the_player_can_add_compare_and_list()
+        {
+            var data = await new DirectoryComponent { Id = 1, TemplateComponentId = 12 }.GetDataAsync(null);
+            var filtered = (Calvora.EvtaVel.Data.Directory.DirectoryData)await new DirectoryComponent { Id = 2, TemplateComponentId = 12, FilterBasedOnSchedule = true,
+                Schedule = new Calvora.EvtaVel.Data.Schedule.DirectorySchedule { Id = 3, SubjectTypes = { Calvora.EvtaVel.Data.Directory.DirectoryElementType.Tenant } } }.GetDataAsync(null);
+
+            // As the player adds the data, compares it with the data it holds, and writes it out.
+            Assert.Equal((0, "_"), (data.GetEntitiesInUse().Count, data.DataIdentifier));
+            Assert.Null(filtered.Tenants);
+        }
+
+        [Fact]
         public async Task The_update_notifier_finds_the_stored_display_of_a_changed_template_link()
         {
             await fixture.SeedAsync(new DalEntities.GroupAccount { Id = 3, Name = "Account" }, new DalEntities.Site { Id = 2, GroupAccountId = 3, Name = "Site" },

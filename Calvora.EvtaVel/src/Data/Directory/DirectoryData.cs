@@ -42,10 +42,13 @@ namespace Calvora.EvtaVel.Data.Directory
         public override IDictionary<string, ICollection<object>> GetEntitiesInUse()
         {
             Dictionary<string, ICollection<object>> list = new Dictionary<string, ICollection<object>>();
-            AddEntityUsage(list, Directory);
-            // Directory entries are registered as output, while the directory, the schedule and
-            // its entries are not.
-            Directory.Entries.ForEach(e => AddEntityUsage(list, e, checkFiles: true));
+            if (Directory != null)
+            {
+                AddEntityUsage(list, Directory);
+                // Directory entries are registered as output, while the directory, the schedule and
+                // its entries are not.
+                Directory.Entries.ForEach(e => AddEntityUsage(list, e, checkFiles: true));
+            }
             if (Schedule != null)
             {
                 AddEntityUsage(list, Schedule);
@@ -148,7 +151,7 @@ namespace Calvora.EvtaVel.Data.Directory
             {
                 if (Schedule.SubjectTypes.Contains(directoryElementType) || Schedule.ResourceTypes.Contains(directoryElementType))
                 {
-                    entries = entries.Where(e => ScheduleEntries.Any(se => (se.Subjects.Any(sub => sub.DirectoryEntryId == e.Entry.Id)
+                    entries = entries?.Where(e => ScheduleEntries.Any(se => (se.Subjects.Any(sub => sub.DirectoryEntryId == e.Entry.Id)
                                                                            || se?.ResourceId == e.Entry.Id)));
                 }
             }
@@ -219,7 +222,7 @@ namespace Calvora.EvtaVel.Data.Directory
         /// Ticks are ordered by Id, so load order does not matter; any edit, addition or removal
         /// changes the string. Entries with ticks 100 and 200 and no schedule give "100,200_".
         /// </summary>
-        public override string DataIdentifier => string.Join(",", Directory?.Entries.OrderBy(e => e.Id).Select(e => e.LastUpdate.UtcTicks)) + "_" +
+        public override string DataIdentifier => string.Join(",", Directory?.Entries.OrderBy(e => e.Id).Select(e => e.LastUpdate.UtcTicks) ?? Enumerable.Empty<long>()) + "_" +
                                                  string.Join(",", ScheduleEntries.OrderBy(e => e.Id).Select(e => e.LastUpdate.UtcTicks));
 
         /// <summary>
