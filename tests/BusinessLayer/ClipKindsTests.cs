@@ -79,5 +79,13 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal(45.5m, Assert.IsType<WeatherClip>(reference.TargetClip).Latitude);
             Assert.Equal(weather.Id, Assert.IsType<WeatherClip>(playlistClip.PlaylistClipPlaylist.Clips.Single()).Id);
         }
+
+        [Fact]
+        public void Facebook_post_scheduled_for_a_present_day_second_keeps_that_second()
+        {
+            var post = Newtonsoft.Json.JsonConvert.DeserializeObject<FacebookPost>("{\"id\":\"4_7\",\"scheduled_publish_time\":1714557723}");
+
+            Assert.Equal(new DateTimeOffset(2024, 5, 1, 10, 2, 3, TimeSpan.Zero), DateTimeOffset.UnixEpoch.AddSeconds(post.scheduled_publish_time));
+        }
     }
 }

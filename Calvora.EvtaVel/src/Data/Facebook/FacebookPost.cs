@@ -208,7 +208,7 @@ namespace Calvora.EvtaVel.Data.Facebook
             set;
         }
         [JsonProperty]
-        public float scheduled_publish_time
+        public double scheduled_publish_time
         {
             get;
             set;
