@@ -271,6 +271,26 @@ namespace Program.Tests.Iwatch
         }
 
         [Fact]
+        public async Task Command_is_looked_up_while_other_commands_are_registered()
+        {
+            var dispatcher = new EventsDispatcher(NullLogger.Instance);
+            using var scheduler = new IwatchScheduler(dispatcher, NullLogger.Instance);
+            await scheduler.Run();
+            var first = new Calvora.EvtaVel.Iwatch.Commands.IWatchCommand { Id = 1, StartDate = DateTime.Now.AddYears(1) };
+            scheduler.Register(first);
+
+            // Commands fire on scheduler worker threads while polling registers others.
+            var registering = Task.Run(() =>
+            {
+                for (long id = 2; id < 3000; id++)
+                    scheduler.Register(new Calvora.EvtaVel.Iwatch.Commands.IWatchCommand { Id = id, StartDate = DateTime.Now.AddYears(1) });
+            });
+            while (!registering.IsCompleted)
+                Assert.Same(first, scheduler.GetCommandById(1));
+            await registering;
+        }
+
+        [Fact]
         public async Task Weekly_rrule_becomes_a_trigger_on_its_days_at_the_start_time_until_its_end()
         {
             var dispatcher = new EventsDispatcher(NullLogger.Instance);

@@ -142,20 +142,24 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
         public string Register(IWatchCommand command)
         {
             // Commands are keyed by object, so a re-registered command is found by Id; its old job
-            // and that job's triggers are deleted first, leaving one job per Id.
-            var oldJob = GetCommandJobByCommandId(command.Id);
-            
-            if(oldJob != null)
+            // and that job's triggers are deleted first, leaving one job per Id. The list is locked
+            // because command jobs look commands up from scheduler worker threads.
+            lock (_CommandsList)
             {
-                _Scheduler.DeleteJob(oldJob.Value.Value.Key);
-                _CommandsList.Remove(oldJob.Value.Key);
+                var oldJob = GetCommandJobByCommandId(command.Id);
+
+                if(oldJob != null)
+                {
+                    _Scheduler.DeleteJob(oldJob.Value.Value.Key);
+                    _CommandsList.Remove(oldJob.Value.Key);
+                }
+                var trigger = BuildTrigger(command.StartDate, command.Recurrence);
+                var map = new Dictionary<string, object> { { EventType, command.Type },  { EventSubType, command.SubType }, { GenericId, command.Id } };
+                var job = CreateJob(map);
+                _CommandsList.Add(command, job);
+                _Register(trigger, job);
+                return trigger.Key.ToString();
             }
-            var trigger = BuildTrigger(command.StartDate, command.Recurrence);
-            var map = new Dictionary<string, object> { { EventType, command.Type },  { EventSubType, command.SubType }, { GenericId, command.Id } };
-            var job = CreateJob(map);            
-            _CommandsList.Add(command, job);
-            _Register(trigger, job);
-            return trigger.Key.ToString();
         }
 
         public string Register(DateTime startDate, TimeSpan timeSpan, string eventType, string eventSubType, bool doLog = true)
@@ -218,9 +222,12 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
 
         public IWatchCommand GetCommandById(long id)
         {
-            var search = _CommandsList.Where(p => p.Key.Id == id);
-            if (search.Count() > 0) return search.First().Key;
-            return null;
+            lock (_CommandsList)
+            {
+                var search = _CommandsList.Where(p => p.Key.Id == id);
+                if (search.Count() > 0) return search.First().Key;
+                return null;
+            }
         }
 
         private ITrigger BuildTrigger(DateTime startDate, string recurrence)
@@ -301,10 +308,13 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
         /// </summary>
         public void RemoveCommandById(long id)
         {
-            foreach (var kvp in _CommandsList.Where(p => p.Key.Id == id).ToList())
+            lock (_CommandsList)
             {
-                _Scheduler.DeleteJob(kvp.Value.Key);                
-                _CommandsList.Remove(kvp.Key);
+                foreach (var kvp in _CommandsList.Where(p => p.Key.Id == id).ToList())
+                {
+                    _Scheduler.DeleteJob(kvp.Value.Key);
+                    _CommandsList.Remove(kvp.Key);
+                }
             }
         }
 
