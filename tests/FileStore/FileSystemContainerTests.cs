@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Calvora.ServerFileStore;
@@ -71,6 +72,23 @@ namespace Program.Tests.FileStore
             Assert.False(File.Exists(Path.Combine(_root, "report.pdf")));
             Assert.True(await container.FileExistsAsync("report.pdf"));
             Assert.Equal("report.pdf", (await container.GetFileAsync("report.pdf")).FileName);
+        }
+
+        [Fact]
+        public async Task GetFiles_ListsHashedAndDotPrefixedStoredFiles()
+        {
+            File.WriteAllText(Path.Combine(_root, ".keep"), "k");
+            var hashed = new FileSystemContainer("Hashed", Path.Combine(_root, "hashed"), _manager, fileNameEncode: true);
+            await hashed.UploadStreamAsync(new MemoryStream(Encoding.UTF8.GetBytes("x")), "report.pdf");
+
+            var plain = await (await _manager.GetContainerByName("Data")).GetFilesAsync().ToListAsync();
+            var encoded = await hashed.GetFilesAsync().ToListAsync();
+
+            Assert.Equal(".keep", Assert.Single(plain).FileName);
+            using (var reader = new StreamReader(await Assert.Single(encoded).GetStreamAsync()))
+            {
+                Assert.Equal("x", await reader.ReadToEndAsync());
+            }
         }
 
         [Fact]

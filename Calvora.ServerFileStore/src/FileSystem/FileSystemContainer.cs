@@ -104,7 +104,10 @@ namespace Calvora.ServerFileStore.FileSystem
             IFileStoreFile file = null;
             foreach (string path in paths)
             {
-                file = await GetFileAsync(path.Replace(directoryPath, "").TrimStart('/').TrimStart('\\'), true).ConfigureAwait(false);
+                // The listed name is the stored one, already hashed when encoding is on, so the file
+                // is built from it as is rather than looked up again by a plain name.
+                file = new FileSystemFile(path.Replace(directoryPath, "").TrimStart('/').TrimStart('\\'), this);
+                await file.LoadPropertiesAsync().ConfigureAwait(false);
 
 
                 yield return file;
