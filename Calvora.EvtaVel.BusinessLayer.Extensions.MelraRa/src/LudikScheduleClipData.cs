@@ -85,7 +85,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Extensions.MelraRa
                     // Drops events without a reservation. An empty status list means Confirmed
                     // only. Only the start time is tested, so an event that began before the
                     // window is left out.
-                    foreach (var ludikEvent in calendar.FacilityEvents.Where(e => e.Reservation != null
+                    foreach (var ludikEvent in (calendar.FacilityEvents ?? []).Where(e => e.Reservation != null
                                 && ((eventStatus.Count == 0 && e.FacilityEventStatus == FacilityEventStatus.Confirmed) || eventStatus.Contains(e.FacilityEventStatus))
                                 && e.StartDateTime >= start
                                 && e.StartDateTime < end))

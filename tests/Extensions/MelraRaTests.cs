@@ -69,5 +69,18 @@ namespace Program.Tests.Extensions
             var entry = (DirectoryScheduleEntry)Assert.Single(data.Scheduling.Entries);
             Assert.Equal((7L, 42L), (entry.Id, entry.ResourceId.Value));
         }
+
+        [Fact]
+        public void Calendar_without_an_event_list_leaves_the_other_rooms_entries()
+        {
+            DateTimeProvider.Now = () => new DateTime(2024, 3, 15, 8, 0, 0);
+            var swim = new FacilityEvent { Id = "7", StartDateTime = new DateTime(2024, 3, 15, 10, 0, 0), EndDateTime = new DateTime(2024, 3, 15, 11, 0, 0),
+                FacilityEventStatus = FacilityEventStatus.Confirmed, Reservation = new FacilityEventReservation { EventName = "Swim" } };
+            var calendars = new[] { new FacilityEventCalendar { FacilityId = 41 }, new FacilityEventCalendar { FacilityId = 42, FacilityEvents = new List<FacilityEvent> { swim } } };
+
+            var data = new LudikScheduleClipData(new ScheduleClip { ScheduleLengthType = ScheduleLengthType.CURRENT_DAY }, calendars, DateTimeOffset.Now, new List<FacilityEventStatus>());
+
+            Assert.Equal(42L, ((DirectoryScheduleEntry)Assert.Single(data.Scheduling.Entries)).ResourceId);
+        }
     }
 }
