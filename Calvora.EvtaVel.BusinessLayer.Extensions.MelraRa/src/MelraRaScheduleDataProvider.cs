@@ -224,7 +224,7 @@ public class MelraRaScheduleDataProvider : BaseScheduleDataProvider<LudikSchedul
             // Runs before the fetch so a configuration change discards a stale cached response.
             await ValidateCacheValidityForUrl(url).ConfigureAwait(false);
             
-            var result = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger, TimeSpan.FromMinutes(ludikRefreshRate), headerParams: headers).ConfigureAwait(false);
+            var result = await CachingStoreUtils.GetFileStreamAsync(url, cachingStore, httpClient, logger, TimeSpan.FromSeconds(ludikRefreshRate), headerParams: headers).ConfigureAwait(false);
             if (result.Status == StreamStatus.CACHED || result.Status == StreamStatus.NEW) {
                 await using (result.Stream) {
                     ludikData = StreamUtils.DeserializeJsonFromStream<LazerEntityServiceResponseOfSiteWithFacilities>(result.Stream);

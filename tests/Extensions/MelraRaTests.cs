@@ -82,5 +82,35 @@ namespace Program.Tests.Extensions
 
             Assert.Equal(42L, ((DirectoryScheduleEntry)Assert.Single(data.Scheduling.Entries)).ResourceId);
         }
+
+        [Fact]
+        public async Task Sites_are_asked_again_once_the_refresh_rate_in_seconds_has_passed()
+        {
+            using var server = new RecordingServer(new()
+            {
+                ["/token"] = "{\"access_token\":\"tok\",\"token_type\":\"bearer\",\"expires_in\":3600}",
+                ["/api/Reservations/Sites/SiteWithFacilitiesByFilter"] = "{\"ProcessStatus\":0,\"ProcessedEntityList\":[{\"Code\":\"SITE1\",\"Facilities\":[{\"Code\":\"F1\",\"Id\":\"42\"}]}]}",
+            });
+            var log = new ExtensionsLog();
+            var provider = new MelraRaScheduleDataProvider(GtfsTests.NewCache(log), new HttpClient(), log);
+            provider.SetConfiguration(new DataProviderConfiguration
+            {
+                ConfigurationValues =
+                {
+                    new DataProviderConfigurationValue { Key = "LudikApiUrl", Value = server.Url + "api/" },
+                    new DataProviderConfigurationValue { Key = "LudikTokenUrl", Value = server.Url + "token" },
+                    new DataProviderConfigurationValue { Key = "LudikTokenUsername", Value = "user" },
+                    new DataProviderConfigurationValue { Key = "LudikTokenPassword", Value = "secret" },
+                    new DataProviderConfigurationValue { Key = "LudikFiltersCodes", Value = "SITE1" },
+                    new DataProviderConfigurationValue { Key = "LudikRefreshRate", Value = "1" },
+                }
+            });
+
+            await provider.GetResources();
+            await Task.Delay(1500);
+            Assert.Single(await provider.GetResources());
+
+            Assert.Equal(2, server.Requests.Count(r => r.StartsWith("GET /api/Reservations/Sites/")));
+        }
     }
 }
