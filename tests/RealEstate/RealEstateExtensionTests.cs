@@ -294,6 +294,18 @@ namespace Program.Tests.RealEstate
             Assert.Equal(("M2", 3), (office.AgentId, office.ListingUnits));
         }
 
+        [Fact]
+        public async Task Firm_fetch_error_gives_null_and_member_save_is_skipped_under_their_codes()
+        {
+            using var server = new Program.Tests.Extensions.RecordingServer(new());
+            var log = new Program.Tests.Extensions.ExtensionsLog();
+            var firms = new Calvora.EvtaVel.Iclient.Extensions.Repositories.FirmRepository(null, new RealEstateClient(server.Url, new HttpClient()), log);
+            var members = new Calvora.EvtaVel.Iclient.Extensions.Repositories.MemberRepository(null, null, log);
+
+            Assert.Null(await firms.FetchAsync("B_F1", default));
+            Assert.Equal(SaveResultTypes.Skipped, (await members.PersistAsync(new Member { Code = "M1" })).Result);
+        }
+
         private class LazyProvider(Func<IServiceProvider> get) : IServiceProvider
         {
             public object GetService(Type serviceType) => get().GetService(serviceType);

@@ -102,11 +102,11 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
                 // gets null.
                 if (ex.StatusCode == 403)
                 {
-                    _logger?.LogCode(LogCode.Api_Unauthorized_Exception, typeof(T), (long)identifier, ex);
+                    _logger?.LogCode(LogCode.Api_Unauthorized_Exception, typeof(T), identifier as long? ?? 0, ex);
                 }
                 else
                 {
-                    _logger?.LogCode(LogCode.Api_Unexpected_Exception, typeof(T), (long)identifier, ex);
+                    _logger?.LogCode(LogCode.Api_Unexpected_Exception, typeof(T), identifier as long? ?? 0, ex);
                 }
             }
 
@@ -179,12 +179,12 @@ namespace Calvora.EvtaVel.Iclient.Extensions.Repositories
         {
             try
             {
-                _logger?.LogCode(LogCode.Iclient_SaveEntity, typeof(T), (long)resource.GetIdentifier());
+                _logger?.LogCode(LogCode.Iclient_SaveEntity, typeof(T), resource.GetIdentifier() as long? ?? 0);
                 return await _PersistAsync(resource, resourcesToDelete);
             }
             catch (Exception ex)
             {
-                _logger?.LogCode(LogCode.Iclient_SaveEntityError, typeof(T), (long)resource.GetIdentifier(), ex);
+                _logger?.LogCode(LogCode.Iclient_SaveEntityError, typeof(T), resource.GetIdentifier() as long? ?? 0, ex);
             }
 
             return null;
