@@ -72,7 +72,7 @@ public class TransportMessageItem : NorleTroEntity, INorleTroEntityWithDates
                 dbContent.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(dbContent); addedItems.Add(dbContent);
             }
             // A target whose Value was edited no longer matches, so it counts as both stored-only
-            // and incoming-only.
+            // and incoming-only; if it kept its Id, it is updated in place below.
             foreach (var dbTarget in foundEntity.TransportMessageItemTargets.Where(db => !TransportMessageItemTargets.Any(l => l.Type == db.Type && l.Value == db.Value)))
             {
                 dbTarget.EntityState = Calvora.Common.EntityState.Deleted; changes.Add(dbTarget); createdTargets.Add(dbTarget);
@@ -102,7 +102,10 @@ public class TransportMessageItem : NorleTroEntity, INorleTroEntityWithDates
             {
                 if (!foundEntity.TransportMessageItemTargets.Any(db => db.Type == messageTarget.Type && db.Value == messageTarget.Value))
                 {
-                    messageTarget.EntityState = Calvora.Common.EntityState.Added; changes.Add(messageTarget);
+                    // An edited target that kept its Id takes its stored row: the stored copy queued above
+                    // is dropped and the row updated, as both can't be tracked under one key.
+                    var storedTarget = createdTargets.FirstOrDefault(db => db.Id == messageTarget.Id);
+                    messageTarget.EntityState = storedTarget != null && changes.Remove(storedTarget) ? Calvora.Common.EntityState.Modified : Calvora.Common.EntityState.Added; changes.Add(messageTarget);
                 }
                 else if (!createdTargets.Contains(messageTarget))
                 {

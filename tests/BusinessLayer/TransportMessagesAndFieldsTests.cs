@@ -26,6 +26,7 @@ using Program.Tests.Extensions;
 using Xunit;
 using DalEntities = Calvora.DAL.Entities;
 using EntityState = Calvora.Common.EntityState;
+using TransportServices = Calvora.EvtaVel.BusinessLayer.Data.Transport.TransportServices;
 
 namespace Program.Tests.BusinessLayer
 {
@@ -125,5 +126,22 @@ namespace Program.Tests.BusinessLayer
             var sent = data.Messages.Single();
             Assert.Equal(("Detour", "R1"), (sent.Content.Single().Title, sent.AffectedRoutesList.Single().RouteId));
         }
+
+        [Fact]
+        public async Task Transport_message_saved_again_with_its_target_edited_stores_the_edited_target()
+        {
+            await fixture.SeedAsync(new DalEntities.GroupAccount { Id = 3, Name = "Account" }, new DalEntities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Providers", GroupType = "OTHER" });
+            TransportMessageItem Message(string route) => new TransportMessageItem { Id = 8, TransportMessageCollectionId = 5, Active = true,
+                Targets = { new TransportMessageItemTarget { Id = 1, TransportMessageItemId = 8, Type = TransportMessageItemTargetType.Route, Value = route } } };
+            using (var save = fixture.Container.CreateScope())
+                await Saved(save.ServiceProvider.GetRequiredService<TransportServices>().SaveMessageCollectionAsync(new TransportMessageCollection { Id = 5, DataGroupId = 4, AccountGroupId = 3, Name = "Notices", EntityState = EntityState.Added, Messages = { Message("R1") } }));
+            // As a message fetched, edited and sent back: the target keeps its Id, its route changed.
+            using (var save = fixture.Container.CreateScope())
+                await Saved(save.ServiceProvider.GetRequiredService<TransportServices>().SaveMessageAsync(Message("R2")));
+
+            using var scope = fixture.Container.CreateScope();
+            Assert.Equal("R2", Assert.Single((await scope.ServiceProvider.GetRequiredService<TransportServices>().GetMessageAsync(8)).Targets).Value);
+        }
+
     }
 }
