@@ -67,7 +67,10 @@ namespace Calvora.DAL.Entities
                     var exist = exists.TransportMessageDisplayGroupTargets.Any(db => db.Type == messageTarget.Type && db.Value == messageTarget.Value);
                     if (!exist)
                     {
-                        messageTarget.EntityState = Common.EntityState.Added;
+                        // An edited target that kept its Id takes its stored row: the stored copy queued
+                        // above is dropped and the row updated, as both can't be tracked under one key.
+                        var storedTarget = newItems.FirstOrDefault(db => db.Id == messageTarget.Id);
+                        messageTarget.EntityState = storedTarget != null && changes.Remove(storedTarget) ? Common.EntityState.Modified : Common.EntityState.Added;
                         changes.Add(messageTarget);
                     }
                     else

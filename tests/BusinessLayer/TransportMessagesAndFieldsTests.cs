@@ -143,5 +143,19 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal("R2", Assert.Single((await scope.ServiceProvider.GetRequiredService<TransportServices>().GetMessageAsync(8)).Targets).Value);
         }
 
+        [Fact]
+        public async Task Display_group_saved_again_with_its_target_edited_stores_the_edited_target()
+        {
+            await fixture.SeedAsync(new DalEntities.GroupAccount { Id = 3, Name = "Account" }, new DalEntities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Providers", GroupType = "OTHER" });
+            TransportMessageDisplayGroup Group(string stop) => new TransportMessageDisplayGroup { Id = 7, TransportMessageDisplayGroupCollectionId = 6, Name = "Central",
+                Targets = { new TransportMessageDisplayGroupTarget { Id = 1, TransportMessageDisplayGroupId = 7, Type = TransportMessageItemTargetType.Stop, Value = stop } } };
+            using (var save = fixture.Container.CreateScope())
+                await Saved(save.ServiceProvider.GetRequiredService<TransportServices>().SaveMessageDisplayGroupCollectionAsync(new TransportMessageDisplayGroupCollection { Id = 6, DataGroupId = 4, Name = "Downtown", EntityState = EntityState.Added, Groups = { Group("S1") } }));
+            using (var save = fixture.Container.CreateScope())
+                await Saved(save.ServiceProvider.GetRequiredService<TransportServices>().SaveDisplayGroupAsync(Group("S2")));
+
+            using var scope = fixture.Container.CreateScope();
+            Assert.Equal("S2", Assert.Single((await scope.ServiceProvider.GetRequiredService<TransportServices>().GetDisplayGroupAsync(7)).Targets).Value);
+        }
     }
 }
