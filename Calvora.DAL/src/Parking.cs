@@ -60,8 +60,8 @@ namespace Calvora.DAL.Entities
         /// <summary>
         /// Stored alert e-mails are matched to the incoming ones by the exact, case-sensitive Email
         /// string, never by Id. For example, stored {a, b} and incoming {b, c} give: a deleted, c
-        /// created, b detached and left unchanged. For an existing parking, only its e-mails are
-        /// queued here and the parking itself is not.
+        /// created, b detached and left unchanged. An existing parking is queued as modified, so its
+        /// own fields are updated.
         /// </summary>
         public async override Task BeforeTrackAsync(IxraNix context, List<IDataBaseEntity<IxraNix>> changes)
         {
@@ -76,6 +76,8 @@ namespace Calvora.DAL.Entities
                     changes.Add(email);
                     alreadyModified.Add(email);
                 }
+                EntityState = EntityState.Modified;
+                changes.Add(this);
                 foreach (var email in ParkingAlertEmails.ToList())
                 {
                     // True when the address is not stored yet, so the incoming row is created.

@@ -71,6 +71,26 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Parking_clip_saved_again_stores_the_edits_of_its_stored_parking()
+        {
+            await fixture.SeedAsync(new DalEntities.Template { Id = 5, Name = "Parking", Guid = Guid.NewGuid() });
+            using var scope = fixture.Container.CreateScope();
+            var playlists = scope.ServiceProvider.GetRequiredService<PlaylistServices>();
+            var playlist = new PlaylistDefinition { Name = "Lobby", EntityState = EntityState.Added };
+            await Saved(playlists.SavePlaylistAsync(playlist));
+            var clip = new ParkingClip { PlaylistId = playlist.Id, TemplateId = 5, ParkingClipParkings = new() { new ParkingClipParking { Id = 21, ParkingId = 9,
+                Parking = new Calvora.EvtaVel.Data.Parkings.Parking { Id = 9, Name = "North", Address = "1 Main street" } } } };
+            await Saved(playlists.SaveClipAsync(clip));
+
+            // The next update brings the same clip with its parking renamed, fetched so marked Added.
+            clip.ParkingClipParkings.Single().Parking = new Calvora.EvtaVel.Data.Parkings.Parking { Id = 9, Name = "South", Address = "2 Main street", EntityState = EntityState.Added };
+            await Saved(playlists.SaveClipAsync(clip));
+
+            var stored = await scope.ServiceProvider.GetRequiredService<ParkingsServices>().GetParkingByIdAsync(9, false);
+            Assert.Equal(("South", "2 Main street"), (stored.Name, stored.Address));
+        }
+
+        [Fact]
         public async Task Directory_clip_stores_its_directory_and_its_data_lists_the_directory_entries()
         {
             await fixture.SeedAsync(new DalEntities.Template { Id = 5, Name = "Directory", Guid = Guid.NewGuid() });
