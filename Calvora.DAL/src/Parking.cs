@@ -36,7 +36,7 @@ namespace Calvora.DAL.Entities
         public byte Active { get; set; }
 
         public long? GroupAccountId { get; set; }
-        [RelatedEntityList(RelationType.Child, nameof(GroupAccountId))]
+        [RelatedEntity(RelationType.Child, nameof(GroupAccountId))]
         public GroupAccount GroupAccount { get; set; }
 
         [CreationDate]
