@@ -73,7 +73,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
 						{
 							var searchResult = data.GetTripsForServiceDay(new ServiceDayTripsRequest(current, component.StopsFilters, component.RoutesFilters), departureDateBuffer).ToList();
 							var furthestAway = searchResult.LastOrDefault();
-							var reallyLast = furthestAway?.LastTripOfSchedule == true && assumeLastStopNoPickup ? searchResult[^1] : furthestAway;
+							var reallyLast = furthestAway?.LastTripOfSchedule == true && assumeLastStopNoPickup ? searchResult.LastOrDefault(r => r.StopSequence != r.TripLastStopSequence) : furthestAway;
 
 							var soonest = searchResult.FirstOrDefault(r => r.ArrivalTime > now);
 

@@ -13,6 +13,7 @@ using Calvora.EvtaVel.BusinessLayer.Caching;
 using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Playlist.Clips;
+using Calvora.EvtaVel.Transport;
 using Calvora.ServerFileStore;
 using Calvora.ServerFileStore.FileSystem;
 using Microsoft.Extensions.Logging;
@@ -236,6 +237,42 @@ namespace Program.Tests.Extensions
             Assert.Equal("Second", await Fetch());
             clock.Now = clock.Now.AddSeconds(10);
             Assert.Equal("Second", await Fetch());
+            Assert.Empty(log.Errors);
+        }
+
+        [Fact]
+        public async Task ServiceDayEndsAtLastTripThatPicksUpWhenLastStopHasNoPickup()
+        {
+            var day = new DateTime(2030, 1, 15);
+            var zip = Zip(new Dictionary<string, string>
+            {
+                ["agency.txt"] = "agency_id,agency_name,agency_url,agency_timezone\nA1,Transit,http://127.0.0.1/,UTC\n",
+                ["stops.txt"] = "stop_id,stop_name,stop_lat,stop_lon\nS1,Central,45.5,-73.5\nS2,Market,45.6,-73.6\nS3,Harbour,45.7,-73.7\n",
+                ["routes.txt"] = "route_id,agency_id,route_short_name,route_long_name,route_type\nR1,A1,10,Downtown,3\n",
+                ["trips.txt"] = "route_id,service_id,trip_id,trip_headsign\nR1,WK,T1,Harbour\nR1,WK,T2,Market\n",
+                ["calendar.txt"] = $"service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\nWK,1,1,1,1,1,1,1,{day.AddDays(-2):yyyyMMdd},{day.AddDays(30):yyyyMMdd}\n",
+                ["stop_times.txt"] = "trip_id,arrival_time,departure_time,stop_id,stop_sequence\nT1,10:50:00,10:50:00,S1,1\nT1,11:00:00,11:00:00,S2,2\nT1,11:10:00,11:10:00,S3,3\n" +
+                    "T2,11:50:00,11:50:00,S1,1\nT2,12:00:00,12:00:00,S2,2\n",
+            });
+            using var server = new FeedServer(new() { ["/gtfs.zip"] = zip });
+            var log = new ExtensionsLog();
+            var clock = new SetClock { Now = new DateTimeOffset(day.AddHours(10), TimeSpan.Zero) };
+            var provider = new GtfsDataProvider(new HttpClient(), NewCache(log), log, timeProvider: clock);
+            provider.SetConfiguration(new DataProviderConfiguration
+            {
+                Id = 9016,
+                ConfigurationValues =
+                {
+                    new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.GTFS_URL, Value = server.Url + "gtfs.zip" },
+                    new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.ASSUME_LAST_STOP_NOPICKUP, Value = "1" },
+                }
+            });
+            provider.SetOverrideCurrentTime(clock.Now);
+
+            var data = await provider.GetDataForComponentAsync(new TransportComponent { StopsFilters = { "S2" } });
+
+            // T2 ends at S2 and picks no one up there, so the day ends with T1.
+            Assert.Equal(clock.Now.AddHours(1), data.ScheduleEndTime);
             Assert.Empty(log.Errors);
         }
     }
