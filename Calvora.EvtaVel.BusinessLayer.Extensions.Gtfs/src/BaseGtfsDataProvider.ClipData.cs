@@ -327,7 +327,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
             if (route != null)
             {
                 // The higher of the vehicle value and the stop boarding value is used.
-                tripData.Accessible = GetTripAcessibility(trip) > 0;
+                tripData.Accessible = GetTripAcessibility(trip) == 1;
                 tripData.Gtfs = trip;
                 tripData.Id = trip.Trip.TripId;
                 tripData.ArrivalDateTime = trip.ArrivalTime.ToZonedDateTime();
