@@ -120,17 +120,17 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
                 return feedMessage;
             }
 
-            // --- Top-level cache with TTL + LRU eviction ---
+            // --- Top-level cache with TTL eviction ---
             var cacheKey = getRequest().RequestUri?.ToString();
             if (!string.IsNullOrEmpty(cacheKey))
             {
-                // A hit returns the cached message whatever its age. Entries are only aged out
-                // when a miss triggers a download and the eviction below.
-                if (_feedMessageCache.TryGetValue(cacheKey, out var entry))
+                // A hit returns the cached message only while it is younger than the clip's refresh
+                // rate less the buffer, so each refresh downloads the feed again.
+                if (_feedMessageCache.TryGetValue(cacheKey, out var entry) &&
+                    (timeProvider.GetUtcNow() - entry.timeCreated).TotalSeconds < Math.Max(0, transportClip.RefreshRate - RefreshRateBufferSeconds))
                 {
-                    // Refreshing timeCreated on a hit means eviction measures time since the last
-                    // read, not since the download.
-                    _feedMessageCache[cacheKey] = (entry.Message, timeProvider.GetUtcNow(), entry.size + 1);
+                    // A hit keeps timeCreated, so age and eviction measure time since the download.
+                    _feedMessageCache[cacheKey] = (entry.Message, entry.timeCreated, entry.size + 1);
                     return entry.Message;
                 }
             }
