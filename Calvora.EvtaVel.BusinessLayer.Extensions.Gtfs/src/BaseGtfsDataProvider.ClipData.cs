@@ -802,12 +802,12 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
     }
 
     /// <summary>
-    /// Vehicle values map to 0 unknown, 1 accessible and 2 inaccessible. Other values fall back to
-    /// the trip's own value.
+    /// Vehicle values map to 0 unknown, 1 accessible and 2 inaccessible. Other values, or no
+    /// vehicle, fall back to the trip's own value.
     /// </summary>
     protected virtual int GetTripAcessibility(GtfsTripOccurence trip)
     {
-        var acessibility = 0;
+        var acessibility = trip.Trip.WheelchairAccessible ?? 0;
 
         if (trip.Vehicle?.Vehicle?.wheelchair_accessible != null)
         {

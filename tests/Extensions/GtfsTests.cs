@@ -152,7 +152,7 @@ namespace Program.Tests.Extensions
                 ["agency.txt"] = "agency_id,agency_name,agency_url,agency_timezone\nA1,Transit,http://127.0.0.1/,UTC\n",
                 ["stops.txt"] = "stop_id,stop_name,stop_lat,stop_lon\nS1,Central,45.5,-73.5\nS2,Market,45.6,-73.6\nS3,Harbour,45.7,-73.7\n",
                 ["routes.txt"] = "route_id,agency_id,route_short_name,route_long_name,route_type\nR1,A1,10,Downtown,3\n",
-                ["trips.txt"] = "trip_id,route_id,service_id,trip_headsign\nT1,R1,WK,Harbour\n",
+                ["trips.txt"] = "trip_id,route_id,service_id,trip_headsign,wheelchair_accessible\nT1,R1,WK,Harbour,1\n",
                 ["calendar.txt"] = $"service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\nWK,1,1,1,1,1,1,1,{day.AddDays(-2):yyyyMMdd},{day.AddDays(30):yyyyMMdd}\n",
                 ["stop_times.txt"] = "trip_id,arrival_time,departure_time,stop_id,stop_sequence\n" +
                     $"T1,{Time(at, day)},{Time(at, day)},S1,1\nT1,,,S2,2\nT1,{Time(at.AddMinutes(9), day)},{Time(at.AddMinutes(9), day)},S3,3\n",
@@ -174,7 +174,10 @@ namespace Program.Tests.Extensions
 
             var data = (GtfsTransportData)await provider.GetDataForClipAsync(new TransportClip { StopsFilters = { "S1" }, MinutesBeforeNextTrips = 120, NextTripsCount = 5 }, null);
 
-            Assert.Equal("T1", Assert.Single(data.Routes.SelectMany(r => r.Trips)).Id);
+            var trip = Assert.Single(data.Routes.SelectMany(r => r.Trips));
+            Assert.Equal("T1", trip.Id);
+            // With no live vehicle, the trip's own wheelchair value is reported.
+            Assert.Equal(1, trip.WheelchairAccessible);
             Assert.Empty(log.Errors);
         }
 
