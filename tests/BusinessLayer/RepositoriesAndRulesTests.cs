@@ -78,6 +78,19 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task New_application_session_is_stored_with_its_own_start_date()
+        {
+            using var scope = fixture.Container.CreateScope();
+            var repository = scope.ServiceProvider.GetRequiredService<IRepositoryProvider>().GetRepository(typeof(Calvora.Common.Logging.ApplicationSession));
+            var start = new DateTimeOffset(2024, 5, 1, 8, 0, 0, TimeSpan.Zero);
+            var session = new Calvora.Common.Logging.ApplicationSession { Guid = Guid.NewGuid(), StartDate = start, SourceStartDate = start, EntityState = EntityState.Added };
+
+            Assert.Equal(SaveResultTypes.Created, (await repository.PersistAsync(session, null)).Result);
+            Assert.Equal(start, session.StartDate);
+            Assert.Equal(start, ((Calvora.Common.Logging.ApplicationSession)await repository.GetAsync(session.Id)).StartDate);
+        }
+
+        [Fact]
         public async Task Repository_save_after_a_failed_one_stores_only_the_new_entity()
         {
             await fixture.SeedAsync(new GroupAccount { Id = 3, Name = "Account" }, new Site { Id = 2, GroupAccountId = 3, Name = "Site" }, new Calvora.DAL.Entities.Player { Id = 1, SiteId = 2, Description = "Player" });

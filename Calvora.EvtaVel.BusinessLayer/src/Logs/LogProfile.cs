@@ -59,10 +59,10 @@ namespace Calvora.EvtaVel.BusinessLayer.Logs
                 })
                 .BeforeMap((src, dest, context) =>
                 {
-                    // This overwrites the source's start date with the stored entity's. An
-                    // existing start date is kept, and the source object is changed as a side
-                    // effect.
-                    src.StartDate = dest.StartDate;
+                    // This overwrites the source's start date with the stored entity's, so an
+                    // existing start date is kept. A new entity has none yet and takes the
+                    // source's.
+                    if (dest.StartDate != default) src.StartDate = dest.StartDate;
                 })
                 .AfterMap((src, dest, context) =>
                 {
