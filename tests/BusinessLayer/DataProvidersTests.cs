@@ -227,6 +227,9 @@ namespace Program.Tests.BusinessLayer
             var entries = data.Scheduling.Entries.Cast<DirectoryScheduleEntry>().ToList();
             Assert.Equal(new[] { DateTime.Today.AddHours(10), DateTime.Today.AddDays(1).AddHours(10) }, entries.Select(e => e.Start));
             Assert.All(entries, e => Assert.Equal(("Standup", "Room 2", ScheduleOccurrenceStatusType.Unavailable), (e.Title, e.Resource.NameEn, e.Status.Single().Status)));
+            // A list whose lines end in CR LF, the last one too, reads the same.
+            configuration.ConfigurationValues[0].Value = url + "\r\n";
+            Assert.Equal(2, (await GetDataAsync<IcsScheduleClipData>(new ScheduleClip { ScheduleLengthType = ScheduleLengthType.CUSTOM, NumberOfDays = 2 }, typeof(IcsScheduleDataProvider), configuration)).Scheduling.Entries.Count());
         }
 
         [Fact]

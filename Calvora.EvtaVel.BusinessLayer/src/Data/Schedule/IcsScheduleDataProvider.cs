@@ -23,9 +23,10 @@ public class IcsScheduleDataProvider : BaseScheduleDataProvider<IcsScheduleClipD
     private const string ICS_REFRESH_RATE = "IcsRefreshRate";
 
     /// <summary>
-    /// One URL per line. With no configured value the list is empty and no files are fetched.
+    /// One URL per line; blank lines are skipped. With no configured value the list is empty and no
+    /// files are fetched.
     /// </summary>
-    protected List<string> icsFileUrls => Configuration.ConfigurationValues.FirstOrDefault(c => c.Key == ICS_FILE_URLS)?.Value.Split("\n").ToList() ?? [];
+    protected List<string> icsFileUrls => Configuration.ConfigurationValues.FirstOrDefault(c => c.Key == ICS_FILE_URLS)?.Value.Split("\n", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList() ?? [];
     /// <summary>
     /// Defaults to 3600 seconds when the key is absent. A non-numeric value makes Convert.ToInt32
     /// throw a FormatException.
