@@ -51,6 +51,20 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Message_added_to_a_set_at_a_position_takes_it_and_the_set_is_numbered_again()
+        {
+            await fixture.SeedAsync(new DalEntities.Template { Id = 5, Name = "Data", Guid = Guid.NewGuid() }, new DalEntities.MessageCollection { Id = 1, Name = "News", TemplateId = 5,
+                MessageItems = { new DalEntities.MessageItem { Id = 1, Title = "Welcome", Position = 1 }, new DalEntities.MessageItem { Id = 2, Title = "Lunch", Position = 2 } } });
+            using var scope = fixture.Container.CreateScope();
+            var repository = scope.ServiceProvider.GetRequiredService<IRepositoryProvider>().GetRepository(typeof(MessageItem));
+
+            await repository.PersistAsync(new MessageItem { MessageCollectionId = 1, Title = "Fire drill", Order = 1, EntityState = EntityState.Added }, null);
+
+            var context = scope.ServiceProvider.GetRequiredService<DalEntities.IxraNix>();
+            Assert.Equal(new[] { ("Fire drill", 1), ("Welcome", 2), ("Lunch", 3) }, (await context.MessageItem.OrderBy(m => m.Position).ToListAsync()).Select(m => (m.Title, m.Position)));
+        }
+
+        [Fact]
         public async Task Schedule_clip_read_locally_shows_this_weeks_occurrences_of_a_weekly_entry()
         {
             await fixture.SeedAsync(new DalEntities.Schedule { Id = 2, Name = "Opening hours", ScheduleEntries = { new DalEntities.ScheduleEntry { Title = "Open",

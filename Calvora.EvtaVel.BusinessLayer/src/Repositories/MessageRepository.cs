@@ -52,8 +52,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Repositories
                    messageItem.SkipBeforeTrack = true;
                 }
                 // Batched messages are placed in ascending Position order, and each insert shifts
-                // the ones after it. Entities in state New are not placed here.
-                foreach (var message in collection.OrderBy(c => c.Position).Where(c=>c.EntityState!=EntityState.Added))
+                // the ones after it. Deleted messages are not placed here.
+                foreach (var message in collection.OrderBy(c => c.Position).Where(c=>c.EntityState!=EntityState.Deleted))
                 {
                     int newPosition = 0;
 
