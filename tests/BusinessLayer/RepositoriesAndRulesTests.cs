@@ -145,6 +145,23 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Minutely_and_daily_recurrences_with_an_interval_fire_once_per_interval_from_the_start()
+        {
+            var quartz = await BusinessLayerFixture.NewQuartzAsync();
+            using var scheduler = new EvvavioScheduler(quartz);
+            var start = DateTime.Today.AddDays(1).AddHours(14).AddMinutes(5).AddSeconds(30);
+
+            foreach (var (rule, interval) in new[] { ("FREQ=MINUTELY;INTERVAL=5", TimeSpan.FromMinutes(5)), ("FREQ=DAILY;INTERVAL=2", TimeSpan.FromDays(2)) })
+            {
+                var key = scheduler.Register(new CleanUselessFilesJobDefinition(), start, rule);
+                var trigger = await quartz.GetTrigger(new TriggerKey(key.Split('.')[1], key.Split('.')[0]));
+                var first = trigger.GetNextFireTimeUtc().Value;
+                Assert.Equal(start, first.LocalDateTime);
+                Assert.Equal(start + interval, trigger.GetFireTimeAfter(first).Value.LocalDateTime);
+            }
+        }
+
+        [Fact]
         public async Task Clean_useless_files_job_run_by_the_scheduler_deletes_stored_files_no_record_uses()
         {
             var data = Path.Combine(fixture.Dir, "data");

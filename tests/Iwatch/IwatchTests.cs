@@ -291,6 +291,25 @@ namespace Program.Tests.Iwatch
         }
 
         [Fact]
+        public async Task Minutely_and_daily_rrules_with_an_interval_fire_once_per_interval_from_the_start()
+        {
+            var dispatcher = new EventsDispatcher(NullLogger.Instance);
+            using var scheduler = new IwatchScheduler(dispatcher, NullLogger.Instance);
+            await scheduler.Run();
+            var start = DateTime.Today.AddDays(1).AddHours(10).AddMinutes(15).AddSeconds(30);
+            var quartz = await new StdSchedulerFactory().GetScheduler("QuartzScheduler");
+
+            foreach (var (rule, interval) in new[] { ("FREQ=MINUTELY;INTERVAL=5", TimeSpan.FromMinutes(5)), ("FREQ=DAILY;INTERVAL=2", TimeSpan.FromDays(2)) })
+            {
+                var key = scheduler.Register(start, rule, "T", "S", false);
+                var trigger = await quartz.GetTrigger(new TriggerKey(key.Substring(key.IndexOf('.') + 1), key.Substring(0, key.IndexOf('.'))));
+                var first = trigger.GetNextFireTimeUtc().Value;
+                Assert.Equal(start, first.LocalDateTime);
+                Assert.Equal(start + interval, trigger.GetFireTimeAfter(first).Value.LocalDateTime);
+            }
+        }
+
+        [Fact]
         public async Task Weekly_rrule_becomes_a_trigger_on_its_days_at_the_start_time_until_its_end()
         {
             var dispatcher = new EventsDispatcher(NullLogger.Instance);

@@ -200,16 +200,20 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
                         );
                         break;
                     case Ical.Net.FrequencyType.Minutely:
-                        // Minutely to Yearly ignore Interval and Count and fire on startDate's own
-                        // fields. For example, a start of 14:05:30 with Daily gives "30 5 14 ? * *
-                        // *".
-                        builder.WithCronSchedule($"{startDate.Second} * * ? * * *");
+                        // Minutely to Yearly ignore Count and fire on startDate's own fields. For
+                        // example, a start of 14:05:30 with Daily gives "30 5 14 ? * * *". With an
+                        // Interval above 1, which cron fields cannot express, minutely, hourly and
+                        // daily rules repeat every Interval units from the start instead.
+                        if (pattern.Interval > 1) builder.WithCalendarIntervalSchedule(x => x.WithIntervalInMinutes(pattern.Interval));
+                        else builder.WithCronSchedule($"{startDate.Second} * * ? * * *");
                         break;
                     case Ical.Net.FrequencyType.Hourly:
-                        builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} * ? * * *");
+                        if (pattern.Interval > 1) builder.WithCalendarIntervalSchedule(x => x.WithIntervalInHours(pattern.Interval));
+                        else builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} * ? * * *");
                         break;
                     case Ical.Net.FrequencyType.Daily:
-                        builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} {startDate.Hour} ? * * *");
+                        if (pattern.Interval > 1) builder.WithCalendarIntervalSchedule(x => x.WithIntervalInDays(pattern.Interval).PreserveHourOfDayAcrossDaylightSavings(true));
+                        else builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} {startDate.Hour} ? * * *");
                         break;
                     case Ical.Net.FrequencyType.Weekly:
                         // Quartz numbers days 1 (Sunday) to 7, while DayOfWeek runs 0 to 6, hence

@@ -252,14 +252,19 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
                     case FrequencyType.Minutely:
                         // Cron fields are taken from startDate, so the schedule keeps its second;
                         // a start of 10:15:30 gives "30 * * ? * * *", firing at :30 of every
-                        // minute.
-                        builder.WithCronSchedule($"{startDate.Second} * * ? * * *", cron => { if (startDate.Kind == DateTimeKind.Utc) cron.InTimeZone(TimeZoneInfo.Utc); });
+                        // minute. With an INTERVAL above 1, which cron fields cannot express,
+                        // minutely, hourly and daily rules repeat every INTERVAL units from the
+                        // start instead.
+                        if (pattern.Interval > 1) builder.WithCalendarIntervalSchedule(x => x.WithIntervalInMinutes(pattern.Interval));
+                        else builder.WithCronSchedule($"{startDate.Second} * * ? * * *", cron => { if (startDate.Kind == DateTimeKind.Utc) cron.InTimeZone(TimeZoneInfo.Utc); });
                         break;
                     case FrequencyType.Hourly:
-                        builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} * ? * * *", cron => { if (startDate.Kind == DateTimeKind.Utc) cron.InTimeZone(TimeZoneInfo.Utc); });
+                        if (pattern.Interval > 1) builder.WithCalendarIntervalSchedule(x => x.WithIntervalInHours(pattern.Interval));
+                        else builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} * ? * * *", cron => { if (startDate.Kind == DateTimeKind.Utc) cron.InTimeZone(TimeZoneInfo.Utc); });
                         break;
                     case FrequencyType.Daily:
-                        builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} {startDate.Hour} ? * * *", cron => { if (startDate.Kind == DateTimeKind.Utc) cron.InTimeZone(TimeZoneInfo.Utc); });
+                        if (pattern.Interval > 1) builder.WithCalendarIntervalSchedule(x => { x.WithIntervalInDays(pattern.Interval).PreserveHourOfDayAcrossDaylightSavings(true); if (startDate.Kind == DateTimeKind.Utc) x.InTimeZone(TimeZoneInfo.Utc); });
+                        else builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} {startDate.Hour} ? * * *", cron => { if (startDate.Kind == DateTimeKind.Utc) cron.InTimeZone(TimeZoneInfo.Utc); });
                         break;
                     case FrequencyType.Weekly:
                         // Quartz numbers weekdays 1 (Sunday) to 7, while DayOfWeek runs 0 (Sunday)
