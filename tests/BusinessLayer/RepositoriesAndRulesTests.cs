@@ -162,6 +162,17 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Recurrence_that_never_fires_before_its_end_is_refused_instead_of_given_a_key()
+        {
+            var quartz = await BusinessLayerFixture.NewQuartzAsync();
+            using var scheduler = new EvvavioScheduler(quartz);
+
+            // A coming Monday: no Friday comes before the rule ends that Wednesday.
+            var monday = DateTime.Today.AddDays(8 - (int)DateTime.Today.DayOfWeek).AddHours(14);
+            Assert.Throws<SchedulerException>(() => scheduler.Register(new CleanUselessFilesJobDefinition(), monday, $"FREQ=WEEKLY;BYDAY=FR;UNTIL={monday.AddDays(2):yyyyMMdd}T000000Z"));
+        }
+
+        [Fact]
         public async Task Clean_useless_files_job_run_by_the_scheduler_deletes_stored_files_no_record_uses()
         {
             var data = Path.Combine(fixture.Dir, "data");

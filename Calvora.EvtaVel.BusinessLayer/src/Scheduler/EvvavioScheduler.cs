@@ -131,7 +131,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
         private void _Register(ITrigger trigger, IJobDetail job)
         {
             _LogNextRun(trigger, logger, job, job.JobDataMap);
-            scheduler.ScheduleJob(job, trigger);
+            scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
         }
 
         private IJobDetail _CreateJob(IJobDefinition jobDefinition)
