@@ -10,6 +10,7 @@ using Calvora.EvtaVel.BusinessLayer.Data.Schedule;
 using Calvora.EvtaVel.BusinessLayer.Data.Weather;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
 using Calvora.EvtaVel.BusinessLayer.Scheduler;
+using Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler;
 using Calvora.EvtaVel.Data;
 using Calvora.EvtaVel.Data.Directory;
 using Calvora.EvtaVel.Data.Schedule;
@@ -187,6 +188,25 @@ namespace Program.Tests.BusinessLayer
 
             var data = Assert.IsType<JsonDatasourceData>(Assert.Single(await provider.GetDatasForClipAsync(clip, scope.ServiceProvider)));
             Assert.Equal((DataSourceStatus.Available, 90), (data.Status, (int)Newtonsoft.Json.Linq.JObject.Parse(data.JsonString)["rates"][0]["price"]));
+        }
+
+        [Fact]
+        public async Task Feed_fetched_by_a_handler_made_without_a_logger_is_available()
+        {
+            var path = System.IO.Path.Combine(fixture.Dir, "feed.csv");
+            System.IO.File.WriteAllText(path, "room;price");
+            using var scope = fixture.Container.CreateScope();
+
+            var info = await new RawFeedHandler(scope.ServiceProvider).DownloadFileAsync(new Uri(path), false, null, null);
+
+            info.Stream?.Dispose();
+            Assert.Equal(DataSourceStatus.Available, info.DataSourceStatus);
+        }
+
+        private sealed class RawFeedHandler(IServiceProvider scope) : ExternalDataHandler(scope)
+        {
+            public override bool ProcessFile => false;
+            public override Task<DataHandlerReturn> ProcessAsync(ExternalFileInfo externalFileInfo, System.IO.Stream inputStream, System.IO.Stream outputStream = null) => Task.FromResult<DataHandlerReturn>(null);
         }
 
         [Fact]

@@ -141,15 +141,15 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                 // Success is logged for every status except DownloadError.
                 if (retExternalFileInfo.DataSourceStatus != DataSourceStatus.DownloadError)
                 {
-                    this.logger.LogCode(LogCode.ExternalData_DownloadSuccess, uri.ToString());
+                    this.logger?.LogCode(LogCode.ExternalData_DownloadSuccess, uri.ToString());
                 }
 
                 return retExternalFileInfo;
             }
             catch (Exception ex)
             {
-                logger.Log(LogLevel.Warning, ex, "Failed to download external data {Uri}", uri);
-                logger.LogCode(LogCode.ExternalData_DownloadFailed, uri.ToString(), ex);
+                logger?.Log(LogLevel.Warning, ex, "Failed to download external data {Uri}", uri);
+                logger?.LogCode(LogCode.ExternalData_DownloadFailed, uri.ToString(), ex);
                 externalFileInfo.DataSourceStatus = DataSourceStatus.DownloadError;
                 return externalFileInfo;
             }
@@ -267,7 +267,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
             catch (Exception ex)
             {
                 logger?.Log(LogLevel.Warning, ex, "Failed to update external data for url {0}", externalFileInfo.Uri.ToString());
-                logger.LogCode(LogCode.ExternalData_DownloadFailed, externalFileInfo.Uri.ToString());
+                logger?.LogCode(LogCode.ExternalData_DownloadFailed, externalFileInfo.Uri.ToString());
                 externalFileInfo.DataSourceStatus = DataSourceStatus.DownloadError;
             }
 
