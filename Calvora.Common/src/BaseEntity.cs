@@ -179,10 +179,9 @@ namespace Calvora.Common
                 }
             }
 
-            // Cached only when a column or value was found, so types without them are rescanned on
-            // every call. The cached object, values included, is returned to every instance of the
-            // type.
-            if (!(result.ParentTableColumn == null && result.ParentTableColumnValueList == null))
+            // Cached only when no column or value was found, as those hold this instance's values;
+            // the cached object is returned to every instance of the type.
+            if (result.ParentTableColumn == null && result.ParentTableColumnValueList == null)
             {
                 typeParentMap.AddOrUpdate(thisType, result, (a, b) => result);
             }
