@@ -213,6 +213,39 @@ namespace Program.Tests.RealEstate
         }
 
         [Fact]
+        public async Task Group_data_save_keeps_a_stored_listing_whose_first_agent_is_not_in_the_batch()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "realestate-" + Guid.NewGuid().ToString("N") + ".db");
+            var connectionString = "Data Source=" + path;
+            try
+            {
+                await RealEstateServicesTests.SeedFirmGroupAsync(connectionString);
+                using var context = new SyneRioDataContextSqlite(connectionString);
+                var repository = new Calvora.EvtaVel.BusinessLayer.RealEstate.Repositories.RealEstateGroupDataRepository(context, null, RealEstateServicesTests.CreateMapper(), null);
+                var data = new RealEstateGroupData
+                {
+                    GroupId = 10,
+                    Group = new GroupByFirm { Id = 10, Name = "Maison", Type = RealEstateGroupType.ByFirme, FirmCodes = { "B_F1" } },
+                    Firms = { new Firm { Code = "B_F1" } },
+                    Offices = { new Office { Code = "B_F1_O1", FirmId = "B_F1" } },
+                    Members = { new Member { Code = "M1", OfficeId = "B_F1_O1" } },
+                    // Its listing agent is inactive, so the group's members leave them out.
+                    Listings = { new Listing("L1") { Agent1Code = "M2", BureauInscripteur1Code = "B_F1_O1" } }
+                };
+
+                await repository.PersistAsync(data);
+
+                using var stored = new SyneRioDataContextSqlite(connectionString);
+                Assert.Equal(("L1", "B_F1_O1"), await stored.Inscriptions.Select(i => ValueTuple.Create(i.NoInscription, i.BureauInscripteur1)).SingleAsync());
+            }
+            finally
+            {
+                SqliteConnection.ClearAllPools();
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public async Task Transactions_clip_gets_its_office_transactions_with_the_group_members_under_its_data_identifier()
         {
             var dir = Directory.CreateTempSubdirectory("lonewolf-clip-").FullName;

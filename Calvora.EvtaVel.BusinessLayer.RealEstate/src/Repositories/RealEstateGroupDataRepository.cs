@@ -478,9 +478,9 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
                 dbBuildingTypes.Add(listing.BuildingType);
             }
 
-            // A listing joins a tracked graph only through its first agent. When that agent is not
-            // in this batch the listing is never attached, so it is absent from Inscriptions.Local
-            // in the passes below.
+            // A listing joins a tracked graph through its first agent. When that agent is not in
+            // this batch the listing is tracked as its own root, with its agent code cleared like
+            // an office or member whose parent is not in the batch.
             if (dbMembres.TryGetValue(dbListing.AgentInscripteur1, out gfMember gfMember))
             {
                 gfMember.Inscriptions.Add(dbListing);
@@ -488,6 +488,8 @@ public class RealEstateGroupDataRepository : IRepository<RealEstateGroupData>
             else
             {
                 _Logger.LogWarning("Could not find agent to attach listing {NoInscription} to", dbListing.NoInscription);
+                dbListing.AgentInscripteur1 = null;
+                _context.ChangeTracker.TrackGraph(dbListing, CommonUtils.SetEntityState);
             }
         }
 
