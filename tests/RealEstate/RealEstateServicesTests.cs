@@ -73,5 +73,30 @@ namespace Program.Tests.RealEstate
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public async Task Attendance_since_a_cutoff_leaves_out_a_member_whose_status_has_not_changed_since()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "realestate-" + Guid.NewGuid().ToString("N") + ".db");
+            var connectionString = "Data Source=" + path;
+            try
+            {
+                await SeedFirmGroupAsync(connectionString);
+                using var context = new SyneRioDataContextSqlite(connectionString);
+                (await context.Membres.SingleAsync()).AlwaysShow = 1;
+                context.MembrePresence.Add(new MembrePresence { MembreCode = "M1", Pstatus = (int)Calvora.RealEstate.Members.MEMBER_STATUS.OFFICE, ChangedDate = new DateTime(2024, 1, 1, 9, 0, 0) });
+                await context.SaveChangesAsync();
+                var services = new MembersServices(context, new CacheProvider(context), CreateMapper());
+
+                var data = await services.GetRealEstateAttendanceDataForGroup(10, since: new DateTimeOffset(2024, 6, 1, 0, 0, 0, TimeSpan.Zero));
+
+                Assert.Empty(data.Members);
+            }
+            finally
+            {
+                SqliteConnection.ClearAllPools();
+                File.Delete(path);
+            }
+        }
     }
 }

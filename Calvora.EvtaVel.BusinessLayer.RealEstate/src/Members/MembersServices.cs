@@ -296,10 +296,10 @@ namespace Calvora.EvtaVel.BusinessLayer.RealEstate.Members
             foreach (var member in members)
             {
                 var status = statuses.FirstOrDefault(m => m.MembreCode == member.Code);
-                // Without a status filter, every member is returned. This includes members whose
-                // only row is older than "since" or who have no row at all; they are reported as
-                // OUT_OF_OFFICE with the current time.
-                if (statusFilter < 0 || status != null)
+                // Without a status filter or "since", every member is returned; members who have
+                // no row at all are reported as OUT_OF_OFFICE with the current time. With "since",
+                // only members whose row changed after it are returned.
+                if ((statusFilter < 0 && since == null) || status != null)
                 {
                     output.Add(new RealEstateMemberAttendance()
                     {
