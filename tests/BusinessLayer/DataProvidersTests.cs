@@ -210,6 +210,30 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Feed_a_handler_reads_and_hands_back_unchanged_keeps_its_text()
+        {
+            var path = System.IO.Path.Combine(fixture.Dir, "feed.csv");
+            System.IO.File.WriteAllText(path, "room;price");
+            using var scope = fixture.Container.CreateScope();
+
+            var info = await new ScanningFeedHandler(scope.ServiceProvider).DownloadFileAsync(new Uri(path), false, null, null);
+
+            using var reader = new System.IO.StreamReader(info.Stream);
+            Assert.Equal((DataSourceStatus.Available, "room;price"), (info.DataSourceStatus, reader.ReadToEnd()));
+        }
+
+        private sealed class ScanningFeedHandler(IServiceProvider scope) : ExternalDataHandler(scope)
+        {
+            public override bool ProcessFile => true;
+            public override Task<DataHandlerReturn> ProcessAsync(ExternalFileInfo externalFileInfo, System.IO.Stream inputStream, System.IO.Stream outputStream = null)
+            {
+                inputStream.Seek(0, System.IO.SeekOrigin.Begin);
+                inputStream.CopyTo(System.IO.Stream.Null);
+                return Task.FromResult(new DataHandlerReturn { OutputStream = inputStream });
+            }
+        }
+
+        [Fact]
         public void Base_provider_of_a_clip_type_is_its_guid_and_of_a_type_none_lists_the_empty_guid()
         {
             Assert.Equal(new Guid("958bdc59-0ee6-413e-9ed4-34a8a2396082"), BaseDataProvider.GetBaseDataProviderForClipType(PlaylistClipType.Weather, PlaylistClipSubType.NoSubType));

@@ -304,12 +304,14 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                     DataHandlerReturn ret = await ProcessAsync(externalFileInfo, tempFile).ConfigureAwait(false);
 
                     // If the processor hands back the temp file itself, its content is copied to
-                    // memory because the file is deleted on exit. The copy starts at the current
-                    // position, which ProcessDataAsync rewinds to 0.
+                    // memory because the file is deleted on exit. Both are rewound, so the whole
+                    // file is copied however far the processor read, and callers read from the start.
                     if (ret.OutputStream == tempFile)
                     {
                         MemoryStream tempUploadStream = new MemoryStream();
+                        tempFile.Seek(0, SeekOrigin.Begin);
                         tempFile.CopyTo(tempUploadStream);
+                        tempUploadStream.Seek(0, SeekOrigin.Begin);
                         externalFileInfo.Stream = tempUploadStream;
                     }
                     else
