@@ -191,6 +191,27 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Xml_external_data_of_a_tracked_clip_with_a_processor_that_is_not_well_formed_reads_as_a_download_error()
+        {
+            using var player = new BusinessLayerFixture(s => s.AddSingleton(sp => new ExternalDataUpdateTracker(sp.GetRequiredService<Calvora.Common.ISessionProvider>())));
+            var files = (FileStoreManager)player.Container.GetRequiredService<IFileStoreManager>();
+            files.AddContainer(new Calvora.ServerFileStore.FileSystem.FileSystemContainer("ExternalData", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(player.Dir, "external")).FullName, files));
+            player.Served["/news.xml"] = ("application/xml", Encoding.UTF8.GetBytes("<news><item>First</news>"));
+            await player.SeedAsync(new Calvora.DAL.Entities.GroupAccount { Id = 3, Name = "Account" }, new Calvora.DAL.Entities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Media", GroupType = "OTHER" },
+                new Calvora.DAL.Entities.Template { Id = 5, Name = "Data", Width = 1920, Height = 1080, DataGroupId = 4, Definition = "<Model/>" }, new Calvora.DAL.Entities.Playlist { Id = 6, Name = "Lobby", DataGroupId = 4 });
+            using var scope = player.Container.CreateScope();
+            var clip = ExternalClip(player.ServerUrl + "/news.xml", ExternalDataTypes.Xml);
+            (clip.PlaylistId, clip.ClipTitle, clip.PlayLength, clip.TemplateId, clip.ExternalDataSettings[0].DataProcessor) = (6, "News", 10, 5, "DecodeHtmlEntitiesDataProcessor");
+            await scope.ServiceProvider.GetRequiredService<PlaylistServices>().SaveClipAsync(clip);
+            var provider = scope.ServiceProvider.GetRequiredService<ExternalDataProvider>();
+            await provider.GetDatasForClipAsync(clip, scope.ServiceProvider);
+
+            await provider.UpdateAsync(clip.ExternalDataSettings[0]);
+
+            Assert.Equal(DataSourceStatus.DownloadError, Assert.Single(await provider.GetDatasForClipAsync(clip, scope.ServiceProvider)).Status);
+        }
+
+        [Fact]
         public async Task Feed_fetched_by_a_handler_made_without_a_logger_is_available()
         {
             var path = System.IO.Path.Combine(fixture.Dir, "feed.csv");

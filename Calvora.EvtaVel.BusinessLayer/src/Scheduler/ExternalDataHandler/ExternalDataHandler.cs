@@ -269,6 +269,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler.ExternalDataHandler
                 logger?.Log(LogLevel.Warning, ex, "Failed to update external data for url {0}", externalFileInfo.Uri.ToString());
                 logger?.LogCode(LogCode.ExternalData_DownloadFailed, externalFileInfo.Uri.ToString());
                 externalFileInfo.DataSourceStatus = DataSourceStatus.DownloadError;
+                // The download is closed or unprocessed by now, so nothing of it is stored.
+                externalFileInfo.Stream = null;
             }
 
             return externalFileInfo;
