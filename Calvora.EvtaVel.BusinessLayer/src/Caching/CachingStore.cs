@@ -181,18 +181,12 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                                 await (new DiskCachingData(file)).TryRemoveObjectAsync().ConfigureAwait(false);
                             }
 
-                            if (!inMemoryCache.ContainsKey(key))
-                            {
-                                // ToArray copies the buffer because ms is disposed in the finally
-                                // below.
-                                inMemoryCache.TryAdd(key, new MemoryCachingData(key, ms.ToArray(), options.LastModificationDate, options.Version, true, options.TimeToLive));
-                            }
-                            else
-                            {
-                                MemoryCachingData cachingData = null;
-                                inMemoryCache.TryGetValue(key, out cachingData);
-                                await cachingData.Put(key, ms.ToArray(), options.LastModificationDate, options.Version, options.TimeToLive).ConfigureAwait(false);
-                            }
+                            // ToArray copies the buffer because ms is disposed in the finally
+                            // below. Adding and updating are one step, so a concurrent put or
+                            // removal of the key cannot drop this value or leave no entry to update.
+                            inMemoryCache.AddOrUpdate(key,
+                                k => new MemoryCachingData(key, ms.ToArray(), options.LastModificationDate, options.Version, true, options.TimeToLive),
+                                (k, cachingData) => { cachingData.Put(key, ms.ToArray(), options.LastModificationDate, options.Version, options.TimeToLive); return cachingData; });
                         }
                     }
                     else
