@@ -296,16 +296,11 @@ namespace Calvora.EvtaVel.BusinessLayer.Caching
                             await (new DiskCachingData(file)).TryRemoveObjectAsync().ConfigureAwait(false);
                         }
 
-                        if (!inMemoryCache.ContainsKey(key))
-                        {
-                            inMemoryCache.TryAdd(key, new MemoryCachingData(key, element, options.LastModificationDate, options.Version, false, options.TimeToLive));
-                        }
-                        else
-                        {
-                            MemoryCachingData cachingData = null;
-                            inMemoryCache.TryGetValue(key, out cachingData);
-                            await cachingData.Put(key, element, options.LastModificationDate, options.Version, options.TimeToLive).ConfigureAwait(false);
-                        }
+                        // One step, as in the stream put, so a concurrent put or removal of the
+                        // key cannot drop this value or leave no entry to update.
+                        inMemoryCache.AddOrUpdate(key,
+                            k => new MemoryCachingData(key, element, options.LastModificationDate, options.Version, false, options.TimeToLive),
+                            (k, cachingData) => { cachingData.Put(key, element, options.LastModificationDate, options.Version, options.TimeToLive); return cachingData; });
                     }
                 }
             }
