@@ -193,7 +193,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
                 // The check looks only at entities that carry a Vehicle, so TripUpdate-only
                 // entities never block a position. Because the list grows in this loop, repeated
                 // trip ids within the position feed are added once.
-                var exists = tripsUpdate.Any(tu => tu.Vehicle != null && tu.Vehicle.Trip != null && tu.Vehicle.Trip.TripId == vehiclePositionsUpdate.Vehicle.Trip.TripId);
+                var exists = tripsUpdate.Any(tu => tu.Vehicle != null && tu.Vehicle.Trip != null && tu.Vehicle.Trip.TripId == vehiclePositionsUpdate.Vehicle?.Trip?.TripId);
 
                 if (!exists)
                 {

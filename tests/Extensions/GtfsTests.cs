@@ -278,5 +278,52 @@ namespace Program.Tests.Extensions
             Assert.Equal(clock.Now.AddHours(1), data.ScheduleEndTime);
             Assert.Empty(log.Errors);
         }
+
+        [Fact]
+        public async Task VehicleWithoutTripLeavesTheLiveFetchWhole()
+        {
+            var now = DateTime.UtcNow;
+            var day = now.Date;
+            var at = now.AddMinutes(10);
+            var zip = Zip(new Dictionary<string, string>
+            {
+                ["agency.txt"] = "agency_id,agency_name,agency_url,agency_timezone\nA1,Transit,http://127.0.0.1/,UTC\n",
+                ["stops.txt"] = "stop_id,stop_name,stop_lat,stop_lon\nS1,Central,45.5,-73.5\nS2,Harbour,45.6,-73.6\n",
+                ["routes.txt"] = "route_id,agency_id,route_short_name,route_long_name,route_type\nR1,A1,10,Downtown,3\n",
+                ["trips.txt"] = "route_id,service_id,trip_id,trip_headsign\nR1,WK,T1,Harbour\n",
+                ["calendar.txt"] = $"service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\nWK,1,1,1,1,1,1,1,{day.AddDays(-2):yyyyMMdd},{day.AddDays(30):yyyyMMdd}\n",
+                ["stop_times.txt"] = "trip_id,arrival_time,departure_time,stop_id,stop_sequence\n" +
+                    $"T1,{Time(at, day)},{Time(at, day)},S1,1\nT1,{Time(at.AddMinutes(5), day)},{Time(at.AddMinutes(5), day)},S2,2\n",
+            });
+            byte[] Feed(params FeedEntity[] entities)
+            {
+                var feed = new FeedMessage { Header = new FeedHeader { Timestamp = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds() } };
+                feed.Entities.AddRange(entities);
+                var pb = new MemoryStream();
+                Serializer.Serialize(pb, feed);
+                return pb.ToArray();
+            }
+            // A bus on T1, then a bus out of service, which reports its position with no trip descriptor.
+            var running = new FeedEntity { Vehicle = new VehiclePosition { Trip = new TripDescriptor { TripId = "T1" }, Vehicle = new VehicleDescriptor { Id = "bus8" } } };
+            var parked = new FeedEntity { Vehicle = new VehiclePosition { Vehicle = new VehicleDescriptor { Id = "bus9" } } };
+            using var server = new FeedServer(new() { ["/gtfs.zip"] = zip, ["/trips.pb"] = Feed(), ["/vehicles.pb"] = Feed(running, parked) });
+            var log = new ExtensionsLog();
+            var provider = new GtfsDataProvider(new HttpClient(), NewCache(log), log);
+            provider.SetConfiguration(new DataProviderConfiguration
+            {
+                Id = 9018,
+                ConfigurationValues =
+                {
+                    new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.GTFS_URL, Value = server.Url + "gtfs.zip" },
+                    new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.GTFS_RT_URL, Value = server.Url + "trips.pb" },
+                    new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.GTFS_RT_VEHICLE_POSITIONS_URL, Value = server.Url + "vehicles.pb" },
+                }
+            });
+
+            var data = (GtfsTransportData)await provider.GetDataForClipAsync(new TransportClip { StopsFilters = { "S1" }, MinutesBeforeNextTrips = 120, NextTripsCount = 5 }, null);
+
+            Assert.Equal("T1", Assert.Single(data.Routes.SelectMany(r => r.Trips)).Id);
+            Assert.Empty(log.Errors);
+        }
     }
 }
