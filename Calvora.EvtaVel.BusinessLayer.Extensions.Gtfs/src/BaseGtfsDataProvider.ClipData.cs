@@ -454,6 +454,12 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
         if (clip.RetrieveMessages)
         {
             await LoadData(data as TransportDataType, clip).ConfigureAwait(false);
+            // Outages were built from the messages before the manual ones were added, so they are
+            // rebuilt. An override that reads its own feed instead has already run and is not rerun.
+            if (((Func<TransportDataType, TransportClip, Task>)AddServicesOutagesToDataAsync).Method.DeclaringType == typeof(BaseGtfsDataProvider<TransportDataType, TripDataType, RouteDataType, ServiceDisruptionType, MessageDataType>))
+            {
+                await AddServicesOutagesToDataAsync(data as TransportDataType, clip).ConfigureAwait(false);
+            }
         }
 
         // Applied whether or not manual messages were retrieved.

@@ -12,6 +12,7 @@ using Calvora.Common.Logging;
 using Calvora.EvtaVel.BusinessLayer.Caching;
 using Calvora.EvtaVel.BusinessLayer.Extensions.Gtfs;
 using Calvora.EvtaVel.Data;
+using Calvora.EvtaVel.Data.Transport;
 using Calvora.EvtaVel.Playlist.Clips;
 using Calvora.EvtaVel.Transport;
 using Calvora.ServerFileStore;
@@ -276,6 +277,39 @@ namespace Program.Tests.Extensions
 
             // T2 ends at S2 and picks no one up there, so the day ends with T1.
             Assert.Equal(clock.Now.AddHours(1), data.ScheduleEndTime);
+            Assert.Empty(log.Errors);
+        }
+
+        [Fact]
+        public async Task UrgentNoticeOnARouteIsListedAsItsServiceDisruption()
+        {
+            var day = new DateTime(2030, 1, 15);
+            var zip = Zip(new Dictionary<string, string>
+            {
+                ["agency.txt"] = "agency_id,agency_name,agency_url,agency_timezone\nA1,Transit,http://127.0.0.1/,UTC\n",
+                ["stops.txt"] = "stop_id,stop_name,stop_lat,stop_lon\nS1,Central,45.5,-73.5\nS2,Harbour,45.6,-73.6\n",
+                ["routes.txt"] = "route_id,agency_id,route_short_name,route_long_name,route_type\nR1,A1,10,Downtown,3\n",
+                ["trips.txt"] = "route_id,service_id,trip_id,trip_headsign\nR1,WK,T1,Harbour\n",
+                ["calendar.txt"] = $"service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\nWK,1,1,1,1,1,1,1,{day.AddDays(-2):yyyyMMdd},{day.AddDays(30):yyyyMMdd}\n",
+                ["stop_times.txt"] = "trip_id,arrival_time,departure_time,stop_id,stop_sequence\nT1,10:10:00,10:10:00,S1,1\nT1,10:15:00,10:15:00,S2,2\n",
+            });
+            using var server = new FeedServer(new() { ["/gtfs.zip"] = zip });
+            var log = new ExtensionsLog();
+            var clock = new SetClock { Now = new DateTimeOffset(day.AddHours(10), TimeSpan.Zero) };
+            var provider = new GtfsDataProvider(new HttpClient(), NewCache(log), log, timeProvider: clock);
+            var notice = new TransportMessageItem { Id = 8, MessageType = TransportMessageItemType.Urgent, Content = { new TransportMessageItemContent { LanguageCode = "en", Title = "No service" } },
+                Targets = { new TransportMessageItemTarget { Type = TransportMessageItemTargetType.Route, Value = "R1" } }, Dates = { new TransportMessageItemDate { StartDate = day, EndDate = day.AddDays(1) } } };
+            provider.SetConfiguration(new DataProviderConfiguration
+            {
+                Id = 9017,
+                ConfigurationValues = { new DataProviderConfigurationValue { Key = BaseGtfsDataProvider<GtfsTransportData, GtfsTripData, GtfsRouteData<GtfsTripData>, GtfsServiceDisruption, GtfsTransportMessage>.GTFS_URL, Value = server.Url + "gtfs.zip" } },
+                TransportMessageCollections = { new DataProviderConfigurationTransportMessageCollection { TransportMessageCollection = new TransportMessageCollection { Id = 5, Messages = { notice } } } }
+            });
+            provider.SetOverrideCurrentTime(clock.Now);
+
+            var data = (GtfsTransportData)await provider.GetDataForClipAsync(new TransportClip { StopsFilters = { "S1" }, MinutesBeforeNextTrips = 60, NextTripsCount = 5, RetrieveMessages = true }, null);
+
+            Assert.Equal("R1", Assert.Single(Assert.Single(data.ServiceDisruptions).AffectedRoutes));
             Assert.Empty(log.Errors);
         }
 
