@@ -337,17 +337,17 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
                 var remainingMinutes = 0;
 
                 // The live departure replaces the timetable departure only when it is not earlier
-                // than a cutoff built from CurrentTime and either the clip duration or
+                // than CurrentTime less the clip duration, when positive, or else less
                 // persistGtfsRTDataForXSeconds. Otherwise the scheduled departure stays and
                 // remainingMinutes stays 0 at this point.
-                if (tripData.GtfsRtUpdated?.DepartureTime != null && tripData.GtfsRtUpdated?.DepartureTime >= CurrentTime.AddSeconds(-transportClip.Duration > 0 ? -transportClip.Duration : persistGtfsRTDataForXSeconds))
+                if (tripData.GtfsRtUpdated?.DepartureTime != null && tripData.GtfsRtUpdated?.DepartureTime >= CurrentTime.AddSeconds(transportClip.Duration > 0 ? -transportClip.Duration : -persistGtfsRTDataForXSeconds))
                 {
                     tripData.DepartureDateTime = tripData.GtfsRtUpdated.DepartureTime.Value.ToZonedDateTime();
                     tripData.DepartureDateTimeString = tripData.DepartureDateTime.ToShortTimeString();
                     remainingMinutes = (tripData.GtfsRtUpdated.DepartureTime.Value.ToZonedDateTime() - CurrentTime).ToMinutes();
                 }
 
-                if (tripData.GtfsRtUpdated?.ArrivalTime != null && tripData.GtfsRtUpdated?.ArrivalTime >= CurrentTime.AddSeconds(-transportClip.Duration > 0 ? -transportClip.Duration : persistGtfsRTDataForXSeconds))
+                if (tripData.GtfsRtUpdated?.ArrivalTime != null && tripData.GtfsRtUpdated?.ArrivalTime >= CurrentTime.AddSeconds(transportClip.Duration > 0 ? -transportClip.Duration : -persistGtfsRTDataForXSeconds))
                 {
                     tripData.ArrivalDateTime = tripData.GtfsRtUpdated.ArrivalTime.Value.ToZonedDateTime();
                     tripData.ArrivalDateTimeString = tripData.ArrivalDateTime.ToShortTimeString();
