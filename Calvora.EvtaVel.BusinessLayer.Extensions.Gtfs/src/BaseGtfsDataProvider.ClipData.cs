@@ -571,7 +571,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
                         notFoundFiles.TryAdd(message.Content.FirstOrDefault(c => c.File != null && c.File.RealFileName == file)?.FileId ?? 0, file);
                     }
 
-                    AddMessageToData(data, message, validStops, validRoutes, validDates, gtfsManagers, validTrips);
+                    AddMessageToData(data, message, validStops.Where(s => stops.Contains(s)).ToList(), validRoutes.Where(r => routes.Contains(r)).ToList(), validDates, gtfsManagers, validTrips.Where(t => trips.Contains(t)).ToList());
                 }
 
                 // These flags depend only on valid dates and states, not on whether the message
