@@ -145,6 +145,18 @@ namespace Program.Tests.BusinessLayer
         }
 
         [Fact]
+        public async Task Weekly_recurrence_without_days_fires_on_the_start_weekday()
+        {
+            var quartz = await BusinessLayerFixture.NewQuartzAsync();
+            using var scheduler = new EvvavioScheduler(quartz);
+
+            var key = scheduler.Register(new CleanUselessFilesJobDefinition(), new DateTime(2030, 1, 7, 14, 5, 30), "FREQ=WEEKLY");
+
+            var trigger = (ICronTrigger)await quartz.GetTrigger(new TriggerKey(key.Split('.')[1], key.Split('.')[0]));
+            Assert.Equal("30 5 14 ? * 2", trigger.CronExpressionString);
+        }
+
+        [Fact]
         public async Task Minutely_and_daily_recurrences_with_an_interval_fire_once_per_interval_from_the_start()
         {
             var quartz = await BusinessLayerFixture.NewQuartzAsync();

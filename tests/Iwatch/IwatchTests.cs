@@ -326,6 +326,12 @@ namespace Program.Tests.Iwatch
             Assert.Equal(new TimeSpan(10, 15, 30), next.TimeOfDay);
             Assert.True(next.DateTime >= start && next.DateTime < start.AddDays(7));
             Assert.Equal(new DateTimeOffset(2099, 12, 31, 0, 0, 0, TimeSpan.Zero), trigger.EndTimeUtc);
+
+            // Without BYDAY the rule fires once a week on the start's weekday.
+            key = scheduler.Register(start, "FREQ=WEEKLY", "T", "S", false);
+            trigger = await quartz.GetTrigger(new TriggerKey(key.Substring(key.IndexOf('.') + 1), key.Substring(0, key.IndexOf('.'))));
+            Assert.Equal(start, trigger.GetNextFireTimeUtc().Value.LocalDateTime);
+            Assert.Equal(start.AddDays(7), trigger.GetFireTimeAfter(trigger.GetNextFireTimeUtc()).Value.LocalDateTime);
         }
     }
 }

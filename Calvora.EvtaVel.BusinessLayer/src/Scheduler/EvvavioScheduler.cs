@@ -217,8 +217,9 @@ namespace Calvora.EvtaVel.BusinessLayer.Scheduler
                         break;
                     case Ical.Net.FrequencyType.Weekly:
                         // Quartz numbers days 1 (Sunday) to 7, while DayOfWeek runs 0 to 6, hence
-                        // the +1; Monday 1 becomes 2. With no ByDay entries it fires every day.
-                        builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} {startDate.Hour} ? * {(pattern.ByDay.Count > 0 ? string.Join(",", pattern.ByDay.Select(w => ((int)w.DayOfWeek + 1).ToString())) : "*")}");
+                        // the +1; Monday 1 becomes 2. With no ByDay entries it fires on startDate's
+                        // weekday.
+                        builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} {startDate.Hour} ? * {(pattern.ByDay.Count > 0 ? string.Join(",", pattern.ByDay.Select(w => ((int)w.DayOfWeek + 1).ToString())) : ((int)startDate.DayOfWeek + 1).ToString())}");
                         break;
                     case Ical.Net.FrequencyType.Monthly:
                         // Months shorter than startDate.Day are skipped; a start on the 31st does

@@ -269,8 +269,8 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
                     case FrequencyType.Weekly:
                         // Quartz numbers weekdays 1 (Sunday) to 7, while DayOfWeek runs 0 (Sunday)
                         // to 6, hence the +1; BYDAY=MO,WE gives "2,4". With no BYDAY the rule
-                        // fires every day.
-                        builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} {startDate.Hour} ? * {(pattern.ByDay.Count > 0 ? string.Join(",", pattern.ByDay.Select(w => $"{((int)w.DayOfWeek + 1)}")) : "*")}", cron => { if (startDate.Kind == DateTimeKind.Utc) cron.InTimeZone(TimeZoneInfo.Utc); });
+                        // fires once a week on startDate's weekday.
+                        builder.WithCronSchedule($"{startDate.Second} {startDate.Minute} {startDate.Hour} ? * {(pattern.ByDay.Count > 0 ? string.Join(",", pattern.ByDay.Select(w => $"{((int)w.DayOfWeek + 1)}")) : $"{((int)startDate.DayOfWeek + 1)}")}", cron => { if (startDate.Kind == DateTimeKind.Utc) cron.InTimeZone(TimeZoneInfo.Utc); });
                         break;
                     case FrequencyType.Monthly:
                         // Monthly and yearly use the six-field cron form (no year field), pinned
