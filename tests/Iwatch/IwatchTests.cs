@@ -332,6 +332,11 @@ namespace Program.Tests.Iwatch
             trigger = await quartz.GetTrigger(new TriggerKey(key.Substring(key.IndexOf('.') + 1), key.Substring(0, key.IndexOf('.'))));
             Assert.Equal(start, trigger.GetNextFireTimeUtc().Value.LocalDateTime);
             Assert.Equal(start.AddDays(7), trigger.GetFireTimeAfter(trigger.GetNextFireTimeUtc()).Value.LocalDateTime);
+
+            // A coming Monday: no Friday comes before the rule ends that Wednesday, so Quartz
+            // refuses the trigger and no key is given.
+            var monday = DateTime.Today.AddDays(8 - (int)DateTime.Today.DayOfWeek).AddHours(14);
+            Assert.Null(scheduler.Register(monday, $"FREQ=WEEKLY;BYDAY=FR;UNTIL={monday.AddDays(2):yyyyMMdd}T000000Z", "T", "S", false));
         }
     }
 }

@@ -129,8 +129,7 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
             {
                 var trigger = BuildTrigger(startDate, recurrence);
                 var map = new Dictionary<string, object> { { EventType, eventType }, { EventSubType, eventSubType }, { DoLog, doLog } };
-                _Register(trigger, map);
-                return trigger.Key.ToString();
+                return _Register(trigger, map) ? trigger.Key.ToString() : null;
             }
             catch (ArgumentException e)
             {
@@ -157,8 +156,7 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
                 var map = new Dictionary<string, object> { { EventType, command.Type },  { EventSubType, command.SubType }, { GenericId, command.Id } };
                 var job = CreateJob(map);
                 _CommandsList.Add(command, job);
-                _Register(trigger, job);
-                return trigger.Key.ToString();
+                return _Register(trigger, job) ? trigger.Key.ToString() : null;
             }
         }
 
@@ -166,17 +164,14 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
         {
             var trigger = BuildTrigger(startDate, timeSpan);
             var map = new Dictionary<string, object> { { EventType, eventType }, { EventSubType, eventSubType }, { DoLog, doLog } };
-            _Register(trigger, map);
-
-            return trigger.Key.ToString();
+            return _Register(trigger, map) ? trigger.Key.ToString() : null;
         }
 
         public string Register(DateTime runDate, string eventType, string eventSubType, bool doLog = true)
         {
             var trigger = BuildTrigger(runDate);
             var map = new Dictionary<string, object> { { EventType, eventType }, { EventSubType, eventSubType }, { DoLog, doLog } };
-            _Register(trigger, map);
-            return trigger.Key.ToString();
+            return _Register(trigger, map) ? trigger.Key.ToString() : null;
         }
 
         public void UnRegister(string key)
@@ -323,15 +318,28 @@ namespace Calvora.EvtaVel.Iwatch.Core.Scheduler
             }
         }
 
-        private void _Register(ITrigger trigger, IDictionary<string, object> dictionary)
+        private bool _Register(ITrigger trigger, IDictionary<string, object> dictionary)
         {
             var job = CreateJob(dictionary);
-            _Register(trigger, job);
+            return _Register(trigger, job);
         }
-        private void _Register(ITrigger trigger, IJobDetail job)
+        /// <summary>
+        /// Waits for Quartz to store the job, so a trigger it refuses, such as one that would never
+        /// fire, returns false and Register returns no key.
+        /// </summary>
+        private bool _Register(ITrigger trigger, IJobDetail job)
         {
             _LogNextRun(trigger, logger, job.JobDataMap);
-            _ = _Scheduler.ScheduleJob(job, trigger);
+            try
+            {
+                _Scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
+                return true;
+            }
+            catch (SchedulerException e)
+            {
+                logger.LogWarning(e, "Failed to register event");
+                return false;
+            }
         }
 
         /// <summary>
