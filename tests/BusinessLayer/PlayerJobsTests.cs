@@ -187,6 +187,22 @@ namespace Program.Tests.BusinessLayer
             Assert.NotNull(await files.GetFileContent(savedVideo.Id));
         }
 
+        [Fact]
+        public async Task Copy_of_an_uploaded_image_has_the_content_of_its_file_group()
+        {
+            await SeedPlayerAsync();
+            var image = Path.Combine(fixture.Dir, "pattern.png");
+            Process.Start(new ProcessStartInfo("ffmpeg", $"-loglevel error -y -f lavfi -i testsrc=size=320x240 -frames:v 1 {image}")).WaitForExit();
+            using var scope = fixture.Container.CreateScope();
+            var files = scope.ServiceProvider.GetRequiredService<FilesServices>();
+            var saved = await files.SaveFileAsync("pattern.png", File.OpenRead(image), 4);
+
+            var (result, _) = await files.CopyFileAsync(saved.Id, 4, false);
+
+            using var content = (await files.GetFileContent((long)result.Identifier, true))?.Stream;
+            Assert.Equal(new FileInfo(image).Length, content?.Length);
+        }
+
         /// <summary>A file as the web form hands it on.</summary>
         private sealed class Upload(string fileName, byte[] body) : Calvora.EvtaVel.BusinessLayer.Common.IFormFile
         {

@@ -1690,8 +1690,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
         public async Task<(SaveResult, CopyState)> CopyFileAsync(long fileId, long copyFilesToFolderId, bool validateAccess)
         {
             var file = validateAccess
-                ? await GetFile(fileId).ConfigureAwait(false)
-                : await _GetFile(fileId).ConfigureAwait(false);
+                ? await GetFile(fileId, true).ConfigureAwait(false)
+                : await _GetFile(fileId, true).ConfigureAwait(false);
 
             if (file == null)
             {
@@ -1699,7 +1699,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
             }
 
             var dataStore = await _fileStoreManager
-                    .GetContainerByName(FileStoreBaseContainersName.Data, file.StorageInstanceId.GetValueOrDefault()).ConfigureAwait(false);
+                    .GetContainerByName(FileStoreBaseContainersName.Data, (file.FileGroup?.StorageInstanceId ?? file.StorageInstanceId).GetValueOrDefault()).ConfigureAwait(false);
 
             if (dataStore == null)
             {
@@ -1732,6 +1732,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 Framerate = file.Framerate,
                 Status = FileStatus.Available,
                 ThumbnailFilename = file.ThumbnailFilename,
+                FileGroupId = file.FileGroupId,
             };
 
             var result = await SaveFileAsync(fileCopy, validateAccess: validateAccess).ConfigureAwait(false);
