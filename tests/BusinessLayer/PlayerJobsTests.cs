@@ -203,6 +203,20 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal(new FileInfo(image).Length, content?.Length);
         }
 
+        [Fact]
+        public async Task Copy_of_an_uploaded_csv_file_has_its_content()
+        {
+            await SeedPlayerAsync();
+            using var scope = fixture.Container.CreateScope();
+            var files = scope.ServiceProvider.GetRequiredService<FilesServices>();
+            var saved = await files.SaveFileAsync("rates.csv", new MemoryStream("a,b\n1,2\n"u8.ToArray()), 4);
+
+            var (result, _) = await files.CopyFileAsync(saved.Id, 4, false);
+
+            using var content = (await files.GetFileContent((long)result.Identifier))?.Stream;
+            Assert.Equal("a,b\n1,2\n", await new StreamReader(content).ReadToEndAsync());
+        }
+
         /// <summary>A file as the web form hands it on.</summary>
         private sealed class Upload(string fileName, byte[] body) : Calvora.EvtaVel.BusinessLayer.Common.IFormFile
         {

@@ -1733,6 +1733,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 Status = FileStatus.Available,
                 ThumbnailFilename = file.ThumbnailFilename,
                 FileGroupId = file.FileGroupId,
+                StorageInstanceId = file.StorageInstanceId,
             };
 
             var result = await SaveFileAsync(fileCopy, validateAccess: validateAccess).ConfigureAwait(false);
