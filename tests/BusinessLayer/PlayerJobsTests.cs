@@ -217,6 +217,15 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal("a,b\n1,2\n", await new StreamReader(content).ReadToEndAsync());
         }
 
+        [Fact]
+        public async Task Template_folder_is_found_by_id_through_the_template_service()
+        {
+            await fixture.SeedAsync(new DalEntities.GroupAccount { Id = 3, Name = "Account" }, new DalEntities.DataGroup { Id = 6, GroupAccountId = 3, Name = "Layouts", GroupType = "templates" });
+            using var scope = fixture.Container.CreateScope();
+
+            Assert.Equal("Layouts", (await scope.ServiceProvider.GetRequiredService<TemplatesServices>().GetDataGroup(6))?.Name);
+        }
+
         /// <summary>A file as the web form hands it on.</summary>
         private sealed class Upload(string fileName, byte[] body) : Calvora.EvtaVel.BusinessLayer.Common.IFormFile
         {

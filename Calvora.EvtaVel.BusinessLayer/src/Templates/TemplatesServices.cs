@@ -308,8 +308,8 @@ namespace Calvora.EvtaVel.BusinessLayer.Templates
 		public async Task<DataGroup> GetDataGroup(long groupId)
 		{
 			var group = await _hierarchyServices.GetDataGroupById(groupId).ConfigureAwait(false);
-			// Only groups of type Media are returned; any other group type gives null.
-			if (group.GroupType == DataGroupType.files)
+			// Only template folders are returned; any other group type gives null.
+			if (group.GroupType == DataGroupType.templates)
 				return group;
 			return null;
 		}
