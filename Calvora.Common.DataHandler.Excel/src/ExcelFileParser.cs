@@ -169,15 +169,17 @@ namespace Calvora.Common.DataHandler.Excel {
 
         using (StringWriter stringWriter = new StringWriter())
         {
+          DataSet book = new DataSet("workbook");
           foreach (var ds in extraDataSets)
           {
             foreach (DataTable dt in ds.Tables)
             {
-              // Every table of every spec is written in turn to one writer, and the combined text
-              // is returned.
-              dt.WriteXml(stringWriter);
+              // Every table of every spec goes under one workbook root, and that one document is
+              // returned. Tables of the same name share their rows.
+              book.Merge(dt);
             }
           }
+          book.WriteXml(stringWriter);
           return stringWriter.ToString();
         }
 

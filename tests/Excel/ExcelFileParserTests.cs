@@ -77,5 +77,29 @@ namespace Program.Tests.Excel
             Assert.Equal(new[] { "Item", "Column1", "Prix", "Prix_4", "item" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(new object[] { "Tea", "hot", "2", "3", "cup" }, table.Rows[0].ItemArray);
         }
+
+        [Fact]
+        public void Book_with_two_specs_parses_to_one_xml_document()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            var stream = new MemoryStream();
+            using (var workbook = new XLWorkbook())
+            {
+                var drinks = workbook.AddWorksheet("Drinks");
+                drinks.Cell("A1").Value = "Item";
+                drinks.Cell("A2").Value = "Tea";
+                var cakes = workbook.AddWorksheet("Cakes");
+                cakes.Cell("A1").Value = "Item";
+                cakes.Cell("A2").Value = "Scone";
+                workbook.SaveAs(stream);
+            }
+            stream.Position = 0;
+
+            var xml = ExcelFileParser.ParseExcelBookBySpecs(stream, new[] { "Drinks", "Cakes" }.Select(s => new ParsingSpecs { SheetName = s, Range = new ParsingRange("A1", "A2") }).ToList());
+            var root = System.Xml.Linq.XDocument.Parse(xml).Root;
+
+            Assert.Equal("workbook", root.Name.LocalName);
+            Assert.Equal(new[] { "Tea", "Scone" }, root.Elements().Select(e => e.Element("Item").Value));
+        }
     }
 }
