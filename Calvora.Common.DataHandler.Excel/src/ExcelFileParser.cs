@@ -70,7 +70,8 @@ namespace Calvora.Common.DataHandler.Excel {
             columnName = cell.Value.ToString();
           }
 
-          dt.Columns.Add(columnName);
+          // A header already taken gets its position as suffix, so headers Time,Time become Time,Time_2.
+          dt.Columns.Add(dt.Columns.Cast<DataColumn>().Any(c => string.Equals(c.ColumnName, columnName, StringComparison.Ordinal)) ? columnName + "_" + i : columnName);
         }
 
         // The first row is the header and is skipped. Only used rows are read, so blank rows
@@ -191,8 +192,8 @@ namespace Calvora.Common.DataHandler.Excel {
     /// <summary>
     /// The first header stays, each input row's first value becomes a column, and each other input
     /// column becomes a row. For example, columns Name,Q1,Q2 with rows A,1,2 and B,3,4 become
-    /// columns Name,A,B with rows Q1,1,3 and Q2,2,4. Repeated first-column values make Columns.Add
-    /// throw DuplicateNameException.
+    /// columns Name,A,B with rows Q1,1,3 and Q2,2,4. A repeated first-column value gets its column
+    /// position as suffix, so A,A become A,A_3.
     /// </summary>
     private static DataTable GenerateTransposedTable(DataTable inputTable)
     {
@@ -208,7 +209,7 @@ namespace Calvora.Common.DataHandler.Excel {
       foreach (DataRow inRow in inputTable.Rows)
       {
         string newColName = inRow[0].ToString();
-        outputTable.Columns.Add(newColName);
+        outputTable.Columns.Add(outputTable.Columns.Cast<DataColumn>().Any(c => string.Equals(c.ColumnName, newColName, StringComparison.Ordinal)) ? newColName + "_" + (outputTable.Columns.Count + 1) : newColName);
       }
 
       // Add rows by looping columns        

@@ -101,5 +101,38 @@ namespace Program.Tests.Excel
             Assert.Equal("workbook", root.Name.LocalName);
             Assert.Equal(new[] { "Tea", "Scone" }, root.Elements().Select(e => e.Element("Item").Value));
         }
+
+        [Fact]
+        public void Repeated_headers_and_repeated_first_column_values_when_transposed_parse()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            var stream = new MemoryStream();
+            using (var workbook = new XLWorkbook())
+            {
+                var sheet = workbook.AddWorksheet("Data");
+                sheet.Cell("A1").Value = "Stop";
+                sheet.Cell("B1").Value = "Time";
+                sheet.Cell("C1").Value = "Time";
+                sheet.Cell("A2").Value = "Mill";
+                sheet.Cell("B2").Value = "10:00";
+                sheet.Cell("C2").Value = "11:00";
+                sheet.Cell("A3").Value = "Mill";
+                sheet.Cell("B3").Value = "12:00";
+                sheet.Cell("C3").Value = "13:00";
+                workbook.SaveAs(stream);
+            }
+            var source = new TemplateExcelDataSource { ExcelRangeSheet = "Data", ExcelRangePoint1 = "A1", ExcelRangePoint2 = "C3" };
+
+            stream.Position = 0;
+            var table = new ExcelFileParser().GetExcelDataTableForDataSource(source, stream).Tables[0];
+            source.TransposeData = true;
+            stream.Position = 0;
+            var transposed = new ExcelFileParser().GetExcelDataTableForDataSource(source, stream).Tables[0];
+
+            Assert.Equal(new[] { "Stop", "Time", "Time_3" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new object[] { "Mill", "10:00", "11:00" }, table.Rows[0].ItemArray);
+            Assert.Equal(new[] { "Stop", "Mill", "Mill_3" }, transposed.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new object[] { "Time_3", "11:00", "13:00" }, transposed.Rows[1].ItemArray);
+        }
     }
 }
