@@ -11,6 +11,7 @@ using Calvora.EvtaVel.BusinessLayer.Identities;
 using Calvora.EvtaVel.BusinessLayer.MediaConversion;
 using Calvora.EvtaVel.BusinessLayer.Players;
 using Calvora.EvtaVel.BusinessLayer.Playlists;
+using Calvora.EvtaVel.BusinessLayer.Repositories;
 using Calvora.EvtaVel.BusinessLayer.Templates;
 using Calvora.EvtaVel.Display;
 using Calvora.EvtaVel.Files;
@@ -38,7 +39,13 @@ namespace Program.Tests.BusinessLayer
             .AddSingleton<IImageConverter, LibVipsImageConverter>()
             .AddSingleton<IVideoThumbnailProvider, Calvora.EvtaVel.BusinessLayer.FFmpeg.FFmpegWrapper>());
 
-        public void Dispose() => fixture.Dispose();
+        private readonly bool naming = FileRepository.UseIdAsFileName;
+
+        public void Dispose()
+        {
+            FileRepository.UseIdAsFileName = naming;
+            fixture.Dispose();
+        }
 
         private Task SeedPlayerAsync() => fixture.SeedAsync(new DalEntities.GroupAccount { Id = 3, Name = "Account" }, new DalEntities.Site { Id = 2, GroupAccountId = 3, Name = "Site" },
             new DalEntities.Player { Id = 1, SiteId = 2, Description = "Player" }, new DalEntities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Media", GroupType = "OTHER" });
@@ -203,10 +210,14 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal(new FileInfo(image).Length, content?.Length);
         }
 
-        [Fact]
-        public async Task Copy_of_an_uploaded_csv_file_has_its_content()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task Copy_of_an_uploaded_csv_file_has_its_content(bool storedById)
         {
             await SeedPlayerAsync();
+            // The player (IclientCore) stores a file as "<id>.<extension>", the server as "<id>_<name>".
+            FileRepository.UseIdAsFileName = storedById;
             using var scope = fixture.Container.CreateScope();
             var files = scope.ServiceProvider.GetRequiredService<FilesServices>();
             var saved = await files.SaveFileAsync("rates.csv", new MemoryStream("a,b\n1,2\n"u8.ToArray()), 4);

@@ -1706,7 +1706,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
                 throw new InvalidOperationException("No data file store is configured for this instance");
             }
 
-            var srcFileStoreFile = await dataStore.GetFileAsync(file.RealFileName).ConfigureAwait(false);
+            var srcFileStoreFile = await dataStore.GetFileAsync(FileRepository.UseIdAsFileName ? file.SimpleFileName : file.RealFileName).ConfigureAwait(false);
             var srcFileStoreThumbnailFile = default(IFileStoreFile);
             if (!string.IsNullOrEmpty(file.RealThumbnailFileName) && file.RealFileName != file.RealThumbnailFileName)
             {
@@ -1748,7 +1748,7 @@ namespace Calvora.EvtaVel.BusinessLayer.Files
 
                 if (srcFileStoreFile != null)
                 {
-                    copyStatus = await dataStore.CopyFileAsync(srcFileStoreFile, fileCopy.RealFileName).ConfigureAwait(false);
+                    copyStatus = await dataStore.CopyFileAsync(srcFileStoreFile, FileRepository.UseIdAsFileName ? fileCopy.SimpleFileName : fileCopy.RealFileName).ConfigureAwait(false);
                 }
             }
 
