@@ -93,6 +93,17 @@ namespace Program.Tests.Extensions
 
         private static string Time(DateTime t, DateTime day) { var s = (int)(t - day).TotalSeconds; return $"{s / 3600:00}:{s / 60 % 60:00}:{s % 60:00}"; }
 
+        /// <summary>Route R1's one trip T1, daily around <paramref name="day"/>, from S1 to S2 at the two times.</summary>
+        private static byte[] OneTripZip(DateTime day, string atS1, string atS2) => Zip(new Dictionary<string, string>
+        {
+            ["agency.txt"] = "agency_id,agency_name,agency_url,agency_timezone\nA1,Transit,http://127.0.0.1/,UTC\n",
+            ["stops.txt"] = "stop_id,stop_name,stop_lat,stop_lon\nS1,Central,45.5,-73.5\nS2,Harbour,45.6,-73.6\n",
+            ["routes.txt"] = "route_id,agency_id,route_short_name,route_long_name,route_type\nR1,A1,10,Downtown,3\n",
+            ["trips.txt"] = "route_id,service_id,trip_id,trip_headsign\nR1,WK,T1,Harbour\n",
+            ["calendar.txt"] = $"service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\nWK,1,1,1,1,1,1,1,{day.AddDays(-2):yyyyMMdd},{day.AddDays(30):yyyyMMdd}\n",
+            ["stop_times.txt"] = $"trip_id,arrival_time,departure_time,stop_id,stop_sequence\nT1,{atS1},{atS1},S1,1\nT1,{atS2},{atS2},S2,2\n",
+        });
+
         [Fact]
         public async Task StaticZipAndTripUpdatesBecomeClipData()
         {
@@ -284,15 +295,7 @@ namespace Program.Tests.Extensions
         public async Task UrgentNoticeOnARouteIsListedAsItsServiceDisruption()
         {
             var day = new DateTime(2030, 1, 15);
-            var zip = Zip(new Dictionary<string, string>
-            {
-                ["agency.txt"] = "agency_id,agency_name,agency_url,agency_timezone\nA1,Transit,http://127.0.0.1/,UTC\n",
-                ["stops.txt"] = "stop_id,stop_name,stop_lat,stop_lon\nS1,Central,45.5,-73.5\nS2,Harbour,45.6,-73.6\n",
-                ["routes.txt"] = "route_id,agency_id,route_short_name,route_long_name,route_type\nR1,A1,10,Downtown,3\n",
-                ["trips.txt"] = "route_id,service_id,trip_id,trip_headsign\nR1,WK,T1,Harbour\n",
-                ["calendar.txt"] = $"service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\nWK,1,1,1,1,1,1,1,{day.AddDays(-2):yyyyMMdd},{day.AddDays(30):yyyyMMdd}\n",
-                ["stop_times.txt"] = "trip_id,arrival_time,departure_time,stop_id,stop_sequence\nT1,10:10:00,10:10:00,S1,1\nT1,10:15:00,10:15:00,S2,2\n",
-            });
+            var zip = OneTripZip(day, "10:10:00", "10:15:00");
             using var server = new FeedServer(new() { ["/gtfs.zip"] = zip });
             var log = new ExtensionsLog();
             var clock = new SetClock { Now = new DateTimeOffset(day.AddHours(10), TimeSpan.Zero) };
@@ -319,16 +322,7 @@ namespace Program.Tests.Extensions
             var now = DateTime.UtcNow;
             var day = now.Date;
             var at = now.AddMinutes(10);
-            var zip = Zip(new Dictionary<string, string>
-            {
-                ["agency.txt"] = "agency_id,agency_name,agency_url,agency_timezone\nA1,Transit,http://127.0.0.1/,UTC\n",
-                ["stops.txt"] = "stop_id,stop_name,stop_lat,stop_lon\nS1,Central,45.5,-73.5\nS2,Harbour,45.6,-73.6\n",
-                ["routes.txt"] = "route_id,agency_id,route_short_name,route_long_name,route_type\nR1,A1,10,Downtown,3\n",
-                ["trips.txt"] = "route_id,service_id,trip_id,trip_headsign\nR1,WK,T1,Harbour\n",
-                ["calendar.txt"] = $"service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\nWK,1,1,1,1,1,1,1,{day.AddDays(-2):yyyyMMdd},{day.AddDays(30):yyyyMMdd}\n",
-                ["stop_times.txt"] = "trip_id,arrival_time,departure_time,stop_id,stop_sequence\n" +
-                    $"T1,{Time(at, day)},{Time(at, day)},S1,1\nT1,{Time(at.AddMinutes(5), day)},{Time(at.AddMinutes(5), day)},S2,2\n",
-            });
+            var zip = OneTripZip(day, Time(at, day), Time(at.AddMinutes(5), day));
             byte[] Feed(params FeedEntity[] entities)
             {
                 var feed = new FeedMessage { Header = new FeedHeader { Timestamp = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds() } };
