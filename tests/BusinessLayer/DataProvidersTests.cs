@@ -166,16 +166,25 @@ namespace Program.Tests.BusinessLayer
             Assert.Equal(5, Assert.Single(await playlists.GetClipsForPlaylistAsync(playlist.Id)).TemplateId);
         }
 
+        /// <summary>
+        /// The player's wiring: the update tracker (its scheduler left out: the test runs the job's work) and the feeds' container,
+        /// serving one feed, with a template and a playlist to put a clip in.
+        /// </summary>
+        private static async Task<BusinessLayerFixture> TrackedPlayerAsync(string path, string contentType, string body)
+        {
+            var player = new BusinessLayerFixture(s => s.AddSingleton(sp => new ExternalDataUpdateTracker(sp.GetRequiredService<Calvora.Common.ISessionProvider>())));
+            var files = (FileStoreManager)player.Container.GetRequiredService<IFileStoreManager>();
+            files.AddContainer(new Calvora.ServerFileStore.FileSystem.FileSystemContainer("ExternalData", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(player.Dir, "external")).FullName, files));
+            player.Served[path] = (contentType, Encoding.UTF8.GetBytes(body));
+            await player.SeedAsync(new Calvora.DAL.Entities.GroupAccount { Id = 3, Name = "Account" }, new Calvora.DAL.Entities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Media", GroupType = "OTHER" },
+                new Calvora.DAL.Entities.Template { Id = 5, Name = "Data", Width = 1920, Height = 1080, DataGroupId = 4, Definition = "<Model/>" }, new Calvora.DAL.Entities.Playlist { Id = 6, Name = "Lobby", DataGroupId = 4 });
+            return player;
+        }
+
         [Fact]
         public async Task Json_external_data_of_a_tracked_clip_is_loaded_once_its_update_job_has_fetched_it()
         {
-            // The player's wiring: the update tracker (its scheduler left out: the test runs the job's work) and the feeds' container.
-            using var player = new BusinessLayerFixture(s => s.AddSingleton(sp => new ExternalDataUpdateTracker(sp.GetRequiredService<Calvora.Common.ISessionProvider>())));
-            var files = (FileStoreManager)player.Container.GetRequiredService<IFileStoreManager>();
-            files.AddContainer(new Calvora.ServerFileStore.FileSystem.FileSystemContainer("ExternalData", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(player.Dir, "external")).FullName, files));
-            player.Served["/rates.json"] = ("application/json", Encoding.UTF8.GetBytes("{\"rates\":[{\"room\":\"Single\",\"price\":90}]}"));
-            await player.SeedAsync(new Calvora.DAL.Entities.GroupAccount { Id = 3, Name = "Account" }, new Calvora.DAL.Entities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Media", GroupType = "OTHER" },
-                new Calvora.DAL.Entities.Template { Id = 5, Name = "Data", Width = 1920, Height = 1080, DataGroupId = 4, Definition = "<Model/>" }, new Calvora.DAL.Entities.Playlist { Id = 6, Name = "Lobby", DataGroupId = 4 });
+            using var player = await TrackedPlayerAsync("/rates.json", "application/json", "{\"rates\":[{\"room\":\"Single\",\"price\":90}]}");
             using var scope = player.Container.CreateScope();
             var playlists = scope.ServiceProvider.GetRequiredService<PlaylistServices>();
             var clip = ExternalClip(player.ServerUrl + "/rates.json", ExternalDataTypes.Json);
@@ -193,12 +202,7 @@ namespace Program.Tests.BusinessLayer
         [Fact]
         public async Task Xml_external_data_of_a_tracked_clip_with_a_processor_that_is_not_well_formed_reads_as_a_download_error()
         {
-            using var player = new BusinessLayerFixture(s => s.AddSingleton(sp => new ExternalDataUpdateTracker(sp.GetRequiredService<Calvora.Common.ISessionProvider>())));
-            var files = (FileStoreManager)player.Container.GetRequiredService<IFileStoreManager>();
-            files.AddContainer(new Calvora.ServerFileStore.FileSystem.FileSystemContainer("ExternalData", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(player.Dir, "external")).FullName, files));
-            player.Served["/news.xml"] = ("application/xml", Encoding.UTF8.GetBytes("<news><item>First</news>"));
-            await player.SeedAsync(new Calvora.DAL.Entities.GroupAccount { Id = 3, Name = "Account" }, new Calvora.DAL.Entities.DataGroup { Id = 4, GroupAccountId = 3, Name = "Media", GroupType = "OTHER" },
-                new Calvora.DAL.Entities.Template { Id = 5, Name = "Data", Width = 1920, Height = 1080, DataGroupId = 4, Definition = "<Model/>" }, new Calvora.DAL.Entities.Playlist { Id = 6, Name = "Lobby", DataGroupId = 4 });
+            using var player = await TrackedPlayerAsync("/news.xml", "application/xml", "<news><item>First</news>");
             using var scope = player.Container.CreateScope();
             var clip = ExternalClip(player.ServerUrl + "/news.xml", ExternalDataTypes.Xml);
             (clip.PlaylistId, clip.ClipTitle, clip.PlayLength, clip.TemplateId, clip.ExternalDataSettings[0].DataProcessor) = (6, "News", 10, 5, "DecodeHtmlEntitiesDataProcessor");
