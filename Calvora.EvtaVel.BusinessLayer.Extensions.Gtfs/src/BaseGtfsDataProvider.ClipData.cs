@@ -104,7 +104,7 @@ public abstract partial class BaseGtfsDataProvider<TransportDataType, TripDataTy
                 FeedMessage feedMessage;
                 try
                 {
-                    var url = $"{Environment.GetEnvironmentVariable("ALLOCHOST")}api/tts/getFeedMessage?pbUrl={getRequest().RequestUri}";
+                    var url = $"{Environment.GetEnvironmentVariable("ALLOCHOST")}api/tts/getFeedMessage?pbUrl={Uri.EscapeDataString($"{getRequest().RequestUri}")}";
                     var response = await httpClient.GetAsync(url);
                     response.EnsureSuccessStatusCode();
 
